@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using System.Text;
+
+namespace Valralia.ADF.GIS.CheckerCore
+{
+    #region enum
+
+    public enum enumMetadataFileFormat
+    {
+        MDB, XLS, TXT, DAT, UNKNOW
+    }
+    #endregion
+
+    public interface IMetadataParser
+    {
+        #region properties
+
+        enumMetadataFileFormat MetadataFileFormat
+        {
+            get;
+        }
+
+        StringBuilder LogMessage
+        {
+            get;
+        }
+
+        string CurrentMetaFile
+        {
+            get;
+        }
+
+        #endregion
+
+        IList<MetaItem> Read(string metaFile);
+
+    }
+}

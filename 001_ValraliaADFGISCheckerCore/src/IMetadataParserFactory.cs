@@ -1,0 +1,7 @@
+namespace Valralia.ADF.GIS.CheckerCore
+{
+    public interface IMetadataParserFactory
+    {
+        IMetadataParser CreateInstance(enumMetadataFileFormat pFileType);
+    }
+}

@@ -1,0 +1,261 @@
+using System;
+using System.Collections.Generic;
+using ESRI.ArcGIS.Geometry;
+using ESRI.ArcGIS.Geodatabase;
+using ESRI.ArcGIS.ADF;
+using Valralia.ADF.GIS.CheckerCore.Rules;
+
+namespace Valralia.ADF.GIS.CheckerCore.Rules
+{
+    /// <summary>
+    /// For each point and each line layer, the point is reported when PointLineRelation's
+    /// start-or-end answer differs from the IsInLineVertex setting. A point can be reported once
+    /// for every line layer.
+    /// </summary>
+    [global::System.Serializable]
+    public class IsPointInStartOrEndPoint : RuleBase
+    {
+        private CheckClass _pointClass;
+        /// <summary>
+        /// 输入点图层
+        /// </summary>
+        [global::System.ComponentModel.DisplayName("点图层")]
+        [global::System.ComponentModel.Category("参数")]
+        [global::System.ComponentModel.Description("输入点图层")]
+        public CheckClass PointClass
+        {
+            get { return _pointClass; }
+            set { _pointClass = value; }
+        }
+
+        private CheckDataset _lstLineDataset;
+        /// <summary>
+        /// 输入线图层集合
+        /// </summary>
+        [global::System.ComponentModel.Description("输入点图层集合")]
+        [global::System.ComponentModel.Category("参数")]
+        [global::System.ComponentModel.DisplayName("线图层集合")]
+        public CheckDataset LstLineDataset
+        {
+            get { return _lstLineDataset; }
+            set { _lstLineDataset = value; }
+        }
+
+        /// <summary>
+        /// This is a positive value passed unchanged to PointLineRelation for the end-point test.
+        /// </summary>
+        private double _tolerate = 0.01d;
+        /// <summary>
+        /// 容差
+        /// </summary>
+        [global::System.ComponentModel.Category("参数")]
+        [global::System.ComponentModel.DisplayName("容差")]
+        [global::System.ComponentModel.Description("容差")]
+        public double Tolerate
+        {
+            get { return _tolerate; }
+            set { _tolerate = value; }
+        }
+
+        /// <summary>
+        /// IsInLineVertex sets this field. True reports points that are not a start or end point of
+        /// any line in a layer; false reports points that are one.
+        /// </summary>
+        private bool _isInStartOrEndPoint;
+        /// <summary>
+        /// 点是否是线的起始点
+        /// </summary>
+        [global::System.ComponentModel.Description("点是否在线上")]
+        [global::System.ComponentModel.DisplayName("点是否在线上")]
+        [global::System.ComponentModel.Category("参数")]
+        public bool IsInLineVertex
+        {
+            get { return _isInStartOrEndPoint; }
+            set { _isInStartOrEndPoint = value; }
+        }
+
+        public IsPointInStartOrEndPoint()
+        {
+            this.name = "IsPointInStartOrEndPoint";
+            this.category = "拓扑检查规则";
+            this.aliasName = "点是否是线的起始点检查";
+
+            this.helpString = "点是否是线的起始点";
+        }
+
+        #region RuleBase 成员
+
+        /// <summary>
+        /// Missing parameters are logged one after another here. Execute checks the point layer and
+        /// line layers again and returns false itself.
+        /// </summary>
+        public override bool CheckParaValid()
+        {
+            if (!base.CheckParaValid())
+                return false;
+            if (_pointClass == null)
+            {
+                AddLogMessage("请设置点图层");
+            }
+            if (_lstLineDataset == null || _lstLineDataset.CheckClassList.Count <= 0)
+            {
+                AddLogMessage("请设置线图层");
+            }
+            if (_tolerate <= 0.0d)
+            {
+                AddLogMessage("请设置容差");
+            }
+            return true;
+        }
+
+        public override bool Execute()
+        {
+            base.Execute();
+
+            // These repeat the parameter checks, so Execute ends without touching any data when a
+            // parameter is unset.
+            if (_pointClass == null)
+            {
+                return false;
+            }
+            if (_lstLineDataset == null || _lstLineDataset.CheckClassList.Count <= 0)
+            {
+                return false;
+            }
+            CheckClass pPointClass = _pointClass;
+            // If the point layer has no source feature class, the rule ends before any error is
+            // recorded.
+            if (pPointClass == null || pPointClass.GetSourceFeatureClass() == null)
+            {
+                this.AddLogMessage("指定点图层不存在");
+                return false;
+            }
+            //判断图层是否点图层类型
+            if (pPointClass.GetSourceFeatureClass().ShapeType != esriGeometryType.esriGeometryPoint)
+            {
+                AddLogMessage("" + pPointClass.GetSourceFeatureClass().AliasName + "图层不是点图层");
+                return false;
+            }
+            //获取点
+            Dictionary<int, IGeometry> lstPointGeometry = GetPoints(pPointClass.GetSourceFeatureClass());
+            foreach (CheckClass pLineClass in _lstLineDataset.CheckClassList)
+            {
+                // A missing or non-line layer is logged and skipped; the remaining layers are
+                // still checked.
+                if (pLineClass == null || pLineClass.GetSourceFeatureClass() == null)
+                {
+                    this.AddLogMessage("指定线图层不存在");
+                    continue;
+                }
+                //判断图层是否线图层类型
+                if (pLineClass.GetSourceFeatureClass().ShapeType != esriGeometryType.esriGeometryPolyline)
+                {
+                    AddLogMessage("" + pLineClass.GetSourceFeatureClass().AliasName + "图层不是线图层");
+                    continue;
+                }
+
+                foreach (int pID in lstPointGeometry.Keys)
+                {
+                    IPoint tPoint = lstPointGeometry[pID] as IPoint;
+                    if (tPoint != null)
+                    {
+                        // Each point runs its own query against the line layer, so the cost grows
+                        // with points times layers.
+                        if (IsHasError(tPoint, pLineClass.GetSourceFeatureClass()))
+                        {
+                            SetCheckError(pID, pPointClass.GetSourceFeatureClass(), pLineClass.GetSourceFeatureClass());
+                        }
+                    }
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// 获得要素的点几何
+        /// </summary>
+        /// <param name="feaClass"></param>
+        /// <returns></returns>
+        private Dictionary<int, IGeometry> GetPoints(IFeatureClass feaClass)
+        {
+            // Keys are OIDs, unique within one feature class, so Add never meets a duplicate key.
+            Dictionary<int, IGeometry> lstPoint = new Dictionary<int, IGeometry>();
+            if (feaClass == null)
+                return lstPoint;
+            IQueryFilter qfPoints = new QueryFilterClass();
+
+            // 获取条件语句
+            qfPoints.WhereClause = GetWhereClause(this, ((IDataset)feaClass).Name);
+
+            // A recycling cursor reuses one feature object, so ShapeCopy keeps a geometry that
+            // outlives the next fetch and the release.
+            IFeatureCursor ftCursor = feaClass.Search(qfPoints, true);
+            IFeature feature = ftCursor.NextFeature();
+            while (feature != null)
+            {
+                lstPoint.Add(feature.OID, feature.ShapeCopy);
+                feature = ftCursor.NextFeature();
+            }
+            ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(ftCursor);
+            return lstPoint;
+        }
+
+        /// <summary>
+        /// 判断是否有错
+        /// </summary>
+        /// <param name="point"></param>
+        /// <param name="feaClass"></param>
+        private bool IsHasError(IPoint point, IFeatureClass feaClass)
+        {
+            PointLineRelation pointLineRelation = new PointLineRelation();
+            pointLineRelation.InPoint = point;
+            pointLineRelation.InFeaClass = feaClass;
+            pointLineRelation.Tolerate = _tolerate;
+            // 获取条件语句
+            pointLineRelation.WhereClause = GetWhereClause(this, ((IDataset)feaClass).Name);
+            // When the answer matches the wanted relation, the point passes.
+            if (pointLineRelation.IsPointInEndOrStartPoint() == _isInStartOrEndPoint)
+            {
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The error is keyed to the point's OID and layer, with the line layer as the related
+        /// layer.
+        /// </summary>
+        private void SetCheckError(int oid, IFeatureClass feaClass, IFeatureClass relationClass)
+        {
+            CheckError pError = new CheckError();
+            pError.Rule = this;
+            pError.Tag = "";
+            pError.ErrorFeatureOID = oid;
+            pError.ErrorOldOID = oid;
+            pError.LayerName = ((IDataset)feaClass).Name;
+            pError.RelatedLayerName = ((IDataset)relationClass).Name;
+            if (_isInStartOrEndPoint)
+                pError.ErrorDescription = "ID为" + oid + "点不是" + relationClass.AliasName + "图层的任何线的起始点";
+            else
+                pError.ErrorDescription = "ID为" + oid + "点是" + relationClass.AliasName + "图层某条线的起始点";
+            this.results.Add(pError);
+        }
+
+        /// <summary>
+        /// 为有问题的要素类记录检查错误
+        /// </summary>
+        /// <param name="desc"></param>
+        private void SetCheckError(string desc)
+        {
+            CheckError pError = new CheckError();
+            pError.Rule = this;
+            pError.Tag = "";
+            pError.ErrorFeatureOID = -1;
+            pError.ErrorOldOID = -1;
+            pError.ExceptionDesc = desc;
+
+            this.results.Add(pError);
+        }
+        #endregion
+    }
+}
