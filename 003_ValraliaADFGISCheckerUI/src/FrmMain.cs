@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using DevExpress.XtraBars;
+using DevExpress.XtraBars.Docking;
+using DevExpress.XtraBars.Ribbon;
+using DevExpress.XtraEditors;
+
+namespace Valralia.ADF.GIS.CheckerUI
+{
+    /// <summary>
+    /// 质检主界面：功能区（每个菜单项一个按钮），填满窗体的地图工作区，错误列表和检查结果两个停靠面板.
+    /// 菜单项的事件由MainFormGenerator绑定.
+    /// </summary>
+    public class FrmMain : RibbonForm
+    {
+        /// <summary>
+        /// 功能区的页、组和按钮：按钮名即MainFormGenerator中绑定它的方法名.
+        /// </summary>
+        private static readonly string[][] _menus =
+        {
+            new[] { "质检", "任务", "InitSelectTask:选择任务", "InitAddData:添加数据", "ViewScheme:查看方案", "InitLogView:检查日志" },
+            new[] { "质检", "检查", "InitExcuteAutoCheck:自动检查", "InitAutoCheck:自动检查结果", "InitExcuteAcitCheck:人工检查", "InitArctiCheck:人工检查结果", "InitCoordImport:坐标导入", "InitCheckGeometry:几何检查", "InitCheckResult:几何检查结果" },
+            new[] { "质检", "评价与输出", "InitEvaluate:质量评价", "InitExport2Word:导出统计表", "InitOutPut:成果输出" },
+            new[] { "地图", "浏览", "View_Identify:识别", "View_SqlSearch:属性查询", "View_SpatialSearch:空间查询", "View_BufferSearch:缓冲区查询", "View_ExportView:导出视图", "InitClearGraphies:清除图形" },
+            new[] { "地图", "窗口", "View_MapSchemaVisible:地图方案", "View_MapLegendVisible:图例", "View_EagleVisible:鹰眼" },
+            new[] { "地图", "工具", "View_Locate:要素统计", "View_CountArea:面积统计", "InitViewPointAngle:点方向", "InitViewLineAngle:线方向", "InitMapFrameTool:绘制图幅" },
+            new[] { "系统", "系统", "InitSysEnvironmentSetting:环境设置", "InitSysHelp:帮助", "InitRulesView:质检细则" },
+        };
+
+        private readonly RibbonControl _ribbon = new RibbonControl();
+        private readonly PanelControl _pnlMain = new PanelControl();
+        private readonly DockManager _dockManager = new DockManager();
+        private readonly DockPanel _dockPnlErrorList;
+        private readonly DockPanel _dockPnlCheckResult;
+        private readonly Dictionary<string, BarButtonItem> _buttons = new Dictionary<string, BarButtonItem>();
+
+        public FrmMain()
+        {
+            Text = "基本农田数据质量检查";
+            WindowState = FormWindowState.Maximized;
+
+            foreach (string[] menu in _menus)
+            {
+                RibbonPage page = _ribbon.Pages.GetPageByText(menu[0]);
+                if (page == null)
+                {
+                    page = new RibbonPage(menu[0]);
+                    _ribbon.Pages.Add(page);
+                }
+                RibbonPageGroup group = new RibbonPageGroup(menu[1]);
+                page.Groups.Add(group);
+                for (int i = 2; i < menu.Length; i++)
+                {
+                    string[] item = menu[i].Split(':');
+                    BarButtonItem button = new BarButtonItem();
+                    button.Name = item[0];
+                    button.Caption = item[1];
+                    _ribbon.Items.Add(button);
+                    group.ItemLinks.Add(button);
+                    _buttons.Add(item[0], button);
+                }
+            }
+
+            _pnlMain.Dock = DockStyle.Fill;
+            Controls.Add(_pnlMain);
+
+            _dockManager.Form = this;
+            _dockPnlErrorList = _dockManager.AddPanel(DockingStyle.Bottom);
+            _dockPnlErrorList.Text = "错误列表";
+            _dockPnlCheckResult = _dockManager.AddPanel(DockingStyle.Right);
+            _dockPnlCheckResult.Text = "检查结果";
+
+            _ribbon.Dock = DockStyle.Top;
+            Controls.Add(_ribbon);
+        }
+
+        /// <summary>
+        /// 功能区按钮，按绑定它的方法名.
+        /// </summary>
+        public IDictionary<string, BarButtonItem> Buttons
+        {
+            get { return _buttons; }
+        }
+
+        public PanelControl MainPanel
+        {
+            get { return _pnlMain; }
+        }
+    }
+}

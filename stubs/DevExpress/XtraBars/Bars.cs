@@ -1,0 +1,335 @@
+// Stand-in for DevExpress (DevExpress.XtraBars): bar items raising ItemClick, their links and bars; a BarManager shows its bars as tool strips on its form.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using DevExpress.Utils;
+using DevExpress.XtraEditors.Repository;
+
+namespace DevExpress.XtraBars
+{
+    public enum BarItemVisibility { Always, Never, OnlyInCustomizing, OnlyInRuntime }
+    public enum BarButtonStyle { Default, DropDown, Check, CheckDropDown }
+    public enum BarDockStyle { None, Left, Top, Right, Bottom, Standalone }
+    public enum BarItemPaintStyle { Standard, Caption, CaptionInMenu, CaptionGlyph }
+    public enum RibbonItemStyles { Default = 0, Large = 1, SmallWithText = 2, SmallWithoutText = 4, All = 7 }
+
+    public class ItemClickEventArgs : EventArgs
+    {
+        public ItemClickEventArgs(BarItem item, BarItemLink link) { Item = item; Link = link; }
+        public BarItem Item { get; }
+        public BarItemLink Link { get; }
+    }
+    public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
+
+    public class BarItemLink
+    {
+        internal BarItemLink(BarItem item) { Item = item; }
+        public BarItem Item { get; }
+        public bool BeginGroup { get; set; }
+        public string Caption { get { return Item.Caption; } }
+        public bool Visible { get; set; } = true;
+    }
+
+    public class BarItemLinkCollection : ItemCollection<BarItemLink>
+    {
+        public BarItemLink Add(BarItem item) { BarItemLink link = new BarItemLink(item); base.Add(link); return link; }
+        public BarItemLink Add(BarItem item, bool beginGroup) { BarItemLink link = Add(item); link.BeginGroup = beginGroup; return link; }
+        public void AddRange(BarItem[] items) { foreach (BarItem i in items) Add(i); }
+        public void Remove(BarItem item) { BarItemLink link = this.FirstOrDefault(l => l.Item == item); if (link != null) base.Remove(link); }
+    }
+
+    public class BarItems : ItemCollection<BarItem>
+    {
+        public BarItem this[string name] { get { return this.FirstOrDefault(i => i.Name == name); } }
+        public BarItem FindById(int id) { return this.FirstOrDefault(i => i.Id == id); }
+    }
+
+    /// <summary>A command of a bar or ribbon: raises ItemClick when clicked.</summary>
+    public class BarItem : Component
+    {
+        private string _caption = "";
+        private bool _enabled = true;
+        private BarItemVisibility _visibility = BarItemVisibility.Always;
+        private Image _glyph, _largeGlyph;
+        private string _hint = "";
+        internal event EventHandler Changed;
+        protected void OnChanged() { Changed?.Invoke(this, EventArgs.Empty); }
+
+        public string Name { get; set; } = "";
+        public int Id { get; set; } = -1;
+        public string Caption { get { return _caption; } set { _caption = value ?? ""; OnChanged(); } }
+        public bool Enabled { get { return _enabled; } set { _enabled = value; OnChanged(); } }
+        public BarItemVisibility Visibility { get { return _visibility; } set { _visibility = value; OnChanged(); } }
+        public Image Glyph { get { return _glyph; } set { _glyph = value; OnChanged(); } }
+        public Image LargeGlyph { get { return _largeGlyph; } set { _largeGlyph = value; OnChanged(); } }
+        public int ImageIndex { get; set; } = -1;
+        public int LargeImageIndex { get; set; } = -1;
+        public string Hint { get { return _hint; } set { _hint = value ?? ""; OnChanged(); } }
+        public string Description { get; set; } = "";
+        public object Tag { get; set; }
+        public Keys ItemShortcut { get; set; }
+        public BarItemPaintStyle PaintStyle { get; set; }
+        public RibbonItemStyles RibbonStyle { get; set; }
+        public BarManager Manager { get; set; }
+        public ToolTipController SuperTip { get; set; }
+        public bool IsVisible { get { return _visibility == BarItemVisibility.Always || _visibility == BarItemVisibility.OnlyInRuntime; } }
+
+        public event ItemClickEventHandler ItemClick;
+        public event ItemClickEventHandler ItemPress;
+
+        /// <summary>Clicks the item as the user would: raises ItemPress and ItemClick (when enabled).</summary>
+        public virtual void PerformClick() { PerformClick(null); }
+        public virtual void PerformClick(BarItemLink link)
+        {
+            if (!_enabled) return;
+            OnClickCore();
+            ItemClickEventArgs e = new ItemClickEventArgs(this, link);
+            ItemPress?.Invoke(this, e);
+            ItemClick?.Invoke(this, e);
+            Manager?.RaiseItemClick(this, e);
+        }
+        protected virtual void OnClickCore() { }
+        public void ResetSuperTip() { }
+    }
+
+    public class BarButtonItem : BarItem
+    {
+        private bool _down;
+        private BarButtonStyle _style;
+        public BarButtonItem() { }
+        public BarButtonItem(BarManager manager, string caption) { Manager = manager; Caption = caption; manager?.Items.Add(this); }
+        public BarButtonItem(BarManager manager, string caption, int imageIndex) : this(manager, caption) { ImageIndex = imageIndex; }
+        public BarButtonStyle ButtonStyle { get { return _style; } set { _style = value; OnChanged(); } }
+        public bool Down
+        {
+            get { return _down; }
+            set
+            {
+                if (_down == value) return;
+                _down = value;
+                if (value && GroupIndex != 0 && Manager != null)
+                    foreach (BarButtonItem other in Manager.Items.OfType<BarButtonItem>())
+                        if (other != this && other.GroupIndex == GroupIndex) other.Down = false;
+                OnChanged();
+                DownChanged?.Invoke(this, new ItemClickEventArgs(this, null));
+            }
+        }
+        public int GroupIndex { get; set; }
+        public bool AllowAllUp { get; set; } = true;
+        public bool ActAsDropDown { get; set; }
+        public object DropDownControl { get; set; }
+        public bool DropDownEnabled { get; set; } = true;
+        public event ItemClickEventHandler DownChanged;
+        protected override void OnClickCore()
+        {
+            if (_style == BarButtonStyle.Check || _style == BarButtonStyle.CheckDropDown)
+            {
+                if (!_down) Down = true;
+                else if (GroupIndex == 0 || AllowAllUp) Down = false;
+            }
+        }
+    }
+
+    public class BarCheckItem : BarItem
+    {
+        private bool _checked;
+        public BarCheckItem() { }
+        public BarCheckItem(BarManager manager, bool isChecked) { Manager = manager; _checked = isChecked; manager?.Items.Add(this); }
+        public bool Checked
+        {
+            get { return _checked; }
+            set { if (_checked == value) return; _checked = value; OnChanged(); CheckedChanged?.Invoke(this, new ItemClickEventArgs(this, null)); }
+        }
+        public int GroupIndex { get; set; }
+        public event ItemClickEventHandler CheckedChanged;
+        protected override void OnClickCore() { Checked = !Checked; }
+    }
+
+    public class BarSubItem : BarItem
+    {
+        public BarSubItem() { ItemLinks.Changed += (s, e) => OnChanged(); }
+        public BarSubItem(BarManager manager, string caption) : this() { Manager = manager; Caption = caption; manager?.Items.Add(this); }
+        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
+        public BarItemLink AddItem(BarItem item) { return ItemLinks.Add(item); }
+        public void AddItems(BarItem[] items) { ItemLinks.AddRange(items); }
+        public event EventHandler Popup;
+        internal void RaisePopup() { Popup?.Invoke(this, EventArgs.Empty); }
+    }
+
+    public class BarStaticItem : BarItem
+    {
+        public StringAlignment TextAlignment { get; set; }
+        public bool AutoSize { get; set; } = true;
+        public int Width { get; set; }
+    }
+
+    public class BarEditItem : BarItem
+    {
+        public RepositoryItem Edit { get; set; }
+        public object EditValue { get; set; }
+        public int Width { get; set; } = 100;
+    }
+
+    public class BarOptions
+    {
+        public bool DrawDragBorder { get; set; } = true;
+        public bool UseWholeRow { get; set; }
+        public bool MultiLine { get; set; }
+        public bool AllowQuickCustomization { get; set; } = true;
+        public bool DrawSizeGrip { get; set; }
+        public bool DisableClose { get; set; }
+    }
+
+    public class Bar
+    {
+        public Bar() { }
+        public Bar(BarManager manager) : this(manager, "") { }
+        public Bar(BarManager manager, string name) { BarName = name; Text = name; manager?.Bars.Add(this); }
+        public string BarName { get; set; } = "";
+        public string Text { get; set; } = "";
+        public BarDockStyle DockStyle { get; set; } = BarDockStyle.Top;
+        public int DockCol { get; set; }
+        public int DockRow { get; set; }
+        public bool Visible { get; set; } = true;
+        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
+        public BarOptions OptionsBar { get; } = new BarOptions();
+        public BarManager Manager { get; internal set; }
+        public void AddItem(BarItem item) { ItemLinks.Add(item); }
+        public void AddItems(BarItem[] items) { ItemLinks.AddRange(items); }
+    }
+
+    public class Bars : ItemCollection<Bar>
+    {
+        public Bar this[string name] { get { return this.FirstOrDefault(b => b.BarName == name); } }
+    }
+
+    public class BarManager : Component, ISupportInitialize
+    {
+        private Control _form;
+        private readonly List<ToolStrip> _strips = new List<ToolStrip>();
+        private int _init;
+        public BarManager() { Bars.Changed += (s, e) => Refresh(); Items.Changed += (s, e) => { foreach (BarItem i in Items) if (i.Manager == null) i.Manager = this; }; }
+        public BarManager(IContainer container) : this() { container?.Add(this); }
+        public Bars Bars { get; } = new Bars();
+        public BarItems Items { get; } = new BarItems();
+        public Control Form { get { return _form; } set { _form = value; Refresh(); } }
+        public object Images { get; set; }
+        public object LargeImages { get; set; }
+        public Bar MainMenu { get; set; }
+        public Bar StatusBar { get; set; }
+        public bool AllowCustomization { get; set; } = true;
+        public bool AllowQuickCustomization { get; set; } = true;
+        public bool AllowShowToolbarsPopup { get; set; } = true;
+        public int MaxItemId { get; set; }
+        public ToolTipController ToolTipController { get; set; }
+        public event ItemClickEventHandler ItemClick;
+        internal void RaiseItemClick(BarItem item, ItemClickEventArgs e) { ItemClick?.Invoke(this, e); }
+        public void BeginUpdate() { _init++; }
+        public void EndUpdate() { if (_init > 0) _init--; Refresh(); }
+        public void BeginInit() { _init++; }
+        public void EndInit() { if (_init > 0) _init--; Refresh(); }
+
+        /// <summary>Shows each visible bar docked on the form as a tool strip of its item links.</summary>
+        private void Refresh()
+        {
+            if (_init > 0 || _form == null) return;
+            foreach (ToolStrip s in _strips) { _form.Controls.Remove(s); s.Dispose(); }
+            _strips.Clear();
+            foreach (Bar bar in Bars.Where(b => b.Visible && b.DockStyle != BarDockStyle.None && b.DockStyle != BarDockStyle.Standalone))
+            {
+                bar.Manager = this;
+                ToolStrip strip = bar == MainMenu ? new MenuStrip() : bar == StatusBar ? new StatusStrip() : new ToolStrip();
+                strip.Dock = bar.DockStyle == BarDockStyle.Left ? DockStyle.Left : bar.DockStyle == BarDockStyle.Right ? DockStyle.Right : bar.DockStyle == BarDockStyle.Bottom ? DockStyle.Bottom : DockStyle.Top;
+                foreach (BarItemLink link in bar.ItemLinks)
+                {
+                    if (link.BeginGroup && strip.Items.Count > 0) strip.Items.Add(new ToolStripSeparator());
+                    strip.Items.Add(BarItemUI.CreateStripItem(link));
+                }
+                bar.ItemLinks.Changed -= BarLinksChanged;
+                bar.ItemLinks.Changed += BarLinksChanged;
+                _strips.Add(strip);
+                _form.Controls.Add(strip);
+            }
+        }
+        private void BarLinksChanged(object sender, EventArgs e) { Refresh(); }
+    }
+
+    /// <summary>Windows Forms views of bar items (tool strip items and buttons) kept in step with the item.</summary>
+    internal static class BarItemUI
+    {
+        internal static ToolStripItem CreateStripItem(BarItemLink link)
+        {
+            BarItem item = link.Item;
+            ToolStripItem ui;
+            if (item is BarSubItem sub)
+            {
+                ToolStripDropDownButton dd = new ToolStripDropDownButton();
+                dd.DropDownOpening += (s, e) =>
+                {
+                    sub.RaisePopup();
+                    dd.DropDownItems.Clear();
+                    foreach (BarItemLink l in sub.ItemLinks) dd.DropDownItems.Add(CreateStripItem(l));
+                };
+                dd.DropDownItems.Add(new ToolStripMenuItem(""));
+                ui = dd;
+            }
+            else if (item is BarStaticItem) ui = new ToolStripLabel();
+            else
+            {
+                ToolStripButton b = new ToolStripButton();
+                b.Click += (s, e) => item.PerformClick(link);
+                ui = b;
+            }
+            EventHandler update = (s, e) =>
+            {
+                ui.Text = item.Caption;
+                ui.Image = item.Glyph;
+                ui.ToolTipText = item.Hint;
+                ui.Enabled = item.Enabled;
+                ui.Visible = item.IsVisible && link.Visible;
+                if (ui is ToolStripButton tb) tb.Checked = (item as BarButtonItem)?.Down == true || (item as BarCheckItem)?.Checked == true;
+            };
+            update(null, null);
+            item.Changed += update;
+            ui.Disposed += (s, e) => item.Changed -= update;
+            return ui;
+        }
+
+        internal static Button CreateButton(BarItemLink link)
+        {
+            BarItem item = link.Item;
+            Button b = new Button { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, MinimumSize = new Size(60, 60), TextImageRelation = TextImageRelation.ImageAboveText, Margin = new Padding(2), Tag = item };
+            ToolTip tip = new ToolTip();
+            EventHandler update = (s, e) =>
+            {
+                b.Text = item.Caption;
+                b.Image = item.LargeGlyph ?? item.Glyph;
+                b.Enabled = item.Enabled;
+                b.Visible = item.IsVisible && link.Visible;
+                tip.SetToolTip(b, item.Hint);
+                bool down = (item as BarButtonItem)?.Down == true && ((BarButtonItem)item).ButtonStyle != BarButtonStyle.Default || (item as BarCheckItem)?.Checked == true;
+                b.FlatStyle = down ? FlatStyle.Flat : FlatStyle.Standard;
+                b.BackColor = down ? SystemColors.ControlDark : SystemColors.Control;
+                b.UseVisualStyleBackColor = !down;
+            };
+            update(null, null);
+            item.Changed += update;
+            b.Disposed += (s, e) => { item.Changed -= update; tip.Dispose(); };
+            if (item is BarSubItem sub)
+            {
+                b.Click += (s, e) =>
+                {
+                    sub.RaisePopup();
+                    ContextMenuStrip menu = new ContextMenuStrip();
+                    foreach (BarItemLink l in sub.ItemLinks) menu.Items.Add(CreateStripItem(l));
+                    menu.Show(b, new Point(0, b.Height));
+                };
+            }
+            else b.Click += (s, e) => item.PerformClick(link);
+            return b;
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.Windows.Forms;
+using Valralia.ADF.GIS.CheckerUI;
+using Xunit;
+
+namespace Valralia.Tests
+{
+    /// <summary>J1: the licence check at the start, and the main window behind it.</summary>
+    public class StartTests
+    {
+        [Fact]
+        public void LicenceCheckRefusesWithoutArcGIS()
+        {
+            Assert.False(ArcGISLicenseManger.InitializeArcObjects());
+        }
+
+        [Fact]
+        public void MainFormShowsRibbonWorkAreaAndDocks()
+        {
+            using (FrmMain form = new FrmMain())
+            {
+                form.Show();
+                Application.DoEvents();
+                Assert.Equal(31, form.Buttons.Count);
+                Assert.True(form.Buttons.ContainsKey("InitExcuteAutoCheck"));
+                Assert.Equal(DockStyle.Fill, form.MainPanel.Dock);
+                Assert.True(form.MainPanel.Visible);
+            }
+        }
+    }
+}
