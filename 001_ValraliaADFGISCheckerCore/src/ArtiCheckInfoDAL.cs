@@ -5,7 +5,6 @@ using System.Data;
 using Valralia.ADF.MIS.DB;
 using Valralia.ADF.MIS.Utility;
 using Valralia.ADF.MIS.Utility.Log;
-using Valralia.ADF.GIS.CheckerCore.Application;
 using Valralia.ADF.MIS.DB.Public;
 using System.IO;
 using Valralia.ADF.GIS.CheckerCore.Utility;

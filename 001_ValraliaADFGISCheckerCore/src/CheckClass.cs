@@ -344,7 +344,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 if (task != null)
                 {
                     //如果是其他数据源
-                    if (task.InputType == enumInputType.enumOtherFile)
+                    if (task.InputType == enumInputType.enumShapeFile)
                     {
                         // The class name is the three values joined with no separator, e.g. Xzqdm
                         // "A", DataYear "B" and Name "C" give "ABC".

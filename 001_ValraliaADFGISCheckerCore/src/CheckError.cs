@@ -43,7 +43,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         /// <summary>
         /// 检查规则
         /// </summary>
-        private IRule rule;
+        private Rules.IRule rule;
         /// <summary>
         /// 是否修改过
         /// </summary>
@@ -249,7 +249,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         [System.ComponentModel.Category("基本属性")]
         [System.ComponentModel.ReadOnly(true)]
         [System.ComponentModel.Browsable(false)]
-        public IRule Rule
+        public Rules.IRule Rule
         {
 
             set { rule = value; }
@@ -780,7 +780,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             }
             catch (Exception ex)
             {
-                Log.LogHelper.Error.Append(ex);
+                MIS.Utility.Log.LogHelper.Error.Append(ex);
                 return 0;
             }
         }
@@ -801,7 +801,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             }
             catch (Exception ex)
             {
-                Log.LogHelper.Error.Append(ex);
+                MIS.Utility.Log.LogHelper.Error.Append(ex);
                 return 0.0;
             }
         }

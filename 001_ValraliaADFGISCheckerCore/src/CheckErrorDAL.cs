@@ -1245,7 +1245,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 }
                 if (sum > 0)
                 {
-                    if (precisionType == enumQulityPrecision.PlanePrecision)
+                    if (precisionType == enumQulityPrecision.PrecisionHigh)
                     {
                         result = Math.Round(Math.Sqrt(sum / (double)count), 2);
                     }

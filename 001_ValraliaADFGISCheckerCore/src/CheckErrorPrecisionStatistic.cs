@@ -520,7 +520,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 }
                 else if (item != null)
                 {
-                    if (item.PrecisionType == enumQulityPrecision.PrecisionCommen)
+                    if (item.PrecisionType == enumQulityPrecision.PrecisionHigh)
                     {
                         // Common precision: root mean square over the non-gross points only.
                         meanSquareError = Math.Sqrt(num3 / ((double) num4));
@@ -557,7 +557,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             double num = 0.0;
             if (item != null)
             {
-                if (item.PrecisionType == enumQulityPrecision.PrecisionCommen)
+                if (item.PrecisionType == enumQulityPrecision.PrecisionHigh)
                 {
                     return (2.0 * item.ErrorIn0);
                 }

@@ -51,7 +51,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     selectFields.Fields.Clear();    //值改变的时候，把SelectFields清空重新赋值
                 }
 
-                if(ApplicationUtility.ApplicationMode==enumApplicationMode.DesignerMode||ApplicationUtility.ApplicationMode==enumApplicationMode.DesktopMode||ApplicationUtility.ApplicationMode==enumApplicationMode.RuntimeMode )
+                if(ApplicationUtility.ApplicationMode==enumApplicationMode.DesignMode||ApplicationUtility.ApplicationMode==enumApplicationMode.DesktopMode||ApplicationUtility.ApplicationMode==enumApplicationMode.RuntimeMode )
                 {
                     GwDataObject dataObject = null;
                     // The designer's data object takes priority; otherwise the catalog object of

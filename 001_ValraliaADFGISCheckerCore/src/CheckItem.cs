@@ -49,7 +49,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         private QualityItem _qualityItem;
         private enumMapScale _mapScale;
         private bool isExecuteError = false;
-        private EnumCheckObjectType _checkObjectType = EnumCheckObjectType.Both;
+        private EnumCheckObjectType _checkObjectType = EnumCheckObjectType.VectorType;
 
         /// <summary>
         /// 记录日志的事件

@@ -1032,14 +1032,14 @@ namespace Valralia.ADF.GIS.CheckerCore
                     case EnumCheckObjectType.VectorType:
                         if (ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.CheckObject != null)
                         {
-                            int scheme = (ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.CheckObject as CheckDataStruct).Scale;
+                            int scheme = (int)(ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.CheckObject as CheckDataStruct).Scale;
                         }
                         break;
                     case EnumCheckObjectType.RasterDOMType:
                     case EnumCheckObjectType.RasterDEMType:
                         if (ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.CheckObject != null)
                         {
-                            int num = (ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.CheckObject as RasterDataModel).Scale;
+                            int num = (int)(ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.CheckObject as RasterDataModel).Scale;
                         }
                         break;
                     case EnumCheckObjectType.MetaDataTypeDLG:
@@ -1049,7 +1049,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     case EnumCheckObjectType.CatalogType:
                         if (ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.CheckObject != null)
                         {
-                            int meta = (ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.CheckObject as MetaDataModel).Scale;
+                            int meta = (int)(ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.CheckObject as MetaDataModel).Scale;
                         }
                         break;
                     case EnumCheckObjectType.TableType:

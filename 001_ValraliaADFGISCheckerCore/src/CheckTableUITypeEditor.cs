@@ -39,9 +39,9 @@ namespace Valralia.ADF.GIS.CheckerCore
                     curCheckTable = value as CheckTable;
                 }
 
-                // Picking is only offered in All or DesktopMode with a loaded data structure.
+                // Picking is only offered in DesignMode or DesktopMode with a loaded data structure.
                 // Otherwise the incoming value comes back unchanged.
-                if (Utility.ApplicationUtility.ApplicationMode == enumApplicationMode.All || Utility.ApplicationUtility.ApplicationMode == enumApplicationMode.DesktopMode)
+                if (Utility.ApplicationUtility.ApplicationMode == enumApplicationMode.DesignMode || Utility.ApplicationUtility.ApplicationMode == enumApplicationMode.DesktopMode)
                 {
                     if (Utility.ApplicationUtility.CurrentDesigner.CurrentDataStruct != null)
                     {

@@ -18,8 +18,7 @@ using System.Runtime.CompilerServices;
 
 namespace Valralia.ADF.GIS.CheckerCore
 {
-    [Serializable]
-    public class CheckTask : ICloneable
+    public partial class CheckTask : ICloneable
     {
         #region Private Field
         private EnumCheckTaskState _taskState;
@@ -30,16 +29,10 @@ namespace Valralia.ADF.GIS.CheckerCore
 
         private string _checkFilePath;
 
-        private string name;
-        private string creator;
         private string employer;
-        private DateTime creationTime;
-        private string description;
         private DataLink dataSource;
         private DataLink topoDataSource;
         private CheckScheme scheme;
-        private string workPath;
-        private bool executed;
         private List<CheckError> results;
         private bool _marked;
         private int _version;
@@ -53,7 +46,6 @@ namespace Valralia.ADF.GIS.CheckerCore
         private string dataYear = string.Empty;
         private string xzqdm = string.Empty;
         private bool allowExecute = true;
-        private string topoDatasetName;
         private string spatialRefStr = string.Empty;
 
         [NonSerialized]
@@ -306,20 +298,6 @@ namespace Valralia.ADF.GIS.CheckerCore
                 this.topologyPersonalGDB = value;
             }
         }
-        ///<summary>
-        ///质检任务的名称。
-        ///</summary>
-        public string Name
-        {
-            get
-            {
-                return this.name;
-            }
-            set
-            {
-                this.name = value;
-            }
-        }
 
         /// <summary>
         /// 质检方案的引用。
@@ -340,20 +318,6 @@ namespace Valralia.ADF.GIS.CheckerCore
             }
         }
 
-        ///<summary>
-        ///质检任务的创建者。
-        ///</summary>
-        public string Creator
-        {
-            get
-            {
-                return this.creator;
-            }
-            set
-            {
-                this.creator = value;
-            }
-        }
         public string Employer
         {
             get
@@ -366,35 +330,6 @@ namespace Valralia.ADF.GIS.CheckerCore
             }
         }
 
-        /// <summary>
-        /// 质检任务的创建时间。
-        /// </summary>
-        public System.DateTime CreationTime
-        {
-            get
-            {
-                return this.creationTime;
-            }
-            set
-            {
-                this.creationTime = value;
-            }
-        }
-
-        /// <summary>
-        /// 质检任务的说明。
-        /// </summary>
-        public string Description
-        {
-            get
-            {
-                return this.description;
-            }
-            set
-            {
-                this.description = value;
-            }
-        }
         [XmlElement("DataSource")]
         public DataLink DataSource
         {
@@ -415,21 +350,6 @@ namespace Valralia.ADF.GIS.CheckerCore
             }
         }
 
-        /// <summary>
-        /// 质检任务的工作目录。
-        /// </summary>
-        public string WorkPath
-        {
-            get
-            {
-                return this.workPath;
-            }
-            set
-            {
-                this.workPath = value;
-            }
-        }
-
         public IWorkspace OriginalWorkspace
         {
             get
@@ -439,7 +359,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     try
                     {
                         String originalWorkspacePath = String.Empty;
-                        if (this.inputType == enumInputType.enumShpFile)
+                        if (this.inputType == enumInputType.enumShapeFile)
                         {
                             originalWorkspacePath = System.IO.Path.Combine(this._checkFilePath, "1.矢量数据");
                             originalWorkspace = WorkspaceUtil.OpenShapefileWorkspace(originalWorkspacePath);
@@ -594,30 +514,6 @@ namespace Valralia.ADF.GIS.CheckerCore
             {
                 results = value;
             }
-        }
-
-        public bool Executed
-        {
-            get
-            {
-                return executed;
-            }
-            set
-            {
-                executed = value;
-            }
-        }
-
-        public bool AllowExecute
-        {
-            get { return allowExecute; }
-            set { allowExecute = value; }
-        }
-
-        public string TopoDatasetName
-        {
-            get { return topoDatasetName; }
-            set { topoDatasetName = value; }
         }
 
         public bool Marked
@@ -1065,7 +961,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 //重设错误库路径
                 this.errorPersonalGDB = Path.Combine(this.DataSourcePath, "质检任务_" + orgTaskName + "\\" + "error.mdb");
                 this.InitTaskInfo();
-                SerializationUtility.SerializationBin<CheckTask>(this, taskFile);
+                SerializationUtility.SerializationBin(this, taskFile);
             }
             catch (Exception exp)
             {

@@ -49,7 +49,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 CheckFields fields = new CheckFields();
                 if (fields != null)
                     fields.Fields.Add((object)checkField);
-                if (ApplicationUtility.ApplicationMode == enumApplicationMode.DgncMode || ApplicationUtility.ApplicationMode == enumApplicationMode.DesktopMode || ApplicationUtility.ApplicationMode == enumApplicationMode.RuntimeMode)
+                if (ApplicationUtility.ApplicationMode == enumApplicationMode.DesignMode || ApplicationUtility.ApplicationMode == enumApplicationMode.DesktopMode || ApplicationUtility.ApplicationMode == enumApplicationMode.RuntimeMode)
                 {
                     GwDataObject gwDataObject = (GwDataObject)null;
                     // The designer's data object takes precedence over the running task's catalog

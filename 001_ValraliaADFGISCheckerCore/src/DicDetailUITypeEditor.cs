@@ -52,7 +52,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 // The dialog is shown only in these three modes. In any other mode, or without an
                 // editor service, the value comes back unchanged. Cancelling returns the current
                 // detail.
-                if (ApplicationUtility.ApplicationMode == enumApplicationMode.EngineMode
+                if (ApplicationUtility.ApplicationMode == enumApplicationMode.DesignMode
                     || ApplicationUtility.ApplicationMode == enumApplicationMode.DesktopMode ||     
                     ApplicationUtility.ApplicationMode== enumApplicationMode.RuntimeMode)
                 {

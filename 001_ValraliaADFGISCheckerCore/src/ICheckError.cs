@@ -12,7 +12,7 @@ namespace Valralia.ADF.GIS.CheckerCore
     {
         #region 检查错误信息
         int ID { get; set; }
-        IRule Rule { get; set; }
+        Rules.IRule Rule { get; set; }
         string CheckItemCategory { get; set; }
         string CheckItemCode { get; set; }
         int IsTopoRule { get; set; }

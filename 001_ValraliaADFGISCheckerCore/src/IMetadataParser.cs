@@ -3,14 +3,6 @@ using System.Text;
 
 namespace Valralia.ADF.GIS.CheckerCore
 {
-    #region enum
-
-    public enum enumMetadataFileFormat
-    {
-        MDB, XLS, TXT, DAT, UNKNOW
-    }
-    #endregion
-
     public interface IMetadataParser
     {
         #region properties

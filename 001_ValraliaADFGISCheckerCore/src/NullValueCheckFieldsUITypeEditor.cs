@@ -49,7 +49,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 }
                 // Only these three modes open the dialog; in any other mode the value is returned
                 // unchanged.
-                if (ApplicationUtility.ApplicationMode == enumApplicationMode.NoviceDesignerMode || ApplicationUtility.ApplicationMode == enumApplicationMode.DesktopMode
+                if (ApplicationUtility.ApplicationMode == enumApplicationMode.DesignMode || ApplicationUtility.ApplicationMode == enumApplicationMode.DesktopMode
                     || ApplicationUtility.ApplicationMode == enumApplicationMode.RuntimeMode)
                 {//新手设计器 专业设计器
                     // An object open in the designer takes priority over the runtime task's

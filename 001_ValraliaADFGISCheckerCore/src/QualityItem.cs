@@ -218,9 +218,9 @@ namespace Valralia.ADF.GIS.CheckerCore
 
 
         /// <summary>
-        /// Defaults to EnumQulityIgnore until a rule file sets another value.
+        /// Defaults to PrecisionHigh until a rule file sets another value.
         /// </summary>
-        private enumQulityPrecision _precisionType = enumQulityPrecision.EnumQulityIgnore;
+        private enumQulityPrecision _precisionType = enumQulityPrecision.PrecisionHigh;
         /// <summary>
         /// 要素精度类型
         /// </summary>

@@ -52,7 +52,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     // The dialog opens only in these three modes and only when a designer data
                     // object, a runtime check object or a scheme catalog object exists, tried in
                     // that order.
-                    if(ApplicationUtility.ApplicationMode==enumApplicationMode.DesignerMode||ApplicationUtility.ApplicationMode==enumApplicationMode.DesktopMode||ApplicationUtility.ApplicationMode==enumApplicationMode.RuntimeMode )
+                    if(ApplicationUtility.ApplicationMode==enumApplicationMode.DesignMode||ApplicationUtility.ApplicationMode==enumApplicationMode.DesktopMode||ApplicationUtility.ApplicationMode==enumApplicationMode.RuntimeMode )
                     {
                         if(ApplicationUtility.CurrentDesigner.CurrentGwDataObject!=null)
                         {

@@ -449,7 +449,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         /// </summary>
         /// <param name="pRule"></param>
         /// <returns></returns>
-        public static string GetTopologyName(IRule pRule)
+        public static string GetTopologyName(Rules.IRule pRule)
         {
             // A null pRule throws here; it is not caught in this method.
             string strTopoName = "Topology_" + pRule.Name;

@@ -292,6 +292,39 @@ namespace Valralia.ADF.GIS.CheckerCore
             }
         }
         /// <summary>
+        /// 在书签处写入文字；书签不存在时不做任何事。isDeleteBookMark为true时写入后删除书签。
+        /// </summary>
+        public void InsertWhenBookMark(string bookMarkName, string insertContent, bool isDeleteBookMark)
+        {
+            InsertAtBookMark(bookMarkName, insertContent, isDeleteBookMark, null);
+        }
+
+        /// <summary>
+        /// 在书签处写入红色文字。
+        /// </summary>
+        public void InsertWhenBookMarkRed(string bookMarkName, string insertContent, bool isDeleteBookMark)
+        {
+            InsertAtBookMark(bookMarkName, insertContent, isDeleteBookMark, WdColor.wdColorRed);
+        }
+
+        private void InsertAtBookMark(string bookMarkName, string insertContent, bool isDeleteBookMark, WdColor? color)
+        {
+            if (!ValidValue() || !_curDoc.Bookmarks.Exists(bookMarkName))
+                return;
+            object index = bookMarkName;
+            Bookmark bookMark = _curDoc.Bookmarks.get_Item(ref index);
+            Range range = bookMark.Range;
+            range.Text = insertContent ?? string.Empty;
+            if (color.HasValue)
+            {
+                range.Font.Color = color.Value;
+            }
+            if (isDeleteBookMark)
+            {
+                bookMark.Delete();
+            }
+        }
+        /// <summary>
         /// 替换文字
         /// </summary>
         /// <param name="orginWord"></param>

@@ -37,12 +37,12 @@ namespace Valralia.ADF.GIS.CheckerRules
         /// </summary>
         public override bool CheckParaValid()
         {
-            if (OriginClass.FeatureLayerType != enumFeatureLayerType.OptRegionLayer)
+            if (OriginClass.FeatureLayerType != enumFeatureLayerType.FTPolygon)
             {
                 this.AddLogMessage("待检数据集中参加拓扑的源图层：" + OriginClass.Name + "不是面图层，无法进行检查！");
                 return false;
             }
-            if (DestinationClass.FeatureLayerType != enumFeatureLayerType.OptRegionLayer)
+            if (DestinationClass.FeatureLayerType != enumFeatureLayerType.FTPolygon)
             {
                 this.AddLogMessage("待检数据集中参加拓扑的参照图层：" + DestinationClass.Name + "不是面图层，无法进行检查！");
                 return false;

@@ -57,7 +57,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 return false;
             }
 
-            if (this.DestinationClass.FeatureLayerType != enumFeatureLayerType.Polygon)
+            if (this.DestinationClass.FeatureLayerType != enumFeatureLayerType.FTPolygon)
             {
                 this.AddLogMessage("待检数据集中参加拓扑的参照图层：" + this.DestinationClass.Name + "不是面图层，无法进行检查！");
                 return false;

@@ -36,7 +36,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             // check.
             foreach (CheckClass checkClass in OriginDataset.CheckClassList)
             {
-                if (checkClass.FeatureLayerType != enumFeatureLayerType.Polygon_Layer)
+                if (checkClass.FeatureLayerType != enumFeatureLayerType.FTPolygon)
                 {
                     AddLogMessage("待检数据集中参加拓扑的源图层：" + checkClass.Name + "不是面图层，无法进行检查！");
                     return false;
@@ -58,7 +58,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 AddLogMessage("行政区（XZQ）图层为空，跳过该检查");
                 return false;
             }
-            if (DestinationClass.FeatureLayerType != enumFeatureLayerType.Polygon_Layer)
+            if (DestinationClass.FeatureLayerType != enumFeatureLayerType.FTPolygon)
             {
                 AddLogMessage("待检数据集中参加拓扑的参照图层：" + DestinationClass.Name + "不是面图层，无法进行检查！");
                 return false;

@@ -33,7 +33,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             {
                 // Every check class must be a polygon layer. The first one found that is not stops
                 // the check.
-                if (d.FeatureLayerType != enumFeatureLayerType.Area)
+                if (d.FeatureLayerType != enumFeatureLayerType.FTPolygon)
                 {
                     AddLogMessage("待检数据集中参加拓扑的源图层：" + d.Name + "不是面图层，无法进行检查！");
                     return false;
@@ -73,7 +73,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 AddLogMessage("行政区（XZQ）图层中行政区代码（XZQDM）字段值不是村级代码，跳过该检查");
                 return false;
             }
-            if (DestinationClass.FeatureLayerType != enumFeatureLayerType.Area)
+            if (DestinationClass.FeatureLayerType != enumFeatureLayerType.FTPolygon)
             {
                 AddLogMessage("待检数据集中参加拓扑的参照图层：" + DestinationClass.Name + "不是面图层，无法进行检查！");
                 return false;

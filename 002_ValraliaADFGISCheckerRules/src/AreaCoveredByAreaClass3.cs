@@ -34,7 +34,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             // existence.
             foreach (CheckClass checkClass in this.OriginDataset.CheckClassList)
             {
-                if (checkClass.FeatureLayerType != enumFeatureLayerType.enumFeatureLayerTypePolygon)
+                if (checkClass.FeatureLayerType != enumFeatureLayerType.FTPolygon)
                 {
                     base.AddLogMessage("待检数据集中参加拓扑的源图层：" + checkClass.Name + "不是面图层，无法进行检查！");
                     return false;
@@ -61,7 +61,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 return false;
             }
 
-            if (this.DestinationClass.FeatureLayerType != enumFeatureLayerType.enumFeatureLayerTypePolygon)
+            if (this.DestinationClass.FeatureLayerType != enumFeatureLayerType.FTPolygon)
             {
                 base.AddLogMessage("待检数据集中参加拓扑的参照图层：" + this.DestinationClass.Name + "不是面图层，无法进行检查！");
                 return false;

@@ -30,7 +30,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             // the dataset rebuild and the data copy.
             foreach (var cls in OriginDataset.CheckClassList)
             {
-                if (cls.FeatureLayerType != enumFeatureLayerType.Polygon)//检查图层不是面图层
+                if (cls.FeatureLayerType != enumFeatureLayerType.FTPolygon)//检查图层不是面图层
                 {
                     AddLogMessage("待检数据集中参加拓扑的源图层：" + cls.Name + "不是面图层，无法进行检查！");
                     return false;
@@ -66,7 +66,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 AddLogMessage("规划基本农田调整(GHJBNTTZ)图层调整类型代码(TZLXDM)字段不存在，跳过该项检查");
                 return false;
             }
-            if (DestinationClass.FeatureLayerType != enumFeatureLayerType.Polygon)//检查图层不是面图层
+            if (DestinationClass.FeatureLayerType != enumFeatureLayerType.FTPolygon)//检查图层不是面图层
             {
                 AddLogMessage("待检数据集中参加拓扑的参照图层：" + DestinationClass.Name + "不是面图层，无法进行检查！");
                 return false;

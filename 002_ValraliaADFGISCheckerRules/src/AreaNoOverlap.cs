@@ -43,7 +43,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 //检测的层必须是面图层
                 foreach (var item in this.checkFD.CheckClassList)
                 {
-                    if (item.FeatureLayerType != enumFeatureLayerType.Area)
+                    if (item.FeatureLayerType != enumFeatureLayerType.FTPolygon)
                     {
                         // Non-polygon layer names are joined with commas. For example, A and B
                         // give "A,B".

@@ -80,7 +80,7 @@ namespace Valralia.ADF.GIS.CheckerRules
 
             foreach (CheckClass checkClass in this._checkDataset.CheckClassList)
             {
-                if (checkClass.FeatureLayerType != enumFeatureLayerType.Polygon_Layer)
+                if (checkClass.FeatureLayerType != enumFeatureLayerType.FTPolygon)
                 {
                     if (string.IsNullOrEmpty(noFeatureClass))
                     {

@@ -79,7 +79,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             lstCheckClass = new Dictionary<IFeatureClass, CheckClass>();
             foreach (CheckClass checkClass in _checkDataset.CheckClassList)
             {
-                if (checkClass.FeatureLayerType != enumFeatureLayerType.PolygonLayer)
+                if (checkClass.FeatureLayerType != enumFeatureLayerType.FTPolygon)
                 {
                     if (string.IsNullOrEmpty(strNonePolygonLayers))
                     {

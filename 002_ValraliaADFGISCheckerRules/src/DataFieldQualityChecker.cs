@@ -457,8 +457,8 @@ namespace Valralia.ADF.GIS.CheckerRules
                 errorRd.ErrorOldOID = -1;
                 errorRd.ErrorFeatureOID = -1;
                 errorRd.ErrorDescription = strError;
-                // An order mismatch is always raised to Critical.
-                ProcessErrorLevel(enumFeatureLevel.Critical);
+                // An order mismatch is always raised to VIP.
+                ProcessErrorLevel(enumFeatureLevel.VIP);
                 results.Add(errorRd);
             }
         }

@@ -144,7 +144,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         // -1.
                         error.ErrorOldOID = -1;
                         error.ErrorFeatureOID = -1;
-                        ProcessErrorLevel(enumFeatureLevel.Non);
+                        ProcessErrorLevel(enumFeatureLevel.Normal);
                         errors.Add(error);
 
                     }
@@ -198,7 +198,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         error.ErrorDescription = String.Format("表{0}冗余", tableName);
                         error.ErrorOldOID = -1;
                         error.ErrorFeatureOID = -1;
-                        ProcessErrorLevel(enumFeatureLevel.Non);
+                        ProcessErrorLevel(enumFeatureLevel.Normal);
                         // Errors are added to the results field here, unlike ComparerFCS, which
                         // uses its parameter.
                         results.Add(error);

@@ -372,15 +372,15 @@ namespace Valralia.ADF.GIS.CheckerRules
                 // The same value is used as the clip cluster tolerance and as the allowed area
                 // difference. It depends on the input format.
                 double feaTol = 0.001;
-                if (ApplicationUtility.CurrentRuntime.CurrentTask.InputType == enumInputType.SHP)
+                if (ApplicationUtility.CurrentRuntime.CurrentTask.InputType == enumInputType.enumShapeFile)
                 {
                     feaTol = 0.0001;
                 }
-                if (ApplicationUtility.CurrentRuntime.CurrentTask.InputType == enumInputType.CGDB)
+                if (ApplicationUtility.CurrentRuntime.CurrentTask.InputType == enumInputType.enumMdbFile)
                 {
                     feaTol = 0.000001;
                 }
-                if (ApplicationUtility.CurrentRuntime.CurrentTask.InputType == enumInputType.MDB)
+                if (ApplicationUtility.CurrentRuntime.CurrentTask.InputType == enumInputType.enumMdbFile)
                 {
                     feaTol = 0.001;
                 }
@@ -499,18 +499,19 @@ namespace Valralia.ADF.GIS.CheckerRules
         /// </summary>
         private void CheckIntersectValidEx(IFeatureClass hrhcFeatureClass, IFeatureClass ghtzFeatureClass, IFeatureClass villageFeatureClass)
         {
-            // The tolerance by input type differs from the other methods. MDB uses 0.01 and CGDB
-            // uses 0.0001.
+            // The tolerance by input type differs from the other methods. MDB uses 0.01. The task's
+            // input types have no file geodatabase, so the geodatabase test also reads enumMdbFile
+            // and the MDB line after it decides.
             double feaTol = 0.001;
-            if (ApplicationUtility.CurrentRuntime.CurrentTask.InputType == enumInputType.SHP)
+            if (ApplicationUtility.CurrentRuntime.CurrentTask.InputType == enumInputType.enumShapeFile)
             {
                 feaTol = 0.0001;
             }
-            if (ApplicationUtility.CurrentRuntime.CurrentTask.InputType == enumInputType.CGDB)
+            if (ApplicationUtility.CurrentRuntime.CurrentTask.InputType == enumInputType.enumMdbFile)
             {
                 feaTol = 0.0001;
             }
-            if (ApplicationUtility.CurrentRuntime.CurrentTask.InputType == enumInputType.MDB)
+            if (ApplicationUtility.CurrentRuntime.CurrentTask.InputType == enumInputType.enumMdbFile)
             {
                 feaTol = 0.01;
             }
@@ -656,15 +657,15 @@ namespace Valralia.ADF.GIS.CheckerRules
             try
             {
                 double feaTol = 0.001;
-                if (ApplicationUtility.CurrentRuntime.CurrentTask.InputType == enumInputType.SHP)
+                if (ApplicationUtility.CurrentRuntime.CurrentTask.InputType == enumInputType.enumShapeFile)
                 {
                     feaTol = 0.0001;
                 }
-                if (ApplicationUtility.CurrentRuntime.CurrentTask.InputType == enumInputType.CGDB)
+                if (ApplicationUtility.CurrentRuntime.CurrentTask.InputType == enumInputType.enumMdbFile)
                 {
                     feaTol = 0.000001;
                 }
-                if (ApplicationUtility.CurrentRuntime.CurrentTask.InputType == enumInputType.MDB)
+                if (ApplicationUtility.CurrentRuntime.CurrentTask.InputType == enumInputType.enumMdbFile)
                 {
                     feaTol = 0.001;
                 }

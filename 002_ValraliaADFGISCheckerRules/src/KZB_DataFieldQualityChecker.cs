@@ -455,8 +455,8 @@ namespace Valralia.ADF.GIS.CheckerRules
                 err.ErrorOldOID = -1;
                 err.ErrorFeatureOID = -1;
                 err.ErrorDescription = strMsg;
-                // A field-order mismatch is recorded at level eLevelOther.
-                this.ProcessErrorLevel(enumFeatureLevel.eLevelOther);
+                // A field-order mismatch is recorded at level Normal.
+                this.ProcessErrorLevel(enumFeatureLevel.Normal);
                 //添加结果到结果集
                 results.Add(err);
             }

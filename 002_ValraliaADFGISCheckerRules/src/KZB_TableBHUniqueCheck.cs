@@ -163,16 +163,16 @@ namespace Valralia.ADF.GIS.CheckerRules
         {
             IQueryFilter queryFilter = new QueryFilterClass();
             //frmQuery rules 查询定义中的对应字串型和数量型的描述
-            if ((checkField.FieldType == enumFieldType.enumFieldTypeString))//string
+            if ((checkField.FieldType == enumFieldType.FieldTypeString))//string
             {
                 // String values are quoted, with embedded single quotes doubled. Integer, small
                 // integer, OID and GUID values are inserted unquoted.
                 queryFilter.WhereClause = checkField.Name + " = '" + (value == null ? value : value.Replace("'", "''")) + "'";
             }
-            else if ((checkField.FieldType == enumFieldType.enumFieldTypeOID) ||
-                (checkField.FieldType == enumFieldType.enumFieldTypeInteger) ||
-                (checkField.FieldType == enumFieldType.enumFieldTypeSmallInteger) ||
-                (checkField.FieldType == enumFieldType.enumFieldTypeGUID))//Integer,Double, single
+            else if ((checkField.FieldType == enumFieldType.FieldTypeOID) ||
+                (checkField.FieldType == enumFieldType.FieldTypeLong) ||
+                (checkField.FieldType == enumFieldType.FieldTypeShort) ||
+                (checkField.FieldType == enumFieldType.FieldTypeUnknown))//Integer,Double, single
             {
                 queryFilter.WhereClause = checkField.Name + " = " + value;
             }

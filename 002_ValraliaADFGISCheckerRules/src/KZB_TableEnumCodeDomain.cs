@@ -140,7 +140,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     CodeValues = checkField.CodeValues;
                     if (CodeValues == null || CodeValues.Count == 0)
                         continue;
-                    if (checkField.FieldValueType == enumFieldValueType.代码)
+                    if (checkField.FieldValueType == enumFieldValueType.FieldValueEnum)
                     {
                         CheckBySQLQuery(checkField, ref currentCount, progressArgs);
                     }
@@ -278,7 +278,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 {
                     // Non-text codes are inserted unquoted and must be valid SQL literals. For
                     // example, codes 1 and 2 give "F not in( 1,2)  and F  is not null".
-                    if (checkField.FieldType != enumFieldType.String && checkField.FieldType != enumFieldType.Memo)
+                    if (checkField.FieldType != enumFieldType.FieldTypeString && checkField.FieldType != enumFieldType.FieldTypeString)
                     {
                         codeWhere = checkField.Name + " not in( ";
                         for (int n = 0; n < CodeValues.Count; n++)

@@ -124,7 +124,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     {
                         continue;
                     }
-                    if (checkField.FieldValueType == enumFieldValueType.Enum)//枚举类型
+                    if (checkField.FieldValueType == enumFieldValueType.FieldValueEnum)//枚举类型
                     {
                         CheckBySQLQuery(checkField, ref iLastCount, args);
                         continue;
@@ -314,7 +314,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     {
                         // Numeric codes are inserted unquoted. Codes 1, 2, 3 on field F give "F
                         // not in( 1,2,3)  and F  is not null ".
-                        if (checkField.FieldType != enumFieldType.Char && checkField.FieldType != enumFieldType.String)//数值类型
+                        if (checkField.FieldType != enumFieldType.FieldTypeString && checkField.FieldType != enumFieldType.FieldTypeString)//数值类型
                         {
                             for (int i = 0; i < lstEnumVal.Count; i++)
                             {

@@ -178,7 +178,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         error.ErrorDescription = string.Format("扩展表{0}({1})缺失", TranslateLayerName(strOriginName), strOriginName);
                         error.ErrorOldOID = -1;
                         error.ErrorFeatureOID = -1;
-                        ProcessErrorLevel(enumFeatureLevel.Fatal);
+                        ProcessErrorLevel(enumFeatureLevel.VIP);
                         errors.Add(error);
                     }
                 }
@@ -201,12 +201,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                         error.ErrorDescription = string.Format("扩展表{0}({1})记录为空", TranslateLayerName(strOriginName), strOriginName);
                         error.ErrorOldOID = -1;
                         error.ErrorFeatureOID = -1;
-                        ProcessErrorLevel(enumFeatureLevel.Fatal);
+                        ProcessErrorLevel(enumFeatureLevel.VIP);
                         errors.Add(error);
                     }
 
                     //检查图层几何类型
-                    if (ck.FeatureLayerType == enumFeatureLayerType.Point &&
+                    if (ck.FeatureLayerType == enumFeatureLayerType.FTPoint &&
                         featrueClass.ShapeType != ESRI.ArcGIS.Geometry.esriGeometryType.esriGeometryPoint)
                     {
                         //获取图层类型描述
@@ -218,11 +218,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                         error.ErrorDescription = string.Format("{0}({1})图层应该为点层：{2}", TranslateLayerName(strOriginName), strOriginName, geoTypeDesc);
                         error.ErrorOldOID = -1;
                         error.ErrorFeatureOID = -1;
-                        ProcessErrorLevel(enumFeatureLevel.Fatal);
+                        ProcessErrorLevel(enumFeatureLevel.VIP);
                         errors.Add(error);
                     }
 
-                    if (ck.FeatureLayerType == enumFeatureLayerType.Line &&
+                    if (ck.FeatureLayerType == enumFeatureLayerType.FTLine &&
                         featrueClass.ShapeType != ESRI.ArcGIS.Geometry.esriGeometryType.esriGeometryPolyline)
                     {
                         string geoTypeDesc = GetGeometryTypeDesc(featrueClass.ShapeType);
@@ -233,11 +233,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                         error.ErrorDescription = string.Format("{0}({1})图层应该为线层：{2}", TranslateLayerName(strOriginName), strOriginName, geoTypeDesc);
                         error.ErrorOldOID = -1;
                         error.ErrorFeatureOID = -1;
-                        ProcessErrorLevel(enumFeatureLevel.Fatal);
+                        ProcessErrorLevel(enumFeatureLevel.VIP);
                         errors.Add(error);
                     }
 
-                    if (ck.FeatureLayerType == enumFeatureLayerType.Area &&
+                    if (ck.FeatureLayerType == enumFeatureLayerType.FTPolygon &&
                         featrueClass.ShapeType != ESRI.ArcGIS.Geometry.esriGeometryType.esriGeometryPolygon)
                     {
                         string geoTypeDesc = GetGeometryTypeDesc(featrueClass.ShapeType);
@@ -248,12 +248,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                         error.ErrorDescription = string.Format("{0}({1})图层应该为面层：{2}", TranslateLayerName(strOriginName), strOriginName, geoTypeDesc);
                         error.ErrorOldOID = -1;
                         error.ErrorFeatureOID = -1;
-                        ProcessErrorLevel(enumFeatureLevel.Fatal);
+                        ProcessErrorLevel(enumFeatureLevel.VIP);
                         errors.Add(error);
                     }
 
                     // Annotation layers pass only when their shape type is polygon.
-                    if (ck.FeatureLayerType == enumFeatureLayerType.Annotation &&
+                    if (ck.FeatureLayerType == enumFeatureLayerType.FTAnnotation &&
                         featrueClass.ShapeType != ESRI.ArcGIS.Geometry.esriGeometryType.esriGeometryPolygon)
                     {
                         string geoTypeDesc = GetGeometryTypeDesc(featrueClass.ShapeType);
@@ -264,7 +264,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         error.ErrorDescription = string.Format("{0}({1})图层应该为注记层：{2}", TranslateLayerName(strOriginName), strOriginName, geoTypeDesc);
                         error.ErrorOldOID = -1;
                         error.ErrorFeatureOID = -1;
-                        ProcessErrorLevel(enumFeatureLevel.Fatal);
+                        ProcessErrorLevel(enumFeatureLevel.VIP);
                         errors.Add(error);
                     }
                 }
@@ -343,7 +343,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         error.ErrorDescription = string.Format("扩展表{0}({1})缺失", TranslateLayerName(strOriginName), strOriginName);
                         error.ErrorOldOID = -1;
                         error.ErrorFeatureOID = -1;
-                        ProcessErrorLevel(enumFeatureLevel.Fatal);
+                        ProcessErrorLevel(enumFeatureLevel.VIP);
                         results.Add(error);
                     }
                 }
@@ -367,7 +367,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         error.ErrorDescription = string.Format("扩展表{0}({1})记录为空", TranslateLayerName(strOriginName), strOriginName);
                         error.ErrorOldOID = -1;
                         error.ErrorFeatureOID = -1;
-                        ProcessErrorLevel(enumFeatureLevel.Fatal);
+                        ProcessErrorLevel(enumFeatureLevel.VIP);
                         results.Add(error);
                     }
                 }

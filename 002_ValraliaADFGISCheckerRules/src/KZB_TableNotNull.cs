@@ -41,13 +41,13 @@ namespace Valralia.ADF.GIS.CheckerRules
             set
             {
                 IList<string> checkTables = new List<string>();
-                foreach (CheckField field in value.Fields)
+                foreach (CheckField @field in value.Fields)
                 {
-                    if (field.CheckTable != null)
+                    if (@field.CheckTable != null)
                     {
-                        if (!checkTables.Contains(field.CheckTableName))
+                        if (!checkTables.Contains(@field.CheckTableName))
                         {
-                            checkTables.Add(field.CheckTableName);
+                            checkTables.Add(@field.CheckTableName);
                         }
                     }
                 }
@@ -81,7 +81,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             string whereclause = "";
             // Text fields treat both null and empty string as missing; other types treat only null
             // as missing.
-            if (field.FieldType == enumFieldType.enumFieldTypeString)
+            if (field.FieldType == enumFieldType.FieldTypeString)
             {
                 // File-system and local-database workspaces take the bare field name; other
                 // workspace types get it in square brackets.

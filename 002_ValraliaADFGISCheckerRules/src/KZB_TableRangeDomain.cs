@@ -148,9 +148,9 @@ namespace Valralia.ADF.GIS.CheckerRules
                     }
 
                     //检查
-                    if (checkField.FieldType == enumFieldType.ftDouble || checkField.FieldType == enumFieldType.ftInt || checkField.FieldType == enumFieldType.ftInt16 || checkField.FieldType == enumFieldType.ftInt32)
+                    if (checkField.FieldType == enumFieldType.FieldTypeDouble || checkField.FieldType == enumFieldType.FieldTypeLong || checkField.FieldType == enumFieldType.FieldTypeShort || checkField.FieldType == enumFieldType.FieldTypeLong)
                     {
-                        if (checkField.FieldValueType != enumFieldValueType.fiETYPEENUM)
+                        if (checkField.FieldValueType != enumFieldValueType.FieldValueEnum)
                         {
                             CheckByField(checkField);
                         }
@@ -208,7 +208,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     dt.Rows.Add(row);
                 }
 
-                html.Append(ShowHTMLTable(dt, "表格名称", "表格代码"));
+                html.Append(ShowHTMLTable(dt, new string[] { "表格名称", "表格代码" }));
             
 
             return html.ToString();

@@ -40,7 +40,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             foreach (CheckClass checkclass in OriginDataset.CheckClassList)
             {
                 //要素类是否存在
-                if (checkclass.FeatureLayerType != enumFeatureLayerType.Polygon)
+                if (checkclass.FeatureLayerType != enumFeatureLayerType.FTPolygon)
                 {
                     this.AddLogMessage("待检数据集中参加拓扑的源图层：" + checkclass.Name + "不是面图层，无法进行检查！");
                     return false;
@@ -81,7 +81,7 @@ namespace Valralia.ADF.GIS.CheckerRules
 
             // Checked after the field tests. Base validation still runs last, so its checks see
             // only layers that passed these tests.
-            if (this.DestinationClass.FeatureLayerType != enumFeatureLayerType.Polygon)
+            if (this.DestinationClass.FeatureLayerType != enumFeatureLayerType.FTPolygon)
             {
                 this.AddLogMessage("待检数据集中参加拓扑的参照图层：" + this.DestinationClass.Name + "不是面图层，无法进行检查！");
                 return false;

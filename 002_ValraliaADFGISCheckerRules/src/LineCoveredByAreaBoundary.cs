@@ -95,13 +95,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                 if (!base.CheckParaValid()) return false;
 
                 //检查OriginClass是否为线图层
-                if (this.OriginClass.FeatureLayerType != enumFeatureLayerType.eLineLayer)
+                if (this.OriginClass.FeatureLayerType != enumFeatureLayerType.FTLine)
                 {
                     AddLogMessage("待检数据集中参加拓扑的源图层：" + this.OriginClass.Name + "不是线图层，无法进行检查！");
                     return false;
                 }
                 //检查DestinationClass是否为面图层
-                if (this.DestinationClass.FeatureLayerType != enumFeatureLayerType.ePolygonLayer)
+                if (this.DestinationClass.FeatureLayerType != enumFeatureLayerType.FTPolygon)
                 {
                     AddLogMessage("待检数据集中参加拓扑的参照图层：" + this.DestinationClass.Name + "不是面图层，无法进行检查！");
                     return false;

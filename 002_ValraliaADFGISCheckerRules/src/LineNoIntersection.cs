@@ -44,7 +44,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             string szInvalideLayers = "";
             foreach (CheckClass cls in checkFD.CheckClassList)
             {
-                if (cls.FeatureLayerType != enumFeatureLayerType.Line)
+                if (cls.FeatureLayerType != enumFeatureLayerType.FTLine)
                 {
                     if (szInvalideLayers == "")
                         szInvalideLayers = cls.Name;

@@ -42,7 +42,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             // validation rather than being skipped.
             foreach (CheckClass layer in this.checkFD.CheckClassList)
             {
-                if (layer.FeatureLayerType != enumFeatureLayerType.enumFeatureLayerTypeLine)
+                if (layer.FeatureLayerType != enumFeatureLayerType.FTLine)
                 {
                     if (sTemp == "")
                     {

@@ -119,7 +119,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             // added to lstCheckClass.
             foreach (CheckClass tempCheckClass in checkFD.CheckClassList)
             {
-                if (tempCheckClass.FeatureLayerType != enumFeatureLayerType.SimpleLine)
+                if (tempCheckClass.FeatureLayerType != enumFeatureLayerType.FTLine)
                 {
                     if (string.IsNullOrEmpty(noneLineLayerName))
                     {
@@ -415,12 +415,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                 // The two tests are independent. A scale matching neither leaves noiseValue
                 // unchanged, and a failure reading the task is logged with the value also
                 // unchanged.
-                if (ApplicationUtility.CurrentRuntime.CurrentTask.Scale == Utility.enumMapScale.Scale1W)
+                if (ApplicationUtility.CurrentRuntime.CurrentTask.Scale == Valralia.ADF.GIS.Utility.enumMapScale.Scale1W)
                 {
                     noiseValue = noiseValue1W;
                 }
 
-                if (ApplicationUtility.CurrentRuntime.CurrentTask.Scale == Utility.enumMapScale.Scale5W)
+                if (ApplicationUtility.CurrentRuntime.CurrentTask.Scale == Valralia.ADF.GIS.Utility.enumMapScale.Scale5W)
                 {
                     noiseValue = noiseValue5W;
                 }

@@ -41,12 +41,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                     return false;
                 }
 
-                if (OriginClass.FeatureLayerType != enumFeatureLayerType.Line)
+                if (OriginClass.FeatureLayerType != enumFeatureLayerType.FTLine)
                 {
                     AddLogMessage("待检数据集中参加拓扑的源图层：" + OriginClass.Name + "不是线图层，无法进行检查！");
                     return false;
                 }
-                if (this.DestinationClass.FeatureLayerType != enumFeatureLayerType.Area)
+                if (this.DestinationClass.FeatureLayerType != enumFeatureLayerType.FTPolygon)
                 {
                     AddLogMessage("待检数据集中参加拓扑的参照图层：" + DestinationClass.Name + "不是面图层，无法进行检查！");
                     return false;

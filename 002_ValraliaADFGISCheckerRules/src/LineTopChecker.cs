@@ -36,7 +36,7 @@ namespace Valralia.ADF.GIS.CheckerRules
 
             foreach (CheckClass checkClass in checkFD.CheckClassList)
             {
-                if (checkClass.FeatureLayerType != enumFeatureLayerType.Line_Layer)//CheckerCore中定义的图层类型判断，GIS规则照搬
+                if (checkClass.FeatureLayerType != enumFeatureLayerType.FTLine)//CheckerCore中定义的图层类型判断，GIS规则照搬
                 {
                     if (noFeatureClass == "")
                     {

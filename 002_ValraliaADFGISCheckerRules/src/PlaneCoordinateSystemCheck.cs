@@ -163,7 +163,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         errorAnother.ErrorOldOID = -1;
                         errorAnother.ErrorFeatureOID = -1;
                         errorAnother.ErrorDescription = errorDes;
-                        ProcessErrorLevel(enumFeatureLevel.FeatureLevelDangerousError);
+                        ProcessErrorLevel(enumFeatureLevel.VIP);
                         results.Add(errorAnother);
                     }
                     else
@@ -197,7 +197,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                                 error.ErrorOldOID = -1;
                                 error.ErrorFeatureOID = -1;
                                 error.ErrorDescription = errorDes;
-                                ProcessErrorLevel(enumFeatureLevel.FeatureLevelDangerousError);
+                                ProcessErrorLevel(enumFeatureLevel.VIP);
                                 results.Add(error);
                             }
                         }

@@ -41,7 +41,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         {
             foreach (var originFC in OriginDataset.CheckClassList)
             {
-                if (originFC.FeatureLayerType != enumFeatureLayerType.PointLayer)
+                if (originFC.FeatureLayerType != enumFeatureLayerType.FTPoint)
                 {
                     AddLogMessage("待检数据集中参加拓扑的源图层：" + originFC.Name + "不是点图层，无法进行检查！");
                     return false;
@@ -60,7 +60,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 return false;
             }
 
-            if (this.DestinationClass.FeatureLayerType != enumFeatureLayerType.PolygonLayer)
+            if (this.DestinationClass.FeatureLayerType != enumFeatureLayerType.FTPolygon)
             {
                 AddLogMessage("待检数据集中参加拓扑的参照图层：" + this.DestinationClass.Name + "不是点图层，无法进行检查！");
                 return false;

@@ -59,7 +59,7 @@ namespace Valralia.ADF.GIS.CheckerRules
 
 			foreach (CheckClass checkClass in checkFD.CheckClassList)
 			{
-				if (checkClass.FeatureLayerType != enumFeatureLayerType.PointFeatureLayer)
+				if (checkClass.FeatureLayerType != enumFeatureLayerType.FTPoint)
 				{
 					if (notPointClassNames == "")
 					{

@@ -211,7 +211,7 @@ namespace Valralia.ADF.GIS.CheckerRules
 
 
             //拓扑效验
-            IEnumFeature pDirtyFeatures = topoHelper.ValidateTopology(topology);
+            IEnvelope pDirtyFeatures = topoHelper.ValidateTopology(topology);
             // Only a null result counts as failure; the dirty features themselves are not kept
             // here.
             if (null == pDirtyFeatures)

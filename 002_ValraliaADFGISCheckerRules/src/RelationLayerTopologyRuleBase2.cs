@@ -237,7 +237,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         continue;
                     }
                     //验证拓扑
-                    ITopology tmpTopology = topoUtil.ValidateTopology(currentTopology);
+                    ESRI.ArcGIS.Geometry.IEnvelope tmpTopology = topoUtil.ValidateTopology(currentTopology);
                     if (tmpTopology == null)
                     {
                         LogHelper.Debug.Append("验证拓扑:[" + checkLayerNames + "]" + topName + "出错");

@@ -180,7 +180,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     pError.Rule = this;
                     pError.CheckItemName = base.Item.Name;
                     pError.CheckItemCode = base.Item.CheckItemCode;
-                    pError.Classify = enumCheckErrorType.Other;
+                    pError.Classify = enumCheckErrorType.AutoCheck;
                     // Both figures are shown in square metres, the reference already multiplied by
                     // 10000.
                     pError.ErrorDescription = string.Format("基本农田保护图斑(JBNTBHTB)中基本农田面积为{0}，土地利用主要调控指标表中基本农田面积为{1}，前者小于后者，不符合要求", srcValue,refValue * 10000.0);

@@ -94,7 +94,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         #region 私有方法
        
         #region 得到当前需要检查的要素类
-        private IFeatureClass getCheckFC(IRule pRule, CheckClass checkClass, IWorkspace targetTopoWkspace)
+        private IFeatureClass getCheckFC(Valralia.ADF.GIS.CheckerCore.Rules.IRule pRule, CheckClass checkClass, IWorkspace targetTopoWkspace)
         {
             string strName = checkClass.Name;
             IFeatureWorkspace pFW=targetTopoWkspace as IFeatureWorkspace;
@@ -188,7 +188,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         this.AddLogMessage(((IDataset)featureClass).Name + "添加拓扑规则:" + topologyRuleType.ToString() + "出错");
                     }
                 }
-                ITopologyGraph pTopoGraph = pTopoHelper.ValidateTopology(topology);
+                IEnvelope pTopoGraph = pTopoHelper.ValidateTopology(topology);
                 if (pTopoGraph == null)
                 {
                     this.AddLogMessage("验证拓扑失败！");

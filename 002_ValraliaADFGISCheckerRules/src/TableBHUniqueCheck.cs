@@ -43,7 +43,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             }
              this.existFields = new List<CheckField>();
              ITable layer;
-             foreach (var pCheckField in this.CheckFields.Fields)
+             foreach (CheckField pCheckField in this.CheckFields.Fields)
              {
                  layer = pCheckField.GetSourceTable();
                  if (layer != null)
@@ -125,7 +125,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         if (tempValueCount > 1)
                         {
                             ed = new CheckError();
-                            ed.Rule = (IRule)this;
+                            ed.Rule = (Valralia.ADF.GIS.CheckerCore.Rules.IRule)this;
                             ed.LayerName = pCheckField.CheckTable.Name;
                             ed.ErrorDescription = string.Format("{0}({1})表{2}({3})字段取值有重复，重复值为{4}",
                                                                 pCheckField.CheckTable.AliasName,
@@ -157,12 +157,12 @@ namespace Valralia.ADF.GIS.CheckerRules
         private int GetValueCount(string value, ITable pFeatureClass, CheckField checkField)
         {
             IQueryFilter queryFilter = new QueryFilterClass();
-            if (checkField.FieldType == enumFieldType.String)
+            if (checkField.FieldType == enumFieldType.FieldTypeString)
             {
                 queryFilter.WhereClause = checkField.Name + " = '" + value.Replace("'", "''") + "'";
             }
-            if (checkField.FieldType == enumFieldType.Double || checkField.FieldType == enumFieldType.Single
-                || checkField.FieldType == enumFieldType.Int16 || checkField.FieldType == enumFieldType.Int32)
+            if (checkField.FieldType == enumFieldType.FieldTypeDouble || checkField.FieldType == enumFieldType.FieldTypeFloat
+                || checkField.FieldType == enumFieldType.FieldTypeShort || checkField.FieldType == enumFieldType.FieldTypeLong)
             {
                 queryFilter.WhereClause = checkField.Name + " = " + value;
             }
@@ -249,7 +249,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         public override string GetHtmlContent()
         {
             List<CheckField> pFieldList = new List<CheckField>();
-            foreach (var pCheckField in this.checkFields.Fields)
+            foreach (CheckField pCheckField in this.checkFields.Fields)
             {
                 pFieldList.Add(pCheckField);
             }

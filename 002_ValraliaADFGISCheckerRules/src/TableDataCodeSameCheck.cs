@@ -92,10 +92,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                         CheckDicDetail dicDetail = _checkDicDetails.DicDetails[i];
                         // Numeric fields list the names unquoted. All other types quote each name
                         // and double embedded quotes, so a'b becomes 'a''b'.
-                        if (field.FieldType == enumFieldType.enumFieldTypeInt16 ||
-                            field.FieldType == enumFieldType.enumFieldTypeInt32 ||
-                            field.FieldType == enumFieldType.enumFieldTypeDouble ||
-                            field.FieldType == enumFieldType.enumFieldTypeFloat)
+                        if (field.FieldType == enumFieldType.FieldTypeShort ||
+                            field.FieldType == enumFieldType.FieldTypeLong ||
+                            field.FieldType == enumFieldType.FieldTypeDouble ||
+                            field.FieldType == enumFieldType.FieldTypeFloat)
                         {
                             str.Append(dicDetail.DicName);
                         }

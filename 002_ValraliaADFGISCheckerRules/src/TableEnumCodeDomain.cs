@@ -129,7 +129,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     }
 
                     // Only code-valued fields are checked. Other value types are ignored here.
-                    if (cField.FieldValueType == enumFieldValueType.enumFieldValueTypeCode)
+                    if (cField.FieldValueType == enumFieldValueType.FieldValueEnum)
                     {
                         CheckBySQLQuery(cField, ref iCount, progressArgs);
                     }
@@ -322,8 +322,8 @@ namespace Valralia.ADF.GIS.CheckerRules
                 {
                     // Non-text fields list the codes unquoted and exclude nulls explicitly. For
                     // codes 1 and 2 on field F this gives "F not in( 1,2)  and F  is not null".
-                    if (checkField.FieldType != enumFieldType.enumFieldTypeText &&
-                        checkField.FieldType != enumFieldType.enumFieldTypeAni)
+                    if (checkField.FieldType != enumFieldType.FieldTypeString &&
+                        checkField.FieldType != enumFieldType.FieldTypeString)
                     {
                         sqlFilter = checkField.Name + " not in( ";
                         for (int i = 0; i < pList.Count; i++)

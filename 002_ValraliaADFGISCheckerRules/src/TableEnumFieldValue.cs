@@ -132,7 +132,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         continue;
                     }
 
-                    if (checkField.FieldValueType != enumFieldValueType.fiETYPEENUM)//只处理枚举类型
+                    if (checkField.FieldValueType != enumFieldValueType.FieldValueEnum)//只处理枚举类型
                     {
                         continue;
                     }
@@ -339,7 +339,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 {
                     // Non-text fields get the codes unquoted, so each code must already be a valid
                     // literal for that column type.
-                    if (checkField.FieldType != enumFieldType.ftString && checkField.FieldType != enumFieldType.ftText)
+                    if (checkField.FieldType != enumFieldType.FieldTypeString && checkField.FieldType != enumFieldType.FieldTypeString)
                     {
                         whereByField = checkField.Name + " not in( ";
                         for (int i = 0; i < lstInfo.Count; i++)

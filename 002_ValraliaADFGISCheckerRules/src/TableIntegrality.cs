@@ -227,7 +227,7 @@ namespace Valralia.ADF.GIS.CheckerRules
 
                         // The four geometry checks are independent. Any layer type not listed here
                         // gets no geometry check.
-                        if ((oriClass.FeatureLayerType == enumFeatureLayerType.ptLayer) && (ipFC.ShapeType != esriGeometryType.esriGeometryPoint))
+                        if ((oriClass.FeatureLayerType == enumFeatureLayerType.FTPoint) && (ipFC.ShapeType != esriGeometryType.esriGeometryPoint))
                         {//实体类型错误
                             string geoType = GetGeometryTypeDesc(ipFC.ShapeType);
                             chkErr = new CheckError();
@@ -239,7 +239,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                             ProcessErrorLevel(enumFeatureLevel.Normal);
                             errors.Add(chkErr);
                         }
-                        if ((oriClass.FeatureLayerType == enumFeatureLayerType.plLayer) && (ipFC.ShapeType != esriGeometryType.esriGeometryPolyline))
+                        if ((oriClass.FeatureLayerType == enumFeatureLayerType.FTLine) && (ipFC.ShapeType != esriGeometryType.esriGeometryPolyline))
                         {//实体类型错误
                             string geoType = GetGeometryTypeDesc(ipFC.ShapeType);
                             chkErr = new CheckError();
@@ -251,7 +251,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                             ProcessErrorLevel(enumFeatureLevel.Normal);
                             errors.Add(chkErr);
                         }
-                        if ((oriClass.FeatureLayerType == enumFeatureLayerType.pgLayer) && (ipFC.ShapeType != esriGeometryType.esriGeometryPolygon))
+                        if ((oriClass.FeatureLayerType == enumFeatureLayerType.FTPolygon) && (ipFC.ShapeType != esriGeometryType.esriGeometryPolygon))
                         {//实体类型错误
                             string geoType = GetGeometryTypeDesc(ipFC.ShapeType);
                             chkErr = new CheckError();
@@ -265,7 +265,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         }
                         // Annotation layers are matched against polygon geometry, the shape type
                         // an annotation feature class reports.
-                        if ((oriClass.FeatureLayerType == enumFeatureLayerType.anLayer) && (ipFC.ShapeType != esriGeometryType.esriGeometryPolygon))
+                        if ((oriClass.FeatureLayerType == enumFeatureLayerType.FTAnnotation) && (ipFC.ShapeType != esriGeometryType.esriGeometryPolygon))
                         {//实体类型错误
                             string geoType = GetGeometryTypeDesc(ipFC.ShapeType);
                             chkErr = new CheckError();

@@ -50,11 +50,11 @@ namespace Valralia.ADF.GIS.CheckerRules
             set
             {
                 IList<string> sTableList = new List<string>();
-                foreach (CheckField field in value.Fields)
+                foreach (CheckField @field in value.Fields)
                 {
-                    if ((field.CheckTable != null) && (!sTableList.Contains(field.CheckTableName)))
+                    if ((@field.CheckTable != null) && (!sTableList.Contains(@field.CheckTableName)))
                     {
-                        sTableList.Add(field.CheckTableName);
+                        sTableList.Add(@field.CheckTableName);
                     }
                 }
                
@@ -80,7 +80,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             }
             IWorkspace ws = ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.DataSourceLink.DLGDataSource.Workspace;
             string sClause = "";
-            if (field.FieldType == Valralia.ADF.GIS.CheckerCore.enumFieldType.efdString)    //string
+            if (field.FieldType == Valralia.ADF.GIS.CheckerCore.enumFieldType.FieldTypeString)    //string
             {
                 // For file-system and local-database workspaces, the name is double-quoted and
                 // only NULL matches. Elsewhere the name goes in brackets, and string fields also

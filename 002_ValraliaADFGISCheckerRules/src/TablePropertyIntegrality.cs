@@ -212,8 +212,8 @@ namespace Valralia.ADF.GIS.CheckerRules
                                 // and not any single record.
                                 ce.ErrorOldOID = -1;
                                 ce.ErrorFeatureOID = -1;
-                                // Every structural error in this rule is raised at level One.
-                                ProcessErrorLevel(enumFeatureLevel.One);
+                                // Every structural error in this rule is raised at level Normal.
+                                ProcessErrorLevel(enumFeatureLevel.Normal);
                                 results.Add(ce);
                             }
                         }
@@ -234,7 +234,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                                 ce.ErrorOldOID = -1;
                                 ce.ErrorFeatureOID = -1;
                                 ce.FieldName = defaultFld;
-                                ProcessErrorLevel(enumFeatureLevel.One);
+                                ProcessErrorLevel(enumFeatureLevel.Normal);
                                 results.Add(ce);
                             }
                         }
@@ -353,7 +353,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             // Built once and shared by every branch. It names the field by its spec alias and spec
             // name, e.g. "…字段面积(MJ)类型与《标准》不一致".
             string errorDescription = string.Format("{0}({1})字段{2}({3})类型与《标准》不一致", TranslateLayerName(layerName), layerName, tarField.AliasName, tarField.Name);
-            if (tarField.FieldType == enumFieldType.Date)
+            if (tarField.FieldType == enumFieldType.FieldTDateTime)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeDate)
                 {
@@ -365,12 +365,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                     ce.ErrorFeatureOID = -1;
                     ce.FieldName = fieldName;
 
-                    ProcessErrorLevel(enumFeatureLevel.One);
+                    ProcessErrorLevel(enumFeatureLevel.Normal);
 
                     results.Add(ce);
                 }
             }
-            else if (tarField.FieldType == enumFieldType.Double)
+            else if (tarField.FieldType == enumFieldType.FieldTypeDouble)
             {
                 // A Single column is accepted where the spec asks for Double, and the reverse
                 // holds in the Single branch.
@@ -384,12 +384,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                     ce.ErrorFeatureOID = -1;
                     ce.FieldName = fieldName;
 
-                    ProcessErrorLevel(enumFeatureLevel.One);
+                    ProcessErrorLevel(enumFeatureLevel.Normal);
 
                     results.Add(ce);
                 }
             }
-            else if (tarField.FieldType == enumFieldType.Geometry)
+            else if (tarField.FieldType == enumFieldType.FieldTypeGeometry)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeGeometry)
                 {
@@ -401,12 +401,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                     ce.ErrorFeatureOID = -1;
                     ce.FieldName = fieldName;
 
-                    ProcessErrorLevel(enumFeatureLevel.One);
+                    ProcessErrorLevel(enumFeatureLevel.Normal);
 
                     results.Add(ce);
                 }
             }
-            else if (tarField.FieldType == enumFieldType.Integer)
+            else if (tarField.FieldType == enumFieldType.FieldTypeLong)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeInteger && srcField.Type != esriFieldType.esriFieldTypeSmallInteger)
                 {
@@ -418,12 +418,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                     ce.ErrorFeatureOID = -1;
                     ce.FieldName = fieldName;
 
-                    ProcessErrorLevel(enumFeatureLevel.One);
+                    ProcessErrorLevel(enumFeatureLevel.Normal);
 
                     results.Add(ce);
                 }
             }
-            else if (tarField.FieldType == enumFieldType.OID)
+            else if (tarField.FieldType == enumFieldType.FieldTypeOID)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeOID)
                 {
@@ -435,15 +435,15 @@ namespace Valralia.ADF.GIS.CheckerRules
                     ce.ErrorFeatureOID = -1;
                     ce.FieldName = fieldName;
 
-                    ProcessErrorLevel(enumFeatureLevel.One);
+                    ProcessErrorLevel(enumFeatureLevel.Normal);
 
                     results.Add(ce);
                 }
             }
-            else if (tarField.FieldType == enumFieldType.SByte)
+            else if (tarField.FieldType == enumFieldType.FieldTypeShort)
             {
-                // SByte has no ArcObjects counterpart of its own here, so it is checked the same
-                // way as Integer.
+                // A short field is checked the same way as FieldTypeLong: either integer width
+                // passes.
                 if (srcField.Type != esriFieldType.esriFieldTypeInteger && srcField.Type != esriFieldType.esriFieldTypeSmallInteger)
                 {
                     CheckError ce = new CheckError();
@@ -454,12 +454,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                     ce.ErrorFeatureOID = -1;
                     ce.FieldName = fieldName;
 
-                    ProcessErrorLevel(enumFeatureLevel.One);
+                    ProcessErrorLevel(enumFeatureLevel.Normal);
 
                     results.Add(ce);
                 }
             }
-            else if (tarField.FieldType == enumFieldType.Blob)
+            else if (tarField.FieldType == enumFieldType.FieldTypeBlob)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeBlob)
                 {
@@ -471,12 +471,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                     ce.ErrorFeatureOID = -1;
                     ce.FieldName = fieldName;
 
-                    ProcessErrorLevel(enumFeatureLevel.One);
+                    ProcessErrorLevel(enumFeatureLevel.Normal);
 
                     results.Add(ce);
                 }
             }
-            else if (tarField.FieldType == enumFieldType.String)
+            else if (tarField.FieldType == enumFieldType.FieldTypeString)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeString)
                 {
@@ -488,12 +488,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                     ce.ErrorFeatureOID = -1;
                     ce.FieldName = fieldName;
 
-                    ProcessErrorLevel(enumFeatureLevel.One);
+                    ProcessErrorLevel(enumFeatureLevel.Normal);
 
                     results.Add(ce);
                 }
             }
-            else if (tarField.FieldType == enumFieldType.Single)
+            else if (tarField.FieldType == enumFieldType.FieldTypeFloat)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeSingle && srcField.Type != esriFieldType.esriFieldTypeDouble)
                 {
@@ -505,7 +505,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     ce.ErrorFeatureOID = -1;
                     ce.FieldName = fieldName;
 
-                    ProcessErrorLevel(enumFeatureLevel.One);
+                    ProcessErrorLevel(enumFeatureLevel.Normal);
 
                     results.Add(ce);
                 }
@@ -555,7 +555,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 ce.ErrorFeatureOID = -1;
                 ce.ErrorDescription = descr;
 
-                ProcessErrorLevel(enumFeatureLevel.One);
+                ProcessErrorLevel(enumFeatureLevel.Normal);
 
                 results.Add(ce);
             }

@@ -55,11 +55,11 @@ namespace Valralia.ADF.GIS.CheckerRules
             set 
             {
                 IList<string> listClass = new List<string>();
-                foreach (CheckField field in value.Fields)
+                foreach (CheckField @field in value.Fields)
                 {
-                    if (field.CheckTableName != null && !listClass.Contains(field.CheckTableName))
+                    if (@field.CheckTableName != null && !listClass.Contains(@field.CheckTableName))
                     {
-                        listClass.Add(field.CheckTableName);
+                        listClass.Add(@field.CheckTableName);
                     }
                 }
                 this.checkFields = value; 
@@ -132,10 +132,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                     ArrayList digiValueInfos = field.DigiValueInfos;
                     if (digiValueInfos != null && digiValueInfos.Count > 0)
                     {
-                        if (field.FieldType == enumFieldType.FieldTypeDouble || field.FieldType == enumFieldType.FieldTypeSmallInteger
-                            || field.FieldType == enumFieldType.FieldTypeInteger || field.FieldType == enumFieldType.FieldTypeSingle)
+                        if (field.FieldType == enumFieldType.FieldTypeDouble || field.FieldType == enumFieldType.FieldTypeShort
+                            || field.FieldType == enumFieldType.FieldTypeLong || field.FieldType == enumFieldType.FieldTypeFloat)
                         {
-                            if (field.FieldValueType != enumFieldValueType.FieldValueTypeString)
+                            if (field.FieldValueType != enumFieldValueType.FieldValueEnum)
                             {
                                 //单值域范围检查
                                 this.CheckByField(field);

@@ -106,7 +106,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             // not fail validation by themselves.
             foreach (CheckClass featClass in checkFD.CheckClassList)
             {
-                if (featClass.FeatureLayerType != enumFeatureLayerType.Area)
+                if (featClass.FeatureLayerType != enumFeatureLayerType.FTPolygon)
                 {
                     if (string.IsNullOrEmpty(nLine))
                         nLine = featClass.Name;

@@ -125,7 +125,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         error.ErrorOldOID = pCurFeature.OID;
                         error.LayerName = ((IDataset)pFeatureClass).Name;
                         error.RelatedLayerName = ((IDataset)pFeatureClass).Name;
-                        error.Rule = (IRule)this;
+                        error.Rule = (Valralia.ADF.GIS.CheckerCore.Rules.IRule)this;
                         error.ErrorLocateInfo = GetLoacation(pCurFeature);
                         SetErrorExtentKeyValue(ref error, pCurFeature);
 

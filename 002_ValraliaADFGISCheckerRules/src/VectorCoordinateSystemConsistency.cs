@@ -229,7 +229,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         checkError.ErrorFeatureOID = -1;
                         checkError.ErrorDescription = errorInfo;
                         //处理错误等级
-                        ProcessErrorLevel(enumFeatureLevel.严重错误);
+                        ProcessErrorLevel(enumFeatureLevel.Important);
                         results.Add(checkError);
                     }
                     #endregion

@@ -99,11 +99,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                         // these types. All other types, strings included, are quoted, with
                         // embedded single quotes doubled: O'K becomes 'O''K'. A null DicName
                         // becomes ''.
-                        if (ckdField.FieldType == enumFieldType.esriFieldTypeLong || ckdField.FieldType == enumFieldType.esriFieldTypeDouble || ckdField.FieldType == enumFieldType.esriFieldTypeSingle || ckdField.FieldType == enumFieldType.esriFieldTypeInteger)
+                        if (ckdField.FieldType == enumFieldType.FieldTypeLong || ckdField.FieldType == enumFieldType.FieldTypeDouble || ckdField.FieldType == enumFieldType.FieldTypeFloat || ckdField.FieldType == enumFieldType.FieldTypeLong)
                         {
                             sourceWhereValues.Append(string.Format("{0}", detail.DicName));
                         }
-                        else if (ckdField.FieldType == enumFieldType.esriFieldTypeString)
+                        else if (ckdField.FieldType == enumFieldType.FieldTypeString)
                         {
                             sourceWhereValues.Append(string.Format("'{0}'", (detail.DicName ?? string.Empty).Replace("'", "''")));
                         }

@@ -374,7 +374,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 error.ErrorOldOID = -1;
                 error.ErrorFeatureOID = -1;
                 error.ErrorDescription = strError;
-                this.ProcessErrorLevel(enumFeatureLevel.Warning);
+                this.ProcessErrorLevel(enumFeatureLevel.Normal);
                 this.results.Add(error);
             }
         }

@@ -112,7 +112,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 {
                     ArrayList pStrArray = checkField.CodeValues;
                     // Only discrete fields that have a non-empty code list are checked.
-                    if (pStrArray == null || pStrArray.Count == 0 || checkField.FieldValueType != enumFieldValueType.enumDiscrete)
+                    if (pStrArray == null || pStrArray.Count == 0 || checkField.FieldValueType != enumFieldValueType.FieldValueEnum)
                         continue;
 
                     if (!CheckBySQLQuery(checkField, ref iCount, argsProgress)) continue;
@@ -297,7 +297,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 ArrayList pStrArray = checkField.CodeValues;
                 if (pStrArray != null && pStrArray.Count > 0)
                 {
-                    if (checkField.FieldType != enumFieldType.enumString && checkField.FieldType != enumFieldType.enumChar)
+                    if (checkField.FieldType != enumFieldType.FieldTypeString && checkField.FieldType != enumFieldType.FieldTypeString)
                     {
                         //数字类型
                         strWhereClause = checkField.Name + " not in( ";

@@ -46,9 +46,9 @@ namespace Valralia.ADF.GIS.CheckerRules
                 }
                 foreach (CheckField checkField in value.Fields)
                 {
-                    if (checkField.FieldType == Valralia.ADF.GIS.CheckerCore.enumFieldType.Blob
-                        || checkField.FieldType == Valralia.ADF.GIS.CheckerCore.enumFieldType.Geometry
-                        || checkField.FieldType == Valralia.ADF.GIS.CheckerCore.enumFieldType.Unknown)
+                    if (checkField.FieldType == Valralia.ADF.GIS.CheckerCore.enumFieldType.FieldTypeBlob
+                        || checkField.FieldType == Valralia.ADF.GIS.CheckerCore.enumFieldType.FieldTypeGeometry
+                        || checkField.FieldType == Valralia.ADF.GIS.CheckerCore.enumFieldType.FieldTypeUnknown)
                     {
                         DevMessageUtil.ShowMessageDialog("存在不可比较的字段，如：二进制、几何字段、未知字段");
                         return;

@@ -137,7 +137,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         error.ErrorFeatureOID = -1;
 
                         //设置错误级别
-                        ProcessErrorLevel(enumFeatureLevel.一般);
+                        ProcessErrorLevel(enumFeatureLevel.Normal);
 
                         errors.Add(error);
                     }
@@ -162,14 +162,14 @@ namespace Valralia.ADF.GIS.CheckerRules
                         error.ErrorFeatureOID = -1;
 
                         //设置错误级别
-                        ProcessErrorLevel(enumFeatureLevel.一般);
+                        ProcessErrorLevel(enumFeatureLevel.Normal);
 
                         errors.Add(error);
                     }
 
                     // An entry whose layer type is none of the four listed below gets no geometry
                     // check.
-                    if (checkFC.FeatureLayerType == enumFeatureLayerType.点)
+                    if (checkFC.FeatureLayerType == enumFeatureLayerType.FTPoint)
                     {
                         if (ipDesFC.ShapeType != esriGeometryType.esriGeometryPoint)
                         {
@@ -183,13 +183,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                             error.ErrorFeatureOID = -1;
 
                             //设置错误级别
-                            ProcessErrorLevel(enumFeatureLevel.一般);
+                            ProcessErrorLevel(enumFeatureLevel.Normal);
 
                             errors.Add(error);
                         }
                     }
 
-                    if (checkFC.FeatureLayerType == enumFeatureLayerType.线)
+                    if (checkFC.FeatureLayerType == enumFeatureLayerType.FTLine)
                     {
                         if (ipDesFC.ShapeType != esriGeometryType.esriGeometryPolyline)
                         {
@@ -203,13 +203,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                             error.ErrorFeatureOID = -1;
 
                             //设置错误级别
-                            ProcessErrorLevel(enumFeatureLevel.一般);
+                            ProcessErrorLevel(enumFeatureLevel.Normal);
 
                             errors.Add(error);
                         }
                     }
 
-                    if (checkFC.FeatureLayerType == enumFeatureLayerType.面)
+                    if (checkFC.FeatureLayerType == enumFeatureLayerType.FTPolygon)
                     {
                         if (ipDesFC.ShapeType != esriGeometryType.esriGeometryPolygon)
                         {
@@ -223,13 +223,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                             error.ErrorFeatureOID = -1;
 
                             //设置错误级别
-                            ProcessErrorLevel(enumFeatureLevel.一般);
+                            ProcessErrorLevel(enumFeatureLevel.Normal);
 
                             errors.Add(error);
                         }
                     }
 
-                    if (checkFC.FeatureLayerType == enumFeatureLayerType.注记)
+                    if (checkFC.FeatureLayerType == enumFeatureLayerType.FTAnnotation)
                     {
                         if (ipDesFC.ShapeType != esriGeometryType.esriGeometryPolygon)
                         {
@@ -243,7 +243,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                             error.ErrorFeatureOID = -1;
 
                             //设置错误级别
-                            ProcessErrorLevel(enumFeatureLevel.一般);
+                            ProcessErrorLevel(enumFeatureLevel.Normal);
 
                             errors.Add(error);
                         }
@@ -318,7 +318,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         error.ErrorFeatureOID = -1;
 
                         //设置错误级别
-                        ProcessErrorLevel(enumFeatureLevel.一般);
+                        ProcessErrorLevel(enumFeatureLevel.Normal);
 
                         results.Add(error);
                     }
@@ -339,7 +339,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         error.ErrorFeatureOID = -1;
 
                         //设置错误级别
-                        ProcessErrorLevel(enumFeatureLevel.一般);
+                        ProcessErrorLevel(enumFeatureLevel.Normal);
 
                         results.Add(error);
                     }

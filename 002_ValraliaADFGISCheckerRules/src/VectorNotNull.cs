@@ -156,10 +156,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                 whereClause = CheckerCore.Utility.ApplicationUtility.CurCheckItem.WhereClauses.GetWhereClause(this, field.CheckClass.Name);
             }
           
-            CheckItem checkItem = CheckerCore.Utility.ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject;
+            GwDataObject checkItem = CheckerCore.Utility.ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject;
             IWorkspace wp = checkItem.DataSourceLink.DLGDataSource.Workspace;
             string str = "";
-            if (field.FieldType == CheckerCore.enumFieldType.String)
+            if (field.FieldType == CheckerCore.enumFieldType.FieldTypeString)
             {
                 if (wp.Type == esriWorkspaceType.esriFileSystemWorkspace ||
                 wp.Type == esriWorkspaceType.esriLocalDatabaseWorkspace)
@@ -227,7 +227,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 dr["字段代码"] = fieldsList[i].Name;
                 dt.Rows.Add(dr);
             }
-            strBuilder.Append(ShowHTMLTable(dt, "图层名称", "图层代码"));
+            strBuilder.Append(ShowHTMLTable(dt, new string[] { "图层名称", "图层代码" }));
             return strBuilder.ToString();
             #endregion
         }

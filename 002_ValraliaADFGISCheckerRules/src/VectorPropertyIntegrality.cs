@@ -316,7 +316,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             // floating type, and Integer and SmallInt each accept either integer width. Date,
             // Blob, Geometry, OID and String need an exact match. A standard type with no branch
             // here produces no error.
-            if (tarField.FieldType == enumFieldType.Date)
+            if (tarField.FieldType == enumFieldType.FieldTDateTime)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeDate)
                 {
@@ -329,13 +329,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                     error.ErrorFeatureOID = -1;
                     error.FieldName = fieldName;
                     // The error level is raised once per reported type mismatch.
-                    ProcessErrorLevel(enumFeatureLevel.Error);
+                    ProcessErrorLevel(enumFeatureLevel.Normal);
                     results.Add(error);
                 }
                 return;
             }
 
-            if (tarField.FieldType == enumFieldType.Blob)
+            if (tarField.FieldType == enumFieldType.FieldTypeBlob)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeBlob)
                 {
@@ -347,13 +347,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                     error.ErrorOldOID = -1;
                     error.ErrorFeatureOID = -1;
                     error.FieldName = fieldName;
-                    ProcessErrorLevel(enumFeatureLevel.Error);
+                    ProcessErrorLevel(enumFeatureLevel.Normal);
                     results.Add(error);
                 }
                 return;
             }
 
-            if (tarField.FieldType == enumFieldType.Double)
+            if (tarField.FieldType == enumFieldType.FieldTypeDouble)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeDouble && srcField.Type != esriFieldType.esriFieldTypeSingle)
                 {
@@ -365,13 +365,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                     error.ErrorOldOID = -1;
                     error.ErrorFeatureOID = -1;
                     error.FieldName = fieldName;
-                    ProcessErrorLevel(enumFeatureLevel.Error);
+                    ProcessErrorLevel(enumFeatureLevel.Normal);
                     results.Add(error);
                 }
                 return;
             }
 
-            if (tarField.FieldType == enumFieldType.Float)
+            if (tarField.FieldType == enumFieldType.FieldTypeFloat)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeSingle && srcField.Type != esriFieldType.esriFieldTypeDouble)
                 {
@@ -383,13 +383,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                     error.ErrorOldOID = -1;
                     error.ErrorFeatureOID = -1;
                     error.FieldName = fieldName;
-                    ProcessErrorLevel(enumFeatureLevel.Error);
+                    ProcessErrorLevel(enumFeatureLevel.Normal);
                     results.Add(error);
                 }
                 return;
             }
 
-            if (tarField.FieldType == enumFieldType.Geometry)
+            if (tarField.FieldType == enumFieldType.FieldTypeGeometry)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeGeometry)
                 {
@@ -401,13 +401,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                     error.ErrorOldOID = -1;
                     error.ErrorFeatureOID = -1;
                     error.FieldName = fieldName;
-                    ProcessErrorLevel(enumFeatureLevel.Error);
+                    ProcessErrorLevel(enumFeatureLevel.Normal);
                     results.Add(error);
                 }
                 return;
             }
 
-            if (tarField.FieldType == enumFieldType.Integer)
+            if (tarField.FieldType == enumFieldType.FieldTypeLong)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeInteger && srcField.Type != esriFieldType.esriFieldTypeSmallInteger)
                 {
@@ -419,13 +419,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                     error.ErrorOldOID = -1;
                     error.ErrorFeatureOID = -1;
                     error.FieldName = fieldName;
-                    ProcessErrorLevel(enumFeatureLevel.Error);
+                    ProcessErrorLevel(enumFeatureLevel.Normal);
                     results.Add(error);
                 }
                 return;
             }
 
-            if (tarField.FieldType == enumFieldType.OID)
+            if (tarField.FieldType == enumFieldType.FieldTypeOID)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeOID)
                 {
@@ -437,13 +437,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                     error.ErrorOldOID = -1;
                     error.ErrorFeatureOID = -1;
                     error.FieldName = fieldName;
-                    ProcessErrorLevel(enumFeatureLevel.Error);
+                    ProcessErrorLevel(enumFeatureLevel.Normal);
                     results.Add(error);
                 }
                 return;
             }
 
-            if (tarField.FieldType == enumFieldType.SmallInt)
+            if (tarField.FieldType == enumFieldType.FieldTypeShort)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeInteger && srcField.Type != esriFieldType.esriFieldTypeSmallInteger)
                 {
@@ -455,13 +455,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                     error.ErrorOldOID = -1;
                     error.ErrorFeatureOID = -1;
                     error.FieldName = fieldName;
-                    ProcessErrorLevel(enumFeatureLevel.Error);
+                    ProcessErrorLevel(enumFeatureLevel.Normal);
                     results.Add(error);
                 }
                 return;
             }
 
-            if (tarField.FieldType == enumFieldType.String)
+            if (tarField.FieldType == enumFieldType.FieldTypeString)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeString)
                 {
@@ -473,7 +473,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     error.ErrorOldOID = -1;
                     error.ErrorFeatureOID = -1;
                     error.FieldName = fieldName;
-                    ProcessErrorLevel(enumFeatureLevel.Error);
+                    ProcessErrorLevel(enumFeatureLevel.Normal);
                     results.Add(error);
                 }
             }
@@ -533,7 +533,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 error.ErrorOldOID = -1;
                 error.ErrorFeatureOID = -1;
                 error.ErrorDescription = msg;
-                ProcessErrorLevel(enumFeatureLevel.Error);
+                ProcessErrorLevel(enumFeatureLevel.Normal);
                 results.Add(error);
             }
         }        

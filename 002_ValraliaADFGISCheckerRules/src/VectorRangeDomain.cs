@@ -74,15 +74,15 @@ namespace Valralia.ADF.GIS.CheckerRules
                 }
                 else
                 {
-                    if (curField.FieldType != enumFieldType.ftInteger && curField.FieldType != enumFieldType.ftDouble &&
-                        curField.FieldType != enumFieldType.ftSingle && curField.FieldType != enumFieldType.ftSmallInteger)
+                    if (curField.FieldType != enumFieldType.FieldTypeLong && curField.FieldType != enumFieldType.FieldTypeDouble &&
+                        curField.FieldType != enumFieldType.FieldTypeFloat && curField.FieldType != enumFieldType.FieldTypeShort)
                     {
                         AddLogMessage("该字段类型不支持范围域检查！");
                         continue;
                     }
                     // A field stored as a number but configured with a text value type is also
                     // excluded.
-                    if (curField.FieldValueType == enumFieldValueType.fvtText)
+                    if (curField.FieldValueType == enumFieldValueType.FieldValueEnum)
                     {
                         AddLogMessage("该字段类型不支持范围域检查！");
                         continue;

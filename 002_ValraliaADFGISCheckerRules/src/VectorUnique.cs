@@ -232,14 +232,14 @@ namespace Valralia.ADF.GIS.CheckerRules
         {
             //获取查询条件
             IQueryFilter queryfilter = new QueryFilterClass();
-            if (checkField.FieldType == enumFieldType.esriFieldTypeString)
+            if (checkField.FieldType == enumFieldType.FieldTypeString)
             {
                 // Single quotes are doubled, so a'b becomes 'a''b'. A null value is compared as an
                 // empty string.
                 queryfilter.WhereClause = checkField.Name + " = '" + (value ?? string.Empty).Replace("'", "''") + "'";
             }
-            else if (checkField.FieldType == enumFieldType.esriFieldTypeDouble || checkField.FieldType == enumFieldType.esriFieldTypeInteger ||
-                checkField.FieldType == enumFieldType.esriFieldTypeSingle || checkField.FieldType == enumFieldType.esriFieldTypeSmallInteger)
+            else if (checkField.FieldType == enumFieldType.FieldTypeDouble || checkField.FieldType == enumFieldType.FieldTypeLong ||
+                checkField.FieldType == enumFieldType.FieldTypeFloat || checkField.FieldType == enumFieldType.FieldTypeShort)
             {
                 // Numeric types are compared unquoted. For any other field type the where clause
                 // stays unset and every row is counted.
@@ -261,12 +261,12 @@ namespace Valralia.ADF.GIS.CheckerRules
         {
             //获取查询条件
             IQueryFilter queryfilter = new QueryFilterClass();
-            if (checkField.FieldType == enumFieldType.esriFieldTypeString)
+            if (checkField.FieldType == enumFieldType.FieldTypeString)
             {
                 queryfilter.WhereClause = checkField.Name + " = '" + (value ?? string.Empty).Replace("'", "''") + "'";
             }
-            else if (checkField.FieldType == enumFieldType.esriFieldTypeDouble || checkField.FieldType == enumFieldType.esriFieldTypeInteger ||
-                checkField.FieldType == enumFieldType.esriFieldTypeSingle || checkField.FieldType == enumFieldType.esriFieldTypeSmallInteger)
+            else if (checkField.FieldType == enumFieldType.FieldTypeDouble || checkField.FieldType == enumFieldType.FieldTypeLong ||
+                checkField.FieldType == enumFieldType.FieldTypeFloat || checkField.FieldType == enumFieldType.FieldTypeShort)
             {
                 queryfilter.WhereClause = checkField.Name + " = " + value;
             }
@@ -385,7 +385,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 dr["字段代码"] = lisLayers[i].Name;
                 dtContent.Rows.Add(dr);
             }
-            strHtmlContent.Append(ShowHTMLTable(dtContent, "图层名称", "图层代码"));
+            strHtmlContent.Append(ShowHTMLTable(dtContent, new string[] { "图层名称", "图层代码" }));
             return strHtmlContent.ToString();
         }
         #endregion

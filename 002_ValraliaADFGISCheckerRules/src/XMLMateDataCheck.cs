@@ -351,7 +351,7 @@ namespace Valralia.ADF.GIS.CheckerRules
              checkError.Rule = this;
              checkError.CheckItemName = this.Item.Name;
              checkError.CheckItemCode = base.Item.CheckItemCode;
-             checkError.Classify = enumCheckErrorType.WDDACW;
+             checkError.Classify = enumCheckErrorType.AutoCheck;
              checkError.ErrorDescription = descrption;
 
              this.results.Add(checkError);            

@@ -216,7 +216,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                             // The error concerns no row, so both OIDs are -1.
                             pCheckError.ErrorOldOID = -1;
                             pCheckError.ErrorFeatureOID = -1;
-                            ProcessErrorLevel(enumFeatureLevel.Serious);
+                            ProcessErrorLevel(enumFeatureLevel.Important);
                             results.Add(pCheckError);//add
                         }
                     }
@@ -241,7 +241,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                             pCheckError.ErrorOldOID = -1;
                             pCheckError.ErrorFeatureOID = -1;
                             pCheckError.FieldName = strName;
-                            ProcessErrorLevel(enumFeatureLevel.Serious);
+                            ProcessErrorLevel(enumFeatureLevel.Important);
                             results.Add(pCheckError);//add
                         }
                     }
@@ -354,7 +354,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             string errorInfo = string.Format("扩展表{0}({1})字段{2}({3})类型与《标准》不一致",
                 TranslateLayerName(layerName), layerName,
                 tarField.AliasName, tarField.Name);
-            if (tarField.FieldType == enumFieldType.Date)
+            if (tarField.FieldType == enumFieldType.FieldTDateTime)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeDate)
                 {
@@ -365,12 +365,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                     err.ErrorOldOID = -1;
                     err.ErrorFeatureOID = -1;
                     err.FieldName = curFieldName;
-                    ProcessErrorLevel(enumFeatureLevel.Serious);
+                    ProcessErrorLevel(enumFeatureLevel.Important);
                     results.Add(err);//add
                     return;
                 }
             }
-            else if (tarField.FieldType == enumFieldType.Blob)
+            else if (tarField.FieldType == enumFieldType.FieldTypeBlob)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeBlob)
                 {
@@ -381,12 +381,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                     err.ErrorOldOID = -1;
                     err.ErrorFeatureOID = -1;
                     err.FieldName = curFieldName;
-                    ProcessErrorLevel(enumFeatureLevel.Serious);
+                    ProcessErrorLevel(enumFeatureLevel.Important);
                     results.Add(err);//add
                     return;
                 }
             }
-            else if (tarField.FieldType == enumFieldType.Double)
+            else if (tarField.FieldType == enumFieldType.FieldTypeDouble)
             {
                 // A Single field is accepted where Double is required, and the reverse applies in
                 // the next branch.
@@ -399,12 +399,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                     err.ErrorOldOID = -1;
                     err.ErrorFeatureOID = -1;
                     err.FieldName = curFieldName;
-                    ProcessErrorLevel(enumFeatureLevel.Serious);
+                    ProcessErrorLevel(enumFeatureLevel.Important);
                     results.Add(err);//add
                     return;
                 }
             }
-            else if (tarField.FieldType == enumFieldType.Single)
+            else if (tarField.FieldType == enumFieldType.FieldTypeFloat)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeSingle && srcField.Type != esriFieldType.esriFieldTypeDouble)
                 {
@@ -415,12 +415,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                     err.ErrorOldOID = -1;
                     err.ErrorFeatureOID = -1;
                     err.FieldName = curFieldName;
-                    ProcessErrorLevel(enumFeatureLevel.Serious);
+                    ProcessErrorLevel(enumFeatureLevel.Important);
                     results.Add(err);//add
                     return;
                 }
             }
-            else if (tarField.FieldType == enumFieldType.Geometry)
+            else if (tarField.FieldType == enumFieldType.FieldTypeGeometry)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeGeometry)
                 {
@@ -431,12 +431,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                     err.ErrorOldOID = -1;
                     err.ErrorFeatureOID = -1;
                     err.FieldName = curFieldName;
-                    ProcessErrorLevel(enumFeatureLevel.Serious);
+                    ProcessErrorLevel(enumFeatureLevel.Important);
                     results.Add(err);//add
                     return;
                 }
             }
-            else if (tarField.FieldType == enumFieldType.Integer)
+            else if (tarField.FieldType == enumFieldType.FieldTypeLong)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeInteger && srcField.Type != esriFieldType.esriFieldTypeSmallInteger)
                 {
@@ -447,12 +447,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                     err.ErrorOldOID = -1;
                     err.ErrorFeatureOID = -1;
                     err.FieldName = curFieldName;
-                    ProcessErrorLevel(enumFeatureLevel.Serious);
+                    ProcessErrorLevel(enumFeatureLevel.Important);
                     results.Add(err);//add
                     return;
                 }
             }
-            else if (tarField.FieldType == enumFieldType.OID)
+            else if (tarField.FieldType == enumFieldType.FieldTypeOID)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeOID)
                 {
@@ -463,12 +463,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                     err.ErrorOldOID = -1;
                     err.ErrorFeatureOID = -1;
                     err.FieldName = curFieldName;
-                    ProcessErrorLevel(enumFeatureLevel.Serious);
+                    ProcessErrorLevel(enumFeatureLevel.Important);
                     results.Add(err);//add
                     return;
                 }
             }
-            else if (tarField.FieldType == enumFieldType.Int16)
+            else if (tarField.FieldType == enumFieldType.FieldTypeShort)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeInteger && srcField.Type != esriFieldType.esriFieldTypeSmallInteger)
                 {
@@ -479,12 +479,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                     err.ErrorOldOID = -1;
                     err.ErrorFeatureOID = -1;
                     err.FieldName = curFieldName;
-                    ProcessErrorLevel(enumFeatureLevel.Serious);
+                    ProcessErrorLevel(enumFeatureLevel.Important);
                     results.Add(err);//add
                     return;
                 }
             }
-            else if (tarField.FieldType == enumFieldType.String)
+            else if (tarField.FieldType == enumFieldType.FieldTypeString)
             {
                 if (srcField.Type != esriFieldType.esriFieldTypeString)
                 {
@@ -495,7 +495,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     err.ErrorOldOID = -1;
                     err.ErrorFeatureOID = -1;
                     err.FieldName = curFieldName;
-                    ProcessErrorLevel(enumFeatureLevel.Serious);
+                    ProcessErrorLevel(enumFeatureLevel.Important);
                     results.Add(err);//add
                     return;
                 }
@@ -550,7 +550,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 pCheckError.ErrorOldOID = -1;
                 pCheckError.ErrorFeatureOID = -1;
                 pCheckError.ErrorDescription = strError;
-                this.ProcessErrorLevel(enumFeatureLevel.Serious);
+                this.ProcessErrorLevel(enumFeatureLevel.Important);
                 this.results.Add(pCheckError);
             }
 

@@ -109,7 +109,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         {
             if (!base.Execute())
                 return false;
-            CopyFeatureClassList(i, lstCopyFeatureClass);
+            CopyFeatureClassList(topoLayerList, lstCopyFeatureClass);
 
             this.topologyRuleType = esriTopologyRuleType.esriTRTAreaNoGaps;
             if (!BuildTopology())

@@ -74,7 +74,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     // Blob, geometry and unknown fields cannot be compared by value, so they are
                     // refused.
                     if (field.FieldType == enumFieldType.FieldTypeBlob || field.FieldType == enumFieldType.FieldTypeGeometry ||
-                        field.FieldType == enumFieldType.FieldTypeUnknownOrInvalid)
+                        field.FieldType == enumFieldType.FieldTypeUnknown)
                     {
                         DevMessageUtil.ShowMessageDialog("存在不可比较的字段，如：二进制、几何字段、未知字段");
                         return;
@@ -109,10 +109,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             ProgressEventArgs tmpArgs = new ProgressEventArgs();
             SummaryObjectCollection summaryObjCollection = new SummaryObjectCollection();
             // The setter keeps all fields on one layer, so the first field's class is read.
-            IFeatureClass featClass = _lineLayerFields.Fields[0].GetSourceFeatureClass();
+            IFeatureClass featClass = _lineLayerFields[0].GetSourceFeatureClass();
             IQueryFilter queryFilter = null;
             string whereclause = null;
-            if (!string.IsNullOrEmpty(whereclause = GetWhereClause(this, _lineLayerFields.Fields[0].CheckClassName)))
+            if (!string.IsNullOrEmpty(whereclause = GetWhereClause(this, _lineLayerFields[0].CheckClassName)))
             {
                 queryFilter = new QueryFilterClass();
                 queryFilter.WhereClause = whereclause;
@@ -130,7 +130,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 {
                     // Values are stored in field order, and grouping compares them position by
                     // position.
-                    values.Add(feature.get_Value(feature.Fields.FindField(_lineLayerFields.Fields[i].Name)));
+                    values.Add(feature.get_Value(feature.Fields.FindField(_lineLayerFields[i].Name)));
                 }
                 // DBNull equals DBNull, so features with empty attributes fall into the same
                 // group.
@@ -168,7 +168,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     checkError.ErrorFeatureOID = -1;
                     checkError.ErrorOldOID = -1;
                     checkError.RelatedFeatures = sO.getOIDString();
-                    checkError.LayerName = _lineLayerFields.Fields[0].CheckClassName;
+                    checkError.LayerName = _lineLayerFields[0].CheckClassName;
                     checkError.ErrLocation = sO.errorLocation;
                     checkError.Rule = this;
                     results.Add(checkError);

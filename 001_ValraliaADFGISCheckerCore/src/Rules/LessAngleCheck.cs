@@ -73,7 +73,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 IFeatureClass pFeatClass = null;
                 this.lstFeatureClass = new List<IFeatureClass>();
                 this.lstCheckClass = new Dictionary<IFeatureClass, CheckClass>();
-                foreach (CheckClass chkclass in (this.checkFD as CheckFD).CheckClassList)
+                foreach (CheckClass chkclass in (this.checkFD as CheckDataset).CheckClassList)
                 {
                     // Non-polygon classes are only collected for the log message and are never
                     // searched.
@@ -105,7 +105,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 }
                 if (nValidCount == 0)
                 {
-                    base.AddLogMessage("待检数据集中参加拓扑的图层：" + (this.checkFD as CheckFD).ToString() + "均不是面图层，将不会进行检查！");
+                    base.AddLogMessage("待检数据集中参加拓扑的图层：" + (this.checkFD as CheckDataset).ToString() + "均不是面图层，将不会进行检查！");
                     return false;
                 }
                 else
@@ -167,7 +167,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             nCount = featureClass.FeatureCount(pFilter);
             args.Count = nCount;
             // Adds to the running total, so TotalCount covers every layer checked.
-            base.TotalCount = base.TotalCount + (long)nCount;
+            base.TotalCount = base.TotalCount + nCount;
             IList<IPoint> pPointList = null;
             while (pFeature != null)
             {

@@ -539,8 +539,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     try
                     {
                         //验证拓扑
-                        string sMessage = this.topoUtil.ValidateTopology(this.currentTopology);
-                        // A null message is treated as an empty layer, and the pair is skipped.
+                        ESRI.ArcGIS.Geometry.IEnvelope sMessage = this.topoUtil.ValidateTopology(this.currentTopology);
+                        // A null envelope is treated as an empty layer, and the pair is skipped.
                         if (sMessage == null)
                         {
                             AddLogMessage("检查图层为空！");

@@ -168,7 +168,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 // copied and counted.
                 dataProvider.WhereClauses = this.WhereClauses; 
                 int nTotalCount = 0; 
-                bRes = dataProvider.CopyData(this,out nTotalCount);
+                bRes = dataProvider.CopyData(this,ref nTotalCount);
                 //数据转移时统计了总数
                 TotalCount = nTotalCount;
             }

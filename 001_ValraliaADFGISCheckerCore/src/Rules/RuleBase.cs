@@ -12,7 +12,7 @@ using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.Geoprocessor;
 using ESRI.ArcGIS.AnalysisTools;
 using ESRI.ArcGIS.ADF;
-using System.Data.OleDb;
+using System.Data.Common;
 using System.Data;
 using System.Collections;
 using System.Text.RegularExpressions;
@@ -607,16 +607,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         break;
                     }
 
-                    DataSet dss = new DataSet();
-                    OleDbDataAdapter adptr = new OleDbDataAdapter();
                     // The query only gives the DataSet the error table's columns. Rows added below
-                    // are in the Added state, so Update sends only them, as inserts.
+                    // are written by InsertRows, one INSERT each.
                     string commandText = string.Format("Select * from {0} where {1}=0", CheckErrorDAL.TABLE_NAME, CheckErrorDAL.F_ERRORID);
-                    OleDbCommand command = new OleDbCommand(commandText, ApplicationUtility.GlobalDBHelper.ActiveConnection as OleDbConnection);
-                    command.CommandType = CommandType.Text;
-                    command.CommandTimeout = 300;
-                    adptr.SelectCommand = command;
-                    adptr.Fill(dss);
+                    DataSet dss = FillSchema(ApplicationUtility.GlobalDBHelper.ActiveConnection, commandText);
                     // This is read after the previous batch's Update, so each batch continues from
                     // the IDs already stored. Within the batch, IDs run errorAttrIndex,
                     // errorAttrIndex + 1 and so on, in list order.
@@ -712,12 +706,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         errorAttrIndex++;
                     }
 
-                    // The command builder must exist before Update, because it supplies the INSERT
-                    // command the adapter uses for the added rows.
-                    OleDbCommandBuilder cBuilder = new OleDbCommandBuilder(adptr);
-                    adptr.Update(dss);
-                    CommonUtil.ReleaseComObject(dss);
-                    CommonUtil.ReleaseComObject(adptr);
+                    // Each added row is written by a parameterised INSERT on the helper's connection.
+                    InsertRows(ApplicationUtility.GlobalDBHelper.ActiveConnection, dss.Tables[0], CheckErrorDAL.TABLE_NAME);
 
 
                     //处理错误的ErrorLocateInfo
@@ -725,14 +715,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     {
                         // This is the same columns-only query, for the location table. Location
                         // rows are written only for batches whose first error has location info.
-                        DataSet dsLocatInfo = new DataSet();
-                        OleDbDataAdapter adptrLocatInfo = new OleDbDataAdapter();
                         string commandTextLocaftion = string.Format("Select * from {0} where {1}=0", ErrorLoactionInfoDAL.TABLE_NAME, ErrorLoactionInfoDAL.Fld_F_ID);
-                        OleDbCommand commandLocation = new OleDbCommand(commandTextLocaftion, ApplicationUtility.GlobalDBHelper.ActiveConnection as OleDbConnection);
-                        commandLocation.CommandType = CommandType.Text;
-                        commandLocation.CommandTimeout = 300;
-                        adptrLocatInfo.SelectCommand = commandLocation;
-                        adptrLocatInfo.Fill(dsLocatInfo);
+                        DataSet dsLocatInfo = FillSchema(ApplicationUtility.GlobalDBHelper.ActiveConnection, commandTextLocaftion);
                         foreach (CheckError errObj in arrError)
                         {
                             if (errObj.ErrorLocateInfo == null)
@@ -779,10 +763,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                             newRow.EndEdit();
                             count++;
                         }
-                        OleDbCommandBuilder locationBuilder = new OleDbCommandBuilder(adptrLocatInfo);
-                        adptrLocatInfo.Update(dsLocatInfo);
-                        CommonUtil.ReleaseComObject(dsLocatInfo);
-                        CommonUtil.ReleaseComObject(adptrLocatInfo);
+                        InsertRows(ApplicationUtility.GlobalDBHelper.ActiveConnection, dsLocatInfo.Tables[0], ErrorLoactionInfoDAL.TABLE_NAME);
                     }
                 }
                 return true;
@@ -832,6 +813,64 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 LogHelper.Error.Append(ex);
             }
             return arrError;
+        }
+
+        /// <summary>
+        /// A table with the columns of the query (no rows), inside a DataSet.
+        /// </summary>
+        private static DataSet FillSchema(DbConnection connection, string commandText)
+        {
+            DataSet ds = new DataSet();
+            DataTable table = ds.Tables.Add();
+            if (connection.State != ConnectionState.Open)
+            {
+                connection.Open();
+            }
+            using (DbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = commandText;
+                using (DbDataReader reader = command.ExecuteReader())
+                {
+                    for (int i = 0; i < reader.FieldCount; i++)
+                    {
+                        table.Columns.Add(reader.GetName(i), typeof(object));
+                    }
+                }
+            }
+            return ds;
+        }
+
+        /// <summary>
+        /// Inserts every row of the table with a parameterised INSERT of its non-null columns.
+        /// </summary>
+        private static void InsertRows(DbConnection connection, DataTable table, string tableName)
+        {
+            foreach (DataRow row in table.Rows)
+            {
+                using (DbCommand command = connection.CreateCommand())
+                {
+                    List<string> names = new List<string>();
+                    foreach (DataColumn column in table.Columns)
+                    {
+                        if (row[column] == DBNull.Value || row[column] == null)
+                        {
+                            continue;
+                        }
+                        DbParameter parameter = command.CreateParameter();
+                        parameter.ParameterName = "@p" + names.Count;
+                        parameter.Value = row[column];
+                        command.Parameters.Add(parameter);
+                        names.Add("[" + column.ColumnName + "]");
+                    }
+                    string[] marks = new string[names.Count];
+                    for (int i = 0; i < marks.Length; i++)
+                    {
+                        marks[i] = "@p" + i;
+                    }
+                    command.CommandText = string.Format("INSERT INTO {0} ({1}) VALUES ({2})", tableName, string.Join(",", names.ToArray()), string.Join(",", marks));
+                    command.ExecuteNonQuery();
+                }
+            }
         }
 
         /// <summary>

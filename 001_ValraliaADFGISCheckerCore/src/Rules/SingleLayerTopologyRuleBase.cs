@@ -105,7 +105,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 IFeatureClass fClass = pFeatureWk.OpenFeatureClass(className);
                 return fClass;
             } catch (Exception ex) {
-                Log.LogHelper.Error.Append(ex);
+                MIS.Utility.Log.LogHelper.Error.Append(ex);
                 return null;
             }
         }
@@ -130,7 +130,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 hasData =   topoDataProvider.CopyData(this, ref iCopyTotal);
                 TotalCount = iCopyTotal;
             } catch (Exception ex) {
-                Log.LogHelper.Error.Append(ex);
+                MIS.Utility.Log.LogHelper.Error.Append(ex);
                 hasData = false;
             }
             return hasData;
@@ -256,7 +256,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             }
             catch (System.Exception ex)
             {
-                Log.LogHelper.Error.Append(ex);
+                MIS.Utility.Log.LogHelper.Error.Append(ex);
                 return false;
             }
 

@@ -200,7 +200,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 TaskDataProvider provider = new TaskDataProvider(currentTask);
                 // The dataset name actually used is written back to the task, so later
                 // GetTopDatasetName calls return it.
-                provider.InitTopoWorkspace(out strTopoDatasetName);
+                provider.InitTopoWorkspace(ref strTopoDatasetName);
                 ApplicationUtility.CurrentRuntime.CurrentTask.TopoDatasetName = strTopoDatasetName;
             }
             catch (Exception e)

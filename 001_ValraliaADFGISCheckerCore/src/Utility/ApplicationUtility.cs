@@ -78,10 +78,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
         {
             applicationMode = AppMode;
 
-            // All creates only the designer, RuntimeMode only the runtime, and any other mode
+            // DesignMode creates only the designer, RuntimeMode only the runtime, and any other mode
             // both. Objects from an earlier call are not cleared, so a later RuntimeMode init
             // leaves the old designer in place.
-            if (AppMode == enumApplicationMode.All)
+            if (AppMode == enumApplicationMode.DesignMode)
             {
                 currentDesigner = new CheckerDesigner();
                 if (Scheme != null)

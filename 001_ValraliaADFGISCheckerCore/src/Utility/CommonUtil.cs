@@ -1309,7 +1309,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
             ILineLabelPlacementPriorities pLinePPriorities = null;
             IBasicOverposterLayerProperties pBOLLProp = null;
             ILabelEngineLayerProperties pleLayerProp = null;
-            ITextSymbol pTxtSym = GetTextSymbol();
+            ESRI.ArcGIS.Display.ITextSymbol pTxtSym = GetTextSymbol();
             pLinePos = new LineLabelPositionClass();
             pLinePos.Parallel = false;
             pLinePos.Perpendicular = true;

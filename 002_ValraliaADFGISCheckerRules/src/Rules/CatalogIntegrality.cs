@@ -436,7 +436,7 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
                 string dirName = string.Empty;
                 foreach (GwDataObject obj in curDataObject.ChildObjects)
                 {
-                    if (obj.ObjectType == EnumObjectType.EOT_Folder)
+                    if (obj.ObjectType == EnumObjectType.DataFolder)
                     {
                         foreach (DirectoryInfo dir in dirs)
                         {
@@ -504,12 +504,12 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
                     scale = string.Empty;
                     foreach (GwDataObject objChild in curDataObjcet.ChildObjects)
                     {
-                        if (objChild.ObjectType == EnumObjectType.EOT_Folder)
+                        if (objChild.ObjectType == EnumObjectType.DataFolder)
                         {
                             // The hint is shown only when no child matched, so the loop has run
                             // fully and the hint comes from the last folder child with a
-                            // MapNo50kFileName rule.
-                            if (objChild.DataNameRuler != null && objChild.DataNameRuler.FileNameRuler == EnumDataFileNameRuler.MapNo50kFileName)
+                            // StanderMapNo rule.
+                            if (objChild.DataNameRuler != null && objChild.DataNameRuler.FileNameRuler == EnumDataFileNameRuler.StanderMapNo)
                             {
                                 scale = string.Format("应为{0}图幅号", EnumMapHelper.GetStringFromEnum(objChild.DataNameRuler.Scale));
                             }
@@ -557,7 +557,7 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
             }
             foreach (GwDataObject obj in curDataObject.ChildObjects)
             {
-                if (obj.ObjectType == EnumObjectType.EOT_File)
+                if (obj.ObjectType == EnumObjectType.DataFile)
                 {
                     isHaveFile = true;
                     break;
@@ -579,7 +579,7 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
             foreach (GwDataObject objChild in curDataObjcet.ChildObjects)
             {
                 //文件夹
-                if (objChild.ObjectType == EnumObjectType.EOT_Folder)
+                if (objChild.ObjectType == EnumObjectType.DataFolder)
                 {
                     if (objChild.IsMatchName(dirName))
                     {
@@ -641,7 +641,7 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
                         // A necessary folder directly under the catalog root starts a new result
                         // name, and deeper folders inherit it. The assignment changes resultName
                         // in place, so it also carries over to later sibling folders in this loop.
-                        if (objChild.ParentObject.ObjectType == EnumObjectType.EOT_Catalog && objChild.Necessary)
+                        if (objChild.ParentObject.ObjectType == EnumObjectType.DataPackage && objChild.Necessary)
                         {
                             resultName = curDirName;
                         }
@@ -675,7 +675,7 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
             //判断文件是否和模型对象匹配
             foreach (GwDataObject objChild in curDataObject.ChildObjects)
             {
-                if (objChild.ObjectType == EnumObjectType.EOT_File)
+                if (objChild.ObjectType == EnumObjectType.DataFile)
                 {
                     if (objChild.IsMatchFile(fileName, fileExt))
                     {
@@ -708,7 +708,7 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
             bool isPass = false;
             foreach (GwDataObject objChild in curDataObject.ChildObjects)
             {
-                if (objChild.ObjectType == EnumObjectType.EOT_File)
+                if (objChild.ObjectType == EnumObjectType.DataFile)
                 {
                     // Only the name without extension is matched, so a right name with a wrong
                     // extension passes here and fails the format check.
@@ -945,12 +945,12 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
             // A folder matching no model folder is skipped here; CheckRedundanceFolder reports it.
             foreach (GwDataObject obj in curDataObject.ChildObjects)
             {
-                if (obj.ObjectType == EnumObjectType.EOT_Folder)
+                if (obj.ObjectType == EnumObjectType.DataFolder)
                 {
                     if (obj.IsMatchName(strName))
                     {
                         //添加到对象的子对象值域中
-                        if (obj.Necessary && obj.ParentObject.ObjectType == EnumObjectType.EOT_Catalog)
+                        if (obj.Necessary && obj.ParentObject.ObjectType == EnumObjectType.DataPackage)
                         {
                             resultName = strName;
                         }
@@ -1019,19 +1019,15 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
                 // The matched entry's check type decides which opener is tried.
                 switch (curChildObject.CheckObjectType)
                 {
-                    case EnumCheckObjectType.PersonalDataBase:
+                    // Vector data (DLG) is delivered as a personal geodatabase.
+                    case EnumCheckObjectType.VectorType:
                         if (!IsOpenMDBSuccess(filePath))
                         {
                             isPass = false;
                         }
                         break;
-                    case EnumCheckObjectType.VectorDataset:
-                        if (!IsOpenRasterSuccess(filePath))
-                        {
-                            isPass = false;
-                        }
-                        break;
-                    case EnumCheckObjectType.RasterDataset:
+                    case EnumCheckObjectType.RasterDOMType:
+                    case EnumCheckObjectType.RasterDEMType:
                         // PDF and EPS files under raster entries pass even when they cannot be
                         // opened as rasters.
                         if (!IsOpenRasterSuccess(filePath) && fileExt.ToUpper() != ".pdf".ToUpper() && fileExt.ToUpper() != ".eps".ToUpper())
@@ -1040,21 +1036,7 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
                         }
                         break;
                     // The remaining check types are not opened and pass.
-                    case EnumCheckObjectType.CESHU:
-                        break;
-                    case EnumCheckObjectType.GraphFile:
-                        break;
-                    case EnumCheckObjectType.ANNOTATION:
-                        break;
-                    case EnumCheckObjectType.TK:
-                        break;
-                    case EnumCheckObjectType.BZ:
-                        break;
-                    case EnumCheckObjectType.FOLDER:
-                        break;
-                    case EnumCheckObjectType.MULTIVECTOR:
-                        break;
-                    case EnumCheckObjectType.MULTIRASTER:
+                    default:
                         break;
 
                 }
@@ -1112,41 +1094,22 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
 
                     switch (curChildObject.CheckObjectType)
                     {
-                        case EnumCheckObjectType.PersonalDataBase:
+                        // Vector data (DLG) is delivered as a personal geodatabase.
+                        case EnumCheckObjectType.VectorType:
                             if (!IsOpenMDBSuccess(filePath))
                             {
                                 isPass = false;
                             }
                             break;
-                        case EnumCheckObjectType.VectorDataset:
+                        case EnumCheckObjectType.RasterDOMType:
+                        case EnumCheckObjectType.RasterDEMType:
                             if (!IsOpenRasterSuccess(filePath))
                             {
                                 isPass = false;
                             }
                             break;
-                        case EnumCheckObjectType.RasterDataset:
-                            if (!IsOpenRasterSuccess(filePath))
-                            {
-                                isPass = false;
-                            }
-                            break;
-                        case EnumCheckObjectType.CESHU:
-
-                            break;
-                        case EnumCheckObjectType.GraphFile:
-                            break;
-                        case EnumCheckObjectType.ANNOTATION:
-                            break;
-                        case EnumCheckObjectType.TK:
-                            break;
-                        case EnumCheckObjectType.BZ:
-                            break;
-                        case EnumCheckObjectType.FOLDER:
-
-                            break;
-                        case EnumCheckObjectType.MULTIVECTOR:
-                            break;
-                        case EnumCheckObjectType.MULTIRASTER:
+                        // The remaining check types are not opened and pass.
+                        default:
                             break;
                     }
                     CommonUtil.ReleaseComObject(pWorkSapce);
@@ -1283,11 +1246,11 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
                     {
                         _lstResultName.Add(resultName);
                     }
-                    if (obj.ObjectType == EnumObjectType.EOT_File)
+                    if (obj.ObjectType == EnumObjectType.DataFile)
                     {
                         GetModelAllFile(resultName, obj);
                     }
-                    else if (obj.ObjectType == EnumObjectType.EOT_Folder)
+                    else if (obj.ObjectType == EnumObjectType.DataFolder)
                     {
                         GetModelAllFolder(resultName, obj);
                     }
@@ -1352,11 +1315,11 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
                 {
                     // Optional files are skipped, but optional folders are still searched for
                     // necessary content. A necessary check-object folder is expected as one unit.
-                    if (obj.ObjectType == EnumObjectType.EOT_File && obj.Necessary)
+                    if (obj.ObjectType == EnumObjectType.DataFile && obj.Necessary)
                     {
                         GetModelAllFile(resultName, obj);
                     }
-                    else if (obj.ObjectType == EnumObjectType.EOT_Folder)
+                    else if (obj.ObjectType == EnumObjectType.DataFolder)
                     {
                         if (obj.IsCheckObject&&obj.Necessary)
                         {
@@ -1435,9 +1398,9 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
             {
                 return scale;
             }
-            if (curDataObject.DataNameRuler.FileNameRuler == EnumDataFileNameRuler.MapNo50kFileName ||
-                curDataObject.DataNameRuler.FileNameRuler == EnumDataFileNameRuler.MapNo10kFileName ||
-                curDataObject.DataNameRuler.FileNameRuler == EnumDataFileNameRuler.MapNo5kFileName)
+            if (curDataObject.DataNameRuler.FileNameRuler == EnumDataFileNameRuler.StanderMapNo ||
+                curDataObject.DataNameRuler.FileNameRuler == EnumDataFileNameRuler.StanderMapNo ||
+                curDataObject.DataNameRuler.FileNameRuler == EnumDataFileNameRuler.K005StanderMapNo)
             {
                 scale = curDataObject.DataNameRuler.Scale;
             }
@@ -1468,7 +1431,7 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
                     }
                     // Root-level files go under the empty result name.
                     resultName = string.Empty;
-                    if (obj.ObjectType == EnumObjectType.EOT_File)
+                    if (obj.ObjectType == EnumObjectType.DataFile)
                     {
                         foreach (FileInfo file in files)
                         {
@@ -1481,7 +1444,7 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
                             }
                         }
                     }
-                    else if (obj.ObjectType == EnumObjectType.EOT_Folder)
+                    else if (obj.ObjectType == EnumObjectType.DataFolder)
                     {
                         foreach (DirectoryInfo dirTemp in dirs)
                         {
@@ -1514,7 +1477,7 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
             FileInfo[] files = dir.GetFiles("*.*", SearchOption.TopDirectoryOnly);
             foreach (GwDataObject obj in curDataObject.ChildObjects)
             {
-                if (obj.ObjectType == EnumObjectType.EOT_File)
+                if (obj.ObjectType == EnumObjectType.DataFile)
                 {
                     foreach (FileInfo file in files)
                     {
@@ -1524,7 +1487,7 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
                         }
                     }
                 }
-                else if (obj.ObjectType == EnumObjectType.EOT_Folder)
+                else if (obj.ObjectType == EnumObjectType.DataFolder)
                 {
                     foreach (DirectoryInfo dirTemp in dirs)
                     {
@@ -1743,12 +1706,12 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
                 {
                     // Check-object folders were recorded by their folder path, so they match by
                     // name alone; files must match name and extension.
-                    if (obj.ObjectType == EnumObjectType.EOT_Folder && obj.IsMatchName(Path.GetFileNameWithoutExtension(strFile)))
+                    if (obj.ObjectType == EnumObjectType.DataFolder && obj.IsMatchName(Path.GetFileNameWithoutExtension(strFile)))
                     {
                         isPass = true;
                         break;
                     }
-                    if (obj.ObjectType == EnumObjectType.EOT_File && obj.IsMatchFile(Path.GetFileNameWithoutExtension(strFile), Path.GetExtension(strFile)))
+                    if (obj.ObjectType == EnumObjectType.DataFile && obj.IsMatchFile(Path.GetFileNameWithoutExtension(strFile), Path.GetExtension(strFile)))
                     {
                         isPass = true;
                         break;
@@ -1764,7 +1727,7 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
                     if (lstFile.Count > 0)
                     {
                         string exe = string.Empty;
-                        if (obj.ObjectType == EnumObjectType.EOT_File)
+                        if (obj.ObjectType == EnumObjectType.DataFile)
                         {
                             exe = ((DataFile)obj).FileExtension;
                         }

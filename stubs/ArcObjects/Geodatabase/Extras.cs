@@ -27,8 +27,6 @@ namespace ESRI.ArcGIS.Geodatabase
         ICursor cursor; List<object> values;
         public ICursor Cursor { set { cursor = value; values = null; } }
         public string Field { get; set; }
-        public bool SimpleStats { get; set; }
-        public ITable SampleRateTable { get; set; }
         List<object> Values()
         {
             if (values != null) return values;
@@ -45,11 +43,10 @@ namespace ESRI.ArcGIS.Geodatabase
             {
                 var set = new List<object>(); var seen = new HashSet<object>();
                 foreach (var v in Values()) if (!(v is DBNull) && v != null && seen.Add(v)) set.Add(v);
-                set.Sort((a, b) => Comparer.Default.Compare(a, b));
+                try { set.Sort((a, b) => Comparer.Default.Compare(a, b)); } catch (InvalidOperationException) { }
                 return set.GetEnumerator();
             }
         }
-        public int UniqueValueCount { get { int n = 0; var e = UniqueValues; while (e.MoveNext()) n++; return n; } }
         public IStatisticsResults Statistics
         {
             get
@@ -81,7 +78,6 @@ namespace ESRI.ArcGIS.Geodatabase
     public class RecordSetClass : IRecordSet, IRecordSetInit
     {
         ITable table;
-        public void SetSourceTable(ITable t, IQueryFilter queryFilter) { table = t; }
         public void CreateTable(IFields fields)
         {
             var ws = new GdbWorkspace(WorkspaceKind.Memory, ":memory:", null);
@@ -90,7 +86,6 @@ namespace ESRI.ArcGIS.Geodatabase
             table = ws.CreateTable("RecordSet", f, null, null, "");
         }
         public ICursor Insert() => table.Insert(true);
-        public ICursor get_Cursor(bool recycling) => table.Search(null, recycling);
         public IFields Fields => table.Fields;
         public ITable Table => table;
     }
@@ -99,8 +94,6 @@ namespace ESRI.ArcGIS.Geodatabase
     {
         public IEnumInvalidObject ConvertFeatureClass(IFeatureClassName inputDatasetName, IQueryFilter inputQueryFilter, IFeatureDatasetName outputFDatasetName, IFeatureClassName outputFClassName, IGeometryDef outputGeometryDef, IFields outputFields, string configKey, int flushInterval, int parentHWND)
             => Convert((IDatasetName)inputDatasetName, inputQueryFilter, outputFDatasetName as IDatasetName, (IDatasetName)outputFClassName, outputFields, true);
-        public IEnumInvalidObject ConvertTable(IDatasetName inputDatasetName, IQueryFilter inputQueryFilter, IDatasetName outputDatasetName, IFields outputFields, string configKey, int flushInterval, int parentHWND)
-            => Convert(inputDatasetName, inputQueryFilter, null, outputDatasetName, outputFields, false);
         static IEnumInvalidObject Convert(IDatasetName input, IQueryFilter filter, IDatasetName outDs, IDatasetName output, IFields fields, bool fc)
         {
             var src = (GdbTable)((IName)input).Open();
@@ -127,7 +120,7 @@ namespace ESRI.ArcGIS.Geodatabase
             ws.Flush();
             return new InvalidEnum();
         }
-        class InvalidEnum : IEnumInvalidObject { public IInvalidObjectInfo Next() => null; public void Reset() { } }
+        class InvalidEnum : IEnumInvalidObject { public object Next() => null; public void Reset() { } }
     }
 
     public interface ISaveAs { IDataset SaveAs(string name, IWorkspace workspace, string format); bool CanSaveAs(string format); }
@@ -136,20 +129,18 @@ namespace ESRI.ArcGIS.Geodatabase
     {
         public ISpatialReference SpatialReference { get; set; }
         public string Description { get; set; }
-        public bool IsManaged { get; set; }
         public bool IsRasterDataset { get; set; } = true;
     }
     public class RasterStorageDefClass : IRasterStorageDef
     {
         public esriRasterCompressionType CompressionType { get; set; }
-        public int CompressionQuality { get; set; } = 75;
         public int TileHeight { get; set; } = 128;
         public int TileWidth { get; set; } = 128;
         public int PyramidLevel { get; set; }
         public rstResamplingTypes PyramidResampleType { get; set; }
     }
 
-    /// <summary>TIN: no surface engine here; an empty TIN that reports no data.</summary>
+    // TIN: no surface engine here; an empty TIN that reports no data.
     public class TinClass : ITinAdvanced, ITinEdit, ISurface
     {
         readonly IEnvelope extent = new EnvelopeClass();
@@ -157,31 +148,23 @@ namespace ESRI.ArcGIS.Geodatabase
         public void Init(string path) => throw GdbUtil.Err("TIN surfaces are not available here: " + path);
         public void InitNew(IEnvelope ext) { if (ext != null) extent.PutCoords(ext.XMin, ext.YMin, ext.XMax, ext.YMax); }
         public bool IsEmpty => true;
-        public int DataNodeCount => 0;
-        public int NodeCount => 0;
-        public int TriangleCount => 0;
-        public int EdgeCount => 0;
         public ITinNode GetNode(int index) => null;
-        public ITinTriangle GetTriangle(int index) => null;
         public ISurface Surface => this;
         public ITinTriangle FindTriangle(IPoint point) => null;
         public void AddFromFeatureClass(IFeatureClass featureClass, IQueryFilter filter, IField heightField, IField tagValueField, esriTinSurfaceType type, ref object useShapeZ) { }
-        public void AddPointZ(IPoint point, int tagValue) { }
         public void SaveAs(string path, ref object overwrite) { }
         public void Save() { }
         public void StopEditing(bool saveEdits) { }
         public void StartEditing() { }
         public IEnvelope Domain => extent;
-        public double GetElevation(IPoint point) => double.NaN;
         public double get_Z(double x, double y) => double.NaN;
-        public bool IsVoidZ(double z) => double.IsNaN(z);
     }
 }
 
 namespace ESRI.ArcGIS.DataSourcesFile
 {
     using ESRI.ArcGIS.Geodatabase;
-    public interface ITinWorkspace { bool get_IsTin(string name); ITin OpenTin(string name); }
+    public interface ITinWorkspace { ITin OpenTin(string name); }
     public interface ICadDrawingWorkspace { ICadDrawingDataset OpenCadDrawingDataset(string name); }
     public interface ICadDrawingDataset { string FilePath { get; } }
     public class CoverageName : GdbDatasetName, ICoverageName { public esriCoverageType CoverageType => esriCoverageType.esriCoverageRegion; }
@@ -190,8 +173,7 @@ namespace ESRI.ArcGIS.DataSourcesFile
 
 namespace ESRI.ArcGIS.Geoprocessing
 {
-    public interface IGPMessage { string Description { get; } int ErrorCode { get; } esriGPMessageType Type { get; } }
-    public enum esriGPMessageType { esriGPMessageTypeInformative = 0, esriGPMessageTypeWarning = 50, esriGPMessageTypeError = 100 }
+    public interface IGPMessage { string Description { get; } }
     public interface IGPMessages { int Count { get; } IGPMessage GetMessage(int index); }
-    public interface IGPTool { string Name { get; } string DisplayName { get; } }
+    public interface IGPTool { string Name { get; } }
 }

@@ -22,10 +22,7 @@ namespace ESRI.ArcGIS.Geodatabase
         public bool Required { get; set; }
         public object DefaultValue { get; set; }
         public IDomain Domain { get; set; }
-        public bool DomainFixed => false;
         public IGeometryDef GeometryDef { get; set; }
-        public string VarType => Type.ToString();
-        public bool CheckValue(object value) => true;
         public string Name_2 { set { name = value ?? ""; } }
         public string AliasName_2 { set { alias = value; } }
         public esriFieldType Type_2 { set { type = value; if (value == esriFieldType.esriFieldTypeOID || value == esriFieldType.esriFieldTypeGeometry) { Required = true; Editable = value == esriFieldType.esriFieldTypeGeometry; IsNullable = value == esriFieldType.esriFieldTypeGeometry; } } }
@@ -33,10 +30,8 @@ namespace ESRI.ArcGIS.Geodatabase
         public int Precision_2 { set { Precision = value; } }
         public int Scale_2 { set { Scale = value; } }
         public bool IsNullable_2 { set { IsNullable = value; } }
-        public bool Editable_2 { set { Editable = value; } }
         public bool Required_2 { set { Required = value; } }
         public object DefaultValue_2 { set { DefaultValue = value; } }
-        public IDomain Domain_2 { set { Domain = value; } }
         public IGeometryDef GeometryDef_2 { set { GeometryDef = value; } }
         internal int RawLength => length;
         internal string RawAlias => alias;
@@ -66,15 +61,8 @@ namespace ESRI.ArcGIS.Geodatabase
             if (dot > 0) return FindField(name.Substring(dot + 1));
             return -1;
         }
-        public int FindFieldByAliasName(string name)
-        {
-            for (int i = 0; i < List.Count; i++) if (string.Equals(List[i].AliasName, name, StringComparison.OrdinalIgnoreCase)) return i;
-            return -1;
-        }
-        int IFieldsEdit.FieldCount { get => List.Count; set => FieldCount_2 = value; }
-        public int FieldCount_2 { set { while (List.Count < value) List.Add(null); while (List.Count > value) List.RemoveAt(List.Count - 1); } }
+        int IFieldsEdit.FieldCount { get => List.Count; set { while (List.Count < value) List.Add(null); while (List.Count > value) List.RemoveAt(List.Count - 1); } }
         public void AddField(IField field) => List.Add(field);
-        public void DeleteAllFields() => List.Clear();
         public void DeleteField(IField field) { int i = List.IndexOf(field); if (i < 0) i = FindField(field?.Name); if (i >= 0) List.RemoveAt(i); }
         public void set_Field(int index, IField field) { while (List.Count <= index) List.Add(null); List[index] = field; }
         public object Clone()
@@ -92,22 +80,20 @@ namespace ESRI.ArcGIS.Geodatabase
         public bool HasZ { get; set; }
         public bool HasM { get; set; }
         public int GridCount { get; set; } = 1;
-        readonly double[] grids = new double[3];
-        public double get_GridSize(int index) => grids[index];
+        public void set_GridSize(int index, double size) { }
         public double AvgNumPoints { get; set; }
         public esriGeometryType GeometryType_2 { set { GeometryType = value; } }
         public ISpatialReference SpatialReference_2 { set { SpatialReference = value; } }
         public bool HasZ_2 { set { HasZ = value; } }
         public bool HasM_2 { set { HasM = value; } }
         public int GridCount_2 { set { GridCount = value; } }
-        public void set_GridSize(int index, double size) { grids[index] = size; }
         public double AvgNumPoints_2 { set { AvgNumPoints = value; } }
         public object Clone() => MemberwiseClone();
     }
 
     class FieldErrorEnum : IEnumFieldError
     {
-        public IFieldError Next() => null;
+        public object Next() => null;
         public void Reset() { }
     }
 
@@ -140,8 +126,6 @@ namespace ESRI.ArcGIS.Geodatabase
             }
             error = new FieldErrorEnum(); fixedFields = f;
         }
-        public void ValidateField(int index, IFields fields, out IEnumFieldError error, out IFields fixedFields) => Validate(fields, out error, out fixedFields);
-        public void ValidateTableName(string tableName, out string fixedName) { fixedName = Fix(tableName); }
     }
 
     public class ObjectClassDescriptionClass : IObjectClassDescription
@@ -153,7 +137,6 @@ namespace ESRI.ArcGIS.Geodatabase
         public UID InstanceCLSID => null;
         public UID ClassExtensionCLSID => null;
         public string AliasName => "";
-        public string ModelName => "";
         public string Name => "";
     }
     public class FeatureClassDescriptionClass : ObjectClassDescriptionClass, IFeatureClassDescription

@@ -9,19 +9,9 @@ using Nts = NetTopologySuite.Geometries;
 
 namespace ESRI.ArcGIS.Geodatabase
 {
-    public class QueryFilterClass : IQueryFilter, IQueryFilterDefinition
+    public class QueryFilterClass : IQueryFilter
     {
         public string WhereClause { get; set; } = "";
-        public string SubFields { get; set; } = "*";
-        public string PostfixClause { get; set; }
-        public IQueryFilterDefinition PostfixClauseHolder => this;
-        ISpatialReference outSr;
-        public ISpatialReference get_OutputSpatialReference(string fieldName) => outSr;
-        public void set_OutputSpatialReference(string fieldName, ISpatialReference sr) { outSr = sr; }
-        public void AddField(string subField)
-        {
-            if (string.IsNullOrEmpty(SubFields) || SubFields == "*") SubFields = subField; else SubFields += "," + subField;
-        }
     }
     public class QueryFilter : QueryFilterClass { }
     public class SpatialFilterClass : QueryFilterClass, ISpatialFilter
@@ -30,8 +20,6 @@ namespace ESRI.ArcGIS.Geodatabase
         public string GeometryField { get; set; } = "SHAPE";
         public esriSpatialRelEnum SpatialRel { get; set; } = esriSpatialRelEnum.esriSpatialRelIntersects;
         public string SpatialRelDescription { get; set; }
-        public esriSearchOrder SearchOrder { get; set; }
-        public bool FilterOwnsGeometry { get; set; }
     }
 
     internal static class SpatialTest
@@ -133,7 +121,7 @@ namespace ESRI.ArcGIS.Geodatabase
         }
     }
 
-    /// <summary>Keeps spatial references as text in the catalog: WKT where the geometry stand-in can write it.</summary>
+    // Keeps spatial references as text in the catalog: WKT where the geometry stand-in can write it.
     internal static class SrIO
     {
         static readonly Dictionary<string, ISpatialReference> cache = new Dictionary<string, ISpatialReference>();
@@ -154,7 +142,7 @@ namespace ESRI.ArcGIS.Geodatabase
         }
     }
 
-    /// <summary>Translates the where clauses and SQL the callers write (Access / ArcGIS dialect) into SQLite.</summary>
+    // Translates the where clauses and SQL the callers write (Access / ArcGIS dialect) into SQLite.
     internal static class SqlText
     {
         static readonly Dictionary<string, string> funcs = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
@@ -186,7 +174,9 @@ namespace ESRI.ArcGIS.Geodatabase
                 {
                     char end = c == '[' ? ']' : c;
                     int j = sql.IndexOf(end, i + 1); if (j < 0) j = sql.Length;
-                    sb.Append('"').Append(sql.Substring(i + 1, j - i - 1).Replace("\"", "")).Append('"');
+                    var id = sql.Substring(i + 1, j - i - 1);
+                    if (lastLike && c == '"') sb.Append('\'').Append(id.Replace("'", "''").Replace('*', '%').Replace('?', '_')).Append('\'');
+                    else sb.Append('"').Append(id.Replace("\"", "")).Append('"');
                     i = j + 1; lastLike = false; continue;
                 }
                 if (char.IsLetter(c) || c == '_')

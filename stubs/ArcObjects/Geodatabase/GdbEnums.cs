@@ -5,14 +5,11 @@ namespace ESRI.ArcGIS.Geodatabase
     public enum esriFeatureType { esriFTSimple = 1, esriFTSimpleJunction = 7, esriFTSimpleEdge = 8, esriFTComplexJunction = 9, esriFTComplexEdge = 10, esriFTAnnotation = 11, esriFTCoverageAnnotation = 12, esriFTDimension = 13, esriFTRasterCatalogItem = 14 }
     public enum esriDatasetType { esriDTAny = 1, esriDTContainer = 2, esriDTGeo = 3, esriDTFeatureDataset = 4, esriDTFeatureClass = 5, esriDTPlanarGraph = 6, esriDTGeometricNetwork = 7, esriDTTopology = 8, esriDTText = 9, esriDTTable = 10, esriDTRelationshipClass = 11, esriDTRasterDataset = 12, esriDTRasterBand = 13, esriDTTin = 14, esriDTCadDrawing = 15, esriDTRasterCatalog = 16 }
     public enum esriSpatialRelEnum { esriSpatialRelUndefined = 0, esriSpatialRelIntersects = 1, esriSpatialRelEnvelopeIntersects = 2, esriSpatialRelIndexIntersects = 3, esriSpatialRelTouches = 4, esriSpatialRelOverlaps = 5, esriSpatialRelCrosses = 6, esriSpatialRelWithin = 7, esriSpatialRelContains = 8, esriSpatialRelRelation = 9 }
-    public enum esriSearchOrder { esriSearchOrderSpatial = 0, esriSearchOrderAttribute = 1 }
     public enum esriWorkspaceType { esriFileSystemWorkspace = 0, esriLocalDatabaseWorkspace = 1, esriRemoteDatabaseWorkspace = 2 }
     public enum esriMultiuserEditSessionMode { esriMESMVersioned = 0, esriMESMNonVersioned = 1 }
     public enum esriSchemaLock { esriSharedSchemaLock = 1, esriExclusiveSchemaLock = 2 }
     public enum esriSelectionOption { esriSelectionOptionNormal = 1, esriSelectionOptionOnlyOne = 2, esriSelectionOptionEmpty = 3 }
     public enum esriSelectionType { esriSelectionTypeIDSet = 1, esriSelectionTypeSnapshot = 2, esriSelectionTypeHybrid = 3 }
-    public enum esriFieldNameErrorType { esriNoFieldError = 0, esriSQLReservedWord = 1, esriDuplicatedFieldName = 2, esriInvalidCharacter = 3, esriInvalidFieldNameLength = 4 }
-    public enum esriTopologyStatus { esriTopologyUnknown = 0, esriTopologyNotEmpty = 1, esriTopologyEmpty = 2, esriTopologyIsDirty = 3 }
     public enum esriTinSurfaceType { esriTinMassPoint = 1, esriTinHardLine = 2, esriTinSoftLine = 3, esriTinHardClip = 4, esriTinSoftClip = 5, esriTinHardErase = 6, esriTinSoftErase = 7, esriTinHardReplace = 8, esriTinSoftReplace = 9, esriTinHardValueFill = 10, esriTinSoftValueFill = 11, esriTinZLessPoint = 12 }
     public enum rstPixelType { PT_U1 = 0, PT_U2 = 1, PT_U4 = 2, PT_UCHAR = 3, PT_CHAR = 4, PT_USHORT = 5, PT_SHORT = 6, PT_ULONG = 7, PT_LONG = 8, PT_FLOAT = 9, PT_DOUBLE = 10, PT_COMPLEX = 11, PT_DCOMPLEX = 12, PT_CSHORT = 13, PT_CLONG = 14, PT_UNKNOWN = -1 }
     public enum rstResamplingTypes { RSP_NearestNeighbor = 0, RSP_BilinearInterpolation = 1, RSP_CubicConvolution = 2, RSP_Majority = 3 }

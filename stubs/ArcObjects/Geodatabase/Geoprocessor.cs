@@ -1,4 +1,4 @@
-// Stand-in for ArcObjects (ESRI.ArcGIS.Geoprocessor / Geoprocessing): the geoprocessor running the vector tools on the stand-in's data.
+// Stand-in for ArcObjects (ESRI.ArcGIS.Geoprocessor / Geoprocessing / AnalysisTools / ConversionTools / DataManagementTools / Analyst3DTools): the geoprocessor and the vector tools it runs on the stand-in's data.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,35 +11,12 @@ using Nts = NetTopologySuite.Geometries;
 
 namespace ESRI.ArcGIS.Geoprocessing
 {
-    public interface IGeoProcessorResult
-    {
-        object ReturnValue { get; }
-        esriJobStatus Status { get; }
-        int MessageCount { get; }
-        string GetMessage(int index);
-        string GetMessages(ref object severity);
-        object GetOutput(int index);
-        int OutputCount { get; }
-    }
-    public interface IGeoProcessorResult2 : IGeoProcessorResult { }
-    public enum esriJobStatus { esriJobNew = 0, esriJobSubmitted = 1, esriJobWaiting = 2, esriJobExecuting = 3, esriJobSucceeded = 4, esriJobFailed = 5, esriJobTimedOut = 6, esriJobCancelling = 7, esriJobCancelled = 8, esriJobDeleting = 9, esriJobDeleted = 10 }
     public interface IGeoProcessorEvents
     {
         void OnMessageAdded(IGPMessage message);
         void PreToolExecute(IGPTool Tool, IArray Values, int processID);
         void PostToolExecute(IGPTool Tool, IArray Values, int result, IGPMessages Messages);
         void ToolboxChange();
-    }
-    internal class GeoProcessorResult : IGeoProcessorResult2
-    {
-        internal List<string> Messages = new List<string>(); internal object Output; internal bool Ok;
-        public object ReturnValue => Output;
-        public esriJobStatus Status => Ok ? esriJobStatus.esriJobSucceeded : esriJobStatus.esriJobFailed;
-        public int MessageCount => Messages.Count;
-        public string GetMessage(int index) => Messages[index];
-        public string GetMessages(ref object severity) => string.Join("\r\n", Messages);
-        public object GetOutput(int index) => Output;
-        public int OutputCount => Output == null ? 0 : 1;
     }
 }
 
@@ -51,19 +28,13 @@ namespace ESRI.ArcGIS.Geoprocessor
     {
         string ToolName { get; }
         string Alias { get; }
-        string ToolboxName { get; }
-        string ToolboxAlias { get; }
-        object[] ParameterInfo { get; }
     }
 
-    /// <summary>Base of the tool classes: a name and the parameters set on it.</summary>
+    // Base of the tool classes: a name and the parameters set on it.
     public abstract class GPTool : IGPProcess
     {
         public abstract string ToolName { get; }
         public string Alias => ToolName;
-        public virtual string ToolboxName => "";
-        public string ToolboxAlias => "";
-        public object[] ParameterInfo => GetType().GetProperties().Where(p => p.DeclaringType != typeof(GPTool)).Select(p => p.GetValue(this)).ToArray();
         internal abstract object Run(GpContext c);
     }
 
@@ -72,32 +43,23 @@ namespace ESRI.ArcGIS.Geoprocessor
         readonly Dictionary<string, object> env = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         List<string> messages = new List<string>();
         public bool OverwriteOutput { get; set; }
-        public bool AddOutputsToMap { get; set; }
-        public bool TemporaryMapLayers { get; set; }
-        public bool LogHistory { get; set; }
         public int MessageCount => messages.Count;
         public string GetMessage(int index) => messages[index];
-        public string GetMessages(ref object severity) => string.Join("\r\n", messages);
-        public void ClearMessages() => messages.Clear();
         public void SetEnvironmentValue(string environmentName, object value) { env[environmentName] = value; }
-        public object GetEnvironmentValue(string environmentName) => env.TryGetValue(environmentName, out var v) ? v : null;
-        public void ResetEnvironments() => env.Clear();
         public void RegisterGeoProcessorEvents(object handler) { }
         public void UnRegisterGeoProcessorEvents(object handler) { }
-        public void RegisterGeoProcessorEvents3(object handler) { }
-        public void UnRegisterGeoProcessorEvents3(object handler) { }
         public object Execute(IGPProcess process, object trackCancel)
         {
-            var r = new GeoProcessorResult();
-            messages = r.Messages;
+            messages = new List<string>();
+            object output;
             messages.Add("Executing: " + process.ToolName);
             var start = DateTime.Now;
             messages.Add("Start Time: " + start);
             try
             {
                 var tool = process as GPTool ?? throw new NotSupportedException("tool " + process.ToolName);
-                r.Output = tool.Run(new GpContext(this));
-                r.Ok = true;
+                output = tool.Run(new GpContext(this));
+                WorkspaceFactories.FlushAll();
                 messages.Add("Succeeded at " + DateTime.Now + " (Elapsed Time: " + (DateTime.Now - start).TotalSeconds.ToString("0.00") + " seconds)");
             }
             catch (Exception e)
@@ -107,7 +69,7 @@ namespace ESRI.ArcGIS.Geoprocessor
                 messages.Add("Failed to execute (" + process.ToolName + ").");
                 throw new COMException("ERROR 999999: " + inner.Message, inner);
             }
-            return r;
+            return output;
         }
         public object Execute(string name, object parameters, object trackCancel)
         {
@@ -128,11 +90,10 @@ namespace ESRI.ArcGIS.Geoprocessor
             for (int i = 0; i < vals.Count && i < props.Count; i++) props[i].SetValue(tool, vals[i]);
             return Execute(tool, trackCancel);
         }
-        public object Validate(IGPProcess process, bool updateValues, ref object trackCancel) => null;
-        internal string WorkspaceEnv => GetEnvironmentValue("workspace") as string;
+        internal string WorkspaceEnv => env.TryGetValue("workspace", out var v) ? v as string : null;
     }
 
-    /// <summary>Resolves the inputs and outputs the tools are given (paths, names, feature classes, layers).</summary>
+    // Resolves the inputs and outputs the tools are given (paths, names, feature classes, layers).
     internal class GpContext
     {
         readonly Geoprocessor gp;
@@ -170,7 +131,7 @@ namespace ESRI.ArcGIS.Geoprocessor
             return (GdbTable)((IFeatureWorkspace)ws).OpenTable(name);
         }
 
-        /// <summary>Workspace, feature dataset and class name of an output path.</summary>
+        // Workspace, feature dataset and class name of an output path.
         public void Output(object v, out GdbWorkspace ws, out string dataset, out string name)
         {
             var p = GdbUtil.Norm(Convert.ToString(v) ?? "");
@@ -216,7 +177,7 @@ namespace ESRI.ArcGIS.Geoprocessor
                 yield return new KeyValuePair<GdbRow, Nts.Geometry>(r, si < 0 ? null : GeomIO.Nts(r.Values[si]));
         }
 
-        /// <summary>Creates the output class: optional FID_ fields and attributes of each source (ALL / NO_FID / ONLY_FID).</summary>
+        // Creates the output class: optional FID_ fields and attributes of each source (ALL / NO_FID / ONLY_FID).
         public static OutputClass Create(GdbWorkspace ws, string dataset, string name, esriGeometryType type, ISpatialReference sr, IList<GdbTable> sources, string join, bool fidFields, bool isFC = true)
         {
             var fields = new FieldsClass();
@@ -301,7 +262,14 @@ namespace ESRI.ArcGIS.Geoprocessor
             d == Nts.Dimension.Point ? (multipointInput ? esriGeometryType.esriGeometryMultipoint : esriGeometryType.esriGeometryPoint) : d == Nts.Dimension.Curve ? esriGeometryType.esriGeometryPolyline : esriGeometryType.esriGeometryPolygon;
         public static Nts.Dimension DimOf(esriGeometryType t) =>
             t == esriGeometryType.esriGeometryPoint || t == esriGeometryType.esriGeometryMultipoint ? Nts.Dimension.Point : t == esriGeometryType.esriGeometryPolyline ? Nts.Dimension.Curve : Nts.Dimension.Surface;
-        public static Nts.Geometry Snap(Nts.Geometry g, double tol) => g;
+        // intersection, where a point meets anything within the cluster tolerance
+        public static Nts.Geometry Inter(Nts.Geometry a, Nts.Geometry b, double tol)
+        {
+            if (a is Nts.Point) return a.Distance(b) <= tol ? a : F.CreatePoint();
+            if (b is Nts.Point) return b.Distance(a) <= tol ? b : F.CreatePoint();
+            return Valid(a).Intersection(Valid(b));
+        }
+        public static double Tol(object v) { try { return v == null ? 0.001 : Math.Max(Convert.ToDouble(v, System.Globalization.CultureInfo.InvariantCulture), 1e-9); } catch { return 0.001; } }
         public static NetTopologySuite.Index.Strtree.STRtree<int> Index(List<KeyValuePair<GdbRow, Nts.Geometry>> l)
         {
             var t = new NetTopologySuite.Index.Strtree.STRtree<int>();
@@ -324,8 +292,6 @@ namespace ESRI.ArcGIS.AnalysisTools
 
     public class Intersect : GPTool
     {
-        public Intersect() { }
-        public Intersect(object in_features, object out_feature_class) { this.in_features = in_features; this.out_feature_class = out_feature_class; }
         public override string ToolName => "Intersect_analysis";
         public object in_features { get; set; }
         public object out_feature_class { get; set; }
@@ -336,6 +302,7 @@ namespace ESRI.ArcGIS.AnalysisTools
         {
             var ins = c.Inputs(in_features);
             c.Output(out_feature_class, out var ws, out var ds, out var name);
+            double tol = Overlay.Tol(cluster_tolerance);
             var ot = Convert.ToString(output_type ?? "INPUT").ToUpperInvariant();
             var dim = ot == "LINE" ? Nts.Dimension.Curve : ot == "POINT" ? Nts.Dimension.Point : ins.Select(t => Overlay.DimOf(((GdbFeatureClass)t).ShapeType)).Min();
             var type = Overlay.TypeOf(dim, ot == "POINT" || ins.Any(t => ((GdbFeatureClass)t).ShapeType == esriGeometryType.esriGeometryMultipoint));
@@ -348,10 +315,11 @@ namespace ESRI.ArcGIS.AnalysisTools
                 for (int i = 0; i < a.Count; i++)
                 {
                     if (a[i].Value == null) continue;
-                    foreach (var j in idx.Query(a[i].Value.EnvelopeInternal))
+                    var ex = new Nts.Envelope(a[i].Value.EnvelopeInternal); ex.ExpandBy(tol);
+                    foreach (var j in idx.Query(ex))
                     {
                         if (j == i || a[j].Value == null) continue;
-                        var g = Overlay.Dim(Overlay.Valid(a[i].Value).Intersection(Overlay.Valid(a[j].Value)), dim);
+                        var g = Overlay.Dim(Overlay.Inter(a[i].Value, a[j].Value, tol), dim);
                         if (g != null) o.Add(Overlay.Points(g, type), a[i].Key);
                     }
                 }
@@ -364,14 +332,17 @@ namespace ESRI.ArcGIS.AnalysisTools
                 var b = GpContext.Features(ins[k]).ToList(); var idx = Overlay.Index(b);
                 var next = new List<KeyValuePair<GdbRow[], Nts.Geometry>>();
                 foreach (var x in acc)
-                    foreach (var j in idx.Query(x.Value.EnvelopeInternal))
+                {
+                    var ex = new Nts.Envelope(x.Value.EnvelopeInternal); ex.ExpandBy(tol);
+                    foreach (var j in idx.Query(ex))
                     {
-                        if (b[j].Value == null || !x.Value.Intersects(b[j].Value)) continue;
-                        var gi = Overlay.Valid(x.Value).Intersection(Overlay.Valid(b[j].Value));
+                        if (b[j].Value == null || x.Value.Distance(b[j].Value) > tol) continue;
+                        var gi = Overlay.Inter(x.Value, b[j].Value, tol);
                         var g = k == ins.Count - 1 ? Overlay.Dim(gi, dim) : gi;
                         if (g == null || g.IsEmpty) continue;
                         next.Add(new KeyValuePair<GdbRow[], Nts.Geometry>(x.Key.Concat(new[] { b[j].Key }).ToArray(), g));
                     }
+                }
                 acc = next;
             }
             foreach (var x in acc) o.Add(Overlay.Points(x.Value, type), x.Key);
@@ -381,15 +352,12 @@ namespace ESRI.ArcGIS.AnalysisTools
 
     public class Identity : GPTool
     {
-        public Identity() { }
-        public Identity(object in_features, object identity_features, object out_feature_class) { this.in_features = in_features; this.identity_features = identity_features; this.out_feature_class = out_feature_class; }
         public override string ToolName => "Identity_analysis";
         public object in_features { get; set; }
         public object identity_features { get; set; }
         public object out_feature_class { get; set; }
         public object join_attributes { get; set; } = "ALL";
         public object cluster_tolerance { get; set; }
-        public object relationship { get; set; }
         internal override object Run(GpContext c)
         {
             var a = c.Input(in_features); var b = c.Input(identity_features);
@@ -425,7 +393,6 @@ namespace ESRI.ArcGIS.AnalysisTools
         public object out_feature_class { get; set; }
         public object join_attributes { get; set; } = "ALL";
         public object cluster_tolerance { get; set; }
-        public object gaps { get; set; }
         internal override object Run(GpContext c)
         {
             var ins = c.Inputs(in_features);
@@ -467,8 +434,6 @@ namespace ESRI.ArcGIS.AnalysisTools
 
     public class Clip : GPTool
     {
-        public Clip() { }
-        public Clip(object in_features, object clip_features, object out_feature_class) { this.in_features = in_features; this.clip_features = clip_features; this.out_feature_class = out_feature_class; }
         public override string ToolName => "Clip_analysis";
         public object in_features { get; set; }
         public object clip_features { get; set; }
@@ -478,8 +443,6 @@ namespace ESRI.ArcGIS.AnalysisTools
     }
     public class Erase : GPTool
     {
-        public Erase() { }
-        public Erase(object in_features, object erase_features, object out_feature_class) { this.in_features = in_features; this.erase_features = erase_features; this.out_feature_class = out_feature_class; }
         public override string ToolName => "Erase_analysis";
         public object in_features { get; set; }
         public object erase_features { get; set; }
@@ -517,16 +480,10 @@ namespace ESRI.ArcGIS.AnalysisTools
 
     public class Buffer : GPTool
     {
-        public Buffer() { }
-        public Buffer(object in_features, object out_feature_class, object buffer_distance_or_field) { this.in_features = in_features; this.out_feature_class = out_feature_class; this.buffer_distance_or_field = buffer_distance_or_field; }
         public override string ToolName => "Buffer_analysis";
         public object in_features { get; set; }
         public object out_feature_class { get; set; }
         public object buffer_distance_or_field { get; set; }
-        public object line_side { get; set; }
-        public object line_end_type { get; set; }
-        public object dissolve_option { get; set; }
-        public object dissolve_field { get; set; }
         internal override object Run(GpContext c)
         {
             var a = c.Input(in_features);
@@ -535,16 +492,13 @@ namespace ESRI.ArcGIS.AnalysisTools
             string dv = Convert.ToString(buffer_distance_or_field, System.Globalization.CultureInfo.InvariantCulture) ?? "0";
             double dist; int fi = -1;
             if (!double.TryParse(dv.Split(' ')[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dist)) fi = a.FindField(dv);
-            bool dissolve = string.Equals(Convert.ToString(dissolve_option), "ALL", StringComparison.OrdinalIgnoreCase);
-            var all = new List<Nts.Geometry>();
             foreach (var x in GpContext.Features(a))
             {
                 if (x.Value == null) continue;
                 double d = fi >= 0 ? Convert.ToDouble(x.Key.Values[fi] is DBNull ? 0 : x.Key.Values[fi]) : dist;
                 var g = x.Value.Buffer(d);
-                if (dissolve) all.Add(g); else if (!g.IsEmpty) o.Add(g, x.Key);
+                if (!g.IsEmpty) o.Add(g, x.Key);
             }
-            if (dissolve && all.Count > 0) o.Add(NetTopologySuite.Operation.Union.UnaryUnionOp.Union(all));
             return o.T;
         }
     }
@@ -556,28 +510,20 @@ namespace ESRI.ArcGIS.ConversionTools
 
     public class FeatureClassToFeatureClass : GPTool
     {
-        public FeatureClassToFeatureClass() { }
-        public FeatureClassToFeatureClass(object in_features, object out_path, object out_name) { this.in_features = in_features; this.out_path = out_path; this.out_name = out_name; }
         public override string ToolName => "FeatureClassToFeatureClass_conversion";
         public object in_features { get; set; }
         public object out_path { get; set; }
         public object out_name { get; set; }
         public object where_clause { get; set; }
-        public object field_mapping { get; set; }
-        public object config_keyword { get; set; }
         internal override object Run(GpContext c) => Copy.Run(c, in_features, out_path, out_name, where_clause, true);
     }
     public class TableToTable : GPTool
     {
-        public TableToTable() { }
-        public TableToTable(object in_rows, object out_path, object out_name) { this.in_rows = in_rows; this.out_path = out_path; this.out_name = out_name; }
         public override string ToolName => "TableToTable_conversion";
         public object in_rows { get; set; }
         public object out_path { get; set; }
         public object out_name { get; set; }
         public object where_clause { get; set; }
-        public object field_mapping { get; set; }
-        public object config_keyword { get; set; }
         internal override object Run(GpContext c) => Copy.Run(c, in_rows, out_path, out_name, where_clause, false);
     }
     internal static class Copy
@@ -603,8 +549,6 @@ namespace ESRI.ArcGIS.DataManagementTools
 
     public class CheckGeometry : GPTool
     {
-        public CheckGeometry() { }
-        public CheckGeometry(object in_features, object out_table) { this.in_features = in_features; this.out_table = out_table; }
         public override string ToolName => "CheckGeometry_management";
         public object in_features { get; set; }
         public object out_table { get; set; }
@@ -666,16 +610,12 @@ namespace ESRI.ArcGIS.DataManagementTools
 
     public class RepairGeometry : GPTool
     {
-        public RepairGeometry() { }
-        public RepairGeometry(object in_features) { this.in_features = in_features; }
         public override string ToolName => "RepairGeometry_management";
         public object in_features { get; set; }
-        public object delete_null { get; set; } = "DELETE_NULL";
-        public object out_feature_class { get; set; }
         internal override object Run(GpContext c)
         {
             var a = c.Input(in_features);
-            bool del = !string.Equals(Convert.ToString(delete_null), "KEEP_NULL", StringComparison.OrdinalIgnoreCase);
+            bool del = true;
             int si = a.ShapeIndex; var type = ((GdbFeatureClass)a).ShapeType;
             foreach (var r in a.Query(null))
             {
@@ -694,12 +634,9 @@ namespace ESRI.ArcGIS.DataManagementTools
 
     public class CreatePersonalGDB : GPTool
     {
-        public CreatePersonalGDB() { }
-        public CreatePersonalGDB(object out_folder_path, object out_name) { this.out_folder_path = out_folder_path; this.out_name = out_name; }
         public override string ToolName => "CreatePersonalGDB_management";
         public object out_folder_path { get; set; }
         public object out_name { get; set; }
-        public object out_version { get; set; }
         internal override object Run(GpContext c) => NewDb(new DataSourcesGDB.AccessWorkspaceFactoryClass(), out_folder_path, out_name, ".mdb");
         internal static object NewDb(WorkspaceFactoryBase f, object folder, object name, string ext)
         {
@@ -711,12 +648,9 @@ namespace ESRI.ArcGIS.DataManagementTools
     }
     public class CreateFileGDB : GPTool
     {
-        public CreateFileGDB() { }
-        public CreateFileGDB(object out_folder_path, object out_name) { this.out_folder_path = out_folder_path; this.out_name = out_name; }
         public override string ToolName => "CreateFileGDB_management";
         public object out_folder_path { get; set; }
         public object out_name { get; set; }
-        public object out_version { get; set; }
         internal override object Run(GpContext c) => CreatePersonalGDB.NewDb(new DataSourcesGDB.FileGDBWorkspaceFactoryClass(), out_folder_path, out_name, ".gdb");
     }
 }
@@ -731,7 +665,6 @@ namespace ESRI.ArcGIS.Analyst3DTools
         public object out_tin { get; set; }
         public object spatial_reference { get; set; }
         public object in_features { get; set; }
-        public object constrained_delaunay { get; set; }
         internal override object Run(GpContext c) => throw new NotSupportedException("TIN surfaces are not available here");
     }
     public class EditTin : GPTool
@@ -739,7 +672,6 @@ namespace ESRI.ArcGIS.Analyst3DTools
         public override string ToolName => "EditTin_3d";
         public object in_tin { get; set; }
         public object in_features { get; set; }
-        public object constrained_delaunay { get; set; }
         internal override object Run(GpContext c) => throw new NotSupportedException("TIN surfaces are not available here");
     }
 }

@@ -10,7 +10,7 @@ using ESRI.ArcGIS.Geodatabase;
 
 namespace ESRI.ArcGIS.Geodatabase
 {
-    /// <summary>Reads and writes spatial references as text through whatever the geometry stand-in offers.</summary>
+    // Reads and writes spatial references as text through whatever the geometry stand-in offers.
     internal static class SpatialReferenceText
     {
         static readonly Dictionary<string, ISpatialReference> byKey = new Dictionary<string, ISpatialReference>();
@@ -59,7 +59,7 @@ namespace ESRI.ArcGIS.Geodatabase
         }
     }
 
-    public class GdbDatasetName : IDatasetName, IFeatureClassName, IFeatureDatasetName, ITableName, IObjectClassName
+    public class GdbDatasetName : IDatasetName, IFeatureClassName, IFeatureDatasetName
     {
         internal GdbWorkspace Ws; string name; esriDatasetType type; internal string Dataset;
         public GdbDatasetName() { }
@@ -120,15 +120,15 @@ namespace ESRI.ArcGIS.Geodatabase
         internal abstract string ProgId { get; }
         public virtual IWorkspace OpenFromFile(string fileName, int hWnd)
         {
-            var p = GdbUtil.Norm(fileName);
+            var p = GdbUtil.Resolve(GdbUtil.Norm(fileName));
             WorkspaceFactories.FlushAll();
             if (Kind == WorkspaceKind.Shapefile)
             {
                 if (!Directory.Exists(p)) throw GdbUtil.Err("Folder not found: " + fileName);
-                return new ShapefileWorkspace(fileName, this);
+                return new ShapefileWorkspace(p, this) { Shown = fileName };
             }
             if (!File.Exists(p)) throw GdbUtil.Err("Workspace not found: " + fileName);
-            return new GdbWorkspace(Kind, fileName, this);
+            return new GdbWorkspace(Kind, p, this) { Shown = fileName };
         }
         public IWorkspace Open(IPropertySet connectionProperties, int hWnd)
         {
@@ -138,7 +138,7 @@ namespace ESRI.ArcGIS.Geodatabase
         }
         public virtual IWorkspaceName Create(string parentDirectory, string name, IPropertySet connectionProperties, int hWnd)
         {
-            var dir = GdbUtil.Norm(parentDirectory);
+            var dir = GdbUtil.Resolve(GdbUtil.Norm(parentDirectory));
             string p;
             if (Kind == WorkspaceKind.Shapefile) { p = dir + "/" + name; Directory.CreateDirectory(p); }
             else
@@ -153,32 +153,11 @@ namespace ESRI.ArcGIS.Geodatabase
         }
         public bool IsWorkspace(string fileName)
         {
-            var p = GdbUtil.Norm(fileName);
+            var p = GdbUtil.Resolve(GdbUtil.Norm(fileName));
             if (Kind == WorkspaceKind.Shapefile) return Directory.Exists(p);
             return File.Exists(p) && (p.EndsWith(".mdb", StringComparison.OrdinalIgnoreCase) || p.EndsWith(".gdb", StringComparison.OrdinalIgnoreCase) || p.EndsWith(".accdb", StringComparison.OrdinalIgnoreCase) || p.EndsWith(".sde", StringComparison.OrdinalIgnoreCase));
         }
-        public bool ContainsWorkspace(string parentDirectory, IFileNames fileNames) => false;
-        public IWorkspaceName GetWorkspaceName(string parentDirectory, IFileNames fileNames) => null;
-        public UID GetClassID() => null;
-        public string get_WorkspaceDescription(bool plural) => Kind.ToString();
         public esriWorkspaceType WorkspaceType => Kind == WorkspaceKind.Shapefile || Kind == WorkspaceKind.Other ? esriWorkspaceType.esriFileSystemWorkspace : Kind == WorkspaceKind.Sde ? esriWorkspaceType.esriRemoteDatabaseWorkspace : esriWorkspaceType.esriLocalDatabaseWorkspace;
-        public IPropertySet ReadConnectionPropertiesFromFile(string fileName) { var ps = new PropertySetClass(); ps.SetProperty("DATABASE", fileName); return ps; }
-        public bool Copy(IWorkspaceName workspaceName, string destinationFolder, out IWorkspaceName workspaceNameCopy)
-        {
-            WorkspaceFactories.FlushAll();
-            var src = GdbUtil.Norm(workspaceName.PathName); var dst = GdbUtil.Norm(destinationFolder) + "/" + Path.GetFileName(src);
-            if (File.Exists(src)) File.Copy(src, dst, true);
-            else { Directory.CreateDirectory(dst); foreach (var f in Directory.GetFiles(src)) File.Copy(f, dst + "/" + Path.GetFileName(f), true); }
-            workspaceNameCopy = new WorkspaceNameClass { PathName = dst, Factory = this, WorkspaceFactoryProgID = ProgId };
-            return true;
-        }
-        public bool Move(IWorkspaceName workspaceName, string destinationFolder)
-        {
-            IWorkspaceName c; Copy(workspaceName, destinationFolder, out c);
-            var src = GdbUtil.Norm(workspaceName.PathName);
-            if (File.Exists(src)) File.Delete(src); else Directory.Delete(src, true);
-            return true;
-        }
     }
 
     internal static class WorkspaceFactories
@@ -202,6 +181,7 @@ namespace ESRI.ArcGIS.Geodatabase
         {
             var p = (progId ?? "").ToLowerInvariant();
             if (p.Contains("shapefile")) return new DataSourcesFile.ShapefileWorkspaceFactoryClass();
+            if (p.Contains("raster") && typeof(WorkspaceFactories).Assembly.GetType("ESRI.ArcGIS.DataSourcesRaster.RasterWorkspaceFactoryClass") is Type rt) return (IWorkspaceFactory)Activator.CreateInstance(rt);
             if (p.Contains("filegdb")) return new DataSourcesGDB.FileGDBWorkspaceFactoryClass();
             if (p.Contains("access")) return new DataSourcesGDB.AccessWorkspaceFactoryClass();
             return ForPath(path);
@@ -213,7 +193,7 @@ namespace ESRI.ArcGIS.Geodatabase
             if (p.EndsWith(".gdb")) return new DataSourcesGDB.FileGDBWorkspaceFactoryClass();
             return new DataSourcesFile.ShapefileWorkspaceFactoryClass();
         }
-        /// <summary>Splits "C:\a\b.mdb\DS\FC" or "dir\x.shp" into a workspace and a dataset name.</summary>
+        // Splits "C:\a\b.mdb\DS\FC" or "dir\x.shp" into a workspace and a dataset name.
         internal static bool Split(string full, out IWorkspace ws, out string name)
         {
             ws = null; name = null;
@@ -279,7 +259,7 @@ namespace ESRI.ArcGIS.DataSourcesFile
         internal override string ProgId => "esriDataSourcesFile.CadWorkspaceFactory";
         public override IWorkspace OpenFromFile(string fileName, int hWnd) => throw GdbUtil.Err("CAD drawings cannot be read here: " + fileName);
     }
-    /// <summary>Formats with no reader here (coverages, TIN, StreetMap, SDC, VPF): opening fails as for a missing workspace.</summary>
+    // Formats with no reader here (coverages, TIN, StreetMap, SDC, VPF): opening fails as for a missing workspace.
     public class UnreadableWorkspaceFactory : WorkspaceFactoryBase
     {
         internal override WorkspaceKind Kind => WorkspaceKind.Other;

@@ -262,12 +262,14 @@ namespace ESRI.ArcGIS.Geodatabase
         }
         static List<int> AddWriterFields(List<DbfField> list, TableMeta m)
         {
-            var cols = new List<int>();
+            var cols = new List<int>(); var used = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             for (int i = 0; i < m.Fields.FieldCount; i++)
             {
                 var f = m.Fields.get_Field(i);
                 DbfField d;
                 var n = f.Name.Length > 10 ? f.Name.Substring(0, 10) : f.Name;
+                for (int k = 1; used.Contains(n); k++) n = n.Substring(0, Math.Min(n.Length, 8)) + "_" + k;
+                used.Add(n);
                 switch (f.Type)
                 {
                     case esriFieldType.esriFieldTypeOID: case esriFieldType.esriFieldTypeGeometry: case esriFieldType.esriFieldTypeBlob: case esriFieldType.esriFieldTypeRaster: continue;

@@ -26,6 +26,12 @@ namespace ESRI.ArcGIS.Geodatabase
         internal string OidCol => Meta.RowIdOid ? "rowid" : GdbUtil.Q(Meta.OIDField);
         internal int ShapeIndex => Meta.ShapeField == null ? -1 : Meta.Fields.FindField(Meta.ShapeField);
         internal int OidIndex => Meta.Fields.FindField(Meta.OIDField);
+        internal static bool IsShapeMeasure(string n) => n != null && (n.Equals("Shape_Length", StringComparison.OrdinalIgnoreCase) || n.Equals("Shape_Area", StringComparison.OrdinalIgnoreCase));
+        internal int MeasureIndex(string n)
+        {
+            if (!Meta.IsFeatureClass || (Ws.Kind != WorkspaceKind.Access && Ws.Kind != WorkspaceKind.FileGdb)) return -1;
+            int i = FindField(n); return i >= 0 && Meta.Fields.List[i].Type == esriFieldType.esriFieldTypeDouble ? i : -1;
+        }
 
         // IClass / IObjectClass
         public IFields Fields => Meta.Fields;
@@ -33,15 +39,9 @@ namespace ESRI.ArcGIS.Geodatabase
         public bool HasOID => true;
         public string OIDFieldName => Meta.OIDField;
         public UID CLSID => null;
-        public UID EXTCLSID => null;
         public object Extension => null;
-        public IPropertySet ExtensionProperties => null;
-        public IEnumIndex Indexes => null;
-        public void AddIndex(IIndex index) { }
-        public void DeleteIndex(IIndex index) { }
         public int ObjectClassID => Meta.ClassID;
         public string AliasName => string.IsNullOrEmpty(Meta.Alias) ? Meta.Name : Meta.Alias;
-        public IEnumRelationshipClass get_RelationshipClasses(esriRelRole role) => null;
         public void AddField(IField field)
         {
             if (FindField(field.Name) >= 0) throw GdbUtil.Err("Field already exists: " + field.Name);
@@ -65,14 +65,6 @@ namespace ESRI.ArcGIS.Geodatabase
             Ws.Changed(Meta.Name);
         }
         public void AlterAliasName(string name) { Meta.Alias = name; Ws.Exec("UPDATE GDB_FeatureClasses SET Alias=@p1 WHERE Name=@p0", Meta.Name, name); }
-        public void AlterFieldAliasName(string fieldName, string aliasName)
-        {
-            int i = FindField(fieldName); if (i < 0) return;
-            if (Meta.Fields.List[i] is FieldClass f) f.AliasName_2 = aliasName;
-            SaveFieldMeta();
-        }
-        public void AlterFieldModelName(string fieldName, string modelName) { }
-        public void RegisterAsObjectClass(string suggestedOIDFieldName, string configKeyword) { }
 
         // IDataset
         public string Name => Meta.Name;
@@ -90,17 +82,11 @@ namespace ESRI.ArcGIS.Geodatabase
         public void Rename(string name) { Ws.RenameTable(Meta.Name, name); Meta = Ws.ReadMeta(name); }
         public IDataset Copy(string copyName, IWorkspace copyWorkspace) => null;
         public void ChangeSchemaLock(esriSchemaLock schemaLock) { }
-        public void GetCurrentSchemaLocks(out IEnumSchemaLockInfo schemaLockInfo) { schemaLockInfo = null; }
         public bool IsRegisteredAsVersioned => false;
-        public void RegisterAsVersioned(bool makeVersioned) { }
-        public IVersion Version => null;
-        public bool HasUncompressedEdits => false;
         public bool HasSubtype => false;
         public string SubtypeFieldName { get => ""; set { } }
-        public int DefaultSubtypeCode { get => 0; set { } }
         public IEnumSubtype Subtypes => null;
         public string get_SubtypeName(int subtypeCode) => "";
-        public IDomain get_Domain(int subtypeCode, string fieldName) => null;
 
         // data access
         internal virtual GdbRow NewRow() => new GdbRow(this);
@@ -115,9 +101,7 @@ namespace ESRI.ArcGIS.Geodatabase
             string sql = "";
             var w = filter?.WhereClause;
             if (!string.IsNullOrWhiteSpace(w)) sql += " WHERE " + SqlText.Translate(w, false);
-            var post = (filter as QueryFilterClass)?.PostfixClause;
-            if (!string.IsNullOrWhiteSpace(post)) sql += " " + SqlText.Translate(post, false);
-            else if (withOrder) sql += " ORDER BY " + GdbUtil.Q(Meta.OIDField);
+            if (withOrder && sql.IndexOf("ORDER BY", StringComparison.OrdinalIgnoreCase) < 0) sql += " ORDER BY " + GdbUtil.Q(Meta.OIDField);
             return sql;
         }
         internal List<GdbRow> Query(IQueryFilter filter)
@@ -187,6 +171,14 @@ namespace ESRI.ArcGIS.Geodatabase
         {
             var names = new List<string>(); var vals = new List<object>();
             int oidI = OidIndex;
+            if (row is GdbFeature gf && gf.Loaded != null && ShapeIndex >= 0) row.Values[ShapeIndex] = gf.Loaded.IsEmpty ? (object)DBNull.Value : gf.Loaded;
+            int li = MeasureIndex("Shape_Length"), ai = MeasureIndex("Shape_Area");
+            if ((li >= 0 || ai >= 0) && ShapeIndex >= 0)
+            {
+                var g = GeomIO.Nts(row.Values[ShapeIndex]);
+                if (li >= 0) row.Values[li] = g == null ? (object)DBNull.Value : g.Length;
+                if (ai >= 0) row.Values[ai] = g == null ? (object)DBNull.Value : g.Area;
+            }
             for (int i = 0; i < Meta.Fields.List.Count; i++)
             {
                 if (i == oidI) continue;
@@ -223,19 +215,9 @@ namespace ESRI.ArcGIS.Geodatabase
         }
 
         public IRow CreateRow() => CreateNew(true);
-        public IRow GetRow(int oid) => Fetch(oid);
         public ICursor GetRows(object oids, bool recycling) => new GdbCursor(this, IdList(oids).Select(Fetch).ToList(), CursorMode.Search);
         internal static IEnumerable<int> IdList(object oids) => oids is System.Collections.IEnumerable e ? e.Cast<object>().Select(Convert.ToInt32) : Enumerable.Empty<int>();
         public IRowBuffer CreateRowBuffer() => CreateNew(false);
-        public void UpdateSearchedRows(IQueryFilter queryFilter, IRowBuffer buffer)
-        {
-            var b = (GdbRow)buffer;
-            foreach (var r in Query(queryFilter))
-            {
-                for (int i = 0; i < r.Values.Length; i++) if (b.Touched.Contains(i)) r.Values[i] = b.Values[i];
-                WriteRow(r, false);
-            }
-        }
         public void DeleteSearchedRows(IQueryFilter queryFilter)
         {
             if (!(queryFilter is ISpatialFilter sf && sf.Geometry != null))
@@ -276,10 +258,9 @@ namespace ESRI.ArcGIS.Geodatabase
         public esriGeometryType ShapeType => Meta.ShapeType;
         public esriFeatureType FeatureType => Meta.FeatureType;
         public string ShapeFieldName => Meta.ShapeField;
-        public IField AreaField => null;
-        public IField LengthField => null;
+        public IField AreaField { get { int i = MeasureIndex("Shape_Area"); return i < 0 ? null : Meta.Fields.List[i]; } }
+        public IField LengthField { get { int i = MeasureIndex("Shape_Length"); return i < 0 ? null : Meta.Fields.List[i]; } }
         public IFeatureDataset FeatureDataset => Meta.Dataset == null ? null : new GdbFeatureDataset(Ws, Meta.Dataset);
-        public int FeatureClassID => Meta.ClassID;
         public IFeature CreateFeature() => (IFeature)CreateNew(true);
         public IFeature GetFeature(int id) => (IFeature)Fetch(id);
         public IFeatureCursor GetFeatures(object fids, bool recycling) => new GdbCursor(this, IdList(fids).Select(Fetch).ToList(), CursorMode.Search);
@@ -302,7 +283,6 @@ namespace ESRI.ArcGIS.Geodatabase
                 return env;
             }
         }
-        public bool CanAlterSpatialReference => true;
         public void AlterSpatialReference(ISpatialReference spatialReference)
         {
             Meta.SR = spatialReference;
@@ -312,7 +292,7 @@ namespace ESRI.ArcGIS.Geodatabase
         }
     }
 
-    public class GdbRow : IRow, IObject, IRowBuffer, IRowChanges
+    public class GdbRow : IRow, IObject, IRowBuffer
     {
         internal readonly GdbTable T;
         internal object[] Values;
@@ -362,13 +342,12 @@ namespace ESRI.ArcGIS.Geodatabase
             T.WriteRow(this, IsNew); IsNew = false; Original = null; Touched.Clear();
         }
         public void Delete() { if (!IsNew) T.DeleteRowById(Oid); }
-        public bool get_ValueChanged(int index) => Original != null && !Equals(Original[index], Values[index]);
-        public object get_OriginalValue(int index) => Original != null ? Original[index] : Values[index];
     }
 
-    public class GdbFeature : GdbRow, IFeature, IFeatureBuffer, IFeatureChanges, Feature
+    public class GdbFeature : GdbRow, IFeature, IFeatureBuffer, Feature
     {
         IGeometry shape;
+        internal IGeometry Loaded => shape;
         internal GdbFeature(GdbFeatureClass fc) : base(fc) { }
         int Si => T.ShapeIndex;
         public IGeometry Shape
@@ -390,8 +369,6 @@ namespace ESRI.ArcGIS.Geodatabase
         public IGeometry ShapeCopy => GeomIO.Copy(Shape, T.Meta.ShapeType);
         public IEnvelope Extent => Shape.Envelope;
         public esriFeatureType FeatureType => T.Meta.FeatureType;
-        public bool ShapeChanged => Touched.Contains(Si);
-        public IGeometry OriginalShape => Original != null && Original[Si] is byte[] b ? GeomIO.FromWkb(b, T.Meta.ShapeType, T.Meta.SR) : Shape;
     }
 
     internal enum CursorMode { Search, Update, Insert }
@@ -404,8 +381,6 @@ namespace ESRI.ArcGIS.Geodatabase
         public int FindField(string name) => t.Meta.Fields.FindField(name);
         public IRow NextRow() { if (rows == null || ++pos >= rows.Count) { pos = rows?.Count ?? 0; return null; } return rows[pos]; }
         public IFeature NextFeature() => NextRow() as IFeature;
-        public void UpdateRow(IRow row) => ((GdbRow)row).Store();
-        public void UpdateFeature(IFeature feature) => ((GdbRow)feature).Store();
         public void DeleteRow() { if (rows != null && pos >= 0 && pos < rows.Count) rows[pos].Delete(); }
         public void DeleteFeature() => DeleteRow();
         public object InsertRow(IRowBuffer buffer)
@@ -420,7 +395,7 @@ namespace ESRI.ArcGIS.Geodatabase
                 {
                     if (i == t.OidIndex) continue;
                     int j = i == t.ShapeIndex ? src.T.ShapeIndex : sf.FindField(t.Meta.Fields.List[i].Name);
-                    if (j >= 0 && j != src.T.OidIndex) r.Values[i] = src.Values[j];
+                    if (j >= 0 && j != src.T.OidIndex) r.Values[i] = j == src.T.ShapeIndex && src is GdbFeature sg ? (object)sg.Shape : src.Values[j];
                 }
             }
             r.Oid = -1; r.OidReserved = false;

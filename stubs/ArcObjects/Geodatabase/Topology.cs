@@ -20,9 +20,7 @@ namespace ESRI.ArcGIS.Geodatabase
         public int DestinationClassID { get; set; }
         public int DestinationSubtype { get; set; }
         public bool AllDestinationSubtypes { get; set; } = true;
-        public bool TriggerErrorEvents { get; set; }
         public Guid GUID { get; } = Guid.NewGuid();
-        public int ErrorShapeTypes => 0;
         public esriRuleType Type => esriRuleType.esriRTTopology;
         public int ID { get; internal set; }
         public string HelpString { get; set; }
@@ -66,21 +64,17 @@ namespace ESRI.ArcGIS.Geodatabase
         public ITopologyErrorFeature Next() => i < l.Count ? l[i++] : null;
         public void Reset() { i = 0; }
     }
-    internal class TopologyGraph : ITopologyGraph { public void Build(IEnvelope extent, bool preserve) { } }
 
     public class TopologyErrorFeature : ITopologyErrorFeature, IFeature
     {
-        internal Nts.Geometry Geom; internal ISpatialReference SR; internal int Id;
+        internal Nts.Geometry Geom; internal ISpatialReference SR; internal int Id; internal TopologyRuleClass Rule;
         public int OriginClassID { get; internal set; }
         public int OriginOID { get; internal set; }
         public int DestinationClassID { get; internal set; }
         public int DestinationOID { get; internal set; }
         public esriTopologyRuleType TopologyRuleType { get; internal set; }
-        public int TopologyRuleID { get; internal set; }
         public bool IsException => false;
-        public bool IsDeleted => false;
         public esriGeometryType ShapeType => Geom.Dimension == Nts.Dimension.Point ? esriGeometryType.esriGeometryPoint : Geom.Dimension == Nts.Dimension.Curve ? esriGeometryType.esriGeometryPolyline : esriGeometryType.esriGeometryPolygon;
-        public int ErrorID => Id;
         public IGeometry Shape { get => GeomIO.FromNts(Geom, ShapeType, SR); set { } }
         public IGeometry ShapeCopy => Shape;
         public IEnvelope Extent => Shape.Envelope;
@@ -105,7 +99,7 @@ namespace ESRI.ArcGIS.Geodatabase
             switch (index)
             {
                 case 0: return Id; case 1: return OriginClassID; case 2: return OriginOID; case 3: return DestinationClassID; case 4: return DestinationOID;
-                case 5: return (int)TopologyRuleType; case 6: return TopologyRuleID; case 7: return 0; default: return Shape;
+                case 5: return (int)TopologyRuleType; case 6: return 0; case 7: return 0; default: return Shape;
             }
         }
         public void set_Value(int index, object value) { }
@@ -141,12 +135,6 @@ namespace ESRI.ArcGIS.Geodatabase
         void Dirty() { lock (results) results.Remove(Key); }
 
         public IFeatureDataset FeatureDataset => new GdbFeatureDataset(Ws, (string)Row()[0]);
-        public double ClusterTolerance => Convert.ToDouble(Row()[1]);
-        public int MaximumGeneratedErrorCount => -1;
-        public esriTopologyStatus State { get { lock (results) return results.ContainsKey(Key) ? esriTopologyStatus.esriTopologyNotEmpty : esriTopologyStatus.esriTopologyIsDirty; } }
-        public int TopologyID => 1;
-        public IFeatureClass ErrorFeatureClass => null;
-        public ITopologyGraph Cache => new TopologyGraph();
         public void AddClass(IClass classToAdd, double weight, int xyRank, int zRank, bool eventNotificationOnValidate)
         {
             var n = ((IDataset)classToAdd).Name; var l = ClassNames();
@@ -158,7 +146,7 @@ namespace ESRI.ArcGIS.Geodatabase
             var n = ((IDataset)classToRemove).Name;
             Ws.Exec("UPDATE GDB_Topologies SET Classes=@p1 WHERE Name=@p0", name, string.Join(";", ClassNames().Where(x => !string.Equals(x, n, StringComparison.OrdinalIgnoreCase)))); Dirty();
         }
-        public IPolygon get_DirtyArea(IPolygon location) => State == esriTopologyStatus.esriTopologyIsDirty ? location : new PolygonClass();
+        public IPolygon get_DirtyArea(IPolygon location) { lock (results) return results.ContainsKey(Key) ? new PolygonClass() : location; }
 
         List<GdbFeatureClass> FCs() => ClassNames().Select(n => { try { return (GdbFeatureClass)Ws.OpenFeatureClass(n); } catch { return null; } }).Where(x => x != null).ToList();
         public int ClassCount => FCs().Count;
@@ -182,30 +170,27 @@ namespace ESRI.ArcGIS.Geodatabase
         }
         public void DeleteRule(ITopologyRule rule) { var l = RuleList(); l.RemoveAll(x => x.Same(rule)); SaveRules(l); }
         public bool get_CanAddRule(ITopologyRule rule) => !RuleList().Any(x => x.Same(rule));
-        public bool get_CanDeleteRule(ITopologyRule rule) => true;
         public IEnumRule Rules => new RuleEnum(RuleList());
-        public IEnumRule get_RulesByClass(int classID) => new RuleEnum(RuleList().Where(r => r.OriginClassID == classID || r.DestinationClassID == classID));
-        public ITopologyRule get_RuleByGUID(Guid guid) => RuleList().FirstOrDefault();
-        public void PromoteToRuleException(ITopologyErrorFeature errorFeature) { }
-        public void DemoteFromRuleException(ITopologyErrorFeature errorFeature) { }
 
         // validation
         public IEnvelope ValidateTopology(IEnvelope areaToValidate)
         {
             var errs = new List<TopologyErrorFeature>();
             var fcs = FCs();
-            double tol = Math.Max(ClusterTolerance, 1e-9);
+            double tol = Math.Max(Convert.ToDouble(Row()[1]), 1e-9);
             foreach (var r in RuleList())
             {
                 var o = fcs.FirstOrDefault(f => f.ObjectClassID == r.OriginClassID);
                 var d = fcs.FirstOrDefault(f => f.ObjectClassID == r.DestinationClassID) ?? o;
                 if (o == null) continue;
                 int before = errs.Count;
-                TopologyCheck.Run(r, Load(o), Load(d), tol, (g, oo, dd, dcls) => errs.Add(new TopologyErrorFeature
+                bool hasDest = TopologyRuleClass.HasDest(r.TopologyRuleType);
+                TopologyCheck.Run(r, Load(o), Load(d), tol, (g, oo, dd, reverse) => errs.Add(new TopologyErrorFeature
                 {
-                    Geom = g, SR = o.Meta.SR, OriginClassID = r.OriginClassID, OriginOID = oo, DestinationClassID = dcls ?? (TopologyRuleClass.HasDest(r.TopologyRuleType) ? r.DestinationClassID : 0), DestinationOID = dd,
-                    TopologyRuleType = r.TopologyRuleType, TopologyRuleID = r.ID, Id = errs.Count + 1
-                }), d?.ObjectClassID ?? 0);
+                    Geom = g, SR = o.Meta.SR, Rule = r, TopologyRuleType = r.TopologyRuleType, Id = errs.Count + 1, OriginOID = oo, DestinationOID = dd,
+                    OriginClassID = reverse ? r.DestinationClassID : r.OriginClassID,
+                    DestinationClassID = reverse ? r.OriginClassID : hasDest ? (dd == 0 ? 0 : r.DestinationClassID) : (dd == 0 ? 0 : r.OriginClassID)
+                }));
             }
             lock (results) results[Key] = errs;
             return areaToValidate;
@@ -227,20 +212,14 @@ namespace ESRI.ArcGIS.Geodatabase
         public IEnumTopologyErrorFeature get_ErrorFeatures(ISpatialReference spatialReference, ITopologyRule rule, IEnvelope extent, bool errors, bool exceptions)
         {
             if (!errors) return new TopoErrorEnum(new TopologyErrorFeature[0]);
-            return new TopoErrorEnum(Errors().Where(e => rule == null || (e.TopologyRuleType == rule.TopologyRuleType && e.OriginClassID == rule.OriginClassID
-                && (!TopologyRuleClass.HasDest(rule.TopologyRuleType) || rule.DestinationClassID == 0 || e.DestinationClassID == rule.DestinationClassID || e.OriginClassID == rule.DestinationClassID))).Where(e => InExtent(e, extent)));
+            return new TopoErrorEnum(Errors().Where(e => rule == null || (e.Rule.TopologyRuleType == rule.TopologyRuleType && (rule.OriginClassID == 0 || e.Rule.OriginClassID == rule.OriginClassID)
+                && (!TopologyRuleClass.HasDest(rule.TopologyRuleType) || rule.DestinationClassID == 0 || e.Rule.DestinationClassID == rule.DestinationClassID))).Where(e => InExtent(e, extent)));
         }
         static bool InExtent(TopologyErrorFeature e, IEnvelope ext)
         {
             if (ext == null || ext.IsEmpty) return true;
             return new Nts.Envelope(ext.XMin, ext.XMax, ext.YMin, ext.YMax).Intersects(e.Geom.EnvelopeInternal);
         }
-        public IEnumTopologyErrorFeature get_ErrorFeaturesByRuleType(ISpatialReference spatialReference, esriTopologyRuleType ruleType, IEnvelope extent, bool errors, bool exceptions)
-            => new TopoErrorEnum(errors ? Errors().Where(e => (ruleType == esriTopologyRuleType.esriTRTAny || e.TopologyRuleType == ruleType) && InExtent(e, extent)) : new TopologyErrorFeature[0]);
-        public IEnumTopologyErrorFeature get_ErrorFeaturesByGeometryType(ISpatialReference spatialReference, esriGeometryType geometryType, bool exceptions)
-            => new TopoErrorEnum(Errors().Where(e => e.ShapeType == geometryType));
-        public ITopologyErrorFeature get_ErrorFeature(ISpatialReference spatialReference, esriTopologyRuleType ruleType, esriGeometryType geometryType, int originClassID, int originOID, int destinationClassID, int destinationOID)
-            => Errors().FirstOrDefault(e => e.TopologyRuleType == ruleType && e.OriginClassID == originClassID && e.OriginOID == originOID && e.DestinationOID == destinationOID);
 
         // IDataset / IGeoDataset
         public string Name => name;
@@ -261,10 +240,10 @@ namespace ESRI.ArcGIS.Geodatabase
         public IEnvelope Extent => ((IGeoDataset)FeatureDataset).Extent;
     }
 
-    /// <summary>The topology rules, computed on NetTopologySuite geometries.</summary>
+    // The topology rules, computed on NetTopologySuite geometries.
     internal static class TopologyCheck
     {
-        internal delegate void Report(Nts.Geometry g, int originOid, int destOid, int? destClass);
+        internal delegate void Report(Nts.Geometry g, int originOid, int destOid, bool reverse);
         static Nts.GeometryFactory F => NtsBridge.Factory;
 
         static STRtree<int> Index(List<KeyValuePair<int, Nts.Geometry>> l)
@@ -297,7 +276,7 @@ namespace ESRI.ArcGIS.Geodatabase
             return false;
         }
 
-        internal static void Run(TopologyRuleClass r, List<KeyValuePair<int, Nts.Geometry>> O, List<KeyValuePair<int, Nts.Geometry>> D, double tol, Report add, int destClass)
+        internal static void Run(TopologyRuleClass r, List<KeyValuePair<int, Nts.Geometry>> O, List<KeyValuePair<int, Nts.Geometry>> D, double tol, Report add)
         {
             var di = Index(D);
             double minArea = tol * tol;
@@ -317,9 +296,9 @@ namespace ESRI.ArcGIS.Geodatabase
                                 if (!a.Intersects(b)) continue;
                                 var x = a.Intersection(b);
                                 if (r.TopologyRuleType == esriTopologyRuleType.esriTRTAreaNoOverlap)
-                                { var s = Merge(ByDim(x, Nts.Dimension.Surface)); if (s != null && s.Area > minArea) add(s, O[i].Key, O[j].Key, null); continue; }
+                                { var s = Merge(ByDim(x, Nts.Dimension.Surface)); if (s != null && s.Area > minArea) add(s, O[i].Key, O[j].Key, false); continue; }
                                 var ln = Merge(ByDim(x, Nts.Dimension.Curve));
-                                if (ln != null && ln.Length > tol) add(ln, O[i].Key, O[j].Key, null);
+                                if (ln != null && ln.Length > tol) add(ln, O[i].Key, O[j].Key, false);
                                 if (r.TopologyRuleType == esriTopologyRuleType.esriTRTLineNoOverlap) continue;
                                 foreach (var p in ByDim(x, Nts.Dimension.Point).SelectMany(Parts))
                                 {
@@ -327,7 +306,7 @@ namespace ESRI.ArcGIS.Geodatabase
                                     if (ln != null && ln.Distance(p) <= tol) continue;
                                     bool ea = IsEnd(a, c, tol), eb = IsEnd(b, c, tol);
                                     bool ok = r.TopologyRuleType == esriTopologyRuleType.esriTRTLineNoIntersection ? (ea || eb) : (ea && eb);
-                                    if (!ok) add(p, O[i].Key, O[j].Key, null);
+                                    if (!ok) add(p, O[i].Key, O[j].Key, false);
                                 }
                             }
                         break;
@@ -338,8 +317,8 @@ namespace ESRI.ArcGIS.Geodatabase
                         if (u == null) break;
                         foreach (var p in Parts(u).OfType<Nts.Polygon>())
                         {
-                            add(F.CreateLineString(p.ExteriorRing.Coordinates), 0, 0, 0);
-                            foreach (var h in p.InteriorRings) add(F.CreateLineString(h.Coordinates), 0, 0, 0);
+                            add(F.CreateLineString(p.ExteriorRing.Coordinates), 0, 0, false);
+                            foreach (var h in p.InteriorRings) add(F.CreateLineString(h.Coordinates), 0, 0, false);
                         }
                         break;
                     }
@@ -352,14 +331,14 @@ namespace ESRI.ArcGIS.Geodatabase
                             if (!a.Intersects(b)) continue;
                             var x = a.Intersection(b);
                             var s = Merge(ByDim(x, a.Dimension == Nts.Dimension.Surface ? Nts.Dimension.Surface : Nts.Dimension.Curve));
-                            if (s != null && (s.Dimension == Nts.Dimension.Surface ? s.Area > minArea : s.Length > tol)) add(s, o.Key, D[j].Key, null);
+                            if (s != null && (s.Dimension == Nts.Dimension.Surface ? s.Area > minArea : s.Length > tol)) add(s, o.Key, D[j].Key, false);
                         }
                     break;
                 case esriTopologyRuleType.esriTRTAreaCoveredByAreaClass:
                 case esriTopologyRuleType.esriTRTAreaCoveredByArea:
                 case esriTopologyRuleType.esriTRTAreaAreaCoverEachOther:
-                    Uncovered(O, D, di, tol, add, null);
-                    if (r.TopologyRuleType == esriTopologyRuleType.esriTRTAreaAreaCoverEachOther) Uncovered(D, O, Index(O), tol, (g, a, b, c) => add(g, a, b, destClass), destClass);
+                    Uncovered(O, D, di, tol, add, false);
+                    if (r.TopologyRuleType == esriTopologyRuleType.esriTRTAreaAreaCoverEachOther) Uncovered(D, O, Index(O), tol, add, true);
                     break;
                 case esriTopologyRuleType.esriTRTAreaBoundaryCoveredByLine:
                 case esriTopologyRuleType.esriTRTAreaBoundaryCoveredByAreaBoundary:
@@ -371,7 +350,7 @@ namespace ESRI.ArcGIS.Geodatabase
                         var cover = Merge(Near(di, o.Value, tol).Select(j => Boundary(D[j].Value)));
                         var rest = cover == null ? line : line.Difference(cover.Buffer(tol));
                         var s = Merge(ByDim(rest, Nts.Dimension.Curve));
-                        if (s != null && s.Length > tol) add(s, o.Key, 0, null);
+                        if (s != null && s.Length > tol) add(s, o.Key, 0, false);
                     }
                     break;
                 case esriTopologyRuleType.esriTRTAreaContainPoint:
@@ -380,7 +359,7 @@ namespace ESRI.ArcGIS.Geodatabase
                     {
                         var a = Safe(o.Value);
                         int n = Near(di, o.Value, 0).Count(j => a.Covers(D[j].Value));
-                        if (n == 0 || (n > 1 && r.TopologyRuleType == esriTopologyRuleType.esriTRTAreaContainOnePoint)) add(o.Value, o.Key, 0, null);
+                        if (n == 0 || (n > 1 && r.TopologyRuleType == esriTopologyRuleType.esriTRTAreaContainOnePoint)) add(o.Value, o.Key, 0, false);
                     }
                     break;
                 case esriTopologyRuleType.esriTRTPointCoveredByLine:
@@ -402,7 +381,7 @@ namespace ESRI.ArcGIS.Geodatabase
                                     default: return Boundary(d).Distance(p) <= tol;
                                 }
                             });
-                            if (!ok) add(p, o.Key, 0, null);
+                            if (!ok) add(p, o.Key, 0, false);
                         }
                     break;
                 case esriTopologyRuleType.esriTRTLineEndpointCoveredByPoint:
@@ -410,7 +389,7 @@ namespace ESRI.ArcGIS.Geodatabase
                         foreach (var c in Ends(o.Value))
                         {
                             var p = F.CreatePoint(c);
-                            if (!Near(di, p, tol).Any(j => D[j].Value.Distance(p) <= tol)) add(p, o.Key, 0, null);
+                            if (!Near(di, p, tol).Any(j => D[j].Value.Distance(p) <= tol)) add(p, o.Key, 0, false);
                         }
                     break;
                 case esriTopologyRuleType.esriTRTLineNoDangles:
@@ -428,7 +407,7 @@ namespace ESRI.ArcGIS.Geodatabase
                                 bool touched = Near(oi, p, tol).Any(j => j != e.Key && O[j].Value.Distance(p) <= tol)
                                     || ends.Count(x => x.Key == e.Key && x.Value.Distance(e.Value) <= tol) > 1
                                     || SelfTouch(O[e.Key].Value, e.Value, tol);
-                                if (!touched) add(p, O[e.Key].Key, 0, null);
+                                if (!touched) add(p, O[e.Key].Key, 0, false);
                             }
                             else
                             {
@@ -438,14 +417,14 @@ namespace ESRI.ArcGIS.Geodatabase
                                 bool other = Near(oi, p, tol).Any(j => at.All(x => x.Key != j) && O[j].Value.Distance(p) <= tol);
                                 if (other || SelfTouch(O[at[0].Key].Value, e.Value, tol) && at[0].Key != at[1].Key) continue;
                                 done.Add(e.Value);
-                                add(p, O[at[0].Key].Key, O[at[1].Key].Key, null);
+                                add(p, O[at[0].Key].Key, O[at[1].Key].Key, false);
                             }
                         }
                         break;
                     }
                 case esriTopologyRuleType.esriTRTLineNoMultipart:
                 case esriTopologyRuleType.esriTRTFeatureMustBeSinglePart:
-                    foreach (var o in O) if (o.Value.NumGeometries > 1) add(o.Value, o.Key, 0, null);
+                    foreach (var o in O) if (o.Value.NumGeometries > 1) add(o.Value, o.Key, 0, false);
                     break;
                 case esriTopologyRuleType.esriTRTLineNoSelfIntersect:
                     foreach (var o in O)
@@ -453,7 +432,7 @@ namespace ESRI.ArcGIS.Geodatabase
                         {
                             var op = new NetTopologySuite.Operation.Valid.IsSimpleOp(part) { FindAllLocations = true };
                             if (op.IsSimple()) continue;
-                            foreach (var c in op.NonSimpleLocations) add(F.CreatePoint(c), o.Key, 0, null);
+                            foreach (var c in op.NonSimpleLocations) add(F.CreatePoint(c), o.Key, 0, false);
                         }
                     break;
                 case esriTopologyRuleType.esriTRTLineNoSelfOverlap:
@@ -477,7 +456,7 @@ namespace ESRI.ArcGIS.Geodatabase
                                     }
                                 }
                             var m = Merge(overlaps);
-                            if (m != null && m.Length > tol) add(m, o.Key, 0, null);
+                            if (m != null && m.Length > tol) add(m, o.Key, 0, false);
                         }
                     break;
             }
@@ -497,7 +476,7 @@ namespace ESRI.ArcGIS.Geodatabase
             }
             return false;
         }
-        static void Uncovered(List<KeyValuePair<int, Nts.Geometry>> O, List<KeyValuePair<int, Nts.Geometry>> D, STRtree<int> di, double tol, Report add, int? destClass)
+        static void Uncovered(List<KeyValuePair<int, Nts.Geometry>> O, List<KeyValuePair<int, Nts.Geometry>> D, STRtree<int> di, double tol, Report add, bool reverse)
         {
             foreach (var o in O)
             {
@@ -505,7 +484,7 @@ namespace ESRI.ArcGIS.Geodatabase
                 var cover = Merge(Near(di, a, tol).Select(j => Safe(D[j].Value)));
                 var rest = cover == null ? a : a.Difference(cover);
                 var s = Merge(ByDim(rest, Nts.Dimension.Surface));
-                if (s != null && s.Area > tol * tol && s.Area > a.Area * 1e-9) add(s, o.Key, 0, destClass);
+                if (s != null && s.Area > tol * tol && s.Area > a.Area * 1e-9) add(s, o.Key, 0, reverse);
             }
         }
     }

@@ -26,6 +26,25 @@ namespace ESRI.ArcGIS.Geodatabase
     internal static class GdbUtil
     {
         public static string Norm(string p) => p == null ? null : p.Replace('\\', '/').TrimEnd('/');
+        // the real spelling of a path on a case-sensitive disk (SQLite opens files natively, outside MONO_IOMAP)
+        public static string Resolve(string p)
+        {
+            if (string.IsNullOrEmpty(p) || File.Exists(p) && Directory.GetParent(p) is DirectoryInfo d0 && d0.Exists && Directory.GetFileSystemEntries(d0.FullName).Any(e => e.EndsWith("/" + System.IO.Path.GetFileName(p), StringComparison.Ordinal))) return p;
+            var parts = p.Split('/'); string cur = parts[0].Length == 0 ? "/" : parts[0];
+            for (int i = 1; i < parts.Length; i++)
+            {
+                if (parts[i].Length == 0) continue;
+                string next = cur.EndsWith("/") ? cur + parts[i] : cur + "/" + parts[i];
+                if (Directory.Exists(cur))
+                {
+                    var hit = Directory.GetFileSystemEntries(cur).Select(System.IO.Path.GetFileName).FirstOrDefault(n => n == parts[i])
+                        ?? Directory.GetFileSystemEntries(cur).Select(System.IO.Path.GetFileName).FirstOrDefault(n => string.Equals(n, parts[i], StringComparison.OrdinalIgnoreCase));
+                    if (hit != null) next = cur.EndsWith("/") ? cur + hit : cur + "/" + hit;
+                }
+                cur = next;
+            }
+            return cur;
+        }
         public static string Q(string id) => "\"" + id.Replace("\"", "\"\"") + "\"";
         public static COMException Err(string msg) => new COMException(msg, unchecked((int)0x80040351));
         public static bool IsSys(string n) => n.StartsWith("GDB_", StringComparison.OrdinalIgnoreCase) || n.StartsWith("sqlite_", StringComparison.OrdinalIgnoreCase);
@@ -60,19 +79,20 @@ namespace ESRI.ArcGIS.Geodatabase
         public static int GeomCode(esriGeometryType t) => (int)t;
     }
 
-    /// <summary>Workspace over one SQLite connection (a .mdb/.gdb file, or an in-memory copy of a shapefile folder).</summary>
+    // Workspace over one SQLite connection (a .mdb/.gdb file, or an in-memory copy of a shapefile folder).
     public partial class GdbWorkspace : IWorkspace, IWorkspace2, IFeatureWorkspace, IWorkspaceEdit, IMultiuserWorkspaceEdit, IDataset,
         IFeatureWorkspaceManage, IDatabaseCompact, ISpatialCacheManager, IFeatureWorkspaceAnno, ISchemaLock
     {
         internal readonly WorkspaceKind Kind;
-        internal readonly string Path, Given;
+        internal readonly string Path;
+        internal string Shown;
         internal SqliteConnection Conn;
         internal readonly IWorkspaceFactory Factory;
         bool editing;
 
         internal GdbWorkspace(WorkspaceKind kind, string path, IWorkspaceFactory factory)
         {
-            Kind = kind; Path = GdbUtil.Norm(path); Factory = factory; Given = path;
+            Kind = kind; Path = GdbUtil.Norm(path); Factory = factory; Shown = path;
             if (kind == WorkspaceKind.Shapefile || kind == WorkspaceKind.Memory) Conn = new SqliteConnection("Data Source=:memory:;Version=3;");
             else Conn = new SqliteConnection("Data Source=" + Path + ";Version=3;");
             Conn.Open();
@@ -163,6 +183,7 @@ namespace ESRI.ArcGIS.Geodatabase
                     f = FieldClass.Make(cn, t, len);
                     f.IsNullable = Convert.ToInt32(c[3]) == 0 && !pk;
                 }
+                if (m.IsFeatureClass && GdbTable.IsShapeMeasure(cn)) f.Editable = false;
                 if (m.IsFeatureClass && string.Equals(cn, m.ShapeField, StringComparison.OrdinalIgnoreCase))
                 {
                     f.Type_2 = esriFieldType.esriFieldTypeGeometry;
@@ -195,7 +216,7 @@ namespace ESRI.ArcGIS.Geodatabase
         }
 
         // IWorkspace
-        public string PathName => Given.TrimEnd('/', '\\');
+        public string PathName => (Shown ?? Path).TrimEnd('/', '\\');
         public esriWorkspaceType Type => Kind == WorkspaceKind.Shapefile || Kind == WorkspaceKind.Other ? esriWorkspaceType.esriFileSystemWorkspace : Kind == WorkspaceKind.Sde ? esriWorkspaceType.esriRemoteDatabaseWorkspace : esriWorkspaceType.esriLocalDatabaseWorkspace;
         public IWorkspaceFactory WorkspaceFactory => Factory;
         public IPropertySet ConnectionProperties => null;
@@ -205,11 +226,6 @@ namespace ESRI.ArcGIS.Geodatabase
         {
             Exec(SqlText.Translate(sqlStmt, true));
             foreach (var t in ListTables(false)) Changed(t);
-        }
-        public bool get_NameExists(esriDatasetType type, string name)
-        {
-            if (type == esriDatasetType.esriDTFeatureDataset) return DatasetNames().Any(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
-            return TableExists(name) || DatasetNames().Any(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
         }
 
         internal virtual IEnumerable<string> ListTables(bool fcOnly)
@@ -257,7 +273,6 @@ namespace ESRI.ArcGIS.Geodatabase
             if (n == null) throw GdbUtil.Err("Feature dataset not found: " + name);
             return new GdbFeatureDataset(this, n);
         }
-        public IRelationshipClass OpenRelationshipClass(string name) => throw GdbUtil.Err("No relationship classes");
 
         internal virtual void CreateStorage(string name, IFields fields, bool isFC, string shapeField, string oidField)
         {
@@ -285,10 +300,19 @@ namespace ESRI.ArcGIS.Geodatabase
                 if (shp == null) { var g = FieldClass.Make(string.IsNullOrEmpty(shapeFieldName) ? "SHAPE" : shapeFieldName, esriFieldType.esriFieldTypeGeometry); g.GeometryDef_2 = new GeometryDefClass(); fl.List.Add(g); shp = g; }
             }
             var gd = shp?.GeometryDef;
+            // geodatabase feature classes keep their shape's length and area in fields of their own
+            fl.List.RemoveAll(f => GdbTable.IsShapeMeasure(f.Name));
+            var gt = gd?.GeometryType ?? esriGeometryType.esriGeometryNull;
+            if (isFC && (Kind == WorkspaceKind.Access || Kind == WorkspaceKind.FileGdb) && (gt == esriGeometryType.esriGeometryPolygon || gt == esriGeometryType.esriGeometryPolyline))
+            {
+                bool pg = Kind == WorkspaceKind.Access;
+                var len = FieldClass.Make(pg ? "SHAPE_Length" : "Shape_Length", esriFieldType.esriFieldTypeDouble); len.Editable = false; fl.List.Add(len);
+                if (gt == esriGeometryType.esriGeometryPolygon) { var ar = FieldClass.Make(pg ? "SHAPE_Area" : "Shape_Area", esriFieldType.esriFieldTypeDouble); ar.Editable = false; fl.List.Add(ar); }
+            }
             var sr = gd?.SpatialReference;
             if (sr == null && dataset != null) sr = SrIO.FromText(Scalar("SELECT SRText FROM GDB_Datasets WHERE Name=@p0", dataset) as string);
             CreateStorage(name, fl, isFC, shp?.Name, oid);
-            WriteMeta(name, isFC, gd?.GeometryType ?? esriGeometryType.esriGeometryNull, featureType, shp?.Name, oid, sr, dataset, null, gd?.HasZ ?? false, gd?.HasM ?? false, fl);
+            WriteMeta(name, isFC, gd?.GeometryType ?? esriGeometryType.esriGeometryNull, featureType, shp?.Name, oid, sr, dataset, null, (gd as GeometryDefClass)?.HasZ ?? false, (gd as GeometryDefClass)?.HasM ?? false, fl);
             Changed(name);
             var m = ReadMeta(name);
             return isFC ? new GdbFeatureClass(this, m) : (IFeatureClass)null;
@@ -309,13 +333,11 @@ namespace ESRI.ArcGIS.Geodatabase
         }
         public IFeatureClass CreateAnnotationClass(string name, IFields fields, UID CLSID, UID EXTCLSID, string shapeFieldName, string configKeyword, IFeatureDataset dstFeatureDataset, IFeatureClass srcFeatureClass, object annoProperties, object referenceScale, object symbolCollection, bool autoCreate, bool updateOnShapeChange, bool requireSymbolID, bool allowSymbolOverrides, IWorkspaceEdit ownerFeatureWorkspaceEdit)
             => CreateFC(name, fields, esriFeatureType.esriFTAnnotation, shapeFieldName, dstFeatureDataset?.Name, true);
-        public bool IsRegisteredAsObjectClass(string name) => true;
         public void DeleteByName(IDatasetName name)
         {
             if (name.Type == esriDatasetType.esriDTFeatureDataset) { try { OpenFeatureDataset(name.Name).Delete(); } catch { } }
             else if (TableExists(name.Name)) DropTable(RealName(name.Name));
         }
-        public void RegisterAsObjectClass(string name, string configKeyword) { }
 
         // IWorkspaceEdit
         // edits are written at once (no transaction held, so other connections to the file are never locked out)
@@ -323,13 +345,7 @@ namespace ESRI.ArcGIS.Geodatabase
         public void StopEditing(bool saveEdits) { editing = false; Flush(); }
         public void StartEditOperation() { }
         public void StopEditOperation() { Flush(); }
-        public void AbortEditOperation() { }
         public bool IsBeingEdited() => editing;
-        public void UndoEditOperation() { }
-        public void RedoEditOperation() { }
-        public void EnableUndoRedo() { }
-        public void DisableUndoRedo() { }
-        public void HasEdits(ref bool hasEdits) { hasEdits = false; }
         internal virtual void Flush() { }
         public bool SupportsMultiuserEditSessionMode(esriMultiuserEditSessionMode editMode) => editMode == esriMultiuserEditSessionMode.esriMESMNonVersioned;
         public void StartMultiuserEditing(esriMultiuserEditSessionMode editMode) { editing = true; }
@@ -353,12 +369,10 @@ namespace ESRI.ArcGIS.Geodatabase
 
         public bool CanCompact() => Kind != WorkspaceKind.Shapefile;
         public void Compact() { if (CanCompact()) Exec("VACUUM"); }
-        public bool IsBeingCompacted() => false;
         public void FillCache(IEnvelope extent) { }
         public void EmptyCache() { }
         public bool CacheIsFull => false;
         public void ChangeSchemaLock(esriSchemaLock schemaLock) { }
-        public void GetCurrentSchemaLocks(out IEnumSchemaLockInfo schemaLockInfo) { schemaLockInfo = null; }
     }
 
     internal class DatasetEnum : IEnumDataset
@@ -426,7 +440,6 @@ namespace ESRI.ArcGIS.Geodatabase
                 return e ?? new EnvelopeClass();
             }
         }
-        public bool CanAlterSpatialReference => true;
         public void AlterSpatialReference(ISpatialReference sr) { Ws.Exec("UPDATE GDB_Datasets SET SRText=@p1 WHERE Name=@p0", name, SrIO.ToText(sr)); }
         List<IFeatureClass> FCs() => Ws.DatasetsOf(esriDatasetType.esriDTFeatureClass, name).Cast<IFeatureClass>().ToList();
         public int ClassCount => FCs().Count;
@@ -437,7 +450,6 @@ namespace ESRI.ArcGIS.Geodatabase
 
         // topology container
         public ITopology CreateTopology(string n, double clusterTolerance, int maxGeneratedErrorCount, string configurationKeyword) => GdbTopology.Create(this, n, clusterTolerance);
-        public ITopology CreateTopology2(string n, double clusterTolerance, int maxGeneratedErrorCount, string configurationKeyword, double zClusterTolerance) => GdbTopology.Create(this, n, clusterTolerance);
         List<string> TopoNames() => Ws.Rows("SELECT Name FROM GDB_Topologies WHERE Dataset=@p0 COLLATE NOCASE ORDER BY rowid", name).Select(r => (string)r[0]).ToList();
         public int TopologyCount => TopoNames().Count;
         public ITopology get_Topology(int index) => GdbTopology.Open(Ws, TopoNames()[index]);
@@ -447,18 +459,9 @@ namespace ESRI.ArcGIS.Geodatabase
             if (t == null) throw GdbUtil.Err("Topology not found: " + n);
             return GdbTopology.Open(Ws, t);
         }
-        public ITopology get_TopologyByID(int id) => get_Topology(id);
-        public double DefaultClusterTolerance => 0.001;
-        public double MinimumClusterTolerance => 0.000001;
-        public double MaximumClusterTolerance => 1000;
-        public double DefaultZClusterTolerance => 0.001;
 
         public void ChangeSchemaLock(esriSchemaLock schemaLock) { }
-        public void GetCurrentSchemaLocks(out IEnumSchemaLockInfo schemaLockInfo) { schemaLockInfo = null; }
         public bool IsRegisteredAsVersioned => false;
-        public void RegisterAsVersioned(bool makeVersioned) { }
-        public IVersion Version => null;
-        public bool HasUncompressedEdits => false;
 
         // IDatasetName / IName
         string IDatasetName.Category { get => Category; set { } }

@@ -137,9 +137,9 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules.JBNT_CUSTOM.SpaceAttributeCheck
                 foreach (CheckField pField in existFields)
                 {
                     ArrayList codeArray = pField.CodeValues;
-                    // Only fields that have a code list and whose value type is UNKNOWN are
+                    // Only fields that have a code list and whose value type is FieldValueDefault are
                     // checked here; all others are passed over.
-                    if (codeArray == null || codeArray.Count == 0 || pField.FieldValueType != enumFieldValueType.UNKNOWN)
+                    if (codeArray == null || codeArray.Count == 0 || pField.FieldValueType != enumFieldValueType.FieldValueDefault)
                     {
                         continue;
                     }
@@ -439,7 +439,7 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules.JBNT_CUSTOM.SpaceAttributeCheck
                 if (codeArray != null && codeArray.Count > 0)
                 {
                     // 限制值域
-                    if (checkField.FieldType != enumFieldType.RCODE && checkField.FieldType != enumFieldType.CODE)
+                    if (checkField.FieldType != enumFieldType.FieldTypeString && checkField.FieldType != enumFieldType.FieldTypeString)
                     {
                         sExtendWhere = checkField.Name + " not in( ";
                         for (int i = 0; i < codeArray.Count; i++)

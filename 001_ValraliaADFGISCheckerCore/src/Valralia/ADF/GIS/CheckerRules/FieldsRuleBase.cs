@@ -46,14 +46,14 @@ namespace Valralia.ADF.GIS.CheckerRules
             set
             {
                 IList<string> layNameNames = new List<string>();
-                foreach (var v in value.Fields)
+                foreach (CheckField v in value.Fields)
                 {
                     if ((v.CheckClass != null) && (!layNameNames.Contains(v.CheckClassName)))
                         layNameNames.Add(v.CheckClassName);
                 }
                 // A single blob, geometry or unknown field rejects the whole assignment. A dialog
                 // is shown and the previous checkFields are kept.
-                foreach (var v in value.Fields)
+                foreach (CheckField v in value.Fields)
                 {
                     if ((v.FieldType == enumFieldType.FieldTypeBlob ||
                         v.FieldType == enumFieldType.FieldTypeGeometry ||

@@ -107,7 +107,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 // Non-polygon or missing classes are only logged. Validation still returns true
                 // even if none were added, and Execute then checks nothing.
-                if (_Layers.CheckClassList[i].FeatureLayerType == enumFeatureLayerType.Polygon)
+                if (_Layers.CheckClassList[i].FeatureLayerType == enumFeatureLayerType.FTPolygon)
                 {
                     pFea = _Layers.CheckClassList[i].GetSourceFeatureClass();
                     if (pFea != null)

@@ -37,12 +37,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 return false;
             }
-            if (this.OriginClass.FeatureLayerType != enumFeatureLayerType.FeatureLayerTypePolygon)
+            if (this.OriginClass.FeatureLayerType != enumFeatureLayerType.FTPolygon)
             {
                  AddLogMessage("待检数据集中参加拓扑的源图层：" + OriginClass.Name + "不是面图层，无法进行检查！");
                 return false;
             }
-            if (this.DestinationClass.FeatureLayerType != enumFeatureLayerType.FeatureLayerTypePolygon)
+            if (this.DestinationClass.FeatureLayerType != enumFeatureLayerType.FTPolygon)
             {
                 AddLogMessage("待检数据集中参加拓扑的参照图层：" + DestinationClass.Name + "不是面图层，无法进行检查！");
                 return false;

@@ -1,0 +1,2 @@
+-- Template\checkdata.mdb: copied to <work folder>\<task name>.mdb (CheckTask.CopyDataObjToWorkpath).
+-- The code reads no table of it: an empty database.

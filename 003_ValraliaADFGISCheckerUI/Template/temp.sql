@@ -1,0 +1,3 @@
+-- Template\temp.mdb (copied per task by GPHelper.GetTempWorkspace) and temp.mdb beside the program
+-- (scratch geodatabase of AreaCount and several rules). Feature classes are made at run time:
+-- an empty database.

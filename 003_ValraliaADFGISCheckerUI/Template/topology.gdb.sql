@@ -1,0 +1,2 @@
+-- Template\topology.gdb: copied into each task folder (CheckTask.Open); layers are copied in at
+-- run time: an empty database.
