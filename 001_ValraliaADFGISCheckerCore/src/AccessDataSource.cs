@@ -31,7 +31,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 catch
                 {
                     Type t;
-                    t = Type.GetTypeFromProgID("esriDataSourcesGDB.AccessWorkspaceFactory");
+                    t = typeof(ESRI.ArcGIS.DataSourcesGDB.AccessWorkspaceFactoryClass);
                     IWorkspaceFactory wsFactory = (IWorkspaceFactory)Activator.CreateInstance(t);
                     // Errors from this reopen are not caught here and reach the caller.
                     workspace = wsFactory.OpenFromFile(this.DataFileName, 0);
@@ -48,7 +48,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     try
                     {
                         Type t;
-                        t = Type.GetTypeFromProgID("esriDataSourcesGDB.AccessWorkspaceFactory");
+                        t = typeof(ESRI.ArcGIS.DataSourcesGDB.AccessWorkspaceFactoryClass);
                         IWorkspaceFactory wsFactory = (IWorkspaceFactory)Activator.CreateInstance(t);
                         workspace = wsFactory.OpenFromFile(this.DataFileName, 0);
                         ComReleaser.ReleaseCOMObject(wsFactory);

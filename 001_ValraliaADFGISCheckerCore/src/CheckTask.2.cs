@@ -1152,13 +1152,13 @@ namespace Valralia.ADF.GIS.CheckerCore
             {
                 if (Path.GetExtension(dbPath).ToLower() == ".mdb")
                 {
-                    Type tf = Type.GetTypeFromProgID("esriDataSourcesGDB.AccessWorkspaceFactory");
+                    Type tf = typeof(ESRI.ArcGIS.DataSourcesGDB.AccessWorkspaceFactoryClass);
                     wf = Activator.CreateInstance(tf) as IWorkspaceFactory;
                     ws = wf.OpenFromFile(dbPath, 0);
                 }
                 else
                 {
-                    Type tf = Type.GetTypeFromProgID("esriDataSourcesGDB.FileGDBWorkspaceFactory");
+                    Type tf = typeof(ESRI.ArcGIS.DataSourcesGDB.FileGDBWorkspaceFactoryClass);
                     wf = Activator.CreateInstance(tf) as IWorkspaceFactory;
                     ws = wf.OpenFromFile(dbPath, 0);
                 }

@@ -979,13 +979,13 @@ namespace Valralia.ADF.GIS.CheckerCore
                 // null path throws here and returns null.
                 if (System.IO.Path.GetExtension(dbPath).ToLower() == ".mdb")
                 {
-                    Type factoryType = Type.GetTypeFromProgID("esriDataSourcesGDB.AccessWorkspaceFactory");
+                    Type factoryType = typeof(AccessWorkspaceFactoryClass);
                     pWsFactory = (IWorkspaceFactory)Activator.CreateInstance(factoryType);
                     pWorkspace = pWsFactory.OpenFromFile(dbPath, 0);
                 }
                 else
                 {
-                    Type factoryType = Type.GetTypeFromProgID("esriDataSourcesGDB.FileGDBWorkspaceFactory");
+                    Type factoryType = typeof(FileGDBWorkspaceFactoryClass);
                     pWsFactory = (IWorkspaceFactory)Activator.CreateInstance(factoryType);
                     pWorkspace = pWsFactory.OpenFromFile(dbPath, 0);
                 }
@@ -1032,7 +1032,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 // The path is joined with a backslash. Name must be the file name as it appears on
                 // disk for File.Exists to find an existing database.
                 string strPath = targetFolder + "\\" + Name;
-                Type factoryType = Type.GetTypeFromProgID("esriDataSourcesGDB.AccessWorkspaceFactory");
+                Type factoryType = typeof(AccessWorkspaceFactoryClass);
                 IWorkspaceFactory pWsFactory = (IWorkspaceFactory)Activator.CreateInstance(factoryType);
                 if (!System.IO.File.Exists(strPath))
                 {

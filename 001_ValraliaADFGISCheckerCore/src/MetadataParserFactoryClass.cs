@@ -1,5 +1,4 @@
 using System;
-using Valralia.ADF.DevExpress.Utils;
 using Valralia.ADF.MIS.DB.Public.Enum;
 using Valralia.ADF.MIS.DB.Public.Interface;
 using Valralia.ADF.MIS.Utility.DevExpressEx;

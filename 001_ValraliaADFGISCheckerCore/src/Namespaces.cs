@@ -1,6 +1,5 @@
 // Namespaces that using-lines of this part name and that hold no type the part uses.
 // Declared here, empty, so that those lines compile.
-namespace Valralia.ADF.DevExpress.Utils { }
 namespace Valralia.ADF.GIS.BusinessObject { }
 namespace Valralia.ADF.GIS.CheckerCore.BLL { }
 namespace Valralia.ADF.GIS.CheckerCore.Config { }

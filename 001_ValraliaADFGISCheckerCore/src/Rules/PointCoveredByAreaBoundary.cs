@@ -22,7 +22,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             AliasName = "点必须被另外一个面层的边界所覆盖";
             Name = "PointCoveredByAreaBoundary";
             helpString = "点必须在多边形边界上。例如，有一个点要素类代表公共汽车站，另有一个多边形要素类代表地块，按本规则，公共汽车站必须位于地块的边界上。另一个例子是行政界碑必须落在行政区多边形的边界上。不满足该规则的点要素被标记为错误";
-            topologyRuleType = esriTopologyRuleType.esriTRTLineNoDangles;//13
+            topologyRuleType = esriTopologyRuleType.esriTRTPointCoveredByAreaBoundary;//13
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 
             // The rule type is set again just before BuildTopology, so the topology uses it even
             // if the field was changed after construction.
-            topologyRuleType = esriTopologyRuleType.esriTRTLineNoDangles;//13
+            topologyRuleType = esriTopologyRuleType.esriTRTPointCoveredByAreaBoundary;//13
             if (!BuildTopology())
                 return false;
 

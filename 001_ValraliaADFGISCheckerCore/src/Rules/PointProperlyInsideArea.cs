@@ -40,7 +40,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             set
             {
                 if (_MustInArea)
-                    topologyRuleType = esriTopologyRuleType.esriTRTLineCoveredByLineClass;//15;
+                    topologyRuleType = esriTopologyRuleType.esriTRTPointProperlyInsideArea;//15;
                 _MustInArea = value;
             }
         }
@@ -81,7 +81,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     return false;
                 }
 
-                topologyRuleType = esriTopologyRuleType.esriTRTLineCoveredByLineClass;//15;
+                topologyRuleType = esriTopologyRuleType.esriTRTPointProperlyInsideArea;//15;
                 if (!BuildTopology())
                     return false;
 

@@ -1488,7 +1488,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
             IWorkspace workspace = null;
             try
             {
-                Type t = Type.GetTypeFromProgID("esriDataSourcesGDB.AccessWorkspaceFactory");
+                Type t = typeof(AccessWorkspaceFactoryClass);
                 workspaceFactory = (IWorkspaceFactory)Activator.CreateInstance(t);
                 workspace = workspaceFactory.OpenFromFile(dbPath, 0);
             }
@@ -1797,7 +1797,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
         /// 获取文本字译
         /// </summary>
         /// <returns></returns>
-        private static ITextSymbol GetTextSymbol()
+        private static ESRI.ArcGIS.Display.ITextSymbol GetTextSymbol()
         {
             // Black 9-point Verdana, neither bold, italic nor underlined.
             StdFont pFont = new StdFontClass();
@@ -1806,7 +1806,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
             pFont.Italic = false;
             pFont.Bold = false;
             pFont.Underline = false;
-            ITextSymbol pTxtSym = new TextSymbolClass();
+            ESRI.ArcGIS.Display.ITextSymbol pTxtSym = new ESRI.ArcGIS.Display.TextSymbolClass();
             pTxtSym.Color = ToolHelper.GetColor(0, 0, 0) as ESRI.ArcGIS.Display.IColor;
             pTxtSym.Font = pFont as stdole.IFontDisp;
             return pTxtSym;

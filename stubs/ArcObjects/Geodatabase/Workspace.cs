@@ -29,7 +29,7 @@ namespace ESRI.ArcGIS.Geodatabase
         // the real spelling of a path on a case-sensitive disk (SQLite opens files natively, outside MONO_IOMAP)
         public static string Resolve(string p)
         {
-            if (string.IsNullOrEmpty(p) || File.Exists(p) && Directory.GetParent(p) is DirectoryInfo d0 && d0.Exists && Directory.GetFileSystemEntries(d0.FullName).Any(e => e.EndsWith("/" + System.IO.Path.GetFileName(p), StringComparison.Ordinal))) return p;
+            if (string.IsNullOrEmpty(p) || File.Exists(p) || Directory.Exists(p)) return p;
             var parts = p.Split('/'); string cur = parts[0].Length == 0 ? "/" : parts[0];
             for (int i = 1; i < parts.Length; i++)
             {
