@@ -133,7 +133,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             string[] dbjsdocs = Directory.GetDirectories(this._modelRootPath, "0.省级数据库建设文档");
             // Only the first folder found with this name is used; on Windows the match ignores
             // case.
-            if (_treeType == EnumTreeType.数据结构合法性检查)
+            if (_treeType == EnumTreeType.checkData)
             {
                 ValidDirNode dbjsDocNode = new ValidDirNode();
                 dbjsDocNode.ParentNode = root;
@@ -341,7 +341,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                                 System.IO.DirectoryInfo dinfo = new System.IO.DirectoryInfo(xjdata);
                                 // Only the structure check scans county contents; the other tree
                                 // type gets fixed placeholder layers instead.
-                                if (this._treeType == EnumTreeType.数据结构合法性检查)//只有在“数据接口合法性检查树”中才生成
+                                if (this._treeType == EnumTreeType.checkData)//只有在“数据接口合法性检查树”中才生成
                                 {
                                     System.IO.FileSystemInfo[] fsinfos = dinfo.GetFileSystemInfos();
                                     foreach (FileSystemInfo fsinfo in fsinfos)
@@ -364,7 +364,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                             {
                                 // Folders under a city that do not match the county naming rule
                                 // are redundant.
-                                if (this._treeType == EnumTreeType.数据结构合法性检查)//只有在“数据接口合法性检查树”中才生成
+                                if (this._treeType == EnumTreeType.checkData)//只有在“数据接口合法性检查树”中才生成
                                 {
                                     ValidDirNode fileNode = new ValidDirNode();
                                     fileNode.ParentNode = xzqdmNode;
@@ -383,7 +383,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     // Every file directly in a city folder is redundant.
                     foreach (string file in docfiles1)
                     {
-                        if (this._treeType == EnumTreeType.数据结构合法性检查)
+                        if (this._treeType == EnumTreeType.checkData)
                         {
                             ValidFileNode fileNode = new ValidFileNode();
                             fileNode.ParentNode = xzqdmNode;
@@ -403,7 +403,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             {
                 if (fsinfo is FileInfo)
                 {
-                    if (this._treeType == EnumTreeType.数据结构合法性检查)
+                    if (this._treeType == EnumTreeType.checkData)
                     {
                         ValidFileNode fileNode = new ValidFileNode();
                         fileNode.Name = fsinfo.Name;
@@ -421,7 +421,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 // passes the city test above and is also listed here as redundant.
                 if (!CheckFileName("0.省级数据库建设文档", fsinfo.Name)
                     && !CheckFileName("******#", fsinfo.Name)
-                    && this._treeType == EnumTreeType.数据结构合法性检查)
+                    && this._treeType == EnumTreeType.checkData)
                 {
                     ValidDirNode xzqdmNode = new ValidDirNode();
                     xzqdmNode.Name = fsinfo.Name;
@@ -450,7 +450,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             string tempXzqdmyear = (this._currentXZQDM + this._dataYear);
             switch (inputType)
             {
-                case enumInputType.gdb:
+                case enumInputType.enumMdbFile:
                     // The prefix is the six-digit county code and the four-digit year, e.g.
                     // "123456" plus the year gives the ten-digit start of "…sde.mdb".
                     fileName = string.Format("{0}sde.mdb", tempXzqdmyear);
@@ -467,7 +467,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                         }
                     }
                     break;
-                case enumInputType.vct:
+                case enumInputType.enumVCTFile:
                     foreach (FileSystemInfo file in files)
                     {
                         tempfilename = Path.GetFileName(file.FullName);
@@ -480,10 +480,8 @@ namespace Valralia.ADF.GIS.CheckerUI
                         }
                     }
                     break;
-                case enumInputType.shp:
+                case enumInputType.enumShapeFile:
                     //跳过if，进入到调用readshapefilenames方法里面去检查
-                    break;
-                case enumInputType.raster:
                     break;
                 default:
                     break;
@@ -514,7 +512,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             string currentTemplateXzqdmyear = this._currentXZQDM + this._dataYear;
             switch (this._inputDataType)
             {
-                case enumInputType.gdb:
+                case enumInputType.enumMdbFile:
                     {
                         // In the condition below, && binds tighter than ||. So the "66" prefix
                         // test applies only to the thirteen-digit form, and any ten-digit name
@@ -660,7 +658,7 @@ namespace Valralia.ADF.GIS.CheckerUI
 
                     }
                     break;
-                case enumInputType.shp:
+                case enumInputType.enumShapeFile:
                     {
                         //判断当前结点是否已经有创建的子文件结点，矢量数据目录比较特殊，此处相当于一个绑定行为。
                         //如果矢量目录下已经创建过文件节点，那GIS矢量数据要单独判断下
@@ -773,7 +771,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                         }
                     }
                     break;
-                case enumInputType.vct:
+                case enumInputType.enumVCTFile:
                     {
                         //VCT数据，要求VCT文件名必须为10位行政区划码开头（匹配时忽略大小写）
                         string tempFileName = Path.GetFileName(fileSysInfo.FullName);
@@ -820,7 +818,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                                 // finds in this file's folder. With several such files, that need
                                 // not be the file being judged.
                                 Valralia.ADF.GIS.CheckerCore.IFilepathSniffer sniffer =
-                                    Valralia.ADF.GIS.CheckerCore.FilepathSnifferFactory.CreateSniffer(enumEsriDemFormat.enumEsriVector);
+                                    Valralia.ADF.GIS.CheckerCore.FilepathSnifferFactory.CreateSniffer(enumEsriDemFormat.enumVct);
                                 string dir = Path.GetDirectoryName(fileSysInfo.FullName);
                                 sniffer.SetSnifferDirectory(dir);
                                 IList<string> files = sniffer.GetFilepathList();
@@ -902,8 +900,6 @@ namespace Valralia.ADF.GIS.CheckerUI
                             return;
                         }
                     }
-                    break;
-                case enumInputType.raster:
                     break;
 
             }
@@ -1087,7 +1083,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 parentdirNode.ChildNodes.Add(tempDirNode);
                 
                 //矢量数据
-                if (tempDirNode.FullPath.EndsWith("1.矢量数据") && this._inputDataType == enumInputType.shp)
+                if (tempDirNode.FullPath.EndsWith("1.矢量数据") && this._inputDataType == enumInputType.enumShapeFile)
                 {
                     //根据当前目录的文件是否完整来构造树？
                     AddChildsToValidDirNodeVector(tempDirNode, fileSysInfo);
@@ -1095,7 +1091,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     /*******************增加目录下的冗余文件*************************/
                     AddMoreFileChildsToValidDirNodeVector(tempDirNode, fileSysInfo);
                 }
-                else if (tempDirNode.FullPath.EndsWith("1.矢量数据") && this._inputDataType == enumInputType.gdb)
+                else if (tempDirNode.FullPath.EndsWith("1.矢量数据") && this._inputDataType == enumInputType.enumMdbFile)
                 {
                     // Each entry is judged as a candidate database, then one missing node is added
                     // if the expected database is absent.
@@ -1107,10 +1103,10 @@ namespace Valralia.ADF.GIS.CheckerUI
                     }
 
 
-                    this.AddChildsToValidDirNodeVectorCheckMiss(fsinfos1, enumInputType.gdb, tempDirNode);
+                    this.AddChildsToValidDirNodeVectorCheckMiss(fsinfos1, enumInputType.enumMdbFile, tempDirNode);
 
                 }
-                else if (tempDirNode.FullPath.EndsWith("1.矢量数据") && this._inputDataType == enumInputType.vct)
+                else if (tempDirNode.FullPath.EndsWith("1.矢量数据") && this._inputDataType == enumInputType.enumVCTFile)
                 {
                     DirectoryInfo dinfo = (DirectoryInfo)fileSysInfo;
                     FileSystemInfo[] fsinfos1 = dinfo.GetFileSystemInfos();//逐层遍历
@@ -1119,7 +1115,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                         AddChildsToValidDirNodeVector(tempDirNode, fsinfo1);
                     }
 
-                    this.AddChildsToValidDirNodeVectorCheckMiss(fsinfos1, enumInputType.vct, tempDirNode);
+                    this.AddChildsToValidDirNodeVectorCheckMiss(fsinfos1, enumInputType.enumVCTFile, tempDirNode);
                 }
                 else
                 {
@@ -1581,9 +1577,9 @@ namespace Valralia.ADF.GIS.CheckerUI
             FileInfo[] files = dir.GetFiles("*.*", SearchOption.TopDirectoryOnly);
             foreach (GwDataObject childdataobject in curDataObject.ChildObjects)
             {
-                if (childdataobject.ObjectType == EnumObjectType.GwDataFolder && childdataobject.IsMatchName(dirname))
+                if (childdataobject.ObjectType == EnumObjectType.DataFolder && childdataobject.IsMatchName(dirname))
                 {
-                    if (childdataobject.Necessary && childdataobject.ParentObject.ObjectType == EnumObjectType.GwDataFoloder)
+                    if (childdataobject.Necessary && childdataobject.ParentObject.ObjectType == EnumObjectType.DataFolder)
                     {
                         resultName = dirname;
                     }

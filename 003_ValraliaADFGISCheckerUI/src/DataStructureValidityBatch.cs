@@ -96,7 +96,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             var dirs0 = System.IO.Directory.GetDirectories(_modelRootPath,"0.省级数据库建设文档");
             // Only the All_1401 tree type checks the document folder; other types skip it
             // entirely.
-            if (_treeType == EnumTreeType.All_1401)
+            if (_treeType == EnumTreeType.checkData)
             {
                 file0 = new ValidDirNode();
                 file0.ParentNode = rootFileSys;
@@ -301,7 +301,7 @@ namespace Valralia.ADF.GIS.CheckerUI
 
 					                // Only the All_1401 tree type scans folder contents. Other
 					                // types get four fixed NotMatch nodes instead.
-					                if (_treeType == EnumTreeType.All_1401)
+					                if (_treeType == EnumTreeType.checkData)
 					                {
 						                FileSystemInfo[] files = dir.GetFileSystemInfos();
 						                foreach (var onefile in files)
@@ -328,7 +328,7 @@ namespace Valralia.ADF.GIS.CheckerUI
 								{
 					                // A subfolder not named as a county is listed as redundant in
 					                // All_1401 mode and ignored otherwise.
-					                if (_treeType == EnumTreeType.All_1401)
+					                if (_treeType == EnumTreeType.checkData)
 					                {
 						                ValidDirNode file2 = new ValidDirNode();
 						                file2.ParentNode = file0;
@@ -348,7 +348,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     string[] fileschild = System.IO.Directory.GetFiles(dir0);
                     foreach(string curfile in fileschild)
                     {
-                        if (_treeType == EnumTreeType.All_1401)
+                        if (_treeType == EnumTreeType.checkData)
                         {
                             ValidFileNode fr = new ValidFileNode();
                             fr.ParentNode = file0;
@@ -371,7 +371,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             {
 	            if (onefile is FileInfo)
 	            {
-		            if (_treeType == EnumTreeType.All_1401)
+		            if (_treeType == EnumTreeType.checkData)
 		            {
 			            ValidFileNode file10 = new ValidFileNode();
 			            file10.Name = onefile.Name;
@@ -386,7 +386,7 @@ namespace Valralia.ADF.GIS.CheckerUI
 		            // already handled above, are not listed again.
 		            if (!CheckFileName(@"0.省级数据库建设文档" , onefile.Name) && !CheckFileName(@"******#" , onefile.Name))
 		            {
-			            if (_treeType == EnumTreeType.All_1401)
+			            if (_treeType == EnumTreeType.checkData)
 			            {
 				            {
 				            ValidDirNode file11 = new ValidDirNode();
@@ -426,7 +426,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             string sxspmc = _currentXZQDM + _dataYear;
             switch (inputType)
             {
-                case enumInputType.EMDatabase:
+                case enumInputType.enumMdbFile:
                     filename = string.Format("{0}sde.mdb", sxspmc);
                     foreach (FileSystemInfo fs in files)
                     {
@@ -441,10 +441,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                         }
                     }
                     break;
-                case enumInputType.ShapeFile:
-                    //do nothing
-                    break;
-                case enumInputType.Vector:
+                case enumInputType.enumVCTFile:
                     foreach (FileSystemInfo fs in files)
                     {
                         string temp = Path.GetFileName(fs.FullName);
@@ -457,10 +454,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                         }
                     }
                     break;
-                case enumInputType.Unknown:
-                    //do nothing
-                    break;
-                case enumInputType.ACCESSDatabase:
+                case enumInputType.enumShapeFile:
                     //do nothing
                     break;
 
@@ -486,7 +480,7 @@ namespace Valralia.ADF.GIS.CheckerUI
         {
             switch (_inputDataType)
             {
-                case enumInputType.ACCESSDatabase:
+                case enumInputType.enumShapeFile:
                     #region GDB库
                     ValidFileNode file2 = null;
                     // The folder is read only while its node is still unclassified.
@@ -606,7 +600,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     }
                     break;
                 #endregion
-                case enumInputType.EMDatabase:
+                case enumInputType.enumMdbFile:
                     #region 个人库
                     string filename_ex = Path.GetFileName(fileSysInfo.FullName);
                     string sxspmc = _currentXZQDM + _dataYear;
@@ -745,7 +739,7 @@ namespace Valralia.ADF.GIS.CheckerUI
 
                     break;
                     #endregion
-                case enumInputType.Vector:
+                case enumInputType.enumVCTFile:
                     #region 矢量
                     string os = Path.GetFileName(fileSysInfo.FullName);
                     string sim = _currentXZQDM + _dataYear;
@@ -784,7 +778,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                         {
                             List<string> noNecessLayers = new List<string>();
                             //检查图层
-                            IFilepathSniffer sniffer = FilepathSnifferFactory.CreateSniffer(enumEsriDemFormat.Vct);
+                            IFilepathSniffer sniffer = FilepathSnifferFactory.CreateSniffer(enumEsriDemFormat.enumVct);
                             string dir = Path.GetDirectoryName(fileSysInfo.FullName);
                             sniffer.SetSnifferDirectory(dir);
                             IList<string> filepathList = sniffer.GetFilepathList();
@@ -1085,7 +1079,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     gwDataObject = checkScheme.CatalogDataObject;
                     _dataStruct = checkScheme.DataStruct;
                 }
-                if ((f.FullPath.EndsWith(@"1.矢量数据")) && _inputDataType == enumInputType.ACCESSDatabase)
+                if ((f.FullPath.EndsWith(@"1.矢量数据")) && _inputDataType == enumInputType.enumShapeFile)
                 {
                     // The folder itself is handed over, not its children, because its shapefiles
                     // are read as one workspace. Extra non-shapefile files are added afterwards.
@@ -1093,7 +1087,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     AddMoreFileChildsToValidDirNodeVector(f, fileSysInfo);
                     return;
                 }
-                else if ((f.FullPath.EndsWith(@"1.矢量数据")) && _inputDataType == enumInputType.EMDatabase)
+                else if ((f.FullPath.EndsWith(@"1.矢量数据")) && _inputDataType == enumInputType.enumMdbFile)
                 {
                     DirectoryInfo dir = (DirectoryInfo)fileSysInfo;
                     FileSystemInfo[] files = dir.GetFileSystemInfos();
@@ -1104,11 +1098,11 @@ namespace Valralia.ADF.GIS.CheckerUI
                     }
                     // After each child is classified, a missing node is added if the expected
                     // database file is absent.
-                    AddChildsToValidDirNodeVectorCheckMiss(files, enumInputType.EMDatabase, f);
+                    AddChildsToValidDirNodeVectorCheckMiss(files, enumInputType.enumMdbFile, f);
                     return;
                     
                 }
-                else if ((f.FullPath.EndsWith(@"1.矢量数据")) && _inputDataType == enumInputType.Vector)
+                else if ((f.FullPath.EndsWith(@"1.矢量数据")) && _inputDataType == enumInputType.enumVCTFile)
                 {
                     DirectoryInfo dir = (DirectoryInfo)fileSysInfo;
                     FileSystemInfo[] files = dir.GetFileSystemInfos();
@@ -1117,7 +1111,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     {
                         AddChildsToValidDirNodeVector(f, childfile);
                     }
-                    AddChildsToValidDirNodeVectorCheckMiss(files, enumInputType.Vector, f);
+                    AddChildsToValidDirNodeVectorCheckMiss(files, enumInputType.enumVCTFile, f);
                     return;
                 }
                 
@@ -1511,7 +1505,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 //数据对象为文件夹类型且匹配名称
                 if (dataObj.ObjectType == EnumObjectType.DataFolder && dataObj.IsMatchName(dirName))
                 {
-                    if (dataObj.Necessary && dataObj.ParentObject.ObjectType == EnumObjectType.DataRule)
+                    if (dataObj.Necessary && dataObj.ParentObject.ObjectType == EnumObjectType.DataPackage)
                     {
                         //处理省级建设文档文件夹里面的文件夹，文件夹里面只有"元数据"文件夹,
                         //元数据文件夹里面只要有一个满足条件的."元数据"文件夹可以通过检查

@@ -193,7 +193,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     }
                 }
                 // Releases the COM reader once its array has been copied into the table.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(xlsReader);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(xlsReader)) System.Runtime.InteropServices.Marshal.ReleaseComObject(xlsReader);
                 return table;
             }
             catch (Exception err)

@@ -361,7 +361,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     // For a geometry bag, only the first element's spatial reference decides
                     // whether projection is needed. Every element in the bag is then projected the
                     // same way.
-                    if (locInfo.ElementType == enumElementType.GeometryBag)
+                    if (locInfo.ElementType == enumElementType.ElementCollection)
                     {
                         int type = 0;
                         for (int i = 0; i < locInfo.EleCollection.Count; i++)
@@ -525,28 +525,28 @@ namespace Valralia.ADF.GIS.CheckerUI
                 {
                     switch (pGwDataObj.CheckObjectType)
                     {
-                        case EnumCheckObjectType.Datasource://数据源级
+                        case EnumCheckObjectType.VectorType://数据源级
                             IWorkspace curWorkSpace = pGwDataObj.DataSourceLink.DLGDataSource.Workspace;
                             break;
-                        case EnumCheckObjectType.FeatureClass://要素类级
+                        case EnumCheckObjectType.RasterDOMType://要素类级
                             break;
-                        case EnumCheckObjectType.AttributeTable://属性表级
+                        case EnumCheckObjectType.TableType://属性表级
                             break;
-                        case EnumCheckObjectType.Record://记录级--入库检查结果表
+                        case EnumCheckObjectType.RasterDEMType://记录级--入库检查结果表
                             break;
-                        case EnumCheckObjectType.Layer://图层级
+                        case EnumCheckObjectType.MetaDataTypeDLG://图层级
                             break;
-                        case EnumCheckObjectType.Field://表字段
+                        case EnumCheckObjectType.MetaDataTypeDOM://表字段
                             break;
-                        case EnumCheckObjectType.Geometry://几何级
+                        case EnumCheckObjectType.MetaDataTypeDEM://几何级
                             break;
-                        case EnumCheckObjectType.Attribute://属性
+                        case EnumCheckObjectType.MetaDataTypeDRG://属性
                             break;
-                        case EnumCheckObjectType.ALLObject://检查工程所有数据源
+                        case EnumCheckObjectType.CatalogType://检查工程所有数据源
                             break;
-                        case EnumCheckObjectType.Relationship://空间关系
+                        case EnumCheckObjectType.MateDataType://空间关系
                             break;
-                        case EnumCheckObjectType.RecordRelationship://记录之间的关系
+                        case EnumCheckObjectType.OtherDataType://记录之间的关系
                             break;
                     }
                 }

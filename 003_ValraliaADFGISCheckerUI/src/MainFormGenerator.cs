@@ -350,7 +350,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 // file. If no record comes back, the graphic is removed from the map.
                 if (artiCheckInfo != null)
                 {
-                    CheckError error = CheckError.GetCheckError(artiCheckInfo.Id);
+                    CheckError error = CheckError.GetCheckError(artiCheckInfo.Id) as CheckError;
                     
                 }
                 else
@@ -611,9 +611,9 @@ namespace Valralia.ADF.GIS.CheckerUI
             newContainer.Name = string.Format("批量质检{0}", "任务");
             newContainer.Tasks = _alltasks;
             newContainer.CreationTime = DateTime.Now.ToString();
-            // _alltasks must hold at least one task. It is set only by the second constructor, and
-            // an empty list throws here with no handler around it.
-            newContainer.CurrentTask = _alltasks[0];
+            // _alltasks is set only by the second constructor. With no task yet the list opens
+            // empty, so a first task can be created there.
+            newContainer.CurrentTask = _alltasks.Count > 0 ? _alltasks[0] : null;
 
             taskForm.InitObjects(newContainer, _operationType, _currentTask);
             taskForm.OnTaskDbClickEx += new TaskDbClickExEventHandler(formTaskList_OnTaskDbClickEx);
@@ -792,7 +792,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             isViewCheckResult = false;
 
             //执行人工检查时的界面
-            List<CheckItem> items = ApplicationUtility.CurrentRuntime.CurrentTask.Scheme.GetCheckItemByCheckType(enumCheckErrorType.ArtiCheck);
+            List<CheckItem> items = ApplicationUtility.CurrentRuntime.CurrentTask.Scheme.GetCheckItemByCheckType(enumCheckErrorType.ArticialCheck);
 
             if (items.Count > 0)
             {
@@ -804,7 +804,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 return;
             }
 
-            SetArtiCheckUI(enumCheckErrorType.ArtiCheck);
+            SetArtiCheckUI(enumCheckErrorType.ArticialCheck);
 
             _btnArctiCheck.Down = true;
             _btnAutoCheck.Down = false;
@@ -832,7 +832,7 @@ namespace Valralia.ADF.GIS.CheckerUI
         {
             isViewCheckResult = true;
             //执行人工检查时的界面
-            List<CheckItem> items = ApplicationUtility.CurrentRuntime.CurrentTask.Scheme.GetCheckItemByCheckType(enumCheckErrorType.ArtiCheck);
+            List<CheckItem> items = ApplicationUtility.CurrentRuntime.CurrentTask.Scheme.GetCheckItemByCheckType(enumCheckErrorType.ArticialCheck);
 
             if (items.Count > 0)
             {
@@ -844,7 +844,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 return;
             }
 
-            SetArtiCheckUI(enumCheckErrorType.ArtiCheck);
+            SetArtiCheckUI(enumCheckErrorType.ArticialCheck);
 
             _btnArctiCheck.Down = true;
             _btnAutoCheck.Down = false;
@@ -1540,7 +1540,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 if (_ucErrorList.ShowCheckErrorList(type))
                 {
                     isSuccess = true;
-                    _ucMapPreViewControl.InitErrorResultList(_currentTask, enumCheckErrorType.ArtiCheck);
+                    _ucMapPreViewControl.InitErrorResultList(_currentTask, enumCheckErrorType.ArticialCheck);
                 }
             }
             catch (Exception ex)
@@ -1585,7 +1585,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                         // DLG data or without an open workspace are skipped silently.
                         dataObject = lstdataObject.Find(delegate(GwDataObject temp)
                         {
-                            return temp.CheckObjectType == EnumCheckObjectType.DLG;
+                            return temp.CheckObjectType == EnumCheckObjectType.VectorType;
                         });
                         if (dataObject != null)
                         {
@@ -1782,19 +1782,19 @@ namespace Valralia.ADF.GIS.CheckerUI
                         e = new MarkerElement();
                         e.Geometry = f.Shape;
 
-                        loaInfo.ElementType = enumElementType.Point;
+                        loaInfo.ElementType = enumElementType.MarkerElement;
                         break;
                     case esriGeometryType.esriGeometryPolygon:
                         e = new PolygonElement();
                         e.Geometry = f.Shape;
 
-                        loaInfo.ElementType = enumElementType.Polygon;
+                        loaInfo.ElementType = enumElementType.PolygonElement;
                         break;
                     case esriGeometryType.esriGeometryPolyline:
                         e = new LineElement();
                         e.Geometry = f.Shape;
 
-                        loaInfo.ElementType = enumElementType.Polyline;
+                        loaInfo.ElementType = enumElementType.LineElement;
                         break;
                 }
 
@@ -2108,11 +2108,11 @@ namespace Valralia.ADF.GIS.CheckerUI
         {
             // Metadata loads all task data in layer order; MetadataOutFile opens the metadata
             // viewer; any other type loads only matching data.
-            if (type == EnumCheckObjectType.Metadata)
+            if (type == EnumCheckObjectType.MateDataType)
             {
                 AddTaskData2Map(task);
             }
-            else if (type == EnumCheckObjectType.MetadataOutFile)
+            else if (type == EnumCheckObjectType.MetaDataTypeDLG)
             {
                 FormMetaView frmMetaView = new FormMetaView();
                 frmMetaView.InitObject(task);
@@ -2203,7 +2203,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             _ucErrorList.ClearError();
 
             // The error list is bound to the task only in manual-check mode.
-            if (operationType == enumCheckErrorType.ArtiCheck)
+            if (operationType == enumCheckErrorType.ArticialCheck)
             {
                 _ucErrorList.CurrentTask = task;
             }
@@ -2226,42 +2226,42 @@ namespace Valralia.ADF.GIS.CheckerUI
                         // loads both DOM and DEM rasters, and the other object types load nothing.
                         switch (dataObject.CheckObjectType)
                         {
-                            case EnumCheckObjectType.DLG:
-                                if (type == EnumCheckObjectType.DLG)
+                            case EnumCheckObjectType.VectorType:
+                                if (type == EnumCheckObjectType.VectorType)
                                 {
                                     wsp = dataObject.DataSourceLink.DLGDataSource.Workspace;
                                     AddFeatureClasses(wsp);
                                 }
                                 break;
-                            case EnumCheckObjectType.DOM:
-                                if (type == EnumCheckObjectType.DEM || type == EnumCheckObjectType.DOM)
+                            case EnumCheckObjectType.RasterDOMType:
+                                if (type == EnumCheckObjectType.RasterDEMType || type == EnumCheckObjectType.RasterDOMType)
                                 {
                                     pRasterDataset = (dataObject.DataSourceLink.DOMDataSource as RasterDataSource).GetRasterDataset();
                                     AddRasterLayer(pRasterDataset);
                                 }
                                 break;
-                            case EnumCheckObjectType.DEM:
-                                if (type == EnumCheckObjectType.DEM || type == EnumCheckObjectType.DOM)
+                            case EnumCheckObjectType.RasterDEMType:
+                                if (type == EnumCheckObjectType.RasterDEMType || type == EnumCheckObjectType.RasterDOMType)
                                 {
                                     pRasterDataset = (dataObject.DataSourceLink.DEMDataSource as RasterDataSource).GetRasterDataset();
                                     AddRasterLayer(pRasterDataset);
                                 }
                                 break;
-                            case EnumCheckObjectType.Attribute:
+                            case EnumCheckObjectType.MetaDataTypeDEM:
                                 break;
-                            case EnumCheckObjectType.XML:
+                            case EnumCheckObjectType.MetaDataTypeDOM:
                                 break;
-                            case EnumCheckObjectType.MetadataOutFile:
+                            case EnumCheckObjectType.MetaDataTypeDLG:
                                 break;
-                            case EnumCheckObjectType.Other:
+                            case EnumCheckObjectType.OtherDataType:
                                 break;
-                            case EnumCheckObjectType.Metadata:
+                            case EnumCheckObjectType.MateDataType:
                                 break;
-                            case EnumCheckObjectType.File:
+                            case EnumCheckObjectType.CatalogType:
                                 break;
-                            case EnumCheckObjectType.Raster:
+                            case EnumCheckObjectType.MetaDataTypeDRG:
                                 break;
-                            case EnumCheckObjectType.Table:
+                            case EnumCheckObjectType.TableType:
                                 break;
                         }
                     }
@@ -2438,26 +2438,26 @@ namespace Valralia.ADF.GIS.CheckerUI
             {
                 switch (dataObject.CheckObjectType)
                 {
-                    case EnumCheckObjectType.DLG:
+                    case EnumCheckObjectType.VectorType:
                         lstDlg.Add(dataObject);
                         break;
-                    case EnumCheckObjectType.DOM:
-                    case EnumCheckObjectType.DEM:
+                    case EnumCheckObjectType.RasterDOMType:
+                    case EnumCheckObjectType.RasterDEMType:
                         lstDom.Add(dataObject);
                         break;
-                    case EnumCheckObjectType.Attribute:
-                    case EnumCheckObjectType.XML:
-                    case EnumCheckObjectType.MetadataOutFile:
-                    case EnumCheckObjectType.Other:
+                    case EnumCheckObjectType.MetaDataTypeDEM:
+                    case EnumCheckObjectType.MetaDataTypeDOM:
+                    case EnumCheckObjectType.MetaDataTypeDLG:
+                    case EnumCheckObjectType.OtherDataType:
                         lstOther.Add(dataObject);
                         break;
-                    case EnumCheckObjectType.Metadata:
+                    case EnumCheckObjectType.MateDataType:
                         break;
-                    case EnumCheckObjectType.File:
+                    case EnumCheckObjectType.CatalogType:
                         break;
-                    case EnumCheckObjectType.Raster:
+                    case EnumCheckObjectType.MetaDataTypeDRG:
                         break;
-                    case EnumCheckObjectType.Table:
+                    case EnumCheckObjectType.TableType:
                         break;
                 }
             }
@@ -2520,33 +2520,33 @@ namespace Valralia.ADF.GIS.CheckerUI
 
                         switch (dataObject.CheckObjectType)
                         {
-                            case EnumCheckObjectType.DLG:
+                            case EnumCheckObjectType.VectorType:
                                 wsp = dataObject.DataSourceLink.DLGDataSource.Workspace;
                                 AddFeatureClasses(wsp);
                                 break;
-                            case EnumCheckObjectType.DOM:
+                            case EnumCheckObjectType.RasterDOMType:
                                 pRasterDataset = (dataObject.DataSourceLink.DOMDataSource as RasterDataSource).GetRasterDataset();
                                 AddRasterLayer(pRasterDataset);
                                 break;
-                            case EnumCheckObjectType.DEM:
+                            case EnumCheckObjectType.RasterDEMType:
                                 pRasterDataset = (dataObject.DataSourceLink.DEMDataSource as RasterDataSource).GetRasterDataset();
                                 AddRasterLayer(pRasterDataset);
                                 break;
-                            case EnumCheckObjectType.Attribute:
+                            case EnumCheckObjectType.MetaDataTypeDEM:
                                 break;
-                            case EnumCheckObjectType.XML:
+                            case EnumCheckObjectType.MetaDataTypeDOM:
                                 break;
-                            case EnumCheckObjectType.MetadataOutFile:
+                            case EnumCheckObjectType.MetaDataTypeDLG:
                                 break;
-                            case EnumCheckObjectType.Other:
+                            case EnumCheckObjectType.OtherDataType:
                                 break;
-                            case EnumCheckObjectType.Metadata:
+                            case EnumCheckObjectType.MateDataType:
                                 break;
-                            case EnumCheckObjectType.File:
+                            case EnumCheckObjectType.CatalogType:
                                 break;
-                            case EnumCheckObjectType.Raster:
+                            case EnumCheckObjectType.MetaDataTypeDRG:
                                 break;
-                            case EnumCheckObjectType.Table:
+                            case EnumCheckObjectType.TableType:
                                 break;
                         }
                     }
@@ -3111,9 +3111,9 @@ namespace Valralia.ADF.GIS.CheckerUI
 
             try
             {
-                if (type == enumControlType.PlaneErrorControl)
+                if (type == enumControlType.PlanePositionPrecision)
                 {
-                    FormPlanePositionError frmCoordImport = new FormPlanePositionError(enumControlType.PlaneErrorControl);
+                    FormPlanePositionError frmCoordImport = new FormPlanePositionError(enumControlType.PlanePositionPrecision);
 
                     if (frmCoordImport.ShowDialog() == DialogResult.OK)
                     {
@@ -3162,7 +3162,7 @@ namespace Valralia.ADF.GIS.CheckerUI
 
                             // The image path is passed on only for the University position-check
                             // method.
-                            if (frmCoordImport.PositionCheckMethod == enumPositionCheckMethod.University)
+                            if (frmCoordImport.PositionCheckMethod == enumPositionCheckMethod.ByBitImage)
                             {
                                 _ucErrorList.ucPlanePositionError.BitImagePath = frmCoordImport.BitImagePath;
                             }
@@ -3223,19 +3223,19 @@ namespace Valralia.ADF.GIS.CheckerUI
         {
             CheckScheme scheme = ApplicationUtility.CurrentRuntime.CurrentTask.Scheme;
             CheckItem checkItem = null;
-            if (type == enumControlType.PlaneErrorControl)
+            if (type == enumControlType.PlanePositionPrecision)
             {
                 checkItem = scheme.GetCheckItemByRuleName("平面位置中误差");
             }
-            else if (type == enumControlType.ElevatorPointControl)
+            else if (type == enumControlType.ElevationPointError)
             {
                 checkItem = scheme.GetCheckItemByRuleName("高程注记点高程中误差检查");
             }
-            else if (type == enumControlType.ElevatorErrorControl)
+            else if (type == enumControlType.ContourElevationError)
             {
                 checkItem = scheme.GetCheckItemByRuleName("等高线高程中误差检查");
             }
-            else if (type == enumControlType.HeightErrorChecker)
+            else if (type == enumControlType.DEMElevationError)
             {
                 checkItem = scheme.GetCheckItemByRuleName("高程中误差检查");
             }
@@ -3270,7 +3270,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             {
                 if (_ucErrorList.AddPointInfoToErrorList(dicPoint, type))
                 {
-                    _ucMapPreViewControl.InitErrorResultList(_currentTask, enumCheckErrorType.ArtiCheck);
+                    _ucMapPreViewControl.InitErrorResultList(_currentTask, enumCheckErrorType.ArticialCheck);
 
                     isScuccess = true;
                 }
@@ -3334,7 +3334,7 @@ namespace Valralia.ADF.GIS.CheckerUI
 
         private void ucErrorList_OnDoubleClickEx(ICheckError chkError, EnumCheckObjectType eunmCheckObjectType)
         {
-            if (eunmCheckObjectType == EnumCheckObjectType.File)
+            if (eunmCheckObjectType == EnumCheckObjectType.CatalogType)
             {
                 _ucMapPreViewControl.SetSelectedTabPage("TabData");
                 // File-type errors are shown in the data tab only, keyed by layer file and feature
@@ -3344,7 +3344,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 return;
             }
 
-            if (eunmCheckObjectType == EnumCheckObjectType.DLG)
+            if (eunmCheckObjectType == EnumCheckObjectType.VectorType)
             {
                 MapControl map = null;
 
@@ -3695,13 +3695,13 @@ namespace Valralia.ADF.GIS.CheckerUI
                     //开始自动检查是单进程模式，直接保存检查对象即可
                     FileCheckTaskOper checkTaskOper = new FileCheckTaskOper(string.Empty);
                     //更改任务状态
-                    if (task.TaskState == EnumCheckTaskState.HadNotChecked)
+                    if (task.TaskState == EnumCheckTaskState.Created)
                     {
-                        task.TaskState = EnumCheckTaskState.HadAutoChecked;
+                        task.TaskState = EnumCheckTaskState.AutoCheck;
                     }
-                    else if (task.TaskState == EnumCheckTaskState.HadInteropChecked)
+                    else if (task.TaskState == EnumCheckTaskState.Interop)
                     {
-                        task.TaskState = EnumCheckTaskState.HadAllChecked;
+                        task.TaskState = EnumCheckTaskState.Finished;
                     }
 
                     checkTaskOper.SaveTask(task);

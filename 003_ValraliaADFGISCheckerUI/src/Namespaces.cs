@@ -4,16 +4,11 @@ namespace Valralia.ADF.GIS.AeControls { }
 namespace Valralia.ADF.GIS.CheckerCore.Base { }
 namespace Valralia.ADF.GIS.CheckerCore.Rule { }
 namespace Valralia.ADF.GIS.CheckerRules.Vct.Rule.Common { }
-namespace Valralia.ADF.GIS.CheckerUI.Runtime.Evaluate.UI { }
-namespace Valralia.ADF.GIS.CheckerUI.SchemeView { }
 namespace Valralia.ADF.GIS.GeoDB.GeoGlobe { }
-namespace Valralia.ADF.GIS.GeoQuery { }
 namespace Valralia.ADF.GIS.Symbol.UI { }
 namespace Valralia.ADF.MIS.Business { }
 namespace Valralia.ADF.MIS.DB.TableFactory { }
 namespace Valralia.ADF.MIS.DataSetModel.DataModel { }
-namespace Valralia.ADF.MIS.FrameWork { }
 namespace Valralia.ADF.MIS.Utility.CoreEx { }
 namespace Valralia.ADF.MIS.Utility.FrameWork { }
 namespace Valralia.ADF.MIS.Utility.Miscellaneous { }
-namespace XlsRead { }

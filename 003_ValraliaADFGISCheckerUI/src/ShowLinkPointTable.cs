@@ -19,7 +19,8 @@ namespace Valralia.ADF.GIS.CheckerUI
 			// the existing helper.
 			if (RasterAdjustHelper.m_RasterAdjustHelper == null)
 				RasterAdjustHelper.Init();
-			m_bitmap = new System.Drawing.Bitmap(GetType().Assembly.GetManifestResourceStream("PlugManage.Raster.LinkPointsTable.bmp"));
+			var bmp = GetType().Assembly.GetManifestResourceStream("PlugManage.Raster.LinkPointsTable.bmp");
+			if (bmp != null) m_bitmap = new System.Drawing.Bitmap(bmp);
 			m_caption = "控制点信息";
 			m_toolTip = "控制点信息";
 			m_name = "ShowLinkPointTable";

@@ -915,7 +915,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 // as gives null quietly when the opened object is not a raster dataset. A failed
                 // open shows a message.
                 IDatasetName pRasterDatasetName =
-                    new RasterDatasetName() as IDatasetName;
+                    new RasterDatasetNameClass() as IDatasetName;
                 pRasterDatasetName.Name = RasterDatasetName;
                 pRasterDatasetName.WorkspaceName = workspaceName;
                 IName nameObject = (pRasterDatasetName as IName);

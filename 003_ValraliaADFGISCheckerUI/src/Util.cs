@@ -57,22 +57,22 @@ namespace Valralia.ADF.GIS.CheckerUI
             Scales.Add(_Scale);
 
             DataType _DataType = new DataType();
-            _DataType.ID = enumMetadataType.DLG;
+            _DataType.ID = enumMetadataType.enumMetadataTypeDLG;
             _DataType.Name = "DLG";
             _DataType.AliasName = "数字线划图";
             DataTypes.Add(_DataType);
             _DataType = new DataType();
-            _DataType.ID = enumMetadataType.DEM;
+            _DataType.ID = enumMetadataType.enumMetadataTypeDEM;
             _DataType.Name = "DEM";
             _DataType.AliasName = "数字高程模型";
             DataTypes.Add(_DataType);
             _DataType = new DataType();
-            _DataType.ID = enumMetadataType.DOM;
+            _DataType.ID = enumMetadataType.enumMetadataTypeDOM;
             _DataType.Name = "DOM";
             _DataType.AliasName = "数字正射影像";
             DataTypes.Add(_DataType);
             _DataType = new DataType();
-            _DataType.ID = enumMetadataType.DRG;
+            _DataType.ID = enumMetadataType.enumMetadataTypeDRG;
             _DataType.Name = "DRG";
             _DataType.AliasName = "数字栅格图";
             DataTypes.Add(_DataType);
@@ -171,13 +171,13 @@ namespace Valralia.ADF.GIS.CheckerUI
                 string _strExt = string.Empty;
                 switch (inputType)
                 {
-                    case enumInputType.Shape:
+                    case enumInputType.enumShapeFile:
                         _strExt = "shp";
                         break;
-                    case enumInputType.GeoDataBase:
+                    case enumInputType.enumMdbFile:
                         _strExt = "mdb";
                         break;
-                    case enumInputType.VCT:
+                    case enumInputType.enumVCTFile:
                         _strExt = "vct";
                         break;
                     default:
@@ -222,7 +222,7 @@ namespace Valralia.ADF.GIS.CheckerUI
         {
             if (!System.IO.Directory.Exists(vactorPath))
             {
-                return CheckerCore.enumInputType.Shape;
+                return CheckerCore.enumInputType.enumShapeFile;
             }
 
             // Only the top folder is searched. Shapefiles are tested before .mdb files, so a
@@ -230,17 +230,17 @@ namespace Valralia.ADF.GIS.CheckerUI
             string[] _Dirs = System.IO.Directory.GetFiles(vactorPath, "*.shp");
             if (_Dirs.Length > 0)
             {
-                return CheckerCore.enumInputType.Shape;
+                return CheckerCore.enumInputType.enumShapeFile;
             }
 
             _Dirs = System.IO.Directory.GetFiles(vactorPath, "*.mdb");
             if (_Dirs.Length > 0)
             {
-                return CheckerCore.enumInputType.GeoDataBase;
+                return CheckerCore.enumInputType.enumMdbFile;
             }
 
             // A missing folder, or one with neither kind of file, falls back to Shape.
-            return CheckerCore.enumInputType.Shape;
+            return CheckerCore.enumInputType.enumShapeFile;
         }
 
         /// <summary>
@@ -315,23 +315,23 @@ namespace Valralia.ADF.GIS.CheckerUI
             DataType _DataType = new DataType();
             switch (typeID)
             {
-                case enumMetadataType.DEM:
-                    _DataType.ID = enumMetadataType.DEM;
+                case enumMetadataType.enumMetadataTypeDEM:
+                    _DataType.ID = enumMetadataType.enumMetadataTypeDEM;
                     _DataType.Name = "DEM";
                     _DataType.AliasName = "数字高程模型";
                     break;
-                case enumMetadataType.DLG:
-                    _DataType.ID = enumMetadataType.DLG;
+                case enumMetadataType.enumMetadataTypeDLG:
+                    _DataType.ID = enumMetadataType.enumMetadataTypeDLG;
                     _DataType.Name = "DLG";
                     _DataType.AliasName = "数字线划图";
                     break;
-                case enumMetadataType.DOM:
-                    _DataType.ID = enumMetadataType.DOM;
+                case enumMetadataType.enumMetadataTypeDOM:
+                    _DataType.ID = enumMetadataType.enumMetadataTypeDOM;
                     _DataType.Name = "DOM";
                     _DataType.AliasName = "数字正射影像";
                     break;
-                case enumMetadataType.DRG:
-                    _DataType.ID = enumMetadataType.DRG;
+                case enumMetadataType.enumMetadataTypeDRG:
+                    _DataType.ID = enumMetadataType.enumMetadataTypeDRG;
                     _DataType.Name = "DRG";
                     _DataType.AliasName = "数字栅格图";
                     break;

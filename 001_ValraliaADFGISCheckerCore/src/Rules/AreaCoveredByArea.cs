@@ -21,7 +21,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             AliasName = "每个多边形要素都要被另一个要素类中的单个多边形覆盖";
             Name = "AreaCoveredByArea";
             helpString = "每个多边形要素都要被另一个要素类中的单个多边形覆盖。例如，建筑物多边形必须在宗地多边形内，不能出现跨越。不满足规则的地方产生多边形错误，修正的方法是调整第一类多边形，使它们不要和第二类有交叉，或者扩大第二个要素类中的某些多边形，使它们能覆盖第一类中的错误多边形。";
-            topologyRuleType = esriTopologyRuleType.esriTRTAreaNoOverlapArea;
+            topologyRuleType = esriTopologyRuleType.esriTRTAreaCoveredByArea;
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             }
             // The field is set again so the error query below uses this rule type even if it was
             // changed after construction.
-            topologyRuleType = esriTopologyRuleType.esriTRTAreaNoOverlapArea;
+            topologyRuleType = esriTopologyRuleType.esriTRTAreaCoveredByArea;
             // If the build fails, false is returned and no errors are added to results.
             if (!BuildTopology())
             {

@@ -29,6 +29,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
         private static int nCount;                  //记录当前生成的节点的个数
         public static IDBHelper GlobalDBHelper;     //搜索自定义类型返回的检查结果集操作类对象
         public static IDBHelper SystemDBHelper;     //检查方案元数据
+        public static string BSMString = "标识码(BSM)";  //消息中标识码字段的标注
 
         public static CheckItem CurCheckItem
         {

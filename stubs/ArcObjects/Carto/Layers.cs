@@ -56,29 +56,8 @@ namespace ESRI.ArcGIS.Carto
         void SelectionChanged();
     }
 
-    public interface IIdentify
-    {
-        ESRI.ArcGIS.esriSystem.IArray Identify(IGeometry geometry);
-    }
-    public interface IIdentifyObj
-    {
-        string Name { get; }
-        ILayer Layer { get; }
-    }
-    public interface IFeatureIdentifyObj { IFeature Feature { set; } }
-    public interface IRowIdentifyObject { IRow Row { get; } }
-    public class FeatureIdentifyObjectClass : IIdentifyObj, IFeatureIdentifyObj, IRowIdentifyObject
-    {
-        private IFeature feature;
-        internal ILayer Owner;
-        public IFeature Feature { set => feature = value; }
-        public IRow Row => feature;
-        public ILayer Layer => Owner;
-        public string Name => feature == null ? "" : feature.OID.ToString();
-    }
-
     [System.Runtime.InteropServices.ComImport, System.Runtime.InteropServices.Guid("E663A651-8AAD-11D0-BEC7-00805F7C4268"), System.Runtime.InteropServices.CoClass(typeof(FeatureLayerClass))]
-    public interface FeatureLayer : IFeatureLayer2, IGeoFeatureLayer, IFeatureSelection, IGeoDataset, IIdentify { }
+    public interface FeatureLayer : IFeatureLayer2, IGeoFeatureLayer, IFeatureSelection, IGeoDataset { }
 
     public class FeatureLayerClass : LayerBase, FeatureLayer
     {
@@ -101,17 +80,6 @@ namespace ESRI.ArcGIS.Carto
         public bool Selectable { get; set; } = true;
         public esriGeometryType ShapeType => featureClass?.ShapeType ?? esriGeometryType.esriGeometryNull;
         public IFeatureCursor Search(IQueryFilter queryFilter, bool recycling) => featureClass?.Search(queryFilter, recycling);
-        // The features meeting the geometry, or null when there are none.
-        public ESRI.ArcGIS.esriSystem.IArray Identify(IGeometry geometry)
-        {
-            if (featureClass == null || geometry == null) return null;
-            var filter = new SpatialFilterClass { Geometry = geometry, GeometryField = featureClass.ShapeFieldName, SpatialRel = esriSpatialRelEnum.esriSpatialRelIntersects };
-            var result = new ESRI.ArcGIS.esriSystem.ArrayClass();
-            var cur = featureClass.Search(filter, false);
-            for (var f = cur.NextFeature(); f != null; f = cur.NextFeature())
-                result.Add(new FeatureIdentifyObjectClass { Feature = f, Owner = this });
-            return result.Count == 0 ? null : result;
-        }
         public IFeatureRenderer Renderer { get; set; } = new SimpleRendererClass();
         public IAnnotateLayerPropertiesCollection AnnotationProperties { get; set; } = new AnnotateLayerPropertiesCollectionClass();
         public bool DisplayAnnotation { get; set; }

@@ -290,6 +290,7 @@ namespace DevExpress.XtraCharts
             double max = series.SelectMany(s => s.Points.Select(p => p.Values.FirstOrDefault())).DefaultIfEmpty(0).Max();
             double min = Math.Min(0, series.SelectMany(s => s.Points.Select(p => p.Values.FirstOrDefault())).DefaultIfEmpty(0).Min());
             if (max <= min) max = min + 1;
+            max += (max - min) * 0.1;
             g.DrawLine(Pens.Black, plot.Left, plot.Bottom, plot.Right, plot.Bottom);
             g.DrawLine(Pens.Black, plot.Left, plot.Top, plot.Left, plot.Bottom);
             g.DrawString(max.ToString("0.##"), Font, Brushes.Black, Math.Max(0, plot.Left - 38), plot.Top - 6);

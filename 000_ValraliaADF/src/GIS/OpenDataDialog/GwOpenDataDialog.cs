@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using ESRI.ArcGIS.DataSourcesRaster;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geodatabase;
 using Valralia.ADF.GIS.Utility;
@@ -97,6 +98,7 @@ namespace Valralia.ADF.GIS.OpenDataDialog
             bool featureClasses = any || Has(enumFilter.eFilterFeatureClass, enumFilter.eFilterPGDBDataset, enumFilter.File_GDb_Feature_dataset, enumFilter.SHP_Feature_Class);
             bool tables = any || Has(enumFilter.eFilterTable);
             bool shapes = any || Has(enumFilter.SHP_File, enumFilter.SHP_Feature_Class, enumFilter.ALL_SHP, enumFilter.eFilterFeatureClass);
+            bool rasters = any || Has(enumFilter.File_GDb_Raster_dataset);
             if (File.Exists(path))
             {
                 string ext = Path.GetExtension(path).ToLowerInvariant();
@@ -112,6 +114,7 @@ namespace Valralia.ADF.GIS.OpenDataDialog
                 else if (ext == ".shp" && shapes)
                     AddDatasets(WorkspaceUtil.OpenShapefileWorkspace(Path.GetDirectoryName(path)), Path.GetDirectoryName(path), true, false, items,
                         Path.GetFileNameWithoutExtension(path));
+                else if (rasters) AddRasters(Path.GetDirectoryName(Path.GetFullPath(path)), items, Path.GetFileName(path));
                 return items;
             }
             if (!Directory.Exists(path)) return items;
@@ -127,6 +130,7 @@ namespace Valralia.ADF.GIS.OpenDataDialog
             }
             if (shapes && Directory.GetFiles(path, "*.shp").Length > 0)
                 AddDatasets(WorkspaceUtil.OpenShapefileWorkspace(path), path, true, false, items);
+            if (rasters) AddRasters(path, items, null);
             return items;
         }
 
@@ -159,6 +163,19 @@ namespace Valralia.ADF.GIS.OpenDataDialog
             IDatasetName name = ds.FullName as IDatasetName ?? new OpenedDatasetName(ds);
             items.Add(new GWObject { Name = ds.Name, FullName = Path.Combine(location, ds.Name), Category = enumObjectCategory.GWObjectCategoryDataset,
                 DatasetType = ds.Type, DatasetName = name });
+        }
+
+        /// <summary>The raster files of a folder (or only the one named).</summary>
+        private static void AddRasters(string folder, List<IGWObject> items, string only)
+        {
+            IEnumDataset en = new RasterWorkspaceFactoryClass().OpenFromFile(folder, 0).get_Datasets(esriDatasetType.esriDTRasterDataset);
+            en.Reset();
+            for (IDataset ds = en.Next(); ds != null; ds = en.Next())
+            {
+                if (only != null && !string.Equals(ds.Name, only, StringComparison.OrdinalIgnoreCase)) continue;
+                items.Add(new GWObject { Name = ds.Name, FullName = Path.Combine(folder, ds.Name), Category = enumObjectCategory.GWObjectCategoryDataset,
+                    DatasetType = esriDatasetType.esriDTRasterDataset, DatasetName = new OpenedDatasetName(ds) });
+            }
         }
 
         private void Fill()

@@ -9,7 +9,8 @@ namespace Valralia.ADF.MIS.DB
 {
     /// <summary>
     /// Turns the Access (Jet) SQL the program sends into SQLite SQL: TOP n, iif/isnull/len/left/right/mid,
-    /// delete * from, identity/counter columns, LIKE with * and ?, #date# literals, "strings", &amp;, SELECT INTO.
+    /// delete * from, identity/counter columns, LIKE with * and ?, #date# literals, "strings", &amp;, SELECT INTO,
+    /// and Oracle's to_date('value','format') as the quoted value.
     /// </summary>
     public static class AccessSql
     {
@@ -42,6 +43,7 @@ namespace Valralia.ADF.MIS.DB
             s = RewriteCall(s, "isnull", a => a.Count == 1 ? "((" + a[0] + ") IS NULL)" : "ifnull(" + string.Join(",", a) + ")");
             s = RewriteCall(s, "left", a => a.Count == 2 ? "substr(" + a[0] + ",1," + a[1] + ")" : null);
             s = RewriteCall(s, "right", a => a.Count == 2 ? "substr(" + a[0] + ",-(" + a[1] + "))" : null);
+            s = RewriteCall(s, "to_date", a => a.Count == 2 ? a[0] : null); // Oracle to_date('v','fmt'): the quoted value
             s = RewriteCall(s, "cstr", a => a.Count == 1 ? "CAST(" + a[0] + " AS TEXT)" : null);
             s = RewriteCall(s, "clng", a => a.Count == 1 ? "CAST(" + a[0] + " AS INTEGER)" : null);
             s = RewriteCall(s, "cint", a => a.Count == 1 ? "CAST(" + a[0] + " AS INTEGER)" : null);
