@@ -1,5 +1,7 @@
+using System.Linq;
 using System.Windows.Forms;
 using Valralia.ADF.GIS.CheckerUI;
+using Valralia.ADF.GIS.CheckerUI.Runtime;
 using Xunit;
 
 namespace Valralia.Tests
@@ -23,7 +25,8 @@ namespace Valralia.Tests
                 Assert.Equal(31, form.Buttons.Count);
                 Assert.True(form.Buttons.ContainsKey("InitExcuteAutoCheck"));
                 Assert.Equal(DockStyle.Fill, form.MainPanel.Dock);
-                Assert.True(form.MainPanel.Visible);
+                UCMapPreviewControl workArea = form.MainPanel.Controls.OfType<UCMapPreviewControl>().Single();
+                Assert.Equal(DockStyle.Fill, workArea.Dock);
             }
         }
     }

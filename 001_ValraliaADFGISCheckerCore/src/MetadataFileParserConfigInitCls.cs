@@ -2,7 +2,7 @@ using System.IO;
 
 namespace Valralia.ADF.GIS.CheckerCore
 {
-    internal class MetadataFileParserConfigInitCls
+    public class MetadataFileParserConfigInitCls
     {
         /// <summary>
         /// Each row is section, key, attribute name and must stay in step with the writes in

@@ -285,7 +285,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                                     // add to neither side.
                                     transferResult.completeFCount = totalCount - copyErrorCount;
                                     transferResult.endTime = DateTime.Now;
-                                    transferResult.TransResultType = enumTransResultType.TransResultType_fail;
+                                    transferResult.TransResultType = enumTransResultType.enumTransCompleteWithError;
                                     InvokeTransferResult(transferResult);
                                     return false;
                                 }
@@ -314,7 +314,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                         }
                         transferResult.completeFCount = totalCount - copyErrorCount;
                         transferResult.endTime = DateTime.Now;
-                        transferResult.TransResultType = enumTransResultType.TransResultType_fail;
+                        transferResult.TransResultType = enumTransResultType.enumTransCompleteWithError;
                         InvokeTransferResult(transferResult);
                         return false;
                     }
@@ -336,7 +336,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 transferResult.endTime = DateTime.Now;
                 transferResult.completeFCount = totalCount - copyErrorCount;
-                transferResult.TransResultType = enumTransResultType.TransResultType_fail;
+                transferResult.TransResultType = enumTransResultType.enumTransCompleteWithError;
                 InvokeTransferProgress(totalCount);
                 InvokeTransferResult(transferResult);
                 return false;
@@ -365,11 +365,11 @@ namespace Valralia.ADF.GIS.CheckerUI
             transferResult.completeFCount = totalCount - copyErrorCount;
             if (copyErrorCount == 0)
             {
-                transferResult.TransResultType = enumTransResultType.TransResultType_succeed;
+                transferResult.TransResultType = enumTransResultType.enumTransCompleteSuccess;
             }
             else
             {
-                transferResult.TransResultType = enumTransResultType.TransResultType_partialSucceed;
+                transferResult.TransResultType = enumTransResultType.enumTransPartialSuccess;
             }
             InvokeTransferResult(transferResult);
             return true;

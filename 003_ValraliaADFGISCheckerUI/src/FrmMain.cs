@@ -5,12 +5,16 @@ using DevExpress.XtraBars;
 using DevExpress.XtraBars.Docking;
 using DevExpress.XtraBars.Ribbon;
 using DevExpress.XtraEditors;
+using Valralia.ADF.GIS.CheckerCore;
+using Valralia.ADF.GIS.CheckerCore.Utility;
+using Valralia.ADF.GIS.CheckerUI.Private.TaskMgr;
+using Valralia.ADF.MIS.Core;
 
 namespace Valralia.ADF.GIS.CheckerUI
 {
     /// <summary>
     /// 质检主界面：功能区（每个菜单项一个按钮），填满窗体的地图工作区，错误列表和检查结果两个停靠面板.
-    /// 菜单项的事件由MainFormGenerator绑定.
+    /// 菜单项的事件由MainFormGenerator绑定；任务来自任务目录（FileCheckTaskOper）.
     /// </summary>
     public class FrmMain : RibbonForm
     {
@@ -34,6 +38,7 @@ namespace Valralia.ADF.GIS.CheckerUI
         private readonly DockPanel _dockPnlErrorList;
         private readonly DockPanel _dockPnlCheckResult;
         private readonly Dictionary<string, BarButtonItem> _buttons = new Dictionary<string, BarButtonItem>();
+        private readonly MainFormGenerator _generator;
 
         public FrmMain()
         {
@@ -73,6 +78,29 @@ namespace Valralia.ADF.GIS.CheckerUI
 
             _ribbon.Dock = DockStyle.Top;
             Controls.Add(_ribbon);
+
+            SystemPathUtility.EnsureSysDirectorys();
+            MetadataFileParserConfigInitCls.Init();
+            ApplicationUtility.InitObject(enumApplicationMode.RuntimeMode);
+
+            List<CheckTask> tasks = new FileCheckTaskOper(string.Empty).GetAllTasks();
+            CheckTaskContainer container = new CheckTaskContainer();
+            container.Name = string.Format("批量质检{0}", "任务");
+            container.Tasks = tasks;
+            container.CreationTime = DateTime.Now.ToString();
+            if (tasks.Count > 0)
+            {
+                container.CurrentTask = tasks[0];
+            }
+
+            _generator = new MainFormGenerator(AppRoot.DB, _pnlMain, _dockPnlErrorList, enumCheckErrorType.AutoCheck, container, _dockPnlCheckResult, tasks);
+            _generator.GetMainFormEvent += delegate { return this; };
+            _generator.InitMapPreviewControl(true, null);
+            _generator.InitTaskUI();
+            foreach (KeyValuePair<string, BarButtonItem> button in _buttons)
+            {
+                typeof(MainFormGenerator).GetMethod(button.Key).Invoke(_generator, new object[] { button.Value });
+            }
         }
 
         /// <summary>

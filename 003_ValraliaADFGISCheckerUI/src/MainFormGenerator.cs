@@ -1463,7 +1463,7 @@ namespace Valralia.ADF.GIS.CheckerUI
 
                 if (fbDialog.ShowDialog() == DialogResult.OK)
                 {
-                    pFilePathSnifferFactory = FilepathSnifferFactory.CreateSniffer(enumEsriDemFormat.RasterDataset);
+                    pFilePathSnifferFactory = FilepathSnifferFactory.CreateSniffer(enumEsriDemFormat.enumTif);
                     string sDirectoryMTB = fbDialog.SelectedPath;
                     filepath = fbDialog.SelectedPath;
                     pFilePathSnifferFactory.SetSnifferDirectory(sDirectoryMTB);

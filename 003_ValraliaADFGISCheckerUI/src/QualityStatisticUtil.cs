@@ -464,10 +464,10 @@ namespace Valralia.ADF.GIS.CheckerUI
                         // the others only add to errorCount.
                         if (item.QualityItem.Scoreable)
                         {
-                            if (item.QualityItem.QualityType == enumQualityType.VIPImpAndNarErrorStat
-                                || item.QualityItem.QualityType == enumQualityType.Nard
-                                || item.QualityItem.QualityType == enumQualityType.ImpAndNardErrorStat
-                                || item.QualityItem.QualityType == enumQualityType.VIPErrorStat)
+                            if (item.QualityItem.QualityType == enumQualityType.QualitySingle
+                                || item.QualityItem.QualityType == enumQualityType.QualityUnified
+                                || item.QualityItem.QualityType == enumQualityType.QualityUnionImpAndNormal
+                                || item.QualityItem.QualityType == enumQualityType.QualityUnionVipAndImp)
                             {
                                 _normalErrorCount += qulInfo.NormalErrorCount;
                                 _importantErrorCount += qulInfo.ImportantErrorCount;
@@ -838,7 +838,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             newRow[CONST_ELEMENTNAME] = item.Name;
             switch (item.QualityType)
             {
-                case enumQualityType.MustComply:
+                case enumQualityType.QualityNoParticipate:
                     if (result.ErrorCount == 0)
                     {
                         // These texts are what SetIsMatchOrNot and SetUnifiedMark look for in the
@@ -850,27 +850,27 @@ namespace Valralia.ADF.GIS.CheckerUI
                         newRow[CONST_VIPERROR] = "不符合";
                     }
                     break;
-                case enumQualityType.Nard:
+                case enumQualityType.QualityUnified:
                     newRow[CONST_NORMALERROR] = result.ErrorCount;
                     break;
-                case enumQualityType.VIPImpAndNarErrorStat:
+                case enumQualityType.QualitySingle:
                     newRow[CONST_VIPERROR] = result.VipErrorCount;
                     newRow[CONST_IMPERROR] = result.ImpErrorCount;
                     newRow[CONST_NORMALERROR] = result.NormalErrorCount;
                     break;
-                case enumQualityType.VIPErrorStat:
+                case enumQualityType.QualityUnionVipAndImp:
                     // Very important and important counts are shown together in the VipError
                     // column for this type.
                     newRow[CONST_VIPERROR] = result.VipErrorCount + result.ImpErrorCount;
                     newRow[CONST_NORMALERROR] = result.NormalErrorCount;
                     break;
-                case enumQualityType.ImpAndNardErrorStat:
+                case enumQualityType.QualityUnionImpAndNormal:
                     newRow[CONST_VIPERROR] = result.VipErrorCount;
                     newRow[CONST_IMPERROR] = result.ImpErrorCount + result.NormalErrorCount;
                     break;
-                case enumQualityType.MustComplyNard:
+                case enumQualityType.QualityUnKnown:
                     break;
-                case enumQualityType.NormalErrorStat:
+                case enumQualityType.QualityErrorIn:
                     // Element rows of this type always show 0 for both value columns.
                     newRow[CONST_ERRORINVALUE] = 0;
                     newRow[CONST_ERRORIN0] = 0;
@@ -908,26 +908,26 @@ namespace Valralia.ADF.GIS.CheckerUI
             {
                 switch (item.QualityItem.QualityType)
                 {
-                    case enumQualityType.Nard:
+                    case enumQualityType.QualityUnified:
                         newRow[CONST_NORMALERROR] = result.NormalErrorCount;
                         break;
-                    case enumQualityType.VIPImpAndNarErrorStat:
+                    case enumQualityType.QualitySingle:
                         newRow[CONST_VIPERROR] = result.VipErrorCount;
                         newRow[CONST_IMPERROR] = result.ImpErrorCount;
                         newRow[CONST_NORMALERROR] = result.NormalErrorCount;
                         break;
-                    case enumQualityType.VIPErrorStat:
+                    case enumQualityType.QualityUnionVipAndImp:
                         // For check items, very important and important counts are combined into
                         // the ImpError column, unlike the element row, which uses VipError.
                         newRow[CONST_IMPERROR] = result.VipErrorCount + result.ImpErrorCount;
                         newRow[CONST_NORMALERROR] = result.NormalErrorCount;
                         break;
-                    case enumQualityType.ImpAndNardErrorStat:
+                    case enumQualityType.QualityUnionImpAndNormal:
                         newRow[CONST_VIPERROR] = result.VipErrorCount;
                         // Important and normal counts are combined into the normal column.
                         newRow[CONST_NORMALERROR] = result.ImpErrorCount + result.NormalErrorCount;
                         break;
-                    case enumQualityType.NormalErrorStat:
+                    case enumQualityType.QualityErrorIn:
                         newRow[CONST_ERRORINVALUE] = result.ErrorInValue;
                         newRow[CONST_ERRORIN0] = item.QualityItem.ErrorIn0;
                         break;
@@ -1050,7 +1050,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     case enumFeatureLevel.Important:
                         levelInfo.ImportantErrorCount += 1;
                         break;
-                    case enumFeatureLevel.Vip:
+                    case enumFeatureLevel.VIP:
                         levelInfo.VipErrorCount += 1;
                         break;
                     // Unrecognised levels also count as normal, so every error adds exactly one to
