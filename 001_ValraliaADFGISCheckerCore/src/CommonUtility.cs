@@ -238,7 +238,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     pFeat = pfeatcursor.NextFeature();
                 }
                 // The cursor is released at once instead of waiting for garbage collection.
-                Marshal.ReleaseComObject(pfeatcursor);
+                if (Marshal.IsComObject(pfeatcursor)) Marshal.ReleaseComObject(pfeatcursor);
                 return true;
             }
             catch
@@ -276,7 +276,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     // Keeps the UI responsive during long selection scans.
                     Application.DoEvents();
                 }
-                Marshal.ReleaseComObject(pfeatcursor);
+                if (Marshal.IsComObject(pfeatcursor)) Marshal.ReleaseComObject(pfeatcursor);
                 return true;
             }
             catch
@@ -328,7 +328,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     pCurFeat = pfeatcursor.NextFeature();
                     Application.DoEvents();
                 }
-                Marshal.ReleaseComObject(pfeatcursor);
+                if (Marshal.IsComObject(pfeatcursor)) Marshal.ReleaseComObject(pfeatcursor);
                 return true;
             }
             catch
@@ -365,7 +365,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     Application.DoEvents();
 
                 }
-                Marshal.ReleaseComObject(pfeatcursor);
+                if (Marshal.IsComObject(pfeatcursor)) Marshal.ReleaseComObject(pfeatcursor);
                 return featurelist;
             }
             catch

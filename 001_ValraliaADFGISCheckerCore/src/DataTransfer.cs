@@ -336,7 +336,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                         {
                             // Releases the buffer's COM wrapper on every iteration rather than
                             // leaving one per record for garbage collection.
-                            Marshal.ReleaseComObject(pBatchBuffer);
+                            if (Marshal.IsComObject(pBatchBuffer)) Marshal.ReleaseComObject(pBatchBuffer);
                         }
 
                         //批量提交;如果某处出错，则整个操作失败。
@@ -417,8 +417,8 @@ namespace Valralia.ADF.GIS.CheckerCore
                 // Saving also closes the edit operation opened in StartEdit. The cursors are
                 // released only after the save.
                 StopEdit(trgFC, true);
-                Marshal.ReleaseComObject(sourceCursor);
-                Marshal.ReleaseComObject(targetCursor);
+                if (Marshal.IsComObject(sourceCursor)) Marshal.ReleaseComObject(sourceCursor);
+                if (Marshal.IsComObject(targetCursor)) Marshal.ReleaseComObject(targetCursor);
                 InvokeTransferProgress(iComplete);
             }
             catch (Exception exp)
@@ -548,7 +548,7 @@ namespace Valralia.ADF.GIS.CheckerCore
 
                         if (pBatchBuffer != null)
                         {
-                            Marshal.ReleaseComObject(pBatchBuffer);
+                            if (Marshal.IsComObject(pBatchBuffer)) Marshal.ReleaseComObject(pBatchBuffer);
                         }
 
                         //批量提交;如果某处出错，则整个操作失败。
@@ -619,8 +619,8 @@ namespace Valralia.ADF.GIS.CheckerCore
                     }
                 }
                 StopEdit(trgFC, true);
-                Marshal.ReleaseComObject(sourceCursor);
-                Marshal.ReleaseComObject(targetCursor);
+                if (Marshal.IsComObject(sourceCursor)) Marshal.ReleaseComObject(sourceCursor);
+                if (Marshal.IsComObject(targetCursor)) Marshal.ReleaseComObject(targetCursor);
                 InvokeTransferProgress(iComplete);
             }
             catch (Exception exp)
@@ -848,8 +848,8 @@ namespace Valralia.ADF.GIS.CheckerCore
                     }
                 }
                 StopEdit(trgFC, true);
-                Marshal.ReleaseComObject(sourceCursor);
-                Marshal.ReleaseComObject(insertCursor);
+                if (Marshal.IsComObject(sourceCursor)) Marshal.ReleaseComObject(sourceCursor);
+                if (Marshal.IsComObject(insertCursor)) Marshal.ReleaseComObject(insertCursor);
                 InvokeTransferProgress(iComplete);
             }
             catch (Exception exp)

@@ -1090,7 +1090,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             try
             {
                 var featureClass = targetWorkspac.OpenFeatureClass(featureClassName);
-                Marshal.ReleaseComObject(featureClass);
+                if (Marshal.IsComObject(featureClass)) Marshal.ReleaseComObject(featureClass);
                 featureClass = null;
                 return true;
             }
@@ -1117,7 +1117,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     // ChangeSchemaLock throws and the method returns false.
                     schemaLock.ChangeSchemaLock(esriSchemaLock.esriExclusiveSchemaLock);
                     featuClassDataset.Delete();
-                    Marshal.ReleaseComObject(featuClassDataset);
+                    if (Marshal.IsComObject(featuClassDataset)) Marshal.ReleaseComObject(featuClassDataset);
                     featureClass = null;
                 }
 
@@ -1140,7 +1140,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             try
             {
                 var featureClass = targetWorkspac.OpenFeatureDataset(featureDatasetName);
-                Marshal.ReleaseComObject(featureClass);
+                if (Marshal.IsComObject(featureClass)) Marshal.ReleaseComObject(featureClass);
                 featureClass = null;
                 return true;
             }
@@ -1182,7 +1182,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                             }
                         }
                     }
-                    Marshal.ReleaseComObject(featureDataset);
+                    if (Marshal.IsComObject(featureDataset)) Marshal.ReleaseComObject(featureDataset);
                     featureDataset = null;
                 }
 

@@ -149,33 +149,33 @@ namespace Valralia.ADF.GIS.CheckerCore
                 //保证Excel可正常关闭
                 if (xSheet != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(xSheet);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(xSheet)) System.Runtime.InteropServices.Marshal.ReleaseComObject(xSheet);
                     xSheet = null;
                 }
                 if (xSheets != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(xSheets);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(xSheets)) System.Runtime.InteropServices.Marshal.ReleaseComObject(xSheets);
                     xSheets = null;
                 }
 
                 if (xWorkbook != null)
                 {
                     xWorkbook.Close(false, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(xWorkbook);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(xWorkbook)) System.Runtime.InteropServices.Marshal.ReleaseComObject(xWorkbook);
                     xWorkbook = null;
                 }
 
                 if (xWorkbooks != null)
                 {
                     xWorkbooks.Close();
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(xWorkbooks);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(xWorkbooks)) System.Runtime.InteropServices.Marshal.ReleaseComObject(xWorkbooks);
                     xWorkbooks = null;
                 }
 
                 if (xApplication != null)
                 {
                     xApplication.Quit();
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(xApplication);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(xApplication)) System.Runtime.InteropServices.Marshal.ReleaseComObject(xApplication);
                     xApplication = null;
                 }
 

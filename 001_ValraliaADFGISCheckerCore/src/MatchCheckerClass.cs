@@ -1073,7 +1073,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                         }
                         // The cursor is released per inner feature because the loop opens a new
                         // one for each feature.
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatCursor);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(pFeatCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatCursor);
                         Application.DoEvents();
                         if (matchrecord.CanMatchFeatures.Count > 0)
                         {
@@ -1692,7 +1692,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                         errorRecord.OutFeatureClassName = checkFeatureClass2.AliasName;
                         Records.Add(errorRecord);
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatCursor);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(pFeatCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatCursor);
                 }
                 catch (System.Exception ex)
                 {

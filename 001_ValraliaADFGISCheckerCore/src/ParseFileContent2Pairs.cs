@@ -364,7 +364,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         {
             if (comObj != null)
             {
-                Marshal.ReleaseComObject(comObj);
+                if (Marshal.IsComObject(comObj)) Marshal.ReleaseComObject(comObj);
                 comObj = null;
             }
         }

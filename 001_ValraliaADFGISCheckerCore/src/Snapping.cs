@@ -136,7 +136,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     }
                     // The cursor is released right away rather than left for the garbage
                     // collector, which would hold the COM cursor open.
-                    Marshal.ReleaseComObject(pFeatureCursor);
+                    if (Marshal.IsComObject(pFeatureCursor)) Marshal.ReleaseComObject(pFeatureCursor);
                     if (IsHit == true)
                         break;
 
@@ -183,7 +183,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                         }
                         pGN = null;
                     }
-                    Marshal.ReleaseComObject(pFeatureCursor);
+                    if (Marshal.IsComObject(pFeatureCursor)) Marshal.ReleaseComObject(pFeatureCursor);
                 }
                 else
                 {

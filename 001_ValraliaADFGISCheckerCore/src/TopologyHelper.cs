@@ -556,12 +556,12 @@ namespace Valralia.ADF.GIS.CheckerCore
                 // whole loop.
                 if (resultCursor != null)
                 {
-                    Marshal.ReleaseComObject(resultCursor);
+                    if (Marshal.IsComObject(resultCursor)) Marshal.ReleaseComObject(resultCursor);
                 }
                 resultCursor = null;
                 if (relCursor != null)
                 {
-                    Marshal.ReleaseComObject(relCursor);
+                    if (Marshal.IsComObject(relCursor)) Marshal.ReleaseComObject(relCursor);
                 }
                 relCursor = null;
             }
@@ -788,12 +788,12 @@ namespace Valralia.ADF.GIS.CheckerCore
                 // Cursors are released after each error so they are not held across the loop.
                 if (resultCursor != null)
                 {
-                    Marshal.ReleaseComObject(resultCursor);
+                    if (Marshal.IsComObject(resultCursor)) Marshal.ReleaseComObject(resultCursor);
                 }
                 resultCursor = null;
                 if (relCursor != null)
                 {
-                    Marshal.ReleaseComObject(relCursor);
+                    if (Marshal.IsComObject(relCursor)) Marshal.ReleaseComObject(relCursor);
                 }
                 relCursor = null;
 
@@ -1027,12 +1027,12 @@ namespace Valralia.ADF.GIS.CheckerCore
 
                 if (resultCursor != null)
                 {
-                    Marshal.ReleaseComObject(resultCursor);
+                    if (Marshal.IsComObject(resultCursor)) Marshal.ReleaseComObject(resultCursor);
                 }
                 resultCursor = null;
                 if (relCursor != null)
                 {
-                    Marshal.ReleaseComObject(relCursor);
+                    if (Marshal.IsComObject(relCursor)) Marshal.ReleaseComObject(relCursor);
                 }
                 relCursor = null;
 
@@ -1271,13 +1271,13 @@ namespace Valralia.ADF.GIS.CheckerCore
                 // Each cursor is released after its error is read.
                 if (resultCursor != null)
                 {
-                    Marshal.ReleaseComObject(resultCursor);
+                    if (Marshal.IsComObject(resultCursor)) Marshal.ReleaseComObject(resultCursor);
                 }
                 resultCursor = null;
             }
             if (m_feature != null)
             {
-                Marshal.ReleaseComObject(m_feature);
+                if (Marshal.IsComObject(m_feature)) Marshal.ReleaseComObject(m_feature);
             }
             m_feature = null;
         }
@@ -1436,7 +1436,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                             topoErrFeat = enumTopoErrFeat.Next();
                             if (resultCursor != null)
                             {
-                                Marshal.ReleaseComObject(resultCursor);
+                                if (Marshal.IsComObject(resultCursor)) Marshal.ReleaseComObject(resultCursor);
                             }
                             resultCursor = null;
                         }

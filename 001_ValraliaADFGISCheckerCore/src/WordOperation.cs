@@ -171,11 +171,11 @@ namespace Valralia.ADF.GIS.CheckerCore
                 // references lets the Word process end. Errors are ignored, so a failure partway
                 // can leave either field set.
                 _curDoc.Close(ref isSaveChanges, ref oMissing, ref oMissing);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(_curDoc);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(_curDoc)) System.Runtime.InteropServices.Marshal.ReleaseComObject(_curDoc);
                 _curDoc = null;
 
                 _wordApp.Quit(ref isSaveChanges, ref oMissing, ref oMissing);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(_wordApp);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(_wordApp)) System.Runtime.InteropServices.Marshal.ReleaseComObject(_wordApp);
                 _wordApp = null;
             }
             catch

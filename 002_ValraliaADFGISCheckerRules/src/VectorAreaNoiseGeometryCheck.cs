@@ -320,7 +320,7 @@ namespace Valralia.ADF.GIS.CheckerRules
 
                 // The cursor is released explicitly so the COM reference is not held until
                 // finalization. The exception path does not reach this line.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatureCursor);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(pFeatureCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatureCursor);
 
                 return true;
             }

@@ -508,7 +508,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             }
             // Each enumerator is released as soon as it is used up, before the variable is reused
             // for the standalone-class enumerator.
-            Marshal.ReleaseComObject(pEnumDatasetName2);
+            if (Marshal.IsComObject(pEnumDatasetName2)) Marshal.ReleaseComObject(pEnumDatasetName2);
 
             pEnumDatasetName2 = pWorkspace.get_DatasetNames(esriDatasetType.esriDTFeatureClass);
             pDatasetName1 = pEnumDatasetName2.Next();
@@ -517,7 +517,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 pFeatureClassList.Add(pDatasetName1.Name);
                 pDatasetName1 = pEnumDatasetName2.Next();
             }
-            Marshal.ReleaseComObject(pEnumDatasetName2);
+            if (Marshal.IsComObject(pEnumDatasetName2)) Marshal.ReleaseComObject(pEnumDatasetName2);
 
             return pFeatureClassList;
         }
@@ -631,7 +631,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 pDataset1 = pEnumDataset1.Next();
             }
-            Marshal.ReleaseComObject(pEnumDataset1);
+            if (Marshal.IsComObject(pEnumDataset1)) Marshal.ReleaseComObject(pEnumDataset1);
             pEnumDataset1 = pWorkspace.get_Datasets(esriDatasetType.esriDTFeatureClass);
             pDataset1 = pEnumDataset1.Next();
             while (pDataset1 != null)
@@ -640,7 +640,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 pFeatureClassList.Add(pFeatureClass1);
                 pDataset1 = pEnumDataset1.Next();
             }
-            Marshal.ReleaseComObject(pEnumDataset1);
+            if (Marshal.IsComObject(pEnumDataset1)) Marshal.ReleaseComObject(pEnumDataset1);
 
             return pFeatureClassList;
         }
@@ -683,7 +683,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 pDataset1 = pEnumDataset1.Next();
             }
-            Marshal.ReleaseComObject(pEnumDataset1);
+            if (Marshal.IsComObject(pEnumDataset1)) Marshal.ReleaseComObject(pEnumDataset1);
 
             pEnumDataset1 = pWorkspace.get_Datasets(esriDatasetType.esriDTFeatureClass);
             pDataset1 = pEnumDataset1.Next();
@@ -697,7 +697,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 pDataset1 = pEnumDataset1.Next();
             }
-            Marshal.ReleaseComObject(pEnumDataset1);
+            if (Marshal.IsComObject(pEnumDataset1)) Marshal.ReleaseComObject(pEnumDataset1);
 
             return hash;
         }
@@ -784,7 +784,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
             }
             // The subset enumerator is released before the class it yielded is returned.
-            Marshal.ReleaseComObject(pEnumDataset);
+            if (Marshal.IsComObject(pEnumDataset)) Marshal.ReleaseComObject(pEnumDataset);
             return pFclass;
         }
         /// <summary>
@@ -832,7 +832,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             {
                 pFclass = null;
             }
-            Marshal.ReleaseComObject(pEnumDataset);
+            if (Marshal.IsComObject(pEnumDataset)) Marshal.ReleaseComObject(pEnumDataset);
             return pFclass;
         }
 
@@ -906,7 +906,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     break;
                 }
             }
-            Marshal.ReleaseComObject(pEnumDataset);
+            if (Marshal.IsComObject(pEnumDataset)) Marshal.ReleaseComObject(pEnumDataset);
             return pFclass;
         }
 
@@ -947,7 +947,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             {
                 pFclass = null;
             }
-            Marshal.ReleaseComObject(pEnumDataset);
+            if (Marshal.IsComObject(pEnumDataset)) Marshal.ReleaseComObject(pEnumDataset);
             return pFclass;
         }
 
@@ -973,7 +973,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             {
                 list.Add(pDatasetName.Name);
             }
-            Marshal.ReleaseComObject(pDatasetNames);
+            if (Marshal.IsComObject(pDatasetNames)) Marshal.ReleaseComObject(pDatasetNames);
             return list;
         }
         /// <summary>
@@ -991,7 +991,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             {
                 list.Add(pDatasetName.Name);
             }
-            Marshal.ReleaseComObject(pDatasetNames);
+            if (Marshal.IsComObject(pDatasetNames)) Marshal.ReleaseComObject(pDatasetNames);
             return list;
         }
         /// <summary>
@@ -1529,7 +1529,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     {
                         // Each buffer is released right after insertion instead of waiting for the
                         // garbage collector to release the COM object.
-                        Marshal.ReleaseComObject(fTargetBuffer);
+                        if (Marshal.IsComObject(fTargetBuffer)) Marshal.ReleaseComObject(fTargetBuffer);
                     }
                     if (nCount == 1000)
                     {
@@ -1566,10 +1566,10 @@ namespace Valralia.ADF.GIS.CheckerUI
                 pEditWorkspace.StopEditing(true);
                 if (rCursor != null)
                 {
-                    Marshal.ReleaseComObject(rCursor);
+                    if (Marshal.IsComObject(rCursor)) Marshal.ReleaseComObject(rCursor);
                 }
-                Marshal.ReleaseComObject(fSourceCur);
-                Marshal.ReleaseComObject(fTargetCur);
+                if (Marshal.IsComObject(fSourceCur)) Marshal.ReleaseComObject(fSourceCur);
+                if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
             }
             catch (Exception ex)
             {
@@ -1724,7 +1724,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     // copy.
                     if (fTargetBuffer != null)
                     {
-                        Marshal.ReleaseComObject(fTargetBuffer);
+                        if (Marshal.IsComObject(fTargetBuffer)) Marshal.ReleaseComObject(fTargetBuffer);
                     }
                     // Flush at every thousandth row, then reset the batch counter.
                     if (nCount == 1000)
@@ -1740,8 +1740,8 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
-                Marshal.ReleaseComObject(fSourceCur);
-                Marshal.ReleaseComObject(fTargetCur);
+                if (Marshal.IsComObject(fSourceCur)) Marshal.ReleaseComObject(fSourceCur);
+                if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
             }
             catch (Exception ex)
             {
@@ -1885,7 +1885,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     { }
                     if (fTargetBuffer != null)
                     {
-                        Marshal.ReleaseComObject(fTargetBuffer);
+                        if (Marshal.IsComObject(fTargetBuffer)) Marshal.ReleaseComObject(fTargetBuffer);
                     }
                     // Flush at every thousandth row, then reset the batch counter.
                     if (nCount == 1000)
@@ -1901,8 +1901,8 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
-                Marshal.ReleaseComObject(fSourceCur);
-                Marshal.ReleaseComObject(fTargetCur);
+                if (Marshal.IsComObject(fSourceCur)) Marshal.ReleaseComObject(fSourceCur);
+                if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
             }
             catch (Exception ex)
             {
@@ -2068,8 +2068,8 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
-                Marshal.ReleaseComObject(fSourceCur);
-                Marshal.ReleaseComObject(fTargetCur);
+                if (Marshal.IsComObject(fSourceCur)) Marshal.ReleaseComObject(fSourceCur);
+                if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
             }
             catch (Exception ex)
             {
@@ -2244,8 +2244,8 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
-                Marshal.ReleaseComObject(fSourceCur);
-                Marshal.ReleaseComObject(fTargetCur);
+                if (Marshal.IsComObject(fSourceCur)) Marshal.ReleaseComObject(fSourceCur);
+                if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
             }
             catch (Exception ex)
             {
@@ -2432,10 +2432,10 @@ namespace Valralia.ADF.GIS.CheckerUI
                 pEditWorkspace.StopEditing(true);
                 if (rCursor != null)
                 {
-                    Marshal.ReleaseComObject(rCursor);
+                    if (Marshal.IsComObject(rCursor)) Marshal.ReleaseComObject(rCursor);
                 }
-                Marshal.ReleaseComObject(fSourceCur);
-                Marshal.ReleaseComObject(fTargetCur);
+                if (Marshal.IsComObject(fSourceCur)) Marshal.ReleaseComObject(fSourceCur);
+                if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
             }
             catch (Exception ex)
             {
@@ -2552,7 +2552,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
 
-                Marshal.ReleaseComObject(fTargetCur);
+                if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
             }
             catch (Exception ex)
             {
@@ -2712,7 +2712,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
-                Marshal.ReleaseComObject(fTargetCur);
+                if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
             }
             catch (Exception ex)
             {
@@ -2862,7 +2862,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
-                Marshal.ReleaseComObject(fTargetCur);
+                if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
             }
             catch (Exception ex)
             {
@@ -3025,7 +3025,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
-                Marshal.ReleaseComObject(fTargetCur);
+                if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
             }
             catch (Exception ex)
             {
@@ -3564,7 +3564,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             {
                 // The class is released at once because only the success of the open is needed.
                 IFeatureClass pFClass = targetWorkspac.OpenFeatureClass(featureClassName);
-                Marshal.ReleaseComObject(pFClass);
+                if (Marshal.IsComObject(pFClass)) Marshal.ReleaseComObject(pFClass);
                 pFClass = null;
                 return true;
             }
@@ -4517,31 +4517,31 @@ namespace Valralia.ADF.GIS.CheckerUI
                 {
                     // The filter, name and field objects are released on the error path too, just
                     // as on success below.
-                    Marshal.ReleaseComObject(pSF);
+                    if (Marshal.IsComObject(pSF)) Marshal.ReleaseComObject(pSF);
                 }
                 if (pInFCName != null)
                 {
-                    Marshal.ReleaseComObject(pInFCName);
+                    if (Marshal.IsComObject(pInFCName)) Marshal.ReleaseComObject(pInFCName);
                 }
                 if (pInWSName != null)
                 {
-                    Marshal.ReleaseComObject(pInWSName);
+                    if (Marshal.IsComObject(pInWSName)) Marshal.ReleaseComObject(pInWSName);
                 }
                 if (pOutFCName != null)
                 {
-                    Marshal.ReleaseComObject(pOutFCName);
+                    if (Marshal.IsComObject(pOutFCName)) Marshal.ReleaseComObject(pOutFCName);
                 }
                 if (pTargetFields != null)
                 {
-                    Marshal.ReleaseComObject(pTargetFields);
+                    if (Marshal.IsComObject(pTargetFields)) Marshal.ReleaseComObject(pTargetFields);
                 }
                 if (pOutWSName != null)
                 {
-                    Marshal.ReleaseComObject(pOutWSName);
+                    if (Marshal.IsComObject(pOutWSName)) Marshal.ReleaseComObject(pOutWSName);
                 }
                 if (pSratchField != null)
                 {
-                    Marshal.ReleaseComObject(pSratchField);
+                    if (Marshal.IsComObject(pSratchField)) Marshal.ReleaseComObject(pSratchField);
                 }                
                 pInDS = null;
                 pInFCName = null;
@@ -4562,31 +4562,31 @@ namespace Valralia.ADF.GIS.CheckerUI
             // Releases the COM objects built for this conversion once it has succeeded.
             if (pSF!=null)
             {
-                Marshal.ReleaseComObject(pSF);
+                if (Marshal.IsComObject(pSF)) Marshal.ReleaseComObject(pSF);
             }
             if (pInFCName!=null)
             {
-                Marshal.ReleaseComObject(pInFCName);
+                if (Marshal.IsComObject(pInFCName)) Marshal.ReleaseComObject(pInFCName);
             }
             if (pInWSName!=null)
             {
-                Marshal.ReleaseComObject(pInWSName);
+                if (Marshal.IsComObject(pInWSName)) Marshal.ReleaseComObject(pInWSName);
             }
             if (pOutFCName!=null)
             {
-                Marshal.ReleaseComObject(pOutFCName);
+                if (Marshal.IsComObject(pOutFCName)) Marshal.ReleaseComObject(pOutFCName);
             }
             if (pTargetFields!=null)
             {
-                Marshal.ReleaseComObject(pTargetFields);
+                if (Marshal.IsComObject(pTargetFields)) Marshal.ReleaseComObject(pTargetFields);
             }
             if (pOutWSName!=null)
             {
-                Marshal.ReleaseComObject(pOutWSName);
+                if (Marshal.IsComObject(pOutWSName)) Marshal.ReleaseComObject(pOutWSName);
             }
             if (pSratchField!=null)
             {
-                Marshal.ReleaseComObject(pSratchField);
+                if (Marshal.IsComObject(pSratchField)) Marshal.ReleaseComObject(pSratchField);
             }
             pInDS = null;
             pInFCName = null;
@@ -4677,7 +4677,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 pDataset1 = pEnumDatasetName1.Next();
             }
             pDataset1 = null;
-            Marshal.ReleaseComObject(pEnumDatasetName1);
+            if (Marshal.IsComObject(pEnumDatasetName1)) Marshal.ReleaseComObject(pEnumDatasetName1);
 
             pEnumDatasetName1 = null;
             pEnumDatasetName1 = pWorkspace.get_DatasetNames( ESRI.ArcGIS.Geodatabase.esriDatasetType.esriDTFeatureClass);
@@ -4704,7 +4704,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     resultList.Add(temp);
                 }
             }
-            Marshal.ReleaseComObject(pEnumDatasetName1);
+            if (Marshal.IsComObject(pEnumDatasetName1)) Marshal.ReleaseComObject(pEnumDatasetName1);
             return resultList;
         }
 
@@ -4870,8 +4870,8 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
-                Marshal.ReleaseComObject(fSourceCur);
-                Marshal.ReleaseComObject(fTargetCur);
+                if (Marshal.IsComObject(fSourceCur)) Marshal.ReleaseComObject(fSourceCur);
+                if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
             }
             catch (Exception ex)
             {
@@ -5012,7 +5012,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
-                Marshal.ReleaseComObject(fTargetCur);
+                if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
             }
             catch (Exception ex)
             {
@@ -5150,8 +5150,8 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
-                Marshal.ReleaseComObject(fSourceCur);
-                Marshal.ReleaseComObject(fTargetCur);
+                if (Marshal.IsComObject(fSourceCur)) Marshal.ReleaseComObject(fSourceCur);
+                if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
             }
             catch (Exception ex)
             {
@@ -5351,8 +5351,8 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
-                Marshal.ReleaseComObject(fSourceCur);
-                Marshal.ReleaseComObject(fTargetCur);
+                if (Marshal.IsComObject(fSourceCur)) Marshal.ReleaseComObject(fSourceCur);
+                if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
             }
             catch (Exception ex)
             {
@@ -5530,7 +5530,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
-                Marshal.ReleaseComObject(fTargetCur);
+                if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
             }
             catch (Exception ex)
             {
@@ -5718,8 +5718,8 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
-                Marshal.ReleaseComObject(fSourceCur);
-                Marshal.ReleaseComObject(fTargetCur);
+                if (Marshal.IsComObject(fSourceCur)) Marshal.ReleaseComObject(fSourceCur);
+                if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
             }
             catch (Exception ex)
             {

@@ -258,7 +258,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                             {
                                 // The buffer is released right after insertion, and a new one is
                                 // created for each feature.
-                                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(trgFB);
+                                if (System.Runtime.InteropServices.Marshal.IsComObject(trgFB)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(trgFB);
                             }
 
                             //由于ArcGIS需要进行shape的数据库空间索引计算，所以拷贝要素不能太快
@@ -321,7 +321,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 // Edits are saved only after the final flush succeeded.
                 StopEdit(trgFC, true);
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(trgFCursor);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(trgFCursor)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(trgFCursor);
                 InvokeTransferProgress(totalCount);
                 //-------------------Coding--------------------
             }
@@ -497,7 +497,7 @@ namespace Valralia.ADF.GIS.CheckerUI
 
                         if (trgFB != null)
                         {
-                            System.Runtime.InteropServices.Marshal.FinalReleaseComObject(trgFB);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(trgFB)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(trgFB);
                         }
 
                         //由于ArcGIS需要进行shape的数据库空间索引计算，所以拷贝要素不能太快
@@ -524,7 +524,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     return false;
                 }
 
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(trgFCursor);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(trgFCursor)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(trgFCursor);
             }
             catch (Exception ex)
             {
@@ -579,14 +579,14 @@ namespace Valralia.ADF.GIS.CheckerUI
 
                 cur.InsertRow(newBuff);
                 cur.Flush();
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cur);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(cur)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cur);
                 return true;
             }
             catch (System.Exception)
             {
                 if (cur != null)
                 {
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cur);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(cur)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cur);
                 }
                 return false;
             }

@@ -58,7 +58,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 pDataset = pEnumDataset.Next();
             }
 
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(pEnumDataset);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(pEnumDataset)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pEnumDataset);
 
 
             //独立的要素类
@@ -73,7 +73,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 pDataset = pEnumDataset.Next();
             }
 
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(pEnumDataset);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(pEnumDataset)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pEnumDataset);
 
             return list;
         }

@@ -61,6 +61,11 @@ namespace Valralia.ADF.GIS.CheckerUI
                     BarButtonItem button = new BarButtonItem();
                     button.Name = item[0];
                     button.Caption = item[1];
+                    if (item[0].EndsWith("Visible"))
+                    {
+                        // 地图方案、图例、鹰眼按钮是开关：按下与否即面板是否显示.
+                        button.ButtonStyle = BarButtonStyle.Check;
+                    }
                     _ribbon.Items.Add(button);
                     group.ItemLinks.Add(button);
                     _buttons.Add(item[0], button);

@@ -2934,7 +2934,7 @@ namespace Valralia.ADF.GIS.CheckerUI
 
                             // The cursor is released per layer so the feature class is not left
                             // locked while the loop moves on.
-                            Marshal.ReleaseComObject(featurecursor);
+                            if (Marshal.IsComObject(featurecursor)) Marshal.ReleaseComObject(featurecursor);
                         }
                     }
                 }

@@ -181,7 +181,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 }
                 // Only the insert cursor is released here. Any exception is logged and reported as
                 // false rather than passed to the caller.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(pInsertCursor);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(pInsertCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pInsertCursor);
                 return true;
 
             }

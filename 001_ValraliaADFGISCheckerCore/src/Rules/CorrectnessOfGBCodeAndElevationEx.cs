@@ -272,7 +272,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     pFeature = pFeatureCursor.NextFeature();
                 }
 
-                Marshal.ReleaseComObject(pFeatureCursor);
+                if (Marshal.IsComObject(pFeatureCursor)) Marshal.ReleaseComObject(pFeatureCursor);
                 return true;
             }
             catch (Exception ex)
@@ -376,7 +376,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 }
                 Sort(ref eleList);
                 elevlation = computerElevDist(eleList);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(terlCursor);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(terlCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(terlCursor);
                 return true;
             }
             catch

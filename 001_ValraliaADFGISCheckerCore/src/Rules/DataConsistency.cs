@@ -224,7 +224,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     checkError.Rule = this;
                     this.results.Add(checkError);
                 }
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(cursor);                
+                if (System.Runtime.InteropServices.Marshal.IsComObject(cursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(cursor);                
             }
             catch (Exception e)
             {

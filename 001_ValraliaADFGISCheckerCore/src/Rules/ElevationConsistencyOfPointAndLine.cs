@@ -331,7 +331,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             }
             // Releases the cursor's COM object now rather than leaving it for the garbage
             // collector.
-            Marshal.ReleaseComObject(pFCursor);
+            if (Marshal.IsComObject(pFCursor)) Marshal.ReleaseComObject(pFCursor);
 
             return true;
         }

@@ -342,7 +342,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 InvokeProgress(e);
                 pFeature = featureCursor.NextFeature();
             }
-            Marshal.ReleaseComObject(featureCursor);
+            if (Marshal.IsComObject(featureCursor)) Marshal.ReleaseComObject(featureCursor);
             return true;
         }
 
@@ -727,7 +727,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     }
                     pFeature = featCurosr.NextFeature();
                 }
-                Marshal.ReleaseComObject(featCurosr);
+                if (Marshal.IsComObject(featCurosr)) Marshal.ReleaseComObject(featCurosr);
                 return false;
             }
             catch

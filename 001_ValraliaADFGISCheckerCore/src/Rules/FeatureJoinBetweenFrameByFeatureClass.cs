@@ -304,15 +304,15 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 
                 // Releases the COM references held from the last pass of the loop.
                 if (pLeftClass != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pLeftClass);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(pLeftClass)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pLeftClass);
                 if (pRightClass != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pRightClass);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(pRightClass)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pRightClass);
                 if (pTopClass != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pTopClass);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(pTopClass)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pTopClass);
                 if (pBottomClass != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pBottomClass);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(pBottomClass)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pBottomClass);
                 if (pBaseFC != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pBaseFC);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(pBaseFC)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pBaseFC);
 
                 this.TotalCount = nTotalCount;
 

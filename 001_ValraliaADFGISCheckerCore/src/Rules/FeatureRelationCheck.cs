@@ -268,12 +268,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         }
                         // Each per-value cursor is released at once so cursors do not pile up
                         // while the target scan is still open.
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(temp);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(temp)) System.Runtime.InteropServices.Marshal.ReleaseComObject(temp);
 
                         tempRow = tempCursor.NextRow();
 
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(tempCursor);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(tempCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(tempCursor);
                 }
                 #endregion
                

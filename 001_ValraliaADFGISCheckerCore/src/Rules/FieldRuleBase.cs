@@ -172,7 +172,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 pCheckFeature = pCheckFeaCus.NextFeature();
             }
             // Releases the cursor's COM object. The features kept in the errors are not released.
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(pCheckFeaCus);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(pCheckFeaCus)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pCheckFeaCus);
             return true;
         }
 

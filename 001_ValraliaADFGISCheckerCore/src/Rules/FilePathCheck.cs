@@ -114,7 +114,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                             row = cursor.NextRow();
 
                         }
-                        Marshal.ReleaseComObject(cursor);
+                        if (Marshal.IsComObject(cursor)) Marshal.ReleaseComObject(cursor);
                     }
                 }
 

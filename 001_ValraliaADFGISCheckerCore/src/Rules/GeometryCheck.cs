@@ -171,7 +171,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         this.results.Add(error);
                         pPointRow = pPointCursor.NextRow();
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pPointCursor);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(pPointCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pPointCursor);
                 }
             }
             catch (Exception ex)

@@ -280,7 +280,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 
                                 // The cursor is released for every point so that cursors do not
                                 // pile up over many crossings.
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatureCursor2);
+                                if (System.Runtime.InteropServices.Marshal.IsComObject(pFeatureCursor2)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatureCursor2);
                             }
 
                             pFeature1 = pFeatureCursor1.NextFeature();
@@ -292,7 +292,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     pFeature = ptFeatureCursor.NextFeature();
                 }
 
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(ptFeatureCursor);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(ptFeatureCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(ptFeatureCursor);
             }
             catch (Exception ex) { LogHelper.Error.Append(ex); return false; }
 

@@ -196,7 +196,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             }
             // Releases the COM cursor at once instead of waiting for garbage collection. This line
             // is not reached if the loop throws.
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatureCursor);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(pFeatureCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatureCursor);
             return true;
         }
 

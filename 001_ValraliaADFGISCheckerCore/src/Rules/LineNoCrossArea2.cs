@@ -415,7 +415,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     return false;
 
                 }
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatureCursor);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(pFeatureCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatureCursor);
                 return true;
             }
             catch (Exception ex)

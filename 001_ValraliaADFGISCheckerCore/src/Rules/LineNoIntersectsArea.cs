@@ -227,7 +227,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 }
                 // Releases the COM cursor once the loop ends instead of waiting for garbage
                 // collection.
-                Marshal.ReleaseComObject(pFeatureCursor);
+                if (Marshal.IsComObject(pFeatureCursor)) Marshal.ReleaseComObject(pFeatureCursor);
                 return true;
             }
             catch (System.Exception e)
@@ -267,7 +267,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     lstFeatures.Add(pFeature);
                     pFeature = pFeatureCursor.NextFeature();
                 }
-                Marshal.ReleaseComObject(pFeatureCursor);
+                if (Marshal.IsComObject(pFeatureCursor)) Marshal.ReleaseComObject(pFeatureCursor);
                 return lstFeatures;
             }
             catch (System.Exception e)

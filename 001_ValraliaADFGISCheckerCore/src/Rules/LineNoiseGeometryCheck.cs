@@ -194,7 +194,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     InvokeProgress(arg);
                 }
 
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(cursor);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(cursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(cursor);
                 return true;
             }
             catch (Exception ex)

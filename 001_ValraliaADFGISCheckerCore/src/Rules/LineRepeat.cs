@@ -252,12 +252,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     }
                     filterF = feautreFilterCursor.NextFeature();
                 }
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(feautreFilterCursor);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(feautreFilterCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(feautreFilterCursor);
 
                 pCheckedOIDs.Add(ifeature.OID);
                 ifeature = ifeatureCursor.NextFeature();
             }
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(ifeatureCursor);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(ifeatureCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(ifeatureCursor);
         }
         #endregion
     }

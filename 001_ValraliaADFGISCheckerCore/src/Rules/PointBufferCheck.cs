@@ -192,7 +192,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     feat = fea.NextFeature();
                 }
 
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(fea);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(fea)) System.Runtime.InteropServices.Marshal.ReleaseComObject(fea);
             }
             catch (Exception ex)
             {

@@ -243,7 +243,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     CompareAttribute(orgFeature, tmpMap.FeatureSelection, tmpMap.SelectionCount);
                     orgFeature = pFeatureCursor.NextFeature();
                 }
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatureCursor);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(pFeatureCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatureCursor);
             }
             catch (Exception ex)
             {

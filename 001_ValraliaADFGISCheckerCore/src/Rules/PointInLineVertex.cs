@@ -272,7 +272,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     pFeat = pFeatCursor.NextFeature();
                 }
                 // Releasing the COM cursor frees its hold on the feature class.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatCursor);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(pFeatCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatCursor);
             }
             catch
             { }
@@ -307,7 +307,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     pList.Add(pFeat);
                     pFeat = pFeatCursor.NextFeature();
                 }
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatCursor);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(pFeatCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatCursor);
                 return pList;
             }
             catch (Exception ex)

@@ -198,7 +198,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 
                     featureTmp = featureCursorTmp.NextFeature();
                 }
-                Marshal.ReleaseComObject(featureCursorTmp);
+                if (Marshal.IsComObject(featureCursorTmp)) Marshal.ReleaseComObject(featureCursorTmp);
                 return true;
             }
             catch (Exception ex)
@@ -241,12 +241,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         findFeatures.Add(pFeat);
                         pFeat = pFeatCursor.NextFeature();
                     }
-                    Marshal.ReleaseComObject(pFeatCursor);
+                    if (Marshal.IsComObject(pFeatCursor)) Marshal.ReleaseComObject(pFeatCursor);
                     return findFeatures;
                 }
                 else
                 {
-                    Marshal.ReleaseComObject(pFeatCursor);
+                    if (Marshal.IsComObject(pFeatCursor)) Marshal.ReleaseComObject(pFeatCursor);
                     return findFeatures;
                 }
             }

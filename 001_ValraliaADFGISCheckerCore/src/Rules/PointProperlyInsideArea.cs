@@ -164,7 +164,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     e.CurrentValue = currObj;
                     InvokeProgress(e);
                 }
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatCursor);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(pFeatCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatCursor);
             }
             return true;
         }

@@ -201,7 +201,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 }
                 feature = featCursor.NextFeature();
             }
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(featCursor);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(featCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(featCursor);
             // Returns null when the layer has no features.
             return geomUnion;
         }

@@ -273,12 +273,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         }
                         // The inner cursor is released for each feature so that cursors do not
                         // pile up over a large layer.
-                        Marshal.ReleaseComObject(featCursor1);
+                        if (Marshal.IsComObject(featCursor1)) Marshal.ReleaseComObject(featCursor1);
                         feature = _featureCursor.NextFeature();
                         tmpArgs.CurrentValue = currentNum;
                         InvokeProgress(tmpArgs);
                     }
-                    Marshal.ReleaseComObject(_featureCursor);
+                    if (Marshal.IsComObject(_featureCursor)) Marshal.ReleaseComObject(_featureCursor);
                 }
             }
             catch (Exception ex)

@@ -255,7 +255,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             }
 
             // Released once all river features have been read.
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(pCursor);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(pCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pCursor);
 
             return true;
 
@@ -594,7 +594,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 pFeature = pCursor.NextFeature();
             }
             //释放内存
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(pCursor);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(pCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pCursor);
 
             return lstCrossesFeature;
 

@@ -105,7 +105,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     this.InvokeProgress(pe);
                     feature = featureCursor.NextFeature();
                 }
-                Marshal.ReleaseComObject(featureCursor);
+                if (Marshal.IsComObject(featureCursor)) Marshal.ReleaseComObject(featureCursor);
                 return true;
             }
             catch (Exception ex)
@@ -133,7 +133,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     f.Add(pFeature);
                     pFeature = fCursor.NextFeature();
                 }
-                Marshal.ReleaseComObject(fCursor);
+                if (Marshal.IsComObject(fCursor)) Marshal.ReleaseComObject(fCursor);
                 return f;
             }
             catch (Exception ex)

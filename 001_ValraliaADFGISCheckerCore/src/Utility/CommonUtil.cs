@@ -1644,7 +1644,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
                 }
                 if (Marshal.IsComObject(item))
                 {
-                    Marshal.ReleaseComObject(item);
+                    if (Marshal.IsComObject(item)) Marshal.ReleaseComObject(item);
                 }
                 item = null;
             }

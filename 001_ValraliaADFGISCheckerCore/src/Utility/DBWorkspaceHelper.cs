@@ -42,7 +42,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
         {
             // Releases the caller's runtime wrapper, so the caller must not use that workspace
             // object again.
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(pWorkspace);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(pWorkspace)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pWorkspace);
             pWorkspace = null;
         }
 

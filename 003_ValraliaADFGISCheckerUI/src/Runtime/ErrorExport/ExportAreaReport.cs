@@ -400,7 +400,7 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime.ErrorExport
                 object missing1 = false;
                 wordDoc.Close(ref missing, ref missing, ref missing);
                 wordApp.Quit(ref missing1, ref missing, ref missing);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(wordApp);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(wordApp)) System.Runtime.InteropServices.Marshal.ReleaseComObject(wordApp);
             }
         }
 

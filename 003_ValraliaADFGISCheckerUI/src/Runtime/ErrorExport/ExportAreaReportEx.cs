@@ -699,7 +699,7 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime.ErrorExport
                 wordApp.Quit(ref isCloseWord, ref missing, ref missing);
                 // This releases the runtime callable wrapper so this object does not keep the Word
                 // process alive.
-                Marshal.ReleaseComObject(wordApp);
+                if (Marshal.IsComObject(wordApp)) Marshal.ReleaseComObject(wordApp);
             }
         }
 

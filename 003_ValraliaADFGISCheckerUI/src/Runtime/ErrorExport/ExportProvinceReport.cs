@@ -267,7 +267,7 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime.ErrorExport
                 // false tells Word not to save changes when quitting. Releasing the COM object
                 // lets the Word process end.
                 oWordApplication.Quit(ref falseObj, ref Nothing, ref Nothing);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(oWordApplication);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(oWordApplication)) System.Runtime.InteropServices.Marshal.ReleaseComObject(oWordApplication);
             }
 
 

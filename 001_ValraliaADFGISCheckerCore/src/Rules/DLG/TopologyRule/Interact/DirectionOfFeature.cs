@@ -179,12 +179,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules.DLG.TopologyRule.Interact
                 // strictly higher than every elevation on its right. Example: left {105, 110} and
                 // right {95, 100} give 105 > 100.
                 double minLeftValue = getMiniValue(featureCursorLeft, ic);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(featureCursorLeft);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(featureCursorLeft)) System.Runtime.InteropServices.Marshal.ReleaseComObject(featureCursorLeft);
 
                 //获得右边最大值
                 IFeatureCursor featureCursorRight = GetBufferFeatures(esriBufferConstructionSideEnum.esriBufferRight, _contourValue, bufferConstruction, ContourLineFeature.Shape, ContourLineClass);
                 double maxRightValue = getMaxValue(featureCursorRight, ic);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(featureCursorRight);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(featureCursorRight)) System.Runtime.InteropServices.Marshal.ReleaseComObject(featureCursorRight);
 
                 //比较大小
                 if (minLeftValue > maxRightValue)
@@ -202,7 +202,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules.DLG.TopologyRule.Interact
                 }
                 ContourLineFeature = ContourLineCursor.NextFeature();
             }
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(ContourLineCursor);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(ContourLineCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(ContourLineCursor);
             return true;
         }
 

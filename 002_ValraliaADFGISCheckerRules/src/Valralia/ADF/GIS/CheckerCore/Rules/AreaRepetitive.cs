@@ -251,11 +251,11 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         pFeature2 = pCur2.NextFeature();
                     }
                     // Released per outer feature so inner cursors do not pile up across the layer.
-                    Marshal.ReleaseComObject(pCur2);
+                    if (Marshal.IsComObject(pCur2)) Marshal.ReleaseComObject(pCur2);
                     oids.Add(pFeature.OID);
                     pFeature = pCur.NextFeature();
                 }
-                Marshal.ReleaseComObject(pCur);
+                if (Marshal.IsComObject(pCur)) Marshal.ReleaseComObject(pCur);
             }
             catch (Exception ex)
             {
