@@ -338,6 +338,8 @@ namespace Valralia.ADF.GIS.CheckerCore
                 this.dataSource = new DataLink();
                 this.dataSource.FoldDataSource = new FolderDataSource();
                 (this.dataSource.FoldDataSource as FolderDataSource).DataFileName = this._dataSourcePath;
+                // The rules read the checked data through DataSource.DLGDataSource: that of the current check object.
+                this.dataSource.DLGDataSource = this.currentCheckObject?.DataSourceLink?.DLGDataSource;
                 return dataSource;
             }
             set

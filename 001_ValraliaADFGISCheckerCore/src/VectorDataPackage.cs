@@ -7,6 +7,7 @@ namespace Valralia.ADF.GIS.CheckerCore
     /// <summary>
     /// Data package for vector data. DataStruct starts null until assigned.
     /// </summary>
+    [System.Serializable]
     public class VectorDataPackage : DataPackage
     {
         private CheckDataStruct _dataStruct;

@@ -78,6 +78,8 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime
         private readonly UCErrorResultEx _errorResult = new UCErrorResultEx { Dock = DockStyle.Fill };
         private TabControl _leftTabs, _mainTabs;
         private Panel _tocPanel, _schemePanel, _eaglePanel, _rightPanel;
+        // What each panel is set to: a control's Visible reads false while its parent is hidden.
+        private bool _schemeShown = true, _tocShown, _eagleShown;
         private TabPage _manualPage;
         private IDBHelper _db;
         private ISimpleCallBack _callBack;
@@ -244,34 +246,34 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime
 
         private void SetMapSchemaVisible(bool visible, bool notify)
         {
-            _schemePanel.Visible = visible;
+            _schemePanel.Visible = _schemeShown = visible;
             if (visible) ReloadMapSchema();
             PanelsChanged(notify);
         }
 
         private void SetTocVisible(bool visible, bool notify)
         {
-            _tocPanel.Visible = visible;
+            _tocPanel.Visible = _tocShown = visible;
             if (visible) RefreshToc();
             PanelsChanged(notify);
         }
 
         private void SetEagleVisible(bool visible, bool notify)
         {
-            _eaglePanel.Visible = visible;
+            _eaglePanel.Visible = _eagleShown = visible;
             if (visible) SyncEagle();
             PanelsChanged(notify);
         }
 
         private void PanelsChanged(bool notify)
         {
-            _rightPanel.Visible = _schemePanel.Visible || _eaglePanel.Visible;
+            _rightPanel.Visible = _schemeShown || _eagleShown;
             if (notify)
                 DockPanelVisibleChanged?.Invoke(this, new DockPanelVisibleChangedEventArgs
                 {
-                    MapSchemaVisible = _schemePanel.Visible,
-                    TocVisible = _tocPanel.Visible,
-                    EagleVisible = _eaglePanel.Visible
+                    MapSchemaVisible = _schemeShown,
+                    TocVisible = _tocShown,
+                    EagleVisible = _eagleShown
                 });
         }
 
@@ -293,7 +295,7 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime
         /// <summary>The overview shows the main map's layers at their full extent.</summary>
         private void SyncEagle()
         {
-            if (_eaglePanel == null || !_eaglePanel.Visible) return;
+            if (_eaglePanel == null || !_eagleShown) return;
             IMap main = _mapView.Map;
             bool same = _eagleMap.LayerCount == main.LayerCount;
             for (int i = 0; same && i < main.LayerCount; i++) same = _eagleMap.get_Layer(i) == main.get_Layer(i);

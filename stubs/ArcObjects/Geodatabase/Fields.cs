@@ -47,8 +47,10 @@ namespace ESRI.ArcGIS.Geodatabase
         }
     }
 
-    public class FieldsClass : IFields, IFieldsEdit, IFields2
+    public class FieldsClass : IFields, IFieldsEdit, IFields2, IClone
     {
+        IClone IClone.Clone() => (IClone)Clone();
+        bool IClone.IsEqual(IClone other) => ReferenceEquals(this, other);
         internal readonly List<IField> List = new List<IField>();
         public int FieldCount => List.Count;
         public IField get_Field(int index) => List[index];

@@ -73,7 +73,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 progressEventArgs.Message = "正在检查" + checkField.Name;
                 InvokeProgress(progressEventArgs);
 
-                if (uniqueValues.Count >= 1)
+                if (fieldNotNullCount > uniqueValues.Count)
                 {
                     CheckError error = new CheckError();
                     error.Rule = this;
