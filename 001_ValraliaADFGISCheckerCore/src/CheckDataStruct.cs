@@ -112,6 +112,10 @@ namespace Valralia.ADF.GIS.CheckerCore
                     {
                         ((CheckDataset)temp).Workspace = this.dlgWorkspace;
                     }
+                    if (temp is CheckTable)
+                    {
+                        ((CheckTable)temp).Workspace = this.dlgWorkspace;
+                    }
                 }
             }
             catch (System.Exception ex)

@@ -399,7 +399,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     {
                         String originalWorkspacePath = String.Empty;
                         originalWorkspacePath = System.IO.Path.Combine(taskFolder, "topology.gdb");
-                        if (System.IO.Directory.Exists(originalWorkspacePath))
+                        if (System.IO.Directory.Exists(originalWorkspacePath) || System.IO.File.Exists(originalWorkspacePath))
                         {
                             topoWorkspace = WorkspaceUtil.OpenFGDB(originalWorkspacePath);
                         }
@@ -450,7 +450,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     {
                         String originalWorkspacePath = String.Empty;
                         originalWorkspacePath = System.IO.Path.Combine(this.GetTaskFolder(), "TopologyTemp.gdb");
-                        if (System.IO.Directory.Exists(originalWorkspacePath))
+                        if (System.IO.Directory.Exists(originalWorkspacePath) || System.IO.File.Exists(originalWorkspacePath))
                         {
                             topoWorkspaceTemp = WorkspaceUtil.OpenFGDB(originalWorkspacePath);
                         }

@@ -193,9 +193,9 @@ namespace Valralia.ADF.GIS.CheckerCore
 
            Workbook excelDoc = excelApp.Workbooks.Open(excelPath, missing, missing, missing,
                    missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing);
-           // The new sheet is added after the last existing one, so existing sheets keep their
-           // content.
-           Worksheet xlSheet = (Worksheet)excelDoc.Sheets.Add(missing, missing, excelDoc.Sheets.Count, missing);
+           // The new sheet is added after the last existing one (the After argument), so existing
+           // sheets keep their content.
+           Worksheet xlSheet = (Worksheet)excelDoc.Sheets.Add(missing, excelDoc.Sheets[excelDoc.Sheets.Count], missing, missing);
            xlSheet.Name = "";
            // Start row and column are 1-based Excel coordinates, and the range matches the array
            // size. For example, rowStart 2 and colStart 1 with 3 rows and 4 columns fill A2:D4.
@@ -237,7 +237,7 @@ namespace Valralia.ADF.GIS.CheckerCore
 
            Workbook excelDoc = excelApp.Workbooks.Open(excelPath, missing, missing, missing,
                    missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing);
-           Worksheet xlSheet = (Worksheet)excelDoc.Sheets.Add(missing, missing, excelDoc.Sheets.Count, missing);
+           Worksheet xlSheet = (Worksheet)excelDoc.Sheets.Add(missing, excelDoc.Sheets[excelDoc.Sheets.Count], missing, missing);
            xlSheet.Name = "";
 
            xlSheet.get_Range(xlSheet.Cells[rowStart, colStart], xlSheet.Cells[rowStart + rows - 1, colStart + cols - 1]).Value2 = chr;

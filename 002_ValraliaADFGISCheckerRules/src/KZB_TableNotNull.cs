@@ -70,7 +70,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             string clause = "";
             if (ApplicationUtility.CurCheckItem.WhereClauses != null && ApplicationUtility.CurCheckItem.WhereClauses.CheckItemClauses != null)
             {
-                clause = ApplicationUtility.CurCheckItem.WhereClauses.GetWhereClause(this, field.CheckClass.Name);
+                clause = ApplicationUtility.CurCheckItem.WhereClauses.GetWhereClause(this, field.CheckTable.Name);
             }
 
             // The SQL syntax follows the current check object's data source workspace, not the

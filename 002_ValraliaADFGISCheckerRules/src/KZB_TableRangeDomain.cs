@@ -225,12 +225,12 @@ namespace Valralia.ADF.GIS.CheckerRules
             IQueryFilter pQueryFilter = new QueryFilterClass();
 
             string where = "";
-            // The check item's where clause for this class narrows the rows. A blank clause means
+            // The check item's where clause for this table narrows the rows. A blank clause means
             // every row of the table is read.
             if (ApplicationUtility.CurCheckItem.WhereClauses != null &&
                ApplicationUtility.CurCheckItem.WhereClauses.CheckItemClauses != null)
             {
-                where = ApplicationUtility.CurCheckItem.WhereClauses.GetWhereClause(this, checkField.CheckClass.Name);
+                where = ApplicationUtility.CurCheckItem.WhereClauses.GetWhereClause(this, checkField.CheckTable.Name);
             }
             if (where.Trim() == "")
             {

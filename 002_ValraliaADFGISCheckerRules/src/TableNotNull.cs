@@ -76,7 +76,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             
             if ((ApplicationUtility.CurCheckItem.WhereClauses!=null)&&(ApplicationUtility.CurCheckItem.WhereClauses.CheckItemClauses!=null))
             {
-                sWhere = ApplicationUtility.CurCheckItem.WhereClauses.GetWhereClause(this, field.CheckClass.Name);
+                sWhere = ApplicationUtility.CurCheckItem.WhereClauses.GetWhereClause(this, field.CheckTable.Name);
             }
             IWorkspace ws = ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.DataSourceLink.DLGDataSource.Workspace;
             string sClause = "";

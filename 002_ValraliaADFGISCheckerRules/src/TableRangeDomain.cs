@@ -211,7 +211,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             // A blank or absent where clause leaves the filter empty, so every row of the table is
             // read.
             if (ApplicationUtility.CurCheckItem.WhereClauses != null && ApplicationUtility.CurCheckItem.WhereClauses.CheckItemClauses != null)
-                str = ApplicationUtility.CurCheckItem.WhereClauses.GetWhereClause(this, checkField.CheckClass.Name);
+                str = ApplicationUtility.CurCheckItem.WhereClauses.GetWhereClause(this, checkField.CheckTable.Name);
             if (str.Trim() == "")
                 pQueryFilter.WhereClause = null;
             else

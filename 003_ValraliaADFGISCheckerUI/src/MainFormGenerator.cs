@@ -1004,8 +1004,9 @@ namespace Valralia.ADF.GIS.CheckerUI
                 if (File.Exists(logFile))
                 {
                     // The task's log opens in Notepad only when the file exists; otherwise the
-                    // click does nothing.
-                    Process.Start("notepad.exe", logFile);
+                    // click does nothing. The path is quoted so that it reaches the program as one
+                    // argument, its spaces and backslashes kept.
+                    Process.Start("notepad.exe", "\"" + logFile + "\"");
                 }
             }
         }
@@ -2508,11 +2509,9 @@ namespace Valralia.ADF.GIS.CheckerUI
                 _mapControl.ClearLayers();
                 if (tsk != null && tsk.DataObjectLst.Count > 0)
                 {
-                    List<GwDataObject> lstGwDataObject = tsk.DataObjectLst;
+                    List<GwDataObject> lstGwDataObject = new List<GwDataObject>(tsk.DataObjectLst);
 
-                    // ResortDataObject works on the task's own DataObjectLst, not a copy. After
-                    // this call the task's list is reordered, and its Metadata, File, Raster and
-                    // Table entries are removed for good.
+                    // ResortDataObject works on a copy, so the task keeps all its data objects.
                     ResortDataObject(ref lstGwDataObject);
 
                     foreach (GwDataObject dataObject in lstGwDataObject)

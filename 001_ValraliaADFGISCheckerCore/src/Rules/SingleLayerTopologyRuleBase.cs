@@ -238,9 +238,9 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         /// <returns></returns>
         protected bool ValidateTopoDataset()
         {
-            // The dataset handle comes from TopoWorkspaceTemp, while the layers below are opened
-            // from TopoWorkspace, where InitTopologyData copies them.
-            pFeatureWorkspace = ApplicationUtility.CurrentRuntime.CurrentTask.TopoWorkspaceTemp as IFeatureWorkspace;
+            // The dataset and the layers below both come from TopoWorkspace, where
+            // InitTopologyData copies them.
+            pFeatureWorkspace = ApplicationUtility.CurrentRuntime.CurrentTask.TopoWorkspace as IFeatureWorkspace;
 
             //获取拓扑数据集
             if (pFeatureWorkspace == null)

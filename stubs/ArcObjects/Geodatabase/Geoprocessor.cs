@@ -135,7 +135,8 @@ namespace ESRI.ArcGIS.Geoprocessor
         public void Output(object v, out GdbWorkspace ws, out string dataset, out string name)
         {
             var p = GdbUtil.Norm(Convert.ToString(v) ?? "");
-            if (!p.Contains('/') && gp.WorkspaceEnv != null) p = GdbUtil.Norm(gp.WorkspaceEnv) + "/" + p;
+            // A relative name ("X" or "dataset\X") lies in the workspace environment.
+            if (!(p.StartsWith("/") || (p.Length > 1 && p[1] == ':')) && gp.WorkspaceEnv != null) p = GdbUtil.Norm(gp.WorkspaceEnv) + "/" + p;
             Output(p, null, out ws, out dataset, out name);
         }
         public void Output(string path, string outName, out GdbWorkspace ws, out string dataset, out string name)

@@ -30,6 +30,9 @@ namespace ESRI.ArcGIS.Geodatabase
 
     internal class ShapefileWorkspace : GdbWorkspace
     {
+        // DBF text is written in the Chinese ANSI code page (936, with a .cpg) as ArcGIS writes it on
+        // its users' machines: two bytes a character keep Chinese field names of up to 5 characters whole.
+        static readonly System.Text.Encoding DbfEncoding = System.Text.Encoding.GetEncoding(936);
         readonly Dictionary<string, DateTime> loaded = new Dictionary<string, DateTime>(StringComparer.OrdinalIgnoreCase);
         readonly HashSet<string> dirty = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         bool loading;
@@ -93,7 +96,8 @@ namespace ESRI.ArcGIS.Geodatabase
                 {
                     var prj = System.IO.Path.ChangeExtension(shp, ".prj");
                     if (System.IO.File.Exists(prj)) sr = SrIO.FromText(System.IO.File.ReadAllText(prj));
-                    using (var r = Shapefile.OpenRead(shp, new NetTopologySuite.IO.Esri.Shapefiles.Readers.ShapefileReaderOptions()))
+                    // Shapes are read as stored, invalid ones too: faulty geometry is what the checks look for.
+                    using (var r = Shapefile.OpenRead(shp, new NetTopologySuite.IO.Esri.Shapefiles.Readers.ShapefileReaderOptions { GeometryBuilderMode = NetTopologySuite.IO.Esri.Shapefiles.Readers.GeometryBuilderMode.IgnoreInvalidShapes }))
                     {
                         st = GeomType(r.ShapeType, out hasZ, out hasM);
                         var g = FieldClass.Make("Shape", esriFieldType.esriFieldTypeGeometry);
@@ -211,7 +215,7 @@ namespace ESRI.ArcGIS.Geodatabase
                 case esriGeometryType.esriGeometryPolyline: st = z ? ShapeType.PolyLineZM : ShapeType.PolyLine; break;
                 default: st = z ? ShapeType.PolygonZM : ShapeType.Polygon; break;
             }
-            var opts = new ShapefileWriterOptions(st);
+            var opts = new ShapefileWriterOptions(st) { Encoding = DbfEncoding };
             var cols = AddWriterFields(opts.Fields, m);
             if (m.SR != null) { var w = SrIO.ToText(m.SR); if (w != null && !w.StartsWith("SR:")) opts.Projection = w; }
             int si = t.ShapeIndex;
@@ -303,7 +307,7 @@ namespace ESRI.ArcGIS.Geodatabase
             var list = new List<DbfField>();
             var cols = AddWriterFields(list, m);
             var path = File(m.Name, ".dbf");
-            using (var w = new DbfWriter(path, list, System.Text.Encoding.UTF8))
+            using (var w = new DbfWriter(path, list, DbfEncoding))
             {
                 foreach (var r in rows) { SetValues(w.Fields, cols, r); w.Write(); }
             }

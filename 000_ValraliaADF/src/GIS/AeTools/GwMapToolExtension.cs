@@ -43,7 +43,7 @@ namespace Valralia.ADF.GIS.AeTools
         }
 
         /// <summary>Writes the map's current view into the picture file; the extension picks the format (.bmp, .png, otherwise JPEG).</summary>
-        public void ExportMapView2Picture(AxMapControl mapControl, string fileName)
+        private void ExportMapView2Picture(AxMapControl mapControl, string fileName)
         {
             string ext = Path.GetExtension(fileName).ToLowerInvariant();
             IExport export = ext == ".bmp" ? new ExportBMPClass() : ext == ".png" ? (IExport)new ExportPNGClass() : new ExportJPEGClass();

@@ -314,8 +314,7 @@ namespace Valralia.ADF.GIS.GeoQuery
             AddButton("btnOK", "确定", 219, 245, 62, (s, e) => { if (Apply()) { DialogResult = DialogResult.OK; Close(); } });
             AddButton("btnClose", "关闭", 288, 245, 62, (s, e) => { DialogResult = DialogResult.Cancel; Close(); });
             Add(_result, 10, 280, 340, 40);
-            // Without a user (see Interaction) the defaults are applied: every layer, intersects.
-            if (Interaction.IsInteractive) ShowDialog(Owner); else Apply();
+            ShowDialog(Owner);
         }
 
         private bool Apply()
@@ -379,8 +378,7 @@ namespace Valralia.ADF.GIS.GeoQuery
             AddButton("btnOK", "确定", 219, 265, 62, (s, e) => { if (Apply()) { DialogResult = DialogResult.OK; Close(); } });
             AddButton("btnClose", "关闭", 288, 265, 62, (s, e) => { DialogResult = DialogResult.Cancel; Close(); });
             Add(_result, 10, 298, 340, 36);
-            // Without a user (see Interaction) the defaults are applied: every layer, distance 10.
-            if (Interaction.IsInteractive) ShowDialog(Owner); else Apply();
+            ShowDialog(Owner);
         }
 
         private bool Apply()

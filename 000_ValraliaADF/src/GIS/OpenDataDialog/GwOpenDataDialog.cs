@@ -78,13 +78,6 @@ namespace Valralia.ADF.GIS.OpenDataDialog
             if (!_filters.Contains(filter)) _filters.Add(filter);
         }
 
-        /// <summary>Sets the location and lists what it holds (also done by the dialog's own controls).</summary>
-        internal string Location
-        {
-            get { return _location.Text; }
-            set { _location.Text = value; Fill(); }
-        }
-
         /// <summary>The objects the filters allow at <paramref name="location"/>.</summary>
         internal List<IGWObject> ListObjects(string location)
         {

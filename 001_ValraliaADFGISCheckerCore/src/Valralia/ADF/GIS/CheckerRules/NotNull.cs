@@ -177,11 +177,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                     LayerWhereClause = "[" + field.Name + "] IS NULL";
                 }
             }
-            // The configured clause for this layer is appended with "and". An all-blank clause
-            // adds nothing.
+            // The configured clause for this layer is joined with "and", each side in parentheses.
+            // An all-blank clause adds nothing.
             if (whereClause.Trim() != "")
             {
-                LayerWhereClause += " and " + whereClause;
+                LayerWhereClause = "(" + LayerWhereClause + ") and (" + whereClause + ")";
             }
            
             return LayerWhereClause;

@@ -1,0 +1,94 @@
+using System.Collections.Generic;
+using System.IO;
+using ESRI.ArcGIS.Geodatabase;
+using ESRI.ArcGIS.Geometry;
+using Valralia.ADF.GIS.CheckerCore;
+using Valralia.ADF.GIS.CheckerCore.Rules;
+using Valralia.ADF.GIS.CheckerRules;
+using Xunit;
+using static Valralia.Tests.TestData;
+
+namespace Valralia.Tests.Rules
+{
+    /// <summary>Branches the rule families share: per-layer WhereClause, missing field, empty layer, quoting per workspace type.</summary>
+    public class RuleBranchTests
+    {
+        const enumFieldType S = enumFieldType.FieldTypeString;
+
+        static IWorkspace Data(string path)
+        {
+            IWorkspace ws = NewWorkspace(path);
+            AddFeatureClass(ws, "ROAD", esriGeometryType.esriGeometryPolyline, new[] { F("NAME"), F("CODE") },
+                new object[] { "LINESTRING(0 0,1 1)", "a", "x" },
+                new object[] { "LINESTRING(1 1,2 2)", null, "x" },
+                new object[] { "LINESTRING(2 2,3 3)", "", "y" },
+                new object[] { "LINESTRING(3 3,4 4)", null, "y" });
+            AddTable(ws, "DJB", new[] { F("BH"), F("CODE") },
+                new object[] { "1", "x" }, new object[] { null, "x" }, new object[] { null, "y" });
+            return ws;
+        }
+
+        [Fact]
+        public void WhereClausePerLayer_LimitsWhatFieldRulesCheck()
+        {
+            string root = NewFolder();
+            Data(Path.Combine(root, "data.mdb"));
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S), ("CODE", S));
+            CheckTable djb = RulesData.Table("DJB", ("BH", S), ("CODE", S));
+            NotNull notNull = new NotNull { CheckFields = RulesData.Fields(road["NAME"]) };
+            TableNotNull tableNotNull = new TableNotNull { CheckFields = RulesData.Fields(djb["BH"]) };
+            CheckItem item = Item("W1", "按图层条件", notNull, tableNotNull);
+            item.WhereClauses = new WhereClauses();
+            item.WhereClauses.CheckItemClauses[notNull] = new Dictionary<string, string> { { "ROAD", "CODE = 'x'" } };
+            item.WhereClauses.CheckItemClauses[tableNotNull] = new Dictionary<string, string> { { "DJB", "CODE = 'y'" } };
+            RulesData.OpenTask(root, new[] { item }, road, djb);
+
+            Assert.Equal(new List<string> { "DJB:3", "ROAD:2" }, RulesData.Run(item));
+        }
+
+        [Theory]
+        [InlineData("data.mdb", 1)]
+        [InlineData("data.gdb", 1)]
+        [InlineData("shp", 0)]
+        public void NullChecks_QuoteFieldsForEachWorkspaceType(string data, int firstOid)
+        {
+            string root = NewFolder();
+            Data(Path.Combine(root, data));
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S), ("CODE", S));
+            CheckItem item = Item("Q1", "非空", new NotNull { CheckFields = RulesData.Fields(road["NAME"]) });
+            OpenTask(root, Path.Combine(root, data), Scheme("S", item));
+            CheckDataStruct model = new CheckDataStruct { Name = "模型" };
+            model.ChildItems.Add(road);
+            model.DataSource = ApplicationUtilityTask().CurrentCheckObject.DataSourceLink;
+
+            int f = firstOid;
+            Assert.Equal(new List<string> { "ROAD:" + (f + 1), "ROAD:" + (f + 2), "ROAD:" + (f + 3) }, RulesData.Run(item));
+        }
+
+        static CheckTask ApplicationUtilityTask() => Valralia.ADF.GIS.CheckerCore.Utility.ApplicationUtility.CurrentRuntime.CurrentTask;
+
+        [Fact]
+        public void MissingFieldAndEmptyLayer_AreReportedOrSkipped()
+        {
+            string root = NewFolder();
+            IWorkspace ws = Data(Path.Combine(root, "data.mdb"));
+            AddFeatureClass(ws, "EMPTY", esriGeometryType.esriGeometryPolyline, new[] { F("NAME") });
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S), ("NOFIELD", S));
+            CheckClass empty = RulesData.Class("EMPTY", enumFeatureLayerType.FTLine, ("NAME", S));
+            CheckTable djb = RulesData.Table("DJB", ("BH", S), ("NOFIELD", S));
+            CheckItem missing = Item("M0", "缺字段", new NotNull { CheckFields = RulesData.Fields(road["NOFIELD"]) });
+            CheckItem notNull = Item("M1", "非空", new NotNull { CheckFields = RulesData.Fields(road["NAME"], empty["NAME"]) });
+            CheckItem tableNotNull = Item("M2", "表格非空", new TableNotNull { CheckFields = RulesData.Fields(djb["NOFIELD"], djb["BH"]) });
+            CheckItem layers = Item("M3", "图层完整性", new LayerIntegrality());
+            CheckTask task = RulesData.OpenTask(root, new[] { missing, notNull, tableNotNull, layers }, road, empty, djb);
+            task.Scheme.ChkTask = task;
+
+            // A layer rule over a field the layer lacks does not run; the table rule skips that field.
+            Assert.False(missing.Execute());
+            Assert.Empty(RulesData.Errors("M0"));
+            Assert.Equal(new List<string> { "ROAD:2", "ROAD:3", "ROAD:4" }, RulesData.Run(notNull));
+            Assert.Equal(new List<string> { "DJB:2", "DJB:3" }, RulesData.Run(tableNotNull));
+            Assert.Equal(new List<string> { "EMPTY:-1" }, RulesData.Run(layers));
+        }
+    }
+}

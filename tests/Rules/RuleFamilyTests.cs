@@ -1,0 +1,191 @@
+using System.Collections.Generic;
+using System.IO;
+using ESRI.ArcGIS.Geodatabase;
+using ESRI.ArcGIS.Geometry;
+using Valralia.ADF.GIS.CheckerCore;
+using Valralia.ADF.GIS.CheckerCore.Rules;
+using Valralia.ADF.GIS.CheckerRules;
+using Xunit;
+using static Valralia.Tests.TestData;
+
+namespace Valralia.Tests.Rules
+{
+    /// <summary>R1-R9: real rules of each family run through CheckItem.Execute on data with known faults; the errors read back from the task's error.mdb.</summary>
+    public class RuleFamilyTests
+    {
+        const enumFieldType S = enumFieldType.FieldTypeString;
+        const esriGeometryType Line = esriGeometryType.esriGeometryPolyline;
+
+        static IWorkspace Mdb(out string root)
+        {
+            root = NewFolder();
+            return NewWorkspace(Path.Combine(root, "data.mdb"));
+        }
+
+        [Fact]
+        public void R1_AttributeRules_ReportNullAndDuplicateValues()
+        {
+            IWorkspace ws = Mdb(out string root);
+            AddFeatureClass(ws, "ROAD", Line, new[] { F("NAME"), F("CODE") },
+                new object[] { "LINESTRING(0 0,1 1)", "a", "x" },
+                new object[] { "LINESTRING(1 1,2 2)", null, "x" },
+                new object[] { "LINESTRING(2 2,3 3)", "", "y" });
+            AddFeatureClass(ws, "RIVER", Line, new[] { F("CODE") },
+                new object[] { "LINESTRING(0 0,1 1)", "r1" },
+                new object[] { "LINESTRING(1 1,2 2)", "r2" });
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S), ("CODE", S));
+            CheckClass river = RulesData.Class("RIVER", enumFeatureLayerType.FTLine, ("CODE", S));
+            CheckItem notNull = Item("A1", "非空", new NotNull { CheckFields = RulesData.Fields(road["NAME"]) });
+            CheckItem unique = Item("A2", "唯一", new Unique { CheckFields = RulesData.Fields(road["CODE"], river["CODE"]) });
+            RulesData.OpenTask(root, new[] { notNull, unique }, road, river);
+
+            Assert.Equal(new List<string> { "ROAD:2", "ROAD:3" }, RulesData.Run(notNull));
+            Assert.Equal(new List<string> { "ROAD:-1" }, RulesData.Run(unique));
+        }
+
+        [Fact]
+        public void R2_TableRules_ReportEmptyCells()
+        {
+            IWorkspace ws = Mdb(out string root);
+            AddTable(ws, "DJB", new[] { F("BH"), F("MJ", esriFieldType.esriFieldTypeDouble) },
+                new object[] { "001", 1.5 }, new object[] { null, 2.0 }, new object[] { "003", null });
+            CheckTable djb = RulesData.Table("DJB", ("BH", S), ("MJ", enumFieldType.FieldTypeDouble));
+            CheckItem item = Item("B1", "表格非空", new TableNotNull { CheckFields = RulesData.Fields(djb["BH"], djb["MJ"]) });
+            RulesData.OpenTask(root, new[] { item }, djb);
+
+            Assert.Equal(new List<string> { "DJB:2:BH", "DJB:3:MJ" }, RulesData.Run(item, true));
+        }
+
+        [Fact]
+        public void R3_StructureRules_CompareDataModelWithData()
+        {
+            IWorkspace ws = Mdb(out string root);
+            AddFeatureClass(ws, "ROAD", Line, new[] { F("NAME"), F("EXTRA") }, new object[] { "LINESTRING(0 0,1 1)", "a", "b" });
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("OBJECTID", enumFieldType.FieldTypeOID),
+                ("SHAPE", enumFieldType.FieldTypeGeometry), ("SHAPE_Length", enumFieldType.FieldTypeDouble), ("NAME", S), ("CODE", S));
+            CheckClass building = RulesData.Class("BUILDING", enumFeatureLayerType.FTPolygon, ("NAME", S));
+            CheckItem layers = Item("C1", "图层完整性", new LayerIntegrality());
+            CheckItem props = Item("C2", "属性完整性", new PropertyIntegrality());
+            RulesData.OpenTask(root, new[] { layers, props }, road, building);
+
+            Assert.Equal(new List<string> { "BUILDING:-1" }, RulesData.Run(layers));
+            Assert.Equal(new List<string> { "ROAD:-1:CODE", "ROAD:-1:EXTRA" }, RulesData.Run(props, true));
+        }
+
+        [Fact]
+        public void R4_TopologyRules_ReportDanglesThroughTheTopology()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "ROAD", Line, new UnknownCoordinateSystemClass(),
+                "LINESTRING(0 0,10 0)", "LINESTRING(10 0,10 10)", "LINESTRING(10 10,0 0)", "LINESTRING(20 20,30 30)");
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine);
+            CheckItem item = Item("D1", "悬挂点", new LineNoDangles { CheckDataset = RulesData.Dataset(road) });
+            RulesData.OpenTask(root, new[] { item }, road);
+
+            Assert.Equal(new List<string> { "ROAD:4", "ROAD:4" }, RulesData.Run(item));
+        }
+
+        [Fact]
+        public void R5_GeometryRules_ReportHoles()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "PARCEL", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(),
+                "POLYGON((0 0,10 0,10 10,0 10,0 0))", "POLYGON((20 0,30 0,30 10,20 10,20 0),(22 2,22 4,24 4,24 2,22 2))");
+            CheckClass parcel = RulesData.Class("PARCEL", enumFeatureLayerType.FTPolygon);
+            CheckItem item = Item("E1", "空洞", new MustNotHaveIsland { CheckLayers = RulesData.Dataset(parcel) });
+            RulesData.OpenTask(root, new[] { item }, parcel);
+
+            Assert.Equal(new List<string> { "PARCEL:2" }, RulesData.Run(item));
+        }
+
+        [Fact]
+        public void R6_GeoprocessingRules_ReportSelfIntersectingPolygon()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "PARCEL", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(),
+                "POLYGON((0 0,10 0,10 10,0 10,0 0))", "POLYGON((20 0,30 10,30 0,20 10,20 0))");
+            CheckClass parcel = RulesData.Class("PARCEL", enumFeatureLayerType.FTPolygon);
+            CheckItem item = Item("F1", "要素正确性", new GeometryCheck { CheckDataset = RulesData.Dataset(parcel) });
+            RulesData.OpenTask(root, new[] { item }, parcel);
+
+            Assert.Equal(new List<string> { "PARCEL:2" }, RulesData.Run(item));
+        }
+
+        [Fact]
+        public void R7_MathematicalBasis_ReportsLayerInAnotherCoordinateSystem()
+        {
+            IWorkspace ws = Mdb(out string root);
+            ISpatialReferenceFactory3 srf = new SpatialReferenceEnvironmentClass();
+            ISpatialReference cgcs = srf.CreateProjectedCoordinateSystem(4527), xian = srf.CreateProjectedCoordinateSystem(2364);
+            RulesData.AddFeatureClass(ws, "ROAD", Line, cgcs, "LINESTRING(0 0,1 1)");
+            RulesData.AddFeatureClass(ws, "RIVER", Line, xian, "LINESTRING(0 0,1 1)");
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine), river = RulesData.Class("RIVER", enumFeatureLayerType.FTLine);
+            CheckItem item = Item("G1", "空间参考", new CoordinateSystemConsistency { CheckFCs = RulesData.Dataset(road, river), LayerMathBase = CommonUtility.GetVectorRefBySpatialRef(cgcs) });
+            RulesData.OpenTask(root, new[] { item }, road, river);
+
+            Assert.Equal(new List<string> { "RIVER:-1" }, RulesData.Run(item));
+        }
+
+        [Fact]
+        public void R8_EdgeMatching_ReportsSliverAlongTheSheetFrame()
+        {
+            // Map sheet J50G001001 (1:10000): longitude 114 to 114.0625, latitude 39.9583 to 40; the data file is named by the sheet.
+            string root = NewFolder();
+            IWorkspace ws = NewWorkspace(Path.Combine(root, "J50G001001.mdb"));
+            RulesData.AddFeatureClass(ws, "DLTB", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(),
+                "POLYGON((114.01 39.96,114.05 39.96,114.05 39.99,114.01 39.99,114.01 39.96))",
+                "POLYGON((114.0002 39.97,114.0005 39.97,114.0005 39.971,114.0002 39.971,114.0002 39.97))");
+            CheckClass dltb = RulesData.Class("DLTB", enumFeatureLayerType.FTPolygon);
+            CheckItem item = Item("H1", "图幅内接边", new FeatureJoinInFrame { CheckDataset = RulesData.Dataset(dltb), Cluster = 0.0001, BufferTol = 0.001 });
+            RulesData.OpenTask(root, "J50G001001.mdb", new[] { item }, dltb);
+
+            Assert.Equal(new List<string> { "DLTB:2" }, RulesData.Run(item));
+        }
+
+        [Fact]
+        public void R9_FileRules_ReportPathsToMissingFiles()
+        {
+            IWorkspace ws = Mdb(out string root);
+            AddTable(ws, "ZP", new[] { F("WJLJ") }, new object[] { "a.jpg" }, new object[] { "b.jpg" });
+            File.WriteAllText(Path.Combine(root, "a.jpg"), "");
+            System.Data.DataTable index = new System.Data.DataTable("INDEX");
+            foreach (string c in new[] { FilePathCheck.FLD_INDEX_TABLECODE, FilePathCheck.FLD_INDEX_TABLENAME, FilePathCheck.FLD_INDEX_FIELDS, FilePathCheck.FLD_INDEX_ROOTPATH })
+                index.Columns.Add(c);
+            index.Rows.Add("ZP", "照片", "WJLJ", root + Path.DirectorySeparatorChar);
+            string indexFile = Path.Combine(root, "index.xml");
+            index.WriteXml(indexFile, System.Data.XmlWriteMode.WriteSchema);
+            CheckItem item = Item("I1", "文件路径", new FilePathCheck { OpenDlg = new OpenIndexFile { FileName = indexFile } });
+            RulesData.OpenTask(root, new[] { item });
+
+            Assert.Equal(new List<string> { "ZP:2" }, RulesData.Run(item));
+        }
+
+        [Fact]
+        public void R10_ManualVectorRasterRule_OpensItsControlWithRasterAndVector()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "JBNTBHTB", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(), "POLYGON((0 0,10 0,10 10,0 10,0 0))");
+            string rasters = Directory.CreateDirectory(Path.Combine(root, "2.栅格图数据")).FullName;
+            using (var bmp = new System.Drawing.Bitmap(4, 4)) bmp.Save(Path.Combine(rasters, "map.png"), System.Drawing.Imaging.ImageFormat.Png);
+            File.WriteAllText(Path.Combine(rasters, "map.pgw"), "2.5\n0\n0\n-2.5\n0\n10\n");
+            CheckClass tb = RulesData.Class("JBNTBHTB", enumFeatureLayerType.FTPolygon);
+            VectorRasterChecker rule = new VectorRasterChecker { SrcDataset = RulesData.Dataset(tb) };
+            CheckItem item = Item("J1", "栅格矢量一致性", rule);
+            item.IsManual = true;
+            RulesData.OpenTask(root, new[] { item }, tb);
+
+            Assert.Empty(RulesData.Run(item));
+            var uc = Assert.IsType<UCVectorRasterChecker>(rule.CheckControl(item, false));
+            using (var form = new System.Windows.Forms.Form())
+            {
+                form.Controls.Add(uc);
+                form.Show();
+                System.Windows.Forms.Application.DoEvents();
+                Assert.Equal(1, uc.ucTarMap.Map.LayerCount);
+                Assert.Equal("JBNTBHTB", uc.ucTarMap.Map.get_Layer(0).Name);
+                Assert.Equal(1, uc.ucCheckMap.Map.LayerCount);
+                Assert.IsAssignableFrom<ESRI.ArcGIS.Carto.IRasterLayer>(uc.ucCheckMap.Map.get_Layer(0));
+            }
+        }
+    }
+}
