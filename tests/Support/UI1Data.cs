@@ -13,7 +13,8 @@ using Valralia.ADF.GIS.CheckerUI;
 namespace Valralia.Tests
 {
     /// <summary>
-    /// UI1 data: data.mdb with DLTB (3 parcels, the 2nd and 3rd with an empty DLMC) and a scheme
+    /// UI1 data: data.mdb with DLTB (3 parcels, the 2nd and 3rd with an empty DLMC), KZD (control
+    /// points K1 at 5,5 and K2 at 15,5) and a scheme
     /// file (.ckschm) whose one item 1001 checks DLMC not null; the main window and "when dialog X
     /// opens, do Y".
     /// </summary>
@@ -30,6 +31,8 @@ namespace Valralia.Tests
                 new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "水田", 100.0 },
                 new object[] { "POLYGON((10 0,20 0,20 10,10 10,10 0))", null, 100.0 },
                 new object[] { "POLYGON((20 0,30 0,30 10,20 10,20 0))", "", 100.0 });
+            TestData.AddFeatureClass(ws, "KZD", esriGeometryType.esriGeometryPoint, new[] { TestData.F("DM") },
+                new object[] { "POINT(5 5)", "K1" }, new object[] { "POINT(15 5)", "K2" });
             CheckClass cls = new CheckClass { Name = "DLTB" };
             CheckField field = new CheckField { Name = "DLMC", CheckClassName = "DLTB", FieldType = enumFieldType.FieldTypeString };
             cls.CheckFields.Add(field);
@@ -39,7 +42,7 @@ namespace Valralia.Tests
             CheckItem item = TestData.Item("1001", "地类名称非空", new NotNull { CheckFields = fields });
             item.ErrorType = enumErrorType.ErrorType1;
             CheckItem manualItem = new CheckItem { CheckItemCode = "2001", Name = "人工检查", AllowExecute = true, IsManual = true, CheckObjectType = EnumCheckObjectType.VectorType };
-            manualItem.Rules.Add(new Valralia.ADF.GIS.CheckerCore.Rules.RuleBase());
+            manualItem.Rules.Add(new Valralia.ADF.GIS.CheckerCore.Rules.RuleBase { AliasName = "人工检查" });
             CheckScheme scheme = manual ? TestData.Scheme("方案", item, manualItem) : TestData.Scheme("方案", item);
             DataPackage catalog = new DataPackage { Name = "data", CheckObjectType = EnumCheckObjectType.CatalogType };
             catalog.DataSourceLink = new DataLink();

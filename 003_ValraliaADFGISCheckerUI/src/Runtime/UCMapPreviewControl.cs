@@ -136,6 +136,7 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime
             mapHost.Controls.Add(NewMapToolBar());
 
             _ucTablePreviewControl = new UCTablePreviewControl { Dock = DockStyle.Fill };
+            _ucTablePreviewControl.PreviewTable.SetMapControl(_mapView.MainMap);
             _mainTabs = new TabControl { Dock = DockStyle.Fill };
             _mainTabs.TabPages.Add(NewPage("TabLayer", "地图", mapHost));
             _mainTabs.TabPages.Add(NewPage("TabData", "属性表", _ucTablePreviewControl));
