@@ -2107,8 +2107,8 @@ namespace Valralia.ADF.GIS.CheckerUI
 
         private void ucTaskList_OnAddTaskDataEvent(EnumCheckObjectType type, CheckTask task)
         {
-            // Metadata loads all task data in layer order; MetadataOutFile opens the metadata
-            // viewer; any other type loads only matching data.
+            // MateDataType (元数据) loads all task data in layer order; MetaDataTypeDLG (the
+            // metadata file) opens the metadata viewer; any other type loads only matching data.
             if (type == EnumCheckObjectType.MateDataType)
             {
                 AddTaskData2Map(task);
@@ -2449,6 +2449,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     case EnumCheckObjectType.MetaDataTypeDEM:
                     case EnumCheckObjectType.MetaDataTypeDOM:
                     case EnumCheckObjectType.MetaDataTypeDLG:
+                    case EnumCheckObjectType.MetaDataTypeDRG:
                     case EnumCheckObjectType.OtherDataType:
                         lstOther.Add(dataObject);
                         break;
@@ -2456,16 +2457,14 @@ namespace Valralia.ADF.GIS.CheckerUI
                         break;
                     case EnumCheckObjectType.CatalogType:
                         break;
-                    case EnumCheckObjectType.MetaDataTypeDRG:
-                        break;
                     case EnumCheckObjectType.TableType:
                         break;
                 }
             }
 
             // The list is cleared and refilled in place, so the caller's list object changes. The
-            // order is Other/Attribute/XML/MetadataOutFile, then DOM/DEM, then DLG. Metadata,
-            // File, Raster and Table are not re-added.
+            // order is the metadata files and other data, then DOM/DEM, then DLG. Metadata,
+            // catalog and table objects are not re-added.
             lstDataObject.Clear();
             lstDataObject.AddRange(lstOther);
             lstDataObject.AddRange(lstDom);

@@ -1,0 +1,165 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using ESRI.ArcGIS.Geodatabase;
+using ESRI.ArcGIS.Geometry;
+using NPOI.XWPF.UserModel;
+using Valralia.ADF.GIS.CheckerCore;
+using Valralia.ADF.GIS.CheckerUI;
+using Valralia.ADF.GIS.CheckerUI.Runtime.ErrorExport;
+using Valralia.ADF.GIS.CheckerUI.Runtime.Evaluate.UI;
+using Valralia.ADF.GIS.CheckerUI.SchemeView;
+using Xunit;
+
+namespace Valralia.Tests.UI2
+{
+    /// <summary>J8-J11: evaluation, Word statistics, task export and scheme view, each from its ribbon button.</summary>
+    public class EvaluateExportTests
+    {
+        /// <summary>J8: 质量评价 shows the item's confirmed errors and the deduction score (100 - 2 x 10).</summary>
+        [Fact]
+        public void EvaluationShowsScoresFromTheStoredErrors()
+        {
+            using (UI2Session s = new UI2Session())
+            {
+                s.RunCheck();
+                s.Start();
+                DataTable table = null;
+                string scoreText = null;
+                UI2Session.WhenShown<FormEvaluate>(dlg =>
+                {
+                    UCCheckEvaluate uc = dlg.Controls.OfType<UCCheckEvaluate>().Single();
+                    table = uc.QualityTable;
+                    scoreText = UI2Session.All(uc).OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t.Contains("扣分得分"));
+                    dlg.Close();
+                });
+                s.Click("InitEvaluate");
+                Assert.NotNull(table);
+                DataRow row = table.Rows.Cast<DataRow>().Single(r => (string)r[QualityStatisticUtil.CONST_ELEMENTNAME] == "地类名称非空");
+                Assert.Equal(2, Convert.ToInt32(row[QualityStatisticUtil.CONST_NORMALERROR]));
+                Assert.Contains("扣分得分：80.0", scoreText);
+                Assert.Contains("结论：合格", scoreText);
+            }
+        }
+
+        /// <summary>
+        /// J8: deductions are floored at 50 (2 errors of type 3 would give 0) and a score under 80
+        /// concludes 不合格.
+        /// </summary>
+        [Fact]
+        public void EvaluationFloorsTheScoreAndFailsTheTask()
+        {
+            using (UI2Session s = new UI2Session())
+            {
+                s.Task.Scheme.CheckItems[0].ErrorType = enumErrorType.ErrorType3;
+                s.RunCheck();
+                UCCheckEvaluate uc = new UCCheckEvaluate();
+                uc.CheckTaskList = new System.Collections.Generic.List<CheckTask> { s.Task };
+                uc.InitObjects();
+                string scoreText = UI2Session.All(uc).OfType<Label>().Select(l => l.Text).First(t => t.Contains("扣分得分"));
+                Assert.Contains("扣分得分：50.0", scoreText);
+                Assert.Contains("结论：不合格", scoreText);
+            }
+        }
+
+        internal static string DocText(string path)
+        {
+            using (FileStream fs = File.OpenRead(path))
+            {
+                XWPFDocument doc = new XWPFDocument(fs);
+                return string.Join("\n", doc.Paragraphs.Select(p => p.Text)) + "\n" +
+                    string.Join("\n", doc.Tables.SelectMany(t => t.Rows).Select(r => string.Join("|", r.GetTableCells().Select(c => c.GetText()))));
+            }
+        }
+
+        /// <summary>J9: 导出统计表 writes the DLG report into the chosen folder with the task's name and its rule's error count.</summary>
+        [Fact]
+        public void Export2WordWritesTheTaskFigures()
+        {
+            using (UI2Session s = new UI2Session())
+            {
+                s.RunCheck();
+                s.Start();
+                string outDir = Path.Combine(s.Root, "word");
+                Directory.CreateDirectory(outDir);
+                UI2Session.WhenFolderDialog(outDir);
+                s.Click("InitExport2Word");
+                string text = DocText(Path.Combine(outDir, "DLG_" + s.Task.Name + ".doc"));
+                Assert.Contains("项目名称|" + s.Task.Name, text);
+                Assert.Contains("1|类别|检查规则【非空检查】存在2个错误项。", text);
+            }
+        }
+
+        /// <summary>
+        /// J10: 成果输出 exports the Word statistics of the task into the chosen folder, the located
+        /// error (the self-intersecting parcel found by AreaNotSelfIntersectCheck) as an error shape,
+        /// and the faulty features by layer into a personal geodatabase.
+        /// </summary>
+        [Fact]
+        public void TaskExportWritesReportAndErrorShapes()
+        {
+            CheckItem selfIntersect = TestData.Item("2001", "面自相交", new Valralia.ADF.GIS.CheckerRules.AreaNotSelfIntersectCheck
+            {
+                CheckDataset = RulesData.Dataset(RulesData.Class("LXDW", enumFeatureLayerType.FTPolygon))
+            });
+            using (UI2Session s = new UI2Session(ws => TestData.AddFeatureClass(ws, "LXDW", esriGeometryType.esriGeometryPolygon,
+                new[] { TestData.F("DLMC") }, new object[] { "POLYGON((0 0,10 10,10 0,0 10,0 0))", "b" }), selfIntersect))
+            {
+                s.RunCheck();
+                s.Start();
+                string outDir = Path.Combine(s.Root, "out");
+                string log = null;
+                UI2Session.WhenShown<FormTaskExport>(dlg =>
+                {
+                    dlg.OutputFolder = outDir;
+                    dlg.SetItemChecked("错误要素按图层（个人数据库）", true);
+                    UI2Session.All(dlg).OfType<Button>().Single(b => b.Text == "导出").PerformClick();
+                    log = dlg.LogText;
+                    dlg.Close();
+                });
+                s.Click("InitOutPut");
+                string taskDir = Path.Combine(outDir, s.Task.Name);
+                Assert.True(File.Exists(Path.Combine(taskDir, "DLG_" + s.Task.Name + ".doc")), log);
+                Assert.Contains(s.Task.Name, DocText(Path.Combine(taskDir, "DLG_" + s.Task.Name + ".doc")));
+                Assert.True(File.Exists(Path.Combine(taskDir, "错误图形_gon.shp")), log);
+                IFeatureWorkspace byLayer = (IFeatureWorkspace)TestData.OpenWorkspace(Directory.GetFiles(taskDir, "*.mdb").Single());
+                Assert.Equal(2, byLayer.OpenFeatureClass("DLTB").FeatureCount(null));
+                Assert.Equal(1, byLayer.OpenFeatureClass("LXDW").FeatureCount(null));
+                IFeatureClass shapes = ((IFeatureWorkspace)TestData.OpenWorkspace(taskDir)).OpenFeatureClass("错误图形_gon");
+                Assert.Equal(1, shapes.FeatureCount(null));
+                IFeature shape = shapes.Search(null, false).NextFeature();
+                Assert.Equal(esriGeometryType.esriGeometryPolygon, shape.Shape.GeometryType);
+                Assert.Equal("面自相交", shape.get_Value(shapes.FindField(GenerateSpaceData.CON_CHECKITEMNAME)));
+                Assert.Equal("LXDW", shape.get_Value(shapes.FindField(GenerateSpaceData.CON_CHECKLAYER)));
+            }
+        }
+
+        /// <summary>J11: 查看方案 lists the task scheme's category, item and rule.</summary>
+        [Fact]
+        public void SchemeViewListsTheSchemeItems()
+        {
+            using (UI2Session s = new UI2Session())
+            {
+                s.Start();
+                string[] nodes = null;
+                UI2Session.WhenShown<FormViewScheme>(dlg =>
+                {
+                    nodes = Flatten(dlg.SchemeTree.Nodes).Select(n => n.Text).ToArray();
+                    dlg.Close();
+                });
+                s.Click("ViewScheme");
+                Assert.NotNull(nodes);
+                Assert.Equal("方案", nodes[0]);
+                Assert.Contains("类别", nodes);
+                Assert.Contains("1001 地类名称非空", nodes);
+                Assert.Equal(5, nodes.Length);
+            }
+        }
+
+        private static System.Collections.Generic.IEnumerable<TreeNode> Flatten(TreeNodeCollection nodes) =>
+            nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Flatten(n.Nodes)));
+    }
+}

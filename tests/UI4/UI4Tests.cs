@@ -1,0 +1,483 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using ESRI.ArcGIS.DataSourcesRaster;
+using ESRI.ArcGIS.Geodatabase;
+using ESRI.ArcGIS.Geometry;
+using NPOI.HSSF.UserModel;
+using IWorkbook = NPOI.SS.UserModel.IWorkbook;
+using ISheet = NPOI.SS.UserModel.ISheet;
+using ITable = ESRI.ArcGIS.Geodatabase.ITable;
+using Valralia.ADF.GIS;
+using Valralia.ADF.GIS.CheckerCore;
+using Valralia.ADF.GIS.CheckerCore.Utility;
+using Valralia.ADF.GIS.CheckerUI;
+using Valralia.ADF.GIS.CheckerUI.Log;
+using Valralia.ADF.GIS.CheckerUI.Runtime;
+using Valralia.ADF.GIS.CheckerUI.Runtime.LogManager;
+using Valralia.ADF.MIS.DB.Public;
+using Xunit;
+
+namespace Valralia.Tests.UI4
+{
+    /// <summary>J23-J30: public calls of the UI part that the program does not reach.</summary>
+    public class UI4Tests
+    {
+        /// <summary>J23: a scheme is named in FormNew, saved, and opened again through the open dialog.</summary>
+        [Fact]
+        public void SchemeIsCreatedSavedAndOpenedAgain()
+        {
+            SystemPathUtility.EnsureSysDirectorys();
+            string name = "ui4_" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            string file = Path.Combine(SystemPathUtility.SchemeFolder.Replace('\\', Path.DirectorySeparatorChar), name + ".ckschm");
+            try
+            {
+                string created;
+                UI4Data.WhenDialog<FormNew>(f => { f.CheckOMName = name; f.Accept(); });
+                Assert.True(CheckOMUtility.Create(enumCheckOMType.CheckScheme, out created));
+                Assert.Equal(name, created);
+
+                Assert.True(CheckOMUtility.Save(enumCheckOMType.CheckScheme, new CheckScheme { Name = created }, created));
+                Assert.True(File.Exists(file));
+                Assert.Contains(name, CheckOMUtility.GetCheckOMs(enumCheckOMType.CheckScheme));
+
+                UI4Data.WhenFileDialog(file);
+                string opened;
+                CheckScheme scheme = CheckOMUtility.Open<CheckScheme>(enumCheckOMType.CheckScheme, out opened);
+                Assert.Equal(name, opened);
+                Assert.Equal(name, scheme.Name);
+            }
+            finally { File.Delete(file); }
+        }
+
+        /// <summary>J24: a delivery folder with one report missing, one with the wrong batch and a stray file, through both tree builders.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void DeliveryFolderGivesMissingAndMisnamedFindings(bool batch)
+        {
+            string root = Path.Combine(TestData.NewFolder(), "450101南宁第07批基本农田数据库电子成果数据");
+            string docs = Path.Combine(root, "0.省级数据库建设文档");
+            Directory.CreateDirectory(docs);
+            File.WriteAllText(Path.Combine(docs, "450101第07批基本农田数据库汇交资料清单.pdf"), "x");
+            File.WriteAllText(Path.Combine(docs, "450101第08批基本农田数据库建设成果报告.pdf"), "x");
+            File.WriteAllText(Path.Combine(docs, "说明.txt"), "x");
+
+            ValidDirNode tree = batch ? new DataStructureValidityBatch().CreateFileTree(root, "2020", EnumTreeType.checkData)
+                : new DataStructureValidity().CreateFileTree(root, null, null, "2020", EnumTreeType.checkData, enumInputType.enumMdbFile);
+
+            Assert.Equal(EnumVailidFileType.Exist, tree.VailidFileType);
+            ValidDirNode docNode = (ValidDirNode)tree.ChildNodes[0];
+            Dictionary<string, EnumVailidFileType> found = docNode.ChildNodes.ToDictionary(n => n.Name, n => n.VailidFileType);
+            Assert.Equal(EnumVailidFileType.Exist, found["450101第07批基本农田数据库汇交资料清单.pdf"]);
+            Assert.Equal(EnumVailidFileType.FileNameError, found["450101第08批基本农田数据库建设成果报告.pdf"]);
+            Assert.Equal(EnumVailidFileType.Miss, found["450101第07批基本农田数据库预检报告.pdf"]);
+            Assert.Equal(EnumVailidFileType.More, found["说明.txt"]);
+            Assert.Equal(4, found.Count);
+            Assert.Contains(tree.ChildNodes, n => n.Name == "*市" && n.VailidFileType == EnumVailidFileType.Miss);
+        }
+
+        /// <summary>J23: FormNew refuses a name already saved (in any case) and empty names; a deleted scheme is gone.</summary>
+        [Fact]
+        public void UsedSchemeNameIsRefusedAndDeletedSchemeIsGone()
+        {
+            SystemPathUtility.EnsureSysDirectorys();
+            string name = "Ui4Used_" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            string file = Path.Combine(SystemPathUtility.SchemeFolder.Replace('\\', Path.DirectorySeparatorChar), name + ".ckschm");
+            try
+            {
+                Assert.True(CheckOMUtility.Save(enumCheckOMType.CheckScheme, new CheckScheme { Name = name }, name));
+                using (FormNew form = new FormNew { CheckOMType = enumCheckOMType.CheckScheme, LabelName = CheckOMUtility.CheckScheme })
+                {
+                    form.CheckOMName = name.ToUpper();
+                    form.Accept();
+                    Assert.Equal(DialogResult.None, form.DialogResult);
+                    form.CheckOMName = "  ";
+                    form.Accept();
+                    Assert.Equal(DialogResult.None, form.DialogResult);
+                    form.CheckOMName = name + "_2";
+                    form.Accept();
+                    Assert.Equal(DialogResult.OK, form.DialogResult);
+                }
+
+                Assert.True(CheckOMUtility.DelCheckOM(name, enumCheckOMType.CheckScheme));
+                Assert.False(File.Exists(file));
+                Assert.DoesNotContain(name, CheckOMUtility.GetCheckOMs(enumCheckOMType.CheckScheme));
+            }
+            finally { File.Delete(file); }
+        }
+
+        /// <summary>J23: a data model or quality model set as default is the default read back.</summary>
+        [Theory]
+        [InlineData(enumCheckOMType.DataModel, "DataModel", "default.ckdst")]
+        [InlineData(enumCheckOMType.QualityModel, "QualityModel", "default.qmdl")]
+        public void DefaultModelIsSavedAndReadBack(enumCheckOMType kind, string folder, string fileName)
+        {
+            SystemPathUtility.EnsureSysDirectorys();
+            string file = Path.Combine(Application.StartupPath, folder, fileName);
+            byte[] before = File.Exists(file) ? File.ReadAllBytes(file) : null;
+            try
+            {
+                object model = kind == enumCheckOMType.DataModel ? (object)new CheckDataStruct { Name = "模型" } : new QualityModel();
+                CheckOMUtility.SaveAsDefault(kind, model, "模型");
+
+                string name;
+                object back = CheckOMUtility.GetDefaultCheckOM(kind, out name);
+                Assert.Equal(fileName, name);
+                Assert.IsType(model.GetType(), back);
+                if (back is CheckDataStruct ds) Assert.Equal("default", ds.Name);
+            }
+            finally
+            {
+                if (before != null) File.WriteAllBytes(file, before); else File.Delete(file);
+            }
+        }
+
+        /// <summary>J23: the last scheme named in LastScheme.ini (its name ends with the input type) is loaded for that input.</summary>
+        [Fact]
+        public void LastSchemeIsLoadedForItsInputType()
+        {
+            SystemPathUtility.EnsureSysDirectorys();
+            string prefix = "ui4last_" + Guid.NewGuid().ToString("N").Substring(0, 6) + "_";
+            string file = Path.Combine(SystemPathUtility.SchemeFolder.Replace('\\', Path.DirectorySeparatorChar), prefix + "mdb.ckschm");
+            string ini = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LastScheme.ini");
+            try
+            {
+                CheckScheme saved = TestData.Scheme("上次方案", TestData.Item("A01", "图层完整性"));
+                saved.CatalogDataObject = new DataPackage { Name = "成果", CheckObjectType = EnumCheckObjectType.CatalogType };
+                Assert.True(CheckOMUtility.Save(enumCheckOMType.CheckScheme, saved, prefix + "mdb"));
+                File.WriteAllText(ini, "[方案]\r\nLastScheme=" + prefix + "\r\n");
+
+                CheckScheme scheme = Util.LoadScheme(enumInputType.enumMdbFile);
+
+                Assert.NotNull(scheme);
+                Assert.Equal("上次方案", scheme.Name);
+                Assert.Equal("图层完整性", scheme.CheckItems.Single().Name);
+                Assert.Null(Util.LoadScheme(enumInputType.enumShapeFile));
+            }
+            finally { File.Delete(file); File.Delete(ini); }
+        }
+
+        /// <summary>J24: a wrong root name stops the check; a city folder not ending in 00 is misnamed, one without counties lacks them; a county folder must share the city's first four digits.</summary>
+        [Theory]
+        [InlineData("450101南宁第7批基本农田数据库电子成果数据", null, null, EnumVailidFileType.FloderNameError)]
+        [InlineData("450101南宁第07批基本农田数据库电子成果数据", "450101南宁市", null, EnumVailidFileType.FloderNameError)]
+        [InlineData("450101南宁第07批基本农田数据库电子成果数据", "450100南宁市", null, EnumVailidFileType.Exist)]
+        [InlineData("450101南宁第07批基本农田数据库电子成果数据", "450100南宁市", "450102兴宁区", EnumVailidFileType.Exist)]
+        [InlineData("450101南宁第07批基本农田数据库电子成果数据", "450100南宁市", "450202城中区", EnumVailidFileType.FloderNameError)]
+        internal void DeliveryFolderNamesAreChecked(string rootName, string city, string county, EnumVailidFileType expected)
+        {
+            string root = Path.Combine(TestData.NewFolder(), rootName);
+            Directory.CreateDirectory(root);
+            if (city != null) Directory.CreateDirectory(Path.Combine(root, city));
+            if (county != null) Directory.CreateDirectory(Path.Combine(root, city, county));
+
+            ValidDirNode tree = new DataStructureValidity().CreateFileTree(root, new DataPackage { Name = "模板" }, null, "2020", EnumTreeType.checkData, enumInputType.enumMdbFile);
+
+            if (city == null)
+            {
+                Assert.Equal(expected, tree.VailidFileType);
+                Assert.Empty(tree.ChildNodes);
+                return;
+            }
+            Assert.Equal(EnumVailidFileType.Miss, tree.ChildNodes[0].VailidFileType);
+            ValidDirNode cityNode = (ValidDirNode)tree.ChildNodes.Single(n => n.Name == city);
+            if (county != null)
+            {
+                Assert.Equal(EnumVailidFileType.Exist, cityNode.VailidFileType);
+                Assert.Equal(expected, cityNode.ChildNodes.Single(n => n.Name == county).VailidFileType);
+                return;
+            }
+            Assert.Equal(expected, cityNode.VailidFileType);
+            Assert.Equal("*县", cityNode.ChildNodes.Single().Name);
+            Assert.Equal(EnumVailidFileType.Miss, cityNode.ChildNodes.Single().VailidFileType);
+        }
+
+        /// <summary>J25: a planning sheet's indicator lands in its table with its dictionary code; old rows, the total row and indicators not in the dictionary are not kept.</summary>
+        [Fact]
+        public void ExcelSheetLandsInItsTable()
+        {
+            string dir = TestData.NewFolder();
+            string xls = Path.Combine(dir, "ghkzzb.xls");
+            IWorkbook book = new HSSFWorkbook();
+            ISheet sheet = book.CreateSheet("Sheet1");
+            string[][] cells = { new[] { "规划控制指标表" }, new[] { "行政区", "规划指标" }, new[] { "", "耕地保有量", "未列指标" }, new[] { "某县", "1200", "5" }, new[] { "合计", "1200", "5" } };
+            for (int i = 0; i < cells.Length; i++)
+                for (int j = 0; j < cells[i].Length; j++)
+                    (sheet.GetRow(i) ?? sheet.CreateRow(i)).CreateCell(j).SetCellValue(cells[i][j]);
+            using (FileStream fs = File.Create(xls)) book.Write(fs);
+
+            IWorkspace ws = TestData.NewWorkspace(Path.Combine(dir, "gh.mdb"));
+            TestData.AddTable(ws, "T_GHKZZB", new[] { TestData.F("XZQDM"), TestData.F("ZBLXDM"), TestData.F("MJ", esriFieldType.esriFieldTypeDouble) },
+                new object[] { "old", "0", 1.0 });
+
+            Excel2Mdb import = new Excel2Mdb();
+            import.XZQDM = "450101";
+            string dic = Path.Combine(dir, "error.mdb");
+            File.Copy(Path.Combine(Application.StartupPath, "Template", "error.mdb"), dic);
+            Assert.True(CommonUtil.InitDB(dic));
+            DBHelper.GlobalDBHelper.DoSQL("insert into DicManager(F_DICKEY,F_DICNAME) values ('GHZB','规划主要控制指标代码')");
+            DBHelper.GlobalDBHelper.DoSQL("insert into DicDetail(F_ID,F_COCE,F_NAME,F_DICKEY) values (1,'101','耕地保有量','GHZB')");
+
+            import.GHKZZBB2Mdb(xls, ws, "GHKZZB");
+
+            List<object[]> rows = UI4Data.Rows(((IFeatureWorkspace)ws).OpenTable("T_GHKZZB"), "XZQDM", "ZBLXDM", "MJ");
+            Assert.Single(rows);
+            Assert.Equal(new object[] { "450101", "101", 1200.0 }, rows[0]);
+        }
+
+        /// <summary>J26: a personal geodatabase is created and a shapefile's features copied into it, a field renamed by the map.</summary>
+        [Fact]
+        public void PersonalGeodatabaseReceivesShapefileFeatures()
+        {
+            string dir = TestData.NewFolder();
+            string shpDir = Path.Combine(dir, "shp");
+            Directory.CreateDirectory(shpDir);
+            IFeatureClass src = TestData.AddFeatureClass(TestData.OpenWorkspace(shpDir), "DLTB", esriGeometryType.esriGeometryPolygon,
+                new[] { TestData.F("DLMC"), TestData.F("BZ") },
+                new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "水田", "a" },
+                new object[] { "POLYGON((10 0,20 0,20 10,10 10,10 0))", "旱地", "b" });
+
+            IWorkspace pgdb = new NewDataBase().CreateNewDatabase_PGDB(dir + "\\new.mdb"); // the program's path form
+            Assert.NotNull(pgdb);
+            Assert.True(File.Exists(Path.Combine(dir, "new.mdb")));
+            IFeatureClass tar = new CreateOp().CreateSimpleFeatCls(pgdb, src);
+            Assert.NotNull(tar);
+            FieldNameMap map = new FieldNameMap();
+            map.Add("BZ", "DLMC");
+
+            Assert.Equal(2, CopyOp.CopyFeatures(src, tar, null, map, true));
+
+            IFeatureClass back = ((IFeatureWorkspace)TestData.OpenWorkspace(Path.Combine(dir, "new.mdb"))).OpenFeatureClass("DLTB");
+            List<object[]> rows = UI4Data.Rows((ITable)back, "BZ");
+            Assert.Equal(new[] { "水田", "旱地" }, rows.Select(r => r[0]).ToArray());
+            Assert.Equal(100.0, ((IArea)back.GetFeature(2).Shape).Area, 6);
+        }
+
+        /// <summary>J26: the data tool copies a shapefile into a personal geodatabase class: same-named fields by default, else by the field pairs given.</summary>
+        [Theory]
+        [InlineData(null, "水田", "")]
+        [InlineData("DLMC>BZ", "", "水田")]
+        public void DataToolCopiesFieldsByNameOrByPairs(string pair, string expectedDlmc, string expectedBz)
+        {
+            string dir = TestData.NewFolder();
+            Directory.CreateDirectory(Path.Combine(dir, "shp"));
+            IFeatureClass src = TestData.AddFeatureClass(TestData.OpenWorkspace(Path.Combine(dir, "shp")), "DLTB", esriGeometryType.esriGeometryPolygon,
+                new[] { TestData.F("DLMC") }, new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "水田" });
+            IFeatureClass tar = TestData.AddFeatureClass(TestData.NewWorkspace(Path.Combine(dir, "t.mdb")), "DLTB", esriGeometryType.esriGeometryPolygon,
+                new[] { TestData.F("DLMC"), TestData.F("BZ") });
+            System.Collections.ArrayList pairs = null;
+            if (pair != null)
+                pairs = new System.Collections.ArrayList { new Valralia.ADF.GIS.Utility.SrcVsDesField { srcName = pair.Split('>')[0], desName = pair.Split('>')[1] } };
+
+            Assert.True(DataProcessToolSeal.CopyFeatures(ref src, ref tar, pairs));
+
+            object[] row = UI4Data.Rows((ITable)tar, "DLMC", "BZ").Single();
+            Assert.Equal(expectedDlmc, Convert.ToString(row[0] is DBNull ? "" : row[0]));
+            Assert.Equal(expectedBz, Convert.ToString(row[1] is DBNull ? "" : row[1]));
+            Assert.Equal(100.0, ((IArea)tar.GetFeature(1).Shape).Area, 6);
+        }
+
+        /// <summary>J27: the stored errors of a check item are listed in the error list and exported to XML from its toolbar.</summary>
+        [Fact]
+        public void ErrorListExportsStoredErrorsToXml()
+        {
+            string dir = TestData.NewFolder();
+            TestData.OpenTask(dir, "/nowhere/data.mdb", TestData.Scheme("方案"));
+            Assert.True(new CheckError { CheckItemCode = "2001", CheckItemName = "面积非空", LayerName = "DLTB", ErrorDescription = "面积为空", ErrorFeatureOID = 3, Classify = enumCheckErrorType.AutoCheck }.Add());
+            Assert.True(new CheckError { CheckItemCode = "2001", CheckItemName = "面积非空", LayerName = "DLTB", ErrorDescription = "面积为零", ErrorFeatureOID = 7, Classify = enumCheckErrorType.AutoCheck }.Add());
+            Assert.True(new CheckError { CheckItemCode = "3001", CheckItemName = "编码唯一", LayerName = "XZQ", ErrorDescription = "编码重复", ErrorFeatureOID = 1, Classify = enumCheckErrorType.AutoCheck }.Add());
+            string xml = Path.Combine(dir, "errors.xml");
+
+            using (UCErrorList list = new UCErrorList())
+            {
+                list.ShowErrors("2001", enumCheckErrorType.AutoCheck);
+                Assert.Equal(2, list.Errors.Count);
+                UI4Data.WhenFileDialog(xml);
+                UI4Data.Find<ToolStrip>(list).Items.Cast<ToolStripItem>().Single(i => i.Text == "导出XML").PerformClick();
+            }
+
+            XElement[] errors = XDocument.Load(xml).Root.Elements().ToArray();
+            Assert.Equal(2, errors.Length);
+            Func<XElement, string, string> value = (e, n) => e.Elements().First(x => x.Name.LocalName == n).Value;
+            Assert.Equal(new[] { "面积为空", "面积为零" }, errors.Select(e => value(e, "ErrorDescription")).OrderBy(v => v).ToArray());
+            Assert.Equal(new[] { "3", "7" }, errors.Select(e => value(e, "ErrorFeatureOID")).OrderBy(v => v).ToArray());
+            Assert.False(new CheckResultManager().ExportToXML(Path.Combine(dir, "none.xml")));
+            Assert.False(File.Exists(Path.Combine(dir, "none.xml")));
+        }
+
+        /// <summary>J27: an error of the current task is located: its layer joins the map and the view zooms to the source feature.</summary>
+        [Fact]
+        public void ErrorIsLocatedOnTheMap()
+        {
+            string dir = TestData.NewFolder();
+            string mdb = Path.Combine(dir, "data.mdb");
+            TestData.AddFeatureClass(TestData.NewWorkspace(mdb), "DLTB", esriGeometryType.esriGeometryPolygon, new[] { TestData.F("DLMC") },
+                new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "水田" }, new object[] { "POLYGON((10 0,20 0,20 10,10 10,10 0))", "旱地" });
+            CheckTask task = TestData.OpenTask(dir, mdb, TestData.Scheme("方案"));
+            CheckError error = new CheckError { LayerName = "DLTB", ErrorFeatureOID = 2, ErrorOldOID = 2, TaskDataFile = task.DataSource.DLGDataSource.DataFileName };
+
+            using (ESRI.ArcGIS.Controls.AxMapControl map = new ESRI.ArcGIS.Controls.AxMapControl())
+            {
+                MapManager mapManager = new MapManager();
+                mapManager.SetMapControl(map);
+                new CheckResultManager { Mapmanager = mapManager }.LocateError(error);
+
+                Assert.Equal("DLTB_" + task.Name, map.Map.get_Layer(0).Name);
+                ESRI.ArcGIS.Geometry.IEnvelope view = map.ActiveView.Extent;
+                Assert.Equal(new[] { -2.5, 12.5 }, new[] { view.YMin, view.YMax }); // the feature's extent 1.5 times, fitted to the 4:3 control
+                Assert.Equal(new[] { 5.0, 25.0 }, new[] { view.XMin, view.XMax });
+            }
+        }
+
+        /// <summary>J28: a personal geodatabase table is found by its catalog path and previewed row by row.</summary>
+        [Fact]
+        public void TablePreviewsItsRows()
+        {
+            string mdb = Path.Combine(TestData.NewFolder(), "data.mdb");
+            IWorkspace ws = TestData.NewWorkspace(mdb);
+            TestData.AddTable(ws, "GDMJ", new[] { TestData.F("XZQDM"), TestData.F("MJ", esriFieldType.esriFieldTypeDouble) },
+                new object[] { "450101", 12.5 }, new object[] { "450102", 7.0 }, new object[] { "450103", 3.25 });
+
+            ITable table = DataPreview.GetTable(Path.Combine(mdb, "GDMJ"), EnumCatalogDataType.PGDBTable);
+            Assert.NotNull(table);
+            using (UCPreviewTable preview = new UCPreviewTable())
+            {
+                preview.Init();
+                preview.SourceTable = table;
+                preview.BoundData();
+                DevExpress.XtraGrid.GridControl grid = UI4Data.Find<DevExpress.XtraGrid.GridControl>(preview);
+                DataTable shown = ((DataView)grid.DataSource).Table;
+                Assert.Equal(3, shown.Rows.Count);
+                Assert.Equal("450102", shown.Rows[1]["XZQDM"].ToString());
+                Assert.Equal(3.25, Convert.ToDouble(shown.Rows[2]["MJ"]));
+            }
+        }
+
+        /// <summary>J28: a feature class (personal geodatabase or shapefile) previews its rows, the shape column as its geometry kind.</summary>
+        [Theory]
+        [InlineData("data.mdb", EnumCatalogDataType.PGDBFeatureClass, "DLTB")]
+        [InlineData("shp", EnumCatalogDataType.Shapefile, "DLTB.shp")]
+        public void FeatureClassPreviewsItsRows(string container, EnumCatalogDataType type, string item)
+        {
+            string path = Path.Combine(TestData.NewFolder(), container);
+            IWorkspace ws;
+            if (container.EndsWith(".mdb")) ws = TestData.NewWorkspace(path);
+            else { Directory.CreateDirectory(path); ws = TestData.OpenWorkspace(path); }
+            TestData.AddFeatureClass(ws, "DLTB", esriGeometryType.esriGeometryPolygon, new[] { TestData.F("DLMC") },
+                new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "水田" }, new object[] { "POLYGON((10 0,20 0,20 10,10 10,10 0))", "旱地" });
+
+            ITable table = DataPreview.GetTable(Path.Combine(path, item), type);
+            Assert.NotNull(table);
+            using (UCPreviewTable preview = new UCPreviewTable())
+            {
+                preview.Init();
+                preview.SourceTable = table;
+                preview.BoundData();
+                DataTable shown = ((DataView)UI4Data.Find<DevExpress.XtraGrid.GridControl>(preview).DataSource).Table;
+                Assert.Equal(new[] { "水田", "旱地" }, shown.Rows.Cast<DataRow>().Select(r => r["DLMC"].ToString()).ToArray());
+                string shapeColumn = ((IFeatureClass)table).ShapeFieldName;
+                Assert.Equal("Polygon", shown.Rows[0][shapeColumn].ToString());
+            }
+        }
+
+        /// <summary>J29: a raster's properties are exported to the XML file picked in the save dialog.</summary>
+        [Fact]
+        public void RasterPropertiesExportToXml()
+        {
+            string dir = TestData.NewFolder();
+            File.WriteAllText(Path.Combine(dir, "dem.asc"), "ncols 4\nnrows 3\nxllcorner 100\nyllcorner 200\ncellsize 5\nNODATA_value -9999\n1 2 3 4\n5 6 7 8\n9 10 11 12\n");
+            IRasterDataset ds = ((IRasterWorkspace)new RasterWorkspaceFactoryClass().OpenFromFile(dir, 0)).OpenRasterDataset("dem.asc");
+            string xml = Path.Combine(dir, "dem.xml");
+
+            LocalRasterPropetry prop = new LocalRasterPropetry(ds);
+            UI4Data.WhenFileDialog(xml);
+            prop.ExportToXML();
+
+            XElement root = XDocument.Load(xml).Root;
+            Func<string, string> value = n => root.Descendants().First(e => e.Name.LocalName == n).Value;
+            Assert.Equal("4", value("列数"));
+            Assert.Equal("3", value("行数"));
+            Assert.Equal(dir, value("文件夹"));
+            Assert.Equal("文件型栅格", value("数据类型"));
+            Assert.Equal(new[] { "215", "200", "100", "120" }, new[] { value("上"), value("下"), value("左"), value("右") });
+        }
+
+        /// <summary>J29: the link-point commands are enabled by the shared helper and delete its points.</summary>
+        [Fact]
+        public void LinkPointCommandsShowAndDeletePoints()
+        {
+            ShowLinkPointTable show = new ShowLinkPointTable();
+            DeleteLinkPointTable delete = new DeleteLinkPointTable();
+            using (ESRI.ArcGIS.Controls.AxMapControl map = new ESRI.ArcGIS.Controls.AxMapControl())
+            {
+                show.OnCreate(map.Object);
+                delete.OnCreate(map.Object);
+                RasterAdjustHelper.Init();
+                Assert.False(show.Enabled);
+                Assert.False(delete.Enabled);
+                RasterAdjustHelper.m_RasterAdjustHelper.AddPointPair(new PointClass { X = 1, Y = 2 }, new PointClass { X = 10, Y = 20 });
+                Assert.True(delete.Enabled);
+                RasterAdjustHelper.m_RasterAdjustHelper.m_OperatorLayer = new ESRI.ArcGIS.Carto.RasterLayerClass();
+                Assert.True(show.Enabled);
+
+                delete.OnClick();
+
+                Assert.Equal(0, RasterAdjustHelper.m_RasterAdjustHelper.m_SourcePointColn.PointCount);
+                Assert.False(delete.Enabled);
+            }
+        }
+
+        /// <summary>J30: log records are exported to XML and shown in the log result panel.</summary>
+        [Fact]
+        public void LogRecordsExportAndShow()
+        {
+            string xml = Path.Combine(TestData.NewFolder(), "log.xml");
+            LogsManager logs = new LogsManager();
+            logs.LogRecords.Add(new UI4Data.LogRecord { LayerName = "DLTB", LogInfo = "入库3条", ResultLog = "成功", IsSuccessed = true });
+            logs.LogRecords.Add(new UI4Data.LogRecord { LayerName = "XZQ", LogInfo = "入库0条", ResultLog = "字段缺失", IsSuccessed = false });
+
+            Assert.True(logs.ExportToXML(xml));
+            XElement[] records = XDocument.Load(xml).Root.Elements().ToArray();
+            Assert.Equal(2, records.Length);
+            Assert.Equal("字段缺失", records[1].Elements().First(e => e.Name.LocalName == "ResultLog").Value);
+
+            using (DevExpress.XtraBars.Docking.DockPanel result = new DevExpress.XtraBars.Docking.DockPanel())
+            using (DevExpress.XtraBars.Docking.DockPanel info = new DevExpress.XtraBars.Docking.DockPanel())
+            {
+                LogHelper helper = new LogHelper();
+                helper.InitLogUI(result, info);
+                helper.UCLogResult.ShowLogs(logs);
+                DataGridView grid = helper.UCLogResult.Controls.OfType<DataGridView>().Single();
+                DataTable shown = (DataTable)grid.DataSource;
+                Assert.Equal(2, shown.Rows.Count);
+                Assert.Equal(false, shown.Rows[1]["IsSuccessed"]);
+            }
+        }
+
+        /// <summary>J30: a user is added to the UserManager table of a copy of Tasks.mdb and listed.</summary>
+        [Fact]
+        public void UserIsAddedAndListed()
+        {
+            string mdb = Path.Combine(TestData.NewFolder(), "Tasks.mdb");
+            File.Copy(Path.Combine(Application.StartupPath, "Template", "Tasks.mdb"), mdb);
+            DBHelper db = DBHelper.Create(DBHelper.enumDBType.eMDBConnection, DBHelper.enumDBDriver.eADO);
+            db.DBPath = mdb;
+            Assert.True(db.connect());
+            UserManager user = new UserManager { ID = "u1", UserName = "O'Brien", UserPassword = "pw", UserLevel = "1", DB = db };
+            Assert.True(user.Insert());
+            Assert.False(new UserManager { DB = db }.Insert());
+
+            DataTable users = UserManagerDAL.GetUserManagerDAL().Select(db);
+            DataRow row = users.Rows.Cast<DataRow>().Single(r => r["ID"].ToString() == "u1");
+            Assert.Equal("O'Brien", row["UserName"].ToString());
+
+            Assert.True(user.Delete());
+            Assert.DoesNotContain(UserManagerDAL.GetUserManagerDAL().Select(db).Rows.Cast<DataRow>(), r => r["ID"].ToString() == "u1");
+        }
+    }
+}
