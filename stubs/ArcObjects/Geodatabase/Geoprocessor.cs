@@ -190,7 +190,8 @@ namespace ESRI.ArcGIS.Geoprocessor
             {
                 if (shp && n.Length > 10) n = n.Substring(0, 10);
                 var b = n; int k = 1;
-                while (!names.Add(n)) { n = b + "_" + k++; if (shp && n.Length > 10) n = b.Substring(0, Math.Max(1, 10 - 2 - k.ToString().Length)) + "_" + k; }
+                // A taken name gets "_1", or the next digit after a trailing digit ("FID_A" -> "FID_A_1" -> "FID_A_12", "FID_A3" -> "FID_A34").
+                while (!names.Add(n)) { if (!shp) { char c = n[n.Length - 1]; n += char.IsDigit(c) ? ((c - '0' + 1) % 10).ToString() : "_1"; continue; } n = b + "_" + k++; if (n.Length > 10) n = b.Substring(0, Math.Max(1, 10 - 2 - k.ToString().Length)) + "_" + k; }
                 return n;
             }
             join = (join ?? "ALL").ToUpperInvariant();

@@ -1,0 +1,280 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using ESRI.ArcGIS.Carto;
+using ESRI.ArcGIS.Controls;
+using ESRI.ArcGIS.Geodatabase;
+using Valralia.ADF.GIS.CheckerCore;
+using Valralia.ADF.GIS.CheckerCore.Utility;
+using Valralia.ADF.GIS.CheckerCore.DAL;
+using Valralia.ADF.GIS.CheckerUI;
+using Valralia.ADF.GIS.CheckerUI.Private.TaskMgr;
+using Valralia.ADF.GIS.CheckerUI.Runtime;
+using Xunit;
+
+namespace Valralia.Tests.UI1
+{
+    /// <summary>J2-J7 from the main window's buttons on a task made through the task list.</summary>
+    public class WorkAreaTests : IDisposable
+    {
+        readonly string _root = TestData.NewFolder();
+        readonly string _mdb, _scheme, _name = "任务" + Guid.NewGuid().ToString("N").Substring(0, 6);
+        // The work folder holds only the program's output: a check clears every other folder in it.
+        readonly string _work;
+        readonly FrmMain _form;
+
+        public WorkAreaTests()
+        {
+            _mdb = UI1Data.DataAndScheme(_root, out _scheme, manual: true);
+            _work = Path.Combine(_root, "工作" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            _form = UI1Data.StartMain();
+        }
+
+        public void Dispose()
+        {
+            UI1Data.CloseOthers(_form);
+            string folder = Path.Combine(Application.StartupPath, "CheckTasks", Path.GetFileName(_work));
+            if (Directory.Exists(folder)) Directory.Delete(folder, true);
+        }
+
+        string TaskFile => Path.Combine(Application.StartupPath, "CheckTasks", Path.GetFileName(_work), _name + ".cktsk");
+
+        void Click(string button) => _form.Buttons[button].PerformClick();
+
+        static ListView List(Form dlg) => UI1Data.All(dlg).OfType<ListView>().First();
+
+        /// <summary>新建 in the task list: name, work folder, data.mdb, scheme file, 确定.</summary>
+        void NewTask(FormTaskList list)
+        {
+            UI1Data.WhenShown<FormNewTask>(dlg =>
+            {
+                List<TextBox> boxes = UI1Data.All(dlg).OfType<TextBox>().ToList();
+                boxes[0].Text = _name;
+                boxes[1].Text = _work;
+                boxes[3].Text = _mdb;
+                boxes[4].Text = _scheme;
+                UI1Data.ClickButton(dlg, "确定");
+            });
+            UI1Data.ClickButton(list, "新建");
+        }
+
+        /// <summary>选择任务 → 新建 → 打开.</summary>
+        CheckTask NewAndOpenTask()
+        {
+            UI1Data.WhenShown<FormTaskList>(list =>
+            {
+                NewTask(list);
+                UI1Data.ClickButton(list, "打开");
+            });
+            Click("InitSelectTask");
+            return ApplicationUtility.CurrentRuntime.CurrentTask;
+        }
+
+        UCMapPreviewControl WorkArea => _form.MainPanel.Controls.OfType<UCMapPreviewControl>().Single();
+
+        static void Raise(Control c, string method, EventArgs e) =>
+            c.GetType().GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(c, new object[] { e });
+
+        /// <summary>Double-click on "全部数据" in the map-scheme panel.</summary>
+        void LoadAllData()
+        {
+            ListBox schemes = UI1Data.All(WorkArea).OfType<ListBox>().First(l => l.Items.Count > 0 && l.Items[0].ToString() == "全部数据");
+            schemes.SelectedIndex = 0;
+            Raise(schemes, "OnDoubleClick", EventArgs.Empty);
+        }
+
+        [Fact]
+        public void J3_TaskDataLoadsIntoTheMapAndItsMetadataShows()
+        {
+            CheckTask task = NewAndOpenTask();
+            LoadAllData();
+
+            AxMapControl map = WorkArea.UCMapPreview.MainMap;
+            Assert.Equal(new[] { "DLTB", "KZD" }, Enumerable.Range(0, map.LayerCount).Select(i => ((IDataset)((IFeatureLayer)map.get_Layer(i)).FeatureClass).Name).OrderBy(n => n).ToArray());
+            // Loading shows the data; the task keeps all its data objects (catalog and vector).
+            Assert.Equal(new[] { EnumCheckObjectType.CatalogType, EnumCheckObjectType.VectorType }, task.DataObjectLst.Select(o => o.CheckObjectType).ToArray());
+
+            List<string> shown = null;
+            UI1Data.WhenShown<FormMetaView>(dlg =>
+            {
+                shown = dlg.Items.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToList();
+                dlg.Close();
+            });
+            ContextMenuStrip menu = WorkArea.ucTaskCatalog.Tree.ContextMenuStrip;
+            menu.Items.Cast<ToolStripItem>().First(i => i.Text == "查看元数据").PerformClick();
+            Assert.Contains(_name, shown);
+            Assert.Contains("方案", shown);
+            Assert.Contains(_mdb, shown);
+        }
+
+        [Fact]
+        public void J2_TaskIsCreatedOpenedAndDeletedFromTheTaskList()
+        {
+            CheckTask task = NewAndOpenTask();
+
+            Assert.Equal(_name, task?.Name);
+            Assert.True(File.Exists(TaskFile));
+            Assert.True(File.Exists(Path.Combine(task.GetTaskFolder(), "error.mdb")));
+            Assert.Equal(new[] { "1001", "2001" }, task.Scheme.CheckItems.Select(i => i.CheckItemCode).ToArray());
+
+            int left = -1;
+            UI1Data.WhenShown<FormTaskList>(list =>
+            {
+                foreach (ListViewItem item in List(list).Items) item.Selected = ((CheckTask)item.Tag).Name == _name;
+                UI1Data.ClickButton(list, "删除");
+                left = List(list).Items.Cast<ListViewItem>().Count(i => ((CheckTask)i.Tag).Name == _name);
+                UI1Data.ClickButton(list, "关闭");
+            });
+            Click("InitSelectTask");
+            Assert.Equal(0, left);
+            Assert.False(File.Exists(TaskFile));
+        }
+
+        /// <summary>
+        /// A scheme read from file keeps no workspace on its check classes (not serialized) and
+        /// nothing in the program links them again: the test links them to the task's data.
+        /// </summary>
+        static void LinkScheme(CheckTask task)
+        {
+            IWorkspace ws = task.DataObjectLst.First(o => o.CheckObjectType == EnumCheckObjectType.VectorType).DataSourceLink.DLGDataSource.Workspace;
+            foreach (CheckItem item in task.Scheme.CheckItems)
+                foreach (var rule in item.Rules.OfType<Valralia.ADF.GIS.CheckerRules.FieldsRuleBase>())
+                    foreach (CheckField field in rule.CheckFields.Fields) field.CheckClass.Workspace = ws;
+        }
+
+        /// <summary>自动检查 → 开始检查 → 关闭; returns the run's log.</summary>
+        string RunAutoCheck()
+        {
+            string log = null;
+            UI1Data.WhenShown<Form>(dlg =>
+            {
+                UI1Data.ClickButton(dlg, "开始检查");
+                log = UI1Data.All(dlg).OfType<UCBatchExcuteRuntime>().Single().LogText;
+                UI1Data.ClickButton(dlg, "关闭");
+            }, f => f.Name == "AutoForm");
+            Click("InitExcuteAutoCheck");
+            return log;
+        }
+
+        [Fact]
+        public void J2_ANewTaskWithATakenNameIsRefusedAndTheFirstKept()
+        {
+            CheckTask first = NewAndOpenTask();
+            DateTime created = SerializationUtility.DeSerializationBin<CheckTask>(TaskFile).CreationTime;
+            int listed = -1;
+            UI1Data.WhenShown<FormTaskList>(list =>
+            {
+                NewTask(list);
+                listed = List(list).Items.Cast<ListViewItem>().Count(i => ((CheckTask)i.Tag).Name == _name);
+                UI1Data.ClickButton(list, "关闭");
+            });
+            Click("InitSelectTask");
+
+            Assert.Equal(1, listed);
+            Assert.Equal(created, SerializationUtility.DeSerializationBin<CheckTask>(TaskFile).CreationTime);
+            Assert.Same(first, ApplicationUtility.CurrentRuntime.CurrentTask);
+        }
+
+        [Fact]
+        public void J4_AutoCheckStoresTheNullErrorsInTheTaskErrorMdb()
+        {
+            CheckTask task = NewAndOpenTask();
+            LinkScheme(task);
+            string log = RunAutoCheck();
+
+            IList<ICheckError> errors = new CheckErrorDAL().Select("CHECKITEMCODE = '1001'");
+            Assert.True(errors.Count == 2, log);
+            Assert.Equal(new[] { 2, 3 }, errors.Select(e => e.ErrorFeatureOID).OrderBy(i => i).ToArray());
+            Assert.Equal(EnumCheckTaskState.AutoCheck, SerializationUtility.DeSerializationBin<CheckTask>(TaskFile).TaskState);
+        }
+    
+        [Fact]
+        public void J5_ErrorListShowsTheErrorsAndLocatesOneOnTheMap()
+        {
+            CheckTask task = NewAndOpenTask();
+            LinkScheme(task);
+            RunAutoCheck();
+            LoadAllData();
+            Click("InitAutoCheck");
+
+            TreeView tree = UI1Data.All(WorkArea).OfType<UCErrorResultEx>().Single().Tree;
+            TreeNode itemNode = tree.Nodes.Cast<TreeNode>().SelectMany(Flatten).Single(n => n.Tag is CheckItem);
+            Assert.Equal("地类名称非空(2)", itemNode.Text);
+            Raise(tree, "OnNodeMouseDoubleClick", new TreeNodeMouseClickEventArgs(itemNode, MouseButtons.Left, 2, 0, 0));
+
+            UCErrorList list = UI1Data.All(_form).OfType<UCErrorList>().Single();
+            Assert.Equal(new[] { 2, 3 }, list.Errors.Select(e => e.ErrorFeatureOID).OrderBy(i => i).ToArray());
+
+            var view = (DevExpress.XtraGrid.Views.Grid.GridView)typeof(UCErrorList).GetField("_view", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(list);
+            view.FocusedRowHandle = list.Errors.IndexOf(list.Errors.First(e => e.ErrorFeatureOID == 3));
+            UI1Data.All(list).OfType<ToolStrip>().First().Items.Cast<ToolStripItem>().First(i => i.Text == "定位").PerformClick();
+            // The view is centred on the error's parcel (20..30, 0..10).
+            ESRI.ArcGIS.Geometry.IEnvelope extent = WorkArea.UCMapPreview.MainMap.Extent;
+            Assert.Equal(25, (extent.XMin + extent.XMax) / 2, 3);
+            Assert.Equal(5, (extent.YMin + extent.YMax) / 2, 3);
+            Assert.True(extent.Width < 10);
+        }
+
+        [Fact]
+        public void J6_DrawnFindingIsStoredAndShownInTheManualResults()
+        {
+            CheckTask task = NewAndOpenTask();
+            LoadAllData();
+            Click("InitExcuteAcitCheck");
+
+            UI1Data.All(WorkArea).OfType<ToolStrip>().SelectMany(b => b.Items.Cast<ToolStripItem>()).First(i => i.Text == "画点").PerformClick();
+            ESRI.ArcGIS.SystemUI.ITool tool = WorkArea.UCMapPreview.MainMap.CurrentTool;
+            string category = null;
+            UI1Data.WhenShown<FormArtiCheckInfo>(dlg =>
+            {
+                category = dlg.Category;
+                dlg.LayerName = "DLTB";
+                dlg.Description = "图斑边界有误";
+                UI1Data.ClickButton(dlg, "确定");
+            });
+            tool.OnMouseDown(1, 0, 20, 20);
+            tool.OnDblClick();
+
+            // The manual results: the manual item in the work area's check-item tree (人工检查 mode).
+            TreeView tree = UI1Data.All(WorkArea).OfType<UCErrorResultEx>().Single().Tree;
+            TreeNode itemNode = tree.Nodes.Cast<TreeNode>().SelectMany(Flatten).Single(n => n.Tag is CheckItem);
+            Raise(tree, "OnNodeMouseDoubleClick", new TreeNodeMouseClickEventArgs(itemNode, MouseButtons.Left, 2, 0, 0));
+            UCErrorList list = UI1Data.All(_form).OfType<UCErrorList>().Single();
+            ICheckError finding = list.Errors.Single();
+            Assert.False(string.IsNullOrEmpty(category));
+            Assert.Equal("2001", finding.CheckItemCode);
+            Assert.Equal(category + "：图斑边界有误", finding.ErrorDescription);
+            Assert.Equal("DLTB", finding.LayerName);
+            Assert.Equal(enumCheckErrorType.ArticialCheck, finding.Classify);
+        }
+
+        [Fact]
+        public void J7_ImportedCoordinatesGiveThePlanePositionErrors()
+        {
+            CheckTask task = NewAndOpenTask();
+            LoadAllData();
+            Click("InitExcuteAcitCheck");
+            WorkArea.ucTaskCatalog.Tree.ContextMenuStrip.Items.Cast<ToolStripItem>().First(i => i.Text == "开始人工检查").PerformClick();
+
+            // K1 measured 0.3 east and 0.4 north of the map (0.5 off), K2 1.0 south of it.
+            string file = Path.Combine(_root, "检查点.txt");
+            File.WriteAllText(file, "点名,X,Y\nK1,5.3,5.4\nK2,15,4\n");
+            UI1Data.WhenShown<FormPlanePositionError>(dlg =>
+            {
+                dlg.LoadFile(file);
+                UI1Data.ClickButton(dlg, "确定");
+            });
+            UCErrorList list = UI1Data.All(_form).OfType<UCErrorList>().Single();
+            var import = UI1Data.All(list).OfType<ToolStrip>().First().Items.OfType<ToolStripDropDownButton>().Single(i => i.Text == "导入坐标");
+            import.DropDownItems.Cast<ToolStripItem>().First(i => i.Text == "平面位置精度").PerformClick();
+
+            Assert.Equal(new[] { 0.5, 1.0 }, list.Errors.Select(e => Math.Round(e.PositionPrecisionInfo.DistanceError, 6)).OrderBy(d => d).ToArray());
+            Assert.Equal(2, new CheckErrorDAL().Select("CHECKITEMCODE = '平面位置中误差'").Count);
+            Assert.Equal(Math.Sqrt((0.25 + 1.0) / 2), list.ucPlanePositionError.MeanSquareError, 6);
+        }
+
+        static IEnumerable<TreeNode> Flatten(TreeNode n) => new[] { n }.Concat(n.Nodes.Cast<TreeNode>().SelectMany(Flatten));
+    }
+}
