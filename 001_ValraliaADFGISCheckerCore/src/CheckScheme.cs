@@ -1281,6 +1281,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                         }
                     }
 
+                    Directory.CreateDirectory(Path.GetDirectoryName(schemePath));
                     SerializationUtility.SerializationBin(par, schemePath);
 
                     _singleProcessCheckItem = new SingleProcessCheckItem();

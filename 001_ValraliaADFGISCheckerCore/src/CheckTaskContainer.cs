@@ -311,6 +311,8 @@ namespace Valralia.ADF.GIS.CheckerCore
                             objectIndex++;
                             //每个数据对象
                             task.CurrentCheckObject = obj;
+                            // The data model's workspace is not saved with the task or scheme: bind it to this object's data.
+                            if (obj.CheckObject is CheckDataStruct model && obj.DataSourceLink?.DLGDataSource != null) model.DataSource = obj.DataSourceLink;
                             //获取符合的任务
                             List<CheckItem> items = task.Scheme.GetCheckItemsByType(obj.CheckObjectType);
                             if (items.Count != 0)

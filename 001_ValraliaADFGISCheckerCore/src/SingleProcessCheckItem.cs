@@ -405,7 +405,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     _curProcess.Kill();
                 }
                 // The checker executable must sit in the application root folder.
-                string strProSource = SystemPathUtility.AppRootFolder + "\\" + Const_Pro_Name;
+                string strProSource = System.IO.Path.Combine(SystemPathUtility.AppRootFolder, Const_Pro_Name);
                 ProcessStartInfo startInfo = new ProcessStartInfo(strProSource, arguments);
                 _curProcess = Process.Start(startInfo);
                 _currentProcessId = _curProcess.Id;

@@ -375,7 +375,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     }
                 }
 
-                string strAppPath = SystemPathUtility.AppRootFolder + "\\" + Const_Pro_Name;
+                string strAppPath = System.IO.Path.Combine(SystemPathUtility.AppRootFolder, Const_Pro_Name);
                 ProcessStartInfo startInfo = new ProcessStartInfo(strAppPath, arguments);
                 _curProcess = Process.Start(startInfo);
                 _currentProcessId = _curProcess.Id;

@@ -48,7 +48,12 @@ namespace Valralia.Tests
             catalog.DataSourceLink = new DataLink();
             catalog.DataSourceLink.FoldDataSource = new FolderDataSource();
             catalog.DataSourceLink.FoldDataSource.DataFileName = Path.GetDirectoryName(mdb);
+            // The data model DLTB belongs to, as the program's schemes carry it (a vector folder of the catalog).
+            CheckDataStruct model = new CheckDataStruct { Name = "数据模型" };
+            model.ChildItems.Add(cls);
+            catalog.AddChild(new DataFolder { Name = "矢量数据", CheckObjectType = EnumCheckObjectType.VectorType, CheckObject = model });
             scheme.CatalogDataObject = catalog;
+            scheme.InitObject();
             schemeFile = Path.Combine(root, "方案.ckschm");
             SerializationUtility.SerializationBin(scheme, schemeFile);
             return mdb;

@@ -132,18 +132,6 @@ namespace Valralia.Tests.UI1
             Assert.False(File.Exists(TaskFile));
         }
 
-        /// <summary>
-        /// A scheme read from file keeps no workspace on its check classes (not serialized) and
-        /// nothing in the program links them again: the test links them to the task's data.
-        /// </summary>
-        static void LinkScheme(CheckTask task)
-        {
-            IWorkspace ws = task.DataObjectLst.First(o => o.CheckObjectType == EnumCheckObjectType.VectorType).DataSourceLink.DLGDataSource.Workspace;
-            foreach (CheckItem item in task.Scheme.CheckItems)
-                foreach (var rule in item.Rules.OfType<Valralia.ADF.GIS.CheckerRules.FieldsRuleBase>())
-                    foreach (CheckField field in rule.CheckFields.Fields) field.CheckClass.Workspace = ws;
-        }
-
         /// <summary>自动检查 → 开始检查 → 关闭; returns the run's log.</summary>
         string RunAutoCheck()
         {
@@ -181,7 +169,6 @@ namespace Valralia.Tests.UI1
         public void J4_AutoCheckStoresTheNullErrorsInTheTaskErrorMdb()
         {
             CheckTask task = NewAndOpenTask();
-            LinkScheme(task);
             string log = RunAutoCheck();
 
             IList<ICheckError> errors = new CheckErrorDAL().Select("CHECKITEMCODE = '1001'");
@@ -194,7 +181,6 @@ namespace Valralia.Tests.UI1
         public void J5_ErrorListShowsTheErrorsAndLocatesOneOnTheMap()
         {
             CheckTask task = NewAndOpenTask();
-            LinkScheme(task);
             RunAutoCheck();
             LoadAllData();
             Click("InitAutoCheck");

@@ -60,7 +60,9 @@ namespace ESRI.ArcGIS.Geoprocessor
                 var tool = process as GPTool ?? throw new NotSupportedException("tool " + process.ToolName);
                 output = tool.Run(new GpContext(this));
                 WorkspaceFactories.FlushAll();
-                messages.Add("Succeeded at " + DateTime.Now + " (Elapsed Time: " + (DateTime.Now - start).TotalSeconds.ToString("0.00") + " seconds)");
+                // The success text callers search for ("successfully.").
+                messages.Add("Executed (" + process.ToolName.Split('_')[0] + ") successfully.");
+                messages.Add("End Time: " + DateTime.Now + " (Elapsed Time: " + (DateTime.Now - start).TotalSeconds.ToString("0.00") + " seconds)");
             }
             catch (Exception e)
             {

@@ -165,7 +165,8 @@ namespace Valralia.ADF.GIS.CheckerUI.Private.TaskMgr
                         default: continue;
                     }
                     source.DataFileName = data.Value;
-                    var vector = new VectorDataPackage { Name = Path.GetFileName(data.Value), CheckObjectType = EnumCheckObjectType.VectorType };
+                    // Checked against the scheme's data model (the rules read DataObjectLst[1].CheckObject).
+                    var vector = new VectorDataPackage { Name = Path.GetFileName(data.Value), CheckObjectType = EnumCheckObjectType.VectorType, CheckObject = task.Scheme.DataStruct };
                     vector.DataSourceLink = new DataLink();
                     vector.DataSourceLink.DLGDataSource = source;
                     objects.Add(vector);
