@@ -8,7 +8,7 @@ dotnet build ValraliaADFGISChecker.sln -nologo -v q -clp:ErrorsOnly || exit 1
 packages=$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: *//')
 # The runner runs from build/, so that the program's folder (Application.StartupPath) is build/.
 cp "$packages"/xunit.runner.console/2.9.3/tools/net472/* build/
-xvfb-run -a mono build/xunit.console.exe build/Valralia.Tests.dll -parallel none "$@" | tee build/test-output.txt
+xvfb-run -a mono --debug build/xunit.console.exe build/Valralia.Tests.dll -parallel none "$@" | tee build/test-output.txt
 status=${PIPESTATUS[0]}
 summary=$(grep -E 'Total: [0-9]+' build/test-output.txt | tail -1)
 total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$summary")

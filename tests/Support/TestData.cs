@@ -130,6 +130,8 @@ namespace Valralia.Tests
         /// </summary>
         public static CheckTask OpenTask(string root, string dataPath, CheckScheme scheme, string name = "T1")
         {
+            // The program's start-up makes the system folders (Temp holds the persisted geometries).
+            SystemPathUtility.EnsureSysDirectorys();
             if (ApplicationUtility.CurrentRuntime == null) ApplicationUtility.InitObject(enumApplicationMode.RuntimeMode);
             string dataFolder = Path.GetDirectoryName(dataPath);
             CheckTask task = new CheckTask();

@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using ESRI.ArcGIS.Geodatabase;
+using ESRI.ArcGIS.Geometry;
+using Valralia.ADF.GIS.CheckerCore;
+using Valralia.ADF.GIS.CheckerCore.Utility;
+using Valralia.ADF.GIS.CheckerUI.Private.TaskMgr;
+using Valralia.ADF.MIS.DB.Public;
+using Valralia.ADF.MIS.DB.Public.Interface;
+using Xunit;
+using static Valralia.Tests.TestData;
+
+namespace Valralia.Tests.Link
+{
+    /// <summary>J2 + J4 with the shipped scheme: its data model reaches the data of a task made in the task list and read back from its file.</summary>
+    public class ShippedSchemeTaskTests
+    {
+        [Fact]
+        public void TaskFromTheListWithTheShippedSchemeFindsTheAttributeAndStructureFaults()
+        {
+            string root = NewFolder(), mdb = Path.Combine(root, "data", "data.mdb");
+            string work = Path.Combine(root, "工作"), name = "任务" + Path.GetFileName(root).Substring(0, 6);
+            IWorkspace ws = NewWorkspace(mdb);
+            ISpatialReference cgcs = new SpatialReferenceEnvironmentClass().CreateProjectedCoordinateSystem(4547);
+            // XZQ is missing (structure, C001); the 2nd DLTB parcel has no DLBM (attribute, A001).
+            RulesData.AddFeatureClass(ws, "XZQJX", esriGeometryType.esriGeometryPolyline, cgcs,
+                "LINESTRING(0 0,10 0)", "LINESTRING(10 0,10 10)", "LINESTRING(10 10,0 0)");
+            RulesData.AddFeatureClass(ws, "DLTB", esriGeometryType.esriGeometryPolygon, cgcs, new[] { F("DLBM") },
+                new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "011" },
+                new object[] { "POLYGON((10 0,20 0,20 10,10 10,10 0))", null });
+            RulesData.AddFeatureClass(ws, "JBNTBHTB", esriGeometryType.esriGeometryPolygon, cgcs, new[] { F("DLBM") },
+                new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "011" });
+            AddTable(ws, "JBNTXZDJB", new[] { F("XZQDM") }, new object[] { "420100" });
+            string scheme = Path.Combine(Application.StartupPath, "Scheme", "基本检查方案.ckschm");
+
+            var form = UI1Data.StartMain();
+            CheckTask created = null;
+            try
+            {
+                UI1Data.WhenShown<FormTaskList>(list =>
+                {
+                    UI1Data.WhenShown<FormNewTask>(dlg =>
+                    {
+                        List<TextBox> boxes = UI1Data.All(dlg).OfType<TextBox>().ToList();
+                        boxes[0].Text = name;
+                        boxes[1].Text = work;
+                        boxes[3].Text = mdb;
+                        boxes[4].Text = scheme;
+                        UI1Data.ClickButton(dlg, "确定");
+                    });
+                    UI1Data.ClickButton(list, "新建");
+                    created = list.SelectedTask;
+                    UI1Data.ClickButton(list, "关闭");
+                });
+                form.Buttons["InitSelectTask"].PerformClick();
+                // The program is started again: the task is read back from its .cktsk and opened.
+                UI1Data.CloseOthers(form);
+                form = UI1Data.StartMain();
+                UI1Data.WhenShown<FormTaskList>(list =>
+                {
+                    foreach (ListViewItem item in UI1Data.All(list).OfType<ListView>().First().Items) item.Selected = ((CheckTask)item.Tag).Name == name;
+                    UI1Data.ClickButton(list, "打开");
+                });
+                form.Buttons["InitSelectTask"].PerformClick();
+                CheckTask task = ApplicationUtility.CurrentRuntime.CurrentTask;
+                Assert.Equal(name, task?.Name);
+                Assert.NotNull(created);
+                Assert.NotSame(created, task);
+
+                string log = null;
+                UI1Data.WhenShown<Form>(dlg =>
+                {
+                    UI1Data.ClickButton(dlg, "开始检查");
+                    log = UI1Data.All(dlg).OfType<Valralia.ADF.GIS.CheckerUI.Runtime.UCBatchExcuteRuntime>().Single().LogText;
+                    UI1Data.ClickButton(dlg, "关闭");
+                }, f => f.Name == "AutoForm");
+                form.Buttons["InitExcuteAutoCheck"].PerformClick();
+
+                IDBHelper db = DBHelper.Create(DBHelper.enumDBType.Access, DBHelper.enumDBDriver.OLE);
+                db.DBPath = Path.Combine(task.GetTaskFolder(), "error.mdb");
+                DataTable t = db.DoQueryEx("select CHECKITEMCODE, LAYERNAME, ERRORFEATUREOID from ERRORINFO");
+                List<string> errors = t.Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1] + ":" + r[2]).OrderBy(s => s).ToList();
+                Assert.True(new List<string> { "A001 DLTB:2", "C001 XZQ:-1" }.SequenceEqual(errors), string.Join(", ", errors) + "\n" + log);
+            }
+            finally
+            {
+                UI1Data.CloseOthers(form);
+                string folder = Path.Combine(Application.StartupPath, "CheckTasks", Path.GetFileName(work));
+                if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            }
+        }
+    }
+}
