@@ -84,9 +84,9 @@ namespace Valralia.Tests
             Form = new FrmMain();
             Form.Show();
             Application.DoEvents();
-            WhenShown<FormTaskList>(dlg =>
+            UI1Data.WhenShown<FormTaskList>(dlg =>
             {
-                ListView list = All(dlg).OfType<ListView>().First();
+                ListView list = UI1Data.All(dlg).OfType<ListView>().First();
                 foreach (ListViewItem it in list.Items) it.Selected = ((CheckTask)it.Tag).Name == Task.Name;
                 dlg.OpenSelected();
             });
@@ -95,22 +95,6 @@ namespace Valralia.Tests
         }
 
         public void Click(string button) => Form.Buttons[button].PerformClick();
-
-        /// <summary>Runs act on the first visible open form of type T once it shows (a modal dialog the click opens).</summary>
-        public static void WhenShown<T>(Action<T> act, Func<T, bool> which = null) where T : Form
-        {
-            Timer timer = new Timer { Interval = 200 };
-            int ticks = 0;
-            timer.Tick += delegate
-            {
-                T dlg = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && (which == null || which(f)));
-                if (dlg == null && ++ticks < 50) return;
-                timer.Stop();
-                timer.Dispose();
-                if (dlg != null) act(dlg);
-            };
-            timer.Start();
-        }
 
         /// <summary>When a folder dialog opens, picks the folder and presses OK.</summary>
         public static void WhenFolderDialog(string folder)
@@ -131,8 +115,6 @@ namespace Valralia.Tests
             };
             timer.Start();
         }
-
-        public static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
 
         public void Dispose()
         {

@@ -29,11 +29,11 @@ namespace Valralia.Tests.UI2
                 s.Start();
                 DataTable table = null;
                 string scoreText = null;
-                UI2Session.WhenShown<FormEvaluate>(dlg =>
+                UI1Data.WhenShown<FormEvaluate>(dlg =>
                 {
                     UCCheckEvaluate uc = dlg.Controls.OfType<UCCheckEvaluate>().Single();
                     table = uc.QualityTable;
-                    scoreText = UI2Session.All(uc).OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t.Contains("扣分得分"));
+                    scoreText = UI1Data.All(uc).OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t.Contains("扣分得分"));
                     dlg.Close();
                 });
                 s.Click("InitEvaluate");
@@ -59,7 +59,7 @@ namespace Valralia.Tests.UI2
                 UCCheckEvaluate uc = new UCCheckEvaluate();
                 uc.CheckTaskList = new System.Collections.Generic.List<CheckTask> { s.Task };
                 uc.InitObjects();
-                string scoreText = UI2Session.All(uc).OfType<Label>().Select(l => l.Text).First(t => t.Contains("扣分得分"));
+                string scoreText = UI1Data.All(uc).OfType<Label>().Select(l => l.Text).First(t => t.Contains("扣分得分"));
                 Assert.Contains("扣分得分：50.0", scoreText);
                 Assert.Contains("结论：不合格", scoreText);
             }
@@ -112,11 +112,11 @@ namespace Valralia.Tests.UI2
                 s.Start();
                 string outDir = Path.Combine(s.Root, "out");
                 string log = null;
-                UI2Session.WhenShown<FormTaskExport>(dlg =>
+                UI1Data.WhenShown<FormTaskExport>(dlg =>
                 {
                     dlg.OutputFolder = outDir;
                     dlg.SetItemChecked("错误要素按图层（个人数据库）", true);
-                    UI2Session.All(dlg).OfType<Button>().Single(b => b.Text == "导出").PerformClick();
+                    UI1Data.All(dlg).OfType<Button>().Single(b => b.Text == "导出").PerformClick();
                     log = dlg.LogText;
                     dlg.Close();
                 });
@@ -145,7 +145,7 @@ namespace Valralia.Tests.UI2
             {
                 s.Start();
                 string[] nodes = null;
-                UI2Session.WhenShown<FormViewScheme>(dlg =>
+                UI1Data.WhenShown<FormViewScheme>(dlg =>
                 {
                     nodes = Flatten(dlg.SchemeTree.Nodes).Select(n => n.Text).ToArray();
                     dlg.Close();

@@ -37,25 +37,7 @@ namespace Valralia.Tests.UI3
             form.Dispose();
         }
 
-        /// <summary>Runs <paramref name="act"/> on the first open form of type T once it shows (a modal dialog the click opens).</summary>
-        public static void WhenShown<T>(Action<T> act, Func<T, bool> which = null) where T : Form
-        {
-            Timer timer = new Timer { Interval = 200 };
-            int ticks = 0;
-            timer.Tick += delegate
-            {
-                T dlg = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && (which == null || which(f)));
-                if (dlg == null && ++ticks < 50) return;
-                timer.Stop();
-                timer.Dispose();
-                if (dlg != null) act(dlg);
-            };
-            timer.Start();
-        }
-
-        public static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
-
-        public static T Find<T>(Control c, string name) where T : Control => All(c).OfType<T>().First(x => x.Name == name);
+        public static T Find<T>(Control c, string name) where T : Control => UI1Data.All(c).OfType<T>().First(x => x.Name == name);
     }
 
     /// <summary>J14-J19: the map tools of the main window, each run from its ribbon button, on data the user adds.</summary>
@@ -78,7 +60,7 @@ namespace Valralia.Tests.UI3
         private void Click(string button) => _form.Buttons[button].PerformClick();
 
         /// <summary>A dock panel of the work area, by its title.</summary>
-        private Control Panel(string title) => Ui.All(_workArea).OfType<Label>().First(l => l.Text == title).Parent.Parent;
+        private Control Panel(string title) => UI1Data.All(_workArea).OfType<Label>().First(l => l.Text == title).Parent.Parent;
 
         private static void PressEnter(Control c) =>
             typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { new KeyEventArgs(Keys.Enter) });
@@ -102,14 +84,14 @@ namespace Valralia.Tests.UI3
         /// <summary>Adds data through the open-data dialog as a user does: types the location, picks the names, OK.</summary>
         private void AddData(string location, params string[] names)
         {
-            Ui.WhenShown<GwOpenDataDialog>(dlg =>
+            UI1Data.WhenShown<GwOpenDataDialog>(dlg =>
             {
-                TextBox path = Ui.All(dlg).OfType<TextBox>().Single();
+                TextBox path = UI1Data.All(dlg).OfType<TextBox>().Single();
                 path.Text = location;
                 PressEnter(path);
-                ListView list = Ui.All(dlg).OfType<ListView>().Single();
+                ListView list = UI1Data.All(dlg).OfType<ListView>().Single();
                 foreach (ListViewItem item in list.Items) item.Selected = names.Contains(item.Text);
-                Ui.All(dlg).OfType<Button>().Single(b => b.Text == "确定").PerformClick();
+                UI1Data.All(dlg).OfType<Button>().Single(b => b.Text == "确定").PerformClick();
             });
             Click("InitAddData");
         }
@@ -137,11 +119,11 @@ namespace Valralia.Tests.UI3
             Click("View_EagleVisible");
             Assert.False(scheme.Visible);
             Assert.True(toc.Visible);
-            Assert.Equal(layers, Ui.All(toc).OfType<TreeView>().Single().Nodes.Cast<TreeNode>().Select(n => n.Text));
+            Assert.Equal(layers, UI1Data.All(toc).OfType<TreeView>().Single().Nodes.Cast<TreeNode>().Select(n => n.Text));
             Assert.True(eagle.Visible);
-            Assert.Equal(layers.Length, Ui.All(eagle).OfType<AxMapControl>().Single().LayerCount);
+            Assert.Equal(layers.Length, UI1Data.All(eagle).OfType<AxMapControl>().Single().LayerCount);
             // Closing the legend panel itself releases its button.
-            Ui.All(toc).OfType<Button>().Single(b => b.Text == "×").PerformClick();
+            UI1Data.All(toc).OfType<Button>().Single(b => b.Text == "×").PerformClick();
             Assert.False(toc.Visible);
             Assert.False(_form.Buttons["View_MapLegendVisible"].Down);
             Assert.True(_form.Buttons["View_EagleVisible"].Down);
@@ -239,7 +221,7 @@ namespace Valralia.Tests.UI3
             ComboBox layers = Ui.Find<ComboBox>(dlg, "cmbLayer");
             layers.SelectedIndex = layers.Items.IndexOf(layer);
             DoubleClick(Ui.Find<ListBox>(dlg, "lstFields"), field);
-            Ui.All(dlg).OfType<Button>().Single(b => b.Text == "=").PerformClick();
+            UI1Data.All(dlg).OfType<Button>().Single(b => b.Text == "=").PerformClick();
             Ui.Find<Button>(dlg, "btnUnique").PerformClick();
             DoubleClick(Ui.Find<ListBox>(dlg, "lstValues"), value);
             Assert.Equal(field + " = " + value, Ui.Find<TextBox>(dlg, "txtWhere").Text);
@@ -256,7 +238,7 @@ namespace Valralia.Tests.UI3
             Assert.Equal(new[] { 1 }, Selected("DLTB"));
 
             // The points that lie within the selected parcel.
-            Ui.WhenShown<Valralia.ADF.GIS.GeoQuery.SpatialQueryDialog>(dlg =>
+            UI1Data.WhenShown<Valralia.ADF.GIS.GeoQuery.SpatialQueryDialog>(dlg =>
             {
                 CheckedListBox targets = Ui.Find<CheckedListBox>(dlg, "lstLayers");
                 targets.SetItemChecked(targets.Items.IndexOf("DLTB"), false);
@@ -270,7 +252,7 @@ namespace Valralia.Tests.UI3
             // Within 8 of point 3: the point itself and parcel 2 (5 away), not parcel 1.
             Map.Map.ClearSelection();
             SqlSelect("XZDW", "GB", "'1003'");
-            Ui.WhenShown<Valralia.ADF.GIS.GeoQuery.BufferDialog>(dlg =>
+            UI1Data.WhenShown<Valralia.ADF.GIS.GeoQuery.BufferDialog>(dlg =>
             {
                 Ui.Find<NumericUpDown>(dlg, "numDistance").Value = 8;
                 Ui.Find<Button>(dlg, "btnOK").PerformClick();
@@ -367,7 +349,7 @@ namespace Valralia.Tests.UI3
         public void J19_InvalidSheetNumberDrawsNoFrame()
         {
             bool stayedOpen = false;
-            Ui.WhenShown<FormDrawFrameInMap>(dlg =>
+            UI1Data.WhenShown<FormDrawFrameInMap>(dlg =>
             {
                 Ui.Find<TextBox>(dlg, "txtMapNumbers").Text = "J50D003005 X99Z";
                 Ui.Find<Button>(dlg, "btnOK").PerformClick();

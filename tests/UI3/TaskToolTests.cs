@@ -66,10 +66,10 @@ namespace Valralia.Tests.UI3
             new FileCheckTaskOper(string.Empty).SaveTask(_task);
 
             _form = Ui.Start();
-            Ui.WhenShown<FormTaskList>(dlg =>
+            UI1Data.WhenShown<FormTaskList>(dlg =>
             {
-                foreach (ListViewItem item in Ui.All(dlg).OfType<ListView>().First().Items) item.Selected = ((CheckTask)item.Tag).Name == _task.Name;
-                Ui.All(dlg).OfType<Button>().First(b => b.Text == "打开").PerformClick();
+                foreach (ListViewItem item in UI1Data.All(dlg).OfType<ListView>().First().Items) item.Selected = ((CheckTask)item.Tag).Name == _task.Name;
+                UI1Data.All(dlg).OfType<Button>().First(b => b.Text == "打开").PerformClick();
             });
             _form.Buttons["InitSelectTask"].PerformClick();
         }
@@ -85,7 +85,7 @@ namespace Valralia.Tests.UI3
         [Fact]
         public void J19_FrameOfTheTasksSheetIsDrawn()
         {
-            Ui.WhenShown<FormDrawFrameInMap>(dlg => Ui.Find<Button>(dlg, "btnOK").PerformClick());
+            UI1Data.WhenShown<FormDrawFrameInMap>(dlg => Ui.Find<Button>(dlg, "btnOK").PerformClick());
             _form.Buttons["InitMapFrameTool"].PerformClick();
 
             ESRI.ArcGIS.Controls.AxMapControl map = _form.MainPanel.Controls.OfType<Valralia.ADF.GIS.CheckerUI.Runtime.UCMapPreviewControl>().Single().UCMapPreview.MainMap;
@@ -107,7 +107,7 @@ namespace Valralia.Tests.UI3
         {
             string[][] rows = null;
             string total = null;
-            Ui.WhenShown<XtraForm>(dlg =>
+            UI1Data.WhenShown<XtraForm>(dlg =>
             {
                 rows = Ui.Find<ListView>(dlg, "lvFeatureCount").Items.Cast<ListViewItem>()
                     .Select(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()).ToArray();
@@ -128,7 +128,7 @@ namespace Valralia.Tests.UI3
             string folder = Path.Combine(_root, "export");
             Directory.CreateDirectory(folder);
             DataRow shown = null;
-            Ui.WhenShown<FormAreaCountEx>(dlg =>
+            UI1Data.WhenShown<FormAreaCountEx>(dlg =>
             {
                 shown = ((DataTable)Ui.Find<GridControl>(dlg, "gridControlData").DataSource).Rows[1];
                 WhenFolderDialog(folder);
@@ -157,7 +157,7 @@ namespace Valralia.Tests.UI3
         private static void WhenFolderDialog(string folder)
         {
             Type formType = typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic);
-            Ui.WhenShown<Form>(dlg =>
+            UI1Data.WhenShown<Form>(dlg =>
             {
                 FolderBrowserDialog owner = (FolderBrowserDialog)formType.GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dlg);
                 owner.SelectedPath = folder;
