@@ -23,6 +23,7 @@ namespace Valralia.ADF.GIS.CheckerForm.Utility { }
 namespace Valralia.ADF.GIS.DBEngine { }
 namespace Valralia.ADF.GIS.DataDictionary { }
 namespace Valralia.ADF.GIS.DataSource { }
+namespace Valralia.ADF.GIS.Geodatabase { }
 namespace Valralia.ADF.GIS.GeometryCheckClass { }
 namespace Valralia.ADF.GIS.Geoprocessing { }
 namespace Valralia.ADF.GIS.IO { }
