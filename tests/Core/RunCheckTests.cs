@@ -13,20 +13,6 @@ namespace Valralia.Tests.Core
     /// <summary>C4: a task opened from the template, a scheme run by CheckTaskContainer.Start, errors read back from error.mdb.</summary>
     public class RunCheckTests
     {
-        internal static NotNull NotNullRule(IWorkspace ws, string layer, params string[] fields)
-        {
-            CheckClass cls = new CheckClass { Name = layer };
-            CheckFields checkFields = new CheckFields();
-            foreach (string f in fields)
-            {
-                CheckField field = new CheckField { Name = f, CheckClassName = layer, FieldType = enumFieldType.FieldTypeString };
-                cls.CheckFields.Add(field);
-                checkFields.Fields.Add(field);
-            }
-            cls.Workspace = ws;
-            return new NotNull { CheckFields = checkFields };
-        }
-
         /// <summary>Three parcels, two with an empty DLMC: the scheme's NotNull item stores two errors.</summary>
         internal static CheckTask MdbTaskWithNulls(out string root, string data = "data.mdb")
         {
@@ -39,7 +25,7 @@ namespace Valralia.Tests.Core
                 new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "水田", 100.0 },
                 new object[] { "POLYGON((10 0,20 0,20 10,10 10,10 0))", null, 100.0 },
                 new object[] { "POLYGON((20 0,30 0,30 10,20 10,20 0))", "", 100.0 });
-            CheckScheme scheme = TestData.Scheme("方案", TestData.Item("1001", "地类名称非空", NotNullRule(ws, "DLTB", "DLMC")));
+            CheckScheme scheme = TestData.Scheme("方案", TestData.Item("1001", "地类名称非空", TestData.NotNullRule(ws, "DLTB", "DLMC")));
             return TestData.OpenTask(root, mdb, scheme);
         }
 
@@ -86,10 +72,10 @@ namespace Valralia.Tests.Core
             IWorkspace ws = TestData.NewWorkspace(mdb);
             TestData.AddFeatureClass(ws, "XZQ", esriGeometryType.esriGeometryPolygon, new[] { TestData.F("XZQMC") },
                 new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", null });
-            CheckItem missing = TestData.Item("2001", "图层缺失", NotNullRule(ws, "DLTB", "DLMC"));
-            CheckItem disabled = TestData.Item("3001", "未启用", NotNullRule(ws, "XZQ", "XZQMC"));
+            CheckItem missing = TestData.Item("2001", "图层缺失", TestData.NotNullRule(ws, "DLTB", "DLMC"));
+            CheckItem disabled = TestData.Item("3001", "未启用", TestData.NotNullRule(ws, "XZQ", "XZQMC"));
             disabled.AllowExecute = false;
-            CheckScheme scheme = TestData.Scheme("方案", missing, TestData.Item("1001", "名称非空", NotNullRule(ws, "XZQ", "XZQMC")), disabled);
+            CheckScheme scheme = TestData.Scheme("方案", missing, TestData.Item("1001", "名称非空", TestData.NotNullRule(ws, "XZQ", "XZQMC")), disabled);
             CheckTask task = TestData.OpenTask(root, mdb, scheme);
             CheckTaskContainer container = new CheckTaskContainer();
             container.Tasks.Add(task);

@@ -75,31 +75,7 @@ namespace Valralia.Tests
         public static IFeatureClass AddFeatureClass(IWorkspace ws, string name, ESRI.ArcGIS.Geometry.esriGeometryType type, ESRI.ArcGIS.Geometry.ISpatialReference sr,
             (string Name, esriFieldType Type)[] fields, params object[][] rows)
         {
-            IFieldsEdit fe = (IFieldsEdit)new FieldsClass();
-            IGeometryDefEdit gd = (IGeometryDefEdit)new GeometryDefClass();
-            gd.GeometryType_2 = type;
-            gd.SpatialReference_2 = sr;
-            IFieldEdit shape = (IFieldEdit)new FieldClass();
-            shape.Name_2 = "SHAPE";
-            shape.Type_2 = esriFieldType.esriFieldTypeGeometry;
-            shape.GeometryDef_2 = gd;
-            fe.AddField(shape);
-            foreach (var f in fields)
-            {
-                IFieldEdit fd = (IFieldEdit)new FieldClass();
-                fd.Name_2 = f.Name;
-                fd.Type_2 = f.Type;
-                fe.AddField(fd);
-            }
-            IFeatureClass fc = ((IFeatureWorkspace)ws).CreateFeatureClass(name, fe, null, null, esriFeatureType.esriFTSimple, "SHAPE", "");
-            foreach (object[] row in rows)
-            {
-                IFeature f = fc.CreateFeature();
-                f.Shape = TestData.Geometry((string)row[0], type);
-                for (int i = 0; i < fields.Length; i++) f.set_Value(f.Fields.FindField(fields[i].Name), row[i + 1] ?? System.DBNull.Value);
-                f.Store();
-            }
-            return fc;
+            return TestData.AddFeatureClass(ws, null, name, type, sr, fields, rows);
         }
 
         /// <summary>

@@ -7,6 +7,7 @@ using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using NetTopologySuite.IO;
 using Valralia.ADF.GIS.CheckerCore;
+using Valralia.ADF.GIS.CheckerRules;
 using Valralia.ADF.GIS.CheckerCore.Utility;
 
 namespace Valralia.Tests
@@ -58,17 +59,39 @@ namespace Valralia.Tests
         public static IFeatureClass AddFeatureClass(IWorkspace ws, string name, esriGeometryType type,
             (string Name, esriFieldType Type)[] fields, params object[][] rows)
         {
+            return AddFeatureClass(ws, null, name, type, new UnknownCoordinateSystemClass(), fields, rows);
+        }
+
+        /// <summary>
+        /// The same in the given spatial reference, inside the named feature dataset (made when
+        /// missing) unless dataset is null.
+        /// </summary>
+        public static IFeatureClass AddFeatureClass(IWorkspace ws, string dataset, string name, esriGeometryType type,
+            ISpatialReference sr, (string Name, esriFieldType Type)[] fields, params object[][] rows)
+        {
             IFieldsEdit fe = (IFieldsEdit)new FieldsClass();
             IGeometryDefEdit gd = (IGeometryDefEdit)new GeometryDefClass();
             gd.GeometryType_2 = type;
-            gd.SpatialReference_2 = new UnknownCoordinateSystemClass();
+            gd.SpatialReference_2 = sr;
             IFieldEdit shape = (IFieldEdit)new FieldClass();
             shape.Name_2 = "SHAPE";
             shape.Type_2 = esriFieldType.esriFieldTypeGeometry;
             shape.GeometryDef_2 = gd;
             fe.AddField(shape);
             AddFields(fe, fields);
-            IFeatureClass fc = ((IFeatureWorkspace)ws).CreateFeatureClass(name, fe, null, null, esriFeatureType.esriFTSimple, "SHAPE", "");
+            IFeatureWorkspace fw = (IFeatureWorkspace)ws;
+            IFeatureClass fc;
+            if (dataset == null)
+            {
+                fc = fw.CreateFeatureClass(name, fe, null, null, esriFeatureType.esriFTSimple, "SHAPE", "");
+            }
+            else
+            {
+                IFeatureDataset fd;
+                try { fd = fw.OpenFeatureDataset(dataset); }
+                catch { fd = fw.CreateFeatureDataset(dataset, new UnknownCoordinateSystemClass()); }
+                fc = fd.CreateFeatureClass(name, fe, null, null, esriFeatureType.esriFTSimple, "SHAPE", "");
+            }
             foreach (object[] row in rows)
             {
                 IFeature f = fc.CreateFeature();
@@ -166,6 +189,21 @@ namespace Valralia.Tests
             ApplicationUtility.CurrentRuntime.CurrentTask = task;
             if (scheme != null && !task.Open()) throw new InvalidOperationException("CheckTask.Open failed");
             return task;
+        }
+
+        /// <summary>A NotNull rule over the fields of a layer in the workspace.</summary>
+        public static NotNull NotNullRule(IWorkspace ws, string layer, params string[] fields)
+        {
+            CheckClass cls = new CheckClass { Name = layer };
+            CheckFields checkFields = new CheckFields();
+            foreach (string f in fields)
+            {
+                CheckField field = new CheckField { Name = f, CheckClassName = layer, FieldType = enumFieldType.FieldTypeString };
+                cls.CheckFields.Add(field);
+                checkFields.Fields.Add(field);
+            }
+            cls.Workspace = ws;
+            return new NotNull { CheckFields = checkFields };
         }
 
         /// <summary>A scheme with one category holding the given items (each a vector-type check item).</summary>

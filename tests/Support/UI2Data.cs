@@ -46,7 +46,7 @@ namespace Valralia.Tests
                 new object[] { "POLYGON((10 0,20 0,20 10,10 10,10 0))", null, 100.0 },
                 new object[] { "POLYGON((20 0,30 0,30 10,20 10,20 0))", "", 100.0 });
             moreData?.Invoke(ws);
-            CheckItem item = TestData.Item("1001", "地类名称非空", NotNullRule(ws, "DLTB", "DLMC"));
+            CheckItem item = TestData.Item("1001", "地类名称非空", TestData.NotNullRule(ws, "DLTB", "DLMC"));
             item.ErrorType = enumErrorType.ErrorType1;
             CheckScheme scheme = TestData.Scheme("方案", new[] { item }.Concat(moreItems).ToArray());
             Task = TestData.OpenTask(Root, DataPath, scheme, "T" + Guid.NewGuid().ToString("N").Substring(0, 6));
@@ -54,20 +54,6 @@ namespace Valralia.Tests
             Task.TaskContainerName = Path.GetFileName(Root);
             _containerFolder = Path.Combine(Application.StartupPath, "CheckTasks", Task.TaskContainerName);
             new FileCheckTaskOper(string.Empty).SaveTask(Task);
-        }
-
-        public static NotNull NotNullRule(IWorkspace ws, string layer, params string[] fields)
-        {
-            CheckClass cls = new CheckClass { Name = layer };
-            CheckFields checkFields = new CheckFields();
-            foreach (string f in fields)
-            {
-                CheckField field = new CheckField { Name = f, CheckClassName = layer, FieldType = enumFieldType.FieldTypeString };
-                cls.CheckFields.Add(field);
-                checkFields.Fields.Add(field);
-            }
-            cls.Workspace = ws;
-            return new NotNull { CheckFields = checkFields };
         }
 
         /// <summary>Runs the task's check in this process (Core's container), storing its errors.</summary>
