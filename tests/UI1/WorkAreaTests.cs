@@ -132,6 +132,23 @@ namespace Valralia.Tests.UI1
             Assert.False(File.Exists(TaskFile));
         }
 
+        /// <summary>A new task's layers reach its topology.gdb: 要素统计 counts them there (DLTB also as DLTBGJ, which the area statistics read).</summary>
+        [Fact]
+        public void J2_NewTaskDataReachesItsTopologyDatabase()
+        {
+            CheckTask task = NewAndOpenTask();
+            string[] rows = null;
+            UI1Data.WhenShown<DevExpress.XtraEditors.XtraForm>(dlg =>
+            {
+                rows = UI1Data.All(dlg).OfType<ListView>().Single().Items.Cast<ListViewItem>().Select(i => i.SubItems[0].Text + ":" + i.SubItems[3].Text).ToArray();
+                dlg.Close();
+            }, f => f.Text == "要素个数统计");
+            Click("View_Locate");
+
+            Assert.Equal(new[] { "DLTB:3", "DLTBGJ:3", "KZD:2" }, rows?.OrderBy(r => r, StringComparer.Ordinal).ToArray());
+            Assert.Equal(enumInputType.enumMdbFile, task.InputType);
+        }
+
         /// <summary>自动检查 → 开始检查 → 关闭; returns the run's log.</summary>
         string RunAutoCheck()
         {

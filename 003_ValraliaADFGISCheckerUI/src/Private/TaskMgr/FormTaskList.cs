@@ -4,7 +4,10 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
+using ESRI.ArcGIS.Geodatabase;
 using Valralia.ADF.GIS.CheckerCore;
+using Valralia.ADF.GIS.Utility;
+using Valralia.ADF.MIS.Core.Public.util;
 using Valralia.ADF.MIS.Utility.DevExpressEx;
 using Valralia.ADF.MIS.Utility.Log;
 
@@ -159,9 +162,9 @@ namespace Valralia.ADF.GIS.CheckerUI.Private.TaskMgr
                     DataSourceBase source = null;
                     switch (data.Key)
                     {
-                        case GeoDataType.Access: source = new AccessDataSource(); break;
+                        case GeoDataType.Access: source = new AccessDataSource(); task.InputType = enumInputType.enumMdbFile; break;
                         case GeoDataType.gdb: source = new FileGDBDataSource(); break;
-                        case GeoDataType.shape: source = new ShapeFileDataSource(); break;
+                        case GeoDataType.shape: source = new ShapeFileDataSource(); task.InputType = enumInputType.enumShapeFile; break;
                         default: continue;
                     }
                     source.DataFileName = data.Value;
@@ -188,9 +191,40 @@ namespace Valralia.ADF.GIS.CheckerUI.Private.TaskMgr
             catch (Exception ex) { LogHelper.Error.Append(ex); }
 
             task.Open();
+            if (objects.Count > 1) ProvideTaskData(task, objects[1].DataSourceLink.DLGDataSource.Workspace);
             _taskOper.SaveTask(task);
             if (_container != null) _container.Tasks.Add(task);
             return task;
+        }
+
+        /// <summary>
+        /// Copies the task's layers and tables into its topology.gdb (TaskDataProvider sets
+        /// TopoWorkspace), where the feature counts, area statistics and topology rules read them;
+        /// XZQ and DLTB also go in as XZQGJ and DLTBGJ, the names the area statistics read.
+        /// </summary>
+        private static void ProvideTaskData(CheckTask task, IWorkspace source)
+        {
+            if (source == null) return;
+            List<string> layers = VectorDataOperator.GetFCsName(source);
+            var tables = new List<string>();
+            IEnumDataset names = source.get_Datasets(esriDatasetType.esriDTTable);
+            for (IDataset ds = names.Next(); ds != null; ds = names.Next()) tables.Add(ds.Name);
+            var provider = new TaskDataProvider(task) { SourceWorkspace = source, SrcFcList = layers };
+            if (layers.Count > 0) provider.SpatialR = ((IGeoDataset)((IFeatureWorkspace)source).OpenFeatureClass(layers[0])).SpatialReference;
+            provider.OnLayerChange += (message, index) => ProgressBarUtil.StartProgressBar(message);
+            ProgressBarUtil.StartProgressBar("正在导入任务数据....");
+            try
+            {
+                provider.CopyTaskVecotrData();
+                provider.SrcFcList = layers.FindAll(n => n.ToUpper() == "XZQ" || n.ToUpper() == "DLTB");
+                provider.CopyTaskVecotrDataEx();
+                provider.SrcFcList = tables;
+                provider.CopyTaskTablesData();
+            }
+            finally
+            {
+                ProgressBarUtil.StopProgressBar();
+            }
         }
 
         private void DeleteSelected()

@@ -188,6 +188,7 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime.ErrorExport
             switch (item)
             {
                 case ITEM_AREAREPORT:
+                    CountAreas(tasks);
                     ExportAreaReport area = new ExportAreaReport();
                     area.CheckTaskList = tasks;
                     area.FullName = Path.Combine(folder, "基本农田划出地块耕地情况汇总.doc");
@@ -240,6 +241,30 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime.ErrorExport
                             break;
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// 汇总报告读各任务错误库的 GDAreaCount：尚未统计的任务先统计（AreaCount 统计当前任务，
+        /// 逐个任务切换后还原）。
+        /// </summary>
+        private static void CountAreas(List<CheckTask> tasks)
+        {
+            CheckTask current = ApplicationUtility.CurrentRuntime.CurrentTask;
+            try
+            {
+                foreach (CheckTask task in tasks)
+                {
+                    ApplicationUtility.CurrentRuntime.CurrentTask = task;
+                    if (!CheckerCore.Utility.AreaCount.CheckIsCount())
+                    {
+                        CheckerCore.Utility.AreaCount.ExecAreaCount();
+                    }
+                }
+            }
+            finally
+            {
+                ApplicationUtility.CurrentRuntime.CurrentTask = current;
             }
         }
 
