@@ -8,8 +8,9 @@ namespace MakeScheme
 {
     /// <summary>
     /// Builds the plainest check scheme the program can run, one check item per rule family over the
-    /// layers of a farmland delivery (Template\DBSTRUCTURE.XML), and saves it as the program saves
-    /// schemes (.ckschm, SerializationUtility.SerializationBin). Usage: MakeScheme.exe OUTPUT.ckschm
+    /// layers of a farmland delivery (Template\DBSTRUCTURE.XML) and one manual item, and saves it as
+    /// the program saves schemes (.ckschm, SerializationUtility.SerializationBin).
+    /// Usage: MakeScheme.exe OUTPUT.ckschm
     /// </summary>
     static class Program
     {
@@ -35,6 +36,9 @@ namespace MakeScheme
             Add(root, "几何检查", "E001", "保护图斑空洞", new MustNotHaveIsland { CheckLayers = Dataset(tb) });
             Add(root, "地理处理检查", "F001", "图斑几何正确性", new GeometryCheck { CheckDataset = Dataset(dltb, tb) });
             Add(root, "数学基础检查", "G001", "空间参考", new CoordinateSystemConsistency { CheckFCs = Dataset(xzq, xzqjx, dltb, tb), LayerMathBase = CommonUtility.GetVectorRefBySpatialRef(cgcs2000) });
+            // The manual item: 人工检查 opens its control (the protected parcels beside the task's
+            // raster), and findings drawn on the map are stored under its code.
+            Add(root, "图数一致性检查", "H001", "保护图斑图数一致性", new VectorRasterChecker { SrcDataset = Dataset(tb) }).IsManual = true;
             scheme.ItemTypes.Add(root);
 
             // The data model rides in the scheme's catalog object: one vector folder checked against it.
@@ -71,13 +75,14 @@ namespace MakeScheme
             return ds;
         }
 
-        static void Add(CheckItemType root, string family, string code, string name, RuleBase rule)
+        static CheckItem Add(CheckItemType root, string family, string code, string name, RuleBase rule)
         {
             CheckItemType type = new CheckItemType(family);
             CheckItem item = new CheckItem { CheckItemCode = code, Name = name, CheckObjectType = EnumCheckObjectType.VectorType };
             item.Rules.Add(rule);
             type.ChildItems.Add(item);
             root.ChildItems.Add(type);
+            return item;
         }
     }
 }
