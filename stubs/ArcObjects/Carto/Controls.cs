@@ -245,7 +245,7 @@ namespace ESRI.ArcGIS.Controls
         public void CenterAt(IPoint centerPoint)
         {
             var e = map.Extent;
-            if (centerPoint == null || e == null || e.IsEmpty) return;
+            if (centerPoint == null || centerPoint.IsEmpty || e == null || e.IsEmpty) return;
             var c = new EnvelopeClass();
             double hw = e.Width / 2, hh = e.Height / 2;
             c.PutCoords(centerPoint.X - hw, centerPoint.Y - hh, centerPoint.X + hw, centerPoint.Y + hh);
