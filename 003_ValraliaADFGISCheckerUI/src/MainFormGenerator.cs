@@ -797,6 +797,10 @@ namespace Valralia.ADF.GIS.CheckerUI
             if (items.Count > 0)
             {
                 ucErrorResult_OnCheckItemDbClick(items[0]);
+                // The task has now run its manual check: its results can be viewed, and opening
+                // the check again asks whether to redo it.
+                ApplicationUtility.CurrentRuntime.CurrentTask.HasInteropChecked = true;
+                SetEnableButtonByTaskCheckState(ApplicationUtility.CurrentRuntime.CurrentTask);
             }
 
             if (_isInCheck)
@@ -1057,6 +1061,9 @@ namespace Valralia.ADF.GIS.CheckerUI
                 _ucErrorList.OnRefreshView += new OnRefreshViewEventHandler(ucErrorList_OnRefreshView);
                 _ucErrorList.OnLoadCoordinateImportUI += new OnLoadCoordinateImportUIEventHandler(ucErrorList_OnLoadCoordinateImportUI);
                 _ucErrorList.OnCheckControlActived += new OnCheckControlActivedEventHandler(_ucErrorList_OnCheckControlActived);
+                // The list draws and reads manual findings on the main map, whichever way a
+                // manual check is started.
+                _ucErrorList.Map = _mapControl.Map;
             }
 
             _ucErrorList.CurrentTask = this._currentTask;
@@ -2161,6 +2168,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             //刷新显示
             ClearElements();
             ShowMapControl(task, operationType);
+            _ucCheckResult.InitObjects(task);
 
             // OnCurrentTaskChanged is raised only when a different task, or a new Version of the
             // same one, was switched in. By then the runtime's current task is already updated.
@@ -3685,13 +3693,14 @@ namespace Valralia.ADF.GIS.CheckerUI
                 // MainMap_OnKeyUp.
                 _isInCheck = isCheck;
 
-                // When isCheck is false, the check has ended and the task state moves forward.
-                // HadNotChecked becomes HadAutoChecked, HadInteropChecked becomes HadAllChecked,
-                // and any other state is saved unchanged.
+                // When isCheck is false, the check has ended: the task is marked as manually
+                // checked, so its state (read from its check flags) becomes Interop, or Finished
+                // once it has been auto-checked, and the task is saved.
                 if (!isCheck)
                 {
                     //开始自动检查是单进程模式，直接保存检查对象即可
                     FileCheckTaskOper checkTaskOper = new FileCheckTaskOper(string.Empty);
+                    task.HasInteropChecked = true;
                     //更改任务状态
                     if (task.TaskState == EnumCheckTaskState.Created)
                     {
@@ -3703,6 +3712,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     }
 
                     checkTaskOper.SaveTask(task);
+                    SetEnableButtonByTaskCheckState(task);
 
                     _mapControl.CurrentTool = null;
                     return;
@@ -3776,6 +3786,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             // and the buttons follow the task's new state.
             _isUcBatchClosed = false;
             SetArtiCheckUI(enumCheckErrorType.AutoCheck);
+            _ucCheckResult.InitObjects(_currentTask);
 
             //更改按钮状态
             SetEnableButtonByTaskCheckState(_currentTask);
