@@ -15,7 +15,7 @@ using static Valralia.Tests.TestData;
 
 namespace Valralia.Tests.Link
 {
-    /// <summary>J2 + J4 with the shipped scheme: its data model reaches the data of a task made in the task list and read back from its file.</summary>
+    /// <summary>J2 + J4 + J5 with the shipped scheme: its data model reaches the data of a task made in the task list and read back from its file; a dangle is located from the error list.</summary>
     public class ShippedSchemeTaskTests
     {
         [Fact]
@@ -25,9 +25,10 @@ namespace Valralia.Tests.Link
             string work = Path.Combine(root, "工作"), name = "任务" + Path.GetFileName(root).Substring(0, 6);
             IWorkspace ws = NewWorkspace(mdb);
             ISpatialReference cgcs = new SpatialReferenceEnvironmentClass().CreateProjectedCoordinateSystem(4547);
-            // XZQ is missing (structure, C001); the 2nd DLTB parcel has no DLBM (attribute, A001).
+            // XZQ is missing (structure, C001); the 2nd DLTB parcel has no DLBM (attribute, A001);
+            // the 4th XZQJX line hangs free at both ends (topology, D001).
             RulesData.AddFeatureClass(ws, "XZQJX", esriGeometryType.esriGeometryPolyline, cgcs,
-                "LINESTRING(0 0,10 0)", "LINESTRING(10 0,10 10)", "LINESTRING(10 10,0 0)");
+                "LINESTRING(0 0,10 0)", "LINESTRING(10 0,10 10)", "LINESTRING(10 10,0 0)", "LINESTRING(20 20,30 30)");
             RulesData.AddFeatureClass(ws, "DLTB", esriGeometryType.esriGeometryPolygon, cgcs, new[] { F("DLBM") },
                 new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "011" },
                 new object[] { "POLYGON((10 0,20 0,20 10,10 10,10 0))", null });
@@ -83,7 +84,23 @@ namespace Valralia.Tests.Link
                 db.DBPath = Path.Combine(task.GetTaskFolder(), "error.mdb");
                 DataTable t = db.DoQueryEx("select CHECKITEMCODE, LAYERNAME, ERRORFEATUREOID from ERRORINFO");
                 List<string> errors = t.Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1] + ":" + r[2]).OrderBy(s => s).ToList();
-                Assert.True(new List<string> { "A001 DLTB:2", "C001 XZQ:-1" }.SequenceEqual(errors), string.Join(", ", errors) + "\n" + log);
+                Assert.True(new List<string> { "A001 DLTB:2", "C001 XZQ:-1", "D001 XZQJX:4", "D001 XZQJX:4" }.SequenceEqual(errors), string.Join(", ", errors) + "\n" + log);
+
+                // 全部数据 into the map, 自动检查结果, the dangle item, 定位 on its first dangle: the view centres on that point.
+                var area = form.MainPanel.Controls.OfType<Valralia.ADF.GIS.CheckerUI.Runtime.UCMapPreviewControl>().Single();
+                ListBox schemes = UI1Data.All(area).OfType<ListBox>().First(l => l.Items.Count > 0 && l.Items[0].ToString() == "全部数据");
+                schemes.SelectedIndex = 0;
+                Raise(schemes, "OnDoubleClick", System.EventArgs.Empty);
+                form.Buttons["InitAutoCheck"].PerformClick();
+                TreeView tree = UI1Data.All(area).OfType<Valralia.ADF.GIS.CheckerUI.Runtime.UCErrorResultEx>().Single().Tree;
+                TreeNode node = tree.Nodes.Cast<TreeNode>().SelectMany(Flatten).Single(n => (n.Tag as CheckItem)?.CheckItemCode == "D001");
+                Raise(tree, "OnNodeMouseDoubleClick", new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 2, 0, 0));
+                var list = UI1Data.All(form).OfType<Valralia.ADF.GIS.CheckerUI.Runtime.UCErrorList>().Single();
+                IPoint dangle = (IPoint)ErrorLoactionInfo.GetLocationInfo(list.FocusedError.ID).Element.Geometry;
+                UI1Data.All(list).OfType<ToolStrip>().First().Items.Cast<ToolStripItem>().First(i => i.Text == "定位").PerformClick();
+                IEnvelope extent = area.UCMapPreview.MainMap.Extent;
+                Assert.Equal(dangle.X, (extent.XMin + extent.XMax) / 2, 3);
+                Assert.Equal(dangle.Y, (extent.YMin + extent.YMax) / 2, 3);
             }
             finally
             {
@@ -92,5 +109,10 @@ namespace Valralia.Tests.Link
                 if (Directory.Exists(folder)) Directory.Delete(folder, true);
             }
         }
+
+        static void Raise(Control c, string method, System.EventArgs e) =>
+            c.GetType().GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(c, new object[] { e });
+
+        static IEnumerable<TreeNode> Flatten(TreeNode n) => new[] { n }.Concat(n.Nodes.Cast<TreeNode>().SelectMany(Flatten));
     }
 }

@@ -45,8 +45,8 @@ namespace Valralia.Tests.UI1
 
         static ListView List(Form dlg) => UI1Data.All(dlg).OfType<ListView>().First();
 
-        /// <summary>新建 in the task list: name, work folder, data.mdb, scheme file, 确定.</summary>
-        void NewTask(FormTaskList list)
+        /// <summary>新建 in the task list: name, work folder, data.mdb, scheme file (the test's, unless given), 确定.</summary>
+        void NewTask(FormTaskList list, string scheme = null)
         {
             UI1Data.WhenShown<FormNewTask>(dlg =>
             {
@@ -54,18 +54,18 @@ namespace Valralia.Tests.UI1
                 boxes[0].Text = _name;
                 boxes[1].Text = _work;
                 boxes[3].Text = _mdb;
-                boxes[4].Text = _scheme;
+                boxes[4].Text = scheme ?? _scheme;
                 UI1Data.ClickButton(dlg, "确定");
             });
             UI1Data.ClickButton(list, "新建");
         }
 
         /// <summary>选择任务 → 新建 → 打开.</summary>
-        CheckTask NewAndOpenTask()
+        CheckTask NewAndOpenTask(string scheme = null)
         {
             UI1Data.WhenShown<FormTaskList>(list =>
             {
-                NewTask(list);
+                NewTask(list, scheme);
                 UI1Data.ClickButton(list, "打开");
             });
             Click("InitSelectTask");
@@ -203,13 +203,9 @@ namespace Valralia.Tests.UI1
             Assert.True(extent.Width < 10);
         }
 
-        [Fact]
-        public void J6_DrawnFindingIsStoredAndShownInTheManualResults()
+        /// <summary>画点 on the map with a finding on DLTB (图斑边界有误); returns its category.</summary>
+        string DrawFinding()
         {
-            CheckTask task = NewAndOpenTask();
-            LoadAllData();
-            Click("InitExcuteAcitCheck");
-
             UI1Data.All(WorkArea).OfType<ToolStrip>().SelectMany(b => b.Items.Cast<ToolStripItem>()).First(i => i.Text == "画点").PerformClick();
             ESRI.ArcGIS.SystemUI.ITool tool = WorkArea.UCMapPreview.MainMap.CurrentTool;
             string category = null;
@@ -222,6 +218,17 @@ namespace Valralia.Tests.UI1
             });
             tool.OnMouseDown(1, 0, 20, 20);
             tool.OnDblClick();
+            return category;
+        }
+
+        [Fact]
+        public void J6_DrawnFindingIsStoredAndShownInTheManualResults()
+        {
+            CheckTask task = NewAndOpenTask();
+            LoadAllData();
+            Click("InitExcuteAcitCheck");
+
+            string category = DrawFinding();
 
             // The manual results: the manual item in the work area's check-item tree (人工检查 mode).
             TreeView tree = UI1Data.All(WorkArea).OfType<UCErrorResultEx>().Single().Tree;
@@ -241,8 +248,8 @@ namespace Valralia.Tests.UI1
         {
             CheckTask task = NewAndOpenTask();
             LoadAllData();
-            Click("InitExcuteAcitCheck");
-            WorkArea.ucTaskCatalog.Tree.ContextMenuStrip.Items.Cast<ToolStripItem>().First(i => i.Text == "开始人工检查").PerformClick();
+            // The manual check is started from the task catalog, before any ribbon check button.
+            CatalogMenu("开始人工检查");
 
             // K1 measured 0.3 east and 0.4 north of the map (0.5 off), K2 1.0 south of it.
             string file = Path.Combine(_root, "检查点.txt");
@@ -259,6 +266,47 @@ namespace Valralia.Tests.UI1
             Assert.Equal(new[] { 0.5, 1.0 }, list.Errors.Select(e => Math.Round(e.PositionPrecisionInfo.DistanceError, 6)).OrderBy(d => d).ToArray());
             Assert.Equal(2, new CheckErrorDAL().Select("CHECKITEMCODE = '平面位置中误差'").Count);
             Assert.Equal(Math.Sqrt((0.25 + 1.0) / 2), list.ucPlanePositionError.MeanSquareError, 6);
+        }
+
+        void CatalogMenu(string text) => WorkArea.ucTaskCatalog.Tree.ContextMenuStrip.Items.Cast<ToolStripItem>().First(i => i.Text == text).PerformClick();
+
+        [Fact]
+        public void J6_ManualCheckAfterTheAutoCheckEnablesItsResultsAndFinishesTheTask()
+        {
+            NewAndOpenTask();
+            RunAutoCheck();
+            Click("InitExcuteAcitCheck");
+            Assert.True(_form.Buttons["InitArctiCheck"].Enabled);
+
+            CatalogMenu("结束人工检查");
+            Assert.Equal(EnumCheckTaskState.Finished, SerializationUtility.DeSerializationBin<CheckTask>(TaskFile).TaskState);
+        }
+
+        /// <summary>The shipped scheme's manual item: 人工检查 opens its control, 人工检查结果 shows the finding drawn meanwhile.</summary>
+        [Fact]
+        public void J6_ShippedSchemeManualCheckOpensItsControlAndShowsTheFinding()
+        {
+            NewAndOpenTask(Path.Combine(Application.StartupPath, "Scheme", "基本检查方案.ckschm"));
+            LoadAllData();
+            Click("InitExcuteAcitCheck");
+            Assert.Single(UI1Data.All(WorkArea).OfType<Valralia.ADF.GIS.CheckerRules.UCVectorRasterChecker>());
+            DrawFinding();
+
+            // 人工检查结果: the work area's check-item tree holds the manual item with its finding.
+            Click("InitArctiCheck");
+            TreeView tree = UI1Data.All(WorkArea).OfType<UCErrorResultEx>().Single().Tree;
+            Assert.Equal("保护图斑图数一致性(1)", tree.Nodes.Cast<TreeNode>().SelectMany(Flatten).Single(n => n.Tag is CheckItem).Text);
+        }
+
+        [Fact]
+        public void J5_CheckResultDockShowsTheOpenedTaskAndItsAutoCheckErrors()
+        {
+            CheckTask task = NewAndOpenTask();
+            var result = UI1Data.All(_form).OfType<Valralia.ADF.GIS.CheckerUI.Runtime.Evaluate.UI.UCCheckResult>().Single();
+            Assert.Same(task, result.CurrentTask);
+
+            RunAutoCheck();
+            Assert.Equal(2, result.Result.Rows.Cast<System.Data.DataRow>().Single(r => (string)r["检查项编号"] == "1001")["错误数"]);
         }
 
         static IEnumerable<TreeNode> Flatten(TreeNode n) => new[] { n }.Concat(n.Nodes.Cast<TreeNode>().SelectMany(Flatten));
