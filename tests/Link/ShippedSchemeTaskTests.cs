@@ -84,7 +84,9 @@ namespace Valralia.Tests.Link
                 db.DBPath = Path.Combine(task.GetTaskFolder(), "error.mdb");
                 DataTable t = db.DoQueryEx("select CHECKITEMCODE, LAYERNAME, ERRORFEATUREOID from ERRORINFO");
                 List<string> errors = t.Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1] + ":" + r[2]).OrderBy(s => s).ToList();
-                Assert.True(new List<string> { "A001 DLTB:2", "C001 XZQ:-1", "D001 XZQJX:4", "D001 XZQJX:4" }.SequenceEqual(errors), string.Join(", ", errors) + "\n" + log);
+                // The dangle's OID is its copy's in topology.gdb: the task's data went there when the task
+                // was made (OIDs 1-4), and the rule empties and refills that class (5-8).
+                Assert.True(new List<string> { "A001 DLTB:2", "C001 XZQ:-1", "D001 XZQJX:8", "D001 XZQJX:8" }.SequenceEqual(errors), string.Join(", ", errors) + "\n" + log);
 
                 // 全部数据 into the map, 自动检查结果, the dangle item, 定位 on its first dangle: the view centres on that point.
                 var area = form.MainPanel.Controls.OfType<Valralia.ADF.GIS.CheckerUI.Runtime.UCMapPreviewControl>().Single();
