@@ -56,7 +56,16 @@ namespace ESRI.ArcGIS.Geometry
             if (IsEmpty) yield break;
             yield return new Vtx(XMin, YMin); yield return new Vtx(XMin, YMax); yield return new Vtx(XMax, YMax); yield return new Vtx(XMax, YMin);
         }
-        internal override void SetVertex(Func<Vtx, Vtx> map) { }
+        // the envelope of the mapped boundary, each side taken at nine points
+        internal override void SetVertex(Func<Vtx, Vtx> map)
+        {
+            if (IsEmpty) return;
+            var e = new EnvelopeClass();
+            for (int i = 0; i <= 8; i++)
+                foreach (var v in new[] { new Vtx(XMin + Width * i / 8, YMin), new Vtx(XMin + Width * i / 8, YMax), new Vtx(XMin, YMin + Height * i / 8), new Vtx(XMax, YMin + Height * i / 8) })
+                { var m = map(v); e.UnionPoint(m.X, m.Y); }
+            CopyFrom(e);
+        }
         protected override GeometryBase NewCopy() { var e = new EnvelopeClass(); e.CopyFrom(this); return e; }
         internal override void ReplaceFrom(IGeometry src) { SetEmpty(); foreach (var v in ((GeometryBase)src).AllVertices()) UnionPoint(v.X, v.Y); }
         internal void CopyFrom(EnvelopeClass e) { XMin = e.XMin; YMin = e.YMin; XMax = e.XMax; YMax = e.YMax; }

@@ -49,7 +49,12 @@ namespace ESRI.ArcGIS.Geometry
                 return e;
             }
         }
-        public virtual void Project(ISpatialReference newReferenceSystem) { SpatialReference = newReferenceSystem; }
+        public virtual void Project(ISpatialReference newReferenceSystem)
+        {
+            var map = SrProjection.Between(SpatialReference, newReferenceSystem);
+            if (map != null && !IsEmpty) SetVertex(map);
+            SpatialReference = newReferenceSystem;
+        }
         public void SnapToSpatialReference() { }
 
         // IClone

@@ -239,3 +239,34 @@ namespace ESRI.ArcGIS.Geometry
         public void PutParameters(double dx, double dy, double dz, double rx, double ry, double rz, double ds) { prm = new[] { dx, dy, dz, rx, ry, rz, ds }; }
     }
 }
+
+namespace ESRI.ArcGIS.Geometry
+{
+    // Projecting: coordinates between two coordinate systems through ProjNET, built from the ESRI text the systems keep
+    // (Gauss_Kruger is ProjNET's Transverse_Mercator). No datum shift: datums differ only by their spheroids there.
+    // Unknown systems, and systems ProjNET cannot build, keep the coordinates.
+    internal static class SrProjection
+    {
+        static readonly Dictionary<string, ProjNet.CoordinateSystems.Transformations.MathTransform> cache =
+            new Dictionary<string, ProjNet.CoordinateSystems.Transformations.MathTransform>();
+
+        public static Func<Vtx, Vtx> Between(ISpatialReference from, ISpatialReference to)
+        {
+            if (!(from is SpatialReferenceBase a) || !(to is SpatialReferenceBase b) || a is UnknownCoordinateSystemClass || b is UnknownCoordinateSystemClass) return null;
+            string sa = SrWkt.Signature(a), sb = SrWkt.Signature(b);
+            if (sa == sb) return null;
+            ProjNet.CoordinateSystems.Transformations.MathTransform t;
+            lock (cache) if (!cache.TryGetValue(sa + ">" + sb, out t)) cache[sa + ">" + sb] = t = Create(a, b);
+            if (t == null) return null;
+            return v => { var (x, y) = t.Transform(v.X, v.Y); v.X = x; v.Y = y; return v; };
+        }
+
+        static ProjNet.CoordinateSystems.Transformations.MathTransform Create(SpatialReferenceBase a, SpatialReferenceBase b)
+        {
+            var f = new ProjNet.CoordinateSystems.CoordinateSystemFactory();
+            ProjNet.CoordinateSystems.CoordinateSystem Cs(SpatialReferenceBase s) => f.CreateFromWkt(SrWkt.Write(s).Replace("\"Gauss_Kruger\"", "\"Transverse_Mercator\""));
+            try { return new ProjNet.CoordinateSystems.Transformations.CoordinateTransformationFactory().CreateFromCoordinateSystems(Cs(a), Cs(b)).MathTransform; }
+            catch (Exception) { return null; }
+        }
+    }
+}
