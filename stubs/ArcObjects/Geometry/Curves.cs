@@ -135,7 +135,7 @@ namespace ESRI.ArcGIS.Geometry
         {
             double d = asRatio ? distanceAlongCurve * Length : distanceAlongCurve;
             var p = CurveMath.PointAt(VertexParts, d, extension, out double dx, out double dy);
-            normal.PutCoords(p.ToPoint(SpatialReference), new PointClass { X = p.X - dy * length, Y = p.Y + dx * length });
+            normal.PutCoords(p.ToPoint(SpatialReference), new PointClass { X = p.X + dy * length, Y = p.Y - dx * length });
         }
 
         // IPointCollection (indices run over all parts)
@@ -381,7 +381,7 @@ namespace ESRI.ArcGIS.Geometry
         public void QueryNormal(esriSegmentExtension extension, double distanceAlongCurve, bool asRatio, double length, ILine normal)
         {
             var p = CurveMath.PointAt(Parts, asRatio ? distanceAlongCurve * Length : distanceAlongCurve, extension, out double dx, out double dy);
-            normal.PutCoords(p.ToPoint(SpatialReference), new PointClass { X = p.X - dy * length, Y = p.Y + dx * length });
+            normal.PutCoords(p.ToPoint(SpatialReference), new PointClass { X = p.X + dy * length, Y = p.Y - dx * length });
         }
     }
 }
