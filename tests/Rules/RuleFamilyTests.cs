@@ -130,16 +130,42 @@ namespace Valralia.Tests.Rules
         public void R8_EdgeMatching_ReportsSliverAlongTheSheetFrame()
         {
             // Map sheet J50G001001 (1:10000): longitude 114 to 114.0625, latitude 39.9583 to 40; the data file is named by the sheet.
+            // The rule builds the frame in the Gauss-Kruger 3-degree zone 38 (central meridian 114, so the west edge is x 38500000).
             string root = NewFolder();
             IWorkspace ws = NewWorkspace(Path.Combine(root, "J50G001001.mdb"));
             RulesData.AddFeatureClass(ws, "DLTB", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(),
-                "POLYGON((114.01 39.96,114.05 39.96,114.05 39.99,114.01 39.99,114.01 39.96))",
-                "POLYGON((114.0002 39.97,114.0005 39.97,114.0005 39.971,114.0002 39.971,114.0002 39.97))");
+                "POLYGON((38500900 4425200,38504300 4425200,38504300 4428500,38500900 4428500,38500900 4425200))",
+                "POLYGON((38500000.2 4426000,38500000.5 4426000,38500000.5 4426100,38500000.2 4426100,38500000.2 4426000))");
             CheckClass dltb = RulesData.Class("DLTB", enumFeatureLayerType.FTPolygon);
-            CheckItem item = Item("H1", "图幅内接边", new FeatureJoinInFrame { CheckDataset = RulesData.Dataset(dltb), Cluster = 0.0001, BufferTol = 0.001 });
+            CheckItem item = Item("H1", "图幅内接边", new FeatureJoinInFrame { CheckDataset = RulesData.Dataset(dltb), Cluster = 0.1, BufferTol = 1 });
             RulesData.OpenTask(root, "J50G001001.mdb", new[] { item }, dltb);
 
             Assert.Equal(new List<string> { "DLTB:2" }, RulesData.Run(item));
+        }
+
+        [Fact]
+        public void R8_EdgeMatching_ReportsMismatchedPairsAlongTheSharedEdgeOfProjectedSheets()
+        {
+            // Sheets J50G001001 and its right neighbour J50G001002 share the meridian 114.0625E; on CGCS2000 3-degree zone 38
+            // (TM series, Snyder eqs. 8-9/8-10) that edge runs through x 38505339.451 at 39.97N, 38505338.673 at 39.98N and
+            // 38505337.895 at 39.99N. Road 1 joins, road 2 meets its neighbour 5 m apart, road 3 joins with another name.
+            string root = NewFolder();
+            ISpatialReference cgcs = new SpatialReferenceEnvironmentClass().CreateProjectedCoordinateSystem(4526);
+            var name = new[] { F("NAME") };
+            RulesData.AddFeatureClass(NewWorkspace(Path.Combine(root, "J50G001001", "J50G001001.mdb")), "ROAD", Line, cgcs, name,
+                new object[] { "LINESTRING(38505000 4426199.871,38505339.451 4426199.871)", "a" },
+                new object[] { "LINESTRING(38505000 4427310.212,38505338.673 4427310.212)", "b" },
+                new object[] { "LINESTRING(38505000 4428420.556,38505337.895 4428420.556)", "c" });
+            RulesData.AddFeatureClass(NewWorkspace(Path.Combine(root, "J50G001002", "J50G001002.mdb")), "ROAD", Line, cgcs, name,
+                new object[] { "LINESTRING(38505339.451 4426199.871,38505700 4426199.871)", "a" },
+                new object[] { "LINESTRING(38505338.673 4427315.212,38505700 4427315.212)", "b" },
+                new object[] { "LINESTRING(38505337.895 4428420.556,38505700 4428420.556)", "x" });
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S));
+            CheckItem item = Item("H2", "图幅间接边", new FeatureJoinBetweenFrame { CheckFields = RulesData.Fields(road["NAME"]) });
+            RulesData.OpenTask(root, Path.Combine("J50G001001", "J50G001001.mdb"), new[] { item }, road);
+
+            // Road 2 unmatched on both sides (the neighbour's as OID -1), road 3 with different attributes; road 1 passes.
+            Assert.Equal(new List<string> { "ROAD:-1", "ROAD:2", "ROAD:3" }, RulesData.Run(item));
         }
 
         [Fact]
