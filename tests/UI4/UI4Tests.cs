@@ -282,6 +282,41 @@ namespace Valralia.Tests.UI4
             Assert.Equal(100.0, ((IArea)tar.GetFeature(1).Shape).Area, 6);
         }
 
+        /// <summary>J26: copying or converting a shapefile's features into a personal geodatabase class keeps the values of the fields both hold.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void DataToolKeepsAttributesOfCommonFields(bool convert)
+        {
+            string dir = TestData.NewFolder();
+            Directory.CreateDirectory(Path.Combine(dir, "shp"));
+            var fields = new[] { TestData.F("DLBM"), TestData.F("DLMC"), TestData.F("TBMJ", esriFieldType.esriFieldTypeDouble) };
+            IFeatureClass src = TestData.AddFeatureClass(TestData.OpenWorkspace(Path.Combine(dir, "shp")), "DLTB", esriGeometryType.esriGeometryPolygon,
+                fields, new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "011", "水田", 100.0 });
+            IFeatureClass tar = TestData.AddFeatureClass(TestData.NewWorkspace(Path.Combine(dir, "t.mdb")), "DLTB", esriGeometryType.esriGeometryPolygon, fields);
+
+            Assert.True(convert ? DataProcessToolSeal.ConvertFeature(src, tar) : DataProcessToolSeal.CopyFeatures(ref src, ref tar));
+
+            Assert.Equal(new object[] { "011", "水田", 100.0 }, UI4Data.Rows((ITable)tar, "DLBM", "DLMC", "TBMJ").Single());
+        }
+
+        /// <summary>J26: a personal geodatabase's feature class is converted into a feature dataset of a file geodatabase, with its features and attributes.</summary>
+        [Fact]
+        public void GeodatabaseClassIsConvertedIntoAnother()
+        {
+            string dir = TestData.NewFolder();
+            IFeatureClass src = TestData.AddFeatureClass(TestData.NewWorkspace(Path.Combine(dir, "a.mdb")), "DLTB", esriGeometryType.esriGeometryPolygon,
+                new[] { TestData.F("DLMC") }, new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "水田" }, new object[] { "POLYGON((10 0,20 0,20 10,10 10,10 0))", "旱地" });
+            IFeatureWorkspace target = (IFeatureWorkspace)TestData.NewWorkspace(Path.Combine(dir, "b.gdb"));
+            target.CreateFeatureDataset("JBNT", new UnknownCoordinateSystemClass());
+
+            Assert.True(DataProcessToolSeal.ConvertFeatureData(src, null, ref target, esriSpatialRelEnum.esriSpatialRelIntersects, "DLTB2", "JBNT"));
+
+            IFeatureClass back = ((IFeatureWorkspace)TestData.OpenWorkspace(Path.Combine(dir, "b.gdb"))).OpenFeatureClass("DLTB2");
+            Assert.Equal("JBNT", back.FeatureDataset.Name);
+            Assert.Equal(new[] { "水田", "旱地" }, UI4Data.Rows((ITable)back, "DLMC").Select(r => r[0]).ToArray());
+        }
+
         /// <summary>J27: the stored errors of a check item are listed in the error list and exported to XML from its toolbar.</summary>
         [Fact]
         public void ErrorListExportsStoredErrorsToXml()

@@ -105,7 +105,7 @@ namespace ESRI.ArcGIS.Geodatabase
         public esriWorkspaceType Type => WorkspaceFactory.WorkspaceType;
         public string Category => "";
         public string NameString { get => PathName; set { PathName = value; } }
-        public object Open() => WorkspaceFactory.OpenFromFile(PathName, 0);
+        public object Open() => PathName == null && ConnectionProperties != null ? WorkspaceFactory.Open(ConnectionProperties, 0) : WorkspaceFactory.OpenFromFile(PathName, 0);
         string IDatasetName.Name { get => BrowseName; set { } }
         esriDatasetType IDatasetName.Type => esriDatasetType.esriDTContainer;
         string IDatasetName.Category { get => Category; set { } }

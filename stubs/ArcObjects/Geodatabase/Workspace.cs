@@ -219,7 +219,7 @@ namespace ESRI.ArcGIS.Geodatabase
         public string PathName => (Shown ?? Path).TrimEnd('/', '\\');
         public esriWorkspaceType Type => Kind == WorkspaceKind.Shapefile || Kind == WorkspaceKind.Other ? esriWorkspaceType.esriFileSystemWorkspace : Kind == WorkspaceKind.Sde ? esriWorkspaceType.esriRemoteDatabaseWorkspace : esriWorkspaceType.esriLocalDatabaseWorkspace;
         public IWorkspaceFactory WorkspaceFactory => Factory;
-        public IPropertySet ConnectionProperties => null;
+        public IPropertySet ConnectionProperties { get { var p = new PropertySetClass(); p.SetProperty("DATABASE", PathName); return p; } }
         public bool IsDirectory() => Kind == WorkspaceKind.Shapefile || Kind == WorkspaceKind.Other;
         public bool Exists() => File.Exists(Path) || Directory.Exists(Path);
         public void ExecuteSQL(string sqlStmt)
@@ -397,7 +397,7 @@ namespace ESRI.ArcGIS.Geodatabase
         public void Reset() { i = 0; }
     }
 
-    public class GdbFeatureDataset : IFeatureDataset, IGeoDataset, IFeatureClassContainer, ITopologyContainer2, ISchemaLock, IVersionedObject, IGeoDatasetSchemaEdit, IDatasetName
+    public class GdbFeatureDataset : IFeatureDataset, IGeoDataset, IFeatureClassContainer, ITopologyContainer2, ISchemaLock, IVersionedObject, IGeoDatasetSchemaEdit, IDatasetName, IFeatureDatasetName
     {
         internal readonly GdbWorkspace Ws; string name;
         internal GdbFeatureDataset(GdbWorkspace ws, string n) { Ws = ws; name = n; }
@@ -469,5 +469,11 @@ namespace ESRI.ArcGIS.Geodatabase
         public IEnumDatasetName SubsetNames => new DatasetNameEnum(Ws.DatasetsOf(esriDatasetType.esriDTAny, name).Select(d => (IDatasetName)d.FullName).ToList());
         public string NameString { get => name; set { } }
         public object Open() => this;
+
+        // IFeatureDatasetName: FullName is this dataset, as its name the feature classes are created in
+        IFeatureDatasetName AsName => new GdbDatasetName(Ws, name, esriDatasetType.esriDTFeatureDataset, null);
+        public IEnumDatasetName FeatureClassNames => AsName.FeatureClassNames;
+        public IEnumDatasetName TableNames => AsName.TableNames;
+        public IEnumDatasetName RelationshipClassNames => AsName.RelationshipClassNames;
     }
 }

@@ -143,6 +143,8 @@ namespace Valralia.ADF.GIS.Utility
     {
         public string srcName;
         public string desName;
+        /// <summary>The source field name: the name the copy tools take for a pair of one name.</summary>
+        public override string ToString() { return srcName; }
     }
 
     /// <summary>Reads values of a Windows-style .ini file ([section] key=value).</summary>
