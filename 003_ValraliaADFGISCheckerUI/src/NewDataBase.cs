@@ -435,10 +435,10 @@ namespace Valralia.ADF.GIS.CheckerUI
         {
             try
             {
-                // The path must contain a backslash. Without one, LastIndexOf returns -1,
+                // The path must contain a backslash or slash. Without one, LastIndexOf returns -1,
                 // Substring throws, and the caller gets null.
-                string dir = strFullPath.Substring(0, strFullPath.LastIndexOf("\\"));
-                string filename = strFullPath.Substring(strFullPath.LastIndexOf("\\") + 1);
+                string dir = strFullPath.Substring(0, strFullPath.Replace('/', '\\').LastIndexOf("\\"));
+                string filename = strFullPath.Substring(strFullPath.Replace('/', '\\').LastIndexOf("\\") + 1);
                 IWorkspaceFactory pAccessWorkspaceFactory = new AccessWorkspaceFactoryClass();
 
                 //如果文件存在，连接目录

@@ -280,10 +280,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         //获取不带后缀名文件名称
         private string GetMapNoEx(string FileFullName)
         {
-            // Takes the text between the last '\' and the last '.': "data\J50D010010.mdb" gives
-            // "J50D010010". A name with no '.' after the last '\' makes Substring throw.
+            // Takes the text between the last '\' or '/' and the last '.': "data\J50D010010.mdb" gives
+            // "J50D010010". A name with no '.' after the last separator makes Substring throw.
             int rtPos = FileFullName.LastIndexOf(".");
-            int lfPos = FileFullName.LastIndexOf("\\");
+            int lfPos = FileFullName.Replace('/', '\\').LastIndexOf("\\");
             return FileFullName.Substring(lfPos + 1, rtPos - lfPos - 1);
         }
 

@@ -1758,7 +1758,7 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
             string fileName = string.Empty;
             try
             {
-                string[] names = path.Split('\\');
+                string[] names = path.Split('\\', '/');
                 enumMapScale mapScale = enumMapScale.EMS_2000;
                 string curMapNo = string.Empty;
                 bool isFind = false;
