@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Windows.Forms;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Docking;
@@ -19,16 +20,16 @@ namespace Valralia.ADF.GIS.CheckerUI
     public class FrmMain : RibbonForm
     {
         /// <summary>
-        /// 功能区的页、组和按钮：按钮名即MainFormGenerator中绑定它的方法名.
+        /// 功能区的页、组和按钮：按钮名即MainFormGenerator中绑定它的方法名；无参数的方法（及本窗体的方法）在按下按钮时执行.
         /// </summary>
         private static readonly string[][] _menus =
         {
             new[] { "质检", "任务", "InitSelectTask:选择任务", "InitAddData:添加数据", "ViewScheme:查看方案", "InitLogView:检查日志" },
-            new[] { "质检", "检查", "InitExcuteAutoCheck:自动检查", "InitAutoCheck:自动检查结果", "InitExcuteAcitCheck:人工检查", "InitArctiCheck:人工检查结果", "InitCoordImport:坐标导入", "InitCheckGeometry:几何检查", "InitCheckResult:几何检查结果" },
+            new[] { "质检", "检查", "InitExcuteAutoCheck:自动检查", "InitAutoCheck:自动检查结果", "InitExcuteAcitCheck:人工检查", "InitArctiCheck:人工检查结果", "InitCoordImport:坐标导入", "InitCheckGeometry:几何检查", "InitCheckResult:几何检查结果", "ImagesJBCheck:DOM接边检查", "ErrorImageSave:错误截图", "CheckDataStructure:数据结构检查" },
             new[] { "质检", "评价与输出", "InitEvaluate:质量评价", "InitExport2Word:导出统计表", "InitOutPut:成果输出" },
             new[] { "地图", "浏览", "View_Identify:识别", "View_SqlSearch:属性查询", "View_SpatialSearch:空间查询", "View_BufferSearch:缓冲区查询", "View_ExportView:导出视图", "InitClearGraphies:清除图形" },
-            new[] { "地图", "窗口", "View_MapSchemaVisible:地图方案", "View_MapLegendVisible:图例", "View_EagleVisible:鹰眼" },
-            new[] { "地图", "工具", "View_Locate:要素统计", "View_CountArea:面积统计", "InitViewPointAngle:点方向", "InitViewLineAngle:线方向", "InitMapFrameTool:绘制图幅" },
+            new[] { "地图", "窗口", "View_MapSchemaVisible:地图方案", "View_MapLegendVisible:图例", "View_EagleVisible:鹰眼", "SetMapPreviewControlVisible:地图视图", "SetBatchTaskVisible:批量任务视图" },
+            new[] { "地图", "工具", "View_Locate:要素统计", "View_CountArea:面积统计", "InitViewPointAngle:点方向", "InitViewLineAngle:线方向", "SymbolAnglePoint:选中点方向", "SymbolLinePosition:选中线方向", "InitMapFrameTool:绘制图幅" },
             new[] { "系统", "系统", "InitSysEnvironmentSetting:环境设置", "InitSysHelp:帮助", "InitRulesView:质检细则" },
         };
 
@@ -61,7 +62,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     BarButtonItem button = new BarButtonItem();
                     button.Name = item[0];
                     button.Caption = item[1];
-                    if (item[0].EndsWith("Visible"))
+                    if (item[0].StartsWith("View_") && item[0].EndsWith("Visible"))
                     {
                         // 地图方案、图例、鹰眼按钮是开关：按下与否即面板是否显示.
                         button.ButtonStyle = BarButtonStyle.Check;
@@ -104,7 +105,27 @@ namespace Valralia.ADF.GIS.CheckerUI
             _generator.InitTaskUI();
             foreach (KeyValuePair<string, BarButtonItem> button in _buttons)
             {
-                typeof(MainFormGenerator).GetMethod(button.Key).Invoke(_generator, new object[] { button.Value });
+                MethodInfo method = typeof(MainFormGenerator).GetMethod(button.Key);
+                if (method != null && method.GetParameters().Length == 1)
+                {
+                    method.Invoke(_generator, new object[] { button.Value });
+                    continue;
+                }
+                object target = method != null ? (object)_generator : this;
+                method = method ?? typeof(FrmMain).GetMethod(button.Key, BindingFlags.NonPublic | BindingFlags.Instance);
+                button.Value.ItemClick += delegate { method.Invoke(target, null); };
+            }
+        }
+
+        /// <summary>
+        /// 数据结构检查：选择汇交成果目录，按当前任务方案的目录模板和数据模型检查其结构.
+        /// </summary>
+        private void CheckDataStructure()
+        {
+            FolderBrowserDialog folderDialog = new FolderBrowserDialog();
+            if (folderDialog.ShowDialog(this) == DialogResult.OK)
+            {
+                new FormDataStructureValidity(folderDialog.SelectedPath, _generator.CurrentTask).Show(this);
             }
         }
 

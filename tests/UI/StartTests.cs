@@ -22,7 +22,7 @@ namespace Valralia.Tests
             {
                 form.Show();
                 Application.DoEvents();
-                Assert.Equal(31, form.Buttons.Count);
+                Assert.Equal(38, form.Buttons.Count);
                 Assert.True(form.Buttons.ContainsKey("InitExcuteAutoCheck"));
                 Assert.Equal(DockStyle.Fill, form.MainPanel.Dock);
                 UCMapPreviewControl workArea = form.MainPanel.Controls.OfType<UCMapPreviewControl>().Single();

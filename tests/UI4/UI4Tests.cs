@@ -81,6 +81,35 @@ namespace Valralia.Tests.UI4
             Assert.Contains(tree.ChildNodes, n => n.Name == "*市" && n.VailidFileType == EnumVailidFileType.Miss);
         }
 
+        /// <summary>J24: the main window's structure check asks for a delivery folder and shows its tree, each part with its state.</summary>
+        [Fact]
+        public void StructureCheckShowsMissingRedundantAndMisnamedParts()
+        {
+            using (UI2Session session = new UI2Session())
+            {
+                string root = Path.Combine(session.Root, "450101南宁第07批基本农田数据库电子成果数据");
+                string docs = Path.Combine(root, "0.省级数据库建设文档");
+                Directory.CreateDirectory(docs);
+                File.WriteAllText(Path.Combine(docs, "450101第08批基本农田数据库建设成果报告.pdf"), "x");
+                File.WriteAllText(Path.Combine(docs, "说明.txt"), "x");
+                session.Start();
+
+                UI2Session.WhenFolderDialog(root);
+                session.Click("CheckDataStructure");
+                FormDataStructureValidity form = Application.OpenForms.OfType<FormDataStructureValidity>().Single();
+                UI4Data.Find<TextBox>(form).Text = "2020";
+                UI4Data.Find<Button>(form).PerformClick();
+
+                List<ValidFileSystem> shown = new List<ValidFileSystem>();
+                Action<TreeNodeCollection> collect = null;
+                collect = nodes => { foreach (TreeNode n in nodes) { shown.Add((ValidFileSystem)n.Tag); collect(n.Nodes); } };
+                collect(UI4Data.Find<TreeView>(form).Nodes);
+                Assert.Contains(shown, n => n.Name == "450101第07批基本农田数据库预检报告.pdf" && n.VailidFileType == EnumVailidFileType.Miss);
+                Assert.Contains(shown, n => n.Name == "说明.txt" && n.VailidFileType == EnumVailidFileType.More);
+                Assert.Contains(shown, n => n.Name == "450101第08批基本农田数据库建设成果报告.pdf" && n.VailidFileType == EnumVailidFileType.FileNameError);
+            }
+        }
+
         /// <summary>J23: FormNew refuses a name already saved (in any case) and empty names; a deleted scheme is gone.</summary>
         [Fact]
         public void UsedSchemeNameIsRefusedAndDeletedSchemeIsGone()
