@@ -81,6 +81,35 @@ namespace Valralia.Tests.UI4
             Assert.Contains(tree.ChildNodes, n => n.Name == "*市" && n.VailidFileType == EnumVailidFileType.Miss);
         }
 
+        /// <summary>J24: the main window's structure check asks for a delivery folder and shows its tree, each part with its state.</summary>
+        [Fact]
+        public void StructureCheckShowsMissingRedundantAndMisnamedParts()
+        {
+            using (UI2Session session = new UI2Session())
+            {
+                string root = Path.Combine(session.Root, "450101南宁第07批基本农田数据库电子成果数据");
+                string docs = Path.Combine(root, "0.省级数据库建设文档");
+                Directory.CreateDirectory(docs);
+                File.WriteAllText(Path.Combine(docs, "450101第08批基本农田数据库建设成果报告.pdf"), "x");
+                File.WriteAllText(Path.Combine(docs, "说明.txt"), "x");
+                session.Start();
+
+                UI2Session.WhenFolderDialog(root);
+                session.Click("CheckDataStructure");
+                FormDataStructureValidity form = Application.OpenForms.OfType<FormDataStructureValidity>().Single();
+                UI4Data.Find<TextBox>(form).Text = "2020";
+                UI4Data.Find<Button>(form).PerformClick();
+
+                List<ValidFileSystem> shown = new List<ValidFileSystem>();
+                Action<TreeNodeCollection> collect = null;
+                collect = nodes => { foreach (TreeNode n in nodes) { shown.Add((ValidFileSystem)n.Tag); collect(n.Nodes); } };
+                collect(UI4Data.Find<TreeView>(form).Nodes);
+                Assert.Contains(shown, n => n.Name == "450101第07批基本农田数据库预检报告.pdf" && n.VailidFileType == EnumVailidFileType.Miss);
+                Assert.Contains(shown, n => n.Name == "说明.txt" && n.VailidFileType == EnumVailidFileType.More);
+                Assert.Contains(shown, n => n.Name == "450101第08批基本农田数据库建设成果报告.pdf" && n.VailidFileType == EnumVailidFileType.FileNameError);
+            }
+        }
+
         /// <summary>J23: FormNew refuses a name already saved (in any case) and empty names; a deleted scheme is gone.</summary>
         [Fact]
         public void UsedSchemeNameIsRefusedAndDeletedSchemeIsGone()
@@ -280,6 +309,41 @@ namespace Valralia.Tests.UI4
             Assert.Equal(expectedDlmc, Convert.ToString(row[0] is DBNull ? "" : row[0]));
             Assert.Equal(expectedBz, Convert.ToString(row[1] is DBNull ? "" : row[1]));
             Assert.Equal(100.0, ((IArea)tar.GetFeature(1).Shape).Area, 6);
+        }
+
+        /// <summary>J26: copying or converting a shapefile's features into a personal geodatabase class keeps the values of the fields both hold.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void DataToolKeepsAttributesOfCommonFields(bool convert)
+        {
+            string dir = TestData.NewFolder();
+            Directory.CreateDirectory(Path.Combine(dir, "shp"));
+            var fields = new[] { TestData.F("DLBM"), TestData.F("DLMC"), TestData.F("TBMJ", esriFieldType.esriFieldTypeDouble) };
+            IFeatureClass src = TestData.AddFeatureClass(TestData.OpenWorkspace(Path.Combine(dir, "shp")), "DLTB", esriGeometryType.esriGeometryPolygon,
+                fields, new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "011", "水田", 100.0 });
+            IFeatureClass tar = TestData.AddFeatureClass(TestData.NewWorkspace(Path.Combine(dir, "t.mdb")), "DLTB", esriGeometryType.esriGeometryPolygon, fields);
+
+            Assert.True(convert ? DataProcessToolSeal.ConvertFeature(src, tar) : DataProcessToolSeal.CopyFeatures(ref src, ref tar));
+
+            Assert.Equal(new object[] { "011", "水田", 100.0 }, UI4Data.Rows((ITable)tar, "DLBM", "DLMC", "TBMJ").Single());
+        }
+
+        /// <summary>J26: a personal geodatabase's feature class is converted into a feature dataset of a file geodatabase, with its features and attributes.</summary>
+        [Fact]
+        public void GeodatabaseClassIsConvertedIntoAnother()
+        {
+            string dir = TestData.NewFolder();
+            IFeatureClass src = TestData.AddFeatureClass(TestData.NewWorkspace(Path.Combine(dir, "a.mdb")), "DLTB", esriGeometryType.esriGeometryPolygon,
+                new[] { TestData.F("DLMC") }, new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "水田" }, new object[] { "POLYGON((10 0,20 0,20 10,10 10,10 0))", "旱地" });
+            IFeatureWorkspace target = (IFeatureWorkspace)TestData.NewWorkspace(Path.Combine(dir, "b.gdb"));
+            target.CreateFeatureDataset("JBNT", new UnknownCoordinateSystemClass());
+
+            Assert.True(DataProcessToolSeal.ConvertFeatureData(src, null, ref target, esriSpatialRelEnum.esriSpatialRelIntersects, "DLTB2", "JBNT"));
+
+            IFeatureClass back = ((IFeatureWorkspace)TestData.OpenWorkspace(Path.Combine(dir, "b.gdb"))).OpenFeatureClass("DLTB2");
+            Assert.Equal("JBNT", back.FeatureDataset.Name);
+            Assert.Equal(new[] { "水田", "旱地" }, UI4Data.Rows((ITable)back, "DLMC").Select(r => r[0]).ToArray());
         }
 
         /// <summary>J27: the stored errors of a check item are listed in the error list and exported to XML from its toolbar.</summary>
