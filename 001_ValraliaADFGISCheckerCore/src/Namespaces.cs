@@ -1,5 +1,12 @@
 // Namespaces that using-lines of this part name and that hold no type the part uses.
 // Declared here, empty, so that those lines compile.
+namespace DevExpress.XtraGrid.Views.Layout { }
+namespace DevExpress.XtraTreeList { }
+namespace DevExpress.XtraTreeList.Nodes { }
+namespace ESRI.ArcGIS.ADF.CATIDs { }
+namespace ESRI.ArcGIS.ADF.COMSupport { }
+namespace ESRI.ArcGIS.ADF.CommonControls { }
+namespace ESRI.ArcGIS.ADF.Identity { }
 namespace Valralia.ADF.GIS.BusinessObject { }
 namespace Valralia.ADF.GIS.CheckerCore.BLL { }
 namespace Valralia.ADF.GIS.CheckerCore.Config { }

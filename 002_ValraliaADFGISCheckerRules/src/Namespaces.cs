@@ -1,5 +1,7 @@
 // Namespaces that using-lines of this part name and that hold no type the part uses.
 // Declared here, empty, so that those lines compile.
+namespace ESRI.ArcGIS.ADF.CATIDs { }
+namespace ESRI.ArcGIS.ADF.COMSupport { }
 namespace Valralia.ADF.GIS.AeControls { }
 namespace Valralia.ADF.GIS.AeControls.Controls { }
 namespace Valralia.ADF.GIS.AeControls.Dialog.AeDialogEditFilterWhere { }

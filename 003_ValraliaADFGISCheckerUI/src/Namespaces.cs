@@ -1,5 +1,11 @@
 // Namespaces that using-lines of this part name and that hold no type the part uses.
 // Declared here, empty, so that those lines compile.
+namespace DevExpress.LookAndFeel { }
+namespace DevExpress.XtraEditors.ViewInfo { }
+namespace DevExpress.XtraTreeList { }
+namespace DevExpress.XtraTreeList.Columns { }
+namespace ESRI.ArcGIS.ADF.Connection.Local { }
+namespace ESRI.ArcGIS.GlobeCore { }
 namespace Valralia.ADF.GIS.AeControls { }
 namespace Valralia.ADF.GIS.CheckerCore.Base { }
 namespace Valralia.ADF.GIS.CheckerCore.Rule { }

@@ -13,8 +13,6 @@ namespace DevExpress.XtraBars
     public enum BarItemVisibility { Always, Never, OnlyInCustomizing, OnlyInRuntime }
     public enum BarButtonStyle { Default, DropDown, Check, CheckDropDown }
     public enum BarDockStyle { None, Left, Top, Right, Bottom, Standalone }
-    public enum BarItemPaintStyle { Standard, Caption, CaptionInMenu, CaptionGlyph }
-    public enum RibbonItemStyles { Default = 0, Large = 1, SmallWithText = 2, SmallWithoutText = 4, All = 7 }
 
     public class ItemClickEventArgs : EventArgs
     {
@@ -29,22 +27,16 @@ namespace DevExpress.XtraBars
         internal BarItemLink(BarItem item) { Item = item; }
         public BarItem Item { get; }
         public bool BeginGroup { get; set; }
-        public string Caption { get { return Item.Caption; } }
         public bool Visible { get; set; } = true;
     }
 
     public class BarItemLinkCollection : ItemCollection<BarItemLink>
     {
         public BarItemLink Add(BarItem item) { BarItemLink link = new BarItemLink(item); base.Add(link); return link; }
-        public BarItemLink Add(BarItem item, bool beginGroup) { BarItemLink link = Add(item); link.BeginGroup = beginGroup; return link; }
-        public void AddRange(BarItem[] items) { foreach (BarItem i in items) Add(i); }
-        public void Remove(BarItem item) { BarItemLink link = this.FirstOrDefault(l => l.Item == item); if (link != null) base.Remove(link); }
     }
 
     public class BarItems : ItemCollection<BarItem>
     {
-        public BarItem this[string name] { get { return this.FirstOrDefault(i => i.Name == name); } }
-        public BarItem FindById(int id) { return this.FirstOrDefault(i => i.Id == id); }
     }
 
     /// <summary>A command of a bar or ribbon: raises ItemClick when clicked.</summary>
@@ -59,22 +51,12 @@ namespace DevExpress.XtraBars
         protected void OnChanged() { Changed?.Invoke(this, EventArgs.Empty); }
 
         public string Name { get; set; } = "";
-        public int Id { get; set; } = -1;
         public string Caption { get { return _caption; } set { _caption = value ?? ""; OnChanged(); } }
         public bool Enabled { get { return _enabled; } set { _enabled = value; OnChanged(); } }
-        public BarItemVisibility Visibility { get { return _visibility; } set { _visibility = value; OnChanged(); } }
         public Image Glyph { get { return _glyph; } set { _glyph = value; OnChanged(); } }
         public Image LargeGlyph { get { return _largeGlyph; } set { _largeGlyph = value; OnChanged(); } }
-        public int ImageIndex { get; set; } = -1;
-        public int LargeImageIndex { get; set; } = -1;
         public string Hint { get { return _hint; } set { _hint = value ?? ""; OnChanged(); } }
-        public string Description { get; set; } = "";
-        public object Tag { get; set; }
-        public Keys ItemShortcut { get; set; }
-        public BarItemPaintStyle PaintStyle { get; set; }
-        public RibbonItemStyles RibbonStyle { get; set; }
         public BarManager Manager { get; set; }
-        public ToolTipController SuperTip { get; set; }
         public bool IsVisible { get { return _visibility == BarItemVisibility.Always || _visibility == BarItemVisibility.OnlyInRuntime; } }
 
         public event ItemClickEventHandler ItemClick;
@@ -92,7 +74,6 @@ namespace DevExpress.XtraBars
             Manager?.RaiseItemClick(this, e);
         }
         protected virtual void OnClickCore() { }
-        public void ResetSuperTip() { }
     }
 
     public class BarButtonItem : BarItem
@@ -100,8 +81,6 @@ namespace DevExpress.XtraBars
         private bool _down;
         private BarButtonStyle _style;
         public BarButtonItem() { }
-        public BarButtonItem(BarManager manager, string caption) { Manager = manager; Caption = caption; manager?.Items.Add(this); }
-        public BarButtonItem(BarManager manager, string caption, int imageIndex) : this(manager, caption) { ImageIndex = imageIndex; }
         public BarButtonStyle ButtonStyle { get { return _style; } set { _style = value; OnChanged(); } }
         public bool Down
         {
@@ -119,9 +98,6 @@ namespace DevExpress.XtraBars
         }
         public int GroupIndex { get; set; }
         public bool AllowAllUp { get; set; } = true;
-        public bool ActAsDropDown { get; set; }
-        public object DropDownControl { get; set; }
-        public bool DropDownEnabled { get; set; } = true;
         public event ItemClickEventHandler DownChanged;
         protected override void OnClickCore()
         {
@@ -136,74 +112,36 @@ namespace DevExpress.XtraBars
     public class BarCheckItem : BarItem
     {
         private bool _checked;
-        public BarCheckItem() { }
-        public BarCheckItem(BarManager manager, bool isChecked) { Manager = manager; _checked = isChecked; manager?.Items.Add(this); }
         public bool Checked
         {
             get { return _checked; }
             set { if (_checked == value) return; _checked = value; OnChanged(); CheckedChanged?.Invoke(this, new ItemClickEventArgs(this, null)); }
         }
-        public int GroupIndex { get; set; }
         public event ItemClickEventHandler CheckedChanged;
         protected override void OnClickCore() { Checked = !Checked; }
     }
 
     public class BarSubItem : BarItem
     {
-        public BarSubItem() { ItemLinks.Changed += (s, e) => OnChanged(); }
-        public BarSubItem(BarManager manager, string caption) : this() { Manager = manager; Caption = caption; manager?.Items.Add(this); }
         public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
-        public BarItemLink AddItem(BarItem item) { return ItemLinks.Add(item); }
-        public void AddItems(BarItem[] items) { ItemLinks.AddRange(items); }
         public event EventHandler Popup;
         internal void RaisePopup() { Popup?.Invoke(this, EventArgs.Empty); }
     }
 
     public class BarStaticItem : BarItem
     {
-        public StringAlignment TextAlignment { get; set; }
-        public bool AutoSize { get; set; } = true;
-        public int Width { get; set; }
-    }
-
-    public class BarEditItem : BarItem
-    {
-        public RepositoryItem Edit { get; set; }
-        public object EditValue { get; set; }
-        public int Width { get; set; } = 100;
-    }
-
-    public class BarOptions
-    {
-        public bool DrawDragBorder { get; set; } = true;
-        public bool UseWholeRow { get; set; }
-        public bool MultiLine { get; set; }
-        public bool AllowQuickCustomization { get; set; } = true;
-        public bool DrawSizeGrip { get; set; }
-        public bool DisableClose { get; set; }
     }
 
     public class Bar
     {
-        public Bar() { }
-        public Bar(BarManager manager) : this(manager, "") { }
-        public Bar(BarManager manager, string name) { BarName = name; Text = name; manager?.Bars.Add(this); }
-        public string BarName { get; set; } = "";
-        public string Text { get; set; } = "";
         public BarDockStyle DockStyle { get; set; } = BarDockStyle.Top;
-        public int DockCol { get; set; }
-        public int DockRow { get; set; }
         public bool Visible { get; set; } = true;
         public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
-        public BarOptions OptionsBar { get; } = new BarOptions();
         public BarManager Manager { get; internal set; }
-        public void AddItem(BarItem item) { ItemLinks.Add(item); }
-        public void AddItems(BarItem[] items) { ItemLinks.AddRange(items); }
     }
 
     public class Bars : ItemCollection<Bar>
     {
-        public Bar this[string name] { get { return this.FirstOrDefault(b => b.BarName == name); } }
     }
 
     public class BarManager : Component, ISupportInitialize
@@ -212,23 +150,12 @@ namespace DevExpress.XtraBars
         private readonly List<ToolStrip> _strips = new List<ToolStrip>();
         private int _init;
         public BarManager() { Bars.Changed += (s, e) => Refresh(); Items.Changed += (s, e) => { foreach (BarItem i in Items) if (i.Manager == null) i.Manager = this; }; }
-        public BarManager(IContainer container) : this() { container?.Add(this); }
         public Bars Bars { get; } = new Bars();
         public BarItems Items { get; } = new BarItems();
-        public Control Form { get { return _form; } set { _form = value; Refresh(); } }
-        public object Images { get; set; }
-        public object LargeImages { get; set; }
         public Bar MainMenu { get; set; }
         public Bar StatusBar { get; set; }
-        public bool AllowCustomization { get; set; } = true;
-        public bool AllowQuickCustomization { get; set; } = true;
-        public bool AllowShowToolbarsPopup { get; set; } = true;
-        public int MaxItemId { get; set; }
-        public ToolTipController ToolTipController { get; set; }
         public event ItemClickEventHandler ItemClick;
         internal void RaiseItemClick(BarItem item, ItemClickEventArgs e) { ItemClick?.Invoke(this, e); }
-        public void BeginUpdate() { _init++; }
-        public void EndUpdate() { if (_init > 0) _init--; Refresh(); }
         public void BeginInit() { _init++; }
         public void EndInit() { if (_init > 0) _init--; Refresh(); }
 

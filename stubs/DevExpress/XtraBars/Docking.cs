@@ -34,32 +34,13 @@ namespace DevExpress.XtraBars.Docking
     }
     public delegate void VisibilityChangedEventHandler(object sender, VisibilityChangedEventArgs e);
 
-    public class ActivePanelChangedEventArgs : DockPanelEventArgs
-    {
-        public ActivePanelChangedEventArgs(DockPanel panel, DockPanel oldPanel) : base(panel) { OldPanel = oldPanel; }
-        public DockPanel OldPanel { get; }
-    }
-    public delegate void ActivePanelChangedEventHandler(object sender, ActivePanelChangedEventArgs e);
-
-    /// <summary>The client area of a dock panel (designer code puts the content here).</summary>
-    public class ControlContainer : Panel
-    {
-        public ControlContainer() { Dock = DockStyle.Fill; }
-    }
-
     public class DockPanelOptions
     {
         public bool ShowCloseButton { get; set; } = true;
-        public bool ShowAutoHideButton { get; set; } = true;
-        public bool ShowMaximizeButton { get; set; }
-        public bool AllowFloating { get; set; } = true;
-        public bool AllowDockFill { get; set; } = true;
-        public bool FloatOnDblClick { get; set; } = true;
     }
 
     public class DockPanelCollection : List<DockPanel>
     {
-        public DockPanel this[string name] { get { return this.FirstOrDefault(p => p.Name == name) ?? this.FirstOrDefault(p => p.Text == name); } }
     }
 
     public class DockPanel : Panel, ISupportInitialize
@@ -77,31 +58,8 @@ namespace DevExpress.XtraBars.Docking
         }
 
         public DockManager DockManager { get; internal set; }
-        public DockPanel ParentPanel { get; internal set; }
-        public Guid ID { get; set; } = Guid.NewGuid();
         public DockPanelOptions Options { get; } = new DockPanelOptions();
-        public AppearanceObject Appearance { get; } = new AppearanceObject();
-        public Size FloatSize { get; set; } = new Size(200, 200);
-        public Point FloatLocation { get; set; }
-        public Size OriginalSize { get; set; }
-        public DockingStyle SavedDock { get; set; }
-        public bool Tabbed { get; set; }
-        public string TabText { get; set; } = "";
-        public string Hint { get; set; } = "";
-        public Image Image { get; set; }
-        public int Index { get { return ParentPanel != null ? ParentPanel.Panels.IndexOf(this) : DockManager?.RootPanels.IndexOf(this) ?? -1; } }
         public DockPanelCollection Panels { get; } = new DockPanelCollection();
-        public int Count { get { return Panels.Count; } }
-
-        public ControlContainer ControlContainer
-        {
-            get
-            {
-                ControlContainer c = Controls.OfType<ControlContainer>().FirstOrDefault();
-                if (c == null) { c = new ControlContainer(); Controls.Add(c); }
-                return c;
-            }
-        }
 
         public new DockingStyle Dock
         {
@@ -150,24 +108,7 @@ namespace DevExpress.XtraBars.Docking
             }
         }
 
-        /// <summary>Adds a child panel (tabbed with its siblings).</summary>
-        public DockPanel AddPanel()
-        {
-            DockPanel p = new DockPanel { DockManager = DockManager, ParentPanel = this, Text = "panel" + (Panels.Count + 1) };
-            p.Dock = DockingStyle.Fill;
-            p.Padding = new Padding(0);
-            Panels.Add(p);
-            Controls.Add(p);
-            DockManager?.Panels.Add(p);
-            ActiveChild = p;
-            return p;
-        }
-
         public new void Show() { Visibility = DockVisibility.Visible; BringToFront(); }
-        public new void Hide() { Visibility = DockVisibility.Hidden; }
-        public void HideImmediately() { Hide(); }
-        public void HideSliding() { Hide(); }
-        public void ShowSliding() { Show(); }
 
         /// <summary>Closes the panel as its close button does: ClosingPanel (cancelable), hide, ClosedPanel.</summary>
         public void Close()
@@ -182,10 +123,6 @@ namespace DevExpress.XtraBars.Docking
             DockManager?.RaiseClosed(closed);
         }
 
-        public void DockTo(DockingStyle style) { Dock = style; }
-        public void DockTo(DockPanel panel) { panel?.Controls.Add(this); Dock = DockingStyle.Fill; }
-        public void MakeFloat() { Dock = DockingStyle.Float; }
-        public void Restore() { }
         public void BeginInit() { }
         public void EndInit() { }
 
@@ -215,27 +152,11 @@ namespace DevExpress.XtraBars.Docking
     public class DockManager : Component, ISupportInitialize
     {
         private ContainerControl _form;
-        private DockPanel _active;
         public DockManager() { }
-        public DockManager(IContainer container) { container?.Add(this); }
 
         public ContainerControl Form { get { return _form; } set { _form = value; } }
         public DockPanelCollection Panels { get; } = new DockPanelCollection();
         public DockPanelCollection RootPanels { get; } = new DockPanelCollection();
-        public object Images { get; set; }
-        public string[] TopZIndexControls { get; set; } = new string[0];
-        public DockPanel ActivePanel
-        {
-            get { return _active; }
-            set
-            {
-                DockPanel old = _active;
-                _active = value;
-                if (old != value) ActivePanelChanged?.Invoke(this, new ActivePanelChangedEventArgs(value, old));
-            }
-        }
-        public int Count { get { return Panels.Count; } }
-        public DockPanel this[string name] { get { return Panels[name]; } }
 
         /// <summary>Creates a panel docked on the form (added before the controls already docked there).</summary>
         public DockPanel AddPanel(DockingStyle dock)
@@ -247,31 +168,12 @@ namespace DevExpress.XtraBars.Docking
             _form?.Controls.Add(p);
             return p;
         }
-        public DockPanel AddPanel(DockingStyle dock, DockPanel panel)
-        {
-            if (panel == null) return AddPanel(dock);
-            panel.DockManager = this;
-            panel.Dock = dock;
-            if (!Panels.Contains(panel)) Panels.Add(panel);
-            if (!RootPanels.Contains(panel)) RootPanels.Add(panel);
-            if (_form != null && panel.Parent == null) _form.Controls.Add(panel);
-            return panel;
-        }
-        public void RemovePanel(DockPanel panel)
-        {
-            Panels.Remove(panel);
-            RootPanels.Remove(panel);
-            panel.Parent?.Controls.Remove(panel);
-        }
-        public void BeginUpdate() { }
-        public void EndUpdate() { }
         public void BeginInit() { }
         public void EndInit() { }
 
         public event DockPanelCancelEventHandler ClosingPanel;
         public event DockPanelEventHandler ClosedPanel;
         public event VisibilityChangedEventHandler VisibilityChanged;
-        public event ActivePanelChangedEventHandler ActivePanelChanged;
         internal void RaiseClosing(DockPanelCancelEventArgs e) { ClosingPanel?.Invoke(this, e); }
         internal void RaiseClosed(DockPanelEventArgs e) { ClosedPanel?.Invoke(this, e); }
         internal void RaiseVisibilityChanged(VisibilityChangedEventArgs e) { VisibilityChanged?.Invoke(this, e); }

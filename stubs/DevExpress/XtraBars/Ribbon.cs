@@ -12,16 +12,6 @@ namespace DevExpress.XtraBars.Ribbon
 {
     public class RibbonForm : XtraForm
     {
-        private RibbonControl _ribbon;
-        public RibbonControl Ribbon { get { return _ribbon ?? Controls.OfType<RibbonControl>().FirstOrDefault(); } set { _ribbon = value; } }
-        public RibbonStatusBar StatusBar { get; set; }
-        public bool AllowFormGlass { get; set; }
-    }
-
-    public class RibbonStatusBar : StatusStrip
-    {
-        public RibbonControl Ribbon { get; set; }
-        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
     }
 
     public class RibbonBarManager : BarManager
@@ -33,10 +23,8 @@ namespace DevExpress.XtraBars.Ribbon
     public class RibbonPageGroup : Component
     {
         private readonly FlowLayoutPanel _buttons = new FlowLayoutPanel { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = false, Dock = DockStyle.Fill, Margin = new Padding(0) };
-        private bool _visible = true;
         internal readonly GroupBox UI = new GroupBox { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, Padding = new Padding(2), Margin = new Padding(2) };
 
-        public RibbonPageGroup() : this("") { }
         public RibbonPageGroup(string text)
         {
             UI.Controls.Add(_buttons);
@@ -44,14 +32,8 @@ namespace DevExpress.XtraBars.Ribbon
             ItemLinks.Changed += (s, e) => RebuildButtons();
         }
         public string Text { get { return UI.Text; } set { UI.Text = value ?? ""; } }
-        public string Name { get; set; } = "";
-        public bool Visible { get { return _visible; } set { _visible = value; UI.Visible = value; } }
-        public bool ShowCaptionButton { get; set; } = true;
-        public object Tag { get; set; }
         public RibbonPage Page { get; internal set; }
         public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
-        public event EventHandler CaptionButtonClick;
-        internal void RaiseCaptionButtonClick() { CaptionButtonClick?.Invoke(this, EventArgs.Empty); }
 
         private void RebuildButtons()
         {
@@ -67,15 +49,12 @@ namespace DevExpress.XtraBars.Ribbon
     {
         internal RibbonPage Page;
         protected override void InsertItem(int index, RibbonPageGroup item) { item.Page = Page; base.InsertItem(index, item); }
-        public RibbonPageGroup GetGroupByText(string text) { return this.FirstOrDefault(g => g.Text == text); }
-        public RibbonPageGroup this[string text] { get { return GetGroupByText(text); } }
     }
 
     public class RibbonPage : Component
     {
         private readonly FlowLayoutPanel _groups = new FlowLayoutPanel { Dock = DockStyle.Fill, WrapContents = false, AutoScroll = true };
         internal readonly TabPage UI = new TabPage();
-        public RibbonPage() : this("") { }
         public RibbonPage(string text)
         {
             UI.Controls.Add(_groups);
@@ -88,13 +67,9 @@ namespace DevExpress.XtraBars.Ribbon
             };
         }
         public string Text { get { return UI.Text; } set { UI.Text = value ?? ""; } }
-        public string Name { get; set; } = "";
         public bool Visible { get; set; } = true;
-        public object Tag { get; set; }
-        public Image Image { get; set; }
         public RibbonControl Ribbon { get; internal set; }
         public RibbonPageGroupCollection Groups { get; } = new RibbonPageGroupCollection();
-        public RibbonPageGroup GetGroupByName(string name) { return Groups.FirstOrDefault(g => g.Name == name); }
     }
 
     public class RibbonPageCollection : ItemCollection<RibbonPage>
@@ -102,19 +77,7 @@ namespace DevExpress.XtraBars.Ribbon
         internal RibbonControl Ribbon;
         protected override void InsertItem(int index, RibbonPage item) { item.Ribbon = Ribbon; base.InsertItem(index, item); }
         public RibbonPage GetPageByText(string text) { return this.FirstOrDefault(p => p.Text == text); }
-        public RibbonPage GetPageByName(string name) { return this.FirstOrDefault(p => p.Name == name); }
-        public RibbonPage this[string text] { get { return GetPageByText(text); } }
     }
-
-    public class RibbonPageCategory : Component
-    {
-        public string Text { get; set; } = "";
-        public RibbonPageCollection Pages { get; } = new RibbonPageCollection();
-    }
-
-    public class RibbonPageChangedEventArgs : EventArgs { }
-
-    public enum RibbonControlStyle { Default, Office2007, Office2010, Office2013, MacOffice }
 
     /// <summary>Ribbon shown as tabs (pages) of captioned boxes (groups) of buttons (item links).</summary>
     public class RibbonControl : UserControl, ISupportInitialize
@@ -142,28 +105,7 @@ namespace DevExpress.XtraBars.Ribbon
         public RibbonPageCollection Pages { get; } = new RibbonPageCollection();
         public BarItems Items { get { return Manager.Items; } }
         public RibbonBarManager Manager { get; }
-        public List<RibbonPageCategory> PageCategories { get; } = new List<RibbonPageCategory>();
-        public object Images { get { return Manager.Images; } set { Manager.Images = value; } }
-        public object LargeImages { get { return Manager.LargeImages; } set { Manager.LargeImages = value; } }
-        public BarItemLinkCollection Toolbar { get; } = new BarItemLinkCollection();
-        public RibbonStatusBar StatusBar { get; set; }
-        public object ApplicationButtonDropDownControl { get; set; }
-        public string ApplicationButtonText { get; set; } = "";
-        public Image ApplicationIcon { get; set; }
-        public bool ShowPageHeadersMode { get; set; }
-        public bool ShowToolbarCustomizeItem { get; set; } = true;
-        public bool ShowExpandCollapseButton { get; set; } = true;
-        public bool Minimized { get; set; }
-        public RibbonControlStyle RibbonStyle { get; set; }
-        public int MaxItemId { get; set; }
-        public ToolTipController ToolTipController { get; set; }
-        public RibbonPage SelectedPage
-        {
-            get { return Pages.FirstOrDefault(p => p.UI == _tabs.SelectedTab); }
-            set { if (value != null && _tabs.TabPages.Contains(value.UI)) _tabs.SelectedTab = value.UI; }
-        }
         public event EventHandler SelectedPageChanged;
-        public event ItemClickEventHandler ItemClick { add { Manager.ItemClick += value; } remove { Manager.ItemClick -= value; } }
 
         public void BeginInit() { _init++; }
         public void EndInit() { if (_init > 0) _init--; SyncPages(); }

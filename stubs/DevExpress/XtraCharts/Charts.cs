@@ -16,36 +16,23 @@ namespace DevExpress.XtraCharts
         Spline, ScatterLine, Area, StepArea, SplineArea, StackedArea, FullStackedArea, Bar3D, StackedBar3D, FullStackedBar3D, ManhattanBar,
         Pie3D, Doughnut3D, Line3D, Area3D, Spline3D
     }
-    public enum ScaleType { Qualitative, Numerical, DateTime, Auto }
     public enum ChartTitleDockStyle { Top, Bottom, Left, Right }
-    public enum LegendAlignmentHorizontal { Left, LeftOutside, Center, Right, RightOutside }
-    public enum LegendAlignmentVertical { Top, TopOutside, Center, Bottom, BottomOutside }
-    public enum LegendDirection { TopToBottom, BottomToTop, LeftToRight, RightToLeft }
 
     public class SeriesPoint
     {
-        public SeriesPoint() { Values = new double[] { 0 }; }
         public SeriesPoint(object argument, params double[] values) { Argument = Convert.ToString(argument); Values = values ?? new double[0]; }
-        public SeriesPoint(object argument, params object[] values) { Argument = Convert.ToString(argument); Values = (values ?? new object[0]).Select(v => v == null || v == DBNull.Value ? 0 : Convert.ToDouble(v)).ToArray(); }
         public string Argument { get; set; }
         public double[] Values { get; set; }
         public Color Color { get; set; }
-        public object Tag { get; set; }
-        public double NumericalArgument { get { double d; return double.TryParse(Argument, out d) ? d : 0; } }
     }
 
     public class SeriesPointCollection : ItemCollection<SeriesPoint>
     {
-        public void AddRange(SeriesPoint[] points) { base.AddRange(points); }
-        public SeriesPoint AddPoint(object argument, params double[] values) { SeriesPoint p = new SeriesPoint(argument, values); Add(p); return p; }
     }
 
     public class SeriesLabelBase
     {
         public bool Visible { get; set; } = true;
-        public string TextPattern { get; set; } = "";
-        public Color TextColor { get; set; } = Color.Black;
-        public Font Font { get; set; }
     }
 
     public class SeriesViewBase
@@ -54,49 +41,32 @@ namespace DevExpress.XtraCharts
         internal virtual bool IsPie { get { return false; } }
         internal virtual bool IsLine { get { return false; } }
     }
-    public class BarSeriesView : SeriesViewBase { public double BarWidth { get; set; } = 0.6; }
-    public class SideBySideBarSeriesView : BarSeriesView { public int BarDistanceFixed { get; set; } = 1; }
+    public class BarSeriesView : SeriesViewBase { }
+    public class SideBySideBarSeriesView : BarSeriesView { }
     public class StackedBarSeriesView : BarSeriesView { }
     public class LineSeriesView : SeriesViewBase
     {
-        public DefaultBoolean MarkerVisibility { get; set; } = DefaultBoolean.Default;
         internal override bool IsLine { get { return true; } }
     }
     public class PointSeriesView : SeriesViewBase { internal override bool IsLine { get { return true; } } }
     public class AreaSeriesView : LineSeriesView { }
     public class PieSeriesView : SeriesViewBase
     {
-        public bool ExplodeMode { get; set; }
         internal override bool IsPie { get { return true; } }
     }
     public class Pie3DSeriesView : PieSeriesView { }
     public class DoughnutSeriesView : PieSeriesView { }
 
-    public class ValueDataMemberCollection : List<string>
-    {
-        public void AddRange(params string[] members) { base.AddRange(members); }
-    }
-
     public class Series
     {
         private ViewType _viewType;
-        public Series() : this("", ViewType.Bar) { }
         public Series(string name, ViewType viewType) { Name = name; ChangeView(viewType); Points.Changed += (s, e) => Chart?.Invalidate(); }
         public string Name { get; set; }
         public SeriesPointCollection Points { get; } = new SeriesPointCollection();
         public SeriesViewBase View { get; set; }
-        public ViewType ViewType { get { return _viewType; } }
         public SeriesLabelBase Label { get; } = new SeriesLabelBase();
         public DefaultBoolean LabelsVisibility { get; set; } = DefaultBoolean.Default;
-        public ScaleType ArgumentScaleType { get; set; } = ScaleType.Auto;
-        public ScaleType ValueScaleType { get; set; } = ScaleType.Numerical;
-        public string ArgumentDataMember { get; set; } = "";
-        public ValueDataMemberCollection ValueDataMembers { get; } = new ValueDataMemberCollection();
-        public object DataSource { get; set; }
-        public string LegendText { get; set; } = "";
-        public bool ShowInLegend { get; set; } = true;
         public bool Visible { get; set; } = true;
-        public object Tag { get; set; }
         internal ChartControl Chart { get; set; }
         public void ChangeView(ViewType viewType)
         {
@@ -120,8 +90,6 @@ namespace DevExpress.XtraCharts
     {
         internal ChartControl Chart;
         protected override void InsertItem(int index, Series item) { item.Chart = Chart; base.InsertItem(index, item); }
-        public void AddRange(Series[] series) { base.AddRange(series); }
-        public Series this[string name] { get { return this.FirstOrDefault(s => s.Name == name); } }
     }
 
     public class ChartTitle
@@ -136,63 +104,16 @@ namespace DevExpress.XtraCharts
     }
     public class ChartTitleCollection : ItemCollection<ChartTitle>
     {
-        public void AddRange(ChartTitle[] titles) { base.AddRange(titles); }
     }
 
     public class Legend
     {
         public bool Visible { get; set; } = true;
-        public LegendAlignmentHorizontal AlignmentHorizontal { get; set; } = LegendAlignmentHorizontal.RightOutside;
-        public LegendAlignmentVertical AlignmentVertical { get; set; } = LegendAlignmentVertical.Top;
-        public LegendDirection Direction { get; set; }
-    }
-
-    public class AxisTitle
-    {
-        public string Text { get; set; } = "";
-        public bool Visible { get; set; }
-        public Font Font { get; set; }
-    }
-    public class AxisLabel
-    {
-        public int Angle { get; set; }
-        public string TextPattern { get; set; } = "";
-        public bool Visible { get; set; } = true;
-    }
-    public class GridLines { public bool Visible { get; set; } }
-    public class AxisRange
-    {
-        public object MinValue { get; set; }
-        public object MaxValue { get; set; }
-        public bool Auto { get; set; } = true;
-        public void SetMinMaxValues(object min, object max) { MinValue = min; MaxValue = max; Auto = false; }
-    }
-    public class Axis
-    {
-        public AxisTitle Title { get; } = new AxisTitle();
-        public AxisLabel Label { get; } = new AxisLabel();
-        public GridLines GridLines { get; } = new GridLines();
-        public AxisRange Range { get; } = new AxisRange();
-        public AxisRange VisualRange { get { return Range; } }
-        public AxisRange WholeRange { get { return Range; } }
-        public bool Visible { get; set; } = true;
-    }
-    public class AxisX : Axis { }
-    public class AxisY : Axis { }
-    public class Diagram { }
-    public class SimpleDiagram : Diagram { public int Dimension { get; set; } = 3; }
-    public class XYDiagram : Diagram
-    {
-        public AxisX AxisX { get; } = new AxisX();
-        public AxisY AxisY { get; } = new AxisY();
-        public bool Rotated { get; set; }
     }
 
     public class ChartControl : Control, ISupportInitialize
     {
         private static readonly Color[] Palette = { Color.SteelBlue, Color.IndianRed, Color.SeaGreen, Color.Goldenrod, Color.MediumPurple, Color.DarkOrange, Color.CadetBlue, Color.Olive, Color.Sienna, Color.SlateGray };
-        private XYDiagram _xy;
-        private SimpleDiagram _simple;
 
         public ChartControl()
         {
@@ -206,32 +127,8 @@ namespace DevExpress.XtraCharts
         public SeriesCollection Series { get; }
         public ChartTitleCollection Titles { get; } = new ChartTitleCollection();
         public Legend Legend { get; } = new Legend();
-        public Diagram Diagram
-        {
-            get
-            {
-                if (Series.Count == 0) return null;
-                if (Series[0].View.IsPie) return _simple ?? (_simple = new SimpleDiagram());
-                return _xy ?? (_xy = new XYDiagram());
-            }
-        }
-        public object DataSource { get; set; }
-        public string PaletteName { get; set; } = "";
-        public string AppearanceName { get; set; } = "";
-        public Series SeriesTemplate { get; } = new Series();
-        public void RefreshData() { Invalidate(); }
-        public void ClearCache() { }
         public void BeginInit() { }
         public void EndInit() { Invalidate(); }
-
-        public void ExportToImage(string fileName, ImageFormat format)
-        {
-            using (Bitmap bmp = new Bitmap(Math.Max(Width, 1), Math.Max(Height, 1)))
-            {
-                using (Graphics g = Graphics.FromImage(bmp)) Draw(g, new Rectangle(0, 0, bmp.Width, bmp.Height));
-                bmp.Save(fileName, format);
-            }
-        }
 
         protected override void OnPaint(PaintEventArgs e)
         {

@@ -1,4 +1,4 @@
-// Stand-in for DevExpress (DevExpress.XtraEditors ControlNavigator, DevExpress.XtraTab): record navigator buttons over a grid and tab pages over TabControl.
+// Stand-in for DevExpress (DevExpress.XtraEditors ControlNavigator): record navigator buttons over a grid.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -31,8 +31,6 @@ namespace DevExpress.XtraEditors
         public string Hint { get { return _hint; } set { _hint = value ?? ""; } }
         public bool Visible { get { return _visible; } set { _visible = value; UI.Visible = value; } }
         public bool Enabled { get { return _enabled; } set { _enabled = value; UI.Enabled = value; } }
-        public int ImageIndex { get; set; } = -1;
-        public object Tag { get; set; }
     }
 
     public class NavigatorButtons
@@ -123,64 +121,5 @@ namespace DevExpress.XtraEditors
             int count = NavigatableControl == null ? 0 : NavigatableControl.RecordCount;
             try { _text.Text = string.Format(_format, pos, count); } catch (FormatException) { _text.Text = _format; }
         }
-    }
-}
-
-namespace DevExpress.XtraTab
-{
-    public enum TabHeaderLocation { Top, Bottom, Left, Right }
-
-    public class XtraTabPage : TabPage
-    {
-        private bool _pageVisible = true;
-        public XtraTabPage() { }
-        public XtraTabPage(string text) : base(text) { }
-        public bool PageVisible { get { return _pageVisible; } set { _pageVisible = value; } }
-        public bool PageEnabled { get { return Enabled; } set { Enabled = value; } }
-        public Image Image { get; set; }
-        public string Tooltip { get; set; } = "";
-        public AppearanceObject Appearance { get; } = new AppearanceObject();
-    }
-
-    public class TabPageChangedEventArgs : EventArgs
-    {
-        public TabPageChangedEventArgs(XtraTabPage prevPage, XtraTabPage page) { PrevPage = prevPage; Page = page; }
-        public XtraTabPage PrevPage { get; }
-        public XtraTabPage Page { get; }
-    }
-    public delegate void TabPageChangedEventHandler(object sender, TabPageChangedEventArgs e);
-
-    public class XtraTabControl : TabControl, System.ComponentModel.ISupportInitialize
-    {
-        private XtraTabPage _last;
-        public XtraTabPage SelectedTabPage { get { return SelectedTab as XtraTabPage; } set { SelectedTab = value; } }
-        public int SelectedTabPageIndex { get { return SelectedIndex; } set { SelectedIndex = value; } }
-        public DefaultBoolean ShowTabHeader { get; set; } = DefaultBoolean.Default;
-        public TabHeaderLocation HeaderLocation
-        {
-            get { return (TabHeaderLocation)(int)Alignment; }
-            set { Alignment = (TabAlignment)(int)value; }
-        }
-        public AppearanceObject Appearance { get; } = new AppearanceObject();
-        public event TabPageChangedEventHandler SelectedPageChanged;
-        protected override void OnSelectedIndexChanged(EventArgs e)
-        {
-            base.OnSelectedIndexChanged(e);
-            XtraTabPage page = SelectedTabPage;
-            SelectedPageChanged?.Invoke(this, new TabPageChangedEventArgs(_last, page));
-            _last = page;
-        }
-        public void BeginInit() { }
-        public void EndInit() { }
-    }
-}
-
-namespace DevExpress.XtraEditors.ViewInfo
-{
-    /// <summary>Hit information of an editor (namespace imported by the callers).</summary>
-    public class BaseEditViewInfo
-    {
-        public Rectangle Bounds { get; set; }
-        public object EditValue { get; set; }
     }
 }

@@ -16,8 +16,6 @@ namespace DevExpress.Utils
         public event EventHandler Changed;
         public new int Add(T item) { base.Add(item); return Count - 1; }
         public void AddRange(IEnumerable<T> items) { foreach (T item in items) base.Add(item); }
-        public void BeginUpdate() { }
-        public void EndUpdate() { }
         protected void OnChanged() { Changed?.Invoke(this, EventArgs.Empty); }
         protected override void InsertItem(int index, T item) { base.InsertItem(index, item); OnChanged(); }
         protected override void RemoveItem(int index) { base.RemoveItem(index); OnChanged(); }
@@ -34,12 +32,6 @@ namespace DevExpress.XtraEditors.Mask
     {
         public string EditMask { get; set; } = "";
         public MaskType MaskType { get; set; }
-        public bool UseMaskAsDisplayFormat { get; set; }
-        public bool IgnoreMaskBlank { get; set; } = true;
-        public bool ShowPlaceHolders { get; set; } = true;
-        public char PlaceHolder { get; set; } = '_';
-        public bool SaveLiteral { get; set; } = true;
-        public bool BeepOnError { get; set; }
     }
 }
 
@@ -51,29 +43,11 @@ namespace DevExpress.XtraEditors.Controls
 
     public class EditorButton
     {
-        public EditorButton() : this(ButtonPredefines.Ellipsis) { }
         public EditorButton(ButtonPredefines kind) { Kind = kind; }
-        public EditorButton(ButtonPredefines kind, string caption) { Kind = kind; Caption = caption; }
         public ButtonPredefines Kind { get; set; }
-        public string Caption { get; set; } = "";
-        public bool Enabled { get; set; } = true;
-        public bool Visible { get; set; } = true;
-        public bool IsLeft { get; set; }
-        public int Width { get; set; } = -1;
-        public Image Image { get; set; }
-        public string ToolTip { get; set; } = "";
-        public object Tag { get; set; }
-        public int Index { get; internal set; }
     }
 
     public class EditorButtonCollection : ItemCollection<EditorButton> { }
-
-    public class ButtonPressedEventArgs : EventArgs
-    {
-        public ButtonPressedEventArgs(EditorButton button) { Button = button; }
-        public EditorButton Button { get; }
-    }
-    public delegate void ButtonPressedEventHandler(object sender, ButtonPressedEventArgs e);
 
     public class ComboBoxItemCollection : ItemCollection<object> { }
 
@@ -92,40 +66,6 @@ namespace DevExpress.XtraEditors.Controls
         public virtual void Assign(ImageComboBoxItem item) { Description = item.Description; Value = item.Value; ImageIndex = item.ImageIndex; }
         public override string ToString() { return Description ?? (Value == null ? "" : Value.ToString()); }
     }
-
-    public class ImageComboBoxItemCollection : ItemCollection<ImageComboBoxItem>
-    {
-        public ImageComboBoxItem GetItem(object value)
-        {
-            foreach (ImageComboBoxItem item in this) if (Equals(item.Value, value)) return item;
-            return null;
-        }
-    }
-
-    public class RadioGroupItem
-    {
-        public RadioGroupItem() { }
-        public RadioGroupItem(object value, string description) { Value = value; Description = description; }
-        public object Value { get; set; }
-        public string Description { get; set; } = "";
-        public bool Enabled { get; set; } = true;
-        public override string ToString() { return Description; }
-    }
-    public class RadioGroupItemCollection : ItemCollection<RadioGroupItem> { }
-
-    public class CheckedListBoxItem
-    {
-        public CheckedListBoxItem() { }
-        public CheckedListBoxItem(object value) { Value = value; }
-        public CheckedListBoxItem(object value, bool isChecked) { Value = value; CheckState = isChecked ? System.Windows.Forms.CheckState.Checked : System.Windows.Forms.CheckState.Unchecked; }
-        public CheckedListBoxItem(object value, string description) { Value = value; Description = description; }
-        public CheckedListBoxItem(object value, string description, System.Windows.Forms.CheckState state) { Value = value; Description = description; CheckState = state; }
-        public object Value { get; set; }
-        public string Description { get; set; }
-        public System.Windows.Forms.CheckState CheckState { get; set; }
-        public bool Enabled { get; set; } = true;
-        public override string ToString() { return Description ?? (Value == null ? "" : Value.ToString()); }
-    }
 }
 
 namespace DevExpress.XtraEditors.Repository
@@ -138,20 +78,10 @@ namespace DevExpress.XtraEditors.Repository
         public string Name { get; set; } = "";
         public bool AutoHeight { get; set; } = true;
         public bool ReadOnly { get { return _readOnly; } set { _readOnly = value; OnPropertiesChanged(); } }
-        public string NullText { get; set; } = "";
-        public AppearanceObject Appearance { get; } = new AppearanceObject();
-        public AppearanceObject AppearanceReadOnly { get; } = new AppearanceObject();
-        public AppearanceObject AppearanceDisabled { get; } = new AppearanceObject();
-        public FormatInfo DisplayFormat { get; } = new FormatInfo();
-        public FormatInfo EditFormat { get; } = new FormatInfo();
-        public BorderStyles BorderStyle { get; set; }
-        public object Tag { get; set; }
         public event EventHandler EditValueChanged;
         internal void RaiseEditValueChanged(object sender) { EditValueChanged?.Invoke(sender, EventArgs.Empty); }
         public void BeginInit() { }
         public void EndInit() { }
-        public void BeginUpdate() { }
-        public void EndUpdate() { OnPropertiesChanged(); }
     }
 
     public class RepositoryItemCollection : ItemCollection<RepositoryItem> { }
@@ -163,16 +93,10 @@ namespace DevExpress.XtraEditors.Repository
         public MaskProperties Mask { get; } = new MaskProperties();
         public int MaxLength { get { return _maxLength; } set { _maxLength = value; OnPropertiesChanged(); } }
         public char PasswordChar { get { return _passwordChar; } set { _passwordChar = value; OnPropertiesChanged(); } }
-        public System.Windows.Forms.CharacterCasing CharacterCasing { get; set; }
-        public bool AllowNullInput { get; set; } = true;
     }
 
     public class RepositoryItemMemoEdit : RepositoryItemTextEdit
     {
-        public System.Windows.Forms.ScrollBars ScrollBars { get; set; } = System.Windows.Forms.ScrollBars.Vertical;
-        public bool WordWrap { get; set; } = true;
-        public bool AcceptsReturn { get; set; } = true;
-        public bool AcceptsTab { get; set; }
     }
 
     public class RepositoryItemButtonEdit : RepositoryItemTextEdit
@@ -182,13 +106,6 @@ namespace DevExpress.XtraEditors.Repository
         protected virtual ButtonPredefines DefaultButtonKind { get { return ButtonPredefines.Ellipsis; } }
         public EditorButtonCollection Buttons { get; } = new EditorButtonCollection();
         public TextEditStyles TextEditStyle { get { return _style; } set { _style = value; OnPropertiesChanged(); } }
-        public event ButtonPressedEventHandler ButtonClick;
-        public event ButtonPressedEventHandler ButtonPressed;
-        internal void RaiseButtonClick(object sender, EditorButton button)
-        {
-            ButtonPressed?.Invoke(sender, new ButtonPressedEventArgs(button));
-            ButtonClick?.Invoke(sender, new ButtonPressedEventArgs(button));
-        }
     }
 
     public class RepositoryItemComboBox : RepositoryItemButtonEdit
@@ -196,82 +113,25 @@ namespace DevExpress.XtraEditors.Repository
         public RepositoryItemComboBox() { Items.Changed += (s, e) => OnPropertiesChanged(); }
         protected override ButtonPredefines DefaultButtonKind { get { return ButtonPredefines.Combo; } }
         public ComboBoxItemCollection Items { get; } = new ComboBoxItemCollection();
-        public int DropDownRows { get; set; } = 7;
-        public bool Sorted { get; set; }
-        public event EventHandler SelectedIndexChanged;
-        internal void RaiseSelectedIndexChanged(object sender) { SelectedIndexChanged?.Invoke(sender, EventArgs.Empty); }
     }
 
     public class RepositoryItemMRUEdit : RepositoryItemComboBox
     {
-        public int MaxItemCount { get; set; } = 10;
-    }
-
-    public class RepositoryItemImageComboBox : RepositoryItemComboBox
-    {
-        public RepositoryItemImageComboBox() { Items.Changed += (s, e) => OnPropertiesChanged(); }
-        public new ImageComboBoxItemCollection Items { get; } = new ImageComboBoxItemCollection();
-        public object SmallImages { get; set; }
-        public object LargeImages { get; set; }
     }
 
     public class RepositoryItemMemoExEdit : RepositoryItemButtonEdit
     {
         protected override ButtonPredefines DefaultButtonKind { get { return ButtonPredefines.Combo; } }
-        public bool ShowIcon { get; set; } = true;
-        public System.Windows.Forms.ScrollBars ScrollBars { get; set; } = System.Windows.Forms.ScrollBars.Vertical;
     }
 
     public class RepositoryItemLookUpEdit : RepositoryItemButtonEdit
     {
         protected override ButtonPredefines DefaultButtonKind { get { return ButtonPredefines.Combo; } }
-        public object DataSource { get; set; }
-        public string DisplayMember { get; set; } = "";
-        public string ValueMember { get; set; } = "";
-        public bool ShowHeader { get; set; } = true;
-        public bool ShowFooter { get; set; } = true;
     }
 
     public class RepositoryItemHyperLinkEdit : RepositoryItemButtonEdit
     {
         public RepositoryItemHyperLinkEdit() { Buttons.Clear(); }
         public string Caption { get; set; } = "";
-        public Color LinkColor { get; set; } = Color.Blue;
-        public bool SingleClick { get; set; }
-    }
-
-    public class RepositoryItemCheckEdit : RepositoryItem
-    {
-        private string _caption = "";
-        public string Caption { get { return _caption; } set { _caption = value ?? ""; OnPropertiesChanged(); } }
-        public object ValueChecked { get; set; } = true;
-        public object ValueUnchecked { get; set; } = false;
-        public object ValueGrayed { get; set; }
-        public bool AllowGrayed { get; set; }
-    }
-
-    public class RepositoryItemSpinEdit : RepositoryItemButtonEdit
-    {
-        private decimal _min, _max, _inc = 1;
-        private bool _isFloat = true;
-        public RepositoryItemSpinEdit() { Buttons.Clear(); }
-        public decimal MinValue { get { return _min; } set { _min = value; OnPropertiesChanged(); } }
-        public decimal MaxValue { get { return _max; } set { _max = value; OnPropertiesChanged(); } }
-        public decimal Increment { get { return _inc; } set { _inc = value; OnPropertiesChanged(); } }
-        public bool IsFloatValue { get { return _isFloat; } set { _isFloat = value; OnPropertiesChanged(); } }
-    }
-
-    public class RepositoryItemDateEdit : RepositoryItemButtonEdit
-    {
-        protected override ButtonPredefines DefaultButtonKind { get { return ButtonPredefines.Combo; } }
-        public DateTime MinValue { get; set; }
-        public DateTime MaxValue { get; set; }
-    }
-
-    public class RepositoryItemRadioGroup : RepositoryItem
-    {
-        public RepositoryItemRadioGroup() { Items.Changed += (s, e) => OnPropertiesChanged(); }
-        public RadioGroupItemCollection Items { get; } = new RadioGroupItemCollection();
-        public int Columns { get; set; }
     }
 }

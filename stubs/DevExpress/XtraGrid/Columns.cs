@@ -15,42 +15,22 @@ using NPOI.SS.Util;
 
 namespace DevExpress.XtraGrid.Columns
 {
-    public enum FixedStyle { None, Left, Right }
-
     public class OptionsColumn
     {
         public bool AllowEdit { get; set; } = true;
         public bool ReadOnly { get; set; }
-        public bool AllowFocus { get; set; } = true;
-        public DefaultBoolean AllowSort { get; set; } = DefaultBoolean.Default;
-        public bool AllowGroup { get; set; } = true;
-        public bool AllowMove { get; set; } = true;
-        public bool AllowSize { get; set; } = true;
-        public bool FixedWidth { get; set; }
-        public bool ShowCaption { get; set; } = true;
-        public bool ShowInCustomizationForm { get; set; } = true;
-    }
-
-    public class OptionsColumnFilter
-    {
-        public bool AllowFilter { get; set; } = true;
-        public bool AllowAutoFilter { get; set; } = true;
     }
 
     public class GridColumn
     {
-        private static int _created;
         private bool _visible;
         private int _visibleIndexKey = -1;
         private string _caption = "", _fieldName = "";
         private int _width = 75;
-        internal readonly int AbsoluteIndex0 = _created++;
 
         public string Name { get; set; } = "";
         public string FieldName { get { return _fieldName; } set { _fieldName = value ?? ""; Changed(); } }
         public string Caption { get { return _caption; } set { _caption = value ?? ""; Changed(); } }
-        public string CustomizationCaption { get; set; } = "";
-        public string ToolTip { get; set; } = "";
         public bool Visible
         {
             get { return _visible; }
@@ -80,32 +60,11 @@ namespace DevExpress.XtraGrid.Columns
         internal int VisibleIndexKey { get { return _visibleIndexKey; } }
         public int AbsoluteIndex { get { return View == null ? -1 : View.Columns.IndexOf(this); } }
         public int Width { get { return _width; } set { _width = value; Changed(); } }
-        public int MinWidth { get; set; } = 20;
-        public RepositoryItem ColumnEdit { get; set; }
         public OptionsColumn OptionsColumn { get; } = new OptionsColumn();
-        public OptionsColumnFilter OptionsFilter { get; } = new OptionsColumnFilter();
         public AppearanceObject AppearanceCell { get; } = new AppearanceObject();
-        public AppearanceObject AppearanceHeader { get; } = new AppearanceObject();
         public FormatInfo DisplayFormat { get; } = new FormatInfo();
-        public UnboundColumnType UnboundType { get; set; }
-        public ColumnSortOrder SortOrder { get; set; }
-        public int SortIndex { get; set; } = -1;
-        public int GroupIndex { get; set; } = -1;
-        public FixedStyle Fixed { get; set; }
-        public object Tag { get; set; }
         public ColumnView View { get; internal set; }
-        public Type ColumnType
-        {
-            get
-            {
-                var list = View?.DataList;
-                if (list == null) return typeof(object);
-                var pd = System.Windows.Forms.ListBindingHelper.GetListItemProperties(list).Find(FieldName, true);
-                return pd == null ? typeof(object) : pd.PropertyType;
-            }
-        }
         public string GetTextCaption() { return string.IsNullOrEmpty(Caption) ? FieldName : Caption; }
-        public void BestFit() { }
         private void Changed() { if (View?.GridControl != null && View.GridControl.MainView == View) View.GridControl.Bind(); }
         public override string ToString() { return GetTextCaption(); }
     }
@@ -123,7 +82,6 @@ namespace DevExpress.XtraGrid.Columns
         protected override void ClearItems() { foreach (GridColumn c in this) c.View = null; base.ClearItems(); Refresh(); }
         private void Refresh() { if (View?.GridControl != null && View.GridControl.MainView == View) View.GridControl.Bind(); }
         protected virtual GridColumn CreateColumn() { return new GridColumn(); }
-        public GridColumn Add() { GridColumn c = CreateColumn(); Add(c); return c; }
         public GridColumn AddField(string fieldName) { GridColumn c = CreateColumn(); c.FieldName = fieldName; c.Name = "col" + fieldName; Add(c); return c; }
         public GridColumn AddVisible(string fieldName) { GridColumn c = AddField(fieldName); c.Visible = true; return c; }
         public GridColumn AddVisible(string fieldName, string caption) { GridColumn c = AddVisible(fieldName); c.Caption = caption; return c; }
@@ -152,33 +110,15 @@ namespace DevExpress.XtraGrid.Views.BandedGrid
                 View?.LayoutChanged();
             }
         }
-        public int ColVIndex { get; set; }
-        public int RowIndex { get; set; }
-        public int RowCount { get; set; } = 1;
-        public bool AutoFillDown { get; set; }
     }
 
     public class BandedGridColumnCollection : GridColumnCollection
     {
         protected override GridColumn CreateColumn() { return new BandedGridColumn(); }
         public new BandedGridColumn this[string fieldName] { get { return (BandedGridColumn)base[fieldName]; } }
-        public new BandedGridColumn this[int index] { get { return (BandedGridColumn)base[index]; } }
-        public new BandedGridColumn Add() { return (BandedGridColumn)base.Add(); }
-        public new BandedGridColumn AddField(string fieldName) { return (BandedGridColumn)base.AddField(fieldName); }
-        public new BandedGridColumn ColumnByFieldName(string fieldName) { return (BandedGridColumn)base.ColumnByFieldName(fieldName); }
-        public new BandedGridColumn ColumnByName(string name) { return (BandedGridColumn)base.ColumnByName(name); }
     }
 
     public class GridBandColumnCollection : List<BandedGridColumn> { }
-
-    public class OptionsBand
-    {
-        public bool AllowMove { get; set; } = true;
-        public bool AllowSize { get; set; } = true;
-        public bool AllowPress { get; set; } = true;
-        public bool ShowCaption { get; set; } = true;
-        public bool FixedWidth { get; set; }
-    }
 
     public class GridBand
     {
@@ -186,19 +126,12 @@ namespace DevExpress.XtraGrid.Views.BandedGrid
         public string Caption { get; set; } = "";
         public string Name { get; set; } = "";
         public bool Visible { get; set; } = true;
-        public int Width { get; set; } = 75;
-        public int MinWidth { get; set; } = 20;
-        public int RowCount { get; set; } = 1;
-        public FixedStyle Fixed { get; set; }
-        public object Tag { get; set; }
         public GridBandCollection Children { get; }
         public GridBandColumnCollection Columns { get; } = new GridBandColumnCollection();
         public AppearanceObject AppearanceHeader { get; } = new AppearanceObject();
-        public OptionsBand OptionsBand { get; } = new OptionsBand();
         public GridBand ParentBand { get; internal set; }
         public BandedGridView View { get; internal set; }
         public bool HasChildren { get { return Children.Count > 0; } }
-        public int Index { get { return ParentBand != null ? ParentBand.Children.IndexOf(this) : View?.Bands.IndexOf(this) ?? -1; } }
         public override string ToString() { return Caption; }
     }
 
@@ -227,12 +160,10 @@ namespace DevExpress.XtraGrid.Views.BandedGrid
             foreach (GridBand c in band.Children) SetView(c, view);
         }
         public GridBand AddBand(string caption) { GridBand b = new GridBand { Caption = caption }; Add(b); return b; }
-        public GridBand this[string name] { get { return this.FirstOrDefault(b => b.Name == name) ?? this.FirstOrDefault(b => b.Caption == name); } }
     }
 
     public class BandedGridOptionsView : GridOptionsView
     {
-        public bool ShowBands { get; set; } = true;
     }
 
     public class BandedGridView : GridView

@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using DevExpress.LookAndFeel;
 using DevExpress.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Repository;
@@ -22,8 +21,6 @@ namespace DevExpress.XtraGrid
     public class GridControl : UserControl, ISupportInitialize, INavigatableControl
     {
         public const int InvalidRowHandle = int.MinValue;
-        public const int NewItemRowHandle = int.MinValue + 1;
-        public const int AutoFilterRowHandle = int.MinValue + 2;
 
         internal readonly DataGridView Grid;
         private object _dataSource;
@@ -61,7 +58,6 @@ namespace DevExpress.XtraGrid
                 Bind();
             }
         }
-        public string DataMember { get { return _dataMember; } set { _dataMember = value ?? ""; Bind(); } }
         public BaseView MainView
         {
             get { return _mainView; }
@@ -76,13 +72,8 @@ namespace DevExpress.XtraGrid
                 Bind();
             }
         }
-        public BaseView DefaultView { get { return _mainView; } }
-        public BaseView FocusedView { get { return _mainView; } set { MainView = value; } }
         public ViewCollection ViewCollection { get; } = new ViewCollection();
         public RepositoryItemCollection RepositoryItems { get; } = new RepositoryItemCollection();
-        public bool UseEmbeddedNavigator { get; set; }
-        public bool ShowOnlyPredefinedDetails { get; set; }
-        public UserLookAndFeel LookAndFeel { get; } = new UserLookAndFeel();
 
         /// <summary>The rows the data source gives (a DataTable gives its DefaultView).</summary>
         internal IList List
@@ -95,13 +86,8 @@ namespace DevExpress.XtraGrid
             }
         }
 
-        public void RefreshDataSource() { Bind(); }
-        public void ForceInitialize() { Bind(); }
-        public void BeginUpdate() { _initCount++; }
-        public void EndUpdate() { if (_initCount > 0) _initCount--; Bind(); }
         public void BeginInit() { _initCount++; }
         public void EndInit() { if (_initCount > 0) _initCount--; Bind(); }
-        public void ExportToXls(string fileName) { _mainView?.ExportToXls(fileName); }
 
         int INavigatableControl.Position { get { return _mainView is ColumnView v && v.FocusedRowHandle >= 0 ? v.FocusedRowHandle : -1; } }
         int INavigatableControl.RecordCount { get { return _mainView == null ? 0 : _mainView.RowCount; } }
@@ -258,18 +244,6 @@ namespace DevExpress.XtraGrid
             {
                 DataGridViewCell cell = Grid.Rows[rowHandle].Cells.Cast<DataGridViewCell>().FirstOrDefault(c => c.Visible);
                 if (cell != null) Grid.CurrentCell = cell;
-            }
-            catch (Exception) { }
-            finally { Syncing = false; }
-        }
-
-        internal void SyncSelection(IEnumerable<int> rows)
-        {
-            Syncing = true;
-            try
-            {
-                Grid.ClearSelection();
-                foreach (int r in rows) if (r >= 0 && r < Grid.Rows.Count) Grid.Rows[r].Selected = true;
             }
             catch (Exception) { }
             finally { Syncing = false; }

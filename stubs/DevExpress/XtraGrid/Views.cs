@@ -84,12 +84,6 @@ namespace DevExpress.XtraGrid.Views.Base
         public bool ReadOnly { get; set; }
         public bool AllowIncrementalSearch { get; set; }
         public bool AutoPopulateColumns { get; set; } = true;
-        public bool ImmediateUpdateRowPosition { get; set; } = true;
-        public bool FocusLeaveOnTab { get; set; }
-        public bool KeepFocusedRowOnUpdate { get; set; } = true;
-        public bool CopyToClipboardWithColumnHeaders { get; set; } = true;
-        public DefaultBoolean AllowAddRows { get; set; } = DefaultBoolean.Default;
-        public DefaultBoolean AllowDeleteRows { get; set; } = DefaultBoolean.Default;
     }
 
     /// <summary>Common part of the grid views: rows and cells of the GridControl's data source.</summary>
@@ -97,27 +91,17 @@ namespace DevExpress.XtraGrid.Views.Base
     {
         private GridControl _grid;
         public string Name { get; set; } = "";
-        public string ViewCaption { get; set; } = "";
-        public object Tag { get; set; }
         public GridControl GridControl { get { return _grid; } set { SetGridControl(value); } }
         internal void SetGridControl(GridControl grid) { _grid = grid; }
         public virtual int RowCount { get { return DataList?.Count ?? 0; } }
-        public int DataRowCount { get { return RowCount; } }
-        public object DataSource { get { return _grid?.DataSource; } }
         internal IList DataList { get { return _grid?.List; } }
         internal DataGridView Grid { get { return _grid?.MainView == this ? _grid.Grid : null; } }
         internal virtual void AfterBind() { }
 
         public virtual void RefreshData() { if (_grid != null && _grid.MainView == this) { _grid.Grid.Refresh(); AfterBind(); } }
         public void LayoutChanged() { _grid?.Bind(); }
-        public void Invalidate() { Grid?.Invalidate(); }
-        public void BeginUpdate() { }
-        public void EndUpdate() { LayoutChanged(); }
-        public void BeginDataUpdate() { }
-        public void EndDataUpdate() { RefreshData(); }
         public void BeginInit() { }
         public void EndInit() { }
-        public bool IsFocusedView { get { return _grid != null && _grid.MainView == this; } }
 
         public event EventHandler Click;
         public event EventHandler DoubleClick;
@@ -139,8 +123,6 @@ namespace DevExpress.XtraGrid.Views.Base
         internal void RaiseKeyDown(KeyEventArgs e) { KeyDown?.Invoke(this, e); }
 
         public virtual void ExportToXls(string fileName) { XlsExporter.Export(this as ColumnView, fileName); }
-        public void ExportToXlsx(string fileName) { ExportToXls(fileName); }
-        public void ExportToExcelOld(string fileName) { ExportToXls(fileName); }
     }
 
     public abstract class ColumnView : BaseView
@@ -148,13 +130,11 @@ namespace DevExpress.XtraGrid.Views.Base
         private int _focused = GridControl.InvalidRowHandle;
         private GridColumn _focusedColumn;
         private readonly SortedSet<int> _selected = new SortedSet<int>();
-        private string _filter = "";
 
         protected ColumnView() { Columns = CreateColumnCollection(); Columns.View = this; }
         protected virtual GridColumnCollection CreateColumnCollection() { return new GridColumnCollection(); }
         public GridColumnCollection Columns { get; }
         internal abstract ColumnViewOptionsBehavior OptionsBehaviorBase { get; }
-        internal virtual bool MultiSelect { get { return false; } }
 
         public int FocusedRowHandle
         {
@@ -189,15 +169,8 @@ namespace DevExpress.XtraGrid.Views.Base
             else GridControl?.SyncFocus(_focused);
             _selected.RemoveWhere(h => h >= count);
         }
-        public GridColumn FocusedColumn { get { return _focusedColumn; } set { _focusedColumn = value; } }
 
         public bool IsValidRowHandle(int rowHandle) { return rowHandle >= 0 && rowHandle < RowCount; }
-        public bool IsDataRow(int rowHandle) { return IsValidRowHandle(rowHandle); }
-        public bool IsNewItemRow(int rowHandle) { return rowHandle == GridControl.NewItemRowHandle; }
-        public int GetDataSourceRowIndex(int rowHandle) { return rowHandle; }
-        public int GetRowHandle(int dataSourceIndex) { return IsValidRowHandle(dataSourceIndex) ? dataSourceIndex : GridControl.InvalidRowHandle; }
-        public int GetVisibleRowHandle(int rowVisibleIndex) { return GetRowHandle(rowVisibleIndex); }
-        public int GetVisibleIndex(int rowHandle) { return IsValidRowHandle(rowHandle) ? rowHandle : -1; }
 
         public object GetRow(int rowHandle) { return IsValidRowHandle(rowHandle) ? DataList[rowHandle] : null; }
         public DataRow GetDataRow(int rowHandle)
@@ -205,8 +178,6 @@ namespace DevExpress.XtraGrid.Views.Base
             object row = GetRow(rowHandle);
             return row is DataRowView drv ? drv.Row : row as DataRow;
         }
-        public object GetFocusedRow() { return GetRow(_focused); }
-        public DataRow GetFocusedDataRow() { return GetDataRow(_focused); }
 
         private PropertyDescriptor Property(string fieldName)
         {
@@ -227,35 +198,6 @@ namespace DevExpress.XtraGrid.Views.Base
             object v = GetRowCellValue(rowHandle, column);
             return column == null ? Convert.ToString(v) : column.DisplayFormat.GetDisplayText(v);
         }
-        public string GetRowCellDisplayText(int rowHandle, string fieldName) { return GetRowCellDisplayText(rowHandle, Columns.ColumnByFieldName(fieldName) ?? new GridColumn { FieldName = fieldName }); }
-        public object GetFocusedRowCellValue(string fieldName) { return GetRowCellValue(_focused, fieldName); }
-        public object GetFocusedRowCellValue(GridColumn column) { return GetRowCellValue(_focused, column); }
-        public string GetFocusedRowCellDisplayText(GridColumn column) { return GetRowCellDisplayText(_focused, column); }
-        public string GetFocusedRowCellDisplayText(string fieldName) { return GetRowCellDisplayText(_focused, fieldName); }
-
-        public void SetRowCellValue(int rowHandle, string fieldName, object value)
-        {
-            object row = GetRow(rowHandle);
-            if (row == null) return;
-            if (row is DataRowView drv)
-            {
-                if (!drv.Row.Table.Columns.Contains(fieldName)) return;
-                drv.Row[fieldName] = value ?? DBNull.Value;
-            }
-            else
-            {
-                PropertyDescriptor pd = Property(fieldName);
-                if (pd == null || pd.IsReadOnly) return;
-                pd.SetValue(row, value);
-            }
-            Grid?.InvalidateRow(rowHandle);
-            RaiseCellValueChanged(rowHandle, Columns.ColumnByFieldName(fieldName), value);
-        }
-        public void SetRowCellValue(int rowHandle, GridColumn column, object value) { if (column != null) SetRowCellValue(rowHandle, column.FieldName, value); }
-        public void SetFocusedRowCellValue(string fieldName, object value) { SetRowCellValue(_focused, fieldName, value); }
-        public void SetFocusedRowCellValue(GridColumn column, object value) { SetRowCellValue(_focused, column, value); }
-        public void SetFocusedValue(object value) { SetRowCellValue(_focused, _focusedColumn, value); }
-        public object GetFocusedValue() { return GetRowCellValue(_focused, _focusedColumn); }
 
         public void MoveFirst() { if (RowCount > 0) FocusedRowHandle = 0; }
         public void MoveLast() { if (RowCount > 0) FocusedRowHandle = RowCount - 1; }
@@ -266,35 +208,6 @@ namespace DevExpress.XtraGrid.Views.Base
         public void MoveNextPage() { MoveBy(PageRows); }
         private int PageRows { get { DataGridView g = Grid; return g != null && g.DisplayedRowCount(false) > 0 ? g.DisplayedRowCount(false) : 10; } }
 
-        public int SelectedRowsCount { get { return GetSelectedRows().Length; } }
-        public int[] GetSelectedRows()
-        {
-            if (MultiSelect && _selected.Count > 0) return _selected.Where(IsValidRowHandle).ToArray();
-            return IsValidRowHandle(_focused) ? new[] { _focused } : new int[0];
-        }
-        public bool IsRowSelected(int rowHandle) { return GetSelectedRows().Contains(rowHandle); }
-        public void SelectRow(int rowHandle)
-        {
-            if (!IsValidRowHandle(rowHandle)) return;
-            if (!MultiSelect) { FocusedRowHandle = rowHandle; return; }
-            if (_selected.Add(rowHandle)) { GridControl?.SyncSelection(_selected); RaiseSelectionChanged(CollectionChangeAction.Add, rowHandle); }
-        }
-        public void UnselectRow(int rowHandle)
-        {
-            if (_selected.Remove(rowHandle)) { GridControl?.SyncSelection(_selected); RaiseSelectionChanged(CollectionChangeAction.Remove, rowHandle); }
-        }
-        public void SelectAll()
-        {
-            for (int i = 0; i < RowCount; i++) _selected.Add(i);
-            GridControl?.SyncSelection(_selected);
-            RaiseSelectionChanged(CollectionChangeAction.Refresh, GridControl.InvalidRowHandle);
-        }
-        public void ClearSelection()
-        {
-            _selected.Clear();
-            GridControl?.SyncSelection(_selected);
-            RaiseSelectionChanged(CollectionChangeAction.Refresh, GridControl.InvalidRowHandle);
-        }
         internal void SelectionFromGrid(IEnumerable<int> rows)
         {
             _selected.Clear();
@@ -311,16 +224,6 @@ namespace DevExpress.XtraGrid.Views.Base
             _selected.Clear();
             RefreshData();
         }
-        public void DeleteSelectedRows()
-        {
-            object[] rows = GetSelectedRows().Select(GetRow).ToArray();
-            foreach (object row in rows)
-            {
-                if (row is DataRowView drv) drv.Delete(); else DataList.Remove(row);
-            }
-            _selected.Clear();
-            RefreshData();
-        }
         public void AddNewRow()
         {
             if (DataList is IBindingList bl && bl.AllowNew)
@@ -333,11 +236,6 @@ namespace DevExpress.XtraGrid.Views.Base
         }
         public bool UpdateCurrentRow() { Grid?.EndEdit(); return true; }
         public void CancelUpdateCurrentRow() { Grid?.CancelEdit(); }
-        public bool PostEditor() { Grid?.EndEdit(); return true; }
-        public void CloseEditor() { Grid?.EndEdit(); }
-        public void HideEditor() { Grid?.EndEdit(); }
-        public void ShowEditor() { Grid?.BeginEdit(true); }
-        public void RefreshRow(int rowHandle) { if (Grid != null && rowHandle >= 0 && rowHandle < Grid.Rows.Count) Grid.InvalidateRow(rowHandle); }
         public void PopulateColumns()
         {
             Columns.Clear();
@@ -347,18 +245,6 @@ namespace DevExpress.XtraGrid.Views.Base
             foreach (PropertyDescriptor pd in ListBindingHelper.GetListItemProperties(list))
                 Columns.Add(new GridColumn { FieldName = pd.Name, Caption = pd.DisplayName, Name = "col" + pd.Name, VisibleIndex = i++ });
         }
-        public string ActiveFilterString
-        {
-            get { return _filter; }
-            set
-            {
-                _filter = value ?? "";
-                if (DataList is DataView dv) { try { dv.RowFilter = _filter; } catch (Exception) { } RefreshData(); }
-            }
-        }
-        public void ClearColumnsFilter() { ActiveFilterString = ""; }
-        public void BestFitColumns() { Grid?.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.DisplayedCells); }
-        public void ClearSorting() { if (DataList is DataView dv) { dv.Sort = ""; RefreshData(); } }
 
         internal bool CanEdit(GridColumn column)
         {
@@ -399,9 +285,6 @@ namespace DevExpress.XtraGrid.Views.Grid
 {
     using DevExpress.XtraGrid.Views.Base;
 
-    public enum GridMultiSelectMode { RowSelect, CellSelect }
-    public enum NewItemRowPosition { None, Top, Bottom }
-
     public class GridOptionsView
     {
         public bool ShowGroupPanel { get; set; } = true;
@@ -411,33 +294,18 @@ namespace DevExpress.XtraGrid.Views.Grid
         public bool EnableAppearanceEvenRow { get; set; }
         public bool EnableAppearanceOddRow { get; set; }
         public ShowFilterPanelMode ShowFilterPanelMode { get; set; }
-        public bool ShowAutoFilterRow { get; set; }
-        public bool ShowFooter { get; set; }
         public bool ShowHorzLines { get; set; } = true;
         public bool ShowVertLines { get; set; } = true;
-        public bool RowAutoHeight { get; set; }
-        public bool ShowDetailButtons { get; set; } = true;
-        public bool ShowGroupedColumns { get; set; }
-        public bool ShowViewCaption { get; set; }
-        public bool AllowCellMerge { get; set; }
-        public NewItemRowPosition NewItemRowPosition { get; set; }
     }
 
     public class GridOptionsBehavior : ColumnViewOptionsBehavior
     {
-        public bool AutoExpandAllGroups { get; set; }
-        public bool AllowFixedGroups { get; set; }
     }
 
     public class GridOptionsSelection
     {
         public bool MultiSelect { get; set; }
-        public GridMultiSelectMode MultiSelectMode { get; set; }
         public bool EnableAppearanceFocusedCell { get; set; } = true;
-        public bool EnableAppearanceFocusedRow { get; set; } = true;
-        public bool EnableAppearanceHideSelection { get; set; } = true;
-        public bool InvertSelection { get; set; }
-        public bool UseIndicatorForSelection { get; set; } = true;
     }
 
     public class GridOptionsCustomization
@@ -447,33 +315,12 @@ namespace DevExpress.XtraGrid.Views.Grid
         public bool AllowGroup { get; set; } = true;
         public bool AllowFilter { get; set; } = true;
         public bool AllowSort { get; set; } = true;
-        public bool AllowRowSizing { get; set; }
-        public bool AllowQuickHideColumns { get; set; } = true;
-    }
-
-    public class GridOptionsMenu
-    {
-        public bool EnableColumnMenu { get; set; } = true;
-        public bool EnableFooterMenu { get; set; } = true;
-        public bool EnableGroupPanelMenu { get; set; } = true;
     }
 
     public class GridViewAppearances
     {
         public AppearanceObject Row { get; } = new AppearanceObject();
-        public AppearanceObject HeaderPanel { get; } = new AppearanceObject();
-        public AppearanceObject FocusedRow { get; } = new AppearanceObject();
-        public AppearanceObject FocusedCell { get; } = new AppearanceObject();
-        public AppearanceObject SelectedRow { get; } = new AppearanceObject();
-        public AppearanceObject HideSelectionRow { get; } = new AppearanceObject();
-        public AppearanceObject EvenRow { get; } = new AppearanceObject();
         public AppearanceObject OddRow { get; } = new AppearanceObject();
-        public AppearanceObject GroupPanel { get; } = new AppearanceObject();
-        public AppearanceObject GroupRow { get; } = new AppearanceObject();
-        public AppearanceObject FooterPanel { get; } = new AppearanceObject();
-        public AppearanceObject Empty { get; } = new AppearanceObject();
-        public AppearanceObject ViewCaption { get; } = new AppearanceObject();
-        public AppearanceObject BandPanel { get; } = new AppearanceObject();
     }
 
     public class RowCellClickEventArgs : MouseEventArgs
@@ -483,7 +330,6 @@ namespace DevExpress.XtraGrid.Views.Grid
         public int RowHandle { get; }
         public GridColumn Column { get; }
         public object CellValue { get; }
-        public bool Handled { get; set; }
     }
     public delegate void RowCellClickEventHandler(object sender, RowCellClickEventArgs e);
 
@@ -491,7 +337,6 @@ namespace DevExpress.XtraGrid.Views.Grid
     {
         public RowClickEventArgs(MouseEventArgs e, int rowHandle) : base(e.Button, e.Clicks, e.X, e.Y, e.Delta) { RowHandle = rowHandle; }
         public int RowHandle { get; }
-        public bool Handled { get; set; }
     }
     public delegate void RowClickEventHandler(object sender, RowClickEventArgs e);
 
@@ -516,9 +361,6 @@ namespace DevExpress.XtraGrid.Views.Grid
     public class IndicatorObjectInfoArgs
     {
         public string DisplayText { get; set; } = "";
-        public bool IsRowIndicator { get; set; } = true;
-        public int ImageIndex { get; set; } = -1;
-        public AppearanceObject Appearance { get; } = new AppearanceObject();
     }
 
     public class RowIndicatorCustomDrawEventArgs : EventArgs
@@ -536,29 +378,15 @@ namespace DevExpress.XtraGrid.Views.Grid
     {
         private readonly GridOptionsView _optionsView;
         public GridView() { _optionsView = CreateOptionsView(); }
-        public GridView(GridControl grid) : this() { GridControl = grid; }
         protected virtual GridOptionsView CreateOptionsView() { return new GridOptionsView(); }
         public GridOptionsView OptionsView { get { return _optionsView; } }
         public GridOptionsBehavior OptionsBehavior { get; } = new GridOptionsBehavior();
         public GridOptionsSelection OptionsSelection { get; } = new GridOptionsSelection();
         public GridOptionsCustomization OptionsCustomization { get; } = new GridOptionsCustomization();
-        public GridOptionsMenu OptionsMenu { get; } = new GridOptionsMenu();
         public GridViewAppearances Appearance { get; } = new GridViewAppearances();
-        public GridViewAppearances AppearancePrint { get; } = new GridViewAppearances();
         internal override ColumnViewOptionsBehavior OptionsBehaviorBase { get { return OptionsBehavior; } }
-        internal override bool MultiSelect { get { return OptionsSelection.MultiSelect; } }
         public string GroupPanelText { get; set; } = "";
         public int IndicatorWidth { get; set; } = -1;
-        public int RowHeight { get; set; } = -1;
-        public int TopRowIndex
-        {
-            get { DataGridView g = Grid; return g != null && g.Rows.Count > 0 ? g.FirstDisplayedScrollingRowIndex : 0; }
-            set { DataGridView g = Grid; if (g != null && value >= 0 && value < g.Rows.Count) g.FirstDisplayedScrollingRowIndex = value; }
-        }
-        public void ExpandAllGroups() { }
-        public void CollapseAllGroups() { }
-        public void MakeRowVisible(int rowHandle) { TopRowIndex = rowHandle; }
-        public void MakeRowVisible(int rowHandle, bool invalidate) { TopRowIndex = rowHandle; }
 
         public GridHitInfo CalcHitInfo(Point pt)
         {
@@ -580,7 +408,6 @@ namespace DevExpress.XtraGrid.Views.Grid
             }
             return info;
         }
-        public GridHitInfo CalcHitInfo(int x, int y) { return CalcHitInfo(new Point(x, y)); }
 
         public event RowCellClickEventHandler RowCellClick;
         public event RowClickEventHandler RowClick;
@@ -665,21 +492,5 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
         public int RowHandle { get; set; } = GridControl.InvalidRowHandle;
         public GridColumn Column { get; set; }
         public Point HitPoint { get; set; }
-        public bool IsValid { get { return HitTest != GridHitTest.None; } }
-        public bool InRow { get { return HitTest == GridHitTest.RowCell || HitTest == GridHitTest.RowIndicator || HitTest == GridHitTest.Row; } }
-        public bool InRowCell { get { return HitTest == GridHitTest.RowCell; } }
-        public bool InColumn { get { return HitTest == GridHitTest.Column; } }
-        public bool InColumnPanel { get { return HitTest == GridHitTest.Column || HitTest == GridHitTest.ColumnPanel; } }
-        public bool InGroupPanel { get { return HitTest == GridHitTest.GroupPanel; } }
-    }
-}
-
-namespace DevExpress.XtraGrid.Views.Layout
-{
-    /// <summary>Card-like view: rows read like any column view.</summary>
-    public class LayoutView : Base.ColumnView
-    {
-        public Base.ColumnViewOptionsBehavior OptionsBehavior { get; } = new Base.ColumnViewOptionsBehavior();
-        internal override Base.ColumnViewOptionsBehavior OptionsBehaviorBase { get { return OptionsBehavior; } }
     }
 }
