@@ -12,18 +12,13 @@ namespace ESRI.ArcGIS.SystemUI
 {
     public interface ICommand
     {
-        string Caption { get; }
-        string Category { get; }
-        bool Checked { get; }
         bool Enabled { get; }
-        string Message { get; }
         string Name { get; }
         void OnClick();
         void OnCreate(object hook);
     }
     public interface ITool
     {
-        int Cursor { get; }
         bool Deactivate();
         void OnDblClick();
         void OnKeyDown(int keyCode, int shift);
@@ -31,7 +26,6 @@ namespace ESRI.ArcGIS.SystemUI
         void OnMouseDown(int button, int shift, int x, int y);
         void OnMouseMove(int button, int shift, int x, int y);
         void OnMouseUp(int button, int shift, int x, int y);
-        void Refresh(int hdc);
     }
 }
 
@@ -81,17 +75,12 @@ namespace ESRI.ArcGIS.Controls
     {
         IMap Map { get; set; }
         IActiveView ActiveView { get; }
-        IEnvelope Extent { get; set; }
-        IEnvelope FullExtent { get; set; }
-        ISpatialReference SpatialReference { get; set; }
         int LayerCount { get; }
         ILayer get_Layer(int index);
         void AddLayer(ILayer layer, int toIndex = 0);
-        void DeleteLayer(int index);
         void ClearLayers();
         ITool CurrentTool { get; set; }
         object Object { get; }
-        double MapScale { get; set; }
         void CenterAt(IPoint centerPoint);
         void LoadMxFile(string mxPath, object mapNameOrIndex = null, object password = null);
         void Refresh(esriViewDrawPhase phase = (esriViewDrawPhase)255, object layerOrElement = null, object envelope = null);
@@ -220,7 +209,6 @@ namespace ESRI.ArcGIS.Controls
             }
         }
         public IEnvelope FullExtent { get => map.FullExtent; set => map.FullExtent = value; }
-        public double MapScale { get => map.MapScale; set { map.MapScale = value; RaiseExtentUpdated(false); } }
         public int LayerCount => map.LayerCount;
         public ILayer get_Layer(int index) => map.get_Layer(index);
         public void AddLayer(ILayer layer, int toIndex = 0)
@@ -230,7 +218,6 @@ namespace ESRI.ArcGIS.Controls
             if (first) { Remember(); RaiseExtentUpdated(false); }
             Invalidate();
         }
-        public void DeleteLayer(int index) { if (index >= 0 && index < map.LayerCount) map.DeleteLayer(map.get_Layer(index)); Invalidate(); }
         public void ClearLayers() { map.ClearLayers(); Invalidate(); }
         public ITool CurrentTool
         {
@@ -353,11 +340,7 @@ namespace ESRI.ArcGIS.Controls
     public abstract class ControlsCommandBase : ICommand
     {
         protected AxMapControl Control;
-        public virtual string Caption => Name;
-        public string Category => "Map Navigation";
-        public bool Checked => false;
         public virtual bool Enabled => Control != null;
-        public string Message => Caption;
         public abstract string Name { get; }
         public virtual void OnClick() { }
         public void OnCreate(object hook) { Control = hook as AxMapControl; }
@@ -373,7 +356,6 @@ namespace ESRI.ArcGIS.Controls
     }
     public abstract class ControlsToolBase : ControlsCommandBase, ITool
     {
-        public int Cursor => 0;
         public bool Deactivate() => true;
         public void OnDblClick() { }
         public void OnKeyDown(int keyCode, int shift) { }
@@ -381,7 +363,6 @@ namespace ESRI.ArcGIS.Controls
         public virtual void OnMouseDown(int button, int shift, int x, int y) { }
         public virtual void OnMouseMove(int button, int shift, int x, int y) { }
         public virtual void OnMouseUp(int button, int shift, int x, int y) { }
-        public void Refresh(int hdc) { }
         protected IPoint At(int x, int y) => Control?.ActiveView.ScreenDisplay.DisplayTransformation.ToMapPoint(x, y);
     }
     public class ControlsMapZoomInToolClass : ControlsToolBase

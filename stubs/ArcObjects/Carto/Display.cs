@@ -44,9 +44,7 @@ namespace ESRI.ArcGIS.Display
         public bool UseWindowsDithering { get; set; } = true;
         public byte Transparency { get; set; } = 255;
         public IClone Clone() => (IClone)MemberwiseClone();
-        public void Assign(IClone src) { if (src is IRgbColor c) { RGB = c.RGB; Transparency = c.Transparency; } }
         public bool IsEqual(IClone other) => other is IColor c && c.RGB == RGB;
-        public bool IsIdentical(IClone other) => ReferenceEquals(this, other);
     }
 
     public interface ISymbol { }
@@ -55,9 +53,7 @@ namespace ESRI.ArcGIS.Display
     public abstract class SymbolObjectBase : ISymbol, IClone
     {
         public IClone Clone() => (IClone)MemberwiseClone();
-        public void Assign(IClone src) { }
         public bool IsEqual(IClone other) => ReferenceEquals(this, other);
-        public bool IsIdentical(IClone other) => ReferenceEquals(this, other);
     }
 
     // Marker symbols convert to ISymbol implicitly, as the callers assign them so.
@@ -148,7 +144,6 @@ namespace ESRI.ArcGIS.Display
     public interface ITextSymbol
     {
         IColor Color { get; set; }
-        double Size { get; set; }
         // Holds the stdole font object the code hands over.
         object Font { get; set; }
         double Angle { get; set; }
@@ -164,7 +159,6 @@ namespace ESRI.ArcGIS.Display
     public class TextSymbolClass : SymbolObjectBase, IFormattedTextSymbol
     {
         public IColor Color { get; set; } = new RgbColorClass();
-        public double Size { get; set; } = 8;
         public object Font { get; set; }
         public double Angle { get; set; }
         public bool RightToLeft { get; set; }
@@ -183,9 +177,7 @@ namespace ESRI.ArcGIS.Display
         private SortedDictionary<int, ISymbol> symbols = new SortedDictionary<int, ISymbol>();
         public void set_Symbol(int id, ISymbol symbol) { symbols[id] = symbol; }
         public IClone Clone() { var c = new SymbolCollectionClass(); c.symbols = new SortedDictionary<int, ISymbol>(symbols); return c; }
-        public void Assign(IClone src) { if (src is SymbolCollectionClass s) symbols = new SortedDictionary<int, ISymbol>(s.symbols); }
         public bool IsEqual(IClone other) => ReferenceEquals(this, other);
-        public bool IsIdentical(IClone other) => ReferenceEquals(this, other);
     }
 
     public interface IStyleGalleryItem
@@ -232,7 +224,6 @@ namespace ESRI.ArcGIS.Display
     {
         IPoint ToMapPoint(int x, int y);
         void FromMapPoint(IPoint mapPoint, out int x, out int y);
-        IEnvelope VisibleBounds { get; set; }
         IEnvelope FittedBounds { get; }
     }
 
@@ -340,7 +331,6 @@ namespace ESRI.ArcGIS.Display
     public interface IDisplayFeedback
     {
         IScreenDisplay Display { get; set; }
-        ISymbol Symbol { get; set; }
         void MoveTo(IPoint point);
         void Refresh(int hDC);
     }
@@ -368,7 +358,6 @@ namespace ESRI.ArcGIS.Display
         protected readonly List<IPoint> Points = new List<IPoint>();
         protected IPoint Current;
         public IScreenDisplay Display { get; set; }
-        public ISymbol Symbol { get; set; }
         public void Start(IPoint point) { Points.Clear(); Points.Add(point); Current = point; }
         public void AddPoint(IPoint point) { Points.Add(point); Current = point; }
         public void MoveTo(IPoint point) { Current = point; }

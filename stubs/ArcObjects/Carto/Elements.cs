@@ -53,8 +53,6 @@ namespace ESRI.ArcGIS.Carto
     // State shared by every element coclass.
     public abstract class ElementBase : IElement, IElementProperties, IClone, IPersistStream
     {
-        public void GetClassID(out Guid pClassID) { pClassID = GetType().GUID; }
-        public int IsDirty() => 0;
         protected virtual string Extra { get => ""; set { } }
         public void Save(IStream pstm, int fClearDirty)
         {
@@ -86,9 +84,7 @@ namespace ESRI.ArcGIS.Carto
         public string Name { get; set; } = "";
         public object CustomProperty { get; set; }
         public IClone Clone() => (IClone)MemberwiseClone();
-        public void Assign(IClone src) { }
         public bool IsEqual(IClone other) => ReferenceEquals(this, other);
-        public bool IsIdentical(IClone other) => ReferenceEquals(this, other);
     }
 
     [System.Runtime.InteropServices.ComImport, System.Runtime.InteropServices.Guid("8D4D3A41-4C7B-4A7D-8C6B-1E2A5C9B7D01"), System.Runtime.InteropServices.CoClass(typeof(MarkerElementClass))]
@@ -129,21 +125,16 @@ namespace ESRI.ArcGIS.Carto
     public interface IElementCollection
     {
         int Count { get; }
-        void Add(IElement element, int reserved);
         void QueryItem(int index, out IElement element, out int reserved);
-        void Clear();
     }
     public interface IElementCollection2
     {
         int Count { get; }
         void Add(IElement element, int linkedFeatureID, int classID, esriAnnotationStatus status);
         void QueryItem(int index, out IElement element, out int linkedFeatureID, out int classID, out esriAnnotationStatus status);
-        void Clear();
     }
     public class ElementCollectionClass : IElementCollection, IElementCollection2, IPersistStream
     {
-        public void GetClassID(out Guid pClassID) { pClassID = GetType().GUID; }
-        public int IsDirty() => 0;
         public void Save(IStream pstm, int fClearDirty)
         {
             using (var w = ElementStream.Writer(pstm)) w.Write(items.Count);
@@ -169,7 +160,6 @@ namespace ESRI.ArcGIS.Carto
         private class Item { public IElement Element; public int Feature; public int Class; public esriAnnotationStatus Status; }
         private readonly List<Item> items = new List<Item>();
         public int Count => items.Count;
-        public void Add(IElement element, int reserved) { items.Add(new Item { Element = element, Feature = reserved }); }
         public void QueryItem(int index, out IElement element, out int reserved) { element = items[index].Element; reserved = items[index].Feature; }
         public void Add(IElement element, int linkedFeatureID, int classID, esriAnnotationStatus status)
         {
@@ -180,6 +170,5 @@ namespace ESRI.ArcGIS.Carto
             var i = items[index];
             element = i.Element; linkedFeatureID = i.Feature; classID = i.Class; status = i.Status;
         }
-        public void Clear() { items.Clear(); }
     }
 }

@@ -12,7 +12,6 @@ namespace ESRI.ArcGIS.DataSourcesRaster
         public string Category { get; set; }
         public IWorkspaceName WorkspaceName { get; set; }
         public IEnumDatasetName SubsetNames { get { return new DatasetNameEnum(new List<IDatasetName>()); } }
-        public string NameString { get { return Name; } set { Name = value; } }
         public object Open()
         {
             return ((IRasterWorkspace)((IName)WorkspaceName).Open()).OpenRasterDataset(Name);

@@ -124,9 +124,7 @@ namespace ESRI.ArcGIS.Carto
         public esriUnits Units { get; set; } = esriUnits.esriMeters;
         public double ScaleRatio { get; set; } = 1;
         public IClone Clone() => (IClone)MemberwiseClone();
-        public void Assign(IClone src) { }
         public bool IsEqual(IClone other) => ReferenceEquals(this, other);
-        public bool IsIdentical(IClone other) => ReferenceEquals(this, other);
     }
 
     public interface IAnnotateLayerPropertiesCollection
@@ -155,6 +153,5 @@ namespace ESRI.ArcGIS.Carto
     // the annotation feature type.
     public class AnnotationFeatureClassDescriptionClass : FeatureClassDescriptionClass, IFeatureClassDescription
     {
-        esriFeatureType IFeatureClassDescription.FeatureType => esriFeatureType.esriFTAnnotation;
     }
 }

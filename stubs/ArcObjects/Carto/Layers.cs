@@ -17,7 +17,6 @@ namespace ESRI.ArcGIS.Carto
         IEnvelope AreaOfInterest { get; }
         double MinimumScale { get; set; }
         double MaximumScale { get; set; }
-        ISpatialReference SpatialReference { get; set; }
     }
 
     // Common state of every layer coclass.
@@ -39,7 +38,6 @@ namespace ESRI.ArcGIS.Carto
     }
     public interface IFeatureLayer2 : IFeatureLayer
     {
-        esriGeometryType ShapeType { get; }
     }
     public interface IGeoFeatureLayer : IFeatureLayer
     {
@@ -78,7 +76,6 @@ namespace ESRI.ArcGIS.Carto
         public IEnvelope Extent => (featureClass as IGeoDataset)?.Extent;
         public override ISpatialReference SpatialReference { get => (featureClass as IGeoDataset)?.SpatialReference ?? base.SpatialReference; set => base.SpatialReference = value; }
         public bool Selectable { get; set; } = true;
-        public esriGeometryType ShapeType => featureClass?.ShapeType ?? esriGeometryType.esriGeometryNull;
         public IFeatureCursor Search(IQueryFilter queryFilter, bool recycling) => featureClass?.Search(queryFilter, recycling);
         public IFeatureRenderer Renderer { get; set; } = new SimpleRendererClass();
         public IAnnotateLayerPropertiesCollection AnnotationProperties { get; set; } = new AnnotateLayerPropertiesCollectionClass();
@@ -138,9 +135,6 @@ namespace ESRI.ArcGIS.Carto
         }
         public int Count => ids.Count;
         public IEnumIDs IDs => new EnumIds(ids.ToList());
-        public ITable Target => table;
-        public void Add(int oid) { ids.Add(oid); }
-        public void AddList(int count, ref int oidList) { ids.Add(oidList); }
         private List<int> Matching(IQueryFilter filter)
         {
             if (filter == null || table == null) return ids.ToList();
@@ -153,8 +147,6 @@ namespace ESRI.ArcGIS.Carto
         {
             cursor = table?.GetRows(Matching(queryFilter).ToArray(), recycling);
         }
-        public ISelectionSet Select(IQueryFilter queryFilter, esriSelectionType selType, esriSelectionOption selOption, IWorkspace selectionContainer)
-            => new LayerSelectionSet(table, Matching(queryFilter));
         private class EnumIds : IEnumIDs
         {
             private readonly List<int> list;
@@ -195,16 +187,11 @@ namespace ESRI.ArcGIS.Carto
     }
     public interface IGroupLayer : ILayer
     {
-        void Add(ILayer layer);
-        void Delete(ILayer layer);
-        void Clear();
     }
     public class GroupLayerClass : LayerBase, IGroupLayer, ICompositeLayer
     {
         private readonly List<ILayer> layers = new List<ILayer>();
-        public void Add(ILayer layer) { if (layer != null) layers.Add(layer); }
         public void Delete(ILayer layer) { layers.Remove(layer); }
-        public void Clear() { layers.Clear(); }
         public int Count => layers.Count;
         public ILayer get_Layer(int index) => layers[index];
         public override IEnvelope AreaOfInterest

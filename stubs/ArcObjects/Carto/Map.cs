@@ -16,7 +16,6 @@ namespace ESRI.ArcGIS.Carto
     public interface IActiveView
     {
         IEnvelope Extent { get; set; }
-        IEnvelope FullExtent { get; set; }
         IScreenDisplay ScreenDisplay { get; }
         IMap FocusMap { get; set; }
         IGraphicsContainer GraphicsContainer { get; }
@@ -27,7 +26,6 @@ namespace ESRI.ArcGIS.Carto
 
     public interface IBasicMap
     {
-        string Name { get; set; }
         int LayerCount { get; }
         ILayer get_Layer(int index);
         ISelection FeatureSelection { get; set; }
@@ -47,7 +45,6 @@ namespace ESRI.ArcGIS.Carto
         double ReferenceScale { get; set; }
         esriUnits MapUnits { get; set; }
         esriUnits DistanceUnits { get; set; }
-        IEnvelope AreaOfInterest { get; }
         IGraphicsLayer BasicGraphicsLayer { get; }
         ILayer ActiveGraphicsLayer { get; set; }
         double ComputeDistance(IPoint p1, IPoint p2);
@@ -56,7 +53,6 @@ namespace ESRI.ArcGIS.Carto
     // The map's feature selection: every selected feature of its feature layers.
     public interface ISelection
     {
-        void Clear();
     }
 
     public interface ISelectionEvents
@@ -103,7 +99,6 @@ namespace ESRI.ArcGIS.Carto
 
         public MapClass() { FeatureSelection = new MapSelection(this); }
 
-        public string Name { get; set; } = "Layers";
         public int LayerCount => layers.Count;
         public ILayer get_Layer(int index) => layers[index];
         internal IEnumerable<ILayer> AllLayers()
@@ -195,7 +190,6 @@ namespace ESRI.ArcGIS.Carto
             get => display.Transformation.ScaleRatio;
             set => display.Transformation.ScaleRatio = value;
         }
-        public IEnvelope AreaOfInterest => FullExtent;
         // Planar distance in map units.
         public double ComputeDistance(IPoint p1, IPoint p2) => Math.Sqrt((p1.X - p2.X) * (p1.X - p2.X) + (p1.Y - p2.Y) * (p1.Y - p2.Y));
         public IGraphicsLayer BasicGraphicsLayer => basicGraphics;
@@ -256,7 +250,6 @@ namespace ESRI.ArcGIS.Carto
         private readonly MapClass map;
         private IEnumerator<IFeature> current;
         public MapSelection(MapClass map) { this.map = map; }
-        public void Clear() => map.ClearSelection();
         public void Reset() { current = null; }
         public IFeature Next()
         {

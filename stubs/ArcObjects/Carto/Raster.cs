@@ -50,13 +50,11 @@ namespace ESRI.ArcGIS.DataSourcesRaster
     }
     public interface IEnumRasterBand
     {
-        void Reset();
         IRasterBand Next();
     }
     public interface IRasterPyramid
     {
         bool Present { get; }
-        void Create();
     }
     public interface IRasterPyramid2 : IRasterPyramid
     {
@@ -87,15 +85,7 @@ namespace ESRI.ArcGIS.DataSourcesRaster
             Directory.CreateDirectory(Path.Combine(parentDirectory, name));
             return null;
         }
-        public bool IsWorkspace(string fileName) => Directory.Exists(fileName);
-        public bool ContainsWorkspace(string parentDirectory, IFileNames fileNames) => Directory.Exists(parentDirectory);
-        public IWorkspaceName GetWorkspaceName(string parentDirectory, IFileNames fileNames) => null;
-        public UID GetClassID() => null;
-        public string get_WorkspaceDescription(bool plural) => plural ? "Raster Data" : "Raster Data";
         public esriWorkspaceType WorkspaceType => esriWorkspaceType.esriFileSystemWorkspace;
-        public IPropertySet ReadConnectionPropertiesFromFile(string fileName) => null;
-        public bool Copy(IWorkspaceName workspaceName, string destinationFolder, out IWorkspaceName workspaceNameCopy) { workspaceNameCopy = null; return false; }
-        public bool Move(IWorkspaceName workspaceName, string destinationFolder) => false;
 
         internal static readonly string[] Extensions = { ".tif", ".tiff", ".img", ".jpg", ".jpeg", ".bmp", ".png", ".gif", ".asc", ".jp2", ".sid", ".ecw", ".dem" };
 
@@ -113,7 +103,6 @@ namespace ESRI.ArcGIS.DataSourcesRaster
         public FileRasterWorkspace(RasterWorkspaceFactoryClass factory, string path) { this.factory = factory; PathName = path; }
         public string PathName { get; }
         public esriWorkspaceType Type => esriWorkspaceType.esriFileSystemWorkspace;
-        public IWorkspaceFactory WorkspaceFactory => factory;
         public IPropertySet ConnectionProperties
         {
             get { var p = new PropertySetClass(); p.SetProperty("DATABASE", PathName); return p; }
@@ -129,8 +118,6 @@ namespace ESRI.ArcGIS.DataSourcesRaster
         }
         public IEnumDatasetName get_DatasetNames(esriDatasetType datasetType) => null;
         public void ExecuteSQL(string sqlStmt) { }
-        public bool IsDirectory() => true;
-        public bool Exists() => Directory.Exists(PathName);
         public IRasterDataset OpenRasterDataset(string name)
         {
             string path = Path.Combine(PathName, name);
@@ -156,8 +143,6 @@ namespace ESRI.ArcGIS.DataSourcesRaster
     {
         public double X { get; set; }
         public double Y { get; set; }
-        public void SetCoords(double x, double y) { X = x; Y = y; }
-        public void QueryCoords(out double x, out double y) { x = X; y = Y; }
     }
 
     // A raster file: its dataset, its default raster and its properties in one object.
@@ -173,7 +158,6 @@ namespace ESRI.ArcGIS.DataSourcesRaster
         public ISpatialReference SpatialReference { get; set; }
         public string Format { get; private set; }
         public string CompressionType => "";
-        public string SensorType => "";
         public string CompleteName => FilePath;
         private double cellX = 1, cellY = 1;
 
@@ -335,18 +319,8 @@ namespace ESRI.ArcGIS.DataSourcesRaster
         public IWorkspace Workspace => workspace;
         public IName FullName => null;
         public IEnumDataset Subsets => null;
-        public IPropertySet PropertySet => null;
-        public bool CanCopy() => true;
         public bool CanDelete() => true;
-        public bool CanRename() => false;
         public void Delete() { File.Delete(FilePath); }
-        public void Rename(string name) { }
-        public IDataset Copy(string copyName, IWorkspace copyWorkspace)
-        {
-            string target = Path.Combine(copyWorkspace.PathName, copyName);
-            File.Copy(FilePath, target, true);
-            return new FileRasterDataset(new FileRasterWorkspace(new RasterWorkspaceFactoryClass(), copyWorkspace.PathName), target);
-        }
 
         // IGeoDataset / IRasterProps
         public IEnvelope Extent
@@ -358,10 +332,6 @@ namespace ESRI.ArcGIS.DataSourcesRaster
 
         // IRasterDataset / IRaster
         public IRaster CreateDefaultRaster() => this;
-        public IRaster CreateFullRaster() => this;
-        public void PrecalculateStats(object index) { }
-        IRasterDataset IRasterDataset.Copy(string name, IWorkspace ws) => (IRasterDataset)Copy(name, ws);
-        public rstResamplingTypes ResampleMethod { get; set; }
 
         // IRasterBandCollection
         public int Count => bands.Count;
@@ -371,7 +341,6 @@ namespace ESRI.ArcGIS.DataSourcesRaster
 
         // IRasterPyramid2: pyramids are the .rrd or .ovr files beside the raster.
         public bool Present => File.Exists(Path.ChangeExtension(FilePath, ".rrd")) || File.Exists(FilePath + ".ovr");
-        public void Create() { }
         public int PyramidLevel => Present ? 1 : 0;
         public rstResamplingTypes PyramidResamplingMethod => rstResamplingTypes.RSP_NearestNeighbor;
 
@@ -380,7 +349,6 @@ namespace ESRI.ArcGIS.DataSourcesRaster
             private readonly List<IRasterBand> items;
             private int pos;
             public EnumBands(List<IRasterBand> items) { this.items = items; }
-            public void Reset() { pos = 0; }
             public IRasterBand Next() => pos < items.Count ? items[pos++] : null;
         }
     }
@@ -390,7 +358,6 @@ namespace ESRI.ArcGIS.DataSourcesRaster
     {
         private readonly FileRasterDataset dataset;
         public FileRasterBand(FileRasterDataset dataset, string name) { this.dataset = dataset; Bandname = name; }
-        public FileRasterDataset Dataset => dataset;
         public string Bandname { get; }
         public IRasterColormap Colormap => null;
         public void HasColormap(out bool hasColormap) { hasColormap = false; }
@@ -398,11 +365,8 @@ namespace ESRI.ArcGIS.DataSourcesRaster
         public IRasterStatistics Statistics => null;
         public string Format => dataset.Format;
         public string CompressionType => dataset.CompressionType;
-        public string SensorType => dataset.SensorType;
         public string CompleteName => dataset.CompleteName;
         public IRaster CreateDefaultRaster() => dataset;
-        public void PrecalculateStats(object index) { }
-        public IRasterDataset Copy(string name, IWorkspace workspace) => ((IRasterDataset)dataset).Copy(name, workspace);
         public int Width { get => dataset.Width; set { } }
         public int Height { get => dataset.Height; set { } }
         public IEnvelope Extent { get => dataset.Extent; set { } }

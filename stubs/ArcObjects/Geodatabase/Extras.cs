@@ -86,7 +86,6 @@ namespace ESRI.ArcGIS.Geodatabase
             table = ws.CreateTable("RecordSet", f, null, null, "");
         }
         public ICursor Insert() => table.Insert(true);
-        public IFields Fields => table.Fields;
         public ITable Table => table;
     }
 
@@ -120,7 +119,7 @@ namespace ESRI.ArcGIS.Geodatabase
             ws.Flush();
             return new InvalidEnum();
         }
-        class InvalidEnum : IEnumInvalidObject { public object Next() => null; public void Reset() { } }
+        class InvalidEnum : IEnumInvalidObject { }
     }
 
     public interface ISaveAs { IDataset SaveAs(string name, IWorkspace workspace, string format); bool CanSaveAs(string format); }
@@ -166,7 +165,7 @@ namespace ESRI.ArcGIS.DataSourcesFile
     using ESRI.ArcGIS.Geodatabase;
     public interface ITinWorkspace { ITin OpenTin(string name); }
     public interface ICadDrawingWorkspace { ICadDrawingDataset OpenCadDrawingDataset(string name); }
-    public interface ICadDrawingDataset { string FilePath { get; } }
+    public interface ICadDrawingDataset { }
     public class CoverageName : GdbDatasetName, ICoverageName { public esriCoverageType CoverageType => esriCoverageType.esriCoverageRegion; }
     public class CoverageFeatureClassName : GdbDatasetName, ICoverageName { public esriCoverageType CoverageType => esriCoverageType.esriCoverageRegion; }
 }
@@ -174,6 +173,6 @@ namespace ESRI.ArcGIS.DataSourcesFile
 namespace ESRI.ArcGIS.Geoprocessing
 {
     public interface IGPMessage { string Description { get; } }
-    public interface IGPMessages { int Count { get; } IGPMessage GetMessage(int index); }
+    public interface IGPMessages { }
     public interface IGPTool { string Name { get; } }
 }

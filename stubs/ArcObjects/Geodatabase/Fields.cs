@@ -33,7 +33,6 @@ namespace ESRI.ArcGIS.Geodatabase
         public bool Required_2 { set { Required = value; } }
         public object DefaultValue_2 { set { DefaultValue = value; } }
         public IGeometryDef GeometryDef_2 { set { GeometryDef = value; } }
-        internal int RawLength => length;
         internal string RawAlias => alias;
         public object Clone()
         {
@@ -63,10 +62,8 @@ namespace ESRI.ArcGIS.Geodatabase
             if (dot > 0) return FindField(name.Substring(dot + 1));
             return -1;
         }
-        int IFieldsEdit.FieldCount { get => List.Count; set { while (List.Count < value) List.Add(null); while (List.Count > value) List.RemoveAt(List.Count - 1); } }
         public void AddField(IField field) => List.Add(field);
         public void DeleteField(IField field) { int i = List.IndexOf(field); if (i < 0) i = FindField(field?.Name); if (i >= 0) List.RemoveAt(i); }
-        public void set_Field(int index, IField field) { while (List.Count <= index) List.Add(null); List[index] = field; }
         public object Clone()
         {
             var f = new FieldsClass();
@@ -95,8 +92,6 @@ namespace ESRI.ArcGIS.Geodatabase
 
     class FieldErrorEnum : IEnumFieldError
     {
-        public object Next() => null;
-        public void Reset() { }
     }
 
     public class FieldCheckerClass : IFieldChecker
@@ -138,8 +133,6 @@ namespace ESRI.ArcGIS.Geodatabase
         }
         public UID InstanceCLSID => null;
         public UID ClassExtensionCLSID => null;
-        public string AliasName => "";
-        public string Name => "";
     }
     public class FeatureClassDescriptionClass : ObjectClassDescriptionClass, IFeatureClassDescription
     {
@@ -155,6 +148,5 @@ namespace ESRI.ArcGIS.Geodatabase
             }
         }
         public string ShapeFieldName => "SHAPE";
-        public esriFeatureType FeatureType => esriFeatureType.esriFTSimple;
     }
 }

@@ -10,23 +10,18 @@ namespace ESRI.ArcGIS.Geodatabase
         IWorkspace OpenFromFile(string fileName, int hWnd);
         IWorkspace Open(IPropertySet connectionProperties, int hWnd);
         IWorkspaceName Create(string parentDirectory, string name, IPropertySet connectionProperties, int hWnd);
-        bool IsWorkspace(string fileName);
         esriWorkspaceType WorkspaceType { get; }
     }
     public interface IWorkspaceFactory2 : IWorkspaceFactory { }
-    public interface IFileNames { }
 
     public interface IWorkspace
     {
         string PathName { get; }
         esriWorkspaceType Type { get; }
-        IWorkspaceFactory WorkspaceFactory { get; }
         IPropertySet ConnectionProperties { get; }
         IEnumDataset get_Datasets(esriDatasetType datasetType);
         IEnumDatasetName get_DatasetNames(esriDatasetType datasetType);
         void ExecuteSQL(string sqlStmt);
-        bool IsDirectory();
-        bool Exists();
     }
     public interface IWorkspace2 : IWorkspace { }
     public interface IFeatureWorkspace
@@ -69,20 +64,15 @@ namespace ESRI.ArcGIS.Geodatabase
         IWorkspace Workspace { get; }
         IName FullName { get; }
         IEnumDataset Subsets { get; }
-        IPropertySet PropertySet { get; }
-        bool CanCopy();
         bool CanDelete();
-        bool CanRename();
         void Delete();
-        void Rename(string name);
-        IDataset Copy(string copyName, IWorkspace copyWorkspace);
     }
     public interface IGeoDataset { ISpatialReference SpatialReference { get; } IEnvelope Extent { get; } }
     public interface IGeoDatasetSchemaEdit { void AlterSpatialReference(ISpatialReference spatialReference); }
     public interface ISchemaLock { void ChangeSchemaLock(esriSchemaLock schemaLock); }
     public interface IEnumDataset { IDataset Next(); void Reset(); }
     public interface IEnumDatasetName { IDatasetName Next(); void Reset(); }
-    public interface IEnumFeatureClass { IFeatureClass Next(); void Reset(); }
+    public interface IEnumFeatureClass { IFeatureClass Next(); }
     public interface IFeatureClassContainer
     {
         int ClassCount { get; }
@@ -105,13 +95,9 @@ namespace ESRI.ArcGIS.Geodatabase
     {
         string PathName { get; set; }
         string WorkspaceFactoryProgID { get; set; }
-        string BrowseName { get; set; }
-        IWorkspaceFactory WorkspaceFactory { get; }
         IPropertySet ConnectionProperties { get; set; }
-        esriWorkspaceType Type { get; }
-        string Category { get; }
     }
-    public interface IFeatureClassName { IDatasetName FeatureDatasetName { get; set; } esriFeatureType FeatureType { get; set; } string ShapeFieldName { get; set; } esriGeometryType ShapeType { get; set; } }
+    public interface IFeatureClassName { IDatasetName FeatureDatasetName { get; set; } }
     public interface IFeatureDatasetName { IEnumDatasetName FeatureClassNames { get; } IEnumDatasetName TableNames { get; } IEnumDatasetName RelationshipClassNames { get; } }
     public interface ICoverageName { esriCoverageType CoverageType { get; } }
     public enum esriCoverageType { esriCoverageLabelPoint = 1, esriCoverageLine = 2, esriCoverageNode = 3, esriCoverageRegion = 4 }
@@ -123,10 +109,7 @@ namespace ESRI.ArcGIS.Geodatabase
         int FindField(string name);
         bool HasOID { get; }
         string OIDFieldName { get; }
-        UID CLSID { get; }
         object Extension { get; }
-        void AddField(IField field);
-        void DeleteField(IField field);
     }
     public interface IObjectClass : IClass { int ObjectClassID { get; } string AliasName { get; } }
     public interface IClassSchemaEdit { void AlterAliasName(string name); }
@@ -138,9 +121,7 @@ namespace ESRI.ArcGIS.Geodatabase
         void DeleteSearchedRows(IQueryFilter queryFilter);
         int RowCount(IQueryFilter queryFilter);
         ICursor Search(IQueryFilter queryFilter, bool recycling);
-        ICursor Update(IQueryFilter queryFilter, bool recycling);
         ICursor Insert(bool useBuffering);
-        ISelectionSet Select(IQueryFilter queryFilter, esriSelectionType selType, esriSelectionOption selOption, IWorkspace selectionContainer);
     }
     public interface IFeatureClass : IObjectClass
     {
@@ -188,17 +169,13 @@ namespace ESRI.ArcGIS.Geodatabase
 
     public interface ICursor
     {
-        IFields Fields { get; }
         int FindField(string name);
         IRow NextRow();
-        void DeleteRow();
         object InsertRow(IRowBuffer buffer);
         void Flush();
     }
     public interface IFeatureCursor
     {
-        IFields Fields { get; }
-        int FindField(string name);
         IFeature NextFeature();
         void DeleteFeature();
         object InsertFeature(IFeatureBuffer buffer);
@@ -208,11 +185,7 @@ namespace ESRI.ArcGIS.Geodatabase
     {
         int Count { get; }
         IEnumIDs IDs { get; }
-        ITable Target { get; }
-        void Add(int oid);
-        void AddList(int count, ref int oidList);
         void Search(IQueryFilter queryFilter, bool recycling, out ICursor cursor);
-        ISelectionSet Select(IQueryFilter queryFilter, esriSelectionType selType, esriSelectionOption selOption, IWorkspace selectionContainer);
     }
     public interface IEnumIDs { int Next(); void Reset(); }
 
@@ -225,10 +198,8 @@ namespace ESRI.ArcGIS.Geodatabase
     public interface IFields2 : IFields { }
     public interface IFieldsEdit : IFields
     {
-        new int FieldCount { get; set; }
         void AddField(IField field);
         void DeleteField(IField field);
-        void set_Field(int index, IField field);
     }
     public interface IField
     {
@@ -240,8 +211,6 @@ namespace ESRI.ArcGIS.Geodatabase
         int Scale { get; }
         bool IsNullable { get; }
         bool Editable { get; }
-        bool Required { get; }
-        object DefaultValue { get; }
         IDomain Domain { get; }
         IGeometryDef GeometryDef { get; }
     }
@@ -261,20 +230,12 @@ namespace ESRI.ArcGIS.Geodatabase
         new string AliasName { get; set; }
         new esriFieldType Type { get; set; }
         new int Length { get; set; }
-        new int Precision { get; set; }
-        new int Scale { get; set; }
-        new bool IsNullable { get; set; }
-        new bool Editable { get; set; }
-        new bool Required { get; set; }
-        new object DefaultValue { get; set; }
         new IGeometryDef GeometryDef { get; set; }
     }
     public interface IGeometryDef
     {
         esriGeometryType GeometryType { get; }
         ISpatialReference SpatialReference { get; }
-        int GridCount { get; }
-        double AvgNumPoints { get; }
     }
     public interface IGeometryDefEdit : IGeometryDef
     {
@@ -290,8 +251,8 @@ namespace ESRI.ArcGIS.Geodatabase
         new int GridCount { get; set; }
         new double AvgNumPoints { get; set; }
     }
-    public interface IDomain { string Name { get; set; } esriFieldType FieldType { get; set; } string Description { get; set; } }
-    public interface ICodedValueDomain : IDomain { int CodeCount { get; } object get_Value(int index); void AddCode(object value, string name); }
+    public interface IDomain { }
+    public interface ICodedValueDomain : IDomain { int CodeCount { get; } object get_Value(int index); }
     public interface ISubtypes { bool HasSubtype { get; } string SubtypeFieldName { get; set; } IEnumSubtype Subtypes { get; } string get_SubtypeName(int subtypeCode); }
     public interface IEnumSubtype { string Next(out int subtypeCode); void Reset(); }
     public interface IFieldChecker
@@ -300,7 +261,7 @@ namespace ESRI.ArcGIS.Geodatabase
         IWorkspace ValidateWorkspace { get; set; }
         void Validate(IFields fields, out IEnumFieldError error, out IFields fixedFields);
     }
-    public interface IEnumFieldError { object Next(); void Reset(); }
+    public interface IEnumFieldError { }
 
     public interface IQueryFilter
     {
@@ -314,7 +275,7 @@ namespace ESRI.ArcGIS.Geodatabase
         string SpatialRelDescription { get; set; }
     }
 
-    public interface IStatisticsResults { int Count { get; } double Maximum { get; } double Mean { get; } double Minimum { get; } double StandardDeviation { get; } double Sum { get; } }
+    public interface IStatisticsResults { double Sum { get; } }
     public interface IDataStatistics
     {
         ICursor Cursor { set; }
@@ -328,18 +289,16 @@ namespace ESRI.ArcGIS.Geodatabase
         IFields RequiredFields { get; }
         UID InstanceCLSID { get; }
         UID ClassExtensionCLSID { get; }
-        string AliasName { get; }
-        string Name { get; }
     }
-    public interface IFeatureClassDescription : IObjectClassDescription { string ShapeFieldName { get; } esriFeatureType FeatureType { get; } }
+    public interface IFeatureClassDescription : IObjectClassDescription { string ShapeFieldName { get; } }
 
-    public interface IRecordSet { IFields Fields { get; } ITable Table { get; } }
+    public interface IRecordSet { ITable Table { get; } }
     public interface IRecordSetInit { ICursor Insert(); void CreateTable(IFields fields); }
     public interface IFeatureDataConverter
     {
         IEnumInvalidObject ConvertFeatureClass(IFeatureClassName inputDatasetName, IQueryFilter inputQueryFilter, IFeatureDatasetName outputFDatasetName, IFeatureClassName outputFClassName, IGeometryDef outputGeometryDef, IFields outputFields, string configKey, int flushInterval, int parentHWND);
     }
-    public interface IEnumInvalidObject { object Next(); void Reset(); }
+    public interface IEnumInvalidObject { }
     public interface IGeoDatabaseBridge
     {
         IFeatureCursor GetFeatures(IFeatureClass featureClass, ref int[] fids, bool recycling);
@@ -358,14 +317,11 @@ namespace ESRI.ArcGIS.Geodatabase
     }
     public interface ITopology
     {
-        IFeatureDataset FeatureDataset { get; }
         void AddClass(IClass classToAdd, double weight, int xyRank, int zRank, bool eventNotificationOnValidate);
         IEnvelope ValidateTopology(IEnvelope areaToValidate);
         IPolygon get_DirtyArea(IPolygon location);
     }
-    public interface ITopologyGraph { }
-    public interface IRule { esriRuleType Type { get; } int ID { get; } string HelpString { get; set; } }
-    public enum esriRuleType { esriRTAttribute = 1, esriRTRelationship = 2, esriRTTopology = 3 }
+    public interface IRule { }
     public interface IEnumRule { IRule Next(); void Reset(); }
     public interface ITopologyRule : IRule
     {
@@ -377,7 +333,6 @@ namespace ESRI.ArcGIS.Geodatabase
         int DestinationClassID { get; set; }
         int DestinationSubtype { get; set; }
         bool AllDestinationSubtypes { get; set; }
-        Guid GUID { get; }
     }
     public interface ITopologyRuleContainer
     {
@@ -390,15 +345,13 @@ namespace ESRI.ArcGIS.Geodatabase
     {
         IEnumTopologyErrorFeature get_ErrorFeatures(ISpatialReference spatialReference, ITopologyRule rule, IEnvelope extent, bool errors, bool exceptions);
     }
-    public interface IEnumTopologyErrorFeature { ITopologyErrorFeature Next(); void Reset(); }
+    public interface IEnumTopologyErrorFeature { ITopologyErrorFeature Next(); }
     public interface ITopologyErrorFeature
     {
         int OriginClassID { get; }
         int OriginOID { get; }
-        int DestinationClassID { get; }
         int DestinationOID { get; }
         esriTopologyRuleType TopologyRuleType { get; }
-        bool IsException { get; }
         esriGeometryType ShapeType { get; }
     }
 
@@ -407,14 +360,11 @@ namespace ESRI.ArcGIS.Geodatabase
     {
         string Format { get; }
         string CompressionType { get; }
-        string SensorType { get; }
         string CompleteName { get; }
         IRaster CreateDefaultRaster();
-        void PrecalculateStats(object index);
-        IRasterDataset Copy(string name, IWorkspace workspace);
     }
-    public interface IRasterDataset2 : IRasterDataset { IRaster CreateFullRaster(); }
-    public interface IRaster { rstResamplingTypes ResampleMethod { get; set; } }
+    public interface IRasterDataset2 : IRasterDataset { }
+    public interface IRaster { }
     public interface IRasterDef { ISpatialReference SpatialReference { get; set; } string Description { get; set; } bool IsRasterDataset { get; set; } }
     public interface IRasterStorageDef { esriRasterCompressionType CompressionType { get; set; } int TileHeight { get; set; } int TileWidth { get; set; } int PyramidLevel { get; set; } rstResamplingTypes PyramidResampleType { get; set; } }
     public interface IRasterWorkspaceEx
@@ -425,7 +375,6 @@ namespace ESRI.ArcGIS.Geodatabase
     public interface IRasterColormap { object Colors { get; } }
     public interface ISurface
     {
-        IEnvelope Domain { get; }
         double get_Z(double x, double y);
     }
     public interface ITin
@@ -433,11 +382,9 @@ namespace ESRI.ArcGIS.Geodatabase
         IEnvelope Extent { get; }
         void Init(string path);
         void InitNew(IEnvelope extent);
-        bool IsEmpty { get; }
     }
     public interface ITinAdvanced : ITin
     {
-        ITinNode GetNode(int index);
         ISurface Surface { get; }
         ITinTriangle FindTriangle(IPoint point);
     }
@@ -445,10 +392,9 @@ namespace ESRI.ArcGIS.Geodatabase
     {
         void AddFromFeatureClass(IFeatureClass featureClass, IQueryFilter filter, IField heightField, IField tagValueField, esriTinSurfaceType type, ref object useShapeZ);
         void SaveAs(string path, ref object overwrite);
-        void Save();
         void StopEditing(bool saveEdits);
         void StartEditing();
     }
-    public interface ITinNode { double X { get; } double Y { get; } double Z { get; } int Index { get; } }
-    public interface ITinTriangle { int Index { get; } ITinNode get_Node(int index); double Area { get; } }
+    public interface ITinNode { double Z { get; } }
+    public interface ITinTriangle { ITinNode get_Node(int index); }
 }

@@ -13,10 +13,6 @@ namespace ESRI.ArcGIS.Geoprocessing
 {
     public interface IGeoProcessorEvents
     {
-        void OnMessageAdded(IGPMessage message);
-        void PreToolExecute(IGPTool Tool, IArray Values, int processID);
-        void PostToolExecute(IGPTool Tool, IArray Values, int result, IGPMessages Messages);
-        void ToolboxChange();
     }
 }
 
@@ -27,14 +23,12 @@ namespace ESRI.ArcGIS.Geoprocessor
     public interface IGPProcess
     {
         string ToolName { get; }
-        string Alias { get; }
     }
 
     // Base of the tool classes: a name and the parameters set on it.
     public abstract class GPTool : IGPProcess
     {
         public abstract string ToolName { get; }
-        public string Alias => ToolName;
         internal abstract object Run(GpContext c);
     }
 
@@ -390,7 +384,6 @@ namespace ESRI.ArcGIS.AnalysisTools
 
     public class Union : GPTool
     {
-        public Union() { }
         public Union(object in_features, object out_feature_class) { this.in_features = in_features; this.out_feature_class = out_feature_class; }
         public override string ToolName => "Union_analysis";
         public object in_features { get; set; }
@@ -668,7 +661,6 @@ namespace ESRI.ArcGIS.Analyst3DTools
         public override string ToolName => "CreateTin_3d";
         public object out_tin { get; set; }
         public object spatial_reference { get; set; }
-        public object in_features { get; set; }
         internal override object Run(GpContext c) => throw new NotSupportedException("TIN surfaces are not available here");
     }
     public class EditTin : GPTool

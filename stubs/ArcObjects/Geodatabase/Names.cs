@@ -70,7 +70,6 @@ namespace ESRI.ArcGIS.Geodatabase
         IWorkspaceName wsName;
         public IWorkspaceName WorkspaceName { get => wsName ?? (Ws == null ? null : (IWorkspaceName)Ws.FullName); set { wsName = value; Ws = null; } }
         public IEnumDatasetName SubsetNames => new DatasetNameEnum(new List<IDatasetName>());
-        public string NameString { get => name; set { name = value; } }
         GdbWorkspace W() => Ws ?? (GdbWorkspace)((IName)WorkspaceName).Open();
         public object Open()
         {
@@ -80,9 +79,6 @@ namespace ESRI.ArcGIS.Geodatabase
         }
         IDatasetName fdn;
         public IDatasetName FeatureDatasetName { get => fdn ?? (Dataset == null ? null : new GdbDatasetName(Ws, Dataset, esriDatasetType.esriDTFeatureDataset, null)); set { fdn = value; } }
-        public esriFeatureType FeatureType { get; set; } = esriFeatureType.esriFTSimple;
-        public string ShapeFieldName { get; set; } = "SHAPE";
-        public esriGeometryType ShapeType { get; set; }
         public IEnumDatasetName TableNames => new DatasetNameEnum(W().DatasetsOf(esriDatasetType.esriDTTable, name).Select(d => (IDatasetName)d.FullName).ToList());
         public IEnumDatasetName RelationshipClassNames => new DatasetNameEnum(new List<IDatasetName>());
         public IEnumDatasetName FeatureClassNames => new DatasetNameEnum(W().DatasetsOf(esriDatasetType.esriDTFeatureClass, name).Select(d => (IDatasetName)d.FullName).ToList());
@@ -90,7 +86,6 @@ namespace ESRI.ArcGIS.Geodatabase
     public class FeatureClassNameClass : GdbDatasetName { public FeatureClassNameClass() { } }
     public class FeatureClassName : FeatureClassNameClass { }
     public class RasterCatalogName : GdbDatasetName { }
-    public class TableNameClass : GdbDatasetName { public TableNameClass() { } }
     public class FeatureDatasetNameClass : GdbDatasetName { public FeatureDatasetNameClass() { Type = esriDatasetType.esriDTFeatureDataset; } }
     public class FeatureDatasetName : FeatureDatasetNameClass { }
 
@@ -150,12 +145,6 @@ namespace ESRI.ArcGIS.Geodatabase
                 new GdbWorkspace(Kind, p, this).Close();
             }
             return new WorkspaceNameClass { PathName = p, Factory = this, WorkspaceFactoryProgID = ProgId };
-        }
-        public bool IsWorkspace(string fileName)
-        {
-            var p = GdbUtil.Resolve(GdbUtil.Norm(fileName));
-            if (Kind == WorkspaceKind.Shapefile) return Directory.Exists(p);
-            return File.Exists(p) && (p.EndsWith(".mdb", StringComparison.OrdinalIgnoreCase) || p.EndsWith(".gdb", StringComparison.OrdinalIgnoreCase) || p.EndsWith(".accdb", StringComparison.OrdinalIgnoreCase) || p.EndsWith(".sde", StringComparison.OrdinalIgnoreCase));
         }
         public esriWorkspaceType WorkspaceType => Kind == WorkspaceKind.Shapefile || Kind == WorkspaceKind.Other ? esriWorkspaceType.esriFileSystemWorkspace : Kind == WorkspaceKind.Sde ? esriWorkspaceType.esriRemoteDatabaseWorkspace : esriWorkspaceType.esriLocalDatabaseWorkspace;
     }

@@ -20,12 +20,6 @@ namespace ESRI.ArcGIS.Geodatabase
             Exec("DELETE FROM GDB_FeatureClasses WHERE Name=@p0", name);
             Exec("DELETE FROM GDB_Fields WHERE TableName=@p0", name);
         }
-        internal virtual void RenameTable(string name, string to)
-        {
-            Exec("ALTER TABLE " + GdbUtil.Q(name) + " RENAME TO " + GdbUtil.Q(to));
-            Exec("UPDATE GDB_FeatureClasses SET Name=@p1 WHERE Name=@p0", name, to);
-            Exec("UPDATE GDB_Fields SET TableName=@p1 WHERE TableName=@p0", name, to);
-        }
     }
 
     internal class ShapefileWorkspace : GdbWorkspace
@@ -190,13 +184,6 @@ namespace ESRI.ArcGIS.Geodatabase
             if (loading) return;
             dirty.Remove(name); loaded.Remove(name);
             foreach (var ext in new[] { ".shp", ".shx", ".dbf", ".prj", ".cpg", ".sbn", ".sbx", ".shp.xml" }) { var f = FindFile(name, ext); if (f != null) System.IO.File.Delete(f); }
-        }
-        internal override void RenameTable(string name, string to)
-        {
-            Flush();
-            base.RenameTable(name, to);
-            foreach (var ext in new[] { ".shp", ".shx", ".dbf", ".prj", ".cpg" }) { var f = FindFile(name, ext); if (f != null) System.IO.File.Move(f, File(to, ext)); }
-            loaded.Remove(name);
         }
 
         void Save(string name)

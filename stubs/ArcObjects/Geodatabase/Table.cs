@@ -38,32 +38,9 @@ namespace ESRI.ArcGIS.Geodatabase
         public int FindField(string name) => Meta.Fields.FindField(name);
         public bool HasOID => true;
         public string OIDFieldName => Meta.OIDField;
-        public UID CLSID => null;
         public object Extension => null;
         public int ObjectClassID => Meta.ClassID;
         public string AliasName => string.IsNullOrEmpty(Meta.Alias) ? Meta.Name : Meta.Alias;
-        public void AddField(IField field)
-        {
-            if (FindField(field.Name) >= 0) throw GdbUtil.Err("Field already exists: " + field.Name);
-            Ws.Exec("ALTER TABLE " + QName + " ADD COLUMN " + GdbUtil.Q(field.Name) + " " + GdbUtil.SqlType(field));
-            Meta.Fields.List.Add(field);
-            SaveFieldMeta();
-        }
-        public void DeleteField(IField field)
-        {
-            int i = FindField(field.Name); if (i < 0) return;
-            Ws.Exec("ALTER TABLE " + QName + " DROP COLUMN " + GdbUtil.Q(Meta.Fields.List[i].Name));
-            Meta.Fields.List.RemoveAt(i);
-            SaveFieldMeta();
-        }
-        void SaveFieldMeta()
-        {
-            var real = new FieldsClass(); real.List.AddRange(Meta.Fields.List.Where(f => !(Meta.RowIdOid && f.Type == esriFieldType.esriFieldTypeOID)));
-            if (Convert.ToInt32(Ws.Scalar("SELECT count(*) FROM GDB_FeatureClasses WHERE Name=@p0", Meta.Name)) == 0)
-                Ws.WriteMeta(Meta.Name, false, esriGeometryType.esriGeometryNull, esriFeatureType.esriFTSimple, null, Meta.RowIdOid ? null : Meta.OIDField, null, null, null, false, false, real);
-            else Ws.WriteFieldMeta(Meta.Name, real);
-            Ws.Changed(Meta.Name);
-        }
         public void AlterAliasName(string name) { Meta.Alias = name; Ws.Exec("UPDATE GDB_FeatureClasses SET Alias=@p1 WHERE Name=@p0", Meta.Name, name); }
 
         // IDataset
@@ -74,13 +51,8 @@ namespace ESRI.ArcGIS.Geodatabase
         public IWorkspace Workspace => Ws;
         public IName FullName => new GdbDatasetName(Ws, Meta.Name, Type, Meta.Dataset);
         public IEnumDataset Subsets => new DatasetEnum(new List<IDataset>());
-        public IPropertySet PropertySet => null;
-        public bool CanCopy() => false;
         public bool CanDelete() => true;
-        public bool CanRename() => true;
         public void Delete() { Ws.DropTable(Meta.Name); }
-        public void Rename(string name) { Ws.RenameTable(Meta.Name, name); Meta = Ws.ReadMeta(name); }
-        public IDataset Copy(string copyName, IWorkspace copyWorkspace) => null;
         public void ChangeSchemaLock(esriSchemaLock schemaLock) { }
         public bool IsRegisteredAsVersioned => false;
         public bool HasSubtype => false;
@@ -238,7 +210,6 @@ namespace ESRI.ArcGIS.Geodatabase
             return Convert.ToInt32(Ws.Scalar("SELECT count(*) FROM " + FromClause() + WhereSql(queryFilter == null ? null : new QueryFilterClass { WhereClause = queryFilter.WhereClause }, false)));
         }
         public ICursor Search(IQueryFilter queryFilter, bool recycling) => new GdbCursor(this, Query(queryFilter), CursorMode.Search);
-        public ICursor Update(IQueryFilter queryFilter, bool recycling) => new GdbCursor(this, Query(queryFilter), CursorMode.Update);
         public ICursor Insert(bool useBuffering) => new GdbCursor(this, null, CursorMode.Insert);
         public ISelectionSet Select(IQueryFilter queryFilter, esriSelectionType selType, esriSelectionOption selOption, IWorkspace selectionContainer)
         {
@@ -377,7 +348,6 @@ namespace ESRI.ArcGIS.Geodatabase
     {
         readonly GdbTable t; readonly List<GdbRow> rows; readonly CursorMode mode; int pos = -1;
         internal GdbCursor(GdbTable table, List<GdbRow> list, CursorMode m) { t = table; rows = list; mode = m; }
-        public IFields Fields => t.Meta.Fields;
         public int FindField(string name) => t.Meta.Fields.FindField(name);
         public IRow NextRow() { if (rows == null || ++pos >= rows.Count) { pos = rows?.Count ?? 0; return null; } return rows[pos]; }
         public IFeature NextFeature() => NextRow() as IFeature;
@@ -414,19 +384,11 @@ namespace ESRI.ArcGIS.Geodatabase
         internal GdbSelectionSet(GdbTable table) { t = table; }
         public int Count => ids.Count;
         public IEnumIDs IDs { get { pos = 0; return this; } }
-        public ITable Target => t;
         public void Add(int oid) { if (!ids.Contains(oid)) ids.Add(oid); }
-        public void AddList(int count, ref int oidList) { Add(oidList); }
         public void Search(IQueryFilter queryFilter, bool recycling, out ICursor cursor)
         {
             var set = new HashSet<int>(ids);
             cursor = new GdbCursor(t, t.Query(queryFilter).Where(r => set.Contains(r.Oid)).ToList(), CursorMode.Search);
-        }
-        public ISelectionSet Select(IQueryFilter queryFilter, esriSelectionType selType, esriSelectionOption selOption, IWorkspace selectionContainer)
-        {
-            var s = new GdbSelectionSet(t); var set = new HashSet<int>(ids);
-            foreach (var r in t.Query(queryFilter)) if (set.Contains(r.Oid)) s.Add(r.Oid);
-            return s;
         }
         public int Next() => pos < ids.Count ? ids[pos++] : -1;
         public void Reset() { pos = 0; }

@@ -20,10 +20,7 @@ namespace ESRI.ArcGIS.Geodatabase
         public int DestinationClassID { get; set; }
         public int DestinationSubtype { get; set; }
         public bool AllDestinationSubtypes { get; set; } = true;
-        public Guid GUID { get; } = Guid.NewGuid();
-        public esriRuleType Type => esriRuleType.esriRTTopology;
         public int ID { get; internal set; }
-        public string HelpString { get; set; }
         internal bool Same(ITopologyRule r) => r != null && r.TopologyRuleType == TopologyRuleType && r.OriginClassID == OriginClassID && (r.DestinationClassID == DestinationClassID || !HasDest(TopologyRuleType));
         internal static bool HasDest(esriTopologyRuleType t)
         {
@@ -48,7 +45,6 @@ namespace ESRI.ArcGIS.Geodatabase
             };
         }
     }
-    public interface TopologyRule : ITopologyRule { }
 
     internal class RuleEnum : IEnumRule
     {
@@ -62,7 +58,6 @@ namespace ESRI.ArcGIS.Geodatabase
         readonly List<TopologyErrorFeature> l; int i;
         public TopoErrorEnum(IEnumerable<TopologyErrorFeature> r) { l = r.ToList(); }
         public ITopologyErrorFeature Next() => i < l.Count ? l[i++] : null;
-        public void Reset() { i = 0; }
     }
 
     public class TopologyErrorFeature : ITopologyErrorFeature, IFeature
@@ -73,7 +68,6 @@ namespace ESRI.ArcGIS.Geodatabase
         public int DestinationClassID { get; internal set; }
         public int DestinationOID { get; internal set; }
         public esriTopologyRuleType TopologyRuleType { get; internal set; }
-        public bool IsException => false;
         public esriGeometryType ShapeType => Geom.Dimension == Nts.Dimension.Point ? esriGeometryType.esriGeometryPoint : Geom.Dimension == Nts.Dimension.Curve ? esriGeometryType.esriGeometryPolyline : esriGeometryType.esriGeometryPolygon;
         public IGeometry Shape { get => GeomIO.FromNts(Geom, ShapeType, SR); set { } }
         public IGeometry ShapeCopy => Shape;
@@ -140,11 +134,6 @@ namespace ESRI.ArcGIS.Geodatabase
             var n = ((IDataset)classToAdd).Name; var l = ClassNames();
             if (!l.Contains(n, StringComparer.OrdinalIgnoreCase)) l.Add(n);
             Ws.Exec("UPDATE GDB_Topologies SET Classes=@p1 WHERE Name=@p0", name, string.Join(";", l)); Dirty();
-        }
-        public void RemoveClass(IClass classToRemove)
-        {
-            var n = ((IDataset)classToRemove).Name;
-            Ws.Exec("UPDATE GDB_Topologies SET Classes=@p1 WHERE Name=@p0", name, string.Join(";", ClassNames().Where(x => !string.Equals(x, n, StringComparison.OrdinalIgnoreCase)))); Dirty();
         }
         public IPolygon get_DirtyArea(IPolygon location) { lock (results) return results.ContainsKey(Key) ? new PolygonClass() : location; }
 
@@ -229,13 +218,8 @@ namespace ESRI.ArcGIS.Geodatabase
         public IWorkspace Workspace => Ws;
         public IName FullName => new GdbDatasetName(Ws, name, esriDatasetType.esriDTTopology, (string)Row()[0]);
         public IEnumDataset Subsets => new DatasetEnum(FCs().Cast<IDataset>().ToList());
-        public IPropertySet PropertySet => null;
-        public bool CanCopy() => false;
         public bool CanDelete() => true;
-        public bool CanRename() => false;
         public void Delete() { Ws.Exec("DELETE FROM GDB_Topologies WHERE Name=@p0", name); Dirty(); }
-        public void Rename(string n) { }
-        public IDataset Copy(string copyName, IWorkspace copyWorkspace) => null;
         public ISpatialReference SpatialReference => FeatureDataset is IGeoDataset g ? g.SpatialReference : null;
         public IEnvelope Extent => ((IGeoDataset)FeatureDataset).Extent;
     }

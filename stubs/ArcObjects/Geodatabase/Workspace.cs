@@ -76,7 +76,6 @@ namespace ESRI.ArcGIS.Geodatabase
             if (len == 0) len = t.Contains("MEMO") || t == "TEXT" || t == "" ? 2147483647 : 255;
             return esriFieldType.esriFieldTypeString;
         }
-        public static int GeomCode(esriGeometryType t) => (int)t;
     }
 
     // Workspace over one SQLite connection (a .mdb/.gdb file, or an in-memory copy of a shapefile folder).
@@ -358,13 +357,8 @@ namespace ESRI.ArcGIS.Geodatabase
         public IWorkspace Workspace => this;
         public IName FullName => new WorkspaceNameClass { PathName = Path, Factory = Factory };
         public IEnumDataset Subsets => get_Datasets(esriDatasetType.esriDTAny);
-        public IPropertySet PropertySet => null;
-        public bool CanCopy() => false;
         public bool CanDelete() => false;
-        public bool CanRename() => false;
         public void Delete() { Close(); }
-        public void Rename(string name) { }
-        public IDataset Copy(string copyName, IWorkspace copyWorkspace) => null;
         internal void Close() { Flush(); try { Conn?.Close(); } catch { } }
 
         public bool CanCompact() => Kind != WorkspaceKind.Shapefile;
@@ -394,7 +388,6 @@ namespace ESRI.ArcGIS.Geodatabase
         readonly IList<IFeatureClass> list; int i;
         public FeatureClassEnum(IList<IFeatureClass> l) { list = l; }
         public IFeatureClass Next() => i < list.Count ? list[i++] : null;
-        public void Reset() { i = 0; }
     }
 
     public class GdbFeatureDataset : IFeatureDataset, IGeoDataset, IFeatureClassContainer, ITopologyContainer2, ISchemaLock, IVersionedObject, IGeoDatasetSchemaEdit, IDatasetName
@@ -408,26 +401,14 @@ namespace ESRI.ArcGIS.Geodatabase
         public IWorkspace Workspace => Ws;
         public IName FullName => this;
         public IEnumDataset Subsets => new DatasetEnum(Ws.DatasetsOf(esriDatasetType.esriDTAny, name));
-        public IPropertySet PropertySet => null;
-        public bool CanCopy() => false;
         public bool CanDelete() => true;
-        public bool CanRename() => true;
         public void Delete()
         {
             foreach (var d in Ws.DatasetsOf(esriDatasetType.esriDTAny, name)) d.Delete();
             Ws.Exec("DELETE FROM GDB_Datasets WHERE Name=@p0", name);
         }
-        public void Rename(string n)
-        {
-            Ws.Exec("UPDATE GDB_Datasets SET Name=@p1 WHERE Name=@p0", name, n);
-            Ws.Exec("UPDATE GDB_FeatureClasses SET Dataset=@p1 WHERE Dataset=@p0", name, n);
-            Ws.Exec("UPDATE GDB_Topologies SET Dataset=@p1 WHERE Dataset=@p0", name, n);
-            name = n;
-        }
-        public IDataset Copy(string copyName, IWorkspace copyWorkspace) => null;
         public IFeatureClass CreateFeatureClass(string n, IFields fields, UID CLSID, UID EXTCLSID, esriFeatureType featureType, string shapeFieldName, string configKeyword)
         {
-            var srt = Ws.Scalar("SELECT SRText FROM GDB_Datasets WHERE Name=@p0", name) as string;
             return Ws.CreateFC(n, fields, featureType, shapeFieldName, name, true);
         }
         public ISpatialReference SpatialReference => SrIO.FromText(Ws.Scalar("SELECT SRText FROM GDB_Datasets WHERE Name=@p0", name) as string);
@@ -467,7 +448,6 @@ namespace ESRI.ArcGIS.Geodatabase
         string IDatasetName.Category { get => Category; set { } }
         public IWorkspaceName WorkspaceName { get => (IWorkspaceName)Ws.FullName; set { } }
         public IEnumDatasetName SubsetNames => new DatasetNameEnum(Ws.DatasetsOf(esriDatasetType.esriDTAny, name).Select(d => (IDatasetName)d.FullName).ToList());
-        public string NameString { get => name; set { } }
         public object Open() => this;
     }
 }

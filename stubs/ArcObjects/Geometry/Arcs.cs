@@ -28,7 +28,6 @@ namespace ESRI.ArcGIS.Geometry
 
     public interface IBufferConstruction
     {
-        IGeometry Buffer(IGeometry inGeometry, double distance);
         void ConstructBuffers(IEnumGeometry inputGeometries, double distance, IGeometryCollection outputBuffers);
     }
 

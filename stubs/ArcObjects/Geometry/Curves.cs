@@ -103,7 +103,6 @@ namespace ESRI.ArcGIS.Geometry
     {
         internal abstract IList<List<Vtx>> VertexParts { get; }
         internal override IEnumerable<Vtx> AllVertices() => VertexParts.SelectMany(p => p);
-        internal override void SetVertex(Func<Vtx, Vtx> map) { foreach (var p in VertexParts) for (int i = 0; i < p.Count; i++) p[i] = map(p[i]); }
         public override bool IsEmpty => !VertexParts.Any(p => p.Count > 0);
         public override esriGeometryDimension Dimension => esriGeometryDimension.esriGeometry1Dimension;
         internal abstract List<Vtx> WritablePart();
@@ -356,7 +355,6 @@ namespace ESRI.ArcGIS.Geometry
         public override bool IsEmpty => double.IsNaN(From.X) || double.IsNaN(To.X);
         public override void SetEmpty() { From = To = new Vtx(double.NaN, double.NaN); }
         internal override IEnumerable<Vtx> AllVertices() { if (!IsEmpty) { yield return From; yield return To; } }
-        internal override void SetVertex(Func<Vtx, Vtx> map) { From = map(From); To = map(To); }
         protected override GeometryBase NewCopy() => new LineClass { From = From, To = To };
         internal override void ReplaceFrom(IGeometry src)
         {

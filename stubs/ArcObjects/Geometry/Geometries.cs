@@ -24,7 +24,6 @@ namespace ESRI.ArcGIS.Geometry
         public override bool IsEmpty => double.IsNaN(X) || double.IsNaN(Y);
         public override void SetEmpty() { X = Y = Z = M = double.NaN; }
         internal override IEnumerable<Vtx> AllVertices() { if (!IsEmpty) yield return Vtx.Of(this); }
-        internal override void SetVertex(Func<Vtx, Vtx> map) { var v = map(Vtx.Of(this)); X = v.X; Y = v.Y; Z = v.Z; M = v.M; }
         protected override GeometryBase NewCopy() => new PointClass { X = X, Y = Y, Z = Z, M = M, ID = ID };
         internal override void ReplaceFrom(IGeometry src)
         {
@@ -56,7 +55,6 @@ namespace ESRI.ArcGIS.Geometry
             if (IsEmpty) yield break;
             yield return new Vtx(XMin, YMin); yield return new Vtx(XMin, YMax); yield return new Vtx(XMax, YMax); yield return new Vtx(XMax, YMin);
         }
-        internal override void SetVertex(Func<Vtx, Vtx> map) { }
         protected override GeometryBase NewCopy() { var e = new EnvelopeClass(); e.CopyFrom(this); return e; }
         internal override void ReplaceFrom(IGeometry src) { SetEmpty(); foreach (var v in ((GeometryBase)src).AllVertices()) UnionPoint(v.X, v.Y); }
         internal void CopyFrom(EnvelopeClass e) { XMin = e.XMin; YMin = e.YMin; XMax = e.XMax; YMax = e.YMax; }
@@ -90,13 +88,6 @@ namespace ESRI.ArcGIS.Geometry
             if (inEnvelope == null || inEnvelope.IsEmpty) return;
             UnionPoint(inEnvelope.XMin, inEnvelope.YMin); UnionPoint(inEnvelope.XMax, inEnvelope.YMax);
         }
-        public void Intersect(IEnvelope inEnvelope)
-        {
-            if (IsEmpty) return;
-            if (inEnvelope == null || inEnvelope.IsEmpty || inEnvelope.XMin > XMax || inEnvelope.XMax < XMin || inEnvelope.YMin > YMax || inEnvelope.YMax < YMin) { SetEmpty(); return; }
-            XMin = Math.Max(XMin, inEnvelope.XMin); XMax = Math.Min(XMax, inEnvelope.XMax);
-            YMin = Math.Max(YMin, inEnvelope.YMin); YMax = Math.Min(YMax, inEnvelope.YMax);
-        }
         public void CenterAt(IPoint p)
         {
             double w = Width / 2, h = Height / 2;
@@ -115,7 +106,6 @@ namespace ESRI.ArcGIS.Geometry
         public override bool IsEmpty => Pts.Count == 0;
         public override void SetEmpty() { Pts.Clear(); }
         internal override IEnumerable<Vtx> AllVertices() => Pts;
-        internal override void SetVertex(Func<Vtx, Vtx> map) { for (int i = 0; i < Pts.Count; i++) Pts[i] = map(Pts[i]); }
         protected override GeometryBase NewCopy() => new MultipointClass { Pts = new List<Vtx>(Pts) };
         internal override void ReplaceFrom(IGeometry src) { Pts = ((GeometryBase)src).AllVertices().ToList(); }
         public override bool IsSimple => Pts.Select(p => (p.X, p.Y)).Distinct().Count() == Pts.Count;
@@ -140,7 +130,6 @@ namespace ESRI.ArcGIS.Geometry
         public override bool IsEmpty => Items.All(g => g.IsEmpty);
         public override void SetEmpty() { Items.Clear(); }
         internal override IEnumerable<Vtx> AllVertices() => Items.OfType<GeometryBase>().SelectMany(g => g.AllVertices());
-        internal override void SetVertex(Func<Vtx, Vtx> map) { foreach (var g in Items.OfType<GeometryBase>()) g.SetVertex(map); }
         protected override GeometryBase NewCopy() => new GeometryBagClass { Items = Items.Select(g => g is GeometryBase b ? (IGeometry)b.Clone() : g).ToList() };
         public int GeometryCount => Items.Count;
         public IGeometry get_Geometry(int i) => Items[i];

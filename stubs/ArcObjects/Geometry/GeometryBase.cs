@@ -31,7 +31,6 @@ namespace ESRI.ArcGIS.Geometry
         public abstract bool IsEmpty { get; }
         public abstract void SetEmpty();
         internal abstract IEnumerable<Vtx> AllVertices();
-        internal abstract void SetVertex(Func<Vtx, Vtx> map);
         protected abstract GeometryBase NewCopy();
 
         internal Nts.Envelope Bounds()
@@ -94,7 +93,6 @@ namespace ESRI.ArcGIS.Geometry
             return t;
         }
         public IGeometry Union(IGeometry other) => NtsBridge.FromNtsAs(NtsBridge.Op(this, other, (a, b) => a.Union(b)), SetResultType(), SpatialReference);
-        public IGeometry Difference(IGeometry other) => NtsBridge.FromNtsAs(NtsBridge.Op(this, other, (a, b) => a.Difference(b)), SetResultType(), SpatialReference);
         public virtual void Simplify() { knownSimple = true; }
         internal virtual void ReplaceFrom(IGeometry src) { throw new NotSupportedException("cannot replace " + GeometryType); }
 
@@ -102,11 +100,6 @@ namespace ESRI.ArcGIS.Geometry
         public bool Contains(IGeometry other) => NtsBridge.Rel(this, other, (a, b) => a.Contains(b));
         public bool Within(IGeometry other) => NtsBridge.Rel(this, other, (a, b) => a.Within(b));
         public bool Crosses(IGeometry other) => NtsBridge.Rel(this, other, (a, b) => a.Crosses(b));
-        public bool Overlaps(IGeometry other) => NtsBridge.Rel(this, other, (a, b) => a.Overlaps(b));
-        public bool Touches(IGeometry other) => NtsBridge.Rel(this, other, (a, b) => a.Touches(b));
-        public bool Disjoint(IGeometry other) => other == null || IsEmpty || other.IsEmpty || !(other is GeometryBase gb && Bounds().Intersects(gb.Bounds())) || NtsBridge.ToNts(this).Disjoint(NtsBridge.ToNts(other));
-        public bool Equals(IGeometry other) => NtsBridge.Rel(this, other, (a, b) => a.EqualsTopologically(b)) || (IsEmpty && other != null && other.IsEmpty);
-        public bool Relation(IGeometry other, string relationDescription) => NtsBridge.Relation(this, other, relationDescription);
 
         // IProximityOperator
         public double ReturnDistance(IGeometry other)

@@ -46,7 +46,6 @@ namespace ESRI.ArcGIS.Geometry
         void PutCoords(double xMin, double yMin, double xMax, double yMax);
         void Expand(double dx, double dy, bool asRatio);
         void Union(IEnvelope inEnvelope);
-        void Intersect(IEnvelope inEnvelope);
         void CenterAt(IPoint p);
         void Offset(double x, double y);
     }
@@ -136,7 +135,6 @@ namespace ESRI.ArcGIS.Geometry
         IGeometry Buffer(double distance);
         IGeometry Intersect(IGeometry other, esriGeometryDimension resultDimension);
         IGeometry Union(IGeometry other);
-        IGeometry Difference(IGeometry other);
         void Simplify();
     }
     public interface ITopologicalOperator2 : ITopologicalOperator { new bool IsKnownSimple { get; set; } }
@@ -147,11 +145,6 @@ namespace ESRI.ArcGIS.Geometry
         bool Contains(IGeometry other);
         bool Within(IGeometry other);
         bool Crosses(IGeometry other);
-        bool Overlaps(IGeometry other);
-        bool Touches(IGeometry other);
-        bool Disjoint(IGeometry other);
-        bool Equals(IGeometry other);
-        bool Relation(IGeometry other, string relationDescription);
     }
 
     public interface IProximityOperator
@@ -174,6 +167,4 @@ namespace ESRI.ArcGIS.Geometry
     }
 
     public interface IPnt { double X { get; set; } double Y { get; set; } }
-    public class DblPntClass : IPnt { public double X { get; set; } public double Y { get; set; } }
-    public interface IVector3D { }
 }

@@ -227,23 +227,6 @@ namespace ESRI.ArcGIS.Geometry
             return f(ToNts(a), ToNts(b));
         }
 
-        // relationDescription: a DE-9IM pattern, or the ESRI form "RELATE(G1, G2, 'pattern')".
-        internal static bool Relation(IGeometry a, IGeometry b, string desc)
-        {
-            if (a == null || b == null || a.IsEmpty || b.IsEmpty || string.IsNullOrEmpty(desc)) return false;
-            string d = desc.Trim(); bool swap = false;
-            if (d.StartsWith("RELATE", StringComparison.OrdinalIgnoreCase))
-            {
-                int q1 = d.IndexOf('\''), q2 = d.LastIndexOf('\'');
-                string head = d.Substring(0, Math.Max(0, q1)).ToUpperInvariant().Replace(" ", "");
-                swap = head.Contains("(G2,G1");
-                d = q2 > q1 ? d.Substring(q1 + 1, q2 - q1 - 1) : d;
-            }
-            d = d.Trim().ToUpperInvariant();
-            var ga = ToNts(a); var gb = ToNts(b);
-            return swap ? gb.Relate(ga, d) : ga.Relate(gb, d);
-        }
-
         internal static bool HitTest(GeometryBase g, IPoint q, double radius, esriGeometryHitPartType part, IPoint hit,
             ref double hitDistance, ref int hitPartIndex, ref int hitSegmentIndex, ref bool right)
         {

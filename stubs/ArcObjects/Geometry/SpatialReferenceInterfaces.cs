@@ -12,7 +12,6 @@ namespace ESRI.ArcGIS.Geometry
 
     public interface ISpatialReference : ISpatialReferenceInfo
     {
-        void Changed();
         void SetDomain(double xMin, double xMax, double yMin, double yMax);
     }
 
@@ -91,7 +90,6 @@ namespace ESRI.ArcGIS.Geometry
     }
     public interface IESRISpatialReferenceGEN2 : IESRISpatialReferenceGEN
     {
-        void exportToESRISpatialReference2(out string str, out int len);
     }
 
     public interface IDatum : ISpatialReferenceInfo { ISpheroid Spheroid { get; } }

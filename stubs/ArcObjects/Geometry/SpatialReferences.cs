@@ -87,7 +87,6 @@ namespace ESRI.ArcGIS.Geometry
         internal double xyResolution = double.NaN, xyTolerance = double.NaN;
         public bool IsHighPrecision { get; set; } = true;
         internal abstract double DefaultResolution { get; }
-        public void Changed() { }
         public void SetDomain(double xMin, double xMax, double yMin, double yMax) { this.xMin = xMin; this.xMax = xMax; this.yMin = yMin; this.yMax = yMax; }
 
         public DoubleByBoolIndexer XYResolution => new DoubleByBoolIndexer(get_XYResolution, set_XYResolution);
@@ -100,7 +99,6 @@ namespace ESRI.ArcGIS.Geometry
         public void SetMinimumXYTolerance() { xyTolerance = get_XYResolution(false) * 2; }
 
         public void exportToESRISpatialReference(out string buffer, out int bytes) { buffer = SrWkt.Write(this); bytes = buffer.Length; }
-        public void exportToESRISpatialReference2(out string str, out int len) { str = SrWkt.Write(this); len = str.Length; }
         internal virtual void CopyFrom(SpatialReferenceBase o)
         {
             SetInfo(o.Name, o.Alias, o.Abbreviation, o.Remarks); FactoryCode = o.FactoryCode;

@@ -12,10 +12,3 @@ namespace ESRI.ArcGIS.ADF
         }
     }
 }
-
-// Namespaces the code imports without using a type of them.
-namespace ESRI.ArcGIS.ADF.CATIDs { public static class NamespaceMarker { } }
-namespace ESRI.ArcGIS.ADF.COMSupport { public static class NamespaceMarker { } }
-namespace ESRI.ArcGIS.ADF.CommonControls { public static class NamespaceMarker { } }
-namespace ESRI.ArcGIS.ADF.Connection.Local { public static class NamespaceMarker { } }
-namespace ESRI.ArcGIS.ADF.Identity { public static class NamespaceMarker { } }

@@ -21,11 +21,6 @@ namespace ESRI.ArcGIS.esriSystem
 
     public interface IAoInitialize
     {
-        esriLicenseStatus IsProductCodeAvailable(esriLicenseProductCode productCode);
-        esriLicenseStatus Initialize(esriLicenseProductCode productCode);
-        esriLicenseStatus CheckOutExtension(esriLicenseExtensionCode extensionCode);
-        string GetLicenseProductName(esriLicenseProductCode productCode);
-        string GetLicenseExtensionName(esriLicenseExtensionCode extensionCode);
     }
 
     public class AoInitializeClass : IAoInitialize

@@ -43,8 +43,5 @@ namespace ESRI.ArcGIS.esriSystem
 
     public interface IVariantArray
     {
-        int Count { get; }
-        object get_Element(int index);
-        void Add(object element);
     }
 }
