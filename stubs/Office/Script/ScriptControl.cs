@@ -49,7 +49,6 @@ namespace MSScriptControl
 
         public void Reset() { if (_it != null) _it = new Interpreter(_it.Vb); Error.Clear(); }
         public void AddCode(string Code) => Guard(() => { It.AddCode(Code, Deadline()); return null; });
-        public void ExecuteStatement(string Statement) => Guard(() => { It.AddCode(Statement, Deadline()); return null; });
         public object Eval(string Expression) => Guard(() => It.Eval(Expression, Deadline()));
         public object Run(string ProcedureName, ref object[] Parameters)
         {

@@ -184,8 +184,6 @@ namespace Microsoft.Office.Interop.Word
         public string Name { get => F.Name ?? ""; set => Set(f => f.Name = value); }
         public float Size { get => F.Size > 0 ? F.Size : 10.5f; set => Set(f => f.Size = value); }
         public int Bold { get => F.Bold; set => Set(f => f.Bold = value); }
-        public int Italic { get => F.Italic; set => Set(f => f.Italic = value); }
-        public int Underline { get => F.Underline; set => Set(f => f.Underline = value); }
         public WdColor Color { get => (WdColor)F.Color; set => Set(f => f.Color = (int)value); }
     }
 
@@ -375,7 +373,6 @@ namespace Microsoft.Office.Interop.Word
             return l;
         }
 
-        public int Count => All().Count;
         public InlineShape this[int Index] { get { var l = All(); return Index >= 1 && Index <= l.Count ? l[Index - 1] : null; } }
         public IEnumerator GetEnumerator() => All().GetEnumerator();
 

@@ -168,7 +168,6 @@ namespace Microsoft.Office.Interop.Word
         private readonly Table _t;
         private readonly WRow _r;
         internal Cells(Table t, WRow r) { _t = t; _r = r; }
-        public int Count => _r.Cells.Count;
         public Cell this[int Index] => new Cell(_t, _r, _r.Cells[Index - 1]);
         public Shading Shading => new Shading(_r.Cells);
     }

@@ -6,9 +6,6 @@ namespace stdole
         string Name { get; set; }
         decimal Size { get; set; }
         bool Bold { get; set; }
-        bool Italic { get; set; }
-        bool Underline { get; set; }
-        bool Strikethrough { get; set; }
     }
 
     public class StdFont : IFontDisp
@@ -18,7 +15,6 @@ namespace stdole
         public bool Bold { get; set; }
         public bool Italic { get; set; }
         public bool Underline { get; set; }
-        public bool Strikethrough { get; set; }
     }
 
     public class StdFontClass : StdFont { }

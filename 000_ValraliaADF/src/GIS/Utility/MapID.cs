@@ -91,25 +91,6 @@ namespace Valralia.ADF.GIS.Utility
             }
         }
 
-        /// <summary>The number of the sheet of the given scale denominator that holds the point (longitude, latitude in degrees, northern hemisphere).</summary>
-        public static string GetMapNumber(double longitude, double latitude, int scale)
-        {
-            int row = (int)Math.Floor(latitude / 4) + 1;
-            int col = (int)Math.Floor(longitude / 6) + 31;
-            if (row < 1 || row > 22 || col < 1 || col > 60) return string.Empty;
-            string baseNo = ((char)('A' + row - 1)).ToString() + col.ToString("00");
-            if (scale >= 1000000) return baseNo;
-            int k = Array.IndexOf(Scales, scale);
-            if (k < 0) return string.Empty;
-            double dLat = 4.0 / Counts[k], dLon = 6.0 / Counts[k];
-            double south1M = (row - 1) * 4, west1M = (col - 31) * 6;
-            int r = (int)Math.Floor((south1M + 4 - latitude) / dLat) + 1;
-            int c = (int)Math.Floor((longitude - west1M) / dLon) + 1;
-            r = Math.Min(Math.Max(r, 1), Counts[k]); c = Math.Min(Math.Max(c, 1), Counts[k]);
-            string fmt = Counts[k] > 999 ? "0000" : "000";
-            return baseNo + ScaleLetters[k] + r.ToString(fmt) + c.ToString(fmt);
-        }
-
         private static bool Parse(string mapNumber, out double west, out double south, out double east, out double north, out int scale)
         {
             west = south = east = north = 0; scale = 0;
