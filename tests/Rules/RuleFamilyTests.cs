@@ -99,6 +99,24 @@ namespace Valralia.Tests.Rules
         }
 
         [Fact]
+        public void R5_ElevationConsistency_ReportsPointsThatDisagreeWithTheContourSurface()
+        {
+            IWorkspace ws = Mdb(out string root);
+            var gc = new[] { F("GC", esriFieldType.esriFieldTypeDouble) };
+            AddFeatureClass(ws, "TERL", Line, gc, new object[] { "LINESTRING(10 0,10 30)", 10.0 }, new object[] { "LINESTRING(20 0,20 30)", 20.0 },
+                new object[] { "LINESTRING(30 0,30 30)", 30.0 }, new object[] { "LINESTRING(40 0,40 30)", 40.0 });
+            AddFeatureClass(ws, "TERP", esriGeometryType.esriGeometryPoint, gc, new object[] { "POINT(15 15)", 15.0 }, new object[] { "POINT(25 10)", 50.0 },
+                new object[] { "POINT(35 20)", 32.0 }, new object[] { "POINT(22 5)", 3.0 });
+            CheckClass terl = RulesData.Class("TERL", enumFeatureLayerType.FTLine, ("GC", enumFieldType.FieldTypeDouble));
+            CheckClass terp = RulesData.Class("TERP", enumFeatureLayerType.FTPoint, ("GC", enumFieldType.FieldTypeDouble));
+            CheckItem item = Item("E2", "点线高程一致", new ElevationConsistencyOfPointAndLine { PointElevationField = terp["GC"], LineElevationField = terl["GC"], ElevDist = 10 });
+            RulesData.OpenTask(root, new[] { item }, terl, terp);
+
+            // The surface through the contours rises with x: points 2 and 4 lie outside their contour interval, 1 and 3 inside.
+            Assert.Equal(new List<string> { "TERP:2", "TERP:4" }, RulesData.Run(item));
+        }
+
+        [Fact]
         public void R6_GeoprocessingRules_ReportSelfIntersectingPolygon()
         {
             IWorkspace ws = Mdb(out string root);

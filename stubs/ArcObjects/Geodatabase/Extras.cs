@@ -1,10 +1,16 @@
-// Stand-in for ArcObjects (ESRI.ArcGIS.Geodatabase / DataSourcesFile / Geoprocessing): statistics, record sets, converters, coclass aliases, TIN and CAD stand-ins.
+// Stand-in for ArcObjects (ESRI.ArcGIS.Geodatabase / DataSourcesFile / Geoprocessing): statistics, record sets, converters, coclass aliases, a TIN triangulated with NetTopologySuite, CAD stand-ins.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using ESRI.ArcGIS.ADF;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geometry;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.Index.Strtree;
+using NetTopologySuite.Triangulate;
 
 namespace ESRI.ArcGIS.Geodatabase
 {
@@ -139,24 +145,89 @@ namespace ESRI.ArcGIS.Geodatabase
         public rstResamplingTypes PyramidResampleType { get; set; }
     }
 
-    // TIN: no surface engine here; an empty TIN that reports no data.
+    // TIN: the mass points added are triangulated with NetTopologySuite's Delaunay builder; the
+    // file it saves holds the nodes (x y z) and the triangles (three node numbers), one a line.
     public class TinClass : ITinAdvanced, ITinEdit, ISurface
     {
         readonly IEnvelope extent = new EnvelopeClass();
+        readonly List<double[]> nodes = new List<double[]>();
+        readonly List<int[]> triangles = new List<int[]>();
+        STRtree<int> index;
         public IEnvelope Extent => extent;
-        public void Init(string path) => throw GdbUtil.Err("TIN surfaces are not available here: " + path);
+        public void Init(string path)
+        {
+            foreach (var line in File.ReadAllLines(GdbUtil.Norm(path)))
+            {
+                var v = line.Split(' ');
+                if (v[0] == "N") nodes.Add(v.Skip(1).Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray());
+                else if (v[0] == "T") triangles.Add(v.Skip(1).Select(int.Parse).ToArray());
+            }
+        }
         public void InitNew(IEnvelope ext) { if (ext != null) extent.PutCoords(ext.XMin, ext.YMin, ext.XMax, ext.YMax); }
-        public bool IsEmpty => true;
-        public ITinNode GetNode(int index) => null;
         public ISurface Surface => this;
-        public ITinTriangle FindTriangle(IPoint point) => null;
-        public void AddFromFeatureClass(IFeatureClass featureClass, IQueryFilter filter, IField heightField, IField tagValueField, esriTinSurfaceType type, ref object useShapeZ) { }
-        public void SaveAs(string path, ref object overwrite) { }
-        public void Save() { }
+        public ITinTriangle FindTriangle(IPoint point)
+        {
+            var t = Find(point.X, point.Y);
+            return t == null ? null : new TinTriangle { Nodes = t.Select(i => new TinNode { Z = nodes[i][2] }).ToArray() };
+        }
+        public void AddFromFeatureClass(IFeatureClass featureClass, IQueryFilter filter, IField heightField, IField tagValueField, esriTinSurfaceType type, ref object useShapeZ)
+        {
+            int h = heightField == null ? -1 : featureClass.FindField(heightField.Name);
+            var cursor = featureClass.Search(filter, false);
+            for (var f = cursor.NextFeature(); f != null; f = cursor.NextFeature())
+            {
+                var value = h < 0 ? null : f.get_Value(h);
+                if (value is DBNull) continue;
+                var points = f.Shape as IPointCollection;
+                int n = points != null ? points.PointCount : 1;
+                for (int i = 0; i < n; i++)
+                {
+                    var pt = points != null ? points.get_Point(i) : (IPoint)f.Shape;
+                    nodes.Add(new[] { pt.X, pt.Y, value == null ? pt.Z : Convert.ToDouble(value) });
+                }
+            }
+            ComReleaser.ReleaseCOMObject(cursor);
+            var at = new Dictionary<(double, double), int>();
+            for (int i = 0; i < nodes.Count; i++) if (!at.ContainsKey((nodes[i][0], nodes[i][1]))) at[(nodes[i][0], nodes[i][1])] = i;
+            var builder = new DelaunayTriangulationBuilder();
+            builder.SetSites(at.Keys.Select(k => new Coordinate(k.Item1, k.Item2)).ToList());
+            triangles.Clear(); index = null;
+            foreach (var g in builder.GetTriangles(new GeometryFactory()).Geometries)
+                triangles.Add(g.Coordinates.Take(3).Select(c => at[(c.X, c.Y)]).ToArray());
+        }
+        public void SaveAs(string path, ref object overwrite)
+        {
+            File.WriteAllLines(GdbUtil.Norm(path), nodes.Select(n => "N " + string.Join(" ", n.Select(x => x.ToString("R", CultureInfo.InvariantCulture))))
+                .Concat(triangles.Select(t => "T " + string.Join(" ", t))));
+        }
         public void StopEditing(bool saveEdits) { }
         public void StartEditing() { }
-        public IEnvelope Domain => extent;
-        public double get_Z(double x, double y) => double.NaN;
+        // The height of the plane through the triangle that holds (x, y); NaN outside the triangles.
+        public double get_Z(double x, double y)
+        {
+            var t = Find(x, y);
+            if (t == null) return double.NaN;
+            double[] a = nodes[t[0]], b = nodes[t[1]], c = nodes[t[2]];
+            double d = (b[1] - c[1]) * (a[0] - c[0]) + (c[0] - b[0]) * (a[1] - c[1]);
+            double wa = ((b[1] - c[1]) * (x - c[0]) + (c[0] - b[0]) * (y - c[1])) / d;
+            double wb = ((c[1] - a[1]) * (x - c[0]) + (a[0] - c[0]) * (y - c[1])) / d;
+            return wa * a[2] + wb * b[2] + (1 - wa - wb) * c[2];
+        }
+        int[] Find(double x, double y)
+        {
+            if (index == null)
+            {
+                index = new STRtree<int>();
+                for (int i = 0; i < triangles.Count; i++) index.Insert(Outline(triangles[i]).EnvelopeInternal, i);
+            }
+            var p = new NetTopologySuite.Geometries.Point(x, y);
+            foreach (var i in index.Query(new Envelope(x, x, y, y)))
+                if (Outline(triangles[i]).Covers(p)) return triangles[i];
+            return null;
+        }
+        Polygon Outline(int[] t) => new GeometryFactory().CreatePolygon(t.Concat(t.Take(1)).Select(i => new Coordinate(nodes[i][0], nodes[i][1])).ToArray());
+        class TinNode : ITinNode { public double Z { get; set; } }
+        class TinTriangle : ITinTriangle { internal ITinNode[] Nodes; public ITinNode get_Node(int index) => Nodes[index]; }
     }
 }
 
