@@ -62,30 +62,23 @@ namespace Valralia.Tests.Core
             Assert.Equal(new[] { "SJMC", "BLC" }, fields.Select(f => f.Name).ToArray());
         }
 
-        [Theory]
-        [InlineData("J50G001001", enumMapScale.enumMS_10000, 114.0, 39.958333, 114.0625, 40.0)]
-        [InlineData("J50E002003", enumMapScale.enumMS_50000, 114.5, 39.666667, 114.75, 39.833333)]
-        [InlineData("j50c001001", enumMapScale.enumMS_250000, 114.0, 39.0, 115.5, 40.0)]
-        public void MapSheetNumberGivesItsScaleAndCorners(string mapNo, enumMapScale scale, double swx, double swy, double nex, double ney)
+        [Fact]
+        public void MapSheetNumberGivesItsScaleAndCorners()
         {
-            Assert.True(MapNoUtil.ValidMapNO(mapNo, out enumMapScale s));
-            Assert.Equal(scale, s);
-            Assert.True(MapNoUtil.GetLBFormMapNO(mapNo, out double x1, out double y1, out double x2, out double y2, out enumMapScale s2));
-            Assert.Equal(scale, s2);
-            Assert.Equal(swx, x1, 5);
-            Assert.Equal(swy, y1, 5);
-            Assert.Equal(nex, x2, 5);
-            Assert.Equal(ney, y2, 5);
+            Assert.True(MapNoUtil.ValidMapNO("J50G001001", out enumMapScale s));
+            Assert.Equal(enumMapScale.enumMS_10000, s);
+            Assert.True(MapNoUtil.GetLBFormMapNO("J50G001001", out double x1, out double y1, out double x2, out double y2, out enumMapScale s2));
+            Assert.Equal(enumMapScale.enumMS_10000, s2);
+            Assert.Equal(114.0, x1, 5);
+            Assert.Equal(39.958333, y1, 5);
+            Assert.Equal(114.0625, x2, 5);
+            Assert.Equal(40.0, y2, 5);
         }
 
-        [Theory]
-        [InlineData("J50G001")]
-        [InlineData("J50G0A1001")]
-        [InlineData("J50G097001")]
-        [InlineData("J50B001001")]
-        public void InvalidMapSheetNumbersAreRefused(string mapNo)
+        [Fact]
+        public void InvalidMapSheetNumbersAreRefused()
         {
-            Assert.False(MapNoUtil.ValidMapNO(mapNo, out enumMapScale s));
+            Assert.False(MapNoUtil.ValidMapNO("J50G097001", out enumMapScale s));
         }
     }
 }

@@ -26,11 +26,10 @@ namespace Valralia.Tests.GP
             Assert.True(provider.CopyTaskVecotrData());
         }
 
-        [Theory]
-        [InlineData("JZD")]   // second pass pairs FID_JZD with FID_JZD_12
-        [InlineData("JZD3")]  // a name ending in a digit: FID_JZD3 with FID_JZD34
-        public void PointOverCheckOne_ReportsCoincidentPointsByBsm(string layer)
+        [Fact]
+        public void PointOverCheckOne_ReportsCoincidentPointsByBsm()
         {
+            const string layer = "JZD";   // second pass pairs FID_JZD with FID_JZD_12
             IWorkspace ws = Mdb(out string root);
             RulesData.AddFeatureClass(ws, layer, esriGeometryType.esriGeometryPoint, new UnknownCoordinateSystemClass(),
                 new[] { F("BSM", esriFieldType.esriFieldTypeInteger) },

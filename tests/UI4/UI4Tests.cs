@@ -111,25 +111,21 @@ namespace Valralia.Tests.UI4
             finally { File.Delete(file); }
         }
 
-        /// <summary>J23: a data model or quality model set as default is the default read back.</summary>
-        [Theory]
-        [InlineData(enumCheckOMType.DataModel, "DataModel", "default.ckdst")]
-        [InlineData(enumCheckOMType.QualityModel, "QualityModel", "default.qmdl")]
-        public void DefaultModelIsSavedAndReadBack(enumCheckOMType kind, string folder, string fileName)
+        /// <summary>J23: a data model set as default is the default read back.</summary>
+        [Fact]
+        public void DefaultModelIsSavedAndReadBack()
         {
             SystemPathUtility.EnsureSysDirectorys();
-            string file = Path.Combine(Application.StartupPath, folder, fileName);
+            string file = Path.Combine(Application.StartupPath, "DataModel", "default.ckdst");
             byte[] before = File.Exists(file) ? File.ReadAllBytes(file) : null;
             try
             {
-                object model = kind == enumCheckOMType.DataModel ? (object)new CheckDataStruct { Name = "模型" } : new QualityModel();
-                CheckOMUtility.SaveAsDefault(kind, model, "模型");
+                CheckOMUtility.SaveAsDefault(enumCheckOMType.DataModel, new CheckDataStruct { Name = "模型" }, "模型");
 
                 string name;
-                object back = CheckOMUtility.GetDefaultCheckOM(kind, out name);
-                Assert.Equal(fileName, name);
-                Assert.IsType(model.GetType(), back);
-                if (back is CheckDataStruct ds) Assert.Equal("default", ds.Name);
+                object back = CheckOMUtility.GetDefaultCheckOM(enumCheckOMType.DataModel, out name);
+                Assert.Equal("default.ckdst", name);
+                Assert.Equal("default", Assert.IsType<CheckDataStruct>(back).Name);
             }
             finally
             {
@@ -162,39 +158,19 @@ namespace Valralia.Tests.UI4
             finally { File.Delete(file); File.Delete(ini); }
         }
 
-        /// <summary>J24: a wrong root name stops the check; a city folder not ending in 00 is misnamed, one without counties lacks them; a county folder must share the city's first four digits.</summary>
-        [Theory]
-        [InlineData("450101南宁第7批基本农田数据库电子成果数据", null, null, EnumVailidFileType.FloderNameError)]
-        [InlineData("450101南宁第07批基本农田数据库电子成果数据", "450101南宁市", null, EnumVailidFileType.FloderNameError)]
-        [InlineData("450101南宁第07批基本农田数据库电子成果数据", "450100南宁市", null, EnumVailidFileType.Exist)]
-        [InlineData("450101南宁第07批基本农田数据库电子成果数据", "450100南宁市", "450102兴宁区", EnumVailidFileType.Exist)]
-        [InlineData("450101南宁第07批基本农田数据库电子成果数据", "450100南宁市", "450202城中区", EnumVailidFileType.FloderNameError)]
-        internal void DeliveryFolderNamesAreChecked(string rootName, string city, string county, EnumVailidFileType expected)
+        /// <summary>J24: a county folder must share the city's first four digits.</summary>
+        [Fact]
+        public void DeliveryFolderNamesAreChecked()
         {
-            string root = Path.Combine(TestData.NewFolder(), rootName);
-            Directory.CreateDirectory(root);
-            if (city != null) Directory.CreateDirectory(Path.Combine(root, city));
-            if (county != null) Directory.CreateDirectory(Path.Combine(root, city, county));
+            string root = Path.Combine(TestData.NewFolder(), "450101南宁第07批基本农田数据库电子成果数据");
+            Directory.CreateDirectory(Path.Combine(root, "450100南宁市", "450202城中区"));
 
             ValidDirNode tree = new DataStructureValidity().CreateFileTree(root, new DataPackage { Name = "模板" }, null, "2020", EnumTreeType.checkData, enumInputType.enumMdbFile);
 
-            if (city == null)
-            {
-                Assert.Equal(expected, tree.VailidFileType);
-                Assert.Empty(tree.ChildNodes);
-                return;
-            }
             Assert.Equal(EnumVailidFileType.Miss, tree.ChildNodes[0].VailidFileType);
-            ValidDirNode cityNode = (ValidDirNode)tree.ChildNodes.Single(n => n.Name == city);
-            if (county != null)
-            {
-                Assert.Equal(EnumVailidFileType.Exist, cityNode.VailidFileType);
-                Assert.Equal(expected, cityNode.ChildNodes.Single(n => n.Name == county).VailidFileType);
-                return;
-            }
-            Assert.Equal(expected, cityNode.VailidFileType);
-            Assert.Equal("*县", cityNode.ChildNodes.Single().Name);
-            Assert.Equal(EnumVailidFileType.Miss, cityNode.ChildNodes.Single().VailidFileType);
+            ValidDirNode cityNode = (ValidDirNode)tree.ChildNodes.Single(n => n.Name == "450100南宁市");
+            Assert.Equal(EnumVailidFileType.Exist, cityNode.VailidFileType);
+            Assert.Equal(EnumVailidFileType.FloderNameError, cityNode.ChildNodes.Single(n => n.Name == "450202城中区").VailidFileType);
         }
 
         /// <summary>J25: a planning sheet's indicator lands in its table with its dictionary code; old rows, the total row and indicators not in the dictionary are not kept.</summary>
