@@ -36,17 +36,12 @@ namespace ESRI.ArcGIS.ADF.BaseClasses
         protected Bitmap m_bitmap;
         protected string m_caption = "";
         protected string m_category = "";
-        protected bool m_checked;
         protected bool m_enabled = true;
         protected string m_message = "";
         protected string m_name = "";
         protected string m_toolTip = "";
 
-        public virtual string Caption => m_caption;
-        public virtual string Category => m_category;
-        public virtual bool Checked => m_checked;
         public virtual bool Enabled => m_enabled;
-        public virtual string Message => m_message;
         public virtual string Name => m_name;
         public virtual void OnClick() { }
         public abstract void OnCreate(object hook);
@@ -57,7 +52,6 @@ namespace ESRI.ArcGIS.ADF.BaseClasses
         protected System.Windows.Forms.Cursor m_cursor;
         protected bool m_deactivate = true;
 
-        public virtual int Cursor => 0;
         public virtual bool Deactivate() => m_deactivate;
         public virtual void OnDblClick() { }
         public virtual void OnKeyDown(int keyCode, int shift) { }
@@ -65,7 +59,6 @@ namespace ESRI.ArcGIS.ADF.BaseClasses
         public virtual void OnMouseDown(int button, int shift, int x, int y) { }
         public virtual void OnMouseMove(int button, int shift, int x, int y) { }
         public virtual void OnMouseUp(int button, int shift, int x, int y) { }
-        public virtual void Refresh(int hdc) { }
     }
 }
 
