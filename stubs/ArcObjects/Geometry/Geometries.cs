@@ -99,13 +99,6 @@ namespace ESRI.ArcGIS.Geometry
             if (inEnvelope == null || inEnvelope.IsEmpty) return;
             UnionPoint(inEnvelope.XMin, inEnvelope.YMin); UnionPoint(inEnvelope.XMax, inEnvelope.YMax);
         }
-        public void Intersect(IEnvelope inEnvelope)
-        {
-            if (IsEmpty) return;
-            if (inEnvelope == null || inEnvelope.IsEmpty || inEnvelope.XMin > XMax || inEnvelope.XMax < XMin || inEnvelope.YMin > YMax || inEnvelope.YMax < YMin) { SetEmpty(); return; }
-            XMin = Math.Max(XMin, inEnvelope.XMin); XMax = Math.Min(XMax, inEnvelope.XMax);
-            YMin = Math.Max(YMin, inEnvelope.YMin); YMax = Math.Min(YMax, inEnvelope.YMax);
-        }
         public void CenterAt(IPoint p)
         {
             double w = Width / 2, h = Height / 2;
