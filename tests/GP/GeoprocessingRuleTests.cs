@@ -59,6 +59,26 @@ namespace Valralia.Tests.GP
         const esriGeometryType Polygon = esriGeometryType.esriGeometryPolygon;
         const string Square = "POLYGON((0 0,10 0,10 10,0 10,0 0))";
 
+        /// <summary>
+        /// GeometryCheck writes each layer's CheckGeometry table into the task's TempWks\TempWks.mdb,
+        /// which stays after the first layer: the second layer is checked too, and a rerun of the item
+        /// finds the same errors again (stored beside the first run's).
+        /// </summary>
+        [Fact]
+        public void GeometryCheck_ChecksEveryLayerAgainOnARerun()
+        {
+            IWorkspace ws = Mdb(out string root);
+            const string Bowtie = "POLYGON((20 0,30 10,30 0,20 10,20 0))";
+            RulesData.AddFeatureClass(ws, "DLTB", Polygon, new UnknownCoordinateSystemClass(), Square, Bowtie);
+            RulesData.AddFeatureClass(ws, "JBNTBHTB", Polygon, new UnknownCoordinateSystemClass(), Bowtie);
+            CheckClass dltb = RulesData.Class("DLTB", enumFeatureLayerType.FTPolygon), tb = RulesData.Class("JBNTBHTB", enumFeatureLayerType.FTPolygon);
+            CheckItem item = Item("F1", "图斑几何正确性", new Valralia.ADF.GIS.CheckerCore.Rules.GeometryCheck { CheckDataset = RulesData.Dataset(dltb, tb) });
+            RulesData.OpenTask(root, new[] { item }, dltb, tb);
+
+            Assert.Equal(new List<string> { "DLTB:2", "JBNTBHTB:1" }, RulesData.Run(item));
+            Assert.Equal(new List<string> { "DLTB:2", "DLTB:2", "JBNTBHTB:1", "JBNTBHTB:1" }, RulesData.Run(item));
+        }
+
         [Fact]
         public void VectorUnique_ReportsRepeatedValueThroughTempCopy()
         {

@@ -146,8 +146,9 @@ namespace ESRI.ArcGIS.Geodatabase
                 if (!name.Contains('.')) name += Kind == WorkspaceKind.Access ? ".mdb" : ".gdb";
                 p = dir + "/" + name;
                 Directory.CreateDirectory(dir);
-                if (File.Exists(p)) throw GdbUtil.Err("Workspace already exists: " + p);
-                new GdbWorkspace(Kind, p, this).Close();
+                // An existing personal geodatabase is kept and named as it is (GeometryCheck creates its TempWks.mdb for every layer).
+                if (!File.Exists(p)) new GdbWorkspace(Kind, p, this).Close();
+                else if (Kind != WorkspaceKind.Access) throw GdbUtil.Err("Workspace already exists: " + p);
             }
             return new WorkspaceNameClass { PathName = p, Factory = this, WorkspaceFactoryProgID = ProgId };
         }
