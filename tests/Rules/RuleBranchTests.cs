@@ -65,6 +65,25 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new List<string> { "ROAD:" + (f + 1), "ROAD:" + (f + 2), "ROAD:" + (f + 3) }, RulesData.Run(item));
         }
 
+        /// <summary>
+        /// Under an error cap of 1 (环境设置 MaxErrorCount, answered as CheckScheme's BeforeSaveError2DB
+        /// handler answers it) only the first error is stored, as ERRORBASEINFO records it.
+        /// </summary>
+        [Fact]
+        public void ErrorCap_StoresOnlyTheFirstErrors()
+        {
+            string root = NewFolder();
+            Data(Path.Combine(root, "data.mdb"));
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S));
+            CheckItem item = Item("X1", "非空", new NotNull { CheckFields = RulesData.Fields(road["NAME"]) });
+            item.BeforeSaveError2DB += (sender, e) => { e.CancelSaveAllError = true; e.NeedSavedErrorCount = 1; };
+            RulesData.OpenTask(root, new[] { item }, road);
+
+            Assert.Equal(new List<string> { "ROAD:2" }, RulesData.Run(item));
+            System.Data.DataRow info = Valralia.ADF.GIS.CheckerCore.Utility.ApplicationUtility.GlobalDBHelper.DoQueryEx("select F_ALLCOUNT, F_SAVECOUNT from ERRORBASEINFO where F_CHECKITEMCODE = 'X1'").Rows[0];
+            Assert.Equal("3:1", info[0] + ":" + info[1]);
+        }
+
         static CheckTask ApplicationUtilityTask() => Valralia.ADF.GIS.CheckerCore.Utility.ApplicationUtility.CurrentRuntime.CurrentTask;
 
         [Fact]

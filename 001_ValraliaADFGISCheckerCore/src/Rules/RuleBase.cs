@@ -533,7 +533,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 return false;
             }
-            CommitErrors(results,item);
+            CommitErrors(results.GetRange(0, count),item);
             return result;
         }
 
