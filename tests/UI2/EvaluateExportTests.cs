@@ -65,6 +65,36 @@ namespace Valralia.Tests.UI2
             }
         }
 
+        /// <summary>
+        /// J8: with families nested under one root type (as the shipped scheme nests them) each family
+        /// is scored and charted, with its items listed under it.
+        /// </summary>
+        [Fact]
+        public void EvaluationScoresAndChartsEachNestedFamily()
+        {
+            using (UI2Session s = new UI2Session())
+            {
+                CheckItemType family = new CheckItemType("面积检查");
+                family.ChildItems.Add(TestData.Item("1002", "图斑面积非空", TestData.NotNullRule(TestData.OpenWorkspace(s.DataPath), "DLTB", "TBMJ")));
+                ((CheckItemType)s.Task.Scheme.ItemTypes[0]).ChildItems.Add(family);
+                s.Task.Scheme.RefreshCheckItems();
+                new Valralia.ADF.GIS.CheckerUI.Private.TaskMgr.FileCheckTaskOper(string.Empty).SaveTask(s.Task);
+                s.RunCheck();
+                s.Start();
+                string[] rows = null, bars = null;
+                UI1Data.WhenShown<FormEvaluate>(dlg =>
+                {
+                    UCCheckEvaluate uc = dlg.Controls.OfType<UCCheckEvaluate>().Single();
+                    rows = uc.QualityTable.Rows.Cast<DataRow>().Select(r => r[QualityStatisticUtil.CONST_ELEMENTNAME] + ":" + r[QualityStatisticUtil.CONST_SUBELEMENTMARK]).ToArray();
+                    bars = UI1Data.All(uc).OfType<DevExpress.XtraCharts.ChartControl>().Single().Series[0].Points.Select(p => p.Argument + ":" + p.Values[0]).ToArray();
+                    dlg.Close();
+                });
+                s.Click("InitEvaluate");
+                Assert.Equal(new[] { "方案:", "类别:80", "地类名称非空:", "面积检查:100", "图斑面积非空:" }, rows);
+                Assert.Equal(new[] { "类别:80", "面积检查:100" }, bars);
+            }
+        }
+
         internal static string DocText(string path)
         {
             using (FileStream fs = File.OpenRead(path))

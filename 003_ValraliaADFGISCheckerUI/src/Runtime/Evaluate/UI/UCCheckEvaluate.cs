@@ -147,12 +147,13 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime.Evaluate.UI
                 EvaluateReportOperation report = new EvaluateReportOperation();
                 report.CheckSchemeItems = task.Scheme;
                 DataTable table;
+                List<DataRow> families;
                 double score;
                 using (new TaskErrorDbScope(task))
                 {
                     task.Scheme.RefreshCheckItems();
                     table = util.GetQualityStaticView(task);
-                    AddUnratedItems(task.Scheme, table);
+                    families = AddUnratedItems(task.Scheme, table);
                     // With error levels the deductions follow them (-1, a level that allows no
                     // error, reads as 0 like the evaluation report); else the error-type weights.
                     bool hasLevels = task.Scheme.ErrorLevelsInfo != null && task.Scheme.ErrorLevelsInfo.ErrorLevelsList != null
@@ -164,12 +165,13 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime.Evaluate.UI
 
                 Series series = new Series("得分", ViewType.Bar);
                 double min = 0, sum = 0;
-                foreach (DataRow row in table.Rows)
+                foreach (DataRow row in families)
                 {
-                    // Top rows (ID = PID) are the check item types with their element mark.
-                    if (Equals(row[QualityStatisticUtil.CONST_ID], row[QualityStatisticUtil.CONST_PID]) && row[QualityStatisticUtil.CONST_ELEMENTMARK] != DBNull.Value)
+                    // Top rows (ID = PID) are charted by their element mark, nested types by their sub-element mark.
+                    object value = row[Equals(row[QualityStatisticUtil.CONST_ID], row[QualityStatisticUtil.CONST_PID]) ? QualityStatisticUtil.CONST_ELEMENTMARK : QualityStatisticUtil.CONST_SUBELEMENTMARK];
+                    if (value != DBNull.Value)
                     {
-                        double mark = Convert.ToDouble(row[QualityStatisticUtil.CONST_ELEMENTMARK]);
+                        double mark = Convert.ToDouble(value);
                         min = series.Points.Count == 0 ? mark : Math.Min(min, mark);
                         sum += mark;
                         series.Points.Add(new SeriesPoint(row[QualityStatisticUtil.CONST_ELEMENTNAME], mark));
@@ -189,51 +191,78 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime.Evaluate.UI
         /// <summary>
         /// Check items without a quality item get no row from QualityStatisticUtil: each is listed
         /// under its type with its confirmed error count, and a type left without a mark gets the
-        /// error-type deduction score of its items (EvaluateReportOperation.ComputeScore).
+        /// error-type deduction score of its items (EvaluateReportOperation.ComputeScore). Types
+        /// nested in a top type have their rows as QualityStatisticUtil numbers them (ID: the
+        /// parent's ID and a digit; PID: the parent's ID). Returns the rows to chart: each top
+        /// type, or the types nested in it.
         /// </summary>
-        private static void AddUnratedItems(CheckScheme scheme, DataTable table)
+        private static List<DataRow> AddUnratedItems(CheckScheme scheme, DataTable table)
         {
+            List<DataRow> families = new List<DataRow>();
             int id = 0;
             foreach (CheckItemType type in scheme.ItemTypes)
             {
                 id++;
-                // A type's own rows follow its top row (ID = PID) up to the next top row.
-                DataRow typeRow = null;
-                int last = -1;
-                for (int i = 0; i < table.Rows.Count; i++)
+                DataRow typeRow = AddUnratedItems(type, id, id, table);
+                int childId = id * 10, count = families.Count;
+                foreach (object child in type.ChildItems)
                 {
-                    bool top = Equals(table.Rows[i][QualityStatisticUtil.CONST_ID], table.Rows[i][QualityStatisticUtil.CONST_PID]);
-                    if (typeRow != null && top) break;
-                    if (typeRow != null) last = i;
-                    else if (top && Convert.ToInt32(table.Rows[i][QualityStatisticUtil.CONST_ID]) == id) { typeRow = table.Rows[i]; last = i; }
+                    childId++;
+                    DataRow row = child is CheckItemType ? AddUnratedItems((CheckItemType)child, childId, id, table) : null;
+                    if (row != null) families.Add(row);
                 }
-                if (typeRow == null)
+                if (typeRow != null && families.Count == count) families.Add(typeRow);
+            }
+            return families;
+        }
+
+        /// <summary>
+        /// Lists the unrated items under the type's row (a top type its own items, a nested type
+        /// all of its items) and scores the row (分类得分 for a top type, 子分类得分 for a nested one)
+        /// when it has no mark.
+        /// </summary>
+        private static DataRow AddUnratedItems(CheckItemType type, int id, int pid, DataTable table)
+        {
+            bool top = id == pid;
+            // A type's own rows follow its row up to the next top row or, for a nested type, the
+            // next row of its parent.
+            DataRow typeRow = null;
+            int last = -1;
+            for (int i = 0; i < table.Rows.Count; i++)
+            {
+                int rowId = Convert.ToInt32(table.Rows[i][QualityStatisticUtil.CONST_ID]), rowPid = Convert.ToInt32(table.Rows[i][QualityStatisticUtil.CONST_PID]);
+                if (typeRow != null && (rowId == rowPid || (!top && rowPid == pid))) break;
+                if (typeRow != null) last = i;
+                else if (rowId == id && rowPid == pid) { typeRow = table.Rows[i]; last = i; }
+            }
+            if (typeRow == null)
+            {
+                return null;
+            }
+            CheckScheme part = new CheckScheme();
+            part.ItemTypes = new System.Collections.ArrayList { type };
+            part.RefreshCheckItems();
+            foreach (CheckItem item in part.CheckItems)
+            {
+                if (item.QualityItem != null || (top && !type.ChildItems.Contains(item)))
                 {
                     continue;
                 }
-                CheckScheme part = new CheckScheme();
-                part.ItemTypes = new System.Collections.ArrayList { type };
-                part.RefreshCheckItems();
-                foreach (CheckItem item in part.CheckItems)
-                {
-                    if (item.QualityItem != null)
-                    {
-                        continue;
-                    }
-                    DataRow row = table.NewRow();
-                    row[QualityStatisticUtil.CONST_ELEMENTNAME] = item.Name;
-                    row[QualityStatisticUtil.CONST_NORMALERROR] = item.Exceptions;
-                    row[QualityStatisticUtil.CONST_ID] = 0;
-                    row[QualityStatisticUtil.CONST_PID] = id;
-                    table.Rows.InsertAt(row, ++last);
-                }
-                if (typeRow[QualityStatisticUtil.CONST_ELEMENTMARK] == DBNull.Value)
-                {
-                    EvaluateReportOperation operation = new EvaluateReportOperation();
-                    operation.CheckSchemeItems = part;
-                    typeRow[QualityStatisticUtil.CONST_ELEMENTMARK] = operation.ComputeScore();
-                }
+                DataRow row = table.NewRow();
+                row[QualityStatisticUtil.CONST_ELEMENTNAME] = item.Name;
+                row[QualityStatisticUtil.CONST_NORMALERROR] = item.Exceptions;
+                row[QualityStatisticUtil.CONST_ID] = 0;
+                row[QualityStatisticUtil.CONST_PID] = id;
+                table.Rows.InsertAt(row, ++last);
             }
+            string mark = top ? QualityStatisticUtil.CONST_ELEMENTMARK : QualityStatisticUtil.CONST_SUBELEMENTMARK;
+            if (typeRow[mark] == DBNull.Value)
+            {
+                EvaluateReportOperation operation = new EvaluateReportOperation();
+                operation.CheckSchemeItems = part;
+                typeRow[mark] = operation.ComputeScore();
+            }
+            return typeRow;
         }
     }
 }
