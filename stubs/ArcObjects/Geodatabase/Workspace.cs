@@ -377,10 +377,12 @@ namespace ESRI.ArcGIS.Geodatabase
 
     internal class DatasetEnum : IEnumDataset
     {
-        readonly IList<IDataset> list; int i;
+        IList<IDataset> list; int i; readonly Func<IList<IDataset>> read;
         public DatasetEnum(IList<IDataset> l) { list = l; }
+        // one that reads its list again on Reset, so that a caller deleting subsets and starting over sees what is left
+        public DatasetEnum(Func<IList<IDataset>> r) { read = r; list = r(); }
         public IDataset Next() => i < list.Count ? list[i++] : null;
-        public void Reset() { i = 0; }
+        public void Reset() { i = 0; if (read != null) list = read(); }
     }
     internal class DatasetNameEnum : IEnumDatasetName
     {
@@ -407,7 +409,7 @@ namespace ESRI.ArcGIS.Geodatabase
         public esriDatasetType Type => esriDatasetType.esriDTFeatureDataset;
         public IWorkspace Workspace => Ws;
         public IName FullName => this;
-        public IEnumDataset Subsets => new DatasetEnum(Ws.DatasetsOf(esriDatasetType.esriDTAny, name));
+        public IEnumDataset Subsets => new DatasetEnum(() => Ws.DatasetsOf(esriDatasetType.esriDTAny, name));
         public IPropertySet PropertySet => null;
         public bool CanCopy() => false;
         public bool CanDelete() => true;
