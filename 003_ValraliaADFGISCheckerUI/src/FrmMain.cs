@@ -109,6 +109,20 @@ namespace Valralia.ADF.GIS.CheckerUI
         }
 
         /// <summary>
+        /// 检查子进程（SingleProcessCheckItem、SingleProcessCheckTask）以WM_COPYDATA发给主窗口的消息：
+        /// wParam为发送方的进程号，lParam指向CopyDataStruct；交MainFormGenerator.SendMessage转给正在运行的检查.
+        /// </summary>
+        protected override void WndProc(ref Message m)
+        {
+            if (m.Msg == SingleProcessCheckItem.WM_COPYDATA)
+            {
+                CopyDataStruct data = (CopyDataStruct)m.GetLParam(typeof(CopyDataStruct));
+                _generator.SendMessage(m.WParam.ToInt32(), data.lpData);
+            }
+            base.WndProc(ref m);
+        }
+
+        /// <summary>
         /// 功能区按钮，按绑定它的方法名.
         /// </summary>
         public IDictionary<string, BarButtonItem> Buttons
