@@ -9,7 +9,6 @@ namespace ESRI.ArcGIS.DataSourcesRaster
     {
         public string Name { get; set; }
         public esriDatasetType Type { get { return esriDatasetType.esriDTRasterDataset; } }
-        public string Category { get; set; }
         public IWorkspaceName WorkspaceName { get; set; }
         public IEnumDatasetName SubsetNames { get { return new DatasetNameEnum(new List<IDatasetName>()); } }
         public object Open()

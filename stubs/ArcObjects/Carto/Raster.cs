@@ -85,7 +85,6 @@ namespace ESRI.ArcGIS.DataSourcesRaster
             Directory.CreateDirectory(Path.Combine(parentDirectory, name));
             return null;
         }
-        public esriWorkspaceType WorkspaceType => esriWorkspaceType.esriFileSystemWorkspace;
 
         internal static readonly string[] Extensions = { ".tif", ".tiff", ".img", ".jpg", ".jpeg", ".bmp", ".png", ".gif", ".asc", ".jp2", ".sid", ".ecw", ".dem" };
 

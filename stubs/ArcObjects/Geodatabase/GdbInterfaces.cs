@@ -10,7 +10,6 @@ namespace ESRI.ArcGIS.Geodatabase
         IWorkspace OpenFromFile(string fileName, int hWnd);
         IWorkspace Open(IPropertySet connectionProperties, int hWnd);
         IWorkspaceName Create(string parentDirectory, string name, IPropertySet connectionProperties, int hWnd);
-        esriWorkspaceType WorkspaceType { get; }
     }
     public interface IWorkspaceFactory2 : IWorkspaceFactory { }
 
@@ -87,7 +86,6 @@ namespace ESRI.ArcGIS.Geodatabase
     {
         string Name { get; set; }
         esriDatasetType Type { get; }
-        string Category { get; set; }
         IWorkspaceName WorkspaceName { get; set; }
         IEnumDatasetName SubsetNames { get; }
     }

@@ -66,7 +66,6 @@ namespace ESRI.ArcGIS.Geodatabase
         internal GdbDatasetName(GdbWorkspace ws, string n, esriDatasetType t, string ds) { Ws = ws; name = n; type = t; Dataset = ds; }
         public string Name { get => name; set { name = value; } }
         public esriDatasetType Type { get => type; protected set => type = value; }
-        public string Category { get; set; }
         IWorkspaceName wsName;
         public IWorkspaceName WorkspaceName { get => wsName ?? (Ws == null ? null : (IWorkspaceName)Ws.FullName); set { wsName = value; Ws = null; } }
         public IEnumDatasetName SubsetNames => new DatasetNameEnum(new List<IDatasetName>());
@@ -97,13 +96,9 @@ namespace ESRI.ArcGIS.Geodatabase
         internal IWorkspaceFactory Factory;
         public IWorkspaceFactory WorkspaceFactory => Factory ?? WorkspaceFactories.ByProgId(WorkspaceFactoryProgID, PathName);
         public IPropertySet ConnectionProperties { get; set; }
-        public esriWorkspaceType Type => WorkspaceFactory.WorkspaceType;
-        public string Category => "";
-        public string NameString { get => PathName; set { PathName = value; } }
         public object Open() => PathName == null && ConnectionProperties != null ? WorkspaceFactory.Open(ConnectionProperties, 0) : WorkspaceFactory.OpenFromFile(PathName, 0);
         string IDatasetName.Name { get => BrowseName; set { } }
         esriDatasetType IDatasetName.Type => esriDatasetType.esriDTContainer;
-        string IDatasetName.Category { get => Category; set { } }
         IWorkspaceName IDatasetName.WorkspaceName { get => this; set { } }
         public IEnumDatasetName SubsetNames => ((IWorkspace)Open()).get_DatasetNames(esriDatasetType.esriDTAny);
     }
@@ -147,7 +142,6 @@ namespace ESRI.ArcGIS.Geodatabase
             }
             return new WorkspaceNameClass { PathName = p, Factory = this, WorkspaceFactoryProgID = ProgId };
         }
-        public esriWorkspaceType WorkspaceType => Kind == WorkspaceKind.Shapefile || Kind == WorkspaceKind.Other ? esriWorkspaceType.esriFileSystemWorkspace : Kind == WorkspaceKind.Sde ? esriWorkspaceType.esriRemoteDatabaseWorkspace : esriWorkspaceType.esriLocalDatabaseWorkspace;
     }
 
     internal static class WorkspaceFactories

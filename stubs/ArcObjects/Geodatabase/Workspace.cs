@@ -217,10 +217,7 @@ namespace ESRI.ArcGIS.Geodatabase
         // IWorkspace
         public string PathName => (Shown ?? Path).TrimEnd('/', '\\');
         public esriWorkspaceType Type => Kind == WorkspaceKind.Shapefile || Kind == WorkspaceKind.Other ? esriWorkspaceType.esriFileSystemWorkspace : Kind == WorkspaceKind.Sde ? esriWorkspaceType.esriRemoteDatabaseWorkspace : esriWorkspaceType.esriLocalDatabaseWorkspace;
-        public IWorkspaceFactory WorkspaceFactory => Factory;
         public IPropertySet ConnectionProperties { get { var p = new PropertySetClass(); p.SetProperty("DATABASE", PathName); return p; } }
-        public bool IsDirectory() => Kind == WorkspaceKind.Shapefile || Kind == WorkspaceKind.Other;
-        public bool Exists() => File.Exists(Path) || Directory.Exists(Path);
         public void ExecuteSQL(string sqlStmt)
         {
             Exec(SqlText.Translate(sqlStmt, true));
@@ -447,7 +444,6 @@ namespace ESRI.ArcGIS.Geodatabase
         public bool IsRegisteredAsVersioned => false;
 
         // IDatasetName / IName
-        string IDatasetName.Category { get => Category; set { } }
         public IWorkspaceName WorkspaceName { get => (IWorkspaceName)Ws.FullName; set { } }
         public IEnumDatasetName SubsetNames => new DatasetNameEnum(Ws.DatasetsOf(esriDatasetType.esriDTAny, name).Select(d => (IDatasetName)d.FullName).ToList());
         public object Open() => this;

@@ -21,7 +21,6 @@ namespace ESRI.ArcGIS.Geometry
         {
             spatialReference = SrWkt.Parse(spatialReferenceInfo); bytesRead = spatialReferenceInfo?.Length ?? 0;
         }
-        public ISpatialReference CreateESRISpatialReferenceFromPRJ(string prj) => SrWkt.Parse(prj);
         public IUnit CreateUnit(int unitType) => SrCodes.Unit(unitType);
         public IProjection CreateProjection(int projectionType) => SrCodes.Projection(projectionType);
         public IPrimeMeridian CreatePrimeMeridian(int primeMeridianType)

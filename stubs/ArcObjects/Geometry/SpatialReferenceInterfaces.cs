@@ -18,15 +18,12 @@ namespace ESRI.ArcGIS.Geometry
     public interface IGeographicCoordinateSystem : ISpatialReference
     {
         IDatum Datum { get; }
-        IPrimeMeridian PrimeMeridian { get; }
         IAngularUnit CoordinateUnit { get; }
     }
     public interface IGeographicCoordinateSystem2 : IGeographicCoordinateSystem { }
 
     public interface IGeographicCoordinateSystemEdit
     {
-        void Define(ref object name, ref object alias, ref object abbreviation, ref object remarks, ref object useage,
-            ref object datum, ref object primeMeridian, ref object geographicUnit);
         void DefineEx(string name, string alias, string abbreviation, string remarks, string useage,
             IDatum datum, IPrimeMeridian primeMeridian, IAngularUnit geographicUnit);
     }
@@ -113,7 +110,7 @@ namespace ESRI.ArcGIS.Geometry
 
     public interface IUnit : ISpatialReferenceInfo { }
     public interface ILinearUnit : IUnit { double MetersPerUnit { get; } double ConversionFactor { get; } }
-    public interface IAngularUnit : IUnit { double RadiansPerUnit { get; } double ConversionFactor { get; } }
+    public interface IAngularUnit : IUnit { double RadiansPerUnit { get; } }
     public interface ILinearUnitEdit
     {
         void DefineEx(string name, string alias, string abbreviation, string remarks, ref double metersPerUnit);
@@ -145,10 +142,7 @@ namespace ESRI.ArcGIS.Geometry
         IProjection CreateProjection(int projectionType);
         IPrimeMeridian CreatePrimeMeridian(int primeMeridianType);
     }
-    public interface ISpatialReferenceFactory2 : ISpatialReferenceFactory
-    {
-        ISpatialReference CreateESRISpatialReferenceFromPRJ(string prj);
-    }
+    public interface ISpatialReferenceFactory2 : ISpatialReferenceFactory { }
     public interface ISpatialReferenceFactory3 : ISpatialReferenceFactory2
     {
         ISpatialReference ConstructHighPrecisionSpatialReference(ISpatialReference inSR, int xyClusterTolerance, int zClusterTolerance, int mClusterTolerance);

@@ -61,7 +61,6 @@ namespace ESRI.ArcGIS.Geometry
     public class AngularUnitClass : SRInfo, IAngularUnit
     {
         public double RadiansPerUnit { get; set; } = Math.PI / 180;
-        public double ConversionFactor => RadiansPerUnit;
     }
 
     public class ProjectionClass : SRInfo, IProjection, IProjectionGEN
@@ -147,12 +146,6 @@ namespace ESRI.ArcGIS.Geometry
         public IAngularUnit CoordinateUnit { get; set; }
         internal override double DefaultResolution => 0.000000001;
         public override void ConstructFromHorizon() { xMin = -400; yMin = -400; xMax = 900719925.474099; yMax = 900719925.474099; }
-        public void Define(ref object name, ref object alias, ref object abbreviation, ref object remarks, ref object useage,
-            ref object datum, ref object primeMeridian, ref object geographicUnit)
-        {
-            DefineEx(name as string, alias as string, abbreviation as string, remarks as string, useage as string,
-                (IDatum)datum, (IPrimeMeridian)primeMeridian, (IAngularUnit)geographicUnit);
-        }
         public void DefineEx(string name, string alias, string abbreviation, string remarks, string useage,
             IDatum datum, IPrimeMeridian primeMeridian, IAngularUnit geographicUnit)
         {
