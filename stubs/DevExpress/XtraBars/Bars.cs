@@ -1,4 +1,4 @@
-// Stand-in for DevExpress (DevExpress.XtraBars): bar items raising ItemClick, their links and bars; a BarManager shows its bars as tool strips on its form.
+// Stand-in for DevExpress (DevExpress.XtraBars): bar items raising ItemClick and their links, shown as ribbon buttons and menu items.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -12,7 +12,6 @@ namespace DevExpress.XtraBars
 {
     public enum BarItemVisibility { Always, Never, OnlyInCustomizing, OnlyInRuntime }
     public enum BarButtonStyle { Default, DropDown, Check, CheckDropDown }
-    public enum BarDockStyle { None, Left, Top, Right, Bottom, Standalone }
 
     public class ItemClickEventArgs : EventArgs
     {
@@ -26,7 +25,6 @@ namespace DevExpress.XtraBars
     {
         internal BarItemLink(BarItem item) { Item = item; }
         public BarItem Item { get; }
-        public bool BeginGroup { get; set; }
         public bool Visible { get; set; } = true;
     }
 
@@ -132,56 +130,15 @@ namespace DevExpress.XtraBars
     {
     }
 
-    public class Bar
-    {
-        public BarDockStyle DockStyle { get; set; } = BarDockStyle.Top;
-        public bool Visible { get; set; } = true;
-        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
-        public BarManager Manager { get; internal set; }
-    }
-
-    public class Bars : ItemCollection<Bar>
-    {
-    }
-
     public class BarManager : Component, ISupportInitialize
     {
-        private Control _form;
-        private readonly List<ToolStrip> _strips = new List<ToolStrip>();
-        private int _init;
-        public BarManager() { Bars.Changed += (s, e) => Refresh(); Items.Changed += (s, e) => { foreach (BarItem i in Items) if (i.Manager == null) i.Manager = this; }; }
-        public Bars Bars { get; } = new Bars();
+        public BarManager() { Items.Changed += (s, e) => { foreach (BarItem i in Items) if (i.Manager == null) i.Manager = this; }; }
         public BarItems Items { get; } = new BarItems();
-        public Bar MainMenu { get; set; }
-        public Bar StatusBar { get; set; }
         public event ItemClickEventHandler ItemClick;
         internal void RaiseItemClick(BarItem item, ItemClickEventArgs e) { ItemClick?.Invoke(this, e); }
-        public void BeginInit() { _init++; }
-        public void EndInit() { if (_init > 0) _init--; Refresh(); }
+        public void BeginInit() { }
+        public void EndInit() { }
 
-        /// <summary>Shows each visible bar docked on the form as a tool strip of its item links.</summary>
-        private void Refresh()
-        {
-            if (_init > 0 || _form == null) return;
-            foreach (ToolStrip s in _strips) { _form.Controls.Remove(s); s.Dispose(); }
-            _strips.Clear();
-            foreach (Bar bar in Bars.Where(b => b.Visible && b.DockStyle != BarDockStyle.None && b.DockStyle != BarDockStyle.Standalone))
-            {
-                bar.Manager = this;
-                ToolStrip strip = bar == MainMenu ? new MenuStrip() : bar == StatusBar ? new StatusStrip() : new ToolStrip();
-                strip.Dock = bar.DockStyle == BarDockStyle.Left ? DockStyle.Left : bar.DockStyle == BarDockStyle.Right ? DockStyle.Right : bar.DockStyle == BarDockStyle.Bottom ? DockStyle.Bottom : DockStyle.Top;
-                foreach (BarItemLink link in bar.ItemLinks)
-                {
-                    if (link.BeginGroup && strip.Items.Count > 0) strip.Items.Add(new ToolStripSeparator());
-                    strip.Items.Add(BarItemUI.CreateStripItem(link));
-                }
-                bar.ItemLinks.Changed -= BarLinksChanged;
-                bar.ItemLinks.Changed += BarLinksChanged;
-                _strips.Add(strip);
-                _form.Controls.Add(strip);
-            }
-        }
-        private void BarLinksChanged(object sender, EventArgs e) { Refresh(); }
     }
 
     /// <summary>Windows Forms views of bar items (tool strip items and buttons) kept in step with the item.</summary>

@@ -26,14 +26,14 @@ namespace Microsoft.Office.Interop.Word
     {
         public string Name;
         public float Size;
-        public int Bold, Italic, Underline;
+        public int Bold;
         public int Color = (int)WdColor.wdColorAutomatic;
         public byte[] Picture;
         public string PictureName;
 
         public WFmt Clone() => (WFmt)MemberwiseClone();
-        public bool Same(WFmt o) => o != null && Name == o.Name && Size == o.Size && Bold == o.Bold && Italic == o.Italic
-            && Underline == o.Underline && Color == o.Color && Picture == null && o.Picture == null;
+        public bool Same(WFmt o) => o != null && Name == o.Name && Size == o.Size && Bold == o.Bold
+            && Color == o.Color && Picture == null && o.Picture == null;
     }
 
     internal class WPara
@@ -483,7 +483,6 @@ namespace Microsoft.Office.Interop.Word
         private static void Style(XWPFRun r, WFmt f)
         {
             if (f.Bold != 0) r.IsBold = true;
-            if (f.Italic != 0) r.IsItalic = true;
             if (f.Size > 0) r.FontSize = f.Size;
             if (!string.IsNullOrEmpty(f.Name)) { r.FontFamily = f.Name; r.SetFontFamily(f.Name, FontCharRange.EastAsia); }
             if (f.Color >= 0) r.SetColor(((f.Color & 0xFF) << 16 | (f.Color & 0xFF00) | ((f.Color >> 16) & 0xFF)).ToString("X6"));
