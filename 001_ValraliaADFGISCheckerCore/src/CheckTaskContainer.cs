@@ -450,9 +450,9 @@ namespace Valralia.ADF.GIS.CheckerCore
         {
             try
             {
-                // Without a backslash or slash, LastIndexOf gives -1 and the whole string is returned. A
+                // Without a backslash, LastIndexOf gives -1 and the whole string is returned. A
                 // null name ends in the catch with a random file name.
-                int index = folderName.Replace('/', '\\').LastIndexOf("\\");
+                int index = folderName.LastIndexOf("\\");
                 string name = folderName.Substring(index + 1);
                 return name;
             }

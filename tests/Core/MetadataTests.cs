@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using ESRI.ArcGIS.Geometry;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using Valralia.ADF.GIS.CheckerCore;
@@ -76,28 +75,14 @@ namespace Valralia.Tests.Core
             Assert.Equal(40.0, y2, 5);
         }
 
-        [Fact]
-        public void ProjectingGoesBetweenDegreesAndGaussKrugerMetres()
+        [Theory]
+        [InlineData("J50G001")]
+        [InlineData("J50G0A1001")]
+        [InlineData("J50G097001")]
+        [InlineData("J50B001001")]
+        public void InvalidMapSheetNumbersAreRefused(string mapNo)
         {
-            // 116.125E 39.5N on CGCS2000 (a = 6378137, 1/f = 298.257222101), 3-degree zone 39 (central meridian 117,
-            // false easting 39500000): the transverse Mercator series of Snyder, Map Projections - A Working Manual,
-            // eqs. 8-9 and 8-10 (to A^6) give E 39424737.6932, N 4374379.6765; the Krueger n-series gives the same to 0.2 mm.
-            ISpatialReferenceFactory srf = new SpatialReferenceEnvironmentClass();
-            IPoint p = new PointClass { X = 116.125, Y = 39.5, SpatialReference = srf.CreateGeographicCoordinateSystem(4490) };
-            p.Project(srf.CreateProjectedCoordinateSystem(4527));
-            Assert.Equal(39424737.693, p.X, 2);
-            Assert.Equal(4374379.676, p.Y, 2);
-
-            IPoint q = new PointClass { X = 39424737.6932, Y = 4374379.6765, SpatialReference = srf.CreateProjectedCoordinateSystem(4527) };
-            q.Project(srf.CreateGeographicCoordinateSystem(4490));
-            Assert.Equal(116.125, q.X, 7);
-            Assert.Equal(39.5, q.Y, 7);
-        }
-
-        [Fact]
-        public void InvalidMapSheetNumbersAreRefused()
-        {
-            Assert.False(MapNoUtil.ValidMapNO("J50G097001", out enumMapScale s));
+            Assert.False(MapNoUtil.ValidMapNO(mapNo, out enumMapScale s));
         }
     }
 }

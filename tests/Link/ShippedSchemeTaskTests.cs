@@ -12,6 +12,7 @@ using Valralia.ADF.MIS.DB.Public;
 using Valralia.ADF.MIS.DB.Public.Interface;
 using Xunit;
 using static Valralia.Tests.TestData;
+using static Valralia.Tests.UI1Data;
 
 namespace Valralia.Tests.Link
 {
@@ -111,10 +112,5 @@ namespace Valralia.Tests.Link
                 if (Directory.Exists(folder)) Directory.Delete(folder, true);
             }
         }
-
-        static void Raise(Control c, string method, System.EventArgs e) =>
-            c.GetType().GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(c, new object[] { e });
-
-        static IEnumerable<TreeNode> Flatten(TreeNode n) => new[] { n }.Concat(n.Nodes.Cast<TreeNode>().SelectMany(Flatten));
     }
 }

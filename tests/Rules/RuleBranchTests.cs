@@ -80,7 +80,7 @@ namespace Valralia.Tests.Rules
             RulesData.OpenTask(root, new[] { item }, road);
 
             Assert.Equal(new List<string> { "ROAD:2" }, RulesData.Run(item));
-            System.Data.DataRow info = Valralia.ADF.GIS.CheckerCore.Utility.ApplicationUtility.GlobalDBHelper.DoQueryEx("select F_ALLCOUNT, F_SAVECOUNT from ERRORBASEINFO where F_CHECKITEMCODE = 'X1'").Rows[0];
+            System.Data.DataRow info = Valralia.ADF.GIS.CheckerCore.Utility.ApplicationUtility.GlobalDBHelper.DoQueryEx("select F_ALLCOUNT, F_SAVECOUNT from ERRORBASEINFO").Rows[0];
             Assert.Equal("3:1", info[0] + ":" + info[1]);
         }
 

@@ -87,6 +87,11 @@ namespace Valralia.Tests
 
         public static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
 
+        public static void Raise(Control c, string method, EventArgs e) =>
+            c.GetType().GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(c, new object[] { e });
+
+        public static IEnumerable<TreeNode> Flatten(TreeNode n) => new[] { n }.Concat(n.Nodes.Cast<TreeNode>().SelectMany(Flatten));
+
         public static void ClickButton(Control owner, string text) => All(owner).OfType<Button>().First(b => b.Text == text).PerformClick();
 
         public static void CloseOthers(Form main)

@@ -13,6 +13,7 @@ using Valralia.ADF.GIS.CheckerUI;
 using Valralia.ADF.GIS.CheckerUI.Private.TaskMgr;
 using Valralia.ADF.GIS.CheckerUI.Runtime;
 using Xunit;
+using static Valralia.Tests.UI1Data;
 
 namespace Valralia.Tests.UI1
 {
@@ -73,9 +74,6 @@ namespace Valralia.Tests.UI1
         }
 
         UCMapPreviewControl WorkArea => _form.MainPanel.Controls.OfType<UCMapPreviewControl>().Single();
-
-        static void Raise(Control c, string method, EventArgs e) =>
-            c.GetType().GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(c, new object[] { e });
 
         /// <summary>Double-click on "全部数据" in the map-scheme panel.</summary>
         void LoadAllData()
@@ -325,7 +323,5 @@ namespace Valralia.Tests.UI1
             RunAutoCheck();
             Assert.Equal(2, result.Result.Rows.Cast<System.Data.DataRow>().Single(r => (string)r["检查项编号"] == "1001")["错误数"]);
         }
-
-        static IEnumerable<TreeNode> Flatten(TreeNode n) => new[] { n }.Concat(n.Nodes.Cast<TreeNode>().SelectMany(Flatten));
     }
 }

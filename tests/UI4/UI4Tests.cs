@@ -187,19 +187,37 @@ namespace Valralia.Tests.UI4
             finally { File.Delete(file); File.Delete(ini); }
         }
 
-        /// <summary>J24: a county folder must share the city's first four digits.</summary>
-        [Fact]
-        public void DeliveryFolderNamesAreChecked()
+        /// <summary>J24: a wrong root name stops the check; a city folder without counties lacks them; a county folder must share the city's first four digits.</summary>
+        [Theory]
+        [InlineData("450101南宁第7批基本农田数据库电子成果数据", null, null, EnumVailidFileType.FloderNameError)]
+        [InlineData("450101南宁第07批基本农田数据库电子成果数据", "450100南宁市", null, EnumVailidFileType.Exist)]
+        [InlineData("450101南宁第07批基本农田数据库电子成果数据", "450100南宁市", "450202城中区", EnumVailidFileType.FloderNameError)]
+        internal void DeliveryFolderNamesAreChecked(string rootName, string city, string county, EnumVailidFileType expected)
         {
-            string root = Path.Combine(TestData.NewFolder(), "450101南宁第07批基本农田数据库电子成果数据");
-            Directory.CreateDirectory(Path.Combine(root, "450100南宁市", "450202城中区"));
+            string root = Path.Combine(TestData.NewFolder(), rootName);
+            Directory.CreateDirectory(root);
+            if (city != null) Directory.CreateDirectory(Path.Combine(root, city));
+            if (county != null) Directory.CreateDirectory(Path.Combine(root, city, county));
 
             ValidDirNode tree = new DataStructureValidity().CreateFileTree(root, new DataPackage { Name = "模板" }, null, "2020", EnumTreeType.checkData, enumInputType.enumMdbFile);
 
+            if (city == null)
+            {
+                Assert.Equal(expected, tree.VailidFileType);
+                Assert.Empty(tree.ChildNodes);
+                return;
+            }
             Assert.Equal(EnumVailidFileType.Miss, tree.ChildNodes[0].VailidFileType);
-            ValidDirNode cityNode = (ValidDirNode)tree.ChildNodes.Single(n => n.Name == "450100南宁市");
-            Assert.Equal(EnumVailidFileType.Exist, cityNode.VailidFileType);
-            Assert.Equal(EnumVailidFileType.FloderNameError, cityNode.ChildNodes.Single(n => n.Name == "450202城中区").VailidFileType);
+            ValidDirNode cityNode = (ValidDirNode)tree.ChildNodes.Single(n => n.Name == city);
+            if (county != null)
+            {
+                Assert.Equal(EnumVailidFileType.Exist, cityNode.VailidFileType);
+                Assert.Equal(expected, cityNode.ChildNodes.Single(n => n.Name == county).VailidFileType);
+                return;
+            }
+            Assert.Equal(expected, cityNode.VailidFileType);
+            Assert.Equal("*县", cityNode.ChildNodes.Single().Name);
+            Assert.Equal(EnumVailidFileType.Miss, cityNode.ChildNodes.Single().VailidFileType);
         }
 
         /// <summary>J25: a planning sheet's indicator lands in its table with its dictionary code; old rows, the total row and indicators not in the dictionary are not kept.</summary>

@@ -145,7 +145,7 @@ namespace ESRI.ArcGIS.DataSourcesRaster
     }
 
     // A raster file: its dataset, its default raster and its properties in one object.
-    public class FileRasterDataset : IRasterDataset2, IDataset, IGeoDataset, IRaster, IRasterProps, IRasterBandCollection, IRasterPyramid2
+    public class FileRasterDataset : IRasterDataset, IDataset, IGeoDataset, IRaster, IRasterProps, IRasterBandCollection, IRasterPyramid2
     {
         private readonly FileRasterWorkspace workspace;
         private IEnvelope extent;

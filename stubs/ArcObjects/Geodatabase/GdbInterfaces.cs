@@ -361,7 +361,6 @@ namespace ESRI.ArcGIS.Geodatabase
         string CompleteName { get; }
         IRaster CreateDefaultRaster();
     }
-    public interface IRasterDataset2 : IRasterDataset { }
     public interface IRaster { }
     public interface IRasterDef { ISpatialReference SpatialReference { get; set; } string Description { get; set; } bool IsRasterDataset { get; set; } }
     public interface IRasterStorageDef { esriRasterCompressionType CompressionType { get; set; } int TileHeight { get; set; } int TileWidth { get; set; } int PyramidLevel { get; set; } rstResamplingTypes PyramidResampleType { get; set; } }

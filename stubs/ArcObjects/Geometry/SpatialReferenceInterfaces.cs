@@ -142,8 +142,7 @@ namespace ESRI.ArcGIS.Geometry
         IProjection CreateProjection(int projectionType);
         IPrimeMeridian CreatePrimeMeridian(int primeMeridianType);
     }
-    public interface ISpatialReferenceFactory2 : ISpatialReferenceFactory { }
-    public interface ISpatialReferenceFactory3 : ISpatialReferenceFactory2
+    public interface ISpatialReferenceFactory3 : ISpatialReferenceFactory
     {
         ISpatialReference ConstructHighPrecisionSpatialReference(ISpatialReference inSR, int xyClusterTolerance, int zClusterTolerance, int mClusterTolerance);
     }

@@ -19,11 +19,7 @@ namespace ESRI.ArcGIS.esriSystem
         esriLicenseAlreadyInitialized = 50, esriLicenseNotInitialized = 60, esriLicenseCheckedOut = 70, esriLicenseCheckedIn = 80
     }
 
-    public interface IAoInitialize
-    {
-    }
-
-    public class AoInitializeClass : IAoInitialize
+    public class AoInitializeClass
     {
         public esriLicenseStatus IsProductCodeAvailable(esriLicenseProductCode productCode) => esriLicenseStatus.esriLicenseUnavailable;
         public esriLicenseStatus Initialize(esriLicenseProductCode productCode) => esriLicenseStatus.esriLicenseNotLicensed;

@@ -10,7 +10,6 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraBars
 {
-    public enum BarItemVisibility { Always, Never, OnlyInCustomizing, OnlyInRuntime }
     public enum BarButtonStyle { Default, DropDown, Check, CheckDropDown }
 
     public class ItemClickEventArgs : EventArgs
@@ -42,7 +41,6 @@ namespace DevExpress.XtraBars
     {
         private string _caption = "";
         private bool _enabled = true;
-        private BarItemVisibility _visibility = BarItemVisibility.Always;
         private Image _glyph, _largeGlyph;
         private string _hint = "";
         internal event EventHandler Changed;
@@ -55,7 +53,6 @@ namespace DevExpress.XtraBars
         public Image LargeGlyph { get { return _largeGlyph; } set { _largeGlyph = value; OnChanged(); } }
         public string Hint { get { return _hint; } set { _hint = value ?? ""; OnChanged(); } }
         public BarManager Manager { get; set; }
-        public bool IsVisible { get { return _visibility == BarItemVisibility.Always || _visibility == BarItemVisibility.OnlyInRuntime; } }
 
         public event ItemClickEventHandler ItemClick;
         public event ItemClickEventHandler ItemPress;
@@ -173,7 +170,7 @@ namespace DevExpress.XtraBars
                 ui.Image = item.Glyph;
                 ui.ToolTipText = item.Hint;
                 ui.Enabled = item.Enabled;
-                ui.Visible = item.IsVisible && link.Visible;
+                ui.Visible = link.Visible;
                 if (ui is ToolStripButton tb) tb.Checked = (item as BarButtonItem)?.Down == true || (item as BarCheckItem)?.Checked == true;
             };
             update(null, null);
@@ -192,7 +189,7 @@ namespace DevExpress.XtraBars
                 b.Text = item.Caption;
                 b.Image = item.LargeGlyph ?? item.Glyph;
                 b.Enabled = item.Enabled;
-                b.Visible = item.IsVisible && link.Visible;
+                b.Visible = link.Visible;
                 tip.SetToolTip(b, item.Hint);
                 bool down = (item as BarButtonItem)?.Down == true && ((BarButtonItem)item).ButtonStyle != BarButtonStyle.Default || (item as BarCheckItem)?.Checked == true;
                 b.FlatStyle = down ? FlatStyle.Flat : FlatStyle.Standard;
