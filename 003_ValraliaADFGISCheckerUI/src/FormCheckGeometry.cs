@@ -112,10 +112,10 @@ namespace Valralia.ADF.GIS.CheckerUI
             switch ((problem ?? string.Empty).Trim().ToLowerInvariant())
             {
                 case "null geometry": return "空几何";
-                case "empty part": return "空部件";
+                case "empty parts": return "空部件";
                 case "self intersections": return "自相交";
                 case "incorrect ring ordering": return "环方向错误";
-                case "short segment": return "短线段";
+                case "short segments": return "短线段";
                 case "unclosed ring": return "环未闭合";
                 case "duplicate vertex": return "重复节点";
                 case "mismatched attributes": return "属性不匹配";

@@ -33,13 +33,13 @@ namespace Valralia.Tests.UI3
         /// The task's checked data (its topology database) holds: JBNTBHTB 1.5 ha in 2 parcels; GHJBNTTZ 1 + 0.5 ha of
         /// types 00/01 and 1 ha of type 02; JBNTHRHC 1 ha moved in over parcels of slope grade 2 and 5 (0.5 ha each) and
         /// 1 ha moved out over arable land of grade 4 (0.5 ha), building land (0.25 ha) and other land (0.25 ha); DLTBGJ
-        /// those 4 parcels; XZDW (in the feature dataset) 2 points. The task is saved where the program finds its tasks,
-        /// then the main window opens it from the task list.
+        /// those 4 parcels; XZDW (in the feature dataset) 2 points, on CGCS2000 3-degree zone 39. The task is saved where the
+        /// program finds its tasks, then the main window opens it from the task list.
         /// </summary>
         public TaskToolTests()
         {
             // The data folder is named as its map sheet.
-            string mdb = Path.Combine(_root, "J50D003005", "data.mdb");
+            string mdb = Path.Combine(_root, "J50G012034", "data.mdb");
             TestData.NewWorkspace(mdb);
             _task = TestData.OpenTask(_root, mdb, TestData.Scheme("方案"), "T" + Guid.NewGuid().ToString("N").Substring(0, 6));
             _task.Xzqdm = "410101";
@@ -54,7 +54,8 @@ namespace Valralia.Tests.UI3
                 new object[] { Rect(0, 200, 50, 100), "011", "2" }, new object[] { Rect(50, 200, 50, 100), "013", "5" },
                 new object[] { Rect(0, 400, 50, 100), "012", "4" }, new object[] { Rect(50, 400, 50, 50), "201", "" });
             // The point layer sits in the topology database's feature dataset, as the checks copy layers there.
-            IFeatureClass points = TestData.AddFeatureClass(TestData.OpenWorkspace(mdb), "XZDW", esriGeometryType.esriGeometryPoint, new[] { TestData.F("GB") });
+            IFeatureClass points = TestData.AddFeatureClass(TestData.OpenWorkspace(mdb), null, "XZDW", esriGeometryType.esriGeometryPoint,
+                new SpatialReferenceEnvironmentClass().CreateProjectedCoordinateSystem(4527), new[] { TestData.F("GB") });
             points = ((IFeatureWorkspace)topo).OpenFeatureDataset("dataset").CreateFeatureClass("XZDW", points.Fields, null, null, esriFeatureType.esriFTSimple, "SHAPE", "");
             foreach (string wkt in new[] { "POINT(1 1)", "POINT(2 2)" })
             {
@@ -81,7 +82,11 @@ namespace Valralia.Tests.UI3
             if (Directory.Exists(folder)) Directory.Delete(folder, true);
         }
 
-        /// <summary>The frame dialog offers the sheet the task's data is named after: OK draws its frame.</summary>
+        /// <summary>
+        /// The frame dialog offers the sheet the task's data is named after: OK draws its frame, built on Xian 1980 and projected to
+        /// the data's CGCS2000 zone 39 with longitude and latitude kept: its corners are the sheet's CGCS2000 corners to the
+        /// millimetre.
+        /// </summary>
         [Fact]
         public void J19_FrameOfTheTasksSheetIsDrawn()
         {
@@ -93,13 +98,14 @@ namespace Valralia.Tests.UI3
             graphics.Reset();
             IEnvelope frame = graphics.Next().Geometry.Envelope;
             Assert.Null(graphics.Next());
-            Assert.Equal(116, frame.XMin, 9);
-            Assert.Equal(39, frame.YMin, 9);
-            Assert.Equal(116.5, frame.XMax, 9);
-            Assert.Equal(39 + 1 / 3.0, frame.YMax, 9);
+            Assert.Equal(39419361.7246, frame.XMin, 0.001); // south-west corner, 116.0625E 39.5N
+            Assert.Equal(4374379.6764, frame.YMin, 0.001); // south-east, 116.125E 39.5N
+            Assert.Equal(39424782.6549, frame.XMax, 0.001); // north-east, 116.125E 39.5417N
+            Assert.Equal(4379059.9470, frame.YMax, 0.001); // north-west, 116.0625E 39.5417N
             // The map zooms to the frame.
             IEnvelope view = map.Extent;
-            Assert.True(view.XMin <= 116 && view.XMax >= 116.5 && view.YMin <= 39 && view.YMax >= 39.33 && view.Width < 1, "view: " + view.XMin + ", " + view.XMax);
+            Assert.True(view.XMin <= frame.XMin && view.XMax >= frame.XMax && view.YMin <= frame.YMin && view.YMax >= frame.YMax && view.Width < 2 * frame.Width,
+                "view: " + view.XMin + ", " + view.XMax);
         }
 
         [Fact]

@@ -81,7 +81,7 @@ namespace Valralia.Tests.UI4
             Assert.Contains(tree.ChildNodes, n => n.Name == "*市" && n.VailidFileType == EnumVailidFileType.Miss);
         }
 
-        /// <summary>J24: the main window's structure check asks for a delivery folder and shows its tree, each part with its state.</summary>
+        /// <summary>J24: the main window's structure check, no task open, asks for a delivery folder and shows its tree, each part with its state (layers by the shipped scheme).</summary>
         [Fact]
         public void StructureCheckShowsMissingRedundantAndMisnamedParts()
         {
@@ -92,7 +92,9 @@ namespace Valralia.Tests.UI4
                 Directory.CreateDirectory(docs);
                 File.WriteAllText(Path.Combine(docs, "450101第08批基本农田数据库建设成果报告.pdf"), "x");
                 File.WriteAllText(Path.Combine(docs, "说明.txt"), "x");
-                session.Start();
+                IWorkspace ws = TestData.NewWorkspace(Path.Combine(root, "450100南宁市", "450102兴宁区", "1.矢量数据", "4501022020sde.mdb"));
+                TestData.AddFeatureClass(ws, "DLTB", esriGeometryType.esriGeometryPolygon, new[] { TestData.F("DLBM") });
+                session.Form = UI1Data.StartMain();
 
                 UI2Session.WhenFolderDialog(root);
                 session.Click("CheckDataStructure");
@@ -107,6 +109,7 @@ namespace Valralia.Tests.UI4
                 Assert.Contains(shown, n => n.Name == "450101第07批基本农田数据库预检报告.pdf" && n.VailidFileType == EnumVailidFileType.Miss);
                 Assert.Contains(shown, n => n.Name == "说明.txt" && n.VailidFileType == EnumVailidFileType.More);
                 Assert.Contains(shown, n => n.Name == "450101第08批基本农田数据库建设成果报告.pdf" && n.VailidFileType == EnumVailidFileType.FileNameError);
+                Assert.Contains(shown, n => n.Name == "XZQ" && n.VailidFileType == EnumVailidFileType.Miss);
             }
         }
 
@@ -162,29 +165,14 @@ namespace Valralia.Tests.UI4
             }
         }
 
-        /// <summary>J23: the last scheme named in LastScheme.ini (its name ends with the input type) is loaded for that input.</summary>
+        /// <summary>J23: the last scheme named in the shipped LastScheme.ini (its name ends with the input type) is loaded for that input.</summary>
         [Fact]
         public void LastSchemeIsLoadedForItsInputType()
         {
             SystemPathUtility.EnsureSysDirectorys();
-            string prefix = "ui4last_" + Guid.NewGuid().ToString("N").Substring(0, 6) + "_";
-            string file = Path.Combine(SystemPathUtility.SchemeFolder.Replace('\\', Path.DirectorySeparatorChar), prefix + "mdb.ckschm");
-            string ini = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LastScheme.ini");
-            try
-            {
-                CheckScheme saved = TestData.Scheme("上次方案", TestData.Item("A01", "图层完整性"));
-                saved.CatalogDataObject = new DataPackage { Name = "成果", CheckObjectType = EnumCheckObjectType.CatalogType };
-                Assert.True(CheckOMUtility.Save(enumCheckOMType.CheckScheme, saved, prefix + "mdb"));
-                File.WriteAllText(ini, "[方案]\r\nLastScheme=" + prefix + "\r\n");
-
-                CheckScheme scheme = Util.LoadScheme(enumInputType.enumMdbFile);
-
-                Assert.NotNull(scheme);
-                Assert.Equal("上次方案", scheme.Name);
-                Assert.Equal("图层完整性", scheme.CheckItems.Single().Name);
-                Assert.Null(Util.LoadScheme(enumInputType.enumShapeFile));
-            }
-            finally { File.Delete(file); File.Delete(ini); }
+            Assert.Equal("基本检查方案mdb", Util.LoadScheme(enumInputType.enumMdbFile).Name);
+            Assert.Equal("基本检查方案shp", Util.LoadScheme(enumInputType.enumShapeFile).Name);
+            Assert.Null(Util.LoadScheme(enumInputType.enumVCTFile));
         }
 
         /// <summary>J24: a county folder must share the city's first four digits.</summary>

@@ -27,7 +27,7 @@ namespace MakeScheme
             model.ChildItems.Add(djb);
 
             ISpatialReference cgcs2000 = new SpatialReferenceEnvironmentClass().CreateProjectedCoordinateSystem(4547);
-            CheckScheme scheme = new CheckScheme { Name = "基本检查方案", Creator = "MakeScheme", CreationTime = "2026-01-01", Description = "每类规则一个检查项" };
+            CheckScheme scheme = new CheckScheme { Name = System.IO.Path.GetFileNameWithoutExtension(args[0]), Creator = "MakeScheme", CreationTime = "2026-01-01", Description = "每类规则一个检查项" };
             CheckItemType root = new CheckItemType("基本检查方案");
             Add(root, "属性检查", "A001", "地类编码非空", new NotNull { CheckFields = Fields(dltb["DLBM"]) });
             Add(root, "表格检查", "B001", "现状登记表行政区代码非空", new TableNotNull { CheckFields = Fields(djb["XZQDM"]) });

@@ -579,12 +579,12 @@ namespace ESRI.ArcGIS.DataManagementTools
         {
             var g = GeomIO.Nts(shape);
             if (g == null) return "null geometry";
-            if (g.IsEmpty) return "empty part";
-            for (int i = 0; i < g.NumGeometries; i++) if (g.GetGeometryN(i).IsEmpty) return "empty part";
+            if (g.IsEmpty) return "empty parts";
+            for (int i = 0; i < g.NumGeometries; i++) if (g.GetGeometryN(i).IsEmpty) return "empty parts";
             if (g.Dimension == Nts.Dimension.Surface)
             {
                 foreach (var p in Enumerable.Range(0, g.NumGeometries).Select(g.GetGeometryN).OfType<Nts.Polygon>())
-                    if (p.Shell.NumPoints < 4) return "empty part";
+                    if (p.Shell.NumPoints < 4) return "empty parts";
                 var op = new NetTopologySuite.Operation.Valid.IsValidOp(g);
                 if (!op.IsValid)
                 {
@@ -600,7 +600,7 @@ namespace ESRI.ArcGIS.DataManagementTools
                 }
             }
             if (g.Dimension == Nts.Dimension.Curve)
-                for (int i = 0; i < g.NumGeometries; i++) if (g.GetGeometryN(i) is Nts.LineString l && l.Length == 0) return "short segment";
+                for (int i = 0; i < g.NumGeometries; i++) if (g.GetGeometryN(i) is Nts.LineString l && l.Length == 0) return "short segments";
             return null;
         }
     }

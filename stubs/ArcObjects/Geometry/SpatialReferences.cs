@@ -1,4 +1,4 @@
-// Stand-in for ArcObjects (ESRI.ArcGIS.Geometry): coordinate systems and their parts; they keep names, parameters, tolerance and resolution.
+// Stand-in for ArcObjects (ESRI.ArcGIS.Geometry): coordinate systems and their parts; they keep names, parameters, tolerance and resolution, and project coordinates through ProjNET.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -229,34 +229,40 @@ namespace ESRI.ArcGIS.Geometry
         public void PutSpatialReferences(ISpatialReference from, ISpatialReference to) { this.from = from; this.to = to; }
         public void PutParameters(double dx, double dy, double dz, double rx, double ry, double rz, double ds) { prm = new[] { dx, dy, dz, rx, ry, rz, ds }; }
     }
-}
 
-namespace ESRI.ArcGIS.Geometry
-{
     // Projecting: coordinates between two coordinate systems through ProjNET, built from the ESRI text the systems keep
-    // (Gauss_Kruger is ProjNET's Transverse_Mercator). No datum shift: datums differ only by their spheroids there.
+    // (Gauss_Kruger is ProjNET's Transverse_Mercator). No datum shift: as ArcObjects without a geographic transformation,
+    // longitude and latitude on the one system's geographic system are kept on the other's, whatever their spheroids.
     // Unknown systems, and systems ProjNET cannot build, keep the coordinates.
     internal static class SrProjection
     {
-        static readonly Dictionary<string, ProjNet.CoordinateSystems.Transformations.MathTransform> cache =
-            new Dictionary<string, ProjNet.CoordinateSystems.Transformations.MathTransform>();
+        static readonly Dictionary<string, Func<double, double, (double, double)>> cache = new Dictionary<string, Func<double, double, (double, double)>>();
 
         public static Func<Vtx, Vtx> Between(ISpatialReference from, ISpatialReference to)
         {
             if (!(from is SpatialReferenceBase a) || !(to is SpatialReferenceBase b) || a is UnknownCoordinateSystemClass || b is UnknownCoordinateSystemClass) return null;
             string sa = SrWkt.Signature(a), sb = SrWkt.Signature(b);
             if (sa == sb) return null;
-            ProjNet.CoordinateSystems.Transformations.MathTransform t;
+            Func<double, double, (double, double)> t;
             lock (cache) if (!cache.TryGetValue(sa + ">" + sb, out t)) cache[sa + ">" + sb] = t = Create(a, b);
             if (t == null) return null;
-            return v => { var (x, y) = t.Transform(v.X, v.Y); v.X = x; v.Y = y; return v; };
+            return v => { var (x, y) = t(v.X, v.Y); v.X = x; v.Y = y; return v; };
         }
 
-        static ProjNet.CoordinateSystems.Transformations.MathTransform Create(SpatialReferenceBase a, SpatialReferenceBase b)
+        static Func<double, double, (double, double)> Create(SpatialReferenceBase a, SpatialReferenceBase b)
         {
             var f = new ProjNet.CoordinateSystems.CoordinateSystemFactory();
+            var ctf = new ProjNet.CoordinateSystems.Transformations.CoordinateTransformationFactory();
             ProjNet.CoordinateSystems.CoordinateSystem Cs(SpatialReferenceBase s) => f.CreateFromWkt(SrWkt.Write(s).Replace("\"Gauss_Kruger\"", "\"Transverse_Mercator\""));
-            try { return new ProjNet.CoordinateSystems.Transformations.CoordinateTransformationFactory().CreateFromCoordinateSystems(Cs(a), Cs(b)).MathTransform; }
+            ProjNet.CoordinateSystems.GeographicCoordinateSystem Geo(ProjNet.CoordinateSystems.CoordinateSystem c) =>
+                (c as ProjNet.CoordinateSystems.ProjectedCoordinateSystem)?.GeographicCoordinateSystem ?? (ProjNet.CoordinateSystems.GeographicCoordinateSystem)c;
+            try
+            {
+                ProjNet.CoordinateSystems.CoordinateSystem ca = Cs(a), cb = Cs(b);
+                var toGeo = ctf.CreateFromCoordinateSystems(ca, Geo(ca)).MathTransform;
+                var fromGeo = ctf.CreateFromCoordinateSystems(Geo(cb), cb).MathTransform;
+                return (x, y) => { var (lon, lat) = toGeo.Transform(x, y); return fromGeo.Transform(lon, lat); };
+            }
             catch (Exception) { return null; }
         }
     }
