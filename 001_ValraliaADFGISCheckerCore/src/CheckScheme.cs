@@ -1359,9 +1359,8 @@ namespace Valralia.ADF.GIS.CheckerCore
                 }
                 else//如果系统不询问，则保存最大容量记录数
                 {
-                    // Without asking, only CancelSaveAllError is set; NeedSavedErrorCount keeps
-                    // whatever value the item supplied.
                     e.CancelSaveAllError = true;
+                    e.NeedSavedErrorCount = this._maxErrorCount;
                 }
             }
         }

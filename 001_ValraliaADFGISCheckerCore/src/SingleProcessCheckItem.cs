@@ -572,9 +572,9 @@ namespace Valralia.ADF.GIS.CheckerCore
                 }
                 else
                 {
-                    // Without asking, saving is cancelled and NeedSavedErrorCount is left as it
-                    // came in.
+                    // Without asking, only the first maximum-count errors are saved.
                     e.CancelSaveAllError = true;
+                    e.NeedSavedErrorCount = _maxErrorCount;
                 }
 
             }

@@ -1448,12 +1448,12 @@ namespace Valralia.ADF.GIS.CheckerCore
 
         public void SetErrorBSMValue(ESRI.ArcGIS.Geodatabase.IFeature feature, ref CheckError error)
         {
-            // -1 stands for "no value". A missing BSM field or a failed read leaves
-            // ErrorFeatureBSM unchanged, and a stored BSM of -1 is treated the same way. A BSM of
-            // 1052 is stored as "1052".
+            // -1 stands for "no value". A missing feature (a gap has none), a missing BSM field or
+            // a failed read leaves ErrorFeatureBSM unchanged, and a stored BSM of -1 is treated the
+            // same way. A BSM of 1052 is stored as "1052".
             object value = -1;
 
-            int index = feature.Fields.FindField("BSM");
+            int index = feature == null ? -1 : feature.Fields.FindField("BSM");
             if (index < 0)
             {
                 value = -1;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using Valralia.ADF.GIS.CheckerCore;
@@ -174,6 +175,26 @@ namespace Valralia.Tests.GP
             CopyToTopology(task, ws, "PARCEL");
 
             Assert.Equal(new List<string> { "PARCEL:2" }, RulesData.Run(item));
+        }
+
+        /// <summary>
+        /// Two parcels leaving a planted hole (4..6) between them: the gaps, which belong to no
+        /// parcel (OriginOID 0), are reported as 存在缝隙, the hole and (as in ArcGIS) the outer
+        /// boundary.
+        /// </summary>
+        [Fact]
+        public void AreaNoGapsCustomEx_ReportsTheHoleBetweenParcels()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "PARCEL", Polygon, new UnknownCoordinateSystemClass(),
+                "POLYGON((0 0,5 0,5 4,4 4,4 6,5 6,5 10,0 10,0 0))", "POLYGON((5 0,10 0,10 10,5 10,5 6,6 6,6 4,5 4,5 0))");
+            CheckClass parcel = RulesData.Class("PARCEL", enumFeatureLayerType.FTPolygon);
+            CheckItem item = Item("G1", "缝隙", new Valralia.ADF.GIS.CheckerCore.Rules.AreaNoGapsCustomEx { CheckDataSet = RulesData.Dataset(parcel) });
+            RulesData.OpenTask(root, new[] { item }, parcel);
+
+            RulesData.Run(item);
+            System.Data.DataTable t = Valralia.ADF.GIS.CheckerCore.Utility.ApplicationUtility.GlobalDBHelper.DoQueryEx("select ERRORDESCRIPTION from ERRORINFO");
+            Assert.Equal(2, t.Rows.Cast<System.Data.DataRow>().Count(r => Equals(r[0], "存在缝隙")));
         }
 
         [Fact]

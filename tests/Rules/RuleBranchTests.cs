@@ -109,5 +109,46 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new List<string> { "DJB:2", "DJB:3" }, RulesData.Run(tableNotNull));
             Assert.Equal(new List<string> { "EMPTY:-1" }, RulesData.Run(layers));
         }
+
+        /// <summary>
+        /// 环境设置 capping errors at 2 without asking (超出时询问 off): the check, run as the program
+        /// runs it after a start with those settings, stores the first 2 of the 3 errors. (A new domain
+        /// reads them: Mono's RefreshSection does not reread settings once read.)
+        /// </summary>
+        [Fact]
+        public void ErrorCapWithoutAsking_StoresTheFirstErrors()
+        {
+            string root = NewFolder();
+            System.AppDomainSetup setup = new System.AppDomainSetup { ApplicationBase = System.AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = Path.Combine(root, "app.config") };
+            File.Copy(System.AppDomain.CurrentDomain.SetupInformation.ConfigurationFile, setup.ConfigurationFile);
+            System.Configuration.Configuration config = System.Configuration.ConfigurationManager.OpenMappedExeConfiguration(
+                new System.Configuration.ExeConfigurationFileMap { ExeConfigFilename = setup.ConfigurationFile }, System.Configuration.ConfigurationUserLevel.None);
+            config.AppSettings.Settings["IsOpenMaxErrorCountDef"].Value = "true";
+            config.AppSettings.Settings["IsAskforMaxErrorCount"].Value = "false";
+            config.AppSettings.Settings["MaxErrorCount"].Value = "2";
+            config.Save(System.Configuration.ConfigurationSaveMode.Modified);
+            System.AppDomain domain = System.AppDomain.CreateDomain("capped", null, setup);
+            try
+            {
+                domain.SetData("root", root);
+                domain.DoCallBack(CheckWithTheSettings);
+                Assert.Equal("ROAD:2 ROAD:3", domain.GetData("errors"));
+            }
+            finally
+            {
+                System.AppDomain.Unload(domain);
+            }
+        }
+
+        static void CheckWithTheSettings()
+        {
+            string root = (string)System.AppDomain.CurrentDomain.GetData("root");
+            Data(Path.Combine(root, "data.mdb"));
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S));
+            CheckTask task = RulesData.OpenTask(root, new[] { Item("X2", "非空", new NotNull { CheckFields = RulesData.Fields(road["NAME"]) }) }, road);
+            task.Scheme.ChkTask = task;
+            task.Scheme.Start();
+            System.AppDomain.CurrentDomain.SetData("errors", string.Join(" ", RulesData.Errors("X2")));
+        }
     }
 }

@@ -154,11 +154,14 @@ namespace Valralia.Tests.Rules
             RulesData.AddFeatureClass(ws, "DLTB", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(),
                 "POLYGON((38500900 4425200,38504300 4425200,38504300 4428500,38500900 4428500,38500900 4425200))",
                 "POLYGON((38500000.2 4426000,38500000.5 4426000,38500000.5 4426100,38500000.2 4426100,38500000.2 4426000))");
-            CheckClass dltb = RulesData.Class("DLTB", enumFeatureLayerType.FTPolygon);
-            CheckItem item = Item("H1", "图幅内接边", new FeatureJoinInFrame { CheckDataset = RulesData.Dataset(dltb), Cluster = 0.1, BufferTol = 1 });
-            RulesData.OpenTask(root, "J50G001001.mdb", new[] { item }, dltb);
+            // Roads ending on the west edge (1), 0.5 m short of it (2), running 5 m past it (3).
+            RulesData.AddFeatureClass(ws, "ROAD", Line, new UnknownCoordinateSystemClass(), "LINESTRING(38500000 4426500,38500100 4426500)",
+                "LINESTRING(38500000.5 4426600,38500100 4426600)", "LINESTRING(38499995 4426700,38500100 4426700)");
+            CheckClass dltb = RulesData.Class("DLTB", enumFeatureLayerType.FTPolygon), road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine);
+            CheckItem item = Item("H1", "图幅内接边", new FeatureJoinInFrame { CheckDataset = RulesData.Dataset(dltb, road), Cluster = 0.1, BufferTol = 1 });
+            RulesData.OpenTask(root, "J50G001001.mdb", new[] { item }, dltb, road);
 
-            Assert.Equal(new List<string> { "DLTB:2" }, RulesData.Run(item));
+            Assert.Equal(new List<string> { "DLTB:2", "ROAD:2", "ROAD:3" }, RulesData.Run(item));
         }
 
         [Fact]

@@ -364,9 +364,9 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         double distance1 = 0;
                         double distance2 = 0;
                         ploImage = (IProximityOperator)pfirst;
-                        distance1 = ploImage.ReturnDistance(m_pGeoFrame); //取得点和图框线之间的距离
+                        distance1 = ploImage.ReturnDistance(((ITopologicalOperator)m_pGeoFrame).Boundary); //取得点和图框线之间的距离
                         ploImage = (IProximityOperator)psecond;
-                        distance2 = ploImage.ReturnDistance(m_pGeoFrame);
+                        distance2 = ploImage.ReturnDistance(((ITopologicalOperator)m_pGeoFrame).Boundary);
                         //<1>
                         if (first)//第一个点在图幅外时
                         {
