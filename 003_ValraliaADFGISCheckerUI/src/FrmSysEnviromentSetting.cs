@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
@@ -133,6 +134,9 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 config.Save(ConfigurationSaveMode.Modified);
                 ConfigurationManager.RefreshSection("appSettings");
+                // Mono's RefreshSection keeps the settings it read first: drop its cached configuration so that they are read again.
+                object system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic)?.GetValue(null);
+                system?.GetType().GetField("cfg", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(system, null);
 
                 WriteIni(IniFileEx.FilePath, INI_SECTION, INI_KEY, ((int)_spnSubmit.Value).ToString());
 

@@ -1,10 +1,13 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using Valralia.ADF.GIS.CheckerCore;
 using Valralia.ADF.GIS.CheckerCore.Rules;
 using Valralia.ADF.GIS.CheckerRules;
+using Valralia.ADF.GIS.CheckerUI;
 using Xunit;
 using static Valralia.Tests.TestData;
 
@@ -65,25 +68,6 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new List<string> { "ROAD:" + (f + 1), "ROAD:" + (f + 2), "ROAD:" + (f + 3) }, RulesData.Run(item));
         }
 
-        /// <summary>
-        /// Under an error cap of 1 (环境设置 MaxErrorCount, answered as CheckScheme's BeforeSaveError2DB
-        /// handler answers it) only the first error is stored, as ERRORBASEINFO records it.
-        /// </summary>
-        [Fact]
-        public void ErrorCap_StoresOnlyTheFirstErrors()
-        {
-            string root = NewFolder();
-            Data(Path.Combine(root, "data.mdb"));
-            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S));
-            CheckItem item = Item("X1", "非空", new NotNull { CheckFields = RulesData.Fields(road["NAME"]) });
-            item.BeforeSaveError2DB += (sender, e) => { e.CancelSaveAllError = true; e.NeedSavedErrorCount = 1; };
-            RulesData.OpenTask(root, new[] { item }, road);
-
-            Assert.Equal(new List<string> { "ROAD:2" }, RulesData.Run(item));
-            System.Data.DataRow info = Valralia.ADF.GIS.CheckerCore.Utility.ApplicationUtility.GlobalDBHelper.DoQueryEx("select F_ALLCOUNT, F_SAVECOUNT from ERRORBASEINFO where F_CHECKITEMCODE = 'X1'").Rows[0];
-            Assert.Equal("3:1", info[0] + ":" + info[1]);
-        }
-
         static CheckTask ApplicationUtilityTask() => Valralia.ADF.GIS.CheckerCore.Utility.ApplicationUtility.CurrentRuntime.CurrentTask;
 
         [Fact]
@@ -111,44 +95,40 @@ namespace Valralia.Tests.Rules
         }
 
         /// <summary>
-        /// 环境设置 capping errors at 2 without asking (超出时询问 off): the check, run as the program
-        /// runs it after a start with those settings, stores the first 2 of the 3 errors. (A new domain
-        /// reads them: Mono's RefreshSection does not reread settings once read.)
+        /// 环境设置 capping errors at 2 without asking (超出时询问 off): the scheme's check stores the
+        /// first 2 of the 3 errors, and ERRORBASEINFO counts 3 found, 2 saved.
         /// </summary>
         [Fact]
         public void ErrorCapWithoutAsking_StoresTheFirstErrors()
         {
             string root = NewFolder();
-            System.AppDomainSetup setup = new System.AppDomainSetup { ApplicationBase = System.AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = Path.Combine(root, "app.config") };
-            File.Copy(System.AppDomain.CurrentDomain.SetupInformation.ConfigurationFile, setup.ConfigurationFile);
-            System.Configuration.Configuration config = System.Configuration.ConfigurationManager.OpenMappedExeConfiguration(
-                new System.Configuration.ExeConfigurationFileMap { ExeConfigFilename = setup.ConfigurationFile }, System.Configuration.ConfigurationUserLevel.None);
-            config.AppSettings.Settings["IsOpenMaxErrorCountDef"].Value = "true";
-            config.AppSettings.Settings["IsAskforMaxErrorCount"].Value = "false";
-            config.AppSettings.Settings["MaxErrorCount"].Value = "2";
-            config.Save(System.Configuration.ConfigurationSaveMode.Modified);
-            System.AppDomain domain = System.AppDomain.CreateDomain("capped", null, setup);
-            try
-            {
-                domain.SetData("root", root);
-                domain.DoCallBack(CheckWithTheSettings);
-                Assert.Equal("ROAD:2 ROAD:3", domain.GetData("errors"));
-            }
-            finally
-            {
-                System.AppDomain.Unload(domain);
-            }
-        }
-
-        static void CheckWithTheSettings()
-        {
-            string root = (string)System.AppDomain.CurrentDomain.GetData("root");
             Data(Path.Combine(root, "data.mdb"));
             CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S));
             CheckTask task = RulesData.OpenTask(root, new[] { Item("X2", "非空", new NotNull { CheckFields = RulesData.Fields(road["NAME"]) }) }, road);
-            task.Scheme.ChkTask = task;
-            task.Scheme.Start();
-            System.AppDomain.CurrentDomain.SetData("errors", string.Join(" ", RulesData.Errors("X2")));
+            FrmSysEnviromentSetting settings = FrmSysEnviromentSetting.GetSingle();
+            settings.Init(null);
+            CheckBox cap = UI1Data.All(settings).OfType<CheckBox>().Single(c => c.Name == "chkIsOpenMaxErrorCountDef");
+            NumericUpDown max = UI1Data.All(settings).OfType<NumericUpDown>().Single(c => c.Name == "spnMaxErrorCount");
+            bool capBefore = cap.Checked;
+            decimal maxBefore = max.Value;
+            try
+            {
+                cap.Checked = true;
+                max.Value = 2;
+                settings.Apply();
+                task.Scheme.ChkTask = task;
+                task.Scheme.Start();
+                Assert.Equal(new List<string> { "ROAD:2", "ROAD:3" }, RulesData.Errors("X2"));
+                System.Data.DataRow info = Valralia.ADF.GIS.CheckerCore.Utility.ApplicationUtility.GlobalDBHelper.DoQueryEx("select F_ALLCOUNT, F_SAVECOUNT from ERRORBASEINFO").Rows[0];
+                Assert.Equal("3:2", info[0] + ":" + info[1]);
+            }
+            finally
+            {
+                cap.Checked = capBefore;
+                max.Value = maxBefore;
+                settings.Apply();
+                settings.Dispose();
+            }
         }
     }
 }
