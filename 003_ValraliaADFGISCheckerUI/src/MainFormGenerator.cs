@@ -1061,6 +1061,8 @@ namespace Valralia.ADF.GIS.CheckerUI
                 _ucErrorList.OnRefreshView += new OnRefreshViewEventHandler(ucErrorList_OnRefreshView);
                 _ucErrorList.OnLoadCoordinateImportUI += new OnLoadCoordinateImportUIEventHandler(ucErrorList_OnLoadCoordinateImportUI);
                 _ucErrorList.OnCheckControlActived += new OnCheckControlActivedEventHandler(_ucErrorList_OnCheckControlActived);
+                _ucErrorList.NotityArtiCheckLocate += _ucTabErrors_NotityArtiCheckLocate;
+                _ucErrorList.NotityArtiCheckDelete += _ucTabErrors_NotityArtiCheckDelete;
                 // The list draws and reads manual findings on the main map, whichever way a
                 // manual check is started.
                 _ucErrorList.Map = _mapControl.Map;
@@ -1135,6 +1137,8 @@ namespace Valralia.ADF.GIS.CheckerUI
             {
                 ucBatchExcuteRuntime.Show();
                 ucBatchExcuteRuntime.BringToFront();
+                // After an automatic check the control lives in the AutoForm dialog of ShowAutoCheckForm: show it again.
+                (ucBatchExcuteRuntime.Parent as Form)?.ShowDialog();
             }
         }
 
@@ -3320,8 +3324,16 @@ namespace Valralia.ADF.GIS.CheckerUI
         {
             try
             {
+                // As the error list's own 错误截图: the picture goes to the error focused in the list.
+                currentImageError = _ucErrorList.FocusedError;
+                if (currentImageError == null)
+                {
+                    DevMessageUtil.ShowMessageDialog("请先在错误列表中选择错误！");
+                    return;
+                }
                 SaveErrorImage errImageSave = new SaveErrorImage();
                 errImageSave.OnCreate(_ucMapPreViewControl.UCMapPreview.MapControl.MainMap.Object);
+                errImageSave.OnGetErrorImageEnvent += new SaveErrorImage.OnGetErrorImagesHandler(errImageSave_OnGetErrorImageEnvent);
                 // OnClick activates the capture tool before it becomes the map's current tool.
                 errImageSave.OnClick();
 

@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using DevExpress.XtraBars;
+using DevExpress.XtraBars.Ribbon;
 using Valralia.ADF.GIS.CheckerUI;
 using Valralia.ADF.GIS.CheckerUI.Runtime;
 using Xunit;
@@ -27,6 +30,10 @@ namespace Valralia.Tests
                 Assert.Equal(DockStyle.Fill, form.MainPanel.Dock);
                 UCMapPreviewControl workArea = form.MainPanel.Controls.OfType<UCMapPreviewControl>().Single();
                 Assert.Equal(DockStyle.Fill, workArea.Dock);
+                // Every ribbon button lies within its group's box, on every page.
+                List<Control> buttons = UI1Data.All(form.Controls.OfType<RibbonControl>().Single()).Where(c => c.Tag is BarItem).ToList();
+                Assert.Equal(38, buttons.Count);
+                Assert.All(buttons, b => Assert.True(b.Parent.ClientRectangle.Contains(b.Bounds) && b.Parent.Parent.DisplayRectangle.Contains(b.Parent.Bounds), b.Text));
             }
         }
     }

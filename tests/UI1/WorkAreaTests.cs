@@ -261,6 +261,25 @@ namespace Valralia.Tests.UI1
         }
 
         [Fact]
+        public void J6_DrawnFindingIsLocatedOnTheMap()
+        {
+            NewAndOpenTask();
+            LoadAllData();
+            Click("InitExcuteAcitCheck");
+            DrawFinding();
+
+            TreeView tree = UI1Data.All(WorkArea).OfType<UCErrorResultEx>().Single().Tree;
+            Raise(tree, "OnNodeMouseDoubleClick", new TreeNodeMouseClickEventArgs(tree.Nodes.Cast<TreeNode>().SelectMany(Flatten).Single(n => n.Tag is CheckItem), MouseButtons.Left, 2, 0, 0));
+            UCErrorList list = UI1Data.All(_form).OfType<UCErrorList>().Single();
+            LoactionInfo drawn = ArtiCheckInfo.GetLocationInfo(list.Errors.Single().ID);
+            UI1Data.All(list).OfType<ToolStrip>().First().Items.Cast<ToolStripItem>().First(i => i.Text == "定位").PerformClick();
+            // The view is centred on the drawn point.
+            ESRI.ArcGIS.Geometry.IEnvelope extent = WorkArea.UCMapPreview.MainMap.Extent;
+            Assert.Equal(drawn.XMin, (extent.XMin + extent.XMax) / 2, 3);
+            Assert.Equal(drawn.YMin, (extent.YMin + extent.YMax) / 2, 3);
+        }
+
+        [Fact]
         public void J7_ImportedCoordinatesGiveThePlanePositionErrors()
         {
             CheckTask task = NewAndOpenTask();

@@ -27,9 +27,10 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime
 {
     /// <summary>
     /// 错误列表: the errors of a check item (or of every item of a type) in a grid. Double-click
-    /// locates an error (OnDoubleClickEx; manual findings are located here), the toolbar marks
-    /// exceptions, deletes manual findings, asks for an error picture (OnSaveErrorEvent), clears
-    /// the map graphics and imports coordinate files for the precision checks.
+    /// locates an error (OnDoubleClickEx; a manual finding through NotityArtiCheckLocate), the
+    /// toolbar marks exceptions, deletes manual findings (NotityArtiCheckDelete), asks for an error
+    /// picture (OnSaveErrorEvent), clears the map graphics and imports coordinate files for the
+    /// precision checks.
     /// </summary>
     public class UCErrorList : UserControl
     {
@@ -40,6 +41,9 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime
         public event OnRefreshViewEventHandler OnRefreshView;
         public event OnLoadCoordinateImportUIEventHandler OnLoadCoordinateImportUI;
         public event OnCheckControlActivedEventHandler OnCheckControlActived;
+        /// <summary>A manual finding is located (its location with its layer and data name) or deleted (its id).</summary>
+        public event Action<ElementLocationArgs> NotityArtiCheckLocate;
+        public event Action<int> NotityArtiCheckDelete;
 
         /// <summary>The plane-position result panel (mean square error, check method).</summary>
         public UCPlanePositionError ucPlanePositionError = new UCPlanePositionError { Dock = DockStyle.Bottom, Visible = false };
@@ -210,7 +214,9 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime
                     LoactionInfo info = ArtiCheckInfo.GetLocationInfo(error.ID);
                     if (info != null)
                     {
-                        LocationHelper.LocateArtiCheckError(new ElementLocationArgs { LocateInfo = info }, Map);
+                        info.LayerName = error.LayerName;
+                        info.DataName = error.CheckObjectFile;
+                        NotityArtiCheckLocate?.Invoke(new ElementLocationArgs { LocateInfo = info });
                         return;
                     }
                 }
@@ -265,7 +271,7 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime
             if (ArtiCheckInfo.Delete(error.ID))
             {
                 Reload();
-                OnRefreshView?.Invoke();
+                NotityArtiCheckDelete?.Invoke(error.ID);
                 OnOperateErrorFinished?.Invoke(CurrentTask, enumCheckErrorType.ArticialCheck);
             }
         }

@@ -22,11 +22,13 @@ namespace DevExpress.XtraBars.Ribbon
 
     public class RibbonPageGroup : Component
     {
-        private readonly FlowLayoutPanel _buttons = new FlowLayoutPanel { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = false, Dock = DockStyle.Fill, Margin = new Padding(0) };
+        private readonly FlowLayoutPanel _buttons = new FlowLayoutPanel { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = false, Margin = new Padding(0) };
         internal readonly GroupBox UI = new GroupBox { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, Padding = new Padding(2), Margin = new Padding(2) };
 
         public RibbonPageGroup(string text)
         {
+            // Placed below the caption, not docked: the AutoSize box then takes the buttons' width.
+            _buttons.Location = UI.DisplayRectangle.Location;
             UI.Controls.Add(_buttons);
             Text = text;
             ItemLinks.Changed += (s, e) => RebuildButtons();
