@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraBars;
@@ -30,10 +31,20 @@ namespace Valralia.Tests
                 Assert.Equal(DockStyle.Fill, form.MainPanel.Dock);
                 UCMapPreviewControl workArea = form.MainPanel.Controls.OfType<UCMapPreviewControl>().Single();
                 Assert.Equal(DockStyle.Fill, workArea.Dock);
-                // Every ribbon button lies within its group's box, on every page.
+                // In the window as large as the screen, every ribbon button lies within its group's box and its page.
+                form.Bounds = Screen.PrimaryScreen.WorkingArea;
+                Application.DoEvents();
                 List<Control> buttons = UI1Data.All(form.Controls.OfType<RibbonControl>().Single()).Where(c => c.Tag is BarItem).ToList();
                 Assert.Equal(38, buttons.Count);
-                Assert.All(buttons, b => Assert.True(b.Parent.ClientRectangle.Contains(b.Bounds) && b.Parent.Parent.DisplayRectangle.Contains(b.Parent.Bounds), b.Text));
+                Assert.All(buttons, b =>
+                {
+                    Control group = b.Parent;
+                    Rectangle inGroup = b.Bounds;
+                    for (; !(group is GroupBox); group = group.Parent) inGroup.Offset(group.Location);
+                    Rectangle inPage = inGroup;
+                    inPage.Offset(group.Location);
+                    Assert.True(group.DisplayRectangle.Contains(inGroup) && group.Parent.ClientRectangle.Contains(inPage), b.Text);
+                });
             }
         }
     }

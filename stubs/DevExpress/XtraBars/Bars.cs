@@ -185,7 +185,7 @@ namespace DevExpress.XtraBars
         internal static Button CreateButton(BarItemLink link)
         {
             BarItem item = link.Item;
-            Button b = new Button { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, MinimumSize = new Size(60, 60), TextImageRelation = TextImageRelation.ImageAboveText, Margin = new Padding(2), Tag = item };
+            Button b = new Button { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, TextImageRelation = TextImageRelation.ImageBeforeText, Margin = new Padding(1), Tag = item };
             ToolTip tip = new ToolTip();
             EventHandler update = (s, e) =>
             {

@@ -42,7 +42,13 @@ namespace DevExpress.XtraBars.Ribbon
             List<Control> old = _buttons.Controls.Cast<Control>().ToList();
             _buttons.Controls.Clear();
             foreach (Control c in old) c.Dispose();
-            foreach (BarItemLink link in ItemLinks) _buttons.Controls.Add(BarItemUI.CreateButton(link));
+            // Small buttons, three to a column, as a ribbon shows them when its page is short of room.
+            FlowLayoutPanel column = null;
+            foreach (BarItemLink link in ItemLinks)
+            {
+                if (_buttons.Controls.Count == 0 || column.Controls.Count == 3) _buttons.Controls.Add(column = new FlowLayoutPanel { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, FlowDirection = FlowDirection.TopDown, WrapContents = false, Margin = new Padding(0) });
+                column.Controls.Add(BarItemUI.CreateButton(link));
+            }
         }
 
     }
@@ -89,7 +95,7 @@ namespace DevExpress.XtraBars.Ribbon
 
         public RibbonControl()
         {
-            Height = 120;
+            Height = 130;
             Controls.Add(_tabs);
             Manager = new RibbonBarManager(this);
             Pages.Ribbon = this;
