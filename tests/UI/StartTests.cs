@@ -1,5 +1,9 @@
+using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using DevExpress.XtraBars;
+using DevExpress.XtraBars.Ribbon;
 using Valralia.ADF.GIS.CheckerUI;
 using Valralia.ADF.GIS.CheckerUI.Runtime;
 using Xunit;
@@ -27,6 +31,20 @@ namespace Valralia.Tests
                 Assert.Equal(DockStyle.Fill, form.MainPanel.Dock);
                 UCMapPreviewControl workArea = form.MainPanel.Controls.OfType<UCMapPreviewControl>().Single();
                 Assert.Equal(DockStyle.Fill, workArea.Dock);
+                // In the window as large as the screen, every ribbon button lies within its group's box and its page.
+                form.Bounds = Screen.PrimaryScreen.WorkingArea;
+                Application.DoEvents();
+                List<Control> buttons = UI1Data.All(form.Controls.OfType<RibbonControl>().Single()).Where(c => c.Tag is BarItem).ToList();
+                Assert.Equal(38, buttons.Count);
+                Assert.All(buttons, b =>
+                {
+                    Control group = b.Parent;
+                    Rectangle inGroup = b.Bounds;
+                    for (; !(group is GroupBox); group = group.Parent) inGroup.Offset(group.Location);
+                    Rectangle inPage = inGroup;
+                    inPage.Offset(group.Location);
+                    Assert.True(group.DisplayRectangle.Contains(inGroup) && group.Parent.ClientRectangle.Contains(inPage), b.Text);
+                });
             }
         }
     }

@@ -22,11 +22,13 @@ namespace DevExpress.XtraBars.Ribbon
 
     public class RibbonPageGroup : Component
     {
-        private readonly FlowLayoutPanel _buttons = new FlowLayoutPanel { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = false, Dock = DockStyle.Fill, Margin = new Padding(0) };
+        private readonly FlowLayoutPanel _buttons = new FlowLayoutPanel { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = false, Margin = new Padding(0) };
         internal readonly GroupBox UI = new GroupBox { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, Padding = new Padding(2), Margin = new Padding(2) };
 
         public RibbonPageGroup(string text)
         {
+            // Placed below the caption, not docked: the AutoSize box then takes the buttons' width.
+            _buttons.Location = UI.DisplayRectangle.Location;
             UI.Controls.Add(_buttons);
             Text = text;
             ItemLinks.Changed += (s, e) => RebuildButtons();
@@ -40,7 +42,13 @@ namespace DevExpress.XtraBars.Ribbon
             List<Control> old = _buttons.Controls.Cast<Control>().ToList();
             _buttons.Controls.Clear();
             foreach (Control c in old) c.Dispose();
-            foreach (BarItemLink link in ItemLinks) _buttons.Controls.Add(BarItemUI.CreateButton(link));
+            // Small buttons, three to a column, as a ribbon shows them when its page is short of room.
+            FlowLayoutPanel column = null;
+            foreach (BarItemLink link in ItemLinks)
+            {
+                if (_buttons.Controls.Count == 0 || column.Controls.Count == 3) _buttons.Controls.Add(column = new FlowLayoutPanel { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, FlowDirection = FlowDirection.TopDown, WrapContents = false, Margin = new Padding(0) });
+                column.Controls.Add(BarItemUI.CreateButton(link));
+            }
         }
 
     }
@@ -87,7 +95,7 @@ namespace DevExpress.XtraBars.Ribbon
 
         public RibbonControl()
         {
-            Height = 120;
+            Height = 130;
             Controls.Add(_tabs);
             Manager = new RibbonBarManager(this);
             Pages.Ribbon = this;
