@@ -97,7 +97,7 @@ namespace Valralia.ADF.GIS.CheckerCore
 
                 if (ApplicationUtility.GlobalDBHelper.DoSQL(insertSql) < 0)
                 {
-                    return false;
+                    throw new Exception("Err");
                 }
 
                 string tempFile = null;
@@ -164,7 +164,7 @@ namespace Valralia.ADF.GIS.CheckerCore
 
                 if (ApplicationUtility.GlobalDBHelper.DoSQL(updateSql) < 0)
                 {
-                    return false;
+                    throw new Exception("Err");
                 }
 
                 string tempFile = null;
@@ -384,6 +384,13 @@ namespace Valralia.ADF.GIS.CheckerCore
             }
             catch
             {
+            }
+            finally
+            {
+                if (r != null)
+                {
+                    r.Close();
+                }
             }
 
             // Any failure returns null, the same as a missing row, so callers cannot tell the two
