@@ -1055,8 +1055,13 @@ namespace Valralia.ADF.GIS.CheckerCore
                             case enumMapIDPositionType.Top:
                             case enumMapIDPositionType.Left:
                             case enumMapIDPositionType.LeftTop:
-                            case enumMapIDPositionType.RightTop:
                                 adjacentMapNum = GetAdjacentMapNumber(mapNo, posType);
+                                break;
+                            case enumMapIDPositionType.RightTop:
+                                adjacentMapNum = GetAdjacentMapNumber(mapNo, enumMapIDPositionType.Top);
+                                break;
+                            case enumMapIDPositionType.LeftBottom:
+                                adjacentMapNum = GetAdjacentMapNumber(mapNo, enumMapIDPositionType.Left);
                                 break;
                             default:
                                 adjacentMapNum = mapNo;
@@ -1069,7 +1074,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                             case enumMapIDPositionType.Top:
                             case enumMapIDPositionType.LeftTop:
                             case enumMapIDPositionType.RightTop:
-                                adjacentMapNum = GetAdjacentMapNumber(mapNo, posType);
+                                adjacentMapNum = GetAdjacentMapNumber(mapNo, enumMapIDPositionType.Top);
                                 break;
                             default:
                                 adjacentMapNum = mapNo;
@@ -1080,11 +1085,15 @@ namespace Valralia.ADF.GIS.CheckerCore
                         switch (posType)
                         {
                             case enumMapIDPositionType.Top:
-                            case enumMapIDPositionType.LeftTop:
                             case enumMapIDPositionType.Right:
                             case enumMapIDPositionType.RightTop:
-                            case enumMapIDPositionType.RightBottom:
                                 adjacentMapNum = GetAdjacentMapNumber(mapNo, posType);
+                                break;
+                            case enumMapIDPositionType.LeftTop:
+                                adjacentMapNum = GetAdjacentMapNumber(mapNo, enumMapIDPositionType.Top);
+                                break;
+                            case enumMapIDPositionType.RightBottom:
+                                adjacentMapNum = GetAdjacentMapNumber(mapNo, enumMapIDPositionType.Right);
                                 break;
                             default:
                                 adjacentMapNum = mapNo;
@@ -1097,7 +1106,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                             case enumMapIDPositionType.Left:
                             case enumMapIDPositionType.LeftTop:
                             case enumMapIDPositionType.LeftBottom:
-                                adjacentMapNum = GetAdjacentMapNumber(mapNo, posType);
+                                adjacentMapNum = GetAdjacentMapNumber(mapNo, enumMapIDPositionType.Left);
                                 break;
                             default:
                                 adjacentMapNum = mapNo;
@@ -1110,7 +1119,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                             case enumMapIDPositionType.Right:
                             case enumMapIDPositionType.RightTop:
                             case enumMapIDPositionType.RightBottom:
-                                adjacentMapNum = GetAdjacentMapNumber(mapNo, posType);
+                                adjacentMapNum = GetAdjacentMapNumber(mapNo, enumMapIDPositionType.Right);
                                 break;
                             default:
                                 adjacentMapNum = mapNo;
@@ -1121,11 +1130,15 @@ namespace Valralia.ADF.GIS.CheckerCore
                         switch (posType)
                         {
                             case enumMapIDPositionType.Left:
-                            case enumMapIDPositionType.LeftTop:
                             case enumMapIDPositionType.LeftBottom:
                             case enumMapIDPositionType.Bottom:
-                            case enumMapIDPositionType.RightBottom:
                                 adjacentMapNum = GetAdjacentMapNumber(mapNo, posType);
+                                break;
+                            case enumMapIDPositionType.LeftTop:
+                                adjacentMapNum = GetAdjacentMapNumber(mapNo, enumMapIDPositionType.Left);
+                                break;
+                            case enumMapIDPositionType.RightBottom:
+                                adjacentMapNum = GetAdjacentMapNumber(mapNo, enumMapIDPositionType.Bottom);
                                 break;
                             default:
                                 adjacentMapNum = mapNo;
@@ -1138,7 +1151,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                             case enumMapIDPositionType.Bottom:
                             case enumMapIDPositionType.LeftBottom:
                             case enumMapIDPositionType.RightBottom:
-                                adjacentMapNum = GetAdjacentMapNumber(mapNo, posType);
+                                adjacentMapNum = GetAdjacentMapNumber(mapNo, enumMapIDPositionType.Bottom);
                                 break;
                             default:
                                 adjacentMapNum = mapNo;
@@ -1150,10 +1163,14 @@ namespace Valralia.ADF.GIS.CheckerCore
                         {
                             case enumMapIDPositionType.Right:
                             case enumMapIDPositionType.RightBottom:
-                            case enumMapIDPositionType.RightTop:
                             case enumMapIDPositionType.Bottom:
-                            case enumMapIDPositionType.LeftBottom:
                                 adjacentMapNum = GetAdjacentMapNumber(mapNo, posType);
+                                break;
+                            case enumMapIDPositionType.RightTop:
+                                adjacentMapNum = GetAdjacentMapNumber(mapNo, enumMapIDPositionType.Right);
+                                break;
+                            case enumMapIDPositionType.LeftBottom:
+                                adjacentMapNum = GetAdjacentMapNumber(mapNo, enumMapIDPositionType.Bottom);
                                 break;
                             default:
                                 adjacentMapNum = mapNo;
