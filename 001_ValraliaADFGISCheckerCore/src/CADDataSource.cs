@@ -20,7 +20,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 try
                 {
                     // Reading PathName probes the cached workspace. A null or unusable one throws
-                    // and is reopened from DataFileName below.
+                    // and is reopened from the folder of DataFileName below.
                     string paht = workspace.PathName;
                 }
                 catch
@@ -29,7 +29,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                    
                     string directoryName = System.IO.Path.GetDirectoryName(DataFileName);
                     // An exception from this reopen is not caught here and reaches the caller.
-                    workspace = pWorkspaceFactory.OpenFromFile(DataFileName, 0);
+                    workspace = pWorkspaceFactory.OpenFromFile(directoryName, 0);
 
                     ComReleaser.ReleaseCOMObject(pWorkspaceFactory);
                 }                           
@@ -41,7 +41,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     {
                         IWorkspaceFactory pWorkspaceFactory = new CadWorkspaceFactoryClass();
                         string directoryName = System.IO.Path.GetDirectoryName(DataFileName);
-                        workspace = pWorkspaceFactory.OpenFromFile(DataFileName, 0);
+                        workspace = pWorkspaceFactory.OpenFromFile(directoryName, 0);
 
                         ComReleaser.ReleaseCOMObject(pWorkspaceFactory);
                     }
