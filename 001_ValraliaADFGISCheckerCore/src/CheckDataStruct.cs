@@ -130,8 +130,8 @@ namespace Valralia.ADF.GIS.CheckerCore
             {
                 CheckClass cc = null;
                 CheckDataset cd = null;
-                // Returns the first CheckClass with a matching Name. At the first CheckDataset it
-                // returns that dataset's result, even null, so items after it are never searched.
+                // Returns the first CheckClass with a matching Name. A CheckDataset is searched in
+                // turn, and items after it are searched when it holds no match.
                 for (int i = 0; i < this.childItems.Count; i++)
                 {
                     object temp = childItems[i];
@@ -146,7 +146,11 @@ namespace Valralia.ADF.GIS.CheckerCore
                     if (temp is CheckDataset)
                     {
                         cd = temp as CheckDataset;
-                        return cd[name];
+                        cc = cd[name];
+                        if (cc != null)
+                        {
+                            return cc;
+                        }
                     }
                 }
 
