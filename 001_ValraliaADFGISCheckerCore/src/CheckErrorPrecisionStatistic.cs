@@ -466,8 +466,8 @@ namespace Valralia.ADF.GIS.CheckerCore
         }
 
         /// <summary>
-        /// Returns, through the ref parameters, the mean square error, the number of values above
-        /// GetError(item) and the gross error rate in percent. Returns false after logging any
+        /// Returns, through the ref parameters, the mean square error, the number of values whose
+        /// absolute value exceeds GetError(item) and the gross error rate in percent. Returns false after logging any
         /// exception.
         /// </summary>
         private bool GetErrorValue(ArrayList errorList, QualityItem item, ref double meanSquareError, ref int grossErrorCount, ref double coarseRate)
@@ -483,13 +483,13 @@ namespace Valralia.ADF.GIS.CheckerCore
                 int num4 = 0;
                 try
                 {
-                    // The test is on the signed value, so only values above the threshold count as
+                    // The test is on the absolute value, so values beyond the threshold count as
                     // gross. The rest are squared into num3 and counted in num4. Any exception
                     // here, such as an element that does not unbox to double, is swallowed and
                     // leaves partial totals.
                     foreach (double num5 in errorList)
                     {
-                        if (num5 > num2)
+                        if (Math.Abs(num5) > num2)
                         {
                             grossErrorCount++;
                         }
@@ -550,7 +550,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         /// <summary>
         /// Gross error threshold: twice ErrorIn0 for common precision, and 2√2 times ErrorIn0 for
         /// same precision. Example: ErrorIn0 = 0.5 gives 1.0 or 1.414. A null item or another type
-        /// gives 0, so every positive value counts as gross.
+        /// gives 0, so every non-zero value counts as gross.
         /// </summary>
         private double GetError(QualityItem item)
         {
