@@ -84,7 +84,7 @@ namespace Valralia.ADF.GIS.CheckerCore
 
 
                     //序号
-                    wordOp.FillCell(table, errorIndex, 1, errorIndex.ToString());
+                    wordOp.FillCell(table, errorIndex, 1, (errorIndex - col_index_Row).ToString());
                     //错误描述
                     wordOp.FillCell(table, errorIndex, 2, item.ErrorDescription);
                     if (item.ErrorImage != null)
