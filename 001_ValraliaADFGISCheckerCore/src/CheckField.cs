@@ -246,8 +246,8 @@ namespace Valralia.ADF.GIS.CheckerCore
         }
 
         /// <summary>
-        /// The fallback reads checkTable.Name, so when checkTable is null the exception is caught
-        /// and null is returned. A successful fallback also overwrites checkTableName.
+        /// When checkTable is null the fallback opens the table by the stored checkTableName.
+        /// A successful fallback also overwrites checkTableName.
         /// </summary>
         public ITable GetSourceTable()
         {
@@ -259,7 +259,10 @@ namespace Valralia.ADF.GIS.CheckerCore
                 }
                 else
                 {
-                    checkTableName = checkTable.Name;
+                    if (checkTable != null)
+                    {
+                        checkTableName = checkTable.Name;
+                    }
                     IWorkspace pTopWS = ApplicationUtility.CurrentRuntime.CurrentTask.TopoWorkspace;
                     IFeatureWorkspace curFeatureWORK = pTopWS as IFeatureWorkspace;
                     sourceTable = curFeatureWORK.OpenTable(checkTableName);
