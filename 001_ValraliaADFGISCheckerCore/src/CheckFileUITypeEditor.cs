@@ -30,7 +30,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 checkFile = (CheckFile)value;
             }
 
-            string filePath = string.Empty;
+            string filePath = checkFile.FilePath;
             OpenFiles(ref filePath);
             checkFile.FilePath = filePath;
             return checkFile;
