@@ -834,8 +834,8 @@ namespace Valralia.ADF.GIS.CheckerCore
 
         private static void AddCheckItem(CheckItem curItem, enumCheckErrorType chktype)
         {
-            // Only AutoCheck and ArticialCheck add items here. The item's IsManual flag must match
-            // the kind asked for.
+            // AutoAndArticialCheck adds every item. For AutoCheck and ArticialCheck, the item's
+            // IsManual flag must match the kind asked for.
             if (chktype == enumCheckErrorType.AutoCheck)
             {
                 if (curItem.IsManual == false)
@@ -849,6 +849,10 @@ namespace Valralia.ADF.GIS.CheckerCore
                 {
                     CheckItemsTemp.Add(curItem);
                 }
+            }
+            else if (chktype == enumCheckErrorType.AutoAndArticialCheck)
+            {
+                CheckItemsTemp.Add(curItem);
             }
         }
 
