@@ -140,7 +140,8 @@ namespace Valralia.ADF.GIS.CheckerCore
         /// <returns></returns>
         public bool Update(IDBHelper db)
         {
-            // No delete runs here, unlike Insert.
+            // The matching record is deleted first, as in Insert.
+            this.Delete(db);
             return CheckRuleErrorBaseDAL.SingleInstance.Insert(db, this);
         }
 
