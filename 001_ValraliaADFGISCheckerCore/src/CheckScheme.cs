@@ -808,7 +808,11 @@ namespace Valralia.ADF.GIS.CheckerCore
                     return false;
                 }
                 this._logArgs = new LogEventEventArgs();
+                this._successCount = 0;
+                this._errorCount = 0;
                 this.SingleProcessCheck(this.chkTask, items);
+                successCount = this._successCount;
+                errorCount = this._errorCount;
 
                 Dictionary<string, bool> dictFile = new Dictionary<string, bool>();
                 try
@@ -1193,6 +1197,10 @@ namespace Valralia.ADF.GIS.CheckerCore
             try
             {
                 int splitRuleCount = ConfigurationManager.AppSettings["SplitRuleCount"] == string.Empty ? 0 : Convert.ToInt32(ConfigurationManager.AppSettings["SplitRuleCount"]);
+                if (splitRuleCount == 0)
+                {
+                    splitRuleCount = Math.Max(runItems.Count, 1);
+                }
                 List<CheckItem> multiInputItems = null;
                 // splitRuleCount is the number of items per worker run. iRemainder is the number
                 // of full batches and iMod is the size of the last, partial one. For 23 items with
