@@ -135,14 +135,14 @@ namespace Valralia.ADF.GIS.CheckerCore
             pEnuSub.Reset();
             try
             {
-                // The loop stops at an empty name or at code 0, so code 0 is never added. A
+                // The loop stops at an empty name, and code 0 is skipped, so it is never added. A
                 // duplicate name makes Add throw; that is logged, and the entries added so far are
                 // kept.
-                while ((subTypeName = pEnuSub.Next(out subTypeCode)) != "")
+                while (!string.IsNullOrEmpty(subTypeName = pEnuSub.Next(out subTypeCode)))
                 {
                     if(subTypeCode==0)
                     {
-                        break ;
+                        continue ;
                     }
                     subTypeName = pSubTypes.get_SubtypeName(subTypeCode);
                     subtypes.Add(subTypeName, subTypeCode);
