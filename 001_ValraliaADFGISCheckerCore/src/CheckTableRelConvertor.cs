@@ -78,8 +78,8 @@ namespace Valralia.ADF.GIS.CheckerCore
         {
             if (context.PropertyDescriptor.PropertyType == typeof(EnumTableRelation)) 
             {
-                CheckRelationInfo checkRelationInfo = (CheckRelationInfo)src;
-                switch (checkRelationInfo.Relation) 
+                EnumTableRelation relation = (EnumTableRelation)src;
+                switch (relation) 
                 {
                     case EnumTableRelation.OneToOne:
                         return TableRelEnum.OneToOne.GetDescriptionText();
