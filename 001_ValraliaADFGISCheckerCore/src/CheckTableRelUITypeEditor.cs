@@ -27,7 +27,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         /// <param name="context">ITypeDescriptorContext，可用来获取其他上下文信息的上下文</param>
         /// <param name="provider">IServiceProvider，编辑值时使用的服务提供程序</param>
         /// <param name="value">要编辑的Object</param>
-        /// <returns>要编辑的对象。返回的对象可能是原对象本身，也可能是新对象；如果未更改值，则为null</returns>
+        /// <returns>要编辑的对象。返回的对象可能是原对象本身，也可能是新对象；如果未更改值，则为原对象</returns>
         public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, System.IServiceProvider provider, object value)
         {
             IWindowsFormsEditorService editorService = (IWindowsFormsEditorService) provider.GetService(typeof (IWindowsFormsEditorService));
@@ -58,7 +58,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     }
                 }
             }
-            return null;
+            return value;
         }
         /// <summary>
         /// 获取编辑样式
