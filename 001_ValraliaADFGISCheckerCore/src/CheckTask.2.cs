@@ -716,7 +716,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 string temppath = PathManagerUtil.GetPath_TempDoc();
                 if (Directory.Exists(rasterpath))
                 {
-                    CopyDirectory _CopyDirectory = new CopyDirectory(CheckFilePath, temppath);
+                    CopyDirectory _CopyDirectory = new CopyDirectory(rasterpath, temppath);
                     _CopyDirectory.StarCopy();
                 }
             }
