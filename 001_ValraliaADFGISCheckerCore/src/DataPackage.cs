@@ -51,6 +51,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             basePack.Name = Name;
             basePack.Description = Description;
             basePack.DataNameRuler = DataNameRuler;
+            basePack.IdentityType = IdentityType;
             basePack.CheckObject = CheckObject;
             basePack.IsCheckObject = IsCheckObject;
             basePack.CheckObjectType = CheckObjectType;
