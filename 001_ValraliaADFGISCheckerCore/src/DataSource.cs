@@ -71,8 +71,8 @@ namespace Valralia.ADF.GIS.CheckerCore
 
             get
             {
-                // Opens TargetDataFileName, which is only filled by GetRasterDataset. Until that
-                // call it is an empty string.
+                // Opens the folder of TargetDataFileName, which is only filled by GetRasterDataset.
+                // Until that call it is an empty string.
                 if (this.workspace == null)
                 {
                     try
@@ -80,7 +80,7 @@ namespace Valralia.ADF.GIS.CheckerCore
 
                         IWorkspaceFactory rasterWorkspaceFactory = new RasterWorkspaceFactoryClass();
                         string _ResultRasterPath = Path.GetDirectoryName(this.TargetDataFileName);
-                        workspace = rasterWorkspaceFactory.OpenFromFile(this.TargetDataFileName, 0);
+                        workspace = rasterWorkspaceFactory.OpenFromFile(_ResultRasterPath, 0);
                     }
                     catch (Exception )
                     {
