@@ -361,6 +361,9 @@ namespace Valralia.ADF.GIS.CheckerCore
                                 transferResult.endTime = DateTime.Now;
                                 transferResult.TransResultType = enumTransResultType.enumTransPartialSuccess;
                                 InvokeTransferResult(transferResult);
+                                StopEdit(trgFC, false);
+                                if (Marshal.IsComObject(sourceCursor)) Marshal.ReleaseComObject(sourceCursor);
+                                if (Marshal.IsComObject(targetCursor)) Marshal.ReleaseComObject(targetCursor);
                                 return false;
                             }
 
@@ -377,6 +380,9 @@ namespace Valralia.ADF.GIS.CheckerCore
                         {
                             try
                             {
+                                targetCursor.Flush();
+                                copyNumber = 0;
+                                if (Marshal.IsComObject(targetCursor)) Marshal.ReleaseComObject(targetCursor);
                                 StopEdit(trgFC, true);
                                 StartEdit(trgFC);
                                 targetCursor = null;
@@ -538,6 +544,11 @@ namespace Valralia.ADF.GIS.CheckerCore
                             }
                             catch (Exception exp)
                             {
+                                iError++;
+                                if (copyError != null)
+                                {
+                                    copyError(srcFCName, pRow.OID, exp);
+                                }
                                 
                             }
                         }
@@ -569,6 +580,9 @@ namespace Valralia.ADF.GIS.CheckerCore
                                 transferResult.endTime = DateTime.Now;
                                 transferResult.TransResultType = enumTransResultType.enumTransPartialSuccess;
                                 InvokeTransferResult(transferResult);
+                                StopEdit(trgFC, false);
+                                if (Marshal.IsComObject(sourceCursor)) Marshal.ReleaseComObject(sourceCursor);
+                                if (Marshal.IsComObject(targetCursor)) Marshal.ReleaseComObject(targetCursor);
                                 return false;
                             }
 
