@@ -93,10 +93,10 @@ namespace Valralia.ADF.GIS.CheckerCore
                     if (pDs.CanDelete())
                     {
                         pDs.Delete();
+                        // The subsets collection changes after a delete, so the enumeration restarts
+                        // from the beginning after each delete instead of continuing.
+                        pEnumDs.Reset();
                     }
-                    // The subsets collection changes after a delete, so the enumeration restarts
-                    // from the beginning on each pass instead of continuing.
-                    pEnumDs.Reset();
                     pDs = pEnumDs.Next();
 
 
@@ -320,7 +320,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             IEnumFieldError eFerrors;
             pfLdChk.Validate(fields, out eFerrors, out targetfields);
             // 创建目标图层
-            IObjectClassDescription ocDescr = new FeatureClassDescriptionClass();
+            IObjectClassDescription ocDescr = new ObjectClassDescriptionClass();
             IFeatureClassDescription pFDesc = ocDescr as IFeatureClassDescription;
             ITable targetClass = null;
             try
