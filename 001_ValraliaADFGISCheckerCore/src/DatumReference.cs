@@ -244,7 +244,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         /// <returns>转换结果</returns>
         public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value)
         {
-            if (value is CheckField)
+            if (value is string)
             {
                 try
                 {
