@@ -194,6 +194,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 _lineFeedback.Display = _hookHelper.ActiveView.ScreenDisplay;
                 _lineFeedback.Start(curScreenPoint);
                 _lastPoint = curScreenPoint;
+                _endPoint = curScreenPoint;
             }
             else
                 if (_lineFeedback != null)
@@ -299,9 +300,9 @@ namespace Valralia.ADF.GIS.CheckerCore
                     _fillSymbol = ToolHelper.MakeNewSimpleLineSymbol(_shapeColor, 1, esriSimpleLineStyle.esriSLSDash);
                 }
 
-                // A zero-width envelope, as for a vertical line, adds no element and leaves
+                // A zero-size envelope, as for a zero-length line, adds no element and leaves
                 // pElement as it was passed in.
-                if (geom != null && geom.IsEmpty == false && geom.Envelope.Width != 0)
+                if (geom != null && geom.IsEmpty == false && (geom.Envelope.Width != 0 || geom.Envelope.Height != 0))
                 {
                     IActiveView View = _hookHelper.ActiveView;
                     // _ShapeElement keeps only the latest shape, so ClearAllSelfElements removes
