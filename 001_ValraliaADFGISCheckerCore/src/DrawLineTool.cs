@@ -205,9 +205,9 @@ namespace Valralia.ADF.GIS.CheckerCore
                     _fillSymbol = ToolHelper.MakeNewSimpleLineSymbol(_shapeColor,1, esriSimpleLineStyle.esriSLSDash);
                 }
 
-                // A geometry whose envelope has zero width, such as a perfectly vertical line, is
-                // not added, and pElement stays null.
-                if (geom != null && (!geom.IsEmpty) && geom.Envelope.Width != 0)
+                // A geometry whose envelope has zero width and zero height, such as a line of
+                // repeated points, is not added, and pElement stays null.
+                if (geom != null && (!geom.IsEmpty) && (geom.Envelope.Width != 0 || geom.Envelope.Height != 0))
                 {
                     IActiveView p = _hookHelper.ActiveView;
                     _ShapeElement = ToolHelper.AddCreateElement2(geom, ref p, _fillSymbol);
