@@ -97,6 +97,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 IElement pEle = (IElement)pMarkerElement;
                 pEle.Geometry = tempPoint;
                 AddElement(pEle);
+                _ShapeElement = pEle;
                 // Listeners are called only when at least one has subscribed. They get the
                 // element, its type and the same point.
                 if (pEle != null && cs != null)
