@@ -128,7 +128,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 updatesql = SQLStringUtility.GetUpdateSQL(TABLE_NAME, GetFieldItems(), whereClause, ApplicationUtility.GlobalDBHelper);
                 if (ApplicationUtility.GlobalDBHelper.DoSQL(updatesql) < 0)
                 {
-                    return false;
+                    throw new Exception("Err");
                 }
                 // 插入文件部分
                 if (_model.ElementType == enumElementType.ElementCollection && _model.EleCollection != null)
@@ -272,7 +272,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             {
                 string strSql = "select {0} from {1} where {2}={3}";
                 strSql = string.Format(strSql, GetFld(), TABLE_NAME, ArtiCheckInfoDAL.Fld_F_ID, id);
-                IDataReader dr = ApplicationUtility.GlobalDBHelper.DoQuery(strSql);
+                using (IDataReader dr = ApplicationUtility.GlobalDBHelper.DoQuery(strSql))
                 if (dr.Read())
                 {
                     ErrorLoactionInfo model = new ErrorLoactionInfo();
