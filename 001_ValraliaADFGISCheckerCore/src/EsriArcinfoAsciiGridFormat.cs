@@ -29,6 +29,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             //dynamic check all EsriArc/Info Ascii Grid format
             DirectoryInfo dir = new DirectoryInfo(this._snifferDirectory);
 
+            dirList.Clear();
             GetDirInfo(dir);
             FileInfo[] files;
             foreach (DirectoryInfo d in dirList)
