@@ -94,7 +94,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     //声明对象
                     string path = "";
                     bool bFindScc = true;
-                    sAllfile.Sort();
+                    sAllfile.Sort(StringComparer.OrdinalIgnoreCase);
                     //遍历搜索栅格文件是否存在其他栅格文件
                     foreach (FileInfo adf in adffiles)
                     {
