@@ -242,10 +242,9 @@ namespace Valralia.ADF.GIS.CheckerCore
                     //读取有效的元数据项
                     Excel.Range xFieldRange, xValueRange;
 
-                    // Reads rows 1 to effectiveRows+1, so items are expected in consecutive rows
-                    // from row 1 down. For example, 10 non-blank names in rows 2 to 249 means rows
-                    // 1 to 11 are read.
-                    for (int i = 1; i <= effectiveRows + 1; i++)
+                    // Reads rows 1 to totalRows-1 and skips rows whose first cell is empty, so
+                    // blank rows between items do not end the read.
+                    for (int i = 1; i < totalRows; i++)
                     {
                         xFieldRange = xSheet.Cells[i, 1] as Excel.Range;
                         xValueRange = xSheet.Cells[i, 2] as Excel.Range;
