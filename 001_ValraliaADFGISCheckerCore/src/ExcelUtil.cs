@@ -167,6 +167,19 @@ namespace Valralia.ADF.GIS.CheckerCore
             {
 
                 LogHelper.Error.Append(e);
+                throw;
+            }
+            finally
+            {
+                // Excel is still quit if closing the workbook throws.
+                _xlsWorkBook = null;
+                if (_xlsApp != null)
+                {
+                    _xlsApp.DisplayAlerts = false;  // Do not prompt to save  
+                    _xlsApp.Quit();
+                    _xlsApp = null;
+                    GC.Collect();
+                }
             }
         }
 
@@ -199,6 +212,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             catch (Exception e)
             {
                 LogHelper.Error.Append(e);
+                throw;
             }
             finally
             {
