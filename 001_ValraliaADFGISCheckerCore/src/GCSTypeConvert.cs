@@ -101,7 +101,13 @@ namespace Valralia.ADF.GIS.CheckerCore
                 {
                     string _value = (string)value;
                     GCSClass gcs = new GCSClass();
-                    gcs.GcsType = (enumDatum)value;
+                    enumDatum? found = null;
+                    foreach (enumDatum d in Enum.GetValues(typeof(enumDatum)))
+                    {
+                        if (EnumMapHelper.GetStringFromEnum((Enum)d) == _value)
+                            found = d;
+                    }
+                    gcs.GcsType = found ?? (enumDatum)Enum.Parse(typeof(enumDatum), _value, true);
                     return gcs;
                 }
                 catch
