@@ -521,7 +521,7 @@ namespace Valralia.ADF.GIS.CheckerCore
 
                     //依据设置内外Buffer，对内外两方要素的分别设置
                     IList<IFeature> featureInSegment = GetFeatureBeside(checkFeatureClass1, _inWhereClause, OutsideSegmentBuffer, checkFeatureClass1.ShapeFieldName, esriSpatialRelEnum.esriSpatialRelIntersects);
-                    IList<IFeature> featureOutSegment = GetFeatureBeside(checkFeatureClass2, _outWhereClause, InsideSegmentBuffer, checkFeatureClass1.ShapeFieldName, esriSpatialRelEnum.esriSpatialRelIntersects);
+                    IList<IFeature> featureOutSegment = GetFeatureBeside(checkFeatureClass2, _outWhereClause, InsideSegmentBuffer, checkFeatureClass2.ShapeFieldName, esriSpatialRelEnum.esriSpatialRelIntersects);
                     // _inFeatureCount is overwritten for each boundary. After the run,
                     // InFeatureCount therefore gives the count from the last boundary that reached
                     // this line.
@@ -1194,10 +1194,9 @@ namespace Valralia.ADF.GIS.CheckerCore
                     }
                     else 
                     {
-                        // As in the other overload, matchId is the last result computed. It is
-                        // declared outside the loop, so with an empty featuresOut it keeps the
-                        // value left by the previous inner feature, or -1 for the first.
-                        if (matchId != -2 )
+                        // A feature that has an attribute-mismatch partner is reported only
+                        // through dicUnMatchForAtt, not as unmatched.
+                        if (!dicUnMatchForAtt.ContainsKey(thFeatureIn))
                         {
                             unmatchFeaturesout.Add(thFeatureIn);
                         }
