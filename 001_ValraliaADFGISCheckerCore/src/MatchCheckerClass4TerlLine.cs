@@ -608,7 +608,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             {
                 // The elevation list is built once per call and reused for every sheet 1 line.
                 List<double> evaltionList = CommonUtil.GetElevlst(_checkFeatureClass2, _elevationFieldName);
-                int fieldIndex = _checkFeatureClass2.FindField(_elevationFieldName);
+                int fieldIndex = _checkFeatureClass1.FindField(_elevationFieldName);
                 matchRecords = new List<IMatchRecord>();
                 unmatchFeaturesOut = new List<IFeature>();
                 dicUnMatchForAtt = new Dictionary<int, List<int>>();
