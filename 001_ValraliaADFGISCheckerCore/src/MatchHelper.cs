@@ -250,7 +250,12 @@ namespace Valralia.ADF.GIS.CheckerCore
                                 }
                                 // This fallback is only reached once some vertex of pFeatureOut
                                 // lies near the segment.
-                                value = pProximityOperator1.ReturnDistance(pFeatureOut.ShapeCopy);
+                                IGeometry pShapeOut = pFeatureOut.ShapeCopy;
+                                if (pSR != null)
+                                {
+                                    pShapeOut.Project(pSR);
+                                }
+                                value = pProximityOperator1.ReturnDistance(pShapeOut);
                                 if (value < tolerance)
                                 {
                                     nTotalOut = nTotalOut + 1;
