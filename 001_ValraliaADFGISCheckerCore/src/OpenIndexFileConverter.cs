@@ -53,6 +53,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 {
                     string val = (string)value;
                     OpenIndexFile uai = new OpenIndexFile();
+                    uai.FileName = val;
                     return uai;
                 }
                 catch
