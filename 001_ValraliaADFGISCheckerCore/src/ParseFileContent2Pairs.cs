@@ -167,7 +167,10 @@ namespace Valralia.ADF.GIS.CheckerCore
                             {
                                 line = line.Trim();
                                 System.Collections.DictionaryEntry entry = GetContent(line);
-                                metadataErrorPair.Add(entry.Key.ToString(), entry.Value.ToString());
+                                if (entry.Key != null && !metadataErrorPair.ContainsKey(entry.Key.ToString()))
+                                {
+                                    metadataErrorPair.Add(entry.Key.ToString(), entry.Value.ToString());
+                                }
                                 lineindex++;
                             }
                         }
@@ -239,7 +242,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             System.Collections.DictionaryEntry dictionaryEntry = new System.Collections.DictionaryEntry();
             System.Collections.Generic.IList<string> parts = Disassembler.DisassembleString(strLine);
             string MetaDataColNum = System.Configuration.ConfigurationManager.AppSettings["MetaDataColNum"].ToUpper() == "4" ? "4" : "3";
-            if (parts.Count >= 2)
+            if (parts.Count >= (MetaDataColNum == "4" ? 3 : 2))
             {
                 if (MetaDataColNum == "4")
                 {
@@ -381,7 +384,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 if (xSheet != null)
                 {
                     int rowCount = xSheet.Rows.Count;
-                    int rowLast = xSheet.UsedRange.Rows.Count;
+                    int rowLast = xSheet.UsedRange.Row + xSheet.UsedRange.Rows.Count - 1;
                     int colLast = xSheet.UsedRange.Columns.Count;
                     int rowFirst = xSheet.UsedRange.Row;
                     int colFirst = xSheet.UsedRange.Column;
