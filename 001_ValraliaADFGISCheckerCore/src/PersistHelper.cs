@@ -355,6 +355,8 @@ namespace Valralia.ADF.GIS.CheckerCore
                 }
                 catch
                 {
+                    _ULARGE_INTEGER newPos;
+                    pStream.RemoteSeek(new _LARGE_INTEGER(), 0, out newPos);
                     pSpRef = new GeographicCoordinateSystemClass();
                     pPersist = pSpRef as IPersistStream;
                     try
@@ -363,6 +365,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     }
                     catch
                     {
+                        pStream.RemoteSeek(new _LARGE_INTEGER(), 0, out newPos);
                         pSpRef = new UnknownCoordinateSystemClass();
                         pPersist = pSpRef as IPersistStream;
                         pPersist.Load(pStream);

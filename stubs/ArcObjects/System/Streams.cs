@@ -7,7 +7,14 @@ namespace ESRI.ArcGIS.esriSystem
 {
     public enum esriFilePermission { esriReadOnly = 1, esriReadWrite = 2, esriFilePermissionRead = 1, esriFilePermissionWrite = 2 }
 
-    public interface IStream { Stream BaseStream { get; } }
+    public struct _LARGE_INTEGER { public long QuadPart; }
+    public struct _ULARGE_INTEGER { public ulong QuadPart; }
+
+    public interface IStream
+    {
+        Stream BaseStream { get; }
+        void RemoteSeek(_LARGE_INTEGER dlibMove, uint dwOrigin, out _ULARGE_INTEGER plibNewPosition);
+    }
 
     public interface IPersistStream
     {
@@ -28,6 +35,8 @@ namespace ESRI.ArcGIS.esriSystem
                 : new FileStream(fileName, FileMode.Open, FileAccess.Read);
         }
         public Stream BaseStream => fs ?? throw new InvalidOperationException("The file is not open.");
+        public void RemoteSeek(_LARGE_INTEGER dlibMove, uint dwOrigin, out _ULARGE_INTEGER plibNewPosition) =>
+            plibNewPosition = new _ULARGE_INTEGER { QuadPart = (ulong)BaseStream.Seek(dlibMove.QuadPart, (SeekOrigin)dwOrigin) };
         public void Dispose() { fs?.Dispose(); fs = null; }
     }
 
@@ -46,6 +55,8 @@ namespace ESRI.ArcGIS.esriSystem
     {
         private MemoryStream ms = new MemoryStream();
         public Stream BaseStream => ms;
+        public void RemoteSeek(_LARGE_INTEGER dlibMove, uint dwOrigin, out _ULARGE_INTEGER plibNewPosition) =>
+            plibNewPosition = new _ULARGE_INTEGER { QuadPart = (ulong)BaseStream.Seek(dlibMove.QuadPart, (SeekOrigin)dwOrigin) };
         public uint Size => (uint)ms.Length;
         public void ImportFromMemory(ref byte data, uint size)
         {
@@ -62,5 +73,7 @@ namespace ESRI.ArcGIS.esriSystem
     {
         public IStream Stream { get; set; }
         public Stream BaseStream => Stream?.BaseStream ?? throw new InvalidOperationException("The object stream has no stream.");
+        public void RemoteSeek(_LARGE_INTEGER dlibMove, uint dwOrigin, out _ULARGE_INTEGER plibNewPosition) =>
+            plibNewPosition = new _ULARGE_INTEGER { QuadPart = (ulong)BaseStream.Seek(dlibMove.QuadPart, (SeekOrigin)dwOrigin) };
     }
 }
