@@ -110,11 +110,12 @@ namespace Valralia.ADF.GIS.CheckerCore
                 PointInfo mapPoint = null;
                 if (OnSelectedFeatureEvent != null)
                 {
-                    if (SnappingToolHelper.CurrentSnappedFeature != null)
+                    IFeature snappedFeature = isSnapping ? SnappingToolHelper.CurrentSnappedFeature : null;
+                    if (snappedFeature != null)
                     {
                         mapPoint = new PointInfo();
                     }
-                    bool blHasSelected = OnSelectedFeatureEvent(mapPoint, SnappingToolHelper.CurrentSnappedFeature);
+                    bool blHasSelected = OnSelectedFeatureEvent(mapPoint, snappedFeature);
                     if (!blHasSelected)
                     {
                         return;
@@ -134,7 +135,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 //画图元
                 DrawElementOnActiveView(geomery);
                 //获取细部点信息
-                PointInfo refPoint = GetPointInfo(SnappingToolHelper.CurrentSnappedFeature);
+                PointInfo refPoint = GetPointInfo(isSnapping ? SnappingToolHelper.CurrentSnappedFeature : null);
 
                 DrawElementEventArgs e = new DrawElementEventArgs();
                 e.Geometry = geomery;
