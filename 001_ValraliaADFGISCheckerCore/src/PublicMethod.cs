@@ -51,13 +51,17 @@ namespace Valralia.ADF.GIS.CheckerCore
         {
             if (value is EnumValuesEx)
             {
+                return value;
+            }
+            if (value is string)
+            {
                 EnumValuesEx p;
 
                 try
                 {
                     string str = (string)value;
                     p = new EnumValuesEx();
-                    return p.ToString();
+                    return p;
                 }
                 catch
                 {
@@ -125,6 +129,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                         // A line without both brackets makes Substring throw, and the method
                         // returns null.
                         dicName = line.Substring(line.IndexOf("[") + 1, line.IndexOf("]") - line.IndexOf("[") - 1);
+                        code = string.Empty;
                         line = sr.ReadLine();
 
                         //读取一个字典的数据库内容
