@@ -48,7 +48,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     IWorkspaceFactory workspaceFactory = new RasterWorkspaceFactoryClass();
                     string dir = System.IO.Path.GetDirectoryName(DataFileName);
                     workspace =
-                        workspaceFactory.OpenFromFile(DataFileName, 0);
+                        workspaceFactory.OpenFromFile(dir, 0);
                     // The factory is released straight away; the workspace it opened is kept.
                     ComReleaser.ReleaseCOMObject(workspaceFactory);
                 }
@@ -61,7 +61,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                         IWorkspaceFactory workspaceFactory = new RasterWorkspaceFactoryClass();
                         string dir = System.IO.Path.GetDirectoryName(DataFileName);
                         workspace =
-                            workspaceFactory.OpenFromFile(DataFileName, 0);
+                            workspaceFactory.OpenFromFile(dir, 0);
                         ComReleaser.ReleaseCOMObject(workspaceFactory);
                     }
                     catch (Exception ex)
