@@ -60,7 +60,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                         continue;
                     }
                     if (pInterface.FullName.ToLower() == RuleUtility.CONST_RuleInterfaceType.ToLower()||
-                        pInterface.FullName.ToLower() == RuleUtility.CONST_RasterInterFaceType.ToUpper())
+                        pInterface.FullName.ToLower() == RuleUtility.CONST_RasterInterFaceType.ToLower())
                     {
                         if (pType.IsAbstract == false && pType.Name!=RuleUtility.CONST_Name_BaseRule)
                         {
@@ -92,7 +92,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                         continue;
                     }
                     if (pInterface.FullName.ToLower() == RuleUtility.CONST_RuleInterfaceType.ToLower() ||
-                        pInterface.FullName.ToLower() == RuleUtility.CONST_RasterInterFaceType.ToUpper())
+                        pInterface.FullName.ToLower() == RuleUtility.CONST_RasterInterFaceType.ToLower())
                     {
                         if (pType.IsAbstract == false && pType.Name != RuleUtility.CONST_Name_BaseRule)
                         {
