@@ -319,9 +319,9 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 results.Add(pError);
             }
 
-            // Holds only what GetTopoErrorFeature found. Execute appends this list after the gap
-            // records already added above.
-            return arry;
+            // The gap records are already in the results above, so Execute receives an empty
+            // list to append.
+            return new List<CheckError>();
         }
 
         #endregion
