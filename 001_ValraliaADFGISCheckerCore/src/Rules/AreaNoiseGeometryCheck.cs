@@ -243,7 +243,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             indexValueFld = featClass.Fields.FindField(featClass.AreaField.Name);
             if (strWhere.Trim() != "")
             {
-                whereStr = whereStr + " and " + strWhere;
+                whereStr = whereStr + " and (" + strWhere + ")";
             }
             return whereStr;
         }
