@@ -250,7 +250,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 {
                     validCount++;
                     gbValue = pFeature.get_Value(idxFieldGB).ToString();
-                    eleValue = Convert.ToDouble(pFeature.get_Value(idxFieldEle));
+                    object eleObj = pFeature.get_Value(idxFieldEle);
+                    eleValue = (eleObj == null || Convert.IsDBNull(eleObj) || eleObj.ToString().Trim() == "") ? 0 : Convert.ToDouble(eleObj);
 
                     string desc = string.Empty;
                     if (CheckFeatureValue(gbValue, eleValue, ref desc))
