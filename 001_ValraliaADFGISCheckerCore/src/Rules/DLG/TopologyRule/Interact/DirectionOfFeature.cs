@@ -106,7 +106,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules.DLG.TopologyRule.Interact
                 return false;
             }
 
-            if (_contourLineLayer == null || _contourValueField == null)
+            if (_contourLineLayer == null || _contourValueField == null || _GBField == null || _Dictionary == null)
             {
                 return false;
             }
@@ -285,7 +285,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules.DLG.TopologyRule.Interact
             spatialFilter.Geometry = outputBag.get_Geometry(0);
             spatialFilter.SpatialRel = esriSpatialRelEnum.esriSpatialRelIntersects;
             // Contours with elevation 0 are also excluded, so 0 cannot serve as a real height.
-            spatialFilter.WhereClause = _contourValueField.Name + " <> NULL AND " + _contourValueField.Name + " <> 0";
+            spatialFilter.WhereClause = _contourValueField.Name + " IS NOT NULL AND " + _contourValueField.Name + " <> 0";
             return layer.Search(spatialFilter, false);
         }
 
