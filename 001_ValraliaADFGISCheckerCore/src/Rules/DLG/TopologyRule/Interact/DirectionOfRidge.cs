@@ -281,7 +281,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules.DLG.TopologyRule.Interact
 
                     // Repeats until the probe crosses at least two contour features, and each miss
                     // doubles the probe length. The enlarged length carries over to the following
-                    // features and is reset only after the whole scan.
+                    // features and is reset only after the whole scan, or when doubling can no
+                    // longer grow it.
                     while (iCurIntersectCount < 2)
                     {
 
@@ -309,12 +310,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules.DLG.TopologyRule.Interact
                         // the right of the travel direction.
                         double dis1 = (destLine.Length + this._contourValue) * (destLine.FromPoint.X - destLine.ToPoint.X) / destLine.Length + destLine.ToPoint.X;
                         double dis2 = (destLine.Length + this._contourValue) * (destLine.FromPoint.Y - destLine.ToPoint.Y) / destLine.Length + destLine.ToPoint.Y;
-                        // fromPoint is overwritten with the probe end, so a retry builds its probe
-                        // from this point rather than from the first vertex.
-                        fromPoint.X = dis1;
-                        fromPoint.Y = dis2;
+                        // The probe end is kept in its own point, so a retry builds its probe
+                        // from the first vertex again.
+                        IPoint probeEnd = new PointClass();
+                        probeEnd.PutCoords(dis1, dis2);
 
-                        destLine.PutCoords(toPoint, fromPoint);
+                        destLine.PutCoords(toPoint, probeEnd);
 
                         destLine.SpatialReference = pGeo.SpatialReference;
                         ISpatialFilter pSpatialFilter = new SpatialFilterClass();
@@ -435,7 +436,13 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules.DLG.TopologyRule.Interact
                         else
                         {
                             // No hit at this length, so double it and retry: 5, 10, 20 and so on.
+                            // A length that doubling cannot grow ends the search for this feature.
                             this._contourValue +=this._contourValue;
+                            if (this._contourValue <= 0 || double.IsInfinity(this._contourValue))
+                            {
+                                this._contourValue = tempContourValue;
+                                break;
+                            }
                         }
                     }
                 }
