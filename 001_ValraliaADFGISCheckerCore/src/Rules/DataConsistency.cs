@@ -115,7 +115,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     // compare, e.g. "SDE.ROAD" becomes "ROAD".
                     if (fcName.Contains("."))
                     {
-                        fcName = fcName.Split('.')[1];
+                        fcName = fcName.Substring(fcName.LastIndexOf('.') + 1);
                     }
 
                     // Apostrophes are doubled to keep the DataTable.Select expression valid, e.g.
@@ -127,6 +127,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         continue;
                     String pSrcFcName = drs[0][DataConsistency.CONST_SrcLayer].ToString();
                     IFeatureClass checkIssuedFC = FindFeatClassFromList(this.handedFeatClasses, pSrcFcName);                    
+                    if (checkIssuedFC == null)
+                        continue;
                     if ((srcFc as ITable).RowCount(null) != (checkIssuedFC as ITable).RowCount(null))
                     {
                         CheckError checkError = new CheckError();
