@@ -43,7 +43,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             // openDlg must be set; it is dereferenced without a null check.
             if (openDlg.FileName == "")
                 return false;
-            return false;
+            return true;
         }
         /// <summary>
         /// 检查
@@ -119,7 +119,6 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 IEnumDataset subEnumDataset = tmpData.Subsets;
                 IDataset tmpFeatClassDS = subEnumDataset.Next();
-                tmpFeatClassDS = subEnumDataset.Next();
                 // 遍历要素数据集内所有要素类
                 while (tmpFeatClassDS != null)
                 {
