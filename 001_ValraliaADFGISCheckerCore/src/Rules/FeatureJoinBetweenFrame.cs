@@ -650,11 +650,11 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         private List<int> GetFieldIndexs(ItemInfoCur checkItem)
         {
             List<int> indexs = new List<int>();
-            // The render value is uppercased and split on "AND" with empty parts removed. For
+            // The render value is uppercased and split on " AND " with empty parts removed. For
             // example, "NAME And CODE" gives indexes for NAME and CODE.
             string fields = checkItem.Rendervalue.ToString().ToUpper();
             CheckClass dataset = checkItem.Objectvalue as CheckClass;
-            string[] andonandfields = fields.Split(new string[] { "AND" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] andonandfields = fields.Split(new string[] { " AND " }, StringSplitOptions.RemoveEmptyEntries);
             foreach (string natfile in andonandfields)
             {
                 try
