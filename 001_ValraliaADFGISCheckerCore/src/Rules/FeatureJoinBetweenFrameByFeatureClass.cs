@@ -406,10 +406,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             List<int> fieldIndexs = new List<int>();
 
             // Recovers the names that GetJoinFCAndFields joined with " And ". Upper-casing first
-            // makes the split on "AND" match that separator.
+            // makes the split on " AND " match that separator.
             string strNames = checkItem.Rendervalue.ToString().ToUpper();
             CheckClass pCheckClass = checkItem.Objectvalue as CheckClass;
-            string[] strNamesArray = strNames.Split(new string[] { "AND" },StringSplitOptions.RemoveEmptyEntries);
+            string[] strNamesArray = strNames.Split(new string[] { " AND " },StringSplitOptions.RemoveEmptyEntries);
             foreach (string strName in strNamesArray)
             {
                 try
@@ -501,7 +501,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     {
                         string info = mapNumber + "图幅的" + ((IDataset)pClass).Name + "层的空间参考和当前检查图幅的" + ((IDataset)pClass).Name + "图层的空间参考不一致,无法检查";
                         AddLogMessage(info);
-                        return true;
+                        return false;
                     }
                     return true;
                 }
