@@ -85,8 +85,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 return false;
             }
-            // Only the empty string is rejected here; a null value is not caught by this test.
-            if (this.valueForCheck == "")
+            // Both a null value and the empty string are rejected here.
+            if (string.IsNullOrEmpty(this.valueForCheck))
             {
                 AddLogMessage("所设置的值不能为空");
                 return false;
@@ -239,14 +239,14 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             }
             if (whereClause.Trim() != "")
             {
-                // In SQL, AND binds tighter than OR. NULL rows are therefore returned whether or
-                // not they satisfy the extra clause.
-                subSql = subSql + " and "+whereClause+" or " + p + " IS NULL";
+                // In SQL, AND binds tighter than OR, so the OR is grouped and the extra clause
+                // applies to NULL rows as well.
+                subSql = "(" + (subSql == "" ? "" : subSql + " or ") + p + " IS NULL) and (" + whereClause + ")";
 
             }
             else
             {
-                subSql = subSql + " or " + p + " IS NULL";
+                subSql = (subSql == "" ? "" : subSql + " or ") + p + " IS NULL";
             }
             
             return subSql;
