@@ -125,6 +125,11 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 pTable = (ITable)pFC;
             }
             string strTableName = ((IDataset)pTable).Name;
+            if (values == null || pTable.FindField(checkField2.Name) < 0)
+            {
+                AddLogMessage("未设置字典，或检查字段在表中不存在！");
+                return false;
+            }
             // The count uses the same filter as the cursor, so the progress maximum matches the
             // rows actually visited.
             TotalCount = pTable.RowCount(pFilter);
@@ -144,7 +149,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     iCount++;
 
                     #region 编码检查
-                    // If either field is missing, FindField gives -1 and get_Value throws, so the
+                    // If the code field is missing, FindField gives -1 and get_Value throws, so the
                     // per-row catch logs it. A null value becomes an empty string and is looked up
                     // like any other code.
                     string strGCodeValue = pRow.get_Value(pRow.Fields.FindField(checkField.Name)).ToString().Trim();
