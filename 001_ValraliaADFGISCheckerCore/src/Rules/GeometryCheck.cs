@@ -28,6 +28,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         protected List<IFeatureClass> lstFeatureClass;
         [NonSerialized]
         protected Dictionary<ESRI.ArcGIS.Geodatabase.IFeatureClass, CheckClass> lstCheckClass;
+        [NonSerialized]
+        private bool layerFailed;
 
 
         public GeometryCheck()
@@ -91,6 +93,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 return false;
             }
             IFeatureClass pFeatClass = null;
+            layerFailed = false;
 
             for (int i = 0; i < lstCheckClass.Count; i++)
             {
@@ -100,7 +103,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 // failed.
                 this.TotalCount += pFeatClass.FeatureCount(null);
             }
-            return true;
+            return !layerFailed;
         }
 
         public void CheckLayer(IFeatureClass featClass,System.Collections.Hashtable errorHs)
@@ -115,9 +118,17 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 {
                     System.IO.Directory.CreateDirectory(strFolder);
                 }
-                IWorkspaceName workspaceName = workspaceFactory.Create(strFolder, "TempWks.mdb", null, 0);
-                IName name = (IName)workspaceName;
-                IWorkspace workspace = (IWorkspace)name.Open();
+                IWorkspace workspace;
+                if (System.IO.File.Exists(strFolder + "\\TempWks.mdb"))
+                {
+                    workspace = workspaceFactory.OpenFromFile(strFolder + "\\TempWks.mdb", 0);
+                }
+                else
+                {
+                    IWorkspaceName workspaceName = workspaceFactory.Create(strFolder, "TempWks.mdb", null, 0);
+                    IName name = (IName)workspaceName;
+                    workspace = (IWorkspace)name.Open();
+                }
                 Geoprocessor gp = new Geoprocessor();
                 // Every layer writes the same outTable. Without overwrite, the run for the second
                 // layer would fail on the existing output.
@@ -178,6 +189,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 // A failure is logged, and the layer keeps whatever errors were added before it.
                 LogHelper.Error.Append(ex); 
+                layerFailed = true;
             }
         }
     }
