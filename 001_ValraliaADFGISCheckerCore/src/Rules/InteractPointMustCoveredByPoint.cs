@@ -147,6 +147,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 
                 IFeatureClass fcP = null;
                 IFeatureClass fcR = null;
+                CheckClass layerP = _layerLine1;
+                CheckClass layerR = _layerLine2;
                 IFeatureClass fc3 = _layerTarget.GetSourceFeatureClass();
 
                 // The outer loop runs over whichever line class has more features, and the other
@@ -161,6 +163,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 {
                     fcP = fc2;
                     fcR = fc1;
+                    layerP = _layerLine2;
+                    layerR = _layerLine1;
                 }
 
                 IQueryFilter qf = null;
@@ -247,13 +251,13 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                                 if (!_MustNotHaveFeature && null == pFeature2)
                                 {
                                     CheckError checkError = new CheckError();
-                                    checkError.ErrorDescription = string.Format("图层{0}要素ID为{1}的要素和图层{2}要素ID为{3}的要素相交处在图层{4}处没有要素", _layerLine1.Name, pFeature.OID, _layerLine2.Name, pFeature1.OID, _layerTarget.Name);
+                                    checkError.ErrorDescription = string.Format("图层{0}要素ID为{1}的要素和图层{2}要素ID为{3}的要素相交处在图层{4}处没有要素", layerP.Name, pFeature.OID, layerR.Name, pFeature1.OID, _layerTarget.Name);
                                     // The error is attached to the feature from the outer loop.
                                     checkError.ErrorFeatureOID = pFeature.OID;
 
                                     checkError.ErrorOldOID = pFeature.OID;
-                                    checkError.LayerName = _layerLine1.Name;
-                                    checkError.RelatedLayerName = _layerLine2.Name + ";" + _layerTarget.Name;
+                                    checkError.LayerName = layerP.Name;
+                                    checkError.RelatedLayerName = layerR.Name + ";" + _layerTarget.Name;
                                     checkError.Rule = this;
                                     checkError.ErrLocation = new ErrorLocation();
                                     checkError.ErrLocation.LocationPoints = new List<string>();
@@ -264,12 +268,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                                 else if (_MustNotHaveFeature && null != pFeature2)
                                 {
                                     CheckError checkError = new CheckError();
-                                    checkError.ErrorDescription = string.Format("图层{0}要素ID为{1}的要素和图层{2}要素ID为{3}的要素相交处在图层{4}处有其他要素", _layerLine1.Name, pFeature.OID, _layerLine2.Name, pFeature1.OID, _layerTarget.Name);
+                                    checkError.ErrorDescription = string.Format("图层{0}要素ID为{1}的要素和图层{2}要素ID为{3}的要素相交处在图层{4}处有其他要素", layerP.Name, pFeature.OID, layerR.Name, pFeature1.OID, _layerTarget.Name);
                                     checkError.ErrorFeatureOID = pFeature.OID;
 
                                     checkError.ErrorOldOID = pFeature.OID;
-                                    checkError.LayerName = _layerLine1.Name;
-                                    checkError.RelatedLayerName = _layerLine2.Name + ";" + _layerTarget.Name;
+                                    checkError.LayerName = layerP.Name;
+                                    checkError.RelatedLayerName = layerR.Name + ";" + _layerTarget.Name;
                                     checkError.Rule = this;
                                     checkError.ErrLocation = new ErrorLocation();
                                     checkError.ErrLocation.LocationPoints = new List<string>();
