@@ -23,7 +23,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 
         /// <summary>
         /// When true, a line is an error if no polygon in a class matches the "on boundary"
-        /// relation; when false, a line is an error if no polygon matches the other relation.
+        /// relation; when false, a line is an error if some polygon matches it.
         /// </summary>
         private bool _isInBoundaryofPolygon;
 
@@ -264,7 +264,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         /// <returns></returns>
         private bool NotINBoundaryofPolygon(IPolyline line, IFeatureClass feaClass, ref List<int> polyOidLst)
         {
-            // Same flow as InBoundaryofPolygon, but with a different relation pattern.
+            // Same query as InBoundaryofPolygon, but true only when no polygon has the line on
+            // its boundary; the polygons that do are left in polyOidLst for the error.
             bool retFlag = false;
 
             try
@@ -284,14 +285,14 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 //空间查询
                 ISpatialFilter spatialFilter = new SpatialFilterClass();
                 spatialFilter.SpatialRel = esriSpatialRelEnum.esriSpatialRelRelation;
-                spatialFilter.SpatialRelDescription = "FFFFFF***";
+                spatialFilter.SpatialRelDescription = "FTFFTF***";
                 spatialFilter.GeometryField = feaClass.ShapeFieldName;
                 spatialFilter.Geometry = line;
 
                 spatialFilter.WhereClause = this.GetWhereClause(this, ((IDataset)feaClass).Name);
                 IFeatureCursor cursor = feaClass.Search(spatialFilter, true);
                 IFeature anotherFeature = cursor.NextFeature();
-                if (anotherFeature != null)
+                if (anotherFeature == null)
                 {
                     retFlag = true;
                 }
