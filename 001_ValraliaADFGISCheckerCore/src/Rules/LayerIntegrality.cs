@@ -196,10 +196,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 CheckError error;
                 if (desFCS[desInx] == null) continue;
                 fcName = ((IDataset)desFCS[desInx]).Name.ToUpper().Trim();
-                // Only the part after the first dot is kept, so "A.B.C" becomes "B".
+                // Only the part after the last dot is kept, so "A.B.C" becomes "C".
                 if (fcName.Contains("."))
                 {
-                    fcName = fcName.Split('.')[1];
+                    fcName = fcName.Substring(fcName.LastIndexOf('.') + 1);
                 }
                 if (!checkNameList.Contains(fcName))
                 {
@@ -358,7 +358,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 string fcName = ((IDataset)fc).Name;
                 if (fcName.Contains("."))
                 {
-                    fcName = fcName.Split('.')[1];
+                    fcName = fcName.Substring(fcName.LastIndexOf('.') + 1);
                 }
                 lstNames.Add(fcName.ToUpper());
             }
