@@ -253,8 +253,9 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         private static double CalculatorAngle(ESRI.ArcGIS.esriSystem.IArray pArray, double tolAngle)
         {
             // Walks the vertices of one closed ring, where segment i meets segment i+1. It returns
-            // the first angle below tolAngle, not the smallest. It returns 0 or 180 at once for a
-            // doubled-back or straight vertex, and -1 when nothing qualifies or on error.
+            // the first angle below tolAngle, not the smallest. It returns 0 at once for a
+            // doubled-back vertex, skips a straight inner vertex, returns 180 for a straight
+            // closing vertex, and -1 when nothing qualifies or on error.
             try
             {
                 for (int i = 0; i < pArray.Count; i++)
@@ -350,7 +351,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         {
                             if (dbValue <= -1.0)
                             {
-                                return 180;
+                                continue;
                             }
                             else
                             {
