@@ -263,6 +263,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     }
                     pFeature = pFeatureCursor.NextFeature();
                 }
+                CommonUtil.ReleaseComObject(pFeatureCursor);
             }
             int iValue = 0;
             IFeature pLineFeature = null;
