@@ -32,9 +32,9 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             get { return this._originLineLayer; }
             set
             {
-                if (_originLineLayer != null)
+                if (value != null)
                 {
-                    if (_originLineLayer.FeatureLayerType != enumFeatureLayerType.FTLine)
+                    if (value.FeatureLayerType != enumFeatureLayerType.FTLine)
                     {
                         throw new Exception("必须为线图层");
                     }
@@ -52,7 +52,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             get { return this._checkDataSet; }
             set
             {
-                if (_checkDataSet != null)
+                if (value != null)
                 {
                     foreach (CheckClass checkClass in value.CheckClassList)
                     {
