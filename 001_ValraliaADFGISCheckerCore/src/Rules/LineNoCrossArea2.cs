@@ -264,7 +264,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     iCount = iCount + 1;
                     // ShapeCopy gives the spatial filter its own geometry, separate from the
                     // feature being iterated.
-                    pFeaturels = CheckFeatureValue(pFeature.ShapeCopy, areaFeatClass, _mustNotCross);
+                    pFeaturels = CheckFeatureValue(pFeature.ShapeCopy, areaFeatClass, true);
                     // One error per matching polygon, so a line crossing three areas yields three
                     // errors with their own location points.
                     if (pFeaturels.Count > 0 && _mustNotCross == true)
@@ -293,7 +293,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                             results.Add(csErr);
                         } 
                     }
-                    else if (pFeaturels.Count > 0 && _mustNotCross == false)
+                    else if (pFeaturels.Count == 0 && _mustNotCross == false)
                     {
                         CheckError csErr = new CheckError();
                         csErr.Rule = this;
