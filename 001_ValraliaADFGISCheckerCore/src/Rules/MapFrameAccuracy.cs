@@ -291,6 +291,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         private void CheckTkIsRight(IFeatureClass featClass, string fieldName,string fieldValue, string taskFileName)
         {
             bool isWithNone=false;
+            leftLowerPt = null;
             string mapNo = this.GetMapNoEx(taskFileName);
             IGeoDataset TkGeoDataset = (IGeoDataset)featClass;
             List<IFeature> tkList = this.getCheckFeature(featClass, fieldName, fieldValue);
@@ -299,7 +300,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             // give 9999.
             int zoneSNO = GetZoneNO(mapNo);
             // When zero or several frames match the code value, the frame check is skipped without
-            // reporting an error, and leftLowerPt is not updated.
+            // reporting an error, and leftLowerPt stays null.
             if (tkList.Count == 1)
             {
                 IFeature tk = tkList[0];
@@ -529,6 +530,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             List<IPoint> pErrorPt = null;//错误点
             
             List<IFeature> gridList = this.getCheckFeature(featClass, fieldName, fieldValue);
+            if (leftLowerPt == null) return;
             Dictionary<string, IPoint> theoryGridPoints = this.getTheoryGridPoint(leftLowerPt);
             List<IPoint> intersectPts = this.getGridIntersectPts(gridList);
             for (int i = 0; i < intersectPts.Count; i++)
@@ -1245,7 +1247,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 }
 
                 // The central meridian in degrees follows from the zone: 3*iZoneNo for 3° zones
-                // (zone 38 gives 114), and 6*iZoneNo+3 for 6° zones. Any other interval leaves it
+                // (zone 38 gives 114), and 6*iZoneNo-3 for 6° zones. Any other interval leaves it
                 // at 0.
                 if (iZoneInterval == 3)
                 {
@@ -1253,7 +1255,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 }
                 else if (iZoneInterval == 6)
                 {
-                    param2 = 6 * iZoneNo + 3;
+                    param2 = 6 * iZoneNo - 3;
                 }
 
                 // Parameters are set by position in the Gauss-Krüger default list: slot 0 takes
@@ -1334,7 +1336,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 }
                 else if (iZoneInterval == 6)
                 {
-                    param2 = 6 * iZoneNo + 3;
+                    param2 = 6 * iZoneNo - 3;
                 }
 
                 IParameter[] projparams = ((IProjectionGEN)projection).GetDefaultParameters();
@@ -1418,7 +1420,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 }
                 else if (iZoneInterval == 6)
                 {
-                    param2 = 6 * iZoneNo + 3;
+                    param2 = 6 * iZoneNo - 3;
                 }
 
                 IParameter[] projparams = ((IProjectionGEN)projection).GetDefaultParameters();
