@@ -101,7 +101,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     pGeoCollection = pFeature.Shape as IGeometryCollection;
 
                     //单环情况
-                    if (pGeoCollection.GeometryCount == 1)
+                    if (pGeoCollection == null || pGeoCollection.GeometryCount == 1)
                     {
                         pFeature = pFeaSor.NextFeature();
                         continue;
