@@ -147,7 +147,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         IQueryFilter queryFlt = new QueryFilterClass();
                         queryFlt.WhereClause = getWhereClause(fieldCode, featClassName, fieldType);
                         IFeatureClass curClass = FindFeatClassFromList(featClasses, featClassName);
-                        if (curClass != null)
+                        if (curClass != null && curClass.FindField(fieldCode) != -1)
                         {
                             allCount = allCount + curClass.FeatureCount(queryFlt);
                         }
@@ -166,7 +166,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         string fieldType = tableDic.Rows[i]["F_Type"].ToString();
 
                         IFeatureClass curClass = FindFeatClassFromList(featClasses, featClassName);
-                        if (curClass != null)
+                        if (curClass != null && curClass.FindField(fieldCode) != -1)
                         {
                             IQueryFilter queryFlt = new QueryFilterClass();
                             queryFlt.WhereClause = getWhereClause(fieldCode, featClassName, fieldType);
