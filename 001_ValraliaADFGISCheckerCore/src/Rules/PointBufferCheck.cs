@@ -235,6 +235,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 List<int> equalsOIDList = new List<int>();
                 List<int> buffOIDList = new List<int>();
                 IEnumFeature feature = (IEnumFeature)pSelecion;
+                ((IEnumFeatureSetup)feature).AllFields = true;
                 feature.Reset();
                 IFeature Feature = feature.Next();
                 while (Feature != null)

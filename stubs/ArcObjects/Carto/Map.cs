@@ -245,8 +245,9 @@ namespace ESRI.ArcGIS.Carto
     }
 
     // Map.FeatureSelection: walks the selected features of the map's feature layers.
-    public class MapSelection : ISelection, IEnumFeature
+    public class MapSelection : ISelection, IEnumFeature, IEnumFeatureSetup
     {
+        public bool AllFields { get; set; }
         private readonly MapClass map;
         private IEnumerator<IFeature> current;
         public MapSelection(MapClass map) { this.map = map; }

@@ -164,6 +164,7 @@ namespace ESRI.ArcGIS.Geodatabase
         esriFeatureType FeatureType { get; }
     }
     public interface IEnumFeature { IFeature Next(); void Reset(); }
+    public interface IEnumFeatureSetup { bool AllFields { get; set; } }
 
     public interface ICursor
     {
