@@ -158,8 +158,9 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             _destFields = new List<string>();
             // Full-width semicolons are normalised first, so "A；B" splits into A and B. Empty
             // entries are kept, so "A;" yields A and an empty name.
-            _lineField = _lineField.Replace('；', ';');
-            string[] fields = _lineField.Split(';');
+            if (_lineField != null)
+                _lineField = _lineField.Replace('；', ';');
+            string[] fields = _lineField == null ? new string[0] : _lineField.Split(';');
             for (int i = 0; i < fields.Length; i++)
             {
                 _destFields.Add(fields[i]);
@@ -185,7 +186,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 orgPLayer.FeatureClass = orgFeatureclass;
                 orgPLayer.Name = orgFeatureclass.AliasName;
                 tmpMap.AddLayer(orgPLayer);
-                ISpatialReference defaultBufferedDataSpatialReference = (orgFeatureclass as IGeoDataset).SpatialReference;
+                ISpatialReference defaultBufferedDataSpatialReference = (_layerPoint.GetSourceFeatureClass() as IGeoDataset).SpatialReference;
                 ISpatialReference targetFeatureClassSpatialReference = (orgFeatureclass as IGeoDataset).SpatialReference;
                 if (CommonUtil.IsNeedProject(defaultBufferedDataSpatialReference, targetFeatureClassSpatialReference) == true)
                 {
@@ -281,6 +282,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 List<int> orgFeatureOidList = new List<int>();
                 List<int> pSelectionOidList = new List<int>();
                 IEnumFeature pEnumFeature = pSelecion as IEnumFeature;
+                ((IEnumFeatureSetup)pEnumFeature).AllFields = true;
                 pEnumFeature.Reset();
                 IFeature pFeature = pEnumFeature.Next(); ;
                 //遍历选择的要素,并比较要素的属性.
