@@ -275,7 +275,9 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 if (System.Runtime.InteropServices.Marshal.IsComObject(pFeatCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pFeatCursor);
             }
             catch
-            { }
+            {
+                throw;
+            }
         }
 
         /// <summary>
