@@ -97,6 +97,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             IFeatureClass curFeatureClass;
             foreach (CheckClass checkClass in this.checkFD.CheckClassList)
             {  
+                if (checkClass.FeatureLayerType != enumFeatureLayerType.FTPoint)
+                {
+                    continue;
+                }
                 this._curCheckClass = checkClass;
                 this._curFeatureClass = checkClass.GetSourceFeatureClass();
                 
@@ -247,8 +251,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     ComReleaser.ReleaseCOMObject(errFeatCursor);
                     ComReleaser.ReleaseCOMObject(errorFeat);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    LogHelper.Error.Append(ex);
+                    throw;
                 }
             }
 
