@@ -108,6 +108,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             // without a message.
             foreach (CheckClass checkClass in checkFD.CheckClassList)
             {
+                if (checkClass.FeatureLayerType != enumFeatureLayerType.FTPoint)
+                {
+                    continue;
+                }
                 _curCheckClass = checkClass;
                 _curFeatureClass = checkClass.GetSourceFeatureClass();
                 IFeatureClass curFeatureClass = checkClass.GetSrcFeatClassFromTopoWks(ApplicationUtility.CurrentRuntime.CurrentTask.TopoWorkspace);
