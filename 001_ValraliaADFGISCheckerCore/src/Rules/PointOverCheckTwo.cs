@@ -150,8 +150,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 
             string strMsg = "";
             bool bError = false;
-            // Any message containing "ERROR", in any case, counts as failure. Then no errors are
-            // recorded, yet the method still returns true.
+            // Any message containing "ERROR", in any case, counts as failure. Then the message is
+            // logged and the method returns false.
             for (int i = 0; i < geoprocessor.MessageCount; i++)
             {
                 strMsg = geoprocessor.GetMessage(i);
@@ -161,6 +161,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     break;
                 }
 
+            }
+
+            if (bError)
+            {
+                this.AddLogMessage(strMsg);
+                return false;
             }
 
             if (!bError)
