@@ -148,14 +148,15 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             // targets.
             TotalCount = 0;
 
-            // One PointProperlyInsideArea instance is reused for every target, with its parameters
-            // overwritten on each pass.
+            // A fresh PointProperlyInsideArea instance is made for every target, so each pass
+            // starts with no earlier results.
             PointProperlyInsideArea ruleTemp = new PointProperlyInsideArea();
             foreach (CheckClass checkClass in checkFD.CheckClassList)
             {
                 // A failure on one target is logged, and the loop goes on to the next.
                 try
                 {
+                    ruleTemp = new PointProperlyInsideArea();
                     ruleTemp.OriginClass = OriginClass;
                     ruleTemp.DestinationClass = checkClass;
                     ruleTemp.MustInArea = _mustInArea;
