@@ -70,7 +70,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 			}
 
 			//根据构造的字典编码表达式检查
-			ArrayList lstDigiValueInfos = rangeDomainExp.LstCondition;
+			ArrayList lstDigiValueInfos = rangeDomainExp == null ? null : rangeDomainExp.LstCondition;
 
 			// A null or empty condition list stops the run with a log message.
 			if(lstDigiValueInfos==null||lstDigiValueInfos.Count==0)
@@ -101,7 +101,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 			string wheretest = getCodeRangeString(lstDigiValueInfos);
 
 			IQueryFilter pQueryFilter = new QueryFilterClass();
-			string filter = this.GetWhereClause(this,checkField.CheckClass.Name);
+			string filter = this.GetWhereClause(this,checkField.CheckClass != null ? checkField.CheckClass.Name : checkField.CheckTable.Name);
 			// An empty or whitespace-only clause means no filter, so the whole table is read.
 			if (filter.Trim() == "")
 			{
@@ -139,8 +139,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 			{
 				currentIndex++;
 				//获取字段值
-				double typeid = System.Convert.ToDouble(pRow.get_Value(pRow.Fields.FindField(checkField.Name)));
-				if (!this.CheckRange(typeid, lstDigiValueInfos))
+				object fieldValue = pRow.get_Value(pRow.Fields.FindField(checkField.Name));
+				bool hasValue = fieldValue != null && !(fieldValue is DBNull);
+				double typeid = hasValue ? System.Convert.ToDouble(fieldValue) : 0;
+				if (hasValue && !this.CheckRange(typeid, lstDigiValueInfos))
 				{
 					checkerr = new CheckError();
 					checkerr.Rule = this;
