@@ -141,8 +141,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     // value of -1 means the field is absent.
                     fieldIndex = pFeatClass.Fields.FindField("OldOID");
 
-                    // Holds the reported ID of every neighbour compared so far. A fresh list is
-                    // started for each layer.
+                    // Holds the reported ID of every feature whose neighbours have been compared
+                    // so far. A fresh list is started for each layer.
                     IList<int> bigOIDs = new List<int>();   //存放被压盖的大OID，每次检查前都要清空
                     //获取过滤条件
                     IQueryFilter pQueryFilter = null;
@@ -183,7 +183,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 
                         while (tmpFeature!=null)
                         {
-                            if (bigOIDs.Contains(nOID))   //如果存在说明已经被压盖过了，压盖的线不用再检查
+                            if (tmpFeature.OID == feature.OID || bigOIDs.Contains(GetReportedOID(tmpFeature, fieldIndex)))   //如果存在说明已经被压盖过了，压盖的线不用再检查
                             {
                                 tmpFeature = featCursor1.NextFeature();
                                 continue;
@@ -266,11 +266,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                                     results.Add(checkError);
                                 }
                             }
-                            // The neighbour is recorded only after every crossing point of the
-                            // pair has been examined.
-                            bigOIDs.Add(nOIDInt);
                             tmpFeature = featCursor1.NextFeature();
                         }
+                        // The feature is recorded only after every neighbour has been examined.
+                        bigOIDs.Add(GetReportedOID(feature, fieldIndex));
                         // The inner cursor is released for each feature so that cursors do not
                         // pile up over a large layer.
                         if (Marshal.IsComObject(featCursor1)) Marshal.ReleaseComObject(featCursor1);
@@ -300,6 +299,15 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             loc.LocationPoints = new List<string>();
             loc.LocationPoints.Add(string.Format("{0},{1}", pt.X, pt.Y));
             return loc;
+        }
+
+        private int GetReportedOID(IFeature f, int fieldIndex)
+        {
+            if (fieldIndex > -1)
+            {
+                return f.get_Value(fieldIndex) == DBNull.Value ? 0 : Convert.ToInt32(f.get_Value(fieldIndex));
+            }
+            return f.OID;
         }
     }
 }
