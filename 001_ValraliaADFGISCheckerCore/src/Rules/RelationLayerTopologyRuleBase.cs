@@ -222,7 +222,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 
             //现在规则都加上
             if (!pTopologyHelper.AddTopoRule(topology, originFeatureClass, destinationFeatureClass, topologyRuleType, originClass.SubTypes.SelSubtype, destinationClass.SubTypes.SelSubtype))
+            {
                 AddLogMessage("添加拓扑规则:" + topologyRuleType.ToString() + "出错");
+                return false;
+            }
 
             // A null result from validation is treated as failure.
             if (pTopologyHelper.ValidateTopology(topology) == null)
