@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ESRI.ArcGIS.ADF;
+using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 
@@ -22,7 +23,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             foreach (IList<object> existValue in Values)
             {
                 isMatch = true;
-                for (int i = 0; i < value.Count - 1; i++)
+                for (int i = 0; i < value.Count; i++)
                 {
                     if (!value[i].Equals(existValue[i]))
                     {
@@ -48,7 +49,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             IList<IList<object>> errors = new List<IList<object>>();
             foreach (IList<object> value in Values)
             {
-                if (Convert.ToInt32(value[value.Count - 2]) > 1)
+                if (Convert.ToInt32(value[value.Count - 1]) > 1)
                 {
                     errors.Add(value);
                 }
@@ -188,9 +189,9 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 }
                 ComReleaser.ReleaseCOMObject(featureCursor);
                 geometryCollection = unionGeometry as IGeometryCollection;
-                // More than one part means the group's lines are not one connected piece. For
+                // More than one part, with parts that do not all touch, means the group's lines are not one connected piece. For
                 // example, two lines with no contact give two paths and four location points.
-                if (geometryCollection.GeometryCount > 1)
+                if (geometryCollection.GeometryCount > 1 && !IsConnected(geometryCollection, unionGeometry.SpatialReference))
                 {
                     IPath path = null;
                     summaryObject.errorLocation.LocationPoints = new List<string>();
@@ -206,6 +207,51 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 }
             }
             return errorObjects;
+        }
+
+        private static bool IsConnected(IGeometryCollection parts, ISpatialReference spatialReference)
+        {
+            int count = parts.GeometryCount;
+            IRelationalOperator[] lines = new IRelationalOperator[count];
+            object missing = Type.Missing;
+            for (int i = 0; i < count; i++)
+            {
+                IGeometryCollection line = new PolylineClass();
+                (line as IGeometry).SpatialReference = spatialReference;
+                line.AddGeometry((parts.get_Geometry(i) as IClone).Clone() as IGeometry, ref missing, ref missing);
+                lines[i] = line as IRelationalOperator;
+            }
+            bool[] reached = new bool[count];
+            reached[0] = true;
+            bool grew = true;
+            while (grew)
+            {
+                grew = false;
+                for (int i = 0; i < count; i++)
+                {
+                    if (reached[i])
+                    {
+                        continue;
+                    }
+                    for (int j = 0; j < count; j++)
+                    {
+                        if (reached[j] && !lines[i].Disjoint(lines[j] as IGeometry))
+                        {
+                            reached[i] = true;
+                            grew = true;
+                            break;
+                        }
+                    }
+                }
+            }
+            foreach (bool r in reached)
+            {
+                if (!r)
+                {
+                    return false;
+                }
+            }
+            return true;
         }
     }
 }

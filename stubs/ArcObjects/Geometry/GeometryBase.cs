@@ -106,6 +106,7 @@ namespace ESRI.ArcGIS.Geometry
         public bool Contains(IGeometry other) => NtsBridge.Rel(this, other, (a, b) => a.Contains(b));
         public bool Within(IGeometry other) => NtsBridge.Rel(this, other, (a, b) => a.Within(b));
         public bool Crosses(IGeometry other) => NtsBridge.Rel(this, other, (a, b) => a.Crosses(b));
+        public bool Disjoint(IGeometry other) => !NtsBridge.Rel(this, other, (a, b) => a.Intersects(b));
 
         // IProximityOperator
         public double ReturnDistance(IGeometry other)

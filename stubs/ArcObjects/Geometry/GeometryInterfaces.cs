@@ -145,6 +145,7 @@ namespace ESRI.ArcGIS.Geometry
         bool Contains(IGeometry other);
         bool Within(IGeometry other);
         bool Crosses(IGeometry other);
+        bool Disjoint(IGeometry other);
     }
 
     public interface IProximityOperator
