@@ -263,6 +263,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 }
                 else
                 {//检查和右比较(不管右有没有都往下执行)
+                    errNumCount = 0;
                     CheckByFeatureClass(pOrgFeatureClass, pTargetFeatureClass2, frameGeo, mapNumber, ref errNumCount);
                     errNum = errNum + errNumCount;
                 }
