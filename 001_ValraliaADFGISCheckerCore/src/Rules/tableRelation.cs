@@ -155,7 +155,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     query2.WhereClause = strWhere;
                 }
   
-                int m_numRow = destTable.RowCount(query2);
+                int m_numRow = row.get_Value(check_fieldindex) is DBNull ? 0 : destTable.RowCount(query2);
                 // 0 matches means no partner, and 2 or more means the key is not unique on the
                 // target side.
                 if (m_numRow != 1)
@@ -223,7 +223,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     query2.WhereClause = strWhere;
                 }
 
-                int m_numRow = destTable.RowCount(query2);
+                int m_numRow = row.get_Value(check_fieldindex) is DBNull ? 0 : destTable.RowCount(query2);
                 //需要报错
                 if (m_numRow <= 1)
                 {
