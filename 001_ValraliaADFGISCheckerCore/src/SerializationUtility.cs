@@ -490,7 +490,6 @@ namespace Valralia.ADF.GIS.CheckerCore
                 XmlSerializer xmlser = new XmlSerializer(typeof(T));
                 Stream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Delete);
                 T modelData = (T)xmlser.Deserialize(stream);
-                System.Console.Read();
                 stream.Close();
                 return modelData;
             }
