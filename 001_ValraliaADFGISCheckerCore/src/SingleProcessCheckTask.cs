@@ -216,9 +216,10 @@ namespace Valralia.ADF.GIS.CheckerCore
                                    System.DateTime.Now.ToString(), _currentTask.CurrentCheckObject.DataSourceLink.FoldDataSource.DataFileName, timeSpan);
                                 SendLogMessage(strMessage);
                             }
-                            catch
+                            catch (Exception ex)
                             {
                                 //报该目录下数据解析出错
+                                SendCheckMessage(_mainProcessId, "Log;1;" + ex.Message);
                             }
                         }
 
@@ -430,7 +431,10 @@ namespace Valralia.ADF.GIS.CheckerCore
             {
                 if (_curProcess != null)
                 {
-                    System.Threading.Thread.CurrentThread.Resume();
+                    if ((System.Threading.Thread.CurrentThread.ThreadState & System.Threading.ThreadState.Suspended) != 0)
+                    {
+                        System.Threading.Thread.CurrentThread.Resume();
+                    }
                     SendCheckMessage(_mainProcessId, Definition.CONST_PROCESS_CONTINUE);
                 }
             }
