@@ -219,10 +219,10 @@ namespace Valralia.ADF.GIS.CheckerCore
         {
             if (pLayer.Visible == false)
                 return false;
-            // A scale limit of 0 means no limit. MaximumScale is tested for 0 explicitly.
-            if (pLayer.MinimumScale > pMap.MapScale)
+            // A scale limit of 0 means no limit. Both limits are tested for 0 explicitly.
+            if (pLayer.MinimumScale < pMap.MapScale && pLayer.MinimumScale != 0)
                 return false;
-            if (pLayer.MaximumScale < pMap.MapScale && pLayer.MaximumScale != 0)
+            if (pLayer.MaximumScale > pMap.MapScale && pLayer.MaximumScale != 0)
                 return false;
             return true;
         }
