@@ -232,9 +232,10 @@ namespace Valralia.ADF.GIS.CheckerCore
         {
             get
             {
-                // This is the part index from HitTest. It is reset to -1 at the start of every
+                // This is the segment index from HitTest, which for a vertex hit is the vertex
+                // index within the hit part. It is reset to -1 at the start of every
                 // search and stays -1 when nothing is hit.
-                return m_Snapping.m_hitPartIndex;
+                return m_Snapping.m_hitSegmentIndex;
             }
         }
 
