@@ -49,6 +49,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     {
                         spatialRef = new VectorSpatialReference();
                     }
+                    frmSpatialReference.SpatialRef = spatialRef;
                     // The dialog opens only in these three modes and only when a designer data
                     // object, a runtime check object or a scheme catalog object exists, tried in
                     // that order.
