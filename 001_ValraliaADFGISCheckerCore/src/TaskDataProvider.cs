@@ -219,6 +219,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             catch (Exception ex)
             {
                 Valralia.ADF.MIS.Utility.Log.LogHelper.Error.Append(ex);
+                return false;
             }
 
             return true;
@@ -925,6 +926,7 @@ namespace Valralia.ADF.GIS.CheckerCore
 
         public bool ConvDT_To_ITab(DataTable inDataTable, string inITableName)
         {
+            IWorkspaceEdit pWSE = null;
             try
             {
                 if (string.IsNullOrEmpty(targetPersonalGDB))
@@ -940,7 +942,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 }
 
                 IWorkspace pWS = targetWorkspace;
-                IWorkspaceEdit pWSE = pWS as IWorkspaceEdit;
+                pWSE = pWS as IWorkspaceEdit;
                 // Edits run in a session with undo enabled. StopEditing(true) below saves them.
                 pWSE.StartEditing(true);
                 pWSE.StartEditOperation();
@@ -1109,8 +1111,26 @@ namespace Valralia.ADF.GIS.CheckerCore
             }
             catch (Exception ex)
             {
-                // Any failure returns false without logging. When the failure happens after
-                // StartEditing, the edit session is not stopped here.
+                // Any failure is logged and returns false. When the failure happens after
+                // StartEditing, the edit session is stopped here without saving.
+                TraceHandler.AddErrorMsg(ex);
+                if (pWSE != null && pWSE.IsBeingEdited())
+                {
+                    try
+                    {
+                        pWSE.AbortEditOperation();
+                    }
+                    catch
+                    {
+                    }
+                    try
+                    {
+                        pWSE.StopEditing(false);
+                    }
+                    catch
+                    {
+                    }
+                }
                 return false;
             }
 

@@ -43,6 +43,7 @@ namespace ESRI.ArcGIS.Geodatabase
         void StopEditing(bool saveEdits);
         void StartEditOperation();
         void StopEditOperation();
+        void AbortEditOperation();
         bool IsBeingEdited();
     }
     public interface IMultiuserWorkspaceEdit

@@ -341,6 +341,7 @@ namespace ESRI.ArcGIS.Geodatabase
         public void StopEditing(bool saveEdits) { editing = false; Flush(); }
         public void StartEditOperation() { }
         public void StopEditOperation() { Flush(); }
+        public void AbortEditOperation() { }
         public bool IsBeingEdited() => editing;
         internal virtual void Flush() { }
         public bool SupportsMultiuserEditSessionMode(esriMultiuserEditSessionMode editMode) => editMode == esriMultiuserEditSessionMode.esriMESMNonVersioned;
