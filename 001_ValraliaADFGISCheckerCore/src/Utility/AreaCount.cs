@@ -121,11 +121,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
 
 
                 //计算划出地块.占.耕.地.比例
-                db_eraseper = db_placeArea / db_HRHCArea * 100;
+                db_eraseper = db_HRHCArea == 0 ? 0 : db_placeArea / db_HRHCArea * 100;
 
                 // The percentage above is taken in square metres, for example 2500 / 10000 × 100 =
-                // 25. If the total moved out is zero, the decimal division throws
-                // DivideByZeroException and the run ends in the catch.
+                // 25. If the total moved out is zero, the percentage is 0.
                 pDBHelper.DisConnect();
 
                 #endregion
@@ -170,8 +169,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
             }
             catch (Exception ex)
             {
-                // This fixed message is logged for any failure, including a zero divide or a
-                // missing class, and the exception itself is not written.
+                // This fixed message is logged for any failure, including a missing class, and
+                // the exception itself is not written.
                 LogHelper.Error.Append("外部数据地类图斑（DLTB）结构或取值不符合标准要求，划出占耕统计失败");
             }
         }
