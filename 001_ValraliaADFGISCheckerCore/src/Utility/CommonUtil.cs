@@ -1240,11 +1240,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
         /// <returns></returns>
         public static bool IsVisible(ILayer pLayer, IMap pMap)
         {
-            // A zero MaximumScale turns off the upper check. A zero MinimumScale never hides the
-            // layer while the map scale is positive.
+            // A zero MinimumScale or MaximumScale turns off its check.
             if (!pLayer.Visible) return false;
-            if (pLayer.MinimumScale > pMap.MapScale) return false;
-            if (pLayer.MaximumScale < pMap.MapScale && pLayer.MaximumScale != 0d) return false;
+            if (pLayer.MinimumScale < pMap.MapScale && pLayer.MinimumScale != 0d) return false;
+            if (pLayer.MaximumScale > pMap.MapScale && pLayer.MaximumScale != 0d) return false;
             return true;
         }
 
@@ -1566,8 +1565,11 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
             // An empty file makes ReadLine return null and throws.
             if (filePath.ToLower().Contains(".dem"))
             {
-                StreamReader r = new StreamReader(filePath);
-                string str = r.ReadLine();
+                string str;
+                using (StreamReader r = new StreamReader(filePath))
+                {
+                    str = r.ReadLine();
+                }
                 if (str.Contains("NSDTF-DEM"))
                 {
                     return true;
