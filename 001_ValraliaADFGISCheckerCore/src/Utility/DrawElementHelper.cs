@@ -220,7 +220,19 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
                     skLineElement.Symbol = (ILineSymbol)sym;
                     pGC.AddElement((IElement)skLineElement, 1);
                 }
-                else if (geom.GeometryType == esriGeometryType.esriGeometryMultipoint || geom.GeometryType == esriGeometryType.esriGeometryPoint)
+                else if (geom.GeometryType == esriGeometryType.esriGeometryMultipoint)
+                {
+                    IPointCollection pPoints = (IPointCollection)geom;
+                    for (int i = 0; i < pPoints.PointCount; i++)
+                    {
+                        IElement ptEle = new MarkerElementClass();
+                        ptEle.Geometry = pPoints.get_Point(i);
+                        IMarkerElement ptMarkerElement = (IMarkerElement)ptEle;
+                        ptMarkerElement.Symbol = (IMarkerSymbol)sym;
+                        pGC.AddElement((IElement)ptMarkerElement, 1);
+                    }
+                }
+                else if (geom.GeometryType == esriGeometryType.esriGeometryPoint)
                 {
                     IElement ele = new MarkerElementClass();
                     ele.Geometry = geom;
