@@ -116,7 +116,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
                 }
                 else if (iZoneInterval == 6)
                 {
-                    centralMeridian = 6 * iZoneNo + 3;
+                    centralMeridian = 6 * iZoneNo - 3;
                 }
 
                 // Values are written by position in the default parameter array: false easting,
