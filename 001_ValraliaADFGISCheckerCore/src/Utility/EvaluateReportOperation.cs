@@ -134,7 +134,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
             {
                 if (SetProcessValueEvent != null)
                 {
-                    this.SetProcessInfoEvent("正在填写" + chkItem.Name + "的错误个数");
+                    if (SetProcessInfoEvent != null)
+                        this.SetProcessInfoEvent("正在填写" + chkItem.Name + "的错误个数");
                     this.SetProcessValueEvent();
                 }
                 string bookMark = "Item" + chkItem.CheckItemCode;
@@ -185,7 +186,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
             {
                 if (SetProcessValueEvent != null)
                 {
-                    this.SetProcessInfoEvent("正在填写" + chkItem.Name + "的错误个数");
+                    if (SetProcessInfoEvent != null)
+                        this.SetProcessInfoEvent("正在填写" + chkItem.Name + "的错误个数");
                     this.SetProcessValueEvent();
                 }
 
@@ -486,6 +488,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
             if (_checkSchemeItems == null && _manCheckSchemeItems == null)
             {
                 return true;
+            }
+            if (_checkSchemeItems == null)
+            {
+                return false;
             }
             foreach (CheckItem chkItem in _checkSchemeItems.CheckItems)
             {
