@@ -281,7 +281,13 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
             {
                 case 3:
                     iScale = enumMapScale.enumMS_1000000;
-                    break;
+                    dSWX = (col - 31) * 6;
+                    dNEX = dSWX + xLen;
+                    dSWY = (row - 1) * 4;
+                    dNEY = dSWY + yLen;
+                    dJingCha = xLen;
+                    dWeiCha = yLen;
+                    return true;
                 case 4:
                     iRowCols = 1;
                     iScale = enumMapScale.enumMS_500000;
@@ -744,6 +750,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
                 catch (Exception ex)
                 {
                     Valralia.ADF.MIS.Utility.Log.LogHelper.Error.Append(ex);
+                    return false;
                 }
             }
             catch (Exception ex)
@@ -1598,8 +1605,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
                                             }
                                             int iM = (Convert.ToChar(aStrMap[3]) - 'A') / 2;
                                             int iN = ((Convert.ToInt32(aStrMap[4]) + 1) / 2);
-                                            iTemp = ((iTemp + 11) / 12 - 1) * 2 + iM * 2 + iN;
-                                            int iN1 = (iM1 - 1) * 4 + iM * 2 + iN;
+                                            iTemp = ((iTemp + 11) / 12 - 1) * 4 + iM * 2 + iN;
+                                            int iN1 = (iM1 - 1) * 4 + (Convert.ToChar(aStrMap[3]) - 'A') % 2 * 2 + (Convert.ToInt32(aStrMap[4]) + 1) % 2 + 1;
                                             strMapID = strI + iJ.ToString() + "F" + iTemp.ToString("000") + iN1.ToString("000");
                                         }
                                         else
@@ -1633,7 +1640,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
                                             int iTemp1 = (iM1 - 1) * 16 + (iN1 - 1) * 2 + iN;
                                             iN1 = (iTempN + 7) / 8;
                                             iN = ((iTemp + 11) / 12 - 1) * 16 + (iN1 - 1) * 2 + iM;
-                                            strMapID = strI + iJ.ToString() + "F" + iN.ToString("000") + iTemp1.ToString("000");
+                                            strMapID = strI + iJ.ToString() + "H" + iN.ToString("000") + iTemp1.ToString("000");
                                         }
                                         else
                                         {
