@@ -71,20 +71,22 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
                         }
                         break;
                     case EnumCustomNameRulerType.Placeholder:
-                        preString = curDataObject.DataNameRuler.CustomNameRuler.Placeholder.RegexStringOfName;
+                        preString = curDataObject.DataNameRuler.CustomNameRuler.Placeholder.RegexStringOfName.TrimStart('^').TrimEnd('$');
                         if (curDataObject.DataNameRuler.FileNameRuler == EnumDataFileNameRuler.PrefixStanderMapNo)
                         {//前缀
-                            if (System.Text.RegularExpressions.Regex.IsMatch(fileName.Substring(0, preString.Length), preString))
+                            System.Text.RegularExpressions.Match preMatch = System.Text.RegularExpressions.Regex.Match(fileName, "^(?:" + preString + ")");
+                            if (preMatch.Success)
                             {
-                                fileNameWithoutFix = fileName.Substring(preString.Length);
+                                fileNameWithoutFix = fileName.Substring(preMatch.Length);
                                 bRes = true;
                             }
                         }
                         else if (curDataObject.DataNameRuler.FileNameRuler == EnumDataFileNameRuler.SuffixStanderMapNo)
                         {//后缀
-                            if (System.Text.RegularExpressions.Regex.IsMatch(fileName, preString))
+                            System.Text.RegularExpressions.Match sufMatch = System.Text.RegularExpressions.Regex.Match(fileName, "(?:" + preString + ")$");
+                            if (sufMatch.Success)
                             {
-                                fileNameWithoutFix = fileName.Substring(0, preString.Length);
+                                fileNameWithoutFix = fileName.Substring(0, sufMatch.Index);
                                 bRes = true;
                             }
                         }
