@@ -212,13 +212,14 @@ namespace Valralia.ADF.GIS.CheckerRules
                     }
                     else//字符串，不区分大小写
                     {
-                        // String and date fields come here. Each code is added in its all-lower
-                        // and all-upper form, so "Ab" becomes 'ab','AB'. Single quotes are doubled
-                        // to keep them inside the SQL literal.
+                        // String and date fields come here. Each code is added as given and in its
+                        // all-lower and all-upper forms, so "Ab" becomes 'Ab','ab','AB'. Single
+                        // quotes are doubled to keep them inside the SQL literal.
                         enumValueStr = checkField.Name + " not in( ";
                         for (int i = 0; i < alCodes.Count; i++)
                         {
                             //添加大小写敏感
+                            enumValueStr += "'" + alCodes[i].ToString().Replace("'", "''") + "',";
                             enumValueStr += "'" + alCodes[i].ToString().ToLower().Replace("'", "''") + "',";
                             enumValueStr += "'" + alCodes[i].ToString().ToUpper().Replace("'", "''") + "',";
                         }
@@ -233,9 +234,9 @@ namespace Valralia.ADF.GIS.CheckerRules
                     }
                 }
 
-                // The base filter is added only when it has non-blank text.
-                if (baseString.Trim() != "")
-                    enumValueStr += " and " + baseString;
+                // The base filter is added only when it has non-blank text and a code condition exists.
+                if (enumValueStr != "" && baseString.Trim() != "")
+                    enumValueStr = "(" + enumValueStr + ") and (" + baseString + ")";
                 return enumValueStr;
             }
             catch (Exception e)
