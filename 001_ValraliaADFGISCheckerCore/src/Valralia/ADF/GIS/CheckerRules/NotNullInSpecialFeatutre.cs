@@ -201,6 +201,11 @@ namespace Valralia.ADF.GIS.CheckerRules
             string tempWhereClause = string.Empty;
             //取得字典过滤条件
             string dicFilter= GetDicFilters();
+            if (string.IsNullOrEmpty(dicFilter))
+            {
+                this.AddLogMessage("特定字段值无法生成筛选条件！");
+                return false;
+            }
             //融合对共分类设置的过滤条件
             string retV = string.Format("{0} in ({1})", _specialField.Name, dicFilter);
             foreach (CheckerCore.CheckField cf in existFields)
