@@ -120,13 +120,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                 // The clause set in the interface is looked up by this rule and the layer name.
                 strWhere = ApplicationUtility.CurCheckItem.WhereClauses.GetWhereClause(this, field.CheckClass.Name);
             }
-            // With field NAME and a user clause "KIND = 1", this builds "NAME IS NOT NULL and KIND
-            // = 1".
+            // With field NAME and a user clause "KIND = 1", this builds "NAME IS NOT NULL and (KIND
+            // = 1)".
             string strNewWhere = field.Name + " IS NOT NULL";
             // A blank user clause leaves only the null test.
             if (strWhere.Trim() != "")
             {
-                strNewWhere += " and " + strWhere;
+                strNewWhere += " and (" + strWhere + ")";
             }
             return strNewWhere;
         }
