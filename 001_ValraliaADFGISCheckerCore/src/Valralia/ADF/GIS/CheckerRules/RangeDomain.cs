@@ -153,7 +153,13 @@ namespace Valralia.ADF.GIS.CheckerRules
             while (searchFeature != null)
             {
                 //判断该要素的当前是否在字段所定义的范围内
-                double value = (Convert.ToDouble(searchFeature.get_Value(searchFeature.Fields.FindField(checkField.Name))));
+                object rawValue = searchFeature.get_Value(searchFeature.Fields.FindField(checkField.Name));
+                if (rawValue == null || rawValue == DBNull.Value)
+                {
+                    searchFeature = searchCursor.NextFeature();
+                    continue;
+                }
+                double value = (Convert.ToDouble(rawValue));
                 if (!CheckRange(value, checkField.DigiValueInfos))
                 {
                     checkerror = new CheckError();
