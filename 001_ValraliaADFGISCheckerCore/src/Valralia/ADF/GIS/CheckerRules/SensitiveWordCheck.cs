@@ -92,11 +92,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                 {
                     pFeatureClass = cf.GetSourceFeatureClass();
                     qf = new ESRI.ArcGIS.Geodatabase.QueryFilterClass();
+                    qf.WhereClause = getWhereClause(cf);
                     // The cursor is non-recycling because each matching feature is kept in
                     // error.Tag. A recycling cursor would reuse one object, so every stored
                     // feature would end up holding the last row.
                     pFeatureCursor = pFeatureClass.Search(qf, false);
-                    // Every feature of the class is read, and only the configured field is tested.
+                    // Every feature matching the layer's where clause is read, and only the configured field is tested.
                     int index = pFeatureClass.FindField(cf.Name);
                     string tmpVal=string.Empty;
                     int tmpCount=0;
