@@ -202,6 +202,10 @@ namespace Valralia.ADF.GIS.CheckerCore
                     return false;
                 }
                 Single rst = float.Parse(numeric);
+                if (rst <= 0)
+                {
+                    return false;
+                }
 
                 return true;
             }
@@ -310,6 +314,10 @@ namespace Valralia.ADF.GIS.CheckerCore
                 }
 
                 Double rst = double.Parse(numeric);               
+                if (rst <= 0)
+                {
+                    return false;
+                }
 
                 return true;
             }
