@@ -65,6 +65,14 @@ namespace Valralia.ADF.GIS.CheckerCore
                 // True only if the Word COM class can be created; any failure to create it counts
                 // as not installed.
                 _Application wApp = new ApplicationClass();
+                try
+                {
+                    wApp.Quit(ref oMissing, ref oMissing, ref oMissing);
+                }
+                catch
+                {
+                }
+                if (System.Runtime.InteropServices.Marshal.IsComObject(wApp)) System.Runtime.InteropServices.Marshal.ReleaseComObject(wApp);
                 return true;
             }
             catch
@@ -100,14 +108,14 @@ namespace Valralia.ADF.GIS.CheckerCore
         /// <returns></returns>
         public bool IsKillWordProcess(bool isKill)
         {
-            // Matches any process whose lowercase name contains "word" and acts on the first match
+            // Matches any process whose lowercase name is "winword" and acts on the first match
             // only. With isKill it kills that process and returns true; without, it returns false.
             // Also true when no such process exists.
             System.Diagnostics.Process[] processList = System.Diagnostics.Process.GetProcesses();
             foreach (System.Diagnostics.Process processObject in processList)
             {
                 string porcessName = processObject.ProcessName.ToLower();
-                if (porcessName.Contains("word"))
+                if (porcessName == "winword")
                 {
                     if (isKill)
                     {
