@@ -13,7 +13,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         /// </summary>
         enumMetadataFileFormatTXT = 0,
         enumMetadataFileFormatExcel = 1,
-        enumMetadataFileFormatXML =1,
+        enumMetadataFileFormatXML =3,
         enumMetadataFileFormatMDB=2
     }
 }
