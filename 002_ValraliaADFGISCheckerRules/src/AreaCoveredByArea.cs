@@ -189,8 +189,8 @@ namespace Valralia.ADF.GIS.CheckerRules
         }
 
         /// <summary>
-        /// Returns every row whose BSM equals the value. The value is inserted unquoted, so this
-        /// only works on a numeric BSM field. Returns null if the query throws.
+        /// Returns every row whose BSM equals the value. The value is quoted only when the BSM
+        /// field is a string. Returns null if the query throws.
         /// </summary>
         private List<IRow> GetRepeatRows(ITable pTable, string bsm)
         {
@@ -198,7 +198,15 @@ namespace Valralia.ADF.GIS.CheckerRules
             {
                 List<IRow> lstRow = new List<IRow>();
                 IQueryFilter pqueryfilter = new QueryFilterClass();
-                pqueryfilter.WhereClause = string.Format("\"BSM\"={0}", bsm);
+                IField field = pTable.Fields.get_Field(pTable.Fields.FindField("BSM"));
+                if (field.Type == esriFieldType.esriFieldTypeString)
+                {
+                    pqueryfilter.WhereClause = string.Format("\"BSM\"='{0}'", bsm);
+                }
+                else
+                {
+                    pqueryfilter.WhereClause = string.Format("\"BSM\"={0}", bsm);
+                }
                 ICursor pCursor = pTable.Search(pqueryfilter, false);
                 IRow pRow = null;
                 while ((pRow = pCursor.NextRow()) != null)
@@ -498,11 +506,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                     pro.CurrentValue = registerOID;
                     InvokeProgress(pro);
                 }
-                // The destination feature class is deleted after checking whenever its workspace
-                // allows it.
-                if ((destinationFeatureClass as IDataset).CanDelete())
+                // The temporary intersect output in temp.mdb is deleted after checking whenever
+                // its workspace allows it.
+                IDataset tempOutDataset = (ws as IFeatureWorkspace).OpenFeatureClass(outFCName) as IDataset;
+                if (tempOutDataset.CanDelete())
                 {
-                    (destinationFeatureClass as IDataset).Delete();
+                    tempOutDataset.Delete();
                 }
                 CommonUtil.ReleaseComObject(cursor);
                 ApplicationUtility.CurrentRuntime.CurrentTask.ClearTopology();
