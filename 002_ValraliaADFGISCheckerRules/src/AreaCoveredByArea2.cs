@@ -104,6 +104,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             catch (Exception ex)
             {
                 LogHelper.Error.Append(ex);
+                return false;
             }
             finally
             {
