@@ -109,8 +109,9 @@ namespace Valralia.ADF.GIS.CheckerRules
             }
             catch (Exception ex)
             {
-                // Exceptions are only logged, and Execute still returns true afterwards.
+                // Exceptions are logged, and Execute then returns false.
                 LogHelper.Error.Append(ex);
+                return false;
             }
             finally
             {
