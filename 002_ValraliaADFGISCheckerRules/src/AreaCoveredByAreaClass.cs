@@ -94,12 +94,13 @@ namespace Valralia.ADF.GIS.CheckerRules
             catch (Exception ex)
             {
                 LogHelper.Error.Append(ex);
+                return false;
             }
             finally
             {
                 // finally runs on every exit, including the early returns and a caught exception.
                 // On success DeleteTopoDataset therefore runs twice and must cope with that.
-                // Exceptions are only logged, and the method then returns true.
+                // Exceptions are logged, and the method then returns false.
                 DeleteTopoDataset();
             }
             return true;
