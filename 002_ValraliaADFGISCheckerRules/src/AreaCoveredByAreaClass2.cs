@@ -95,8 +95,8 @@ namespace Valralia.ADF.GIS.CheckerRules
                     return false;
                 }
                 // The rule type is reassigned here, before BuildTopology, so the topology always
-                // uses the area-no-overlap-area rule.
-                topologyRuleType = esriTopologyRuleType.esriTRTAreaNoOverlapArea;
+                // uses the area-covered-by-area rule.
+                topologyRuleType = esriTopologyRuleType.esriTRTAreaCoveredByArea;
                 if (!BuildTopology())
                 {
                     return false;
@@ -115,9 +115,9 @@ namespace Valralia.ADF.GIS.CheckerRules
             }
             catch (Exception ex)
             {
-                // The exception is logged and not rethrown, and control falls through to return
-                // true.
+                // The exception is logged and not rethrown, and the method returns false.
                 LogHelper.Error.Append(ex);
+                return false;
             }
             finally
             {
