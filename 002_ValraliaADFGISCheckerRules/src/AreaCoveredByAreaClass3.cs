@@ -89,7 +89,7 @@ namespace Valralia.ADF.GIS.CheckerRules
 
                 //利用检查条件的控制面，建立拓扑
 
-                this.topologyRuleType = esriTopologyRuleType.esriTRTAreaNoOverlapArea;
+                this.topologyRuleType = esriTopologyRuleType.esriTRTAreaCoveredByAreaClass;
 
                 //建立拓扑
                 if (!this.BuildTopology())
@@ -111,12 +111,13 @@ namespace Valralia.ADF.GIS.CheckerRules
             catch(Exception ex)
             {
                 Valralia.ADF.MIS.Utility.Log.LogHelper.Error.Append(ex);
+                return false;
             }
             finally
             {
                 // The topology dataset is deleted again here, so it is removed even when building
-                // or error collection throws. Exceptions are only logged, and Execute still
-                // returns true.
+                // or error collection throws. Exceptions are logged, and Execute then
+                // returns false.
                 this.DeleteTopoDataset();
             }
             return true;
