@@ -115,6 +115,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             catch (Exception err)
             {
                 Valralia.ADF.MIS.Utility.Log.LogHelper.Error.Append(err);
+                return false;
             }
             finally
             {
