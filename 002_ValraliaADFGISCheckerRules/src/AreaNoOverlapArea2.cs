@@ -31,7 +31,7 @@ namespace Valralia.ADF.GIS.CheckerRules
 
             // Execute assigns this same rule type again before the topology is built. Both places
             // must be changed together.
-            topologyRuleType = esriTopologyRuleType.esriTRTLineCoveredByAreaBoundary;
+            topologyRuleType = esriTopologyRuleType.esriTRTAreaNoOverlapArea;
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             try
             {
                 //设置拓扑规则
-                this.topologyRuleType = esriTopologyRuleType.esriTRTLineCoveredByAreaBoundary;
+                this.topologyRuleType = esriTopologyRuleType.esriTRTAreaNoOverlapArea;
 
                 if (!base.Execute())
                 {
@@ -115,8 +115,9 @@ namespace Valralia.ADF.GIS.CheckerRules
             }
             catch (Exception ex)
             {
-                // The exception is logged and swallowed, and the method still returns true.
+                // The exception is logged and the method returns false.
                 LogHelper.Error.Append(ex);
+                return false;
             }
             finally
             {
