@@ -174,7 +174,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 string msg = "";
                 bool hasError = false;
                 // A tool failure is detected only by a message containing "ERROR" in any case.
-                // Then no rows are read, and Execute still returns true.
+                // Then no rows are read, the message is logged, and Execute returns false.
                 for (int i = 0; i < geo.MessageCount; i++)
                 {
                     msg = geo.GetMessage(i);
@@ -184,6 +184,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                         break;
                     }
 
+                }
+                if (hasError)
+                {
+                    AddLogMessage(msg);
+                    return false;
                 }
                 if (!hasError)
                 {
