@@ -227,7 +227,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         {
                             continue;
                         }
-                        fldName = gfteField.Name;
+                        fldName = gfteField.Name.ToUpper();
                         if (arrFieldsD.Contains(fldName))
                         {
                             // FindField gives -1 when the name is absent, so only fields present
