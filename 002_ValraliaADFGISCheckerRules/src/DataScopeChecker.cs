@@ -216,7 +216,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                             else
                             {
                                 //2.克隆对象
-                                string strSql = string.Format("Select bsm,0 as Shape_Area from {0}", pCheckDataset.Name);
+                                string strSql = string.Format("Select bsm,{1} as Shape_Area from {0}", pCheckDataset.Name, pCheckFeatClass.ShapeType == esriGeometryType.esriGeometryPolyline ? "Shape_Length" : "0");
                                 pDbHelper.connect();
                                 DataTable pDt = pDbHelper.DoQueryEx(strSql);
 
@@ -265,13 +265,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                                 else if (pCheckFeatClass.ShapeType != esriGeometryType.esriGeometryPoint)
                                 {
                                     //获取线，面的图形属性，并判断是否对的上
-                                    double pArea = double.Parse(pRow.get_Value(pRow.Fields.FindField("Shape_Area")).ToString());
+                                    string strMeasureField = pCheckFeatClass.ShapeType == esriGeometryType.esriGeometryPolyline ? "Shape_Length" : "Shape_Area";
+                                    double pArea = double.Parse(pRow.get_Value(pRow.Fields.FindField(strMeasureField)).ToString());
                                     double pXZQArea = pDic[int.Parse(strBSM)];
                                     // The original area is compared with the clipped area for the
                                     // same BSM. For example, 100.000 against 99.985 gives 0.015,
                                     // which exceeds the default 0.01 and is reported. For
-                                    // non-polygon layers pDic holds 0, so the difference is the
-                                    // row's own Shape_Area value.
+                                    // polyline layers both values are Shape_Length instead.
                                     if (Math.Abs(pArea - pXZQArea) > Tolerence)
                                     {
                                         messageLog = string.Format("{0}({1})图层存在标识码(BSM){2}的要素超出行政区范围", pCheckClass.AliasName, pCheckClass.Name, strBSM);
@@ -288,7 +288,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                                         {
                                             foreach (IRow row in featList)
                                             {
-                                                double pArea1 = double.Parse(row.get_Value(row.Fields.FindField("Shape_Area")).ToString());
+                                                double pArea1 = double.Parse(row.get_Value(row.Fields.FindField(strMeasureField)).ToString());
                                                 double pXZQArea1 = pDic[int.Parse(strBSM)];
                                                 if (Math.Abs(pArea1 - pXZQArea1) <= Tolerence)
                                                 {
