@@ -42,8 +42,8 @@ namespace Valralia.ADF.GIS.CheckerRules
 			{
 				ms = new MemoryStream();
 				// Saving in the bitmap's own RawFormat keeps the bytes in the encoding it was
-				// loaded from.
-				Bitmap.Save(ms, Bitmap.RawFormat);
+				// loaded from. Bitmaps created in memory have no such encoding and are saved as PNG.
+				Bitmap.Save(ms, Bitmap.RawFormat.Guid == System.Drawing.Imaging.ImageFormat.MemoryBmp.Guid ? System.Drawing.Imaging.ImageFormat.Png : Bitmap.RawFormat);
 				byte[] byteImage = new Byte[ms.Length];
 				byteImage = ms.ToArray();
 				return byteImage;
