@@ -250,7 +250,9 @@ namespace Valralia.ADF.GIS.CheckerRules
                     // behave as empty in the tests below.
                     string GDLX = System.Convert.ToString(CYP_pFeature.get_Value(_cypCheck_GDLX_index));
                     string PDJB = System.Convert.ToString(CYP_pFeature.get_Value(_cypCheck_PDJB_index));
-                    double TKXS = System.Convert.ToDouble(CYP_pFeature.get_Value(_cypCheck_TKXS_index));
+                    // A null TKXS is read as NaN, so it never counts as 0.
+                    object TKXS_Value = CYP_pFeature.get_Value(_cypCheck_TKXS_index);
+                    double TKXS = System.Convert.IsDBNull(TKXS_Value) ? double.NaN : System.Convert.ToDouble(TKXS_Value);
                     string KCLX = System.Convert.ToString(CYP_pFeature.get_Value(_cypCheck_KCLX_index));
                     string KCDLBM = System.Convert.ToString(CYP_pFeature.get_Value(_cypCheck_KCDLBM_index));
                     #endregion
