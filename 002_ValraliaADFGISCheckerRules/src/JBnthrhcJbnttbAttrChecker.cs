@@ -207,6 +207,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                             results.Add(error);
                         }
                     }
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(bhtbFeatureCusor);
                     // Progress advances for every filtered feature, whether or not it produced an
                     // error.
                     e.CurrentValue = index;
