@@ -75,7 +75,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         /// </summary>
         public override bool CheckParaValid()
         {
-            if (!base.Execute()) { return false; }
+            if (!base.CheckParaValid()) { return false; }
             if (fieldJBNTLX == null)
             {
                 this.AddLogMessage("基本农田类型（JBNTLX）字段未设置");
