@@ -182,7 +182,16 @@ namespace Valralia.ADF.GIS.CheckerRules
             }
 
             //检查检查比例，规划基本农田调整层中的保留和新增地块总面积须大于90%，否则报错:划入划出中所有行政区求交择保留要素了大于90%
-            CheckIntersectValidEx(hrhcFeatureClass, ghtzFeatureClass, villageFeatureClass);
+            try
+            {
+                CheckIntersectValidEx(hrhcFeatureClass, ghtzFeatureClass, villageFeatureClass);
+            }
+            catch (System.Exception)
+            {
+                base.AddLogMessage("乡级保留地块面积比例检查执行失败，将跳过此检查项");
+                ApplicationUtility.CurrentRuntime.CurrentTask.ClearTopology();
+                return false;
+            }
             //清空拓扑临时属性
             ApplicationUtility.CurrentRuntime.CurrentTask.ClearTopology();
             return true;
@@ -626,6 +635,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             catch (System.Exception ex)
             {
                 Valralia.ADF.MIS.Utility.Log.LogHelper.Error.Append(ex);
+                throw;
             }
             finally
             {
@@ -816,16 +826,17 @@ namespace Valralia.ADF.GIS.CheckerRules
                 IDataset srcDataset = trgFeatClass as IDataset;
                 IWorkspace pWorkspace = trgDataset.Workspace;
                 string trgfilePath = pWorkspace.PathName;
-                string srcFclassName = System.IO.Path.Combine(trgfilePath, srcFeatClass.FeatureDataset.Name + @"\" + trgDataset.Name);
-                string trgFclassName = System.IO.Path.Combine(trgfilePath, trgFeatClass.FeatureDataset.Name + @"\" + srcDataset.Name);
+                string srcFclassName = GetFeatureClassPath(srcFeatClass);
+                string trgFclassName = GetFeatureClassPath(trgFeatClass);
                 // An empty name falls back to "<second class name>_Intersect". The output goes
-                // into the first class's feature dataset and is reopened by its bare name.
+                // into the first class's feature dataset, or its workspace when it has none, and
+                // is reopened by its bare name.
                 string tempInterName = name;
                 if (string.IsNullOrEmpty(name))
                 {
                     tempInterName = srcDataset.Name + "_Intersect";
                 }
-                string pathName = System.IO.Path.Combine(trgfilePath, srcFeatClass.FeatureDataset.Name + @"\" + tempInterName);
+                string pathName = System.IO.Path.Combine(GetContainerPath(srcFeatClass), tempInterName);
 
                 //求质检图层与规划图件图层相交部分的要素
                 ESRI.ArcGIS.AnalysisTools.Intersect intersect = new ESRI.ArcGIS.AnalysisTools.Intersect();
@@ -845,6 +856,27 @@ namespace Valralia.ADF.GIS.CheckerRules
             }
 
             return resFeaClass;
+        }
+
+        private static string GetContainerPath(IFeatureClass featClass)
+        {
+            string path = (featClass as IDataset).Workspace.PathName;
+            if (featClass.FeatureDataset != null)
+            {
+                path = System.IO.Path.Combine(path, featClass.FeatureDataset.Name);
+            }
+            return path;
+        }
+
+        private static string GetFeatureClassPath(IFeatureClass featClass)
+        {
+            IDataset dataset = featClass as IDataset;
+            string path = System.IO.Path.Combine(GetContainerPath(featClass), dataset.Name);
+            if (dataset.Workspace.Type == esriWorkspaceType.esriFileSystemWorkspace)
+            {
+                path += ".shp";
+            }
+            return path;
         }
 
         /// <summary>
