@@ -220,6 +220,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                             AddedFields.Add(strFldName);
                         }
                     }
+                    if (isCheckFieldOrder)
+                    {
+                        CheckFieldOrder(strTableName, arrayDesFlds, arrayDefaultFlds, missedFields, AddedFields);
+                    }
                    
                     //遍历所有标准库的定义的字段
                     for (int j = 0; j < checkTable.CheckFields.Count; j++)
@@ -233,7 +237,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                              // Only fields present in both the standard and the table get a length
                              // check. A standard field missing from the table produces no error
                              // here.
-                             if (arrayDesFlds.Contains(strFldName))
+                             if (arrayDesFlds.Contains(strFldName.ToUpper()))
                              {
                                  //字段存在
                                  int index = pFields.FindField(strFldName);
