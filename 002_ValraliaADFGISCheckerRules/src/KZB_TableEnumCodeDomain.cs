@@ -302,10 +302,8 @@ namespace Valralia.ADF.GIS.CheckerRules
                         }
                         codeWhere = codeWhere.TrimEnd(',') + ") ";
                         //防止指定了空字符串，但是取值为空，也属于违背了枚举范围的情况
-                        codeWhere += " and " + checkField.Name + " not in ('')";
-                        // With the '' clause above, empty strings and nulls are never selected, so
-                        // neither produces an error.
-                        codeWhere = codeWhere + " and " + checkField.Name + " is not null";
+                        // Empty strings and nulls are selected as well, so both produce an error.
+                        codeWhere = "(" + codeWhere + " or " + checkField.Name + " is null or " + checkField.Name + " = '')";
                     }
                 }
                 //检查条件
