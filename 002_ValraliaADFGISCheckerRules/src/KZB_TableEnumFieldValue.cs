@@ -312,8 +312,9 @@ namespace Valralia.ADF.GIS.CheckerRules
                 {
                     string correctValueSequence = "";
                     {
-                        // Numeric codes are inserted unquoted. Codes 1, 2, 3 on field F give "F
-                        // not in( 1,2,3)  and F  is not null ".
+                        // Numeric codes are inserted unquoted. Codes 1, 2, 3 on field F give "(F
+                        // not in( 1,2,3)  or F is null)" when nulls are checked, else "F not in(
+                        // 1,2,3)  and F  is not null ".
                         if (checkField.FieldType != enumFieldType.FieldTypeString && checkField.FieldType != enumFieldType.FieldTypeString)//数值类型
                         {
                             for (int i = 0; i < lstEnumVal.Count; i++)
@@ -322,7 +323,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                             }
                             correctValueSequence = correctValueSequence.Substring(0, correctValueSequence.Length - 1);
                             strFieldWhere = checkField.Name + " not in( " + correctValueSequence + ") ";
-                            strFieldWhere += " and " + checkField.Name + "  is not null ";
+                            if (this._hasCheckNull)
+                                strFieldWhere = "(" + strFieldWhere + " or " + checkField.Name + " is null)";
+                            else
+                                strFieldWhere += " and " + checkField.Name + "  is not null ";
                         }
                         else//字符型
                         {
@@ -334,10 +338,17 @@ namespace Valralia.ADF.GIS.CheckerRules
                                 strFieldWhere += "'" + lstEnumVal[sn].ToString().Replace("'", "''") + "',";
                             }
                             strFieldWhere = strFieldWhere.TrimEnd(',') + ") ";
-                            // Empty strings and nulls are excluded, so this clause never reports a
-                            // blank or missing value as an error.
-                            strFieldWhere += " and " + checkField.Name + " not in ('')";
-                            strFieldWhere += " and " + checkField.Name + " is not null";//的确存在Null
+                            // When nulls are checked, empty strings and nulls are reported as errors;
+                            // otherwise both are excluded.
+                            if (this._hasCheckNull)
+                            {
+                                strFieldWhere = "(" + strFieldWhere + " or " + checkField.Name + " is null)";
+                            }
+                            else
+                            {
+                                strFieldWhere += " and " + checkField.Name + " not in ('')";
+                                strFieldWhere += " and " + checkField.Name + " is not null";//的确存在Null
+                            }
                         }
                     }
                 }
