@@ -162,6 +162,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                 foreach (CheckField infield in existFields)
                 {
                     ITable pTable = infield.GetSourceTable();
+                    if (pTable.Fields.FindField(infield.Name) < 0)
+                    {
+                        continue;
+                    }
                     IQueryFilter pFilter = new QueryFilterClass();
                     pFilter.WhereClause = getWhereClause(infield);
                     // This first pass counts only rows matching the same filter the check loop
@@ -235,6 +239,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         public override string GetHtmlContent()
         {
             List<CheckField> fds = new List<CheckField>();
+            if (this.CheckFields != null)
             foreach (CheckField field in this.CheckFields.Fields)
             {
                 fds.Add(field);
