@@ -350,7 +350,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         {
             String strInfo = string.Empty;
 
-            if(arrayList.Count>=2)
+            if(arrayList != null && arrayList.Count>=2)
             {
                 ItemInfoCur startValue=arrayList[0] as ItemInfoCur;
                 ItemInfoCur endValue=arrayList[1] as ItemInfoCur;
