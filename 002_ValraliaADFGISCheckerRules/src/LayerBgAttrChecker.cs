@@ -194,6 +194,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         dataStatistics.Field = checkFCField.Name;
                         dataStatistics.Cursor = resultCursor;
                         IStatisticsResults statResults = dataStatistics.Statistics;
+                        ComReleaser.ReleaseCOMObject(resultCursor);
 
                         decimal comResult = new decimal(0);
                         // If the sum does not parse as a decimal, TryParse leaves comResult at 0.
