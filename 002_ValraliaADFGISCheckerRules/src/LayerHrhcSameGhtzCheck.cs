@@ -132,8 +132,9 @@ namespace Valralia.ADF.GIS.CheckerRules
             }
             catch (Exception ex)
             {
-                // Exceptions are logged only, and Execute still reports true.
+                // Exceptions are logged, and Execute reports false.
                 LogHelper.Error.Append(ex);
+                return false;
             }
             finally
             {
