@@ -80,6 +80,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                 return false;
             }
             IFeatureClass xzquFC = _regionLayer.GetSourceFeatureClass();
+            if (xzquFC == null)
+            {
+                AddLogMessage(string.Format("图层{0}不存在,将跳过此项检查。", _regionLayer.Name));
+                return false;
+            }
             // Execute reads XZQDM from every region feature, so the rule stops here if the region
             // layer lacks the field.
             int fieldIndex_xzqdm = xzquFC.Fields.FindField("XZQDM");
