@@ -144,6 +144,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 if (count > 0)
                 {
                     base.AddLogMessage("基本农田保护图斑(JBNTHBTB)的基本农田图斑编号(JBNTTBBH)字段取值不符合标准");
+                    dbHelper.DisConnect();
                     return false;
                 }
 
@@ -260,8 +261,8 @@ namespace Valralia.ADF.GIS.CheckerRules
             CheckError error = new CheckError();
             error.ErrorFeatureBSM = value_bsm;
             error.ErrorDescription = errorMessage;
-            error.ErrorFeatureOID = srcFeature.OID;
-            error.ErrorOldOID = srcFeature.OID;
+            error.ErrorFeatureOID = srcFeature == null ? -1 : srcFeature.OID;
+            error.ErrorOldOID = srcFeature == null ? -1 : srcFeature.OID;
             error.LayerName = ((IDataset)srcFeatureClass).Name;
             //添加关联图层信息
             error.RelatedLayerName = ((IDataset)trgFeatureClass).Name;
