@@ -245,14 +245,20 @@ namespace Valralia.ADF.GIS.CheckerRules
                     CheckError error = new CheckError();
                     error.ErrorFeatureBSM = row[CONST_BSM].ToString();
                     error.ErrorDescription = description;
-                    error.ErrorFeatureOID = pFeature.OID;
-                    error.ErrorOldOID = pFeature.OID;
+                    if (pFeature != null)
+                    {
+                        error.ErrorFeatureOID = pFeature.OID;
+                        error.ErrorOldOID = pFeature.OID;
+                    }
                     error.LayerName = ((IDataset)pPolygonFeatureClass).Name;
                     error.RelatedLayerName = ((IDataset)pPolygonFeatureClass).Name;
                     error.Rule = this;
-                    error.ErrorLocateInfo = this.GetLoacation(pFeature);
-                    this.SetErrorExtentKeyValue(ref error, pFeature);
-                    this.ProcessErrorLevel(this._PolygonLayer, pFeature, ref error);
+                    if (pFeature != null)
+                    {
+                        error.ErrorLocateInfo = this.GetLoacation(pFeature);
+                        this.SetErrorExtentKeyValue(ref error, pFeature);
+                        this.ProcessErrorLevel(this._PolygonLayer, pFeature, ref error);
+                    }
                     results.Add(error);
                 }
 
@@ -272,14 +278,20 @@ namespace Valralia.ADF.GIS.CheckerRules
                     CheckError error = new CheckError();
                     error.ErrorFeatureBSM = row[CONST_BSM].ToString();
                     error.ErrorDescription = description;
-                    error.ErrorFeatureOID = pFeature.OID;
-                    error.ErrorOldOID = pFeature.OID;
+                    if (pFeature != null)
+                    {
+                        error.ErrorFeatureOID = pFeature.OID;
+                        error.ErrorOldOID = pFeature.OID;
+                    }
                     error.LayerName = ((IDataset)pPolygonFeatureClass).Name;
                     error.RelatedLayerName = ((IDataset)pPolygonFeatureClass).Name;
                     error.Rule = this;
-                    error.ErrorLocateInfo = this.GetLoacation(pFeature);
-                    this.SetErrorExtentKeyValue(ref error, pFeature);
-                    this.ProcessErrorLevel(this._PolygonLayer, pFeature, ref error);
+                    if (pFeature != null)
+                    {
+                        error.ErrorLocateInfo = this.GetLoacation(pFeature);
+                        this.SetErrorExtentKeyValue(ref error, pFeature);
+                        this.ProcessErrorLevel(this._PolygonLayer, pFeature, ref error);
+                    }
                     results.Add(error);
                 }
 
@@ -288,7 +300,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 #region 检查属性表中的多余
                 // Table block numbers with no matching block. DISTINCT reports each number once.
                 // These errors have no feature, so only the description and layer names are set.
-                sql = string.Format("select distinct b.{0} as {0} from {1} b where b.{0} not in (select a.{0} from {2} a) ", CONST_BHPKBH, Table2Name, Table1Name);
+                sql = string.Format("select distinct b.{0} as {0} from {1} b where b.{0} not in (select a.{0} from {2} a where a.{0} is not null) ", CONST_BHPKBH, Table2Name, Table1Name);
                 resultTable = dbHelper.DoQueryEx(sql);
                 for (int i = 0; i < resultTable.Rows.Count; i++)
                 {
