@@ -161,6 +161,8 @@ namespace Valralia.ADF.GIS.CheckerRules
             {
                 LogHelper.Error.Append(ex);
                 AddLogMessage("未设置检查参数");
+                DeleteTopoDataset();
+                return false;
             }
             return true;
         }
@@ -231,6 +233,10 @@ namespace Valralia.ADF.GIS.CheckerRules
             {
                 areaMsg = string.Format("图层{0} 中的待检字段：{1}不存在", _targetCheckField.CheckClassName, _targetCheckField.Name);
                 AddLogMessage(areaMsg);
+            }
+            if (lineCheckFieldIndex == -1 || areaCheckFieldIndex == -1)
+            {
+                return;
             }
 
             string lineCls = ((IDataset)pLineFeatCls).Name;
