@@ -115,13 +115,14 @@ namespace Valralia.ADF.GIS.CheckerRules
                 IGeometry geoTemp = error.ErrorLocateInfo.Element.Geometry;
                 // A point error marks a crossing and a polyline error marks a shared stretch. Both
                 // get the same text, and any other geometry leaves the description empty.
+                string layerName = oraiginFeatureClass.AliasName + "（" + ((IDataset)oraiginFeatureClass).Name + "）";
                 if (geoTemp is IPoint)
                 {
-                    description = string.Format("行政区界线（XZQJX）图层中，标识码（BSM）为{0}的要素与标识码（BSM）为{1}的要素相交", featureID1,featureID2);
+                    description = string.Format("{2}图层中，标识码（BSM）为{0}的要素与标识码（BSM）为{1}的要素相交", featureID1,featureID2, layerName);
                 }
                 else if (geoTemp is IPolyline)
                 {
-                    description = string.Format("行政区界线（XZQJX）图层中，标识码（BSM）为{0}的要素与标识码（BSM）为{1}的要素相交", featureID1, featureID2);
+                    description = string.Format("{2}图层中，标识码（BSM）为{0}的要素与标识码（BSM）为{1}的要素相交", featureID1, featureID2, layerName);
                 }
             }
             catch
