@@ -175,7 +175,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                 // during validation.
                 featureClass = lstCheckClass[i].GetSrcFeatClassFromTopoWks(ApplicationUtility.CurrentRuntime.CurrentTask.TopoWorkspace);
                 //逐图层进行检查
-                CheckFeatureClass(featureClass, lstCheckClass[i].Name);
+                if (!CheckFeatureClass(featureClass, lstCheckClass[i].Name))
+                {
+                    return false;
+                }
 
                 //记录本图层要素记录数
                 IQueryFilter filter = null;
@@ -220,11 +223,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                 progressEventArg.Count = totalCount;
                 //逐条取出要素进行长度检查
                 IFeatureCursor featureCursor = null;
-                // With no length field the cursor reads every feature, and the rule's where clause
-                // is not applied. Length then comes only from the geometry.
+                // With no length field the cursor applies only the rule's where clause. Length
+                // then comes only from the geometry.
                 if (indexValueFld == -1)
                 {
-                    featureCursor = featClass.Search(null, false);
+                    featureCursor = featClass.Search(filter, false);
                 }
                 else
                 {
