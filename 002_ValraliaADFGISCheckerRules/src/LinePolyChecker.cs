@@ -96,7 +96,9 @@ namespace Valralia.ADF.GIS.CheckerRules
             catch (Exception ex)
             {
                 Valralia.ADF.MIS.Utility.Log.LogHelper.Error.Append(ex);
-                AddLogMessage("未设置检查参数");
+                AddLogMessage("拓扑检查执行失败：" + ex.Message);
+                DeleteTopoDataset();
+                return false;
             }
             return true;
 
