@@ -151,9 +151,9 @@ namespace Valralia.ADF.GIS.CheckerRules
                     fc = checkClass.GetSrcFeatureClassFromOriginalData();
                     IGeoDataset inGeoDataSet = fc as IGeoDataset;
                     ISpatialReference sprf = inGeoDataSet.SpatialReference;
-                    // A missing reference, or one named "Unknown" in any letter case, is a
-                    // layer-level error. OID -1 marks that no single feature is involved.
-                    if (sprf == null || sprf.Name.ToUpper() == "Unknown".ToUpper())
+                    // A missing reference, or, when HasCheckUnknown is on, one named "Unknown" in
+                    // any letter case, is a layer-level error. OID -1 marks that no single feature is involved.
+                    if (sprf == null || (_hasCheckUnknown && sprf.Name.ToUpper() == "Unknown".ToUpper()))
                     {
                         errorDes = string.Format("{0}({1})图层空间参考信息为空", checkClass.AliasName, checkClass.Name);
                         CheckError errorAnother = new CheckError();
