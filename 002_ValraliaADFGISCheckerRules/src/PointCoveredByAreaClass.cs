@@ -103,6 +103,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             }catch(Exception err)
             {
                 LogHelper.Error.Append(err);
+                return false;
             }
             finally
             {
