@@ -47,6 +47,8 @@ namespace Valralia.ADF.GIS.CheckerRules
 		private List<int> _filterOids;
 		[NonSerialized()]
 		private IFeatureClass _curFeatureClass;
+		[NonSerialized()]
+		private string _curTopoClassName;
 
 		/// <summary>
 		/// 参数检查
@@ -141,6 +143,7 @@ namespace Valralia.ADF.GIS.CheckerRules
 		private void PointOverCheck(IFeatureClass featClass)
 		{
 			string featureClassName = (featClass as IDataset).Name;
+			_curTopoClassName = featureClassName;
 			IWorkspace pWS = ApplicationUtility.CurrentRuntime.CurrentTask.TopoWorkspace;
 			ESRI.ArcGIS.Geoprocessor.Geoprocessor GP = new ESRI.ArcGIS.Geoprocessor.Geoprocessor();
 			// Lets a rerun replace "_1" and "_1_1" classes left from an earlier run.
@@ -299,10 +302,8 @@ namespace Valralia.ADF.GIS.CheckerRules
 			List<string> allFCNames = VectorDataOperator.GetFCsName(pWs);
 			foreach (string layerName in allFCNames)
 			{
-				// The "_1" and "_1_1" intersect outputs both contain "_", so this pass removes
-				// them. Every other class in the topology workspace whose name holds "_" is
-				// removed as well.
-				if (layerName.Contains("_") )//如果名称中不存在“_”则跳过
+				// Only the "_1" and "_1_1" intersect outputs of the current class are removed.
+				if (_curTopoClassName != null && (string.Equals(layerName, _curTopoClassName + "_1", StringComparison.OrdinalIgnoreCase) || string.Equals(layerName, _curTopoClassName + "_1_1", StringComparison.OrdinalIgnoreCase)))
 				{
 					if (DataTransferManger.IsExistOfFeatureClass(pWs as IFeatureWorkspace, layerName))
 					{
