@@ -204,9 +204,9 @@ namespace Valralia.ADF.GIS.CheckerRules
             if (!topoHelper.AddTopoRule(topology, pSourceFeatureClass, pTargetFeatureClass, topologyRuleType,
                                        originClass.SubTypes.SelSubtype, destinationClass.SubTypes.SelSubtype))
             {
-                // A failed rule is only logged; creation still goes on to validation and can
-                // return true.
+                // A failed rule is logged and creation stops before validation.
                 AddLogMessage("添加拓扑规则:" + topologyRuleType.ToString() + "出错");
+                return false;
             }
 
 
