@@ -241,6 +241,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     if (tmpTopology == null)
                     {
                         LogHelper.Debug.Append("验证拓扑:[" + checkLayerNames + "]" + topName + "出错");
+                        DeleteToRules(currentTopology);
                         continue;
                     }
                    
