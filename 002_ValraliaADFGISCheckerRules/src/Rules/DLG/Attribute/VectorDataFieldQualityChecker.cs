@@ -167,7 +167,6 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules.DLG.Attribute
                 if (listCondition[i].StartsWith("="))
                 {
                     strOperator = listCondition[i].Replace("=", "<>");
-                    break;
                 }
                 else if (listCondition[i].StartsWith(">="))
                 {
