@@ -166,6 +166,7 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules.JBNT_CUSTOM.SpaceAttributeCheck
         {
             List<CheckField> pCheckFields = new List<CheckField>();
 
+            if (this._enumCheckFields != null)
             foreach (CheckField pField in this._enumCheckFields.Fields)
             {
                 pCheckFields.Add(pField);
