@@ -19,7 +19,7 @@ namespace Valralia.ADF.GIS.CheckerRules
     {
         private CheckField checkField;
         /// <summary>
-        /// Summed only over indicator-table rows whose ZBDM is '02', in hectares.
+        /// Summed only over indicator-table rows whose ZBDM is '02' (and of the task's region, when known), in hectares.
         /// </summary>
         private CheckField refField;
         private double tolerance = 0.01;
@@ -147,14 +147,19 @@ namespace Valralia.ADF.GIS.CheckerRules
                     this.AddLogMessage(string.Format("字段{0}不存在,将跳过此检查项", this.refField.Name));
                     return false;
                 }
+                string xzqdm = null;
                 if (ApplicationUtility.CurrentRuntime.CurrentTask.Name.Length >= 6)
                 {
-                    CommonUtil.Get_XJ_XZQDM_From_FloderName(ApplicationUtility.CurrentRuntime.CurrentTask.Name);
+                    xzqdm = CommonUtil.Get_XJ_XZQDM_From_FloderName(ApplicationUtility.CurrentRuntime.CurrentTask.Name);
                 }
 
             
                 IQueryFilter pQueryFilter = new QueryFilterClass();
                 pQueryFilter.WhereClause = "ZBDM = '02'";
+                if (!string.IsNullOrEmpty(xzqdm))
+                {
+                    pQueryFilter.WhereClause += " AND XZQDM = '" + xzqdm + "'";
+                }
                 ICursor pCursor2 = pTable.Search(pQueryFilter, false);
                 // With no '02' rows the rule fails rather than comparing against a target of zero.
                 int pRowCount = pTable.RowCount(pQueryFilter);
