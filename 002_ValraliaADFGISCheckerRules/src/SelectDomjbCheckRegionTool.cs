@@ -81,9 +81,12 @@ namespace Valralia.ADF.GIS.CheckerRules
             // A search radius of 0.0001 map units needs an almost exact hit on the element.
             IEnumElement pEnumElement = pGraphicsContainer.LocateElements(pMapPoint, 0.0001);
             IElement pElement = null;
-            pEnumElement.Reset();
+            if (pEnumElement != null)
+            {
+                pEnumElement.Reset();
 
-            pElement = pEnumElement.Next();
+                pElement = pEnumElement.Next();
+            }
             if (pElement != null)
             {
                 // Shift mask 1 (Shift) or 2 (Ctrl) adds to the current selection. Any other value,
