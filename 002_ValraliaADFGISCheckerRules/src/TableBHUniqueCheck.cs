@@ -150,9 +150,10 @@ namespace Valralia.ADF.GIS.CheckerRules
 
 
         /// <summary>
-        /// Counts the rows whose field equals the value. String values are quoted with single
-        /// quotes doubled, so O'Neil becomes 'O''Neil'. Double, Single, Int16 and Int32 values are
-        /// inserted unquoted. For any other field type, no where clause is set.
+        /// Counts the rows whose field equals the value, among the rows that match the table's where
+        /// clause. String values are quoted with single quotes doubled, so O'Neil becomes 'O''Neil'.
+        /// Double, Single, Int16 and Int32 values are inserted unquoted. For any other field type,
+        /// only the table's where clause is set.
         /// </summary>
         private int GetValueCount(string value, ITable pFeatureClass, CheckField checkField)
         {
@@ -165,6 +166,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                 || checkField.FieldType == enumFieldType.FieldTypeShort || checkField.FieldType == enumFieldType.FieldTypeLong)
             {
                 queryFilter.WhereClause = checkField.Name + " = " + value;
+            }
+            string tableWhere = GetWhereClause(this, checkField.CheckTable.Name);
+            if (!string.IsNullOrEmpty(tableWhere) && tableWhere.Trim() != "")
+            {
+                queryFilter.WhereClause = string.IsNullOrEmpty(queryFilter.WhereClause)
+                    ? tableWhere
+                    : "(" + queryFilter.WhereClause + ") AND (" + tableWhere + ")";
             }
             int count = pFeatureClass.RowCount(queryFilter);
             return count;
