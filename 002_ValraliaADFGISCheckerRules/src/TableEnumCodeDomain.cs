@@ -345,10 +345,17 @@ namespace Valralia.ADF.GIS.CheckerRules
                             sqlFilter = sqlFilter + "'" + pList[i].ToString().ToUpper().Replace("'", "''") + "',";
                         }
                         sqlFilter = sqlFilter.TrimEnd(new char[] { ',' }) + ") ";
-                        // Empty strings and nulls are excluded, so blank values are never reported
-                        // by this rule.
-                        sqlFilter = sqlFilter + " and " + checkField.Name + " not in ('')";
-                        sqlFilter = sqlFilter + " and " + checkField.Name + " is not null";
+                        // Unless HasCheckNull is set, empty strings and nulls are excluded, so blank
+                        // values are not reported by this rule.
+                        if (_hasCheckNull)
+                        {
+                            sqlFilter = "(" + sqlFilter + " or " + checkField.Name + " is null)";
+                        }
+                        else
+                        {
+                            sqlFilter = sqlFilter + " and " + checkField.Name + " not in ('')";
+                            sqlFilter = sqlFilter + " and " + checkField.Name + " is not null";
+                        }
                     }
                 }
                 // The range condition is ANDed on, so only rows in scope are selected.
