@@ -321,9 +321,10 @@ namespace Valralia.ADF.GIS.CheckerRules
         }
 
         /// <summary>
-        /// Builds "&lt;field&gt; not in (codes) and &lt;field&gt; is not null", then ANDs it with
-        /// the configured clause. For example, numeric field DM with codes 1 and 2 and clause X=1
-        /// gives roughly (DM not in(1,2) and DM is not null) and (X=1).
+        /// Builds "&lt;field&gt; not in (codes) or &lt;field&gt; is null" (or "and &lt;field&gt; is not null"
+        /// when HasCheckNull is off), then ANDs it with the configured clause. For example, numeric
+        /// field DM with codes 1 and 2, HasCheckNull off and clause X=1 gives roughly
+        /// (DM not in(1,2) and DM is not null) and (X=1).
         /// </summary>
         private string getWhereClause(CheckField checkField)
         {
@@ -347,7 +348,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                             whereByField += "" + lstInfo[i].ToString() + ",";
                         }
                         whereByField = whereByField.Substring(0, whereByField.Length - 1) + ") " +
-                             " and " + checkField.Name + "  is not null ";
+                             (_hasCheckNull ? " or " + checkField.Name + " is null " : " and " + checkField.Name + "  is not null ");
                     }
                     else
                     {
@@ -358,11 +359,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                             // doubled.
                             whereByField += "'" + lstInfo[i].ToString().Replace("'", "''") + "',";
                         }
-                        // For text fields, empty strings are excluded along with nulls, so neither
-                        // is ever reported. Numeric fields exclude only nulls.
+                        // For text fields, empty strings are never reported; nulls are reported
+                        // only when HasCheckNull is set, as for numeric fields.
                         whereByField = whereByField.TrimEnd(',') + ") " 
                         + " and " + checkField.Name + " not in ('')"
-                        + " and " + checkField.Name + " is not null";
+                        + (_hasCheckNull ? " or " + checkField.Name + " is null" : " and " + checkField.Name + " is not null");
                     }
                 }
                 if (where.Trim() != "")
