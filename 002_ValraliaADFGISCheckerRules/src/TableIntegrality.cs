@@ -309,10 +309,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                     string tbDesName = ((IDataset)table).Name;
                     if (tbDesName.Contains("."))
                     {
-                        // Only the second dot-separated part is kept, so a qualified name such as
+                        // Only the last dot-separated part is kept, so a qualified name such as
                         // OWNER.TABLE becomes TABLE and can match the plain names in the check
                         // list.
-                        tbDesName = tbDesName.Split('.')[1];
+                        tbDesName = tbDesName.Substring(tbDesName.LastIndexOf('.') + 1);
                     }
                     DesNames.Add(tbDesName.ToUpper());
                 }
