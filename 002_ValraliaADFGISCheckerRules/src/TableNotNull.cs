@@ -82,11 +82,11 @@ namespace Valralia.ADF.GIS.CheckerRules
             string sClause = "";
             if (field.FieldType == Valralia.ADF.GIS.CheckerCore.enumFieldType.FieldTypeString)    //string
             {
-                // For file-system and local-database workspaces, the name is double-quoted and
-                // only NULL matches. Elsewhere the name goes in brackets, and string fields also
+                // For file-system and local-database workspaces, the name is double-quoted.
+                // Elsewhere the name goes in brackets. String fields also
                 // match ''.
                 if (ws.Type == esriWorkspaceType.esriFileSystemWorkspace || ws.Type == esriWorkspaceType.esriLocalDatabaseWorkspace)
-                    sClause = "\"" + field.Name + "\" IS NULL";
+                    sClause = "\"" + field.Name + "\" IS NULL Or \"" + field.Name + "\" = ''";
                 else
                     sClause = "[" + field.Name + "] IS NULL Or [" + field.Name + "] = ''";
             }
@@ -163,6 +163,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                 foreach (CheckField field in existFields)
                 {
                     ITable fieldTable = field.GetSourceTable();
+                    if (fieldTable.Fields.FindField(field.Name) < 0)
+                    {
+                        continue;
+                    }
                     IQueryFilter queryFilter = new QueryFilterClass();
                     queryFilter.WhereClause = getWhereClause(field);
                     total += fieldTable.RowCount(queryFilter);
