@@ -336,7 +336,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         private string getCodeRangeStringEx(ArrayList arrayList)
         {
             string codeRange = string.Empty;
-            if (arrayList.Count >= 2)
+            if (arrayList != null && arrayList.Count >= 2)
             {
                 ItemInfoCur cur1 = arrayList[0] as ItemInfoCur;
                 ItemInfoCur cur2 = arrayList[1] as ItemInfoCur;
