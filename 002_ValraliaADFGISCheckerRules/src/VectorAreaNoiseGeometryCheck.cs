@@ -211,11 +211,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                 progArgs.Count = featClass.FeatureCount(queryFilter);
    
                 IFeatureCursor pFeatureCursor = null;
-                // With no area field (index -1) the cursor reads the whole class, and the area
+                // With no area field (index -1) the cursor applies only the user filter, and the area
                 // comes from the geometry.
                 if (indexValueFld == -1)
                 {
-                    pFeatureCursor = featClass.Search(null, false);
+                    pFeatureCursor = featClass.Search(queryFilter, false);
                 }
                 else
                 {
@@ -259,7 +259,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     }
 
                 
-                    double d1 = Math.Abs(areaCm - noiseValue);
+                    double d1 = noiseValue - areaCm;
    
                     if (d1 > TopologyTolerance)
                     {
