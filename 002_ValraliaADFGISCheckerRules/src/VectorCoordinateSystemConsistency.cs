@@ -18,7 +18,7 @@ namespace Valralia.ADF.GIS.CheckerRules
 {
     /// <summary>
     /// Adds one layer-level error, with OID -1, per layer whose projection fails. Layers with a
-    /// null or "Unknown" reference never produce an error.
+    /// null or "Unknown" reference produce an error only when HasCheckUnknown is true.
     /// </summary>
     [Serializable]
     public class VectorCoordinateSystemConsistency : VectorMathBaseRuleBase
@@ -213,6 +213,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                         {
                             errorInfo = string.Format("图层{0}({1})投影信息为空", checkClass.AliasName, checkClass.Name);
                         }
+                    }
+                    else if (HasCheckUnknown)
+                    {
+                        errorInfo = string.Format("图层{0}({1})投影信息为空", checkClass.AliasName, checkClass.Name);
                     }
                     #endregion
 
