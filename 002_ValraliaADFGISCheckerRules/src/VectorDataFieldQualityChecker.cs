@@ -236,6 +236,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                                 }
                             }
 
+                            if (this.isCheckFieldOrder)
+                            {
+                                this.CheckFieldOrder(layerName, resChkFlds, defaultFlds, missedFldName, addedFldName);
+                            }
+
                             // Only layers that have a source feature class advance the counter.
                             // Skipped or unresolved layers do not.
                             i++;
