@@ -327,10 +327,17 @@ namespace Valralia.ADF.GIS.CheckerRules
                         }
                         strWhereClause = strWhereClause.TrimEnd(',') + ") ";
 
-                        // Empty strings and nulls are excluded from the string branch, so they are
-                        // never reported as errors here.
-                        strWhereClause = strWhereClause + " and " + checkField.Name + " not in ('')";
-                        strWhereClause = strWhereClause + " and " + checkField.Name + " is not null";
+                        // Empty strings and nulls are reported as errors when HasCheckNull is set;
+                        // otherwise they are excluded from the string branch.
+                        if (_hasCheckNull)
+                        {
+                            strWhereClause = "(" + strWhereClause + " or " + checkField.Name + " is null)";
+                        }
+                        else
+                        {
+                            strWhereClause = strWhereClause + " and " + checkField.Name + " not in ('')";
+                            strWhereClause = strWhereClause + " and " + checkField.Name + " is not null";
+                        }
                     }
                 }
                 if (ruleWhere.Trim() != "")
