@@ -249,7 +249,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         fieldName = tarField.Name; 
                         // Fields absent from the database were already reported as missing, so
                         // they get no type check.
-                        if (!desFlds.Contains(fieldName)) continue;
+                        if (!desFlds.Contains(fieldName.ToUpper())) continue;
                         // FindField returns -1 when the name is not found, and such fields are
                         // skipped.
                         int srcFldIdx = pDBFeatureFields.FindField(fieldName);
