@@ -240,7 +240,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         private string getCodeRangeStringEx(ArrayList arrayList)
         {
             string conditionString = string.Empty;
-            if (arrayList.Count >= 2)
+            if (arrayList != null && arrayList.Count >= 2)
             {                
                 ItemInfoCur ii0 = arrayList[0] as ItemInfoCur;
                 ItemInfoCur ii1 = arrayList[1] as ItemInfoCur;
