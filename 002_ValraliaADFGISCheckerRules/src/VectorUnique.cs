@@ -89,7 +89,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 e.CurrentValue = currentIndex;
                 e.Message = "正在检查" + checkField.Name;
                 InvokeProgress(e);
-                int countFeat = featureClass.FeatureCount(null);
+                int countFeat = Count;
                 // A repeat can only exist when the layer holds more features than distinct values.
                 // For example, 10 features with 8 distinct values means at least one repeat, while
                 // 10 and 10 means none. An empty list skips the layer, so no copy or SQL runs.
@@ -106,13 +106,15 @@ namespace Valralia.ADF.GIS.CheckerRules
                     accessHelper.connect();
                     // Each returned row is one value that occurs more than once, not one feature,
                     // so a value seen five times gives a single error.
-                    string sql = string.Format("Select {0} from {1} group by {0} having count(0)>1", checkField.Name, dsewfeatClassG.Name);
+                    string ruleWhere = GetWhereClause(this, checkField.CheckClass.Name);
+                    string wherePart = (string.IsNullOrEmpty(ruleWhere) || ruleWhere.Trim() == "") ? string.Empty : " where (" + ruleWhere + ")";
+                    string sql = string.Format("Select {0} from {1}{2} group by {0} having count(0)>1", checkField.Name, dsewfeatClassG.Name, wherePart);
                     // For this layer and field pair a repeat counts only when HRHCLXDM also
                     // matches. The same number under two different HRHCLXDM values is not
                     // reported, and only the first column goes into the description.
                     if (checkField.CheckClassName.ToUpper() == "JBNTHRHC" && checkField.Name.ToUpper() == "HRHCTBBH")
                     {
-                        sql = string.Format("Select {0},{2} from {1} group by {0},{2} having count(0)>1", checkField.Name, dsewfeatClassG.Name, "HRHCLXDM");
+                        sql = string.Format("Select {0},{2} from {1}{3} group by {0},{2} having count(0)>1", checkField.Name, dsewfeatClassG.Name, "HRHCLXDM", wherePart);
                     }
                     DataTable dt = accessHelper.DoQueryEx(sql);
                     for (int i = 0; i < dt.Rows.Count; i++)
