@@ -395,8 +395,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                     _UCVRConsistencyCheck.SetButtonEnable(enumBtnEnableState.HasRasterAdjust);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                RasterAdjustHelper.m_RasterAdjustHelper.Clear();
+                MessageBox.Show(ex.Message);
             }
            
         }
@@ -464,8 +466,8 @@ namespace Valralia.ADF.GIS.CheckerRules
 
                     string tempLine = sw.ReadLine();
 
-                    // The existing list is replaced only after the file has opened.
-                    pAdjustPointPairs.Clear();
+                    // The existing list is replaced only after the whole file has been parsed.
+                    List<AdjustPointPair> loadedPairs = new List<AdjustPointPair>();
 
                     while (tempLine != null)
                     {
@@ -476,7 +478,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         string[] tempValue = tempLine.Split('\t');
                         if (tempValue.Length == 4)
                         {
-                            TempAjustPointPair = new AdjustPointPair();
+                            AdjustPointPair loadedPair = new AdjustPointPair();
                             IPoint sourcePoint = new PointClass();
                             // Parsing uses the current culture, matching the ToString calls that
                             // wrote the file, so files round-trip between machines with the same
@@ -485,9 +487,9 @@ namespace Valralia.ADF.GIS.CheckerRules
                             IPoint descPoint = new PointClass();
                             descPoint.PutCoords(Convert.ToDouble(tempValue[2]), Convert.ToDouble(tempValue[3]));
 
-                            TempAjustPointPair.SourcePoint = sourcePoint;
-                            TempAjustPointPair.DescPoint = descPoint;
-                            pAdjustPointPairs.Add(TempAjustPointPair);
+                            loadedPair.SourcePoint = sourcePoint;
+                            loadedPair.DescPoint = descPoint;
+                            loadedPairs.Add(loadedPair);
                         }
                         tempLine = sw.ReadLine();
 
@@ -495,11 +497,21 @@ namespace Valralia.ADF.GIS.CheckerRules
 
                     sw.Close();
 
+                    pAdjustPointPairs.Clear();
+                    pAdjustPointPairs.AddRange(loadedPairs);
+                    TempAjustPointPair = null;
                     this.RefreshDataView();
                 }
                 catch (IOException ex)
                 {
                     TraceHandler.AddErrorMsg(ex);
+                }
+                catch (FormatException ex)
+                {
+                    sw.Close();
+                    TraceHandler.AddErrorMsg(ex);
+                    MessageBox.Show(ex.Message);
+                    this.RefreshDataView();
                 }
 
             }
