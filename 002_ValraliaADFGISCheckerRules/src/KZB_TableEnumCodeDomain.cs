@@ -277,7 +277,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 if (CodeValues != null && CodeValues.Count > 0)
                 {
                     // Non-text codes are inserted unquoted and must be valid SQL literals. For
-                    // example, codes 1 and 2 give "F not in( 1,2)  and F  is not null".
+                    // example, codes 1 and 2 give "(F not in( 1,2)  or F is null)".
                     if (checkField.FieldType != enumFieldType.FieldTypeString && checkField.FieldType != enumFieldType.FieldTypeString)
                     {
                         codeWhere = checkField.Name + " not in( ";
@@ -286,7 +286,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                             codeWhere += "" + CodeValues[n].ToString() + ",";
                         }
                         codeWhere = codeWhere.Substring(0, codeWhere.Length - 1) + ") ";
-                        codeWhere = codeWhere + " and " + checkField.Name + "  is not null ";
+                        codeWhere = "(" + codeWhere + " or " + checkField.Name + " is null)";
                     }
                     else
                     {
