@@ -113,6 +113,47 @@ namespace Valralia.Tests.GP
         }
 
         [Fact]
+        public void DataScopeChecker_ReportsLinePartlyOutsideTheReferenceAreaByShapeLength()
+        {
+            // Lines are compared with their clipped copy by Shape_Length: the line inside passes.
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "XZQ", Polygon, new UnknownCoordinateSystemClass(), Square);
+            RulesData.AddFeatureClass(ws, "XZJX", esriGeometryType.esriGeometryPolyline, new UnknownCoordinateSystemClass(), new[] { F("BSM", esriFieldType.esriFieldTypeInteger) },
+                new object[] { "LINESTRING(1 1,4 4)", 1 }, new object[] { "LINESTRING(5 5,14 5)", 2 });
+            CheckClass xzq = RulesData.Class("XZQ", enumFeatureLayerType.FTPolygon), jx = RulesData.Class("XZJX", enumFeatureLayerType.FTLine);
+            CheckItem item = Item("S2", "DataScopeChecker", new DataScopeChecker { RefClass = xzq, CheckDataset = RulesData.Dataset(jx), Tolerence = 0.01 });
+            RulesData.OpenTask(root, new[] { item }, xzq, jx);
+
+            Assert.Equal(new List<string> { "XZJX:2" }, RulesData.Run(item));
+        }
+
+        /// <summary>
+        /// Two-layer topology rules on polygon layers: parcel 1 lies inside the reference square,
+        /// parcel 2 outside it. Covered-by rules report parcel 2, the no-overlap rule parcel 1.
+        /// </summary>
+        [Theory]
+        [InlineData("AreaCoveredByAreaClass2", "JBNTBHPK:2")]
+        [InlineData("AreaCoveredByAreaClass3", "JBNTBHTB:2")]
+        [InlineData("AreaNoOverlapArea2", "JBNTHRHC:1")]
+        public void PolygonTopologyRules_ReportPatchesByTheirOwnRule(string rule, string expected)
+        {
+            string layer = expected.Split(':')[0];
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "XZQ", Polygon, new UnknownCoordinateSystemClass(), new[] { F("XZQDM") }, new object[] { Square, "110101001001" });
+            RulesData.AddFeatureClass(ws, layer, Polygon, new UnknownCoordinateSystemClass(), new[] { F("BSM", esriFieldType.esriFieldTypeInteger) },
+                new object[] { "POLYGON((1 1,4 1,4 4,1 4,1 1))", 1 }, new object[] { "POLYGON((12 12,14 12,14 14,12 14,12 12))", 2 });
+            CheckClass xzq = RulesData.Class("XZQ", enumFeatureLayerType.FTPolygon), tb = RulesData.Class(layer, enumFeatureLayerType.FTPolygon);
+            Valralia.ADF.GIS.CheckerCore.Rules.RuleBase r = rule == "AreaCoveredByAreaClass2" ? new AreaCoveredByAreaClass2 { OriginDataset = RulesData.Dataset(tb), DestinationClass = xzq }
+                : rule == "AreaCoveredByAreaClass3" ? new AreaCoveredByAreaClass3 { OriginDataset = RulesData.Dataset(tb), DestinationClass = xzq }
+                : (Valralia.ADF.GIS.CheckerCore.Rules.RuleBase)new AreaNoOverlapArea2 { OriginClass = tb, DestinationClass = xzq };
+            CheckItem item = Item("T1", rule, r);
+            CheckTask task = RulesData.OpenTask(root, new[] { item }, xzq, tb);
+            CopyToTopology(task, ws, layer, "XZQ");
+
+            Assert.Equal(new List<string> { expected }, RulesData.Run(item));
+        }
+
+        [Fact]
         public void JbnthrhcBldkAttrChecker_ReportsVillageWhereInOutPatchesCoverTooLittleOfThePlan()
         {
             // Layers in a feature dataset, as the rule reads them. Village 002's plan block (10..20) is only 20% covered by in/out patches of type 0.
