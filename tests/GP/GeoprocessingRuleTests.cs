@@ -174,6 +174,25 @@ namespace Valralia.Tests.GP
         }
 
         [Fact]
+        public void JbnthrhcBldkAttrChecker_ReportsTheSameVillageForLayersOutsideAFeatureDataset()
+        {
+            // The same data as above, as standalone feature classes.
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "XZQ", Polygon, new UnknownCoordinateSystemClass(), new[] { F("XZQDM") },
+                new object[] { Square, "110101001" }, new object[] { "POLYGON((10 0,20 0,20 10,10 10,10 0))", "110101002" });
+            RulesData.AddFeatureClass(ws, "GHJBNTTZ", Polygon, new UnknownCoordinateSystemClass(), new[] { F("TZLXDM") },
+                new object[] { Square, "00" }, new object[] { "POLYGON((10 0,20 0,20 10,10 10,10 0))", "01" });
+            RulesData.AddFeatureClass(ws, "JBNTHRHC", Polygon, new UnknownCoordinateSystemClass(), new[] { F("BSM", esriFieldType.esriFieldTypeInteger), F("HRHCLXDM") },
+                new object[] { Square, 1, "0" }, new object[] { "POLYGON((10 0,12 0,12 10,10 10,10 0))", 2, "0" });
+            CheckClass xzq = RulesData.Class("XZQ", enumFeatureLayerType.FTPolygon), tz = RulesData.Class("GHJBNTTZ", enumFeatureLayerType.FTPolygon),
+                hrhc = RulesData.Class("JBNTHRHC", enumFeatureLayerType.FTPolygon);
+            CheckItem item = Item("H2", "划入划出", new JbnthrhcBldkAttrChecker { HrhcCheckClass = hrhc, GhtzCheckClass = tz, VillageCheckClass = xzq });
+            RulesData.OpenTask(root, new[] { item }, xzq, tz, hrhc);
+
+            Assert.Equal(new List<string> { "XZQ:0" }, RulesData.Run(item));
+        }
+
+        [Fact]
         public void LayersMjAttrChecker_ReportsBlockAreaDifferingFromItsTableAndTableRowWithoutBlock()
         {
             // The blocks and the JBNTBHPKZR table are copied into temp.mdb (FeatureClassToFeatureClass, TableToTable) and compared in SQL.
