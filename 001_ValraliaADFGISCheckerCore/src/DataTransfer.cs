@@ -417,6 +417,9 @@ namespace Valralia.ADF.GIS.CheckerCore
                         transferResult.endTime = DateTime.Now;
                         transferResult.TransResultType = enumTransResultType.enumTransPartialSuccess;
                         InvokeTransferResult(transferResult);
+                        StopEdit(trgFC, false);
+                        if (Marshal.IsComObject(sourceCursor)) Marshal.ReleaseComObject(sourceCursor);
+                        if (Marshal.IsComObject(targetCursor)) Marshal.ReleaseComObject(targetCursor);
                         return false;
                     }
                 }
@@ -596,6 +599,9 @@ namespace Valralia.ADF.GIS.CheckerCore
                         {
                             try
                             {
+                                targetCursor.Flush();
+                                copyNumber = 0;
+                                if (Marshal.IsComObject(targetCursor)) Marshal.ReleaseComObject(targetCursor);
                                 StopEdit(trgFC, true);
                                 StartEdit(trgFC);
                                 targetCursor = null;
@@ -629,6 +635,9 @@ namespace Valralia.ADF.GIS.CheckerCore
                         transferResult.endTime = DateTime.Now;
                         transferResult.TransResultType = enumTransResultType.enumTransPartialSuccess;
                         InvokeTransferResult(transferResult);
+                        StopEdit(trgFC, false);
+                        if (Marshal.IsComObject(sourceCursor)) Marshal.ReleaseComObject(sourceCursor);
+                        if (Marshal.IsComObject(targetCursor)) Marshal.ReleaseComObject(targetCursor);
                         return false;
                     }
                 }
@@ -829,6 +838,9 @@ namespace Valralia.ADF.GIS.CheckerCore
                                 transferResult.endTime = DateTime.Now;
                                 transferResult.TransResultType = enumTransResultType.enumTransPartialSuccess;
                                 InvokeTransferResult(transferResult);
+                                StopEdit(trgFC, false);
+                                if (Marshal.IsComObject(sourceCursor)) Marshal.ReleaseComObject(sourceCursor);
+                                if (Marshal.IsComObject(insertCursor)) Marshal.ReleaseComObject(insertCursor);
                                 return false;
                             }
 
@@ -858,6 +870,9 @@ namespace Valralia.ADF.GIS.CheckerCore
                         transferResult.endTime = DateTime.Now;
                         transferResult.TransResultType = enumTransResultType.enumTransPartialSuccess;
                         InvokeTransferResult(transferResult);
+                        StopEdit(trgFC, false);
+                        if (Marshal.IsComObject(sourceCursor)) Marshal.ReleaseComObject(sourceCursor);
+                        if (Marshal.IsComObject(insertCursor)) Marshal.ReleaseComObject(insertCursor);
                         return false;
                     }
                 }
