@@ -248,7 +248,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     return;
                 }
                 ISymbol pColor = ToolHelper.MakeNewSimpleLineSymbol(_shapeColor, 1, esriSimpleLineStyle.esriSLSSolid);
-                if (geom != null && !geom.IsEmpty && geom.Envelope.Width != 0)
+                if (geom != null && !geom.IsEmpty && (geom.Envelope.Width != 0 || geom.Envelope.Height != 0))
                 {
                     IActiveView module = _hookHelper.ActiveView;
                     IElement pElement = ToolHelper.AddCreateElement2(geom, ref module, pColor);
