@@ -343,7 +343,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             if (featClass.LengthField != null)
             {
                 // Example: length field SHAPE_Length, noiseValue 0.01, and a rule clause X give
-                // "SHAPE_Length <0.01 and X". With no length field, only X is returned.
+                // "SHAPE_Length <0.01 and (X)". With no length field, only X is returned.
                 shapeValueWhereClause = featClass.LengthField.Name + " <" + noiseValue;
                 indexValueFld = featClass.Fields.FindField(featClass.LengthField.Name);
             }
@@ -356,7 +356,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 }
                 else
                 {
-                    shapeValueWhereClause = shapeValueWhereClause + " and " + whereClause;
+                    shapeValueWhereClause = shapeValueWhereClause + " and (" + whereClause + ")";
                 }
             }
 

@@ -361,7 +361,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 if (string.IsNullOrEmpty(pWhereClause))
                     pWhereClause = defFilter;
                 else
-                    pWhereClause = pWhereClause + " and " + defFilter;
+                    pWhereClause = pWhereClause + " and (" + defFilter + ")";
             }
 
             return pWhereClause;

@@ -217,13 +217,13 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             string whereStr = "";
             indexValueFld = -1;
             // Example: with length field L and NoiseValue 5 the clause is "L <5", and a user
-            // clause U gives "L <5 and U". Features of exactly the threshold length are not
+            // clause U gives "L <5 and (U)". Features of exactly the threshold length are not
             // flagged.
             whereStr = featClass.LengthField.Name + " <" + noiseValue;
             indexValueFld = featClass.Fields.FindField(featClass.LengthField.Name);
             if (strWhere.Trim() != "")
             {
-                whereStr = whereStr + " and " + strWhere;
+                whereStr = whereStr + " and (" + strWhere + ")";
             }
             return whereStr;
         }

@@ -215,7 +215,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     tempWhereClause = getWhereClause(cf);
                     if (!string.IsNullOrEmpty(tempWhereClause))
                     {
-                        qf.WhereClause = retV + " and " + tempWhereClause;
+                        qf.WhereClause = retV + " and (" + tempWhereClause + ")";
                     }
                     else
                     {
@@ -242,7 +242,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 string strTemp = GetWhereClause(this, cf.CheckClassName);
                 if (!string.IsNullOrEmpty(strTemp))
                 {
-                    qf.WhereClause = retV + " and " + strTemp;
+                    qf.WhereClause = retV + " and (" + strTemp + ")";
                 }
                 else
                 {
