@@ -1081,11 +1081,9 @@ namespace Valralia.ADF.GIS.CheckerCore
                         }
                         else
                         {
-                            // matchId holds the result for the last candidate the cursor returned.
-                            // A feature without partners is kept out of unmatchFeatures only when
-                            // that last result was -2. An earlier -2 followed by another code
-                            // still lists the feature as unmatched.
-                            if (matchId != -2)
+                            // A feature that has an attribute-mismatch partner is reported only
+                            // through dicUnMatchForAtt, not as unmatched.
+                            if (!dicUnMatchForAtt.ContainsKey(thFeatureIn))
                             {
                                 unmatchFeatures.Add(thFeatureIn);
                             }
