@@ -1037,7 +1037,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
 
                 while (pFeature != null)
                 {
-                    double elevvalue = Convert.ToDouble(pFeature.get_Value(cindex));
+                    object elevObj = pFeature.get_Value(cindex);
+                    double elevvalue = (elevObj == null || Convert.IsDBNull(elevObj) || elevObj.ToString().Trim() == "") ? 0 : Convert.ToDouble(elevObj);
 
                     if (elevvalue > 0)
                     {
@@ -1084,7 +1085,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
                 IFeature pFeature = terlFeatCursor.NextFeature();
                 while (pFeature != null)
                 {
-                    double elevvalue = Convert.ToDouble(pFeature.get_Value(cindex));
+                    object elevObj = pFeature.get_Value(cindex);
+                    double elevvalue = (elevObj == null || Convert.IsDBNull(elevObj) || elevObj.ToString().Trim() == "") ? 0 : Convert.ToDouble(elevObj);
                     if (elevvalue > 0)
                     {
                         if (!elevlst.Contains(elevvalue))
