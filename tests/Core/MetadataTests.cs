@@ -49,6 +49,25 @@ namespace Valralia.Tests.Core
         }
 
         [Fact]
+        public void ExcelMetadataFileKeepsTheItemsAfterABlankRow()
+        {
+            string file = Path.Combine(TestData.NewFolder(), "meta.xls");
+            HSSFWorkbook book = new HSSFWorkbook();
+            ISheet sheet = book.CreateSheet("元数据");
+            string[][] rows = { new[] { "数据名称", "基本农田" }, null, new[] { "比例尺", "1:10000" }, new[] { "坐标系", "CGCS2000" } };
+            for (int i = 0; i < rows.Length; i++)
+            {
+                if (rows[i] == null) continue;
+                IRow row = sheet.CreateRow(i);
+                row.CreateCell(0).SetCellValue(rows[i][0]);
+                row.CreateCell(1).SetCellValue(rows[i][1]);
+            }
+            using (FileStream fs = File.Create(file)) book.Write(fs);
+            List<CheckMetaField> fields = MetaDataModelUtility.ImportMetadataTemplate(file);
+            Assert.Equal(new[] { "数据名称", "比例尺", "坐标系" }, fields.Select(f => f.Name).ToArray());
+        }
+
+        [Fact]
         public void MdbMetadataFileGivesTheColumnsOfTableMETADATA()
         {
             string file = Path.Combine(TestData.NewFolder(), "meta.mdb");
