@@ -117,6 +117,22 @@ namespace Valralia.Tests.Rules
         }
 
         [Fact]
+        public void R5_ContourElevationRule_ChecksTheContoursAfterOneWithoutElevation()
+        {
+            IWorkspace ws = Mdb(out string root);
+            var fields = new[] { F("GB"), F("GC", esriFieldType.esriFieldTypeDouble) };
+            AddFeatureClass(ws, "TERL", Line, fields, new object[] { "LINESTRING(0 0,0 30)", "S", null }, new object[] { "LINESTRING(5 0,5 30)", "S", 35.0 },
+                new object[] { "LINESTRING(10 0,10 30)", "S", 10.0 }, new object[] { "LINESTRING(20 0,20 30)", "S", 20.0 },
+                new object[] { "LINESTRING(30 0,30 30)", "S", 30.0 }, new object[] { "LINESTRING(40 0,40 30)", "S", 40.0 }, new object[] { "LINESTRING(50 0,50 30)", "J", 50.0 });
+            CheckClass terl = RulesData.Class("TERL", enumFeatureLayerType.FTLine, ("GB", S), ("GC", enumFieldType.FieldTypeDouble));
+            CheckItem item = Item("E3", "等高线赋值", new CorrectnessOfGBCodeAndElevationEx { ElevationField = terl["GC"], GBField = terl["GB"], GBValueSCurve = "S", GBValueJCurve = "J" });
+            RulesData.OpenTask(root, new[] { item }, terl);
+
+            // The interval comes out 10: contour 1 has no elevation (read as 0) and contour 2 lies between two levels.
+            Assert.Equal(new List<string> { "TERL:1", "TERL:2" }, RulesData.Run(item));
+        }
+
+        [Fact]
         public void R6_GeoprocessingRules_ReportSelfIntersectingPolygon()
         {
             IWorkspace ws = Mdb(out string root);
