@@ -257,6 +257,20 @@ namespace Valralia.Tests.GP
             Assert.Equal(2, t.Rows.Cast<System.Data.DataRow>().Count(r => Equals(r[0], "存在缝隙")));
         }
 
+        /// <summary>Two parcels with a strip between them: the strip and the outer boundary are each reported once.</summary>
+        [Fact]
+        public void AreaNoGapsCustomEx_ReportsEachGapOnce()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "PARCEL", Polygon, new UnknownCoordinateSystemClass(),
+                "POLYGON((0 0,4 0,4 10,0 10,0 0))", "POLYGON((6 0,10 0,10 10,6 10,6 0))", "POLYGON((0 10,10 10,10 12,0 12,0 10))", "POLYGON((0 -2,10 -2,10 0,0 0,0 -2))");
+            CheckClass parcel = RulesData.Class("PARCEL", enumFeatureLayerType.FTPolygon);
+            CheckItem item = Item("G2", "缝隙", new Valralia.ADF.GIS.CheckerCore.Rules.AreaNoGapsCustomEx { CheckDataSet = RulesData.Dataset(parcel) });
+            RulesData.OpenTask(root, new[] { item }, parcel);
+
+            Assert.Equal(2, RulesData.Run(item).Count);
+        }
+
         [Fact]
         public void LandTypeChecker_ReportsFarmlandOverNonFarmLandType()
         {
