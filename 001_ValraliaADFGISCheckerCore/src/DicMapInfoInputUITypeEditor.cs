@@ -15,8 +15,9 @@ namespace Valralia.ADF.GIS.CheckerCore
         }
 
         /// <summary>
-        /// This returns a new DicMapInfoInput even when the dialog is cancelled; then TxtPath is
-        /// empty and FilterValues is null. Null comes back only when opening the dialog throws.
+        /// A cancelled dialog keeps the given value; without one it returns a new DicMapInfoInput
+        /// whose TxtPath is empty and FilterValues is null. Null comes back only when opening the
+        /// dialog throws.
         /// </summary>
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
@@ -31,6 +32,10 @@ namespace Valralia.ADF.GIS.CheckerCore
                 if (openFile.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     filepath = openFile.FileName;
+                }
+                else if (value != null)
+                {
+                    return value;
                 }
             }
             catch (Exception ex)
