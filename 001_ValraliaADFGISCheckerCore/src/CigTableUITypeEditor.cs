@@ -27,7 +27,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             {
                 FormExcelToDt fTemp = new FormExcelToDt();
                 // If the dialog is closed with anything other than OK, or an exception is logged,
-                // the method returns null as the new property value.
+                // the method returns the given value, so the property keeps it.
                 if (fTemp.ShowDialog() == DialogResult.OK)
                 {
 
@@ -41,7 +41,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             {
                 LogHelper.Error.Append(e);
             }
-            return null;
+            return value;
         }
     }
 }
