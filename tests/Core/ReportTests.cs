@@ -37,6 +37,35 @@ namespace Valralia.Tests.Core
         }
 
         [Fact]
+        public void ElevationTableCountsANegativeDifferenceBeyondTheLimitAsGross()
+        {
+            string root = TestData.NewFolder();
+            TestData.OpenTask(root, Path.Combine(root, "data", "data.mdb"), null);
+            string xls = Path.Combine(root, "elevation.xls");
+            HSSFWorkbook book = new HSSFWorkbook();
+            ISheet sheet = book.CreateSheet("高程");
+            sheet.CreateRow(0).CreateCell(0).SetCellValue("序号");
+            sheet.CreateRow(1).CreateCell(0).SetCellValue("点号");
+            sheet.CreateRow(2).CreateCell(0).SetCellValue("");
+            sheet.CreateRow(3).CreateCell(0).SetCellValue("粗差数量（个）：");
+            using (FileStream fs = File.Create(xls)) book.Write(fs);
+
+            // Limit 2 × 0.5 = 1.0: the point 3.0 below its reference is a gross error.
+            var errors = new System.Collections.Generic.List<ICheckError>();
+            foreach (double d in new[] { 0.2, -3.0, 0.3 })
+                errors.Add(new CheckError { ElevationPointErrorInfo = new ElevationPointError { DotMark = "P", DValue = d } });
+            new CheckErrorPrecisionStatistic().ExportElevationTable2Excel(xls, errors,
+                new QualityItem { ErrorIn0 = 0.5, PrecisionType = enumQulityPrecision.PrecisionHigh });
+
+            using (FileStream fs = File.OpenRead(xls))
+            {
+                ISheet back = new HSSFWorkbook(fs).GetSheetAt(0);
+                string[] cells = Enumerable.Range(0, back.LastRowNum + 1).Select(r => back.GetRow(r)?.GetCell(0)?.ToString()).ToArray();
+                Assert.Contains("粗差数量（个）：1", cells);
+            }
+        }
+
+        [Fact]
         public void ErrorTableForExcelIsWrittenIntoOneNewLastSheet()
         {
             RunCheckTests.CheckedTask(out string root);
