@@ -37,6 +37,26 @@ namespace Valralia.Tests.Core
         }
 
         [Fact]
+        public void AcceptanceReportNumbersTheErrorsFromOne()
+        {
+            RunCheckTests.CheckedTask(out string root);
+            // The acceptance template: five header rows, then the blank row the errors are inserted before.
+            string doc = Path.Combine(root, "acceptance.doc");
+            XWPFDocument template = new XWPFDocument();
+            template.CreateTable(6, 5);
+            using (FileStream fs = File.Create(doc)) template.Write(fs);
+
+            new CheckErrorStatistic().ExportWordStatisticTable(doc);
+
+            using (FileStream fs = File.OpenRead(doc))
+            {
+                XWPFTable table = new XWPFDocument(fs).Tables[0];
+                Assert.Equal("1", table.GetRow(5).GetCell(0).GetText());
+                Assert.Equal("2", table.GetRow(6).GetCell(0).GetText());
+            }
+        }
+
+        [Fact]
         public void ElevationTableCountsANegativeDifferenceBeyondTheLimitAsGross()
         {
             string root = TestData.NewFolder();
