@@ -207,7 +207,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 string fcName = ((IDataset)fc).Name;
                 if (fcName.Contains("."))
                 {
-                    fcName = fcName.Split('.')[1];
+                    fcName = fcName.Substring(fcName.LastIndexOf('.') + 1);
                 }
 
                 ISpatialFilter sf = new SpatialFilterClass();
@@ -245,7 +245,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 string name = ((IDataset)featureClass).Name;
                 if (name.Contains("."))
                 {
-                    name = name.Split('.')[1];
+                    name = name.Substring(name.LastIndexOf('.') + 1);
                 }
                 if (name == featClassName)
                 {
@@ -265,12 +265,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 string featClsName = ((IDataset)featureClass).Name;
                 if (featClsName.Contains("."))
                 {
-                    featClsName = featClsName.Split('.')[1];
+                    featClsName = featClsName.Substring(featClsName.LastIndexOf('.') + 1);
                 }
                 string name = ((IDataset)featClass).Name;
                 if (name.Contains("."))
                 {
-                    name = name.Split('.')[1];
+                    name = name.Substring(name.LastIndexOf('.') + 1);
                 }
                 if (featClsName == name)
                 {
