@@ -246,7 +246,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 string desEsriTbName = ((IDataset)desTB).Name;
                 if (desEsriTbName.Contains("."))
                 {
-                    desEsriTbName = desEsriTbName.Split('.')[1];
+                    desEsriTbName = desEsriTbName.Substring(desEsriTbName.LastIndexOf('.') + 1);
                 }
                 reTbNames.Add(desEsriTbName.ToUpper());
 
@@ -300,7 +300,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 tbName = ((IDataset)desTBS[desInx]).Name.ToUpper().Trim();
                 if (tbName.Contains("."))
                 {
-                    tbName = tbName.Split('.')[1];
+                    tbName = tbName.Substring(tbName.LastIndexOf('.') + 1);
                 }
                 if (!ciTbNames.Contains(tbName))
                 {
