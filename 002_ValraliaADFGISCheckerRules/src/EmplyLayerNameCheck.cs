@@ -126,9 +126,9 @@ namespace Valralia.ADF.GIS.CheckerRules
                     layerName = desFCSName[i].ToString().ToUpper().Trim();
                     if (layerName.Contains("."))
                     {
-                        // Only the text between the first and second dot is kept. For example,
-                        // "OWNER.PARCEL" gives "PARCEL", and "A.B.C" gives "B".
-                        layerName = layerName.Split('.')[1];
+                        // Only the text after the last dot is kept. For example,
+                        // "OWNER.PARCEL" gives "PARCEL", and "A.B.C" gives "C".
+                        layerName = layerName.Substring(layerName.LastIndexOf('.') + 1);
 
                     }
                     // ArrayList.Contains compares strings by exact value. Both sides are
@@ -185,7 +185,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     tableName = ((IDataset)(desTBS[i])).Name.ToUpper().Trim();
                     if (tableName.Contains("."))
                     {
-                        tableName = tableName.Split('.')[1];
+                        tableName = tableName.Substring(tableName.LastIndexOf('.') + 1);
                     }
                     // Model table names are added at 154 without uppercasing, while tableName is
                     // uppercased. A model table therefore matches only if its name is already
@@ -255,7 +255,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 //图层先取图层的全称
                 if (desc.Contains("."))
                 {
-                    desc = desc.Split('.')[1];
+                    desc = desc.Substring(desc.LastIndexOf('.') + 1);
                 }
                 returnValue.Add(desc.ToUpper());
 
@@ -279,7 +279,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 //图层先取图层的全称
                 if (desc.Contains("."))
                 {
-                    desc = desc.Split('.')[1];
+                    desc = desc.Substring(desc.LastIndexOf('.') + 1);
                 }
 
                 // The region code and year are read again for every class.

@@ -300,11 +300,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                 if (dd != null)
                 {
                     string layerName = ((IDataset)dd).Name;
-                    // A qualified name keeps only the part after the first dot. For example, A.B
-                    // becomes B and A.B.C also becomes B.
+                    // A qualified name keeps only the part after the last dot. For example, A.B
+                    // becomes B and A.B.C becomes C.
                     if (layerName.Contains("."))
                     {
-                        layerName = layerName.Split('.')[1];
+                        layerName = layerName.Substring(layerName.LastIndexOf('.') + 1);
                     }
                     // Workspace names are stored in upper case so the match below ignores case.
                     touChuLayerList.Add(layerName.ToUpper());
@@ -422,7 +422,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 string strFCName = ((IDataset)ifc).Name;
                 if (strFCName.Contains("."))
                 {
-                    strFCName = strFCName.Split('.')[1];
+                    strFCName = strFCName.Substring(strFCName.LastIndexOf('.') + 1);
                 }
                 newNameList.Add(strFCName.ToUpper());
             }

@@ -290,7 +290,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     // The qualified name is reduced the same way as in AssemblyNameListFormFC.
                     if (desTBName.Contains("."))
                     {
-                        desTBName = desTBName.Split('.')[1];
+                        desTBName = desTBName.Substring(desTBName.LastIndexOf('.') + 1);
                     }
                     arrayDesTB.Add(desTBName);
 
@@ -392,11 +392,11 @@ namespace Valralia.ADF.GIS.CheckerRules
 
                 string desFCName = ((IDataset)ipDesFC).Name;
                 
-                // Qualified names such as "OWNER.NAME" keep only the part after the first dot.
-                // With more than one dot, only the second segment is kept, so "A.B.C" gives "B".
+                // Qualified names such as "OWNER.NAME" keep only the part after the last dot,
+                // so "A.B.C" gives "C".
                 if (desFCName.Contains("."))
                 {
-                    desFCName = desFCName.Split('.')[1];
+                    desFCName = desFCName.Substring(desFCName.LastIndexOf('.') + 1);
                 }
                 arrayFCS.Add(desFCName.ToUpper());
             }

@@ -592,10 +592,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 IFeatureClass fcTmp = featClasses[i];
                 string fcTmpName = ((IDataset)fcTmp).Name;
-                // Qualified names are cut to their second part, so "OWNER.ROAD" is compared as
+                // Qualified names are cut to their last part, so "OWNER.ROAD" is compared as
                 // "ROAD". The comparison is case-sensitive and the first match wins.
                 if (fcTmpName.Contains("."))
-                    fcTmpName = fcTmpName.Split('.')[1];
+                    fcTmpName = fcTmpName.Substring(fcTmpName.LastIndexOf('.') + 1);
                 if (fcTmpName == featClassName)
                 {
                     return fcTmp;
@@ -613,7 +613,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 // Same rule as for feature classes: "OWNER.TB" is compared as "TB",
                 // case-sensitive, and the first match wins.
                 if (tbTmpName.Contains("."))
-                    tbTmpName = tbTmpName.Split('.')[1];
+                    tbTmpName = tbTmpName.Substring(tbTmpName.LastIndexOf('.') + 1);
                 if (tbTmpName == tbName)
                 {
                     return tbTmp;

@@ -108,7 +108,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
               string strRule;
               if (name.Contains("."))
               {
-                  name = name.Split('.')[1];
+                  name = name.Substring(name.LastIndexOf('.') + 1);
               }
               if (this.srcFcNames.Contains(name))
               {
@@ -294,14 +294,14 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         /// <returns></returns>
         private ITable GetFcByName(string fcName, List<ITable> fcNames)
         {
-            // Compares the second dot-separated part of each name, e.g. "OWNER.ROAD" matches
+            // Compares the last dot-separated part of each name, e.g. "OWNER.ROAD" matches
             // "ROAD"; the first match in list order wins.
             for (int i = 0; i < fcNames.Count; i++)
             {
                 string name = (fcNames[i] as IDataset).Name;
                 if (name.Contains("."))
                 {
-                    name = name.Split('.')[1];
+                    name = name.Substring(name.LastIndexOf('.') + 1);
                 }
                 if (name == fcName)
                 {

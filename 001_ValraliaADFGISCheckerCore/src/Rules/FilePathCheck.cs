@@ -148,11 +148,11 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 ITable tableTemp = esriTables[i];
                 string tableName = ((IDataset)tableTemp).Name;
-                // Qualified names such as OWNER.TABLE are compared by the part after the first
-                // dot. With more dots only the second part is used. Matching is case-sensitive,
+                // Qualified names such as OWNER.TABLE are compared by the part after the last
+                // dot. Matching is case-sensitive,
                 // and the first match wins.
                 if(tableName.Contains("."))
-                    tableName = tableName.Split('.')[1];
+                    tableName = tableName.Substring(tableName.LastIndexOf('.') + 1);
                 if (tableName == tbName)
                     return tableTemp;
             }
