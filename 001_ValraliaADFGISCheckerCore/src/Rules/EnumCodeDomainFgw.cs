@@ -397,7 +397,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 // The check item's filter is appended with AND to narrow the selected records.
                 if (whereClause.Trim() != "")
                 {
-                    sClause = sClause + " and (" + whereClause + ")";
+                    sClause = "(" + sClause + ") and (" + whereClause + ")";
                 }
                 return sClause;
             }
