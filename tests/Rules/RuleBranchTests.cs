@@ -49,6 +49,22 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new List<string> { "DJB:3", "ROAD:2" }, RulesData.Run(item));
         }
 
+        /// <summary>定值检查 with a per-layer WhereClause: the NULL row outside the clause (ROAD:4) is not reported.</summary>
+        [Fact]
+        public void WhereClausePerLayer_LimitsTheNullRowsOfTheGivenValueCheck()
+        {
+            string root = NewFolder();
+            Data(Path.Combine(root, "data.mdb"));
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S), ("CODE", S));
+            GivenValue given = new GivenValue { CheckField = road["NAME"], ValueForCheck = "a" };
+            CheckItem item = Item("W2", "定值", given);
+            item.WhereClauses = new WhereClauses();
+            item.WhereClauses.CheckItemClauses[given] = new Dictionary<string, string> { { "ROAD", "CODE = 'x'" } };
+            RulesData.OpenTask(root, new[] { item }, road);
+
+            Assert.Equal(new List<string> { "ROAD:2" }, RulesData.Run(item));
+        }
+
         [Theory]
         [InlineData("data.mdb", 1)]
         [InlineData("data.gdb", 1)]
