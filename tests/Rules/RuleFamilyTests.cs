@@ -98,6 +98,41 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new List<string> { "PARCEL:2" }, RulesData.Run(item));
         }
 
+        /// <summary>The sharp corner (10 0) comes after a straight vertex (5 0) of the ring and is still reported.</summary>
+        [Fact]
+        public void R5_LessAngle_ReportsASharpCornerAfterAStraightVertex()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "PARCEL", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(),
+                "POLYGON((0 0,0 10,10 10,10 0,0 0))", "POLYGON((10 0,5 0,0 0,0 2,10 0))");
+            CheckClass parcel = RulesData.Class("PARCEL", enumFeatureLayerType.FTPolygon);
+            CheckItem item = Item("E3", "锐角", new LessAngleCheck { CheckDataset = RulesData.Dataset(parcel), AngleTol = 30 });
+            RulesData.OpenTask(root, new[] { item }, parcel);
+
+            Assert.Equal(new List<string> { "PARCEL:2" }, RulesData.Run(item));
+        }
+
+        /// <summary>
+        /// Line-area rules with their option off: 线是否在面的边界上 = false reports the line lying on an
+        /// area's boundary (1); 必须穿过面要素 (MustNotCross = false) reports the lines crossing no area (1, 3).
+        /// </summary>
+        [Fact]
+        public void R5_LineAreaRules_WithTheOptionOff_ReportTheLinesOnABoundaryOrCrossingNoArea()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "AREA", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(),
+                "POLYGON((0 0,0 10,10 10,10 0,0 0))", "POLYGON((20 0,20 10,30 10,30 0,20 0))");
+            RulesData.AddFeatureClass(ws, "ROAD", Line, new UnknownCoordinateSystemClass(),
+                "LINESTRING(0 0,10 0)", "LINESTRING(5 -5,5 15)", "LINESTRING(50 50,60 60)");
+            CheckClass area = RulesData.Class("AREA", enumFeatureLayerType.FTPolygon), road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine);
+            CheckItem onBoundary = Item("E4", "线在面边界上", new IsPolylineInBoundaryOfPolygon { LineClass = road, LstPolygonDataset = RulesData.Dataset(area), IsInBoundaryofPolygon = false });
+            CheckItem mustCross = Item("E5", "线穿过面", new LineNoCrossArea2 { CheckLine = road, CheckAreaDataset = RulesData.Dataset(area), MustNotCross = false });
+            RulesData.OpenTask(root, new[] { onBoundary, mustCross }, area, road);
+
+            Assert.Equal(new List<string> { "ROAD:1" }, RulesData.Run(onBoundary));
+            Assert.Equal(new List<string> { "ROAD:1", "ROAD:3" }, RulesData.Run(mustCross));
+        }
+
         [Fact]
         public void R5_ElevationConsistency_ReportsPointsThatDisagreeWithTheContourSurface()
         {
