@@ -229,7 +229,19 @@ namespace Valralia.ADF.GIS.CheckerRules
                     pLineElement.Symbol = (ILineSymbol)sym;
                     pGraphicsContainer.AddElement(pLineElement as IElement, 1);
                 }
-                else if (geom.GeometryType == esriGeometryType.esriGeometryMultipoint || geom.GeometryType == esriGeometryType.esriGeometryPoint)
+                else if (geom.GeometryType == esriGeometryType.esriGeometryMultipoint)
+                {
+                    IPointCollection pPoints = (IPointCollection)geom;
+                    for (int i = 0; i < pPoints.PointCount; i++)
+                    {
+                        pEle = new MarkerElement();
+                        pEle.Geometry = pPoints.get_Point(i);
+                        IMarkerElement pMark = pEle as IMarkerElement;
+                        pMark.Symbol = (IMarkerSymbol)sym;
+                        pGraphicsContainer.AddElement(pMark as IElement, 1);
+                    }
+                }
+                else if (geom.GeometryType == esriGeometryType.esriGeometryPoint)
                 {
                     pEle = new MarkerElement();
                     pEle.Geometry = geom;

@@ -1945,7 +1945,20 @@ namespace Valralia.ADF.GIS.CheckerUI
 
                     pGraphics.AddElement(fse as IElement, 1);
                 }
-                else if (geom.GeometryType == esriGeometryType.esriGeometryPoint || geom.GeometryType == esriGeometryType.esriGeometryMultipoint)
+                else if (geom.GeometryType == esriGeometryType.esriGeometryMultipoint)
+                {
+                    IPointCollection pPoints = geom as IPointCollection;
+                    for (int i = 0; i < pPoints.PointCount; i++)
+                    {
+                        IElement el = new MarkerElementClass();
+                        el.Geometry = pPoints.get_Point(i);
+                        IMarkerElement me = el as IMarkerElement;
+                        me.Symbol = sym as IMarkerSymbol;
+
+                        pGraphics.AddElement(me as IElement, 1);
+                    }
+                }
+                else if (geom.GeometryType == esriGeometryType.esriGeometryPoint)
                 {
                     IElement el = new MarkerElementClass();
                     el.Geometry = geom;

@@ -337,8 +337,20 @@ namespace Valralia.ADF.GIS.CheckerUI
                     pLineElement.Symbol = sym as ILineSymbol;
                     container.AddElement(pLineElement as IElement, 1);
                 }
-                else if (geom.GeometryType == esriGeometryType.esriGeometryMultipoint ||
-                    geom.GeometryType == esriGeometryType.esriGeometryPoint)
+                else if (geom.GeometryType == esriGeometryType.esriGeometryMultipoint)
+                {
+                    IPointCollection pPoints = geom as IPointCollection;
+                    for (int i = 0; i < pPoints.PointCount; i++)
+                    {
+                        IElement pointElement = new MarkerElementClass();
+                        pointElement.Geometry = pPoints.get_Point(i);
+                        IMarkerElement pMarkElement = pointElement as IMarkerElement;
+                        pMarkElement.Symbol = sym as IMarkerSymbol;
+                        container.AddElement(pMarkElement as IElement, 1);
+                        drawEelementContainer.Add(pointElement);
+                    }
+                }
+                else if (geom.GeometryType == esriGeometryType.esriGeometryPoint)
                 {
                     newElement = new MarkerElementClass();
                     newElement.Geometry = geom;
