@@ -290,13 +290,14 @@ namespace Valralia.ADF.GIS.CheckerRules
                     }
                     else
                     {
-                        // Each text code appears in lower and upper case, and single quotes are
-                        // doubled. For example, "ab" adds 'ab','AB', so the mixed-case "Ab" is
+                        // Each text code appears as given and in lower and upper case, and single
+                        // quotes are doubled. For example, "ab" adds 'ab','ab','AB', so "Ab" is
                         // still selected as an error.
                         codeWhere =  checkField.Name + " not in( ";
                         for (int n = 0; n < CodeValues.Count; n++)
                         {
                             //编码字段是文本类型且取值为字母时，同时比较小写和大写
+                            codeWhere += "'" + CodeValues[n].ToString().Replace("'", "''") + "',";
                             codeWhere += "'" + CodeValues[n].ToString().ToLower().Replace("'", "''") + "',";
                             codeWhere += "'" + CodeValues[n].ToString().ToUpper().Replace("'", "''") + "',";
                         }

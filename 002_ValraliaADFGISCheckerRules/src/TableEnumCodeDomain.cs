@@ -335,12 +335,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                     }
                     else
                     {
-                        // Text fields list each code in lower and upper case. Code "a1" allows
-                        // 'a1' and 'A1', but 'A1' written in mixed case elsewhere, such as 'Ab'
-                        // for code "ab", is reported.
+                        // Text fields list each code as given and in lower and upper case. Code
+                        // "a1" allows 'a1' and 'A1', but 'A1' written in mixed case elsewhere, such
+                        // as 'Ab' for code "ab", is reported.
                         sqlFilter = checkField.Name + " not in( ";
                         for (int i = 0; i < pList.Count; i++)
                         {
+                            sqlFilter = sqlFilter + "'" + pList[i].ToString().Replace("'", "''") + "',";
                             sqlFilter = sqlFilter + "'" + pList[i].ToString().ToLower().Replace("'", "''") + "',";
                             sqlFilter = sqlFilter + "'" + pList[i].ToString().ToUpper().Replace("'", "''") + "',";
                         }
