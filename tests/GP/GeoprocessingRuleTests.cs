@@ -154,6 +154,21 @@ namespace Valralia.Tests.GP
         }
 
         [Fact]
+        public void AreaCoveredByArea_KeepsTheReferenceLayerAfterTheCheck()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "XZQ", Polygon, new UnknownCoordinateSystemClass(), Square);
+            RulesData.AddFeatureClass(ws, "JBNTBHTB", Polygon, new UnknownCoordinateSystemClass(), new[] { F("BSM", esriFieldType.esriFieldTypeInteger), F("JBNTTBBH") },
+                new object[] { "POLYGON((1 1,4 1,4 4,1 4,1 1))", 1, "A" });
+            CheckClass xzq = RulesData.Class("XZQ", enumFeatureLayerType.FTPolygon), tb = RulesData.Class("JBNTBHTB", enumFeatureLayerType.FTPolygon);
+            CheckItem item = Item("S2", "面被面覆盖", new AreaCoveredByArea { OriginClass = tb, DestinationClass = xzq });
+            RulesData.OpenTask(root, new[] { item }, xzq, tb);
+
+            Assert.Empty(RulesData.Run(item));
+            Assert.Equal(1, ((IFeatureWorkspace)OpenWorkspace(Path.Combine(root, "data.mdb"))).OpenFeatureClass("XZQ").FeatureCount(null));
+        }
+
+        [Fact]
         public void JbnthrhcBldkAttrChecker_ReportsVillageWhereInOutPatchesCoverTooLittleOfThePlan()
         {
             // Layers in a feature dataset, as the rule reads them. Village 002's plan block (10..20) is only 20% covered by in/out patches of type 0.
