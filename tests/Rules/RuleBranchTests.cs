@@ -65,6 +65,33 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new List<string> { "ROAD:2" }, RulesData.Run(item));
         }
 
+        [Fact]
+        public void WhereClauseWithOr_StaysInsideTheRuleCondition()
+        {
+            // NullCheck lists filled NAME values, EunmCodeDomain values outside the code list ("Ab" is a code as written).
+            string root = NewFolder();
+            IWorkspace ws = Data(Path.Combine(root, "data.mdb"));
+            AddFeatureClass(ws, "LAND", esriGeometryType.esriGeometryPolyline, new[] { F("DM"), F("NUM", esriFieldType.esriFieldTypeInteger), F("KIND") },
+                new object[] { "LINESTRING(0 0,1 1)", "Ab", 1, "1" },
+                new object[] { "LINESTRING(1 1,2 2)", "zz", 5, "1" },
+                new object[] { "LINESTRING(2 2,3 3)", "zz", 5, "2" });
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S), ("CODE", S));
+            CheckClass land = RulesData.Class("LAND", enumFeatureLayerType.FTLine, ("DM", S), ("NUM", enumFieldType.FieldTypeLong), ("KIND", S));
+            land["DM"].CodeValues = new System.Collections.ArrayList { "Ab" };
+            land["DM"].IsNullable = true;
+            land["NUM"].CodeValues = new System.Collections.ArrayList { 1 };
+            land["DM"].FieldValueType = land["NUM"].FieldValueType = enumFieldValueType.FieldValueEnum;
+            NullCheck nullCheck = new NullCheck { CheckFields = RulesData.Fields(road["NAME"]) };
+            EunmCodeDomain codeDomain = new EunmCodeDomain { CheckFields = RulesData.Fields(land["DM"], land["NUM"]) };
+            CheckItem item = Item("W2", "条件含或", nullCheck, codeDomain);
+            item.WhereClauses = new WhereClauses();
+            item.WhereClauses.CheckItemClauses[nullCheck] = new Dictionary<string, string> { { "ROAD", "CODE = 'y' or CODE = 'x'" } };
+            item.WhereClauses.CheckItemClauses[codeDomain] = new Dictionary<string, string> { { "LAND", "KIND = '1' or KIND = '3'" } };
+            RulesData.OpenTask(root, new[] { item }, road, land);
+
+            Assert.Equal(new List<string> { "LAND:2:DM", "LAND:2:NUM", "ROAD:1:NAME", "ROAD:3:NAME" }, RulesData.Run(item, true));
+        }
+
         [Theory]
         [InlineData("data.mdb", 1)]
         [InlineData("data.gdb", 1)]
