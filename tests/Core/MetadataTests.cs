@@ -95,6 +95,14 @@ namespace Valralia.Tests.Core
         }
 
         [Theory]
+        [InlineData("J-50-17-D-4", "J50F008020")]     // 1:25,000: 1:50,000 letter and quarter digit
+        [InlineData("J-50-14-(02)-A", "J50H017019")]  // 1:5,000: bracketed 1:10,000 sheet and quadrant letter
+        public void OldStyleMapSheetNumbersConvertToTheNewStyle(string oldNo, string newNo)
+        {
+            Assert.Equal(newNo, MapNoUtil.MapIDTrans(oldNo, true));
+        }
+
+        [Theory]
         [InlineData("J50G001")]
         [InlineData("J50G0A1001")]
         [InlineData("J50G097001")]
