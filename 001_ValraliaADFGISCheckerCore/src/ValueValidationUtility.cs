@@ -234,6 +234,10 @@ namespace Valralia.ADF.GIS.CheckerCore
                     return false;
                 }
                 Single rst = float.Parse(numeric);
+                if (rst >= 0)
+                {
+                    return false;
+                }
 
                 return true;
             }
@@ -346,6 +350,10 @@ namespace Valralia.ADF.GIS.CheckerCore
                     return false;
                 }
                 Double rst = double.Parse(numeric);
+                if (rst >= 0)
+                {
+                    return false;
+                }
 
                 return true;
             }
