@@ -1337,6 +1337,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 IActiveView pActiveView = _ucMapPreViewControl.UCMapPreview.MapControl.MainMap.ActiveView;
                 IMap pMap = _ucMapPreViewControl.UCMapPreview.MapControl.MainMap.Map;
                 IEnumFeature enumSelectedFeature = (IEnumFeature)pMap.FeatureSelection;
+                ((IEnumFeatureSetup)enumSelectedFeature).AllFields = true;
                 enumSelectedFeature.Reset();
                 IFeature pFeature = enumSelectedFeature.Next();
 
