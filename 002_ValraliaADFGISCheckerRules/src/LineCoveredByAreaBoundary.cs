@@ -266,8 +266,8 @@ namespace Valralia.ADF.GIS.CheckerRules
             geoprocessor.Execute(intersectArg, null);
             string strMsg = "";
             bool flag = true;
-            // Failure is detected by any message containing "ERROR", in any case. The pairing
-            // table then stays empty and no attribute errors are added.
+            // Failure is detected by any message containing "ERROR", in any case. The check then
+            // fails with that message.
             for (int i = 0; i < geoprocessor.MessageCount; i++)
             {
                 strMsg = geoprocessor.GetMessage(i);
@@ -276,6 +276,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                     flag = false;
                     break;
                 }
+            }
+            if (!flag)
+            {
+                throw new Exception(strMsg);
             }
 
             if (flag)

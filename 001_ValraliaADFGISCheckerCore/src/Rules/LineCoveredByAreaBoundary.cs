@@ -222,13 +222,17 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             for (int i = 0; i < gp.MessageCount; i++)
             {
                 sMsg = gp.GetMessage(i);
-                // Any message containing ERROR, in any case, counts as failure. No line-polygon
-                // pairs are then recorded, so no attribute errors are reported.
+                // Any message containing ERROR, in any case, counts as failure, and the check
+                // fails with that message.
                 if (sMsg.ToUpper().IndexOf("ERROR") >= 0)
                 {
                     bGoon = false;
                     break;
                 }
+            }
+            if (!bGoon)
+            {
+                throw new Exception(sMsg);
             }
             if (bGoon)
             {

@@ -184,6 +184,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     }
                 }
             }
+            if (error)
+            {
+                throw new Exception(message);
+            }
            
             
             if (error == false)

@@ -157,7 +157,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             string Message = "";
             bool Issucceed = false;
             // Issucceed becomes true when any message contains "ERROR" in any letter case. True
-            // stops all later steps, so no errors are reported for this layer.
+            // stops all later steps and the check fails with that message.
             for (int i = 0; i < gp.MessageCount; i++)
             {
                 Message = gp.GetMessage(i);
@@ -191,6 +191,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         break;
                     }
                 }
+            }
+            if (Issucceed)
+            {
+                throw new Exception(Message);
             }
 
 
