@@ -133,6 +133,40 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new List<string> { "ROAD:1", "ROAD:3" }, RulesData.Run(mustCross));
         }
 
+        /// <summary>Two lines that cross are one connected piece although their union has four paths; only the group of two apart lines is reported.</summary>
+        [Fact]
+        public void R5_ConnectivityCheck_ReportsOnlyTheGroupWhoseLinesAreApart()
+        {
+            IWorkspace ws = Mdb(out string root);
+            AddFeatureClass(ws, "ROAD", Line, new[] { F("NAME") },
+                new object[] { "LINESTRING(0 5,10 5)", "a" }, new object[] { "LINESTRING(5 0,5 10)", "a" },
+                new object[] { "LINESTRING(20 0,30 0)", "b" }, new object[] { "LINESTRING(20 10,30 10)", "b" });
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S));
+            CheckItem item = Item("E3", "连通性", new ConnectivityCheck { LineLayerFields = RulesData.Fields(road["NAME"]) });
+            RulesData.OpenTask(root, new[] { item }, road);
+
+            Assert.Equal(new List<string> { "ROAD:-1" }, RulesData.Run(item));
+        }
+
+        /// <summary>Line 2 meets line 1 and line 3 at shared vertices: each pair is reported once, and no line with itself.</summary>
+        [Fact]
+        public void R5_RealNodeCheck_ReportsEachCrossingPairOnce()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "ROAD", Line, new UnknownCoordinateSystemClass(),
+                "LINESTRING(0 5,5 5,10 5)", "LINESTRING(5 0,5 5,5 10,5 15)", "LINESTRING(0 10,5 10,10 10)");
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine);
+            CheckItem item = Item("E4", "实交", new RealNodeCheck { CheckDataset = RulesData.Dataset(road) });
+            CheckTask task = RulesData.OpenTask(root, new[] { item }, road);
+            task.InitTopoWorkspace();
+            Assert.True(new TaskDataProvider(task) { SourceWorkspace = ws, SrcFcList = new List<string> { "ROAD" } }.CopyTaskVecotrData());
+
+            // The rule reads the lines from the task's topology copy, which numbers them anew.
+            List<string> errors = RulesData.Run(item);
+            Assert.Equal(2, errors.Count);
+            Assert.NotEqual(errors[0], errors[1]);
+        }
+
         [Fact]
         public void R5_ElevationConsistency_ReportsPointsThatDisagreeWithTheContourSurface()
         {
