@@ -167,6 +167,22 @@ namespace Valralia.Tests.Rules
             Assert.NotEqual(errors[0], errors[1]);
         }
 
+        /// <summary>A point inside a polygon of the first of two target layers is reported once, not again for the second layer.</summary>
+        [Fact]
+        public void R5_PointProperlyInsideMiltiArea_ReportsAPointInsideOnceOverTwoTargets()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "JZD", esriGeometryType.esriGeometryPoint, new UnknownCoordinateSystemClass(), "POINT(5 5)", "POINT(50 50)");
+            RulesData.AddFeatureClass(ws, "DLTB", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(), "POLYGON((0 0,10 0,10 10,0 10,0 0))");
+            RulesData.AddFeatureClass(ws, "JBNT", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(), "POLYGON((100 0,110 0,110 10,100 10,100 0))");
+            CheckClass jzd = RulesData.Class("JZD", enumFeatureLayerType.FTPoint);
+            CheckClass dltb = RulesData.Class("DLTB", enumFeatureLayerType.FTPolygon), jbnt = RulesData.Class("JBNT", enumFeatureLayerType.FTPolygon);
+            CheckItem item = Item("E5", "点不在面内", new PointProperlyInsideMiltiArea { OriginClass = jzd, CheckDataset = RulesData.Dataset(dltb, jbnt), MustInArea = false });
+            RulesData.OpenTask(root, new[] { item }, jzd, dltb, jbnt);
+
+            Assert.Equal(new List<string> { "JZD:1" }, RulesData.Run(item));
+        }
+
         [Fact]
         public void R5_ElevationConsistency_ReportsPointsThatDisagreeWithTheContourSurface()
         {
