@@ -154,14 +154,14 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     }
 					//检查
                     ITable tablePtr = FindTableFromList(tables, fcName);
-                    if (tablePtr != null)
+                    if (tablePtr != null && tablePtr.Fields.FindField(fldName) != -1)
                     {
                         // iCurCount is shared by every dictionary row and both kinds of dataset,
                         // so it keeps a running total of the records reported in this run.
                         CheckTableBySQLQuery(tablePtr, fcName, fldName, fldType, lstDIC, ref iCurCount, dicTables);                       
                     }
                     IFeatureClass fcPtr = FindFeatClassFromList(featClasses, fcName);
-                    if (fcPtr != null)
+                    if (fcPtr != null && fcPtr.FindField(fldName) != -1)
                     {
                         CheckBySQLQuery(fcPtr, fcName, fldName, fldType, lstDIC, ref iCurCount, dicTables);
                     }
