@@ -351,12 +351,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             for (int i = 0; i < featClasses.Count; i++)
             {
                 IFeatureClass featClass = featClasses[i];
-                // Only the second dot-separated part of a qualified name is compared, e.g.
+                // Only the last dot-separated part of a qualified name is compared, e.g.
                 // "OWNER.ROAD" becomes "ROAD"; the comparison is case-sensitive.
                 string name = (featClass as IDataset).Name;
                 if (name.Contains("."))
                 {
-                    name = name.Split('.')[1];
+                    name = name.Substring(name.LastIndexOf('.') + 1);
                 }
 
                 if (name == featClassName) return featClass;
@@ -376,7 +376,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 string name = (tb as IDataset).Name;
                 if (name.Contains("."))
                 {
-                    name = name.Split('.')[1];
+                    name = name.Substring(name.LastIndexOf('.') + 1);
                 }
 
                 if (name == tbName) return tb;
