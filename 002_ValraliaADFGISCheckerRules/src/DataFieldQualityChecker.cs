@@ -240,6 +240,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                         }
                     }
 
+                    if (isCheckFieldOrder)
+                    {
+                        CheckFieldOrder(layerName, arrFieldsD, arrFieldsP, arrFaultD, arrFaultDd);
+                    }
+
                     currentNum++;
                     arg.CurrentValue = currentNum;
                     InvokeProgress(arg);                    

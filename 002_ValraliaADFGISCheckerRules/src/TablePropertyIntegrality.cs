@@ -262,6 +262,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                             }
                         }
 
+                        if (isCheckFieldOrder)
+                        {
+                            CheckFieldOrder(curLayerName, desFields, flds, missedFields, addedFields);
+                        }
+
                         // Progress advances only for tables that have a source table. Skipped or
                         // absent tables do not count, so CurrentValue can end below e.Count.
                         nCurrInfo++;

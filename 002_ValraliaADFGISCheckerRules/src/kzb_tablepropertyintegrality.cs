@@ -268,6 +268,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                             }
                         }
                     }
+                    if (isCheckFieldOrder)
+                    {
+                        CheckFieldOrder(modelTableName, srcFieldList, tarFieldList, missedFields, addedFields);
+                    }
                     // Progress counts only tables actually checked, so CurrentValue can end below
                     // Count when tables are skipped.
                     nProcessCount++;
