@@ -224,7 +224,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                                 string strName = string.Format("{0}.{1}", defaultField.CheckClassName, defaultField.Name);
                                 if (!_exceptFieldNames.Contains(strName.ToUpper()))
                                 {
-                                    getFld = defaultField.Name;
+                                    getFld = defaultField.Name.ToUpper();
                                     if (resChkFlds.Contains(getFld))
                                     {
                                         int fldIndex = resFields.FindField(getFld);
