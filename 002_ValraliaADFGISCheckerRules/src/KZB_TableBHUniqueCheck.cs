@@ -129,8 +129,8 @@ namespace Valralia.ADF.GIS.CheckerRules
                 {
                     foreach (string fieldValue in fieldUniqueValues)
                     {
-                        // This runs one count query per distinct value. The query filters only on
-                        // the value, so it counts across the whole table.
+                        // This runs one count query per distinct value, among the rows that match
+                        // the table's where clause.
                         int validFlagNumber = GetValueCount(fieldValue, pTable, field);//取值为该值的要素个数
                         if (validFlagNumber > 1)
                         {
@@ -175,6 +175,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                 (checkField.FieldType == enumFieldType.FieldTypeUnknown))//Integer,Double, single
             {
                 queryFilter.WhereClause = checkField.Name + " = " + value;
+            }
+            string tableWhere = base.GetWhereClause(this, checkField.CheckTable.Name);
+            if (!string.IsNullOrEmpty(tableWhere) && tableWhere.Trim() != "")
+            {
+                queryFilter.WhereClause = string.IsNullOrEmpty(queryFilter.WhereClause)
+                    ? tableWhere
+                    : "(" + queryFilter.WhereClause + ") AND (" + tableWhere + ")";
             }
 
             int rowCount = pFeatureClass.RowCount(queryFilter);
