@@ -94,7 +94,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             {
                 IFeature pFeature = oraiginFeatureClass.GetFeature(oraiginFeatureID);
                 int errorBSM = this.GetErrorBSMValue(pFeature);
-                errorDes = string.Format("行政区界线（XZQJX）图层中，标识码（BSM）为{0}的要素自相交", errorBSM);
+                errorDes = string.Format("{1}（{2}）图层中，标识码（BSM）为{0}的要素自相交", errorBSM, oraiginFeatureClass.AliasName, ((IDataset)oraiginFeatureClass).Name);
             }
             catch
             {

@@ -114,15 +114,16 @@ namespace Valralia.ADF.GIS.CheckerRules
                 int iOraiginBsmValue = GetErrorBSMValue(oriFeatture);
                 int iTargetBsmValue = GetErrorBSMValue(targetFeature);
                 IGeometry oGeo = error.ErrorLocateInfo.Element.Geometry;
+                string layerName = oraiginFeatureClass.AliasName + "（" + ((IDataset)oraiginFeatureClass).Name + "）";
                 // Point and line error geometries produce the same text. Any other geometry type,
                 // or any exception, leaves the description empty.
                 if (oGeo is IPoint)
                 {
-                    sError = string.Format("行政区界线（XZQJX）图层中，标识码（BSM）为{0}的要素与标识码（BSM）为{1}的要素相交", iOraiginBsmValue, iTargetBsmValue);
+                    sError = string.Format("{2}图层中，标识码（BSM）为{0}的要素与标识码（BSM）为{1}的要素相交", iOraiginBsmValue, iTargetBsmValue, layerName);
                 }
                 else if (oGeo is IPolyline)
                 {
-                    sError = string.Format("行政区界线（XZQJX）图层中，标识码（BSM）为{0}的要素与标识码（BSM）为{1}的要素相交", iOraiginBsmValue, iTargetBsmValue);
+                    sError = string.Format("{2}图层中，标识码（BSM）为{0}的要素与标识码（BSM）为{1}的要素相交", iOraiginBsmValue, iTargetBsmValue, layerName);
                 }
                
             }
