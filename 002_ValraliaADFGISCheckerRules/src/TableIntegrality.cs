@@ -424,7 +424,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 string name = ((IDataset)featureClass).Name;
                 if (name.Contains("."))
                 {
-                    name = name.Split('.')[1];
+                    name = name.Substring(name.LastIndexOf('.') + 1);
                 }
                 layerNames.Add(name.ToUpper());
             }
