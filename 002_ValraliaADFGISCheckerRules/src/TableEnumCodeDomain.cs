@@ -320,8 +320,8 @@ namespace Valralia.ADF.GIS.CheckerRules
                 ArrayList pList = checkField.CodeValues;
                 if (pList != null && pList.Count > 0)
                 {
-                    // Non-text fields list the codes unquoted and exclude nulls explicitly. For
-                    // codes 1 and 2 on field F this gives "F not in( 1,2)  and F  is not null".
+                    // Non-text fields list the codes unquoted and, unless HasCheckNull is set,
+                    // exclude nulls. For codes 1 and 2 on field F this gives "F not in( 1,2)  and F  is not null".
                     if (checkField.FieldType != enumFieldType.FieldTypeString &&
                         checkField.FieldType != enumFieldType.FieldTypeString)
                     {
@@ -331,7 +331,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                             sqlFilter += "" + pList[i].ToString() + ",";
                         }
                         sqlFilter = sqlFilter.Substring(0, sqlFilter.Length - 1) + ") ";
-                        sqlFilter = sqlFilter + " and " + checkField.Name + "  is not null ";
+                        sqlFilter = _hasCheckNull ? "(" + sqlFilter + " or " + checkField.Name + " is null)" : sqlFilter + " and " + checkField.Name + "  is not null ";
                     }
                     else
                     {

@@ -309,10 +309,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                         strWhereClause = strWhereClause.Substring(0, strWhereClause.Length - 1) + ") ";
                         // Numeric codes are inserted unquoted; with codes 1, 2, 3 the clause is
                         // "DM not in( 1,2,3) ", plus "and DM is not null" when the field is
-                        // nullable.
+                        // nullable ("or DM is null" when HasCheckNull is set).
                         if (checkField.IsNullable)
                         {
-                            strWhereClause = strWhereClause + " and " + checkField.Name + "  is not null ";
+                            strWhereClause = _hasCheckNull ? "(" + strWhereClause + " or " + checkField.Name + " is null)" : strWhereClause + " and " + checkField.Name + "  is not null ";
                         }
                     }
                     else
