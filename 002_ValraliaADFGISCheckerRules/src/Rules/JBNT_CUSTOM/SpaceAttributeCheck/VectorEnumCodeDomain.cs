@@ -448,23 +448,30 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules.JBNT_CUSTOM.SpaceAttributeCheck
                             sExtendWhere = sExtendWhere + "" + codeArray[i].ToString() + ",";
                         }
                         sExtendWhere = sExtendWhere.Substring(0, sExtendWhere.Length - 1) + ") ";
-                        sExtendWhere = sExtendWhere + " and " + checkField.Name + "  is not null ";
+                        sExtendWhere = _hasCheckNull ? "(" + sExtendWhere + " or " + checkField.Name + " is null)" : sExtendWhere + " and " + checkField.Name + "  is not null ";
                     }
                     else
                     {
                         // Code fields are compared case-insensitively with quotes doubled; for
                         // example codes "011" and "012" give "upper(DLBM) not in( '011','012') and
-                        // DLBM not in ('') and DLBM is not null".
+                        // DLBM not in ('') and DLBM is not null" when HasCheckNull is off.
                         sExtendWhere = "upper(" + checkField.Name + ") not in( ";
                         for (int i = 0; i < codeArray.Count; i++)
                         {
                             sExtendWhere = sExtendWhere + "'" + codeArray[i].ToString().ToUpper().Replace("'", "''") + "',";
                         }
                         sExtendWhere = sExtendWhere.TrimEnd(',') + ") ";
-                        // Empty strings and nulls are left out, so missing values are never
-                        // reported here as out-of-range codes.
-                        sExtendWhere = sExtendWhere + " and " + checkField.Name + " not in ('')";
-                        sExtendWhere = sExtendWhere + " and " + checkField.Name + " is not null";
+                        // Unless HasCheckNull is set, empty strings and nulls are left out, so
+                        // missing values are not reported here as out-of-range codes.
+                        if (_hasCheckNull)
+                        {
+                            sExtendWhere = "(" + sExtendWhere + " or " + checkField.Name + " is null)";
+                        }
+                        else
+                        {
+                            sExtendWhere = sExtendWhere + " and " + checkField.Name + " not in ('')";
+                            sExtendWhere = sExtendWhere + " and " + checkField.Name + " is not null";
+                        }
                     }
                 }
 
