@@ -124,6 +124,7 @@ namespace Valralia.ADF.GIS.CheckerRules
 			catch (Exception ex)
 			{
 				LogHelper.Error.Append(ex);
+				return false;
 			}
 			finally
 			{
@@ -131,8 +132,6 @@ namespace Valralia.ADF.GIS.CheckerRules
 				// attempted a second time.
 				DeleteTopoDataset();
 			}
-			// Returns true even after a logged exception. It returns false only when base.Execute
-			// or DeleteTopoDataset reports failure.
 			return true;
 		}
 
