@@ -179,7 +179,10 @@ namespace Valralia.ADF.GIS.CheckerRules
             for (int i = 0; i < lstCheckClass.Count; i++)
             {
                 pFeatCls = lstCheckClass[i].GetSrcFeatClassFromTopoWks(ApplicationUtility.CurrentRuntime.CurrentTask.TopoWorkspace);
-                CheckFeatureClass(pFeatCls, lstCheckClass[i].Name);
+                if (!CheckFeatureClass(pFeatCls, lstCheckClass[i].Name))
+                {
+                    return false;
+                }
 
             }
 
