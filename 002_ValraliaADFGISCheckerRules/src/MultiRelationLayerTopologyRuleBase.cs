@@ -164,11 +164,12 @@ namespace Valralia.ADF.GIS.CheckerRules
             {
                 IFeatureClass orgClass = cls.GetSrcFeatClassFromTopoWks(ApplicationUtility.CurrentRuntime.CurrentTask.TopoWorkspaceTemp);
                 // One rule is added per origin class, from origin to reference, limited to the
-                // selected subtype on each side. A rule that fails to add is only logged, and the
-                // build goes on.
+                // selected subtype on each side. A rule that fails to add is logged and stops the
+                // build before validation.
                 if (!helper.AddTopoRule(topology, orgClass, destClass, topologyRuleType, cls.SubTypes.SelSubtype, this.destinationClass.SubTypes.SelSubtype))
                 {
                     AddLogMessage("添加拓扑规则:" + topologyRuleType.ToString() + "出错");
+                    return false;
                 }
             }
             //验证拓扑

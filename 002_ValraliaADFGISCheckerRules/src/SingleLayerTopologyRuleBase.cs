@@ -181,11 +181,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                 foreach (IFeatureClass featureClass in lstFeatureClass)
                 {
                     subtype = getSubtypeByClass(featureClass);
-                    // A failed rule is logged but does not fail creation. Only a null topology or
-                    // a failed validation does.
+                    // A failed rule is logged and fails creation before validation.
                     if (!pTopoHelper.AddTopoRule(topology, featureClass, topologyRuleType, subtype))
                     {
                         this.AddLogMessage(((IDataset)featureClass).Name + "添加拓扑规则:" + topologyRuleType.ToString() + "出错");
+                        return false;
                     }
                 }
                 IEnvelope pTopoGraph = pTopoHelper.ValidateTopology(topology);

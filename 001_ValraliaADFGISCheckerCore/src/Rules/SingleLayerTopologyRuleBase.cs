@@ -173,10 +173,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 foreach (IFeatureClass pFeatureClass in topoLayerList)
                 {
                     subtypeIndex = this.getSubtypeByClass(pFeatureClass);
-                    // A rule that fails to add is only logged. The other classes still get their
-                    // rules and validation still runs.
+                    // A rule that fails to add is logged and stops the build before validation.
                     if (!tHelper.AddTopoRule(topology, pFeatureClass, topologyRuleType, subtypeIndex)) {
                         AddLogMessage((pFeatureClass as IDataset).Name + "添加拓扑规则:" + topologyRuleType.ToString() + "出错");
+                        return false;
                     }
                 }
                 try
