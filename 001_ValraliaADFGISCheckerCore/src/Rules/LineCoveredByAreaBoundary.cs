@@ -549,6 +549,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         if (sMessage == null)
                         {
                             AddLogMessage("检查图层为空！");
+                            DeleteToRules(this.currentTopology);
                             continue;
                         }
                     }
