@@ -181,7 +181,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             int intLineFieldIndex = pLineFeatureClass.FindField(this._sourceCheckField.Name);      //选取的图层中的字段Index
             int intAreaFieldIndex = pAreaFeatureClass.FindField(this._targetCheckField.Name);
 
-            // A missing field is only logged, and processing continues.
+            // A missing field is logged, and the attribute comparison is skipped.
             if (intLineFieldIndex == -1)
             {
                 string sLogMsg = string.Format("图层{0} 中的待检字段：{1}不存在", this._sourceCheckField.CheckClassName, this._sourceCheckField.Name);
@@ -191,6 +191,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 string sLogMsg = string.Format("图层{0} 中的待检字段：{1}不存在", this._targetCheckField.CheckClassName, this._targetCheckField.Name);
                 AddLogMessage(sLogMsg);
+            }
+            if (intLineFieldIndex == -1 || intAreaFieldIndex == -1)
+            {
+                return;
             }
 
             //获取图层的原始名称
