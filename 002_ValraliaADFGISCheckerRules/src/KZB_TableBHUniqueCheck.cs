@@ -270,6 +270,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         {
             //获取参数表信息
             List<CheckField> fds = new List<CheckField>();
+            if (this.checkFields != null)
             foreach (CheckField field in this.checkFields.Fields)
             {
                 fds.Add(field);

@@ -176,6 +176,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             // The report lists every configured field, including fields dropped in CheckParaValid
             // because their table was not found.
             List<CheckField> fields = new List<CheckField>();
+            if (CheckFields != null)
             foreach (CheckField field in CheckFields.Fields)
             {
                 fields.Add(field);

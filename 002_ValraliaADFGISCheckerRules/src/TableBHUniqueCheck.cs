@@ -257,6 +257,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         public override string GetHtmlContent()
         {
             List<CheckField> pFieldList = new List<CheckField>();
+            if (this.checkFields != null)
             foreach (CheckField pCheckField in this.checkFields.Fields)
             {
                 pFieldList.Add(pCheckField);

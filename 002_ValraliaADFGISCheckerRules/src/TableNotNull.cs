@@ -238,6 +238,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         {
 
             List<CheckField> checkFields = new List<CheckField>();
+            if (this.CheckFields != null)
             foreach (CheckField tmpcheckField in this.CheckFields.Fields)
             {
                 checkFields.Add(tmpcheckField);

@@ -161,6 +161,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             List<CheckField> fields = new List<CheckField>();
             // Lists every configured field, including those whose table was missing and was
             // skipped in Execute.
+            if (CheckFields != null)
             foreach (CheckField field in CheckFields.Fields)
             {
                 fields.Add(field);

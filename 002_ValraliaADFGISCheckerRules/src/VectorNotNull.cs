@@ -202,6 +202,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         public override string GetHtmlContent()
         {
             List<CheckField> fieldsList = new List<CheckField>();
+            if (this.CheckFields != null)
             foreach (CheckField currField in this.CheckFields.Fields)
             {
                 fieldsList.Add(currField);

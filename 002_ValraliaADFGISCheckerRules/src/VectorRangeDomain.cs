@@ -361,6 +361,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             List<CheckField> lstFields = new List<CheckField>();
             // Rows come from every configured field, including fields that existFields left out,
             // so the summary can list fields that were never checked.
+            if (this.CheckFields != null)
             foreach (CheckField checkField in this.CheckFields.Fields)
             {
                 lstFields.Add(checkField);

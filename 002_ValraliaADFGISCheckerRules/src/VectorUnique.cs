@@ -363,6 +363,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         public override string GetHtmlContent()
         {
             List<CheckField> lisLayers = new List<CheckField>();
+            if (checkFields != null)
             foreach (CheckField checkField in checkFields.Fields)
             {
                 lisLayers.Add(checkField);
