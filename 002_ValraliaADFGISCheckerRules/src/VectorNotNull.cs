@@ -61,6 +61,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                 foreach (CheckField checkField in existFields)
                 {
                     featureClass = checkField.GetSourceFeatureClass();
+                    if (featureClass.Fields.FindField(checkField.Name) < 0)
+                    {
+                        continue;
+                    }
                     queryFilter = new QueryFilterClass();
                     queryFilter.WhereClause = (getWhereClause(checkField));
                     totalCount += featureClass.FeatureCount(queryFilter);
