@@ -56,6 +56,26 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new List<string> { "DJB:2:BH", "DJB:3:MJ" }, RulesData.Run(item, true));
         }
 
+        /// <summary>Text cells holding '' are empty too, in a local database as elsewhere; enum rules check nulls (and blank codes) by default.</summary>
+        [Fact]
+        public void R2_TableRules_ReportBlankTextAndNullCodes()
+        {
+            IWorkspace ws = Mdb(out string root);
+            AddTable(ws, "DJB", new[] { F("BH"), F("DM") },
+                new object[] { "001", "a" }, new object[] { "", "c" }, new object[] { "003", null }, new object[] { "004", "" });
+            CheckTable djb = RulesData.Table("DJB", ("BH", S), ("DM", S));
+            djb["DM"].CodeValues.AddRange(new[] { "a", "b" });
+            djb["DM"].FieldValueType = enumFieldValueType.FieldValueEnum;
+            CheckItem notNull = Item("B2", "表格非空", new TableNotNull { CheckFields = RulesData.Fields(djb["BH"]) });
+            CheckItem codes = Item("B3", "表格枚举值", new TableEnumCodeDomain { EnumCheckFields = RulesData.Fields(djb["DM"]) });
+            CheckItem values = Item("B4", "表格枚举取值", new TableEnumFieldValue { EnumCheckFields = RulesData.Fields(djb["DM"]) });
+            RulesData.OpenTask(root, new[] { notNull, codes, values }, djb);
+
+            Assert.Equal(new List<string> { "DJB:2" }, RulesData.Run(notNull));
+            Assert.Equal(new List<string> { "DJB:2", "DJB:3", "DJB:4" }, RulesData.Run(codes));
+            Assert.Equal(new List<string> { "DJB:2", "DJB:3" }, RulesData.Run(values));
+        }
+
         [Fact]
         public void R3_StructureRules_CompareDataModelWithData()
         {
