@@ -92,6 +92,29 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new List<string> { "LAND:2:DM", "LAND:2:NUM", "ROAD:1:NAME", "ROAD:3:NAME" }, RulesData.Run(item, true));
         }
 
+        [Fact]
+        public void WhereClausePerLayer_LimitsWhatUniqueRulesCount()
+        {
+            string root = NewFolder();
+            Data(Path.Combine(root, "data.mdb"));
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S), ("CODE", S));
+            CheckTable djb = RulesData.Table("DJB", ("BH", S), ("CODE", S));
+            VectorUnique layerUnique = new VectorUnique { CheckFields = RulesData.Fields(road["CODE"]) };
+            TableBHUniqueCheck tableUnique = new TableBHUniqueCheck { CheckFields = RulesData.Fields(djb["CODE"]) };
+            CheckItem layerItem = Item("W2", "图层唯一", layerUnique);
+            CheckItem tableItem = Item("W3", "表格编号唯一", tableUnique);
+            layerItem.WhereClauses = new WhereClauses();
+            layerItem.WhereClauses.CheckItemClauses[layerUnique] = new Dictionary<string, string> { { "ROAD", "CODE = 'x'" } };
+            tableItem.WhereClauses = new WhereClauses();
+            tableItem.WhereClauses.CheckItemClauses[tableUnique] = new Dictionary<string, string> { { "DJB", "BH = '1'" } };
+            RulesData.OpenTask(root, new[] { layerItem, tableItem }, road, djb);
+
+            // ROAD's x repeats among the selected features, its y only among the others; DJB's x
+            // repeats only in a row the clause leaves out.
+            Assert.Equal(new List<string> { "ROAD:-1" }, RulesData.Run(layerItem));
+            Assert.Empty(RulesData.Run(tableItem));
+        }
+
         [Theory]
         [InlineData("data.mdb", 1)]
         [InlineData("data.gdb", 1)]
