@@ -521,7 +521,7 @@ namespace Valralia.ADF.GIS.CheckerCore
 
                     //依据设置内外Buffer，对内外两方要素的分别设置
                     IList<IFeature> featureInSegment = GetFeatureBeside(checkFeatureClass1, _inWhereClause, OutsideSegmentBuffer, checkFeatureClass1.ShapeFieldName, esriSpatialRelEnum.esriSpatialRelIntersects);
-                    IList<IFeature> featureOutSegment = GetFeatureBeside(checkFeatureClass2, _outWhereClause, InsideSegmentBuffer, checkFeatureClass1.ShapeFieldName, esriSpatialRelEnum.esriSpatialRelIntersects);
+                    IList<IFeature> featureOutSegment = GetFeatureBeside(checkFeatureClass2, _outWhereClause, InsideSegmentBuffer, checkFeatureClass2.ShapeFieldName, esriSpatialRelEnum.esriSpatialRelIntersects);
                     // _inFeatureCount is overwritten for each boundary. After the run,
                     // InFeatureCount therefore gives the count from the last boundary that reached
                     // this line.
@@ -1081,11 +1081,9 @@ namespace Valralia.ADF.GIS.CheckerCore
                         }
                         else
                         {
-                            // matchId holds the result for the last candidate the cursor returned.
-                            // A feature without partners is kept out of unmatchFeatures only when
-                            // that last result was -2. An earlier -2 followed by another code
-                            // still lists the feature as unmatched.
-                            if (matchId != -2)
+                            // A feature that has an attribute-mismatch partner is reported only
+                            // through dicUnMatchForAtt, not as unmatched.
+                            if (!dicUnMatchForAtt.ContainsKey(thFeatureIn))
                             {
                                 unmatchFeatures.Add(thFeatureIn);
                             }
@@ -1194,10 +1192,9 @@ namespace Valralia.ADF.GIS.CheckerCore
                     }
                     else 
                     {
-                        // As in the other overload, matchId is the last result computed. It is
-                        // declared outside the loop, so with an empty featuresOut it keeps the
-                        // value left by the previous inner feature, or -1 for the first.
-                        if (matchId != -2 )
+                        // A feature that has an attribute-mismatch partner is reported only
+                        // through dicUnMatchForAtt, not as unmatched.
+                        if (!dicUnMatchForAtt.ContainsKey(thFeatureIn))
                         {
                             unmatchFeaturesout.Add(thFeatureIn);
                         }

@@ -227,7 +227,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         {
                             continue;
                         }
-                        fldName = gfteField.Name;
+                        fldName = gfteField.Name.ToUpper();
                         if (arrFieldsD.Contains(fldName))
                         {
                             // FindField gives -1 when the name is absent, so only fields present
@@ -238,6 +238,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                                 CheckFieldIsRight(fields.get_Field(iFindField), gfteField, layerName);
                             }
                         }
+                    }
+
+                    if (isCheckFieldOrder)
+                    {
+                        CheckFieldOrder(layerName, arrFieldsD, arrFieldsP, arrFaultD, arrFaultDd);
                     }
 
                     currentNum++;

@@ -277,7 +277,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 if (CodeValues != null && CodeValues.Count > 0)
                 {
                     // Non-text codes are inserted unquoted and must be valid SQL literals. For
-                    // example, codes 1 and 2 give "F not in( 1,2)  and F  is not null".
+                    // example, codes 1 and 2 give "(F not in( 1,2)  or F is null)".
                     if (checkField.FieldType != enumFieldType.FieldTypeString && checkField.FieldType != enumFieldType.FieldTypeString)
                     {
                         codeWhere = checkField.Name + " not in( ";
@@ -286,26 +286,25 @@ namespace Valralia.ADF.GIS.CheckerRules
                             codeWhere += "" + CodeValues[n].ToString() + ",";
                         }
                         codeWhere = codeWhere.Substring(0, codeWhere.Length - 1) + ") ";
-                        codeWhere = codeWhere + " and " + checkField.Name + "  is not null ";
+                        codeWhere = "(" + codeWhere + " or " + checkField.Name + " is null)";
                     }
                     else
                     {
-                        // Each text code appears in lower and upper case, and single quotes are
-                        // doubled. For example, "ab" adds 'ab','AB', so the mixed-case "Ab" is
+                        // Each text code appears as given and in lower and upper case, and single
+                        // quotes are doubled. For example, "ab" adds 'ab','ab','AB', so "Ab" is
                         // still selected as an error.
                         codeWhere =  checkField.Name + " not in( ";
                         for (int n = 0; n < CodeValues.Count; n++)
                         {
                             //编码字段是文本类型且取值为字母时，同时比较小写和大写
+                            codeWhere += "'" + CodeValues[n].ToString().Replace("'", "''") + "',";
                             codeWhere += "'" + CodeValues[n].ToString().ToLower().Replace("'", "''") + "',";
                             codeWhere += "'" + CodeValues[n].ToString().ToUpper().Replace("'", "''") + "',";
                         }
                         codeWhere = codeWhere.TrimEnd(',') + ") ";
                         //防止指定了空字符串，但是取值为空，也属于违背了枚举范围的情况
-                        codeWhere += " and " + checkField.Name + " not in ('')";
-                        // With the '' clause above, empty strings and nulls are never selected, so
-                        // neither produces an error.
-                        codeWhere = codeWhere + " and " + checkField.Name + " is not null";
+                        // Empty strings and nulls are selected as well, so both produce an error.
+                        codeWhere = "(" + codeWhere + " or " + checkField.Name + " is null or " + checkField.Name + " = '')";
                     }
                 }
                 //检查条件

@@ -161,6 +161,8 @@ namespace Valralia.ADF.GIS.CheckerRules
             {
                 LogHelper.Error.Append(ex);
                 AddLogMessage("未设置检查参数");
+                DeleteTopoDataset();
+                return false;
             }
             return true;
         }
@@ -232,6 +234,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                 areaMsg = string.Format("图层{0} 中的待检字段：{1}不存在", _targetCheckField.CheckClassName, _targetCheckField.Name);
                 AddLogMessage(areaMsg);
             }
+            if (lineCheckFieldIndex == -1 || areaCheckFieldIndex == -1)
+            {
+                return;
+            }
 
             string lineCls = ((IDataset)pLineFeatCls).Name;
             string areaCls = ((IDataset)pAreaFeatCls).Name;
@@ -260,8 +266,8 @@ namespace Valralia.ADF.GIS.CheckerRules
             geoprocessor.Execute(intersectArg, null);
             string strMsg = "";
             bool flag = true;
-            // Failure is detected by any message containing "ERROR", in any case. The pairing
-            // table then stays empty and no attribute errors are added.
+            // Failure is detected by any message containing "ERROR", in any case. The check then
+            // fails with that message.
             for (int i = 0; i < geoprocessor.MessageCount; i++)
             {
                 strMsg = geoprocessor.GetMessage(i);
@@ -270,6 +276,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                     flag = false;
                     break;
                 }
+            }
+            if (!flag)
+            {
+                throw new Exception(strMsg);
             }
 
             if (flag)

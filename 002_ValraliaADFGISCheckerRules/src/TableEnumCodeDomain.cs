@@ -320,8 +320,8 @@ namespace Valralia.ADF.GIS.CheckerRules
                 ArrayList pList = checkField.CodeValues;
                 if (pList != null && pList.Count > 0)
                 {
-                    // Non-text fields list the codes unquoted and exclude nulls explicitly. For
-                    // codes 1 and 2 on field F this gives "F not in( 1,2)  and F  is not null".
+                    // Non-text fields list the codes unquoted and, unless HasCheckNull is set,
+                    // exclude nulls. For codes 1 and 2 on field F this gives "F not in( 1,2)  and F  is not null".
                     if (checkField.FieldType != enumFieldType.FieldTypeString &&
                         checkField.FieldType != enumFieldType.FieldTypeString)
                     {
@@ -331,24 +331,32 @@ namespace Valralia.ADF.GIS.CheckerRules
                             sqlFilter += "" + pList[i].ToString() + ",";
                         }
                         sqlFilter = sqlFilter.Substring(0, sqlFilter.Length - 1) + ") ";
-                        sqlFilter = sqlFilter + " and " + checkField.Name + "  is not null ";
+                        sqlFilter = _hasCheckNull ? "(" + sqlFilter + " or " + checkField.Name + " is null)" : sqlFilter + " and " + checkField.Name + "  is not null ";
                     }
                     else
                     {
-                        // Text fields list each code in lower and upper case. Code "a1" allows
-                        // 'a1' and 'A1', but 'A1' written in mixed case elsewhere, such as 'Ab'
-                        // for code "ab", is reported.
+                        // Text fields list each code as given and in lower and upper case. Code
+                        // "a1" allows 'a1' and 'A1', but 'A1' written in mixed case elsewhere, such
+                        // as 'Ab' for code "ab", is reported.
                         sqlFilter = checkField.Name + " not in( ";
                         for (int i = 0; i < pList.Count; i++)
                         {
+                            sqlFilter = sqlFilter + "'" + pList[i].ToString().Replace("'", "''") + "',";
                             sqlFilter = sqlFilter + "'" + pList[i].ToString().ToLower().Replace("'", "''") + "',";
                             sqlFilter = sqlFilter + "'" + pList[i].ToString().ToUpper().Replace("'", "''") + "',";
                         }
                         sqlFilter = sqlFilter.TrimEnd(new char[] { ',' }) + ") ";
-                        // Empty strings and nulls are excluded, so blank values are never reported
-                        // by this rule.
-                        sqlFilter = sqlFilter + " and " + checkField.Name + " not in ('')";
-                        sqlFilter = sqlFilter + " and " + checkField.Name + " is not null";
+                        // Unless HasCheckNull is set, empty strings and nulls are excluded, so blank
+                        // values are not reported by this rule.
+                        if (_hasCheckNull)
+                        {
+                            sqlFilter = "(" + sqlFilter + " or " + checkField.Name + " is null)";
+                        }
+                        else
+                        {
+                            sqlFilter = sqlFilter + " and " + checkField.Name + " not in ('')";
+                            sqlFilter = sqlFilter + " and " + checkField.Name + " is not null";
+                        }
                     }
                 }
                 // The range condition is ANDed on, so only rows in scope are selected.

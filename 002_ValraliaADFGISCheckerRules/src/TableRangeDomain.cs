@@ -161,6 +161,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             List<CheckField> fields = new List<CheckField>();
             // Lists every configured field, including those whose table was missing and was
             // skipped in Execute.
+            if (CheckFields != null)
             foreach (CheckField field in CheckFields.Fields)
             {
                 fields.Add(field);
@@ -336,7 +337,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         private string getCodeRangeStringEx(ArrayList arrayList)
         {
             string codeRange = string.Empty;
-            if (arrayList.Count >= 2)
+            if (arrayList != null && arrayList.Count >= 2)
             {
                 ItemInfoCur cur1 = arrayList[0] as ItemInfoCur;
                 ItemInfoCur cur2 = arrayList[1] as ItemInfoCur;

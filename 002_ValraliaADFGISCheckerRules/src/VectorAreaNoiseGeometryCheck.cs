@@ -179,7 +179,10 @@ namespace Valralia.ADF.GIS.CheckerRules
             for (int i = 0; i < lstCheckClass.Count; i++)
             {
                 pFeatCls = lstCheckClass[i].GetSrcFeatClassFromTopoWks(ApplicationUtility.CurrentRuntime.CurrentTask.TopoWorkspace);
-                CheckFeatureClass(pFeatCls, lstCheckClass[i].Name);
+                if (!CheckFeatureClass(pFeatCls, lstCheckClass[i].Name))
+                {
+                    return false;
+                }
 
             }
 
@@ -211,11 +214,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                 progArgs.Count = featClass.FeatureCount(queryFilter);
    
                 IFeatureCursor pFeatureCursor = null;
-                // With no area field (index -1) the cursor reads the whole class, and the area
+                // With no area field (index -1) the cursor applies only the user filter, and the area
                 // comes from the geometry.
                 if (indexValueFld == -1)
                 {
-                    pFeatureCursor = featClass.Search(null, false);
+                    pFeatureCursor = featClass.Search(queryFilter, false);
                 }
                 else
                 {
@@ -259,7 +262,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     }
 
                 
-                    double d1 = Math.Abs(areaCm - noiseValue);
+                    double d1 = noiseValue - areaCm;
    
                     if (d1 > TopologyTolerance)
                     {
@@ -361,7 +364,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 if (string.IsNullOrEmpty(pWhereClause))
                     pWhereClause = defFilter;
                 else
-                    pWhereClause = pWhereClause + " and " + defFilter;
+                    pWhereClause = pWhereClause + " and (" + defFilter + ")";
             }
 
             return pWhereClause;

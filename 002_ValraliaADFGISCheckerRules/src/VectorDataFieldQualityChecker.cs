@@ -224,7 +224,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                                 string strName = string.Format("{0}.{1}", defaultField.CheckClassName, defaultField.Name);
                                 if (!_exceptFieldNames.Contains(strName.ToUpper()))
                                 {
-                                    getFld = defaultField.Name;
+                                    getFld = defaultField.Name.ToUpper();
                                     if (resChkFlds.Contains(getFld))
                                     {
                                         int fldIndex = resFields.FindField(getFld);
@@ -234,6 +234,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                                         }
                                     }
                                 }
+                            }
+
+                            if (this.isCheckFieldOrder)
+                            {
+                                this.CheckFieldOrder(layerName, resChkFlds, defaultFlds, missedFldName, addedFldName);
                             }
 
                             // Only layers that have a source feature class advance the counter.

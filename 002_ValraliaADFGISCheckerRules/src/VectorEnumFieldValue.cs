@@ -309,10 +309,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                         strWhereClause = strWhereClause.Substring(0, strWhereClause.Length - 1) + ") ";
                         // Numeric codes are inserted unquoted; with codes 1, 2, 3 the clause is
                         // "DM not in( 1,2,3) ", plus "and DM is not null" when the field is
-                        // nullable.
+                        // nullable ("or DM is null" when HasCheckNull is set).
                         if (checkField.IsNullable)
                         {
-                            strWhereClause = strWhereClause + " and " + checkField.Name + "  is not null ";
+                            strWhereClause = _hasCheckNull ? "(" + strWhereClause + " or " + checkField.Name + " is null)" : strWhereClause + " and " + checkField.Name + "  is not null ";
                         }
                     }
                     else
@@ -327,10 +327,17 @@ namespace Valralia.ADF.GIS.CheckerRules
                         }
                         strWhereClause = strWhereClause.TrimEnd(',') + ") ";
 
-                        // Empty strings and nulls are excluded from the string branch, so they are
-                        // never reported as errors here.
-                        strWhereClause = strWhereClause + " and " + checkField.Name + " not in ('')";
-                        strWhereClause = strWhereClause + " and " + checkField.Name + " is not null";
+                        // Empty strings and nulls are reported as errors when HasCheckNull is set;
+                        // otherwise they are excluded from the string branch.
+                        if (_hasCheckNull)
+                        {
+                            strWhereClause = "(" + strWhereClause + " or " + checkField.Name + " is null)";
+                        }
+                        else
+                        {
+                            strWhereClause = strWhereClause + " and " + checkField.Name + " not in ('')";
+                            strWhereClause = strWhereClause + " and " + checkField.Name + " is not null";
+                        }
                     }
                 }
                 if (ruleWhere.Trim() != "")

@@ -61,6 +61,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                 foreach (CheckField checkField in existFields)
                 {
                     featureClass = checkField.GetSourceFeatureClass();
+                    if (featureClass.Fields.FindField(checkField.Name) < 0)
+                    {
+                        continue;
+                    }
                     queryFilter = new QueryFilterClass();
                     queryFilter.WhereClause = (getWhereClause(checkField));
                     totalCount += featureClass.FeatureCount(queryFilter);
@@ -202,6 +206,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         public override string GetHtmlContent()
         {
             List<CheckField> fieldsList = new List<CheckField>();
+            if (this.CheckFields != null)
             foreach (CheckField currField in this.CheckFields.Fields)
             {
                 fieldsList.Add(currField);

@@ -240,7 +240,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         private string getCodeRangeStringEx(ArrayList arrayList)
         {
             string conditionString = string.Empty;
-            if (arrayList.Count >= 2)
+            if (arrayList != null && arrayList.Count >= 2)
             {                
                 ItemInfoCur ii0 = arrayList[0] as ItemInfoCur;
                 ItemInfoCur ii1 = arrayList[1] as ItemInfoCur;
@@ -361,6 +361,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             List<CheckField> lstFields = new List<CheckField>();
             // Rows come from every configured field, including fields that existFields left out,
             // so the summary can list fields that were never checked.
+            if (this.CheckFields != null)
             foreach (CheckField checkField in this.CheckFields.Fields)
             {
                 lstFields.Add(checkField);

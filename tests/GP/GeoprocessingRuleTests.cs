@@ -113,6 +113,62 @@ namespace Valralia.Tests.GP
         }
 
         [Fact]
+        public void DataScopeChecker_ReportsLinePartlyOutsideTheReferenceAreaByShapeLength()
+        {
+            // Lines are compared with their clipped copy by Shape_Length: the line inside passes.
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "XZQ", Polygon, new UnknownCoordinateSystemClass(), Square);
+            RulesData.AddFeatureClass(ws, "XZJX", esriGeometryType.esriGeometryPolyline, new UnknownCoordinateSystemClass(), new[] { F("BSM", esriFieldType.esriFieldTypeInteger) },
+                new object[] { "LINESTRING(1 1,4 4)", 1 }, new object[] { "LINESTRING(5 5,14 5)", 2 });
+            CheckClass xzq = RulesData.Class("XZQ", enumFeatureLayerType.FTPolygon), jx = RulesData.Class("XZJX", enumFeatureLayerType.FTLine);
+            CheckItem item = Item("S2", "DataScopeChecker", new DataScopeChecker { RefClass = xzq, CheckDataset = RulesData.Dataset(jx), Tolerence = 0.01 });
+            RulesData.OpenTask(root, new[] { item }, xzq, jx);
+
+            Assert.Equal(new List<string> { "XZJX:2" }, RulesData.Run(item));
+        }
+
+        /// <summary>
+        /// Two-layer topology rules on polygon layers: parcel 1 lies inside the reference square,
+        /// parcel 2 outside it. Covered-by rules report parcel 2, the no-overlap rule parcel 1.
+        /// </summary>
+        [Theory]
+        [InlineData("AreaCoveredByAreaClass2", "JBNTBHPK:2")]
+        [InlineData("AreaCoveredByAreaClass3", "JBNTBHTB:2")]
+        [InlineData("AreaNoOverlapArea2", "JBNTHRHC:1")]
+        public void PolygonTopologyRules_ReportPatchesByTheirOwnRule(string rule, string expected)
+        {
+            string layer = expected.Split(':')[0];
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "XZQ", Polygon, new UnknownCoordinateSystemClass(), new[] { F("XZQDM") }, new object[] { Square, "110101001001" });
+            RulesData.AddFeatureClass(ws, layer, Polygon, new UnknownCoordinateSystemClass(), new[] { F("BSM", esriFieldType.esriFieldTypeInteger) },
+                new object[] { "POLYGON((1 1,4 1,4 4,1 4,1 1))", 1 }, new object[] { "POLYGON((12 12,14 12,14 14,12 14,12 12))", 2 });
+            CheckClass xzq = RulesData.Class("XZQ", enumFeatureLayerType.FTPolygon), tb = RulesData.Class(layer, enumFeatureLayerType.FTPolygon);
+            Valralia.ADF.GIS.CheckerCore.Rules.RuleBase r = rule == "AreaCoveredByAreaClass2" ? new AreaCoveredByAreaClass2 { OriginDataset = RulesData.Dataset(tb), DestinationClass = xzq }
+                : rule == "AreaCoveredByAreaClass3" ? new AreaCoveredByAreaClass3 { OriginDataset = RulesData.Dataset(tb), DestinationClass = xzq }
+                : (Valralia.ADF.GIS.CheckerCore.Rules.RuleBase)new AreaNoOverlapArea2 { OriginClass = tb, DestinationClass = xzq };
+            CheckItem item = Item("T1", rule, r);
+            CheckTask task = RulesData.OpenTask(root, new[] { item }, xzq, tb);
+            CopyToTopology(task, ws, layer, "XZQ");
+
+            Assert.Equal(new List<string> { expected }, RulesData.Run(item));
+        }
+
+        [Fact]
+        public void AreaCoveredByArea_KeepsTheReferenceLayerAfterTheCheck()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "XZQ", Polygon, new UnknownCoordinateSystemClass(), Square);
+            RulesData.AddFeatureClass(ws, "JBNTBHTB", Polygon, new UnknownCoordinateSystemClass(), new[] { F("BSM", esriFieldType.esriFieldTypeInteger), F("JBNTTBBH") },
+                new object[] { "POLYGON((1 1,4 1,4 4,1 4,1 1))", 1, "A" });
+            CheckClass xzq = RulesData.Class("XZQ", enumFeatureLayerType.FTPolygon), tb = RulesData.Class("JBNTBHTB", enumFeatureLayerType.FTPolygon);
+            CheckItem item = Item("S2", "面被面覆盖", new AreaCoveredByArea { OriginClass = tb, DestinationClass = xzq });
+            RulesData.OpenTask(root, new[] { item }, xzq, tb);
+
+            Assert.Empty(RulesData.Run(item));
+            Assert.Equal(1, ((IFeatureWorkspace)OpenWorkspace(Path.Combine(root, "data.mdb"))).OpenFeatureClass("XZQ").FeatureCount(null));
+        }
+
+        [Fact]
         public void JbnthrhcBldkAttrChecker_ReportsVillageWhereInOutPatchesCoverTooLittleOfThePlan()
         {
             // Layers in a feature dataset, as the rule reads them. Village 002's plan block (10..20) is only 20% covered by in/out patches of type 0.
@@ -130,6 +186,25 @@ namespace Valralia.Tests.GP
 
             Assert.Equal(new List<string> { "XZQ:0" }, RulesData.Run(item));
             Assert.Contains("110101002", (string)Valralia.ADF.GIS.CheckerCore.Utility.ApplicationUtility.GlobalDBHelper.DoQueryEx("select ERRORDESCRIPTION from ERRORINFO where CHECKITEMCODE = 'H1'").Rows[0][0]);
+        }
+
+        [Fact]
+        public void JbnthrhcBldkAttrChecker_ReportsTheSameVillageForLayersOutsideAFeatureDataset()
+        {
+            // The same data as above, as standalone feature classes.
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "XZQ", Polygon, new UnknownCoordinateSystemClass(), new[] { F("XZQDM") },
+                new object[] { Square, "110101001" }, new object[] { "POLYGON((10 0,20 0,20 10,10 10,10 0))", "110101002" });
+            RulesData.AddFeatureClass(ws, "GHJBNTTZ", Polygon, new UnknownCoordinateSystemClass(), new[] { F("TZLXDM") },
+                new object[] { Square, "00" }, new object[] { "POLYGON((10 0,20 0,20 10,10 10,10 0))", "01" });
+            RulesData.AddFeatureClass(ws, "JBNTHRHC", Polygon, new UnknownCoordinateSystemClass(), new[] { F("BSM", esriFieldType.esriFieldTypeInteger), F("HRHCLXDM") },
+                new object[] { Square, 1, "0" }, new object[] { "POLYGON((10 0,12 0,12 10,10 10,10 0))", 2, "0" });
+            CheckClass xzq = RulesData.Class("XZQ", enumFeatureLayerType.FTPolygon), tz = RulesData.Class("GHJBNTTZ", enumFeatureLayerType.FTPolygon),
+                hrhc = RulesData.Class("JBNTHRHC", enumFeatureLayerType.FTPolygon);
+            CheckItem item = Item("H2", "划入划出", new JbnthrhcBldkAttrChecker { HrhcCheckClass = hrhc, GhtzCheckClass = tz, VillageCheckClass = xzq });
+            RulesData.OpenTask(root, new[] { item }, xzq, tz, hrhc);
+
+            Assert.Equal(new List<string> { "XZQ:0" }, RulesData.Run(item));
         }
 
         [Fact]
@@ -195,6 +270,20 @@ namespace Valralia.Tests.GP
             RulesData.Run(item);
             System.Data.DataTable t = Valralia.ADF.GIS.CheckerCore.Utility.ApplicationUtility.GlobalDBHelper.DoQueryEx("select ERRORDESCRIPTION from ERRORINFO");
             Assert.Equal(2, t.Rows.Cast<System.Data.DataRow>().Count(r => Equals(r[0], "存在缝隙")));
+        }
+
+        /// <summary>Two parcels with a strip between them: the strip and the outer boundary are each reported once.</summary>
+        [Fact]
+        public void AreaNoGapsCustomEx_ReportsEachGapOnce()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "PARCEL", Polygon, new UnknownCoordinateSystemClass(),
+                "POLYGON((0 0,4 0,4 10,0 10,0 0))", "POLYGON((6 0,10 0,10 10,6 10,6 0))", "POLYGON((0 10,10 10,10 12,0 12,0 10))", "POLYGON((0 -2,10 -2,10 0,0 0,0 -2))");
+            CheckClass parcel = RulesData.Class("PARCEL", enumFeatureLayerType.FTPolygon);
+            CheckItem item = Item("G2", "缝隙", new Valralia.ADF.GIS.CheckerCore.Rules.AreaNoGapsCustomEx { CheckDataSet = RulesData.Dataset(parcel) });
+            RulesData.OpenTask(root, new[] { item }, parcel);
+
+            Assert.Equal(2, RulesData.Run(item).Count);
         }
 
         [Fact]

@@ -49,6 +49,72 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new List<string> { "DJB:3", "ROAD:2" }, RulesData.Run(item));
         }
 
+        /// <summary>定值检查 with a per-layer WhereClause: the NULL row outside the clause (ROAD:4) is not reported.</summary>
+        [Fact]
+        public void WhereClausePerLayer_LimitsTheNullRowsOfTheGivenValueCheck()
+        {
+            string root = NewFolder();
+            Data(Path.Combine(root, "data.mdb"));
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S), ("CODE", S));
+            GivenValue given = new GivenValue { CheckField = road["NAME"], ValueForCheck = "a" };
+            CheckItem item = Item("W2", "定值", given);
+            item.WhereClauses = new WhereClauses();
+            item.WhereClauses.CheckItemClauses[given] = new Dictionary<string, string> { { "ROAD", "CODE = 'x'" } };
+            RulesData.OpenTask(root, new[] { item }, road);
+
+            Assert.Equal(new List<string> { "ROAD:2" }, RulesData.Run(item));
+        }
+
+        [Fact]
+        public void WhereClauseWithOr_StaysInsideTheRuleCondition()
+        {
+            // NullCheck lists filled NAME values, EunmCodeDomain values outside the code list ("Ab" is a code as written).
+            string root = NewFolder();
+            IWorkspace ws = Data(Path.Combine(root, "data.mdb"));
+            AddFeatureClass(ws, "LAND", esriGeometryType.esriGeometryPolyline, new[] { F("DM"), F("NUM", esriFieldType.esriFieldTypeInteger), F("KIND") },
+                new object[] { "LINESTRING(0 0,1 1)", "Ab", 1, "1" },
+                new object[] { "LINESTRING(1 1,2 2)", "zz", 5, "1" },
+                new object[] { "LINESTRING(2 2,3 3)", "zz", 5, "2" });
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S), ("CODE", S));
+            CheckClass land = RulesData.Class("LAND", enumFeatureLayerType.FTLine, ("DM", S), ("NUM", enumFieldType.FieldTypeLong), ("KIND", S));
+            land["DM"].CodeValues = new System.Collections.ArrayList { "Ab" };
+            land["DM"].IsNullable = true;
+            land["NUM"].CodeValues = new System.Collections.ArrayList { 1 };
+            land["DM"].FieldValueType = land["NUM"].FieldValueType = enumFieldValueType.FieldValueEnum;
+            NullCheck nullCheck = new NullCheck { CheckFields = RulesData.Fields(road["NAME"]) };
+            EunmCodeDomain codeDomain = new EunmCodeDomain { CheckFields = RulesData.Fields(land["DM"], land["NUM"]) };
+            CheckItem item = Item("W2", "条件含或", nullCheck, codeDomain);
+            item.WhereClauses = new WhereClauses();
+            item.WhereClauses.CheckItemClauses[nullCheck] = new Dictionary<string, string> { { "ROAD", "CODE = 'y' or CODE = 'x'" } };
+            item.WhereClauses.CheckItemClauses[codeDomain] = new Dictionary<string, string> { { "LAND", "KIND = '1' or KIND = '3'" } };
+            RulesData.OpenTask(root, new[] { item }, road, land);
+
+            Assert.Equal(new List<string> { "LAND:2:DM", "LAND:2:NUM", "ROAD:1:NAME", "ROAD:3:NAME" }, RulesData.Run(item, true));
+        }
+
+        [Fact]
+        public void WhereClausePerLayer_LimitsWhatUniqueRulesCount()
+        {
+            string root = NewFolder();
+            Data(Path.Combine(root, "data.mdb"));
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S), ("CODE", S));
+            CheckTable djb = RulesData.Table("DJB", ("BH", S), ("CODE", S));
+            VectorUnique layerUnique = new VectorUnique { CheckFields = RulesData.Fields(road["CODE"]) };
+            TableBHUniqueCheck tableUnique = new TableBHUniqueCheck { CheckFields = RulesData.Fields(djb["CODE"]) };
+            CheckItem layerItem = Item("W2", "图层唯一", layerUnique);
+            CheckItem tableItem = Item("W3", "表格编号唯一", tableUnique);
+            layerItem.WhereClauses = new WhereClauses();
+            layerItem.WhereClauses.CheckItemClauses[layerUnique] = new Dictionary<string, string> { { "ROAD", "CODE = 'x'" } };
+            tableItem.WhereClauses = new WhereClauses();
+            tableItem.WhereClauses.CheckItemClauses[tableUnique] = new Dictionary<string, string> { { "DJB", "BH = '1'" } };
+            RulesData.OpenTask(root, new[] { layerItem, tableItem }, road, djb);
+
+            // ROAD's x repeats among the selected features, its y only among the others; DJB's x
+            // repeats only in a row the clause leaves out.
+            Assert.Equal(new List<string> { "ROAD:-1" }, RulesData.Run(layerItem));
+            Assert.Empty(RulesData.Run(tableItem));
+        }
+
         [Theory]
         [InlineData("data.mdb", 1)]
         [InlineData("data.gdb", 1)]

@@ -56,6 +56,26 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new List<string> { "DJB:2:BH", "DJB:3:MJ" }, RulesData.Run(item, true));
         }
 
+        /// <summary>Text cells holding '' are empty too, in a local database as elsewhere; enum rules check nulls (and blank codes) by default.</summary>
+        [Fact]
+        public void R2_TableRules_ReportBlankTextAndNullCodes()
+        {
+            IWorkspace ws = Mdb(out string root);
+            AddTable(ws, "DJB", new[] { F("BH"), F("DM") },
+                new object[] { "001", "a" }, new object[] { "", "c" }, new object[] { "003", null }, new object[] { "004", "" });
+            CheckTable djb = RulesData.Table("DJB", ("BH", S), ("DM", S));
+            djb["DM"].CodeValues.AddRange(new[] { "a", "b" });
+            djb["DM"].FieldValueType = enumFieldValueType.FieldValueEnum;
+            CheckItem notNull = Item("B2", "表格非空", new TableNotNull { CheckFields = RulesData.Fields(djb["BH"]) });
+            CheckItem codes = Item("B3", "表格枚举值", new TableEnumCodeDomain { EnumCheckFields = RulesData.Fields(djb["DM"]) });
+            CheckItem values = Item("B4", "表格枚举取值", new TableEnumFieldValue { EnumCheckFields = RulesData.Fields(djb["DM"]) });
+            RulesData.OpenTask(root, new[] { notNull, codes, values }, djb);
+
+            Assert.Equal(new List<string> { "DJB:2" }, RulesData.Run(notNull));
+            Assert.Equal(new List<string> { "DJB:2", "DJB:3", "DJB:4" }, RulesData.Run(codes));
+            Assert.Equal(new List<string> { "DJB:2", "DJB:3" }, RulesData.Run(values));
+        }
+
         [Fact]
         public void R3_StructureRules_CompareDataModelWithData()
         {
@@ -98,6 +118,91 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new List<string> { "PARCEL:2" }, RulesData.Run(item));
         }
 
+        /// <summary>The sharp corner (10 0) comes after a straight vertex (5 0) of the ring and is still reported.</summary>
+        [Fact]
+        public void R5_LessAngle_ReportsASharpCornerAfterAStraightVertex()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "PARCEL", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(),
+                "POLYGON((0 0,0 10,10 10,10 0,0 0))", "POLYGON((10 0,5 0,0 0,0 2,10 0))");
+            CheckClass parcel = RulesData.Class("PARCEL", enumFeatureLayerType.FTPolygon);
+            CheckItem item = Item("E3", "锐角", new LessAngleCheck { CheckDataset = RulesData.Dataset(parcel), AngleTol = 30 });
+            RulesData.OpenTask(root, new[] { item }, parcel);
+
+            Assert.Equal(new List<string> { "PARCEL:2" }, RulesData.Run(item));
+        }
+
+        /// <summary>
+        /// Line-area rules with their option off: 线是否在面的边界上 = false reports the line lying on an
+        /// area's boundary (1); 必须穿过面要素 (MustNotCross = false) reports the lines crossing no area (1, 3).
+        /// </summary>
+        [Fact]
+        public void R5_LineAreaRules_WithTheOptionOff_ReportTheLinesOnABoundaryOrCrossingNoArea()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "AREA", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(),
+                "POLYGON((0 0,0 10,10 10,10 0,0 0))", "POLYGON((20 0,20 10,30 10,30 0,20 0))");
+            RulesData.AddFeatureClass(ws, "ROAD", Line, new UnknownCoordinateSystemClass(),
+                "LINESTRING(0 0,10 0)", "LINESTRING(5 -5,5 15)", "LINESTRING(50 50,60 60)");
+            CheckClass area = RulesData.Class("AREA", enumFeatureLayerType.FTPolygon), road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine);
+            CheckItem onBoundary = Item("E4", "线在面边界上", new IsPolylineInBoundaryOfPolygon { LineClass = road, LstPolygonDataset = RulesData.Dataset(area), IsInBoundaryofPolygon = false });
+            CheckItem mustCross = Item("E5", "线穿过面", new LineNoCrossArea2 { CheckLine = road, CheckAreaDataset = RulesData.Dataset(area), MustNotCross = false });
+            RulesData.OpenTask(root, new[] { onBoundary, mustCross }, area, road);
+
+            Assert.Equal(new List<string> { "ROAD:1" }, RulesData.Run(onBoundary));
+            Assert.Equal(new List<string> { "ROAD:1", "ROAD:3" }, RulesData.Run(mustCross));
+        }
+
+        /// <summary>Two lines that cross are one connected piece although their union has four paths; only the group of two apart lines is reported.</summary>
+        [Fact]
+        public void R5_ConnectivityCheck_ReportsOnlyTheGroupWhoseLinesAreApart()
+        {
+            IWorkspace ws = Mdb(out string root);
+            AddFeatureClass(ws, "ROAD", Line, new[] { F("NAME") },
+                new object[] { "LINESTRING(0 5,10 5)", "a" }, new object[] { "LINESTRING(5 0,5 10)", "a" },
+                new object[] { "LINESTRING(20 0,30 0)", "b" }, new object[] { "LINESTRING(20 10,30 10)", "b" });
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S));
+            CheckItem item = Item("E3", "连通性", new ConnectivityCheck { LineLayerFields = RulesData.Fields(road["NAME"]) });
+            RulesData.OpenTask(root, new[] { item }, road);
+
+            Assert.Equal(new List<string> { "ROAD:-1" }, RulesData.Run(item));
+        }
+
+        /// <summary>Line 2 meets line 1 and line 3 at shared vertices: each pair is reported once, and no line with itself.</summary>
+        [Fact]
+        public void R5_RealNodeCheck_ReportsEachCrossingPairOnce()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "ROAD", Line, new UnknownCoordinateSystemClass(),
+                "LINESTRING(0 5,5 5,10 5)", "LINESTRING(5 0,5 5,5 10,5 15)", "LINESTRING(0 10,5 10,10 10)");
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine);
+            CheckItem item = Item("E4", "实交", new RealNodeCheck { CheckDataset = RulesData.Dataset(road) });
+            CheckTask task = RulesData.OpenTask(root, new[] { item }, road);
+            task.InitTopoWorkspace();
+            Assert.True(new TaskDataProvider(task) { SourceWorkspace = ws, SrcFcList = new List<string> { "ROAD" } }.CopyTaskVecotrData());
+
+            // The rule reads the lines from the task's topology copy, which numbers them anew.
+            List<string> errors = RulesData.Run(item);
+            Assert.Equal(2, errors.Count);
+            Assert.NotEqual(errors[0], errors[1]);
+        }
+
+        /// <summary>A point inside a polygon of the first of two target layers is reported once, not again for the second layer.</summary>
+        [Fact]
+        public void R5_PointProperlyInsideMiltiArea_ReportsAPointInsideOnceOverTwoTargets()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "JZD", esriGeometryType.esriGeometryPoint, new UnknownCoordinateSystemClass(), "POINT(5 5)", "POINT(50 50)");
+            RulesData.AddFeatureClass(ws, "DLTB", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(), "POLYGON((0 0,10 0,10 10,0 10,0 0))");
+            RulesData.AddFeatureClass(ws, "JBNT", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(), "POLYGON((100 0,110 0,110 10,100 10,100 0))");
+            CheckClass jzd = RulesData.Class("JZD", enumFeatureLayerType.FTPoint);
+            CheckClass dltb = RulesData.Class("DLTB", enumFeatureLayerType.FTPolygon), jbnt = RulesData.Class("JBNT", enumFeatureLayerType.FTPolygon);
+            CheckItem item = Item("E5", "点不在面内", new PointProperlyInsideMiltiArea { OriginClass = jzd, CheckDataset = RulesData.Dataset(dltb, jbnt), MustInArea = false });
+            RulesData.OpenTask(root, new[] { item }, jzd, dltb, jbnt);
+
+            Assert.Equal(new List<string> { "JZD:1" }, RulesData.Run(item));
+        }
+
         [Fact]
         public void R5_ElevationConsistency_ReportsPointsThatDisagreeWithTheContourSurface()
         {
@@ -114,6 +219,22 @@ namespace Valralia.Tests.Rules
 
             // The surface through the contours rises with x: points 2 and 4 lie outside their contour interval, 1 and 3 inside.
             Assert.Equal(new List<string> { "TERP:2", "TERP:4" }, RulesData.Run(item));
+        }
+
+        [Fact]
+        public void R5_ContourElevationRule_ChecksTheContoursAfterOneWithoutElevation()
+        {
+            IWorkspace ws = Mdb(out string root);
+            var fields = new[] { F("GB"), F("GC", esriFieldType.esriFieldTypeDouble) };
+            AddFeatureClass(ws, "TERL", Line, fields, new object[] { "LINESTRING(0 0,0 30)", "S", null }, new object[] { "LINESTRING(5 0,5 30)", "S", 35.0 },
+                new object[] { "LINESTRING(10 0,10 30)", "S", 10.0 }, new object[] { "LINESTRING(20 0,20 30)", "S", 20.0 },
+                new object[] { "LINESTRING(30 0,30 30)", "S", 30.0 }, new object[] { "LINESTRING(40 0,40 30)", "S", 40.0 }, new object[] { "LINESTRING(50 0,50 30)", "J", 50.0 });
+            CheckClass terl = RulesData.Class("TERL", enumFeatureLayerType.FTLine, ("GB", S), ("GC", enumFieldType.FieldTypeDouble));
+            CheckItem item = Item("E3", "等高线赋值", new CorrectnessOfGBCodeAndElevationEx { ElevationField = terl["GC"], GBField = terl["GB"], GBValueSCurve = "S", GBValueJCurve = "J" });
+            RulesData.OpenTask(root, new[] { item }, terl);
+
+            // The interval comes out 10: contour 1 has no elevation (read as 0) and contour 2 lies between two levels.
+            Assert.Equal(new List<string> { "TERL:1", "TERL:2" }, RulesData.Run(item));
         }
 
         [Fact]

@@ -115,7 +115,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     // compare, e.g. "SDE.ROAD" becomes "ROAD".
                     if (fcName.Contains("."))
                     {
-                        fcName = fcName.Split('.')[1];
+                        fcName = fcName.Substring(fcName.LastIndexOf('.') + 1);
                     }
 
                     // Apostrophes are doubled to keep the DataTable.Select expression valid, e.g.
@@ -127,6 +127,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         continue;
                     String pSrcFcName = drs[0][DataConsistency.CONST_SrcLayer].ToString();
                     IFeatureClass checkIssuedFC = FindFeatClassFromList(this.handedFeatClasses, pSrcFcName);                    
+                    if (checkIssuedFC == null)
+                        continue;
                     if ((srcFc as ITable).RowCount(null) != (checkIssuedFC as ITable).RowCount(null))
                     {
                         CheckError checkError = new CheckError();
@@ -205,7 +207,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 string fcName = ((IDataset)fc).Name;
                 if (fcName.Contains("."))
                 {
-                    fcName = fcName.Split('.')[1];
+                    fcName = fcName.Substring(fcName.LastIndexOf('.') + 1);
                 }
 
                 ISpatialFilter sf = new SpatialFilterClass();
@@ -243,7 +245,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 string name = ((IDataset)featureClass).Name;
                 if (name.Contains("."))
                 {
-                    name = name.Split('.')[1];
+                    name = name.Substring(name.LastIndexOf('.') + 1);
                 }
                 if (name == featClassName)
                 {
@@ -263,12 +265,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 string featClsName = ((IDataset)featureClass).Name;
                 if (featClsName.Contains("."))
                 {
-                    featClsName = featClsName.Split('.')[1];
+                    featClsName = featClsName.Substring(featClsName.LastIndexOf('.') + 1);
                 }
                 string name = ((IDataset)featClass).Name;
                 if (name.Contains("."))
                 {
-                    name = name.Split('.')[1];
+                    name = name.Substring(name.LastIndexOf('.') + 1);
                 }
                 if (featClsName == name)
                 {

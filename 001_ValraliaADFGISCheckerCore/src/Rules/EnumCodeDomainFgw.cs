@@ -154,14 +154,14 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     }
 					//检查
                     ITable tablePtr = FindTableFromList(tables, fcName);
-                    if (tablePtr != null)
+                    if (tablePtr != null && tablePtr.Fields.FindField(fldName) != -1)
                     {
                         // iCurCount is shared by every dictionary row and both kinds of dataset,
                         // so it keeps a running total of the records reported in this run.
                         CheckTableBySQLQuery(tablePtr, fcName, fldName, fldType, lstDIC, ref iCurCount, dicTables);                       
                     }
                     IFeatureClass fcPtr = FindFeatClassFromList(featClasses, fcName);
-                    if (fcPtr != null)
+                    if (fcPtr != null && fcPtr.FindField(fldName) != -1)
                     {
                         CheckBySQLQuery(fcPtr, fcName, fldName, fldType, lstDIC, ref iCurCount, dicTables);
                     }
@@ -397,7 +397,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 // The check item's filter is appended with AND to narrow the selected records.
                 if (whereClause.Trim() != "")
                 {
-                    sClause = sClause + " and " + whereClause;
+                    sClause = "(" + sClause + ") and (" + whereClause + ")";
                 }
                 return sClause;
             }
@@ -592,10 +592,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 IFeatureClass fcTmp = featClasses[i];
                 string fcTmpName = ((IDataset)fcTmp).Name;
-                // Qualified names are cut to their second part, so "OWNER.ROAD" is compared as
+                // Qualified names are cut to their last part, so "OWNER.ROAD" is compared as
                 // "ROAD". The comparison is case-sensitive and the first match wins.
                 if (fcTmpName.Contains("."))
-                    fcTmpName = fcTmpName.Split('.')[1];
+                    fcTmpName = fcTmpName.Substring(fcTmpName.LastIndexOf('.') + 1);
                 if (fcTmpName == featClassName)
                 {
                     return fcTmp;
@@ -613,7 +613,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 // Same rule as for feature classes: "OWNER.TB" is compared as "TB",
                 // case-sensitive, and the first match wins.
                 if (tbTmpName.Contains("."))
-                    tbTmpName = tbTmpName.Split('.')[1];
+                    tbTmpName = tbTmpName.Substring(tbTmpName.LastIndexOf('.') + 1);
                 if (tbTmpName == tbName)
                 {
                     return tbTmp;

@@ -196,10 +196,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 CheckError error;
                 if (desFCS[desInx] == null) continue;
                 fcName = ((IDataset)desFCS[desInx]).Name.ToUpper().Trim();
-                // Only the part after the first dot is kept, so "A.B.C" becomes "B".
+                // Only the part after the last dot is kept, so "A.B.C" becomes "C".
                 if (fcName.Contains("."))
                 {
-                    fcName = fcName.Split('.')[1];
+                    fcName = fcName.Substring(fcName.LastIndexOf('.') + 1);
                 }
                 if (!checkNameList.Contains(fcName))
                 {
@@ -246,7 +246,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 string desEsriTbName = ((IDataset)desTB).Name;
                 if (desEsriTbName.Contains("."))
                 {
-                    desEsriTbName = desEsriTbName.Split('.')[1];
+                    desEsriTbName = desEsriTbName.Substring(desEsriTbName.LastIndexOf('.') + 1);
                 }
                 reTbNames.Add(desEsriTbName.ToUpper());
 
@@ -300,7 +300,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 tbName = ((IDataset)desTBS[desInx]).Name.ToUpper().Trim();
                 if (tbName.Contains("."))
                 {
-                    tbName = tbName.Split('.')[1];
+                    tbName = tbName.Substring(tbName.LastIndexOf('.') + 1);
                 }
                 if (!ciTbNames.Contains(tbName))
                 {
@@ -358,7 +358,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 string fcName = ((IDataset)fc).Name;
                 if (fcName.Contains("."))
                 {
-                    fcName = fcName.Split('.')[1];
+                    fcName = fcName.Substring(fcName.LastIndexOf('.') + 1);
                 }
                 lstNames.Add(fcName.ToUpper());
             }

@@ -181,7 +181,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             int intLineFieldIndex = pLineFeatureClass.FindField(this._sourceCheckField.Name);      //选取的图层中的字段Index
             int intAreaFieldIndex = pAreaFeatureClass.FindField(this._targetCheckField.Name);
 
-            // A missing field is only logged, and processing continues.
+            // A missing field is logged, and the attribute comparison is skipped.
             if (intLineFieldIndex == -1)
             {
                 string sLogMsg = string.Format("图层{0} 中的待检字段：{1}不存在", this._sourceCheckField.CheckClassName, this._sourceCheckField.Name);
@@ -191,6 +191,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 string sLogMsg = string.Format("图层{0} 中的待检字段：{1}不存在", this._targetCheckField.CheckClassName, this._targetCheckField.Name);
                 AddLogMessage(sLogMsg);
+            }
+            if (intLineFieldIndex == -1 || intAreaFieldIndex == -1)
+            {
+                return;
             }
 
             //获取图层的原始名称
@@ -222,13 +226,17 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             for (int i = 0; i < gp.MessageCount; i++)
             {
                 sMsg = gp.GetMessage(i);
-                // Any message containing ERROR, in any case, counts as failure. No line-polygon
-                // pairs are then recorded, so no attribute errors are reported.
+                // Any message containing ERROR, in any case, counts as failure, and the check
+                // fails with that message.
                 if (sMsg.ToUpper().IndexOf("ERROR") >= 0)
                 {
                     bGoon = false;
                     break;
                 }
+            }
+            if (!bGoon)
+            {
+                throw new Exception(sMsg);
             }
             if (bGoon)
             {
@@ -263,6 +271,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     }
                     pFeature = pFeatureCursor.NextFeature();
                 }
+                CommonUtil.ReleaseComObject(pFeatureCursor);
             }
             int iValue = 0;
             IFeature pLineFeature = null;
@@ -544,6 +553,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         if (sMessage == null)
                         {
                             AddLogMessage("检查图层为空！");
+                            DeleteToRules(this.currentTopology);
                             continue;
                         }
                     }

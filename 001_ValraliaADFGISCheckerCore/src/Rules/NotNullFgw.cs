@@ -147,7 +147,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         IQueryFilter queryFlt = new QueryFilterClass();
                         queryFlt.WhereClause = getWhereClause(fieldCode, featClassName, fieldType);
                         IFeatureClass curClass = FindFeatClassFromList(featClasses, featClassName);
-                        if (curClass != null)
+                        if (curClass != null && curClass.FindField(fieldCode) != -1)
                         {
                             allCount = allCount + curClass.FeatureCount(queryFlt);
                         }
@@ -166,7 +166,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         string fieldType = tableDic.Rows[i]["F_Type"].ToString();
 
                         IFeatureClass curClass = FindFeatClassFromList(featClasses, featClassName);
-                        if (curClass != null)
+                        if (curClass != null && curClass.FindField(fieldCode) != -1)
                         {
                             IQueryFilter queryFlt = new QueryFilterClass();
                             queryFlt.WhereClause = getWhereClause(fieldCode, featClassName, fieldType);
@@ -351,12 +351,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             for (int i = 0; i < featClasses.Count; i++)
             {
                 IFeatureClass featClass = featClasses[i];
-                // Only the second dot-separated part of a qualified name is compared, e.g.
+                // Only the last dot-separated part of a qualified name is compared, e.g.
                 // "OWNER.ROAD" becomes "ROAD"; the comparison is case-sensitive.
                 string name = (featClass as IDataset).Name;
                 if (name.Contains("."))
                 {
-                    name = name.Split('.')[1];
+                    name = name.Substring(name.LastIndexOf('.') + 1);
                 }
 
                 if (name == featClassName) return featClass;
@@ -376,7 +376,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 string name = (tb as IDataset).Name;
                 if (name.Contains("."))
                 {
-                    name = name.Split('.')[1];
+                    name = name.Substring(name.LastIndexOf('.') + 1);
                 }
 
                 if (name == tbName) return tb;

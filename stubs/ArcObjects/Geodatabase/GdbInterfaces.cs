@@ -43,6 +43,7 @@ namespace ESRI.ArcGIS.Geodatabase
         void StopEditing(bool saveEdits);
         void StartEditOperation();
         void StopEditOperation();
+        void AbortEditOperation();
         bool IsBeingEdited();
     }
     public interface IMultiuserWorkspaceEdit
@@ -164,6 +165,7 @@ namespace ESRI.ArcGIS.Geodatabase
         esriFeatureType FeatureType { get; }
     }
     public interface IEnumFeature { IFeature Next(); void Reset(); }
+    public interface IEnumFeatureSetup { bool AllFields { get; set; } }
 
     public interface ICursor
     {
