@@ -84,9 +84,9 @@ namespace Valralia.ADF.GIS.CheckerUI
                 // The field checker adjusts the copied fields to suit the target workspace; the
                 // reported field errors are not read, and only the corrected field set is used.
                 pFieldChecker.Validate(pValues, out pEnumFieldError, out pTargetFields);
-                // The new class takes the template dataset's name, and this overload always names
-                // the geometry field "Shape" and uses an empty configuration keyword.
-                return CreateSimpleFeatCls(pWorkspace, pdataset.Name, pTargetFields);
+                // The new class takes the template dataset's name and geometry field name, and
+                // uses an empty configuration keyword.
+                return CreateSimpleFeatCls(pWorkspace, pdataset.Name, pTargetFields, pTemplateClass.ShapeFieldName, "");
             }
             catch (Exception ex)
             {
