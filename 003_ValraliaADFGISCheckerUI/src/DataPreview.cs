@@ -187,7 +187,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     //{栅格}
                     case EnumCatalogDataType.RasterBand:
                         pRasterWS = (IRasterWorkspace)SpaDtOper.OpenRasterWorkspace(strDir2);
-                        pRasterBand = SpaDtOper.GetRasterBand(pRasterWS, strDir1, strFile);
+                        pRasterBand = SpaDtOper.GetRasterBand(pRasterWS, Path.GetFileName(strDir1), strFile);
                         pRasterDT = (IRasterDataset)pRasterBand;
                         pRstLayer = new RasterLayerClass();
                         pRstLayer.CreateFromDataset(pRasterDT);
@@ -259,7 +259,7 @@ namespace Valralia.ADF.GIS.CheckerUI
 
                     case EnumCatalogDataType.RasterDataset:
                         pRstLayer = new RasterLayerClass();
-                        pRstLayer.CreateFromFilePath(strDir1);
+                        pRstLayer.CreateFromFilePath(FileFullName);
                         pLayer = pRstLayer;
                         pTable = (ITable)pLayer;
                         pLayer = null;
@@ -340,6 +340,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                         pRstCatLyr.Setup(pTable);
                         pLayer = (ILayer)pRstCatLyr;
                         pTable = (ITable)pLayer;
+                        pRstCatLyr = null;
                         pLayer = null;
                         pRstLayer = null;
                         break;
@@ -358,6 +359,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                         pRstCatLyr.Setup(pTable);
                         pLayer = (ILayer)pRstCatLyr;
                         pTable = (ITable)pLayer;
+                        pRstCatLyr = null;
                         pLayer = null;
                         pRstLayer = null;
                         break;
@@ -378,6 +380,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                         pRstCatLyr.Setup(pTable);
                         pLayer = (ILayer)pRstCatLyr;
                         pTable = (ITable)pLayer;
+                        pRstCatLyr = null;
                         pLayer = null;
                         pRstLayer = null;
                         break;
