@@ -1287,11 +1287,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                         fTargetBuffer.Shape = pGeom;
                         if (fTargetBuffer.Shape == null)
                         {
-                            if (fTargetBuffer.Shape.SpatialReference.Name != pGeom.SpatialReference.Name)
-                            {
-                                Valralia.ADF.MIS.Utility.Core.TraceHandler.AddDebugMsg("空间参考不一致！");
-                                return false;
-                            }
+                            fSourceFeat = fSourceCur.NextFeature();
                             continue;
                         }
                     }
@@ -2710,6 +2706,10 @@ namespace Valralia.ADF.GIS.CheckerUI
                     }
                     fSourceFeat = fSourceCur.NextFeature();
                 }
+                if (nCount > 0)
+                {
+                    fTargetCur.Flush();
+                }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
                 if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
@@ -3216,7 +3216,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     return pField;
                 }
             }
-            return pField;
+            return null;
         }
         /// <summary>
         /// 根据字段名称获取字段
@@ -4454,7 +4454,15 @@ namespace Valralia.ADF.GIS.CheckerUI
             IFeatureDatasetName pOutFDSName = null;
 
             //查看要素数据集是否存在,若存在则设置到要素类名称中
-            IFeatureDataset pFD = pOutFeatWKS.OpenFeatureDataset(sOutDataSetName);
+            IFeatureDataset pFD = null;
+            try
+            {
+                pFD = pOutFeatWKS.OpenFeatureDataset(sOutDataSetName);
+            }
+            catch (Exception)
+            {
+                pFD = null;
+            }
             // When the output dataset opens, the class is created inside it. Otherwise it goes
             // straight into the workspace.
             if (pFD != null)
@@ -5009,6 +5017,10 @@ namespace Valralia.ADF.GIS.CheckerUI
                         nCount = 0;
                     }
                     fSourceFeat = fSourceCur.NextFeature();
+                }
+                if (nCount > 0)
+                {
+                    fTargetCur.Flush();
                 }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
