@@ -304,6 +304,7 @@ namespace Valralia.ADF.GIS.CheckerUI
 					                if (_treeType == EnumTreeType.checkData)
 					                {
 						                FileSystemInfo[] files = dir.GetFileSystemInfos();
+						                gwDataObject = null;
 						                foreach (var onefile in files)
 						                {
 							                // Nodes must be registered in _dicValidFileSystem
@@ -315,6 +316,12 @@ namespace Valralia.ADF.GIS.CheckerUI
 						                }
 
                                         //检查文件合法性
+                                        if (gwDataObject == null)
+                                        {
+                                            // No "1.矢量数据" folder here: checked as Shape input, the type
+                                            // GetInputTypeFromPath gives a missing vector folder.
+                                            gwDataObject = Util.LoadScheme(enumInputType.enumShapeFile).CatalogDataObject;
+                                        }
                                         CheckNodesValid(dir.FullName, gwDataObject);
 					                }
 					                else
@@ -509,7 +516,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                                     string name = System.Text.RegularExpressions.Regex.IsMatch(dataset.Name, @"^\d{10}([A-Z]|[a-z])*$") ? dataset.Name.Substring(10) : dataset.Name;
                                     if (dic.ContainsKey(name.ToUpper()))
                                     {
-                                        string xzqdm_year = dataset.Name.Substring(0, 10);
+                                        string xzqdm_year = dataset.Name.Length >= 10 ? dataset.Name.Substring(0, 10) : dataset.Name;
                                         file2 = new ValidFileNode();
                                         file2.Name = dataset.Name;
                                         file2.FullPath = space.PathName + "\\" + dataset.Name;
