@@ -252,6 +252,14 @@ namespace Valralia.ADF.GIS.CheckerUI
                             }
                             #endregion
 
+                            try
+                            {
+                                SetErrorFieldValue(trgFB, pRow);
+                            }
+                            catch (System.Exception)
+                            {
+                            }
+
                             trgFCursor.InsertFeature(trgFB);
 
                             if (trgFB != null)
@@ -270,6 +278,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                                 }
                                 catch (System.Exception ex3)
                                 {
+                                    StopEdit(trgFC, false);
                                     // A failed Flush counts the whole unflushed batch as failed,
                                     // because the buffered features are not known individually.
                                     // For example, with FlashTag 1000 and 1000 rows counted since
@@ -305,6 +314,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     }
                     catch (System.Exception ex4)
                     {
+                        StopEdit(trgFC, false);
                         // The same rule applies to the last partial batch: all tempCount rows
                         // since the last flush count as failed.
                         copyErrorCount += tempCount;
@@ -473,6 +483,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     {
                         LogHelper.Error.Append(ex1);
                         isCopyFeatureFail = true;
+                        return false;
                     }
 
                     //（2）拷贝属性
