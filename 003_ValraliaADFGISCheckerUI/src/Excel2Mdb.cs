@@ -175,7 +175,14 @@ namespace Valralia.ADF.GIS.CheckerUI
                     for (int j = 0; j < colCount; j++)
                     {
                         strTemp = GetStdStr(obj.GetValue(i, j).ToString());
-                        dr[j] = strTemp;
+                        if (strTemp == "" && table.Columns[j].DataType == typeof(double))
+                        {
+                            dr[j] = DBNull.Value;
+                        }
+                        else
+                        {
+                            dr[j] = strTemp;
+                        }
                     }
                     // A row is added only if at least one cell is non-empty after cleanup.
                     bool bEmpty = true;
@@ -596,7 +603,7 @@ namespace Valralia.ADF.GIS.CheckerUI
         /// <param name="excelpath"></param>
         public void TDLYZYTKZBB2Mdb(string excelpath, IWorkspace pWS, string tableBM)
         {
-            // Any exception ends the import with no message. The table has already been emptied,
+            // Any exception ends the import and is logged. The table has already been emptied,
             // and rows stored before the failure stay.
             try
             {
@@ -613,22 +620,24 @@ namespace Valralia.ADF.GIS.CheckerUI
                 // Rows 0 and 1 of the cleaned sheet are headers, so data starts at row 2.
                 for (int i = 2; i < dt.Rows.Count; i++)
                 {
-                    pRow = pTable.CreateRow();
-                    nIndex = pRow.Fields.FindField("XZQDM");
-                    pRow.set_Value(nIndex, m_xzqdm);
-                    nIndex = pRow.Fields.FindField(strFieldName[0]);
-
                     // A name must match DICDETAIL.F_NAME exactly within the named code list, and
                     // F_COCE holds the code. Doubling single quotes keeps a name that contains an
                     // apostrophe inside the SQL literal.
                     string strSql = "SELECT F_COCE from DICMANAGER left join DICDETAIL on DICMANAGER.F_DICKEY=DICDETAIL.F_DICKEY where DICDETAIL.F_NAME='" + dt.Rows[i][0].ToString().Replace("'", "''") + "' and DICMANAGER.F_DICNAME='规划主要控制指标代码'";
                     DataTable dtValue = DBHelper.GlobalDBHelper.DoQueryEx("DICDETAIL", strSql, true);
-                    // When no dictionary name matches, dtValue is empty and Rows[0] throws. There
-                    // is no skip here, so one unknown indicator name ends the whole import.
+                    // When no dictionary name matches, dtValue is empty and the row is skipped.
+                    if (dtValue.Rows.Count == 0)
+                    {
+                        continue;
+                    }
+                    pRow = pTable.CreateRow();
+                    nIndex = pRow.Fields.FindField("XZQDM");
+                    pRow.set_Value(nIndex, m_xzqdm);
+                    nIndex = pRow.Fields.FindField(strFieldName[0]);
                     pRow.set_Value(nIndex, dtValue.Rows[0]["F_COCE"].ToString());
                     // Sheet columns map to strFieldName by position, so the cleaned sheet must
                     // hold at most these five columns, in this order. A sixth column indexes past
-                    // the array and the outer catch ends the import with no message.
+                    // the array and the outer catch ends the import and logs the error.
                     for (int j = 1; j < dt.Columns.Count; j++)
                     {
                         nIndex = pRow.Fields.FindField(strFieldName[j]);
@@ -650,15 +659,18 @@ namespace Valralia.ADF.GIS.CheckerUI
                         {
                             strSql = "SELECT F_COCE from DICMANAGER left join DICDETAIL on DICMANAGER.F_DICKEY=DICDETAIL.F_DICKEY where DICDETAIL.F_NAME='" + dt.Rows[i][j].ToString().Replace("'", "''") + "' and DICMANAGER.F_DICNAME='规划主要控制指标属性代码'";
                             dtValue = DBHelper.GlobalDBHelper.DoQueryEx("DICDETAIL", strSql, true);
-                            pRow.set_Value(nIndex, dtValue.Rows[0]["F_COCE"].ToString());
+                            if (dtValue.Rows.Count > 0)
+                            {
+                                pRow.set_Value(nIndex, dtValue.Rows[0]["F_COCE"].ToString());
+                            }
                         }
                     }
                     pRow.Store();
                 }
             }
-            catch
-            { 
-            
+            catch (Exception err)
+            {
+                TraceHandler.AddErrorMsg(err);
             }
         }
 
@@ -873,9 +885,9 @@ namespace Valralia.ADF.GIS.CheckerUI
                     pRow.Store();
                 }
             }
-            catch
-            { 
-            
+            catch (Exception err)
+            {
+                TraceHandler.AddErrorMsg(err);
             }
         }
 
@@ -937,9 +949,12 @@ namespace Valralia.ADF.GIS.CheckerUI
                             nIndex = pRow.Fields.FindField(strFieldName[j]);
                             strSql = "SELECT F_COCE from DICMANAGER left join DICDETAIL on DICMANAGER.F_DICKEY=DICDETAIL.F_DICKEY where DICDETAIL.F_NAME='" + dt.Rows[i][j].ToString().Replace("'", "''") + "' and DICMANAGER.F_DICNAME='重点建设项目建设性质代码'";
                             dtValue = DBHelper.GlobalDBHelper.DoQueryEx("DICDETAIL", strSql, true);
-                            // A construction nature with no code leaves dtValue empty, so Rows[0]
-                            // throws and stops the import.
-                            pRow.set_Value(nIndex, dtValue.Rows[0]["F_COCE"].ToString());
+                            // A construction nature with no code leaves dtValue empty, and the
+                            // field is then left unset.
+                            if (dtValue.Rows.Count > 0)
+                            {
+                                pRow.set_Value(nIndex, dtValue.Rows[0]["F_COCE"].ToString());
+                            }
                         }
                     }
                     pRow.Store();
