@@ -50,8 +50,8 @@ namespace Valralia.ADF.GIS.CheckerUI
             IWorkspace WorkspaceSource = dataSoucre.Workspace;
             IWorkspace WorkspaceTarget = targetWorkspace as IWorkspace;
 
-            IFields Intabfields = fcSource.Fields;
-            // The six error fields are appended to the collection read from the source class, so
+            IFields Intabfields = (IFields)((IClone)fcSource.Fields).Clone();
+            // The six error fields are appended to a copy of the collection read from the source class, so
             // the validated schema is the source schema plus ErrorOID, LayerName, ErrorDes, Rule,
             // ErrorLevel and ErrorOldOID.
             AddErrorDesFields(ref Intabfields);
@@ -105,7 +105,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             IWorkspace WorkspaceSource = dataSoucre.Workspace;
             IWorkspace WorkspaceTarget = targetWorkspace as IWorkspace;
 
-            IFields Intabfields = fcSource.Fields;
+            IFields Intabfields = (IFields)((IClone)fcSource.Fields).Clone();
             AddErrorDesFields(ref Intabfields);
             // 2. Validate fields
             IFields OutTargetFields = null;
