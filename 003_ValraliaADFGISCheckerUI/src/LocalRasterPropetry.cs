@@ -7,6 +7,7 @@ namespace Valralia.ADF.GIS.CheckerUI
     using System.Windows.Forms;
     using System.Xml;
     using System.Xml.Serialization;
+    using Valralia.ADF.MIS.Utility.DevExpressEx;
 
     [Serializable]
     public class LocalRasterPropetry : RasterProperty, IRasterProperty
@@ -81,8 +82,9 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
                 xmlobj = null;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                DevMessageUtil.ShowErrorMessage(ex.Message);
             }
         }
 
