@@ -126,7 +126,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 // Each step below sets the extent in turn: first the error feature, then the
                 // related features, then the error location. Only the last step that succeeds
                 // decides the final view.
-                AddRelFeature2Selection(errorFeatureLayer, currentError, pMap);
+                AddRelFeature2Selection(relLyr as IFeatureLayer, currentError, pMap);
                 if (currentError.ErrorLocateInfo != null)
                 {
                     //定位到错误位置
@@ -652,7 +652,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 {
                     env.Expand(2, 2, true);
                 }
-                env.Expand(0.0625, 0.0625, true);
+                env.Expand(0.0625, 0.0625, false);
                 IActiveView pActiveView = pMap as IActiveView;
                 pActiveView.Extent = env;
                 pActiveView.Refresh();
@@ -720,6 +720,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     else
                     {
                         geo = unionedPolygon.Union(unitFeat.ShapeCopy);
+                        unionedPolygon = geo as ITopologicalOperator;
                     }
                 }
                 IEnvelope env = geo.Envelope;
@@ -853,7 +854,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 pActiveView.Extent = pEnv;
                 pActiveView.Refresh();
             }
-            else if (flashPt != null)
+            else if (!flashPt.IsEmpty)
             {
                 mapControl.CenterAt(flashPt);
                 pActiveView.Refresh();
