@@ -47,7 +47,8 @@ namespace Valralia.ADF.GIS.CheckerUI.Log
             vWriter.WriteStartElement("入库日志");
             for (int i = 0; i < logRecords.Count; i++)
             {
-                vWriter.WriteStartElement("编号", (i + 1).ToString());
+                vWriter.WriteStartElement("编号");
+                vWriter.WriteString((i + 1).ToString());
                 foreach (System.Reflection.PropertyInfo pInfo in pInfos)
                 {
                     object obj = pInfo.GetValue(logRecords[i], null);
