@@ -71,7 +71,7 @@ namespace Valralia.ADF.GIS.CheckerUI.Private.TaskMgr
         public override bool Exist(String taskName)
         {
             string taskFile = GetTaskFileName(taskName);
-            if (File.Exists(taskFile))
+            if (File.Exists(taskFile) || Directory.GetFiles(_taskDirectory, Path.GetFileName(taskFile), SearchOption.AllDirectories).Length > 0)
             {
                 return true;
             }
