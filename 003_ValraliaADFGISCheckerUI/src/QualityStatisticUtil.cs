@@ -11,7 +11,8 @@ namespace Valralia.ADF.GIS.CheckerUI
     /// <summary>
     /// Builds the statistics tables for a check task and keeps running totals across calls on the
     /// same instance. Error counters, the total count and the score dictionaries are never reset,
-    /// except that the tree path zeroes the three error counters when an item has no records.
+    /// except that GetQualityView refills its sheet-score record on each call and the tree path
+    /// zeroes the three error counters when an item has no records.
     /// </summary>
     public class QualityStatisticUtil
     {
@@ -111,6 +112,7 @@ namespace Valralia.ADF.GIS.CheckerUI
         public DataTable GetQualityView(CheckTask task)
         {
             DataTable table = CreateTable();
+            _dicQualityRecord.Clear();
             foreach (CheckItemType itemType in task.Scheme.ItemTypes)
             {
                 foreach (CheckItem item in itemType.ChildItems)
@@ -126,13 +128,14 @@ namespace Valralia.ADF.GIS.CheckerUI
                 // KeyNotFoundException.
                 row["错误合计"] = "" + name + "合计:" + dirErrorCountTotalByQualityItemName[name].ToString();
                 row["质量元素得分"] = "" + name + "得分:" + dirScoreQualityItemName[name];
+                _dicQualityRecord[name] = dirScoreQualityItemName[name];
             }
             // Called after all rows exist so the min, max and average cover every check item.
-            GetTotalRecordNew();
+            GetTotalRecord();
             foreach (DataRow row in table.Rows)
             {
                 // Every row shows the same sheet score: the lowest element score from
-                // GetTotalRecordNew.
+                // GetTotalRecord.
                 row["图幅得分"] = _minScore;
             }
             return table;
