@@ -639,7 +639,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                         // already read are kept.
                         try
                         {
-                            m_Latitude_Of_Origin = pProject.LongitudeOfOrigin.ToString();
+                            m_Latitude_Of_Origin = pProject.CentralParallel.ToString();
                         }
                         catch (Exception)
                         {
@@ -824,7 +824,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 case rstPixelType.PT_ULONG: return "32 bit";
                 case rstPixelType.PT_LONG: return "32 bit";
                 case rstPixelType.PT_FLOAT: return "32 bit";
-                case rstPixelType.PT_DOUBLE: return "32 bit";
+                case rstPixelType.PT_DOUBLE: return "64 bit";
                 default: return "";
             }
 

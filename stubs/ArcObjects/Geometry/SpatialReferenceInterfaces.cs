@@ -37,6 +37,7 @@ namespace ESRI.ArcGIS.Geometry
         double FalseNorthing { get; set; }
         double ScaleFactor { get; set; }
         double LongitudeOfOrigin { get; set; }
+        double CentralParallel { get; set; }
         double get_CentralMeridian(bool inDegrees);
     }
     public interface IProjectedCoordinateSystem2 : IProjectedCoordinateSystem { }

@@ -181,6 +181,7 @@ namespace ESRI.ArcGIS.Geometry
         public double FalseNorthing { get => Param("False_Northing"); set => SetParam("False_Northing", value); }
         public double ScaleFactor { get => Param("Scale_Factor", 1); set => SetParam("Scale_Factor", value); }
         public double LongitudeOfOrigin { get => Param("Longitude_Of_Origin", Param("Central_Meridian")); set => SetParam("Longitude_Of_Origin", value); }
+        public double CentralParallel { get => Param("Latitude_Of_Origin", Param("Central_Parallel")); set => SetParam("Latitude_Of_Origin", value); }
         public double get_CentralMeridian(bool inDegrees)
         {
             double d = Param("Central_Meridian", Param("Longitude_Of_Center"));
