@@ -671,10 +671,10 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime.ErrorExport
                 wordTable.Cell(1, 7).VerticalAlignment = WdCellVerticalAlignment.wdCellAlignVerticalCenter;
                 wordApp.Selection.ParagraphFormat.Alignment = WdParagraphAlignment.wdAlignParagraphCenter;
 
-                string strMerge3 = wordTable.Cell(2, 10).Range.Text;
-                wordTable.Cell(2, 10).Merge(wordTable.Cell(2, 13));
-                wordTable.Cell(2, 10).Range.Text = strMerge3;
-                wordTable.Cell(2, 10).VerticalAlignment = WdCellVerticalAlignment.wdCellAlignVerticalCenter;
+                string strMerge3 = wordTable.Cell(2, 11).Range.Text;
+                wordTable.Cell(2, 11).Merge(wordTable.Cell(2, 14));
+                wordTable.Cell(2, 11).Range.Text = strMerge3;
+                wordTable.Cell(2, 11).VerticalAlignment = WdCellVerticalAlignment.wdCellAlignVerticalCenter;
                 wordApp.Selection.ParagraphFormat.Alignment = WdParagraphAlignment.wdAlignParagraphCenter;
 
                 #endregion  //表格合并
