@@ -258,43 +258,36 @@ namespace Valralia.ADF.GIS.CheckerUI
                     _Scale.ID = enumMapScale.H005;
                     _Scale.Name = "H005";
                     _Scale.AliasName = "1:500";
-                    Scales.Add(_Scale);
                     break;
                 case enumMapScale.K001:
                     _Scale.ID = enumMapScale.K001;
                     _Scale.Name = "K001";
                     _Scale.AliasName = "1:1000";
-                    Scales.Add(_Scale);
                     break;
                 case enumMapScale.K002:
                     _Scale.ID = enumMapScale.K002;
                     _Scale.Name = "K002";
                     _Scale.AliasName = "1:2000";
-                    Scales.Add(_Scale);
                     break;
                 case enumMapScale.H050:
                     _Scale.ID = enumMapScale.H050;
                     _Scale.Name = "H050";
                     _Scale.AliasName = "1:5000";
-                    Scales.Add(_Scale);
                     break;
                 case enumMapScale.K010:
                     _Scale.ID = enumMapScale.K010;
                     _Scale.Name = "K010";
                     _Scale.AliasName = "1:1 0000";
-                    Scales.Add(_Scale);
                     break;
                 case enumMapScale.K050:
                     _Scale.ID = enumMapScale.K050;
                     _Scale.Name = "K050";
                     _Scale.AliasName = "1:5 0000";
-                    Scales.Add(_Scale);
                     break;
                 case enumMapScale.W025:
                     _Scale.ID = enumMapScale.W025;
                     _Scale.Name = "W025";
                     _Scale.AliasName = "1:25 0000";
-                    Scales.Add(_Scale);
                     break;
                 default:
                     _Scale = null;
