@@ -2860,6 +2860,10 @@ namespace Valralia.ADF.GIS.CheckerUI
                     }
                     fSourceFeat = fSourceCur.NextFeature();
                 }
+                if (nCount > 0)
+                {
+                    fTargetCur.Flush();
+                }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
                 if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
@@ -5539,6 +5543,10 @@ namespace Valralia.ADF.GIS.CheckerUI
                         nCount = 0;
                     }
                     fSourceFeat = fSourceCur.NextFeature();
+                }
+                if (nCount > 0)
+                {
+                    fTargetCur.Flush();
                 }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
