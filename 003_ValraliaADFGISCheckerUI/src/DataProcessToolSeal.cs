@@ -379,9 +379,9 @@ namespace Valralia.ADF.GIS.CheckerUI
             IFeatureClass pFClass = null;
             try
             {
-                // Created with no class ids, an empty keyword, the source's feature type and
-                // "Shape" as the shape field name. A failure gives null and is not logged.
-                pFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFields, null, null, pType, "Shape", "");
+                // Created with no class ids, an empty keyword, and the source's feature type and
+                // shape field name. A failure gives null and is not logged.
+                pFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFields, null, null, pType, fcSource.ShapeFieldName, "");
                 return pFClass;
             }
             catch (Exception)
@@ -426,7 +426,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             try
             {
                 // Failures here are logged, unlike in the overload that takes a spatial reference.
-                IFeatureClass pFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFields, null, null, pType, "Shape", "");
+                IFeatureClass pFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFields, null, null, pType, fcSource.ShapeFieldName, "");
                 return pFClass;
             }
             catch (Exception ex)
