@@ -3625,16 +3625,15 @@ namespace Valralia.ADF.GIS.CheckerUI
             pFieldChecker.ValidateWorkspace = pDesWorkspace;
             IEnumFieldError pEnumFieldError = null;
             pFieldChecker.Validate(pSrcFlds, out pEnumFieldError, out pNewFlds);
-            // The simple feature description supplies the class ids and the shape field name, so
-            // the new class is a plain feature class even when the source is not.
+            // The simple feature description supplies the class ids, so the new class is a plain
+            // feature class even when the source is not.
             IObjectClassDescription m_ObjectClassDescription = new FeatureClassDescriptionClass();
-            IFeatureClassDescription m_FeatureClassDescription = m_ObjectClassDescription as IFeatureClassDescription;
 
             try
             {
                 // A class created inside a feature dataset takes the dataset's spatial reference.
                 IFeatureClass pNewFClass = pNewFeatureDataset.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                    fcSource.FeatureType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                    fcSource.FeatureType, fcSource.ShapeFieldName, strConfigKeyWord);
                 return pNewFClass;
             }
             catch (Exception ex)
@@ -3644,7 +3643,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 try
                 {
                     IFeatureClass pNewFClass = pNewFeatureDataset.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                        fcSource.FeatureType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                        fcSource.FeatureType, fcSource.ShapeFieldName, strConfigKeyWord);
                     return pNewFClass;
                 }
                 catch (Exception e2)
@@ -3711,12 +3710,11 @@ namespace Valralia.ADF.GIS.CheckerUI
             IEnumFieldError pEnumFieldError = null;
             pFieldChecker.Validate(pClnFds, out pEnumFieldError, out pNewFlds);
             IObjectClassDescription m_ObjectClassDescription = new FeatureClassDescriptionClass();
-            IFeatureClassDescription m_FeatureClassDescription = m_ObjectClassDescription as IFeatureClassDescription;
 
             try
             {
                 IFeatureClass pNewFClass = pNewFeatureDataset.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                    fcSource.FeatureType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                    fcSource.FeatureType, fcSource.ShapeFieldName, strConfigKeyWord);
                 return pNewFClass;
             }
             catch ( Exception ex)
@@ -3772,12 +3770,11 @@ namespace Valralia.ADF.GIS.CheckerUI
                 pNewFlds1.AddField(pExtFieldsOfDest.get_Field(i));
             }
             IObjectClassDescription m_ObjectClassDescription = new FeatureClassDescriptionClass();
-            IFeatureClassDescription m_FeatureClassDescription = m_ObjectClassDescription as IFeatureClassDescription;
 
             try
             {
                 IFeatureClass pNewFClass = pNewFeatureDataset.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                    fcSource.FeatureType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                    fcSource.FeatureType, fcSource.ShapeFieldName, strConfigKeyWord);
                 return pNewFClass;
             }
             catch (Exception ex)
@@ -3818,13 +3815,12 @@ namespace Valralia.ADF.GIS.CheckerUI
             pFieldChecker.Validate(pSrcFlds, out pEnumFieldError, out pNewFlds);
 
             IObjectClassDescription m_ObjectClassDescription = new FeatureClassDescriptionClass();
-            IFeatureClassDescription m_FeatureClassDescription = m_ObjectClassDescription as IFeatureClassDescription;
 
             esriFeatureType pType = fcSource.FeatureType;
             try
             {
                 IFeatureClass pNewFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                        pType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                        pType, fcSource.ShapeFieldName, strConfigKeyWord);
                 return pNewFClass;
             }
             catch (Exception ex)
@@ -3833,7 +3829,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 try
                 {
                      IFeatureClass pNewFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                        pType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                        pType, fcSource.ShapeFieldName, strConfigKeyWord);
                      return pNewFClass;
                 }
                 catch (Exception e1)
@@ -3893,12 +3889,11 @@ namespace Valralia.ADF.GIS.CheckerUI
             pFieldChecker.Validate(pSrcFlds, out pEnumFieldError, out pNewFlds);
             
             IObjectClassDescription m_ObjectClassDescription = new FeatureClassDescriptionClass();
-            IFeatureClassDescription m_FeatureClassDescription = m_ObjectClassDescription as IFeatureClassDescription;
             esriFeatureType pType = fcSource.FeatureType;
             try
             {
                 IFeatureClass pFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                pType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                pType, fcSource.ShapeFieldName, strConfigKeyWord);
                 return pFClass;
             }
             catch (Exception ex)
@@ -3906,7 +3901,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 try
                 {
                     IFeatureClass pFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                    pType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                    pType, fcSource.ShapeFieldName, strConfigKeyWord);
                     return pFClass;
                 }
                 catch (Exception ex1)
@@ -3956,12 +3951,11 @@ namespace Valralia.ADF.GIS.CheckerUI
             IEnumFieldError pEnumFieldError = null;
             pFieldChecker.Validate(pClnFds, out pEnumFieldError, out pNewFlds);
             IObjectClassDescription m_ObjectClassDescription = new FeatureClassDescriptionClass();
-            IFeatureClassDescription m_FeatureClassDescription = m_ObjectClassDescription as IFeatureClassDescription;
             esriFeatureType pType = fcSource.FeatureType;
             try
             {
                 IFeatureClass pNewFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                pType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                pType, fcSource.ShapeFieldName, strConfigKeyWord);
                 return pNewFClass;
             }
             catch (Exception ex)
@@ -4009,12 +4003,11 @@ namespace Valralia.ADF.GIS.CheckerUI
                 pNewFlds1.AddField(pExtFieldsOfDest.get_Field(i));
             }
             IObjectClassDescription m_ObjectClassDescription = new FeatureClassDescriptionClass();
-            IFeatureClassDescription m_FeatureClassDescription = m_ObjectClassDescription as IFeatureClassDescription;
             esriFeatureType pType = fcSource.FeatureType;
             try
             {
                 IFeatureClass pNewFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                pType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                pType, fcSource.ShapeFieldName, strConfigKeyWord);
                 return pNewFClass;
             }
             catch (Exception ex)
@@ -4093,7 +4086,6 @@ namespace Valralia.ADF.GIS.CheckerUI
             // The symbol collection is cloned, so the new class gets its own copy of the source's
             // symbols.
             ISymbolCollection pSCloned = pCln.Clone() as ISymbolCollection;
-            IFeatureClassDescription m_FeatureClassDescription = (IFeatureClassDescription)pObjectClassDescription;
             // A single label class that is not feature-linked and creates no unplaced elements, so
             // the new class holds standalone annotation.
             IAnnotateLayerProperties pAnnoProperties = new LabelEngineLayerPropertiesClass();
@@ -4108,7 +4100,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             {
             // Created inside pFds, so the class takes that dataset's spatial reference.
             IFeatureClass pNewAFC = pFeaturWorkspaceAnno.CreateAnnotationClass(targetFcName, pNewFlds, pObjectClassDescription.InstanceCLSID, pObjectClassDescription.ClassExtensionCLSID,
-                m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord, pFds, null, annoPropCols, pGraphicsLayerScale, pSCloned, false);
+                fcSource.ShapeFieldName, strConfigKeyWord, pFds, null, annoPropCols, pGraphicsLayerScale, pSCloned, false);
                 
             return pNewAFC;
             }
@@ -4168,7 +4160,6 @@ namespace Valralia.ADF.GIS.CheckerUI
             ISymbolCollection pSymbolCollection = pSourceAnnoClass.SymbolCollection;
             pCln = pSymbolCollection as IClone;
             ISymbolCollection pSCloned = pCln.Clone() as ISymbolCollection;
-            IFeatureClassDescription m_FeatureClassDescription = (IFeatureClassDescription)pObjectClassDescription;
             IAnnotateLayerProperties pAnnoProperties = new LabelEngineLayerPropertiesClass();
             pAnnoProperties.FeatureLinked = false;
             pAnnoProperties.AddUnplacedToGraphicsContainer = false;
@@ -4181,7 +4172,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             {
             // Created standalone in the workspace; null is passed for the feature dataset.
             IFeatureClass pNewAFC = pFeaturWorkspaceAnno.CreateAnnotationClass(targetFcName, pNewFlds, pObjectClassDescription.InstanceCLSID, pObjectClassDescription.ClassExtensionCLSID,
-                m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord, null, null, annoPropCols, pGraphicsLayerScale, pSCloned, false);
+                fcSource.ShapeFieldName, strConfigKeyWord, null, null, annoPropCols, pGraphicsLayerScale, pSCloned, false);
                 return pNewAFC;
                 }
             catch(Exception ex)
