@@ -66,20 +66,19 @@ namespace Valralia.ADF.GIS.CheckerUI
             FieldChecker.Validate(Intabfields, out EnumFieldError, out OutTargetFields);
 
             IObjectClassDescription pOCD = new FeatureClassDescription();
-            IFeatureClassDescription pFCD = (IFeatureClassDescription)pOCD;
             IFeatureClass PReturnfc = null;
 
             try
             {
                 // The CLSID and extension come from a FeatureClassDescription, while the feature
-                // type is copied from the source class.
+                // type and shape field name are copied from the source class.
                 PReturnfc = targetWorkspace.CreateFeatureClass(
                     targetFcName,
                     OutTargetFields,
                     (UID)pOCD.InstanceCLSID,
                     (UID)pOCD.ClassExtensionCLSID,
                     fcSource.FeatureType,
-                    pFCD.ShapeFieldName,
+                    fcSource.ShapeFieldName,
                     strConfigKeyWord);
                 return PReturnfc;
             }
@@ -120,8 +119,8 @@ namespace Valralia.ADF.GIS.CheckerUI
 
             try
             {
-                // Unlike the overload above, the CLSID and extension are passed as null, the
-                // keyword is empty, and the shape field name is taken from the source class.
+                // Unlike the overload above, the CLSID and extension are passed as null and the
+                // keyword is empty.
                 createdFeatClass = targetWorkspace.CreateFeatureClass(
                     targetFcName,
                     OutTargetFields, null, null,
