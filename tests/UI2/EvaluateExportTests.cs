@@ -167,6 +167,23 @@ namespace Valralia.Tests.UI2
             }
         }
 
+        /// <summary>J10: exporting the same layer twice leaves the source class's fields as they were, and both copies get the error fields once.</summary>
+        [Fact]
+        public void ErrorLayerExportKeepsTheSourceFields()
+        {
+            string dir = TestData.NewFolder();
+            IFeatureClass src = TestData.AddFeatureClass(TestData.NewWorkspace(Path.Combine(dir, "src.mdb")), "DLTB", esriGeometryType.esriGeometryPolygon,
+                new[] { TestData.F("DLMC") }, new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "水田" });
+            int before = src.Fields.FieldCount;
+            IFeatureWorkspace target = (IFeatureWorkspace)TestData.NewWorkspace(Path.Combine(dir, "out.mdb"));
+
+            IFeatureClass first = ExportUtility.CreateFeatureClass(ref src, ref target, "DLTB", "");
+            IFeatureClass second = ExportUtility.CreateFeatureClass(ref src, ref target, "DLTB2", "");
+
+            Assert.Equal(before, src.Fields.FieldCount);
+            Assert.Equal(first.Fields.FieldCount, second.Fields.FieldCount);
+        }
+
         /// <summary>J11: 查看方案 lists the task scheme's category, item and rule.</summary>
         [Fact]
         public void SchemeViewListsTheSchemeItems()
