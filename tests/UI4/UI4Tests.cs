@@ -328,6 +328,22 @@ namespace Valralia.Tests.UI4
             Assert.Equal(new[] { "水田", "旱地" }, UI4Data.Rows((ITable)back, "DLMC").Select(r => r[0]).ToArray());
         }
 
+        /// <summary>J26: converting into a feature dataset the target does not hold puts the class straight into the workspace.</summary>
+        [Fact]
+        public void GeodatabaseClassIsConvertedIntoTheWorkspaceWhenTheDatasetIsMissing()
+        {
+            string dir = TestData.NewFolder();
+            IFeatureClass src = TestData.AddFeatureClass(TestData.NewWorkspace(Path.Combine(dir, "a.mdb")), "DLTB", esriGeometryType.esriGeometryPolygon,
+                new[] { TestData.F("DLMC") }, new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "水田" });
+            IFeatureWorkspace target = (IFeatureWorkspace)TestData.NewWorkspace(Path.Combine(dir, "b.gdb"));
+
+            Assert.True(DataProcessToolSeal.ConvertFeatureData(src, null, ref target, esriSpatialRelEnum.esriSpatialRelIntersects, "DLTB2", "JBNT"));
+
+            IFeatureClass back = ((IFeatureWorkspace)TestData.OpenWorkspace(Path.Combine(dir, "b.gdb"))).OpenFeatureClass("DLTB2");
+            Assert.Null(back.FeatureDataset);
+            Assert.Equal("水田", UI4Data.Rows((ITable)back, "DLMC").Single()[0]);
+        }
+
         /// <summary>J27: the stored errors of a check item are listed in the error list and exported to XML from its toolbar.</summary>
         [Fact]
         public void ErrorListExportsStoredErrorsToXml()
