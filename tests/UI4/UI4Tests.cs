@@ -81,6 +81,27 @@ namespace Valralia.Tests.UI4
             Assert.Contains(tree.ChildNodes, n => n.Name == "*市" && n.VailidFileType == EnumVailidFileType.Miss);
         }
 
+        /// <summary>J24: the batch builder goes through a county folder without a vector folder (its stray file is redundant) and a vector folder whose layer is named by its bare key (a name error).</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void CountyWithoutVectorFolderOrWithBareLayerNameIsChecked(bool vector)
+        {
+            SystemPathUtility.EnsureSysDirectorys();
+            string root = Path.Combine(TestData.NewFolder(), "450101南宁第07批基本农田数据库电子成果数据");
+            string county = Path.Combine(root, "450100南宁市", "450102兴宁区");
+            Directory.CreateDirectory(county);
+            File.WriteAllText(Path.Combine(county, "说明.txt"), "x");
+            if (vector) TestData.AddFeatureClass(TestData.NewWorkspace(Path.Combine(county, "1.矢量数据")), "XZQ", esriGeometryType.esriGeometryPolygon, new[] { TestData.F("XZQDM") });
+
+            ValidDirNode tree = new DataStructureValidityBatch().CreateFileTree(root, "2020", EnumTreeType.checkData);
+
+            ValidDirNode countyNode = (ValidDirNode)((ValidDirNode)tree.ChildNodes.Single(n => n.Name == "450100南宁市")).ChildNodes.Single();
+            Assert.Equal(EnumVailidFileType.More, countyNode.ChildNodes.Single(n => n.Name == "说明.txt").VailidFileType);
+            if (vector)
+                Assert.Equal(EnumVailidFileType.LayerNameError, ((ValidDirNode)countyNode.ChildNodes.Single(n => n.Name == "1.矢量数据")).ChildNodes.Single(n => n.Name == "XZQ").VailidFileType);
+        }
+
         /// <summary>J24: the main window's structure check, no task open, asks for a delivery folder and shows its tree, each part with its state (layers by the shipped scheme).</summary>
         [Fact]
         public void StructureCheckShowsMissingRedundantAndMisnamedParts()
