@@ -146,9 +146,8 @@ namespace Valralia.ADF.GIS.CheckerUI
             xw.WriteStartElement("入库日志");
             for (int i = 0; i < this.errorRecords.Count; i++)
             {
-                // XmlWriter takes the second argument as a namespace URI. The running number (1,
-                // 2, ...) therefore appears as a namespace value on each element, not as its text.
-                xw.WriteStartElement("编号", (i + 1).ToString());
+                xw.WriteStartElement("编号");
+                xw.WriteString((i + 1).ToString());
                 foreach (PropertyInfo propInfo in propInfos)
                 {
                     object o = propInfo.GetValue(this.errorRecords[i], null);
