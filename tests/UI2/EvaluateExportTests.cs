@@ -184,6 +184,27 @@ namespace Valralia.Tests.UI2
             Assert.Equal(first.Fields.FieldCount, second.Fields.FieldCount);
         }
 
+        /// <summary>J10: the error copy of a layer with no attribute of its own still carries the error's description, rule and layer.</summary>
+        [Fact]
+        public void ErrorCopyOfLayerWithoutAttributesKeepsErrorFields()
+        {
+            string dir = TestData.NewFolder();
+            IFeatureClass src = TestData.AddFeatureClass(TestData.NewWorkspace(Path.Combine(dir, "data.mdb")), "LXDW", esriGeometryType.esriGeometryPolygon,
+                new (string, esriFieldType)[0], new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))" });
+            IFeatureWorkspace target = (IFeatureWorkspace)TestData.NewWorkspace(Path.Combine(dir, "errors.mdb"));
+            IFeatureClass tar = ExportUtility.CreateFeatureClass(ref src, ref target, "LXDW", "");
+            DataTable errors = new DataTable();
+            errors.Columns.Add("ErrorOID", typeof(int));
+            errors.Columns.Add("ErrorOldOID", typeof(int));
+            foreach (string c in new[] { "LayerName", "Rule", "ErrorDes", "ErrorLevel" }) errors.Columns.Add(c);
+            errors.Rows.Add(1, 1, "LXDW_面", "2001", "面自相交", "重");
+
+            TransferResult result;
+            Assert.True(new ErrorFeatureCopyOp().CopyFeatures(src, tar, errors.Select(), out result));
+
+            Assert.Equal(new object[] { "面自相交", "2001", "LXDW" }, UI4Data.Rows((ESRI.ArcGIS.Geodatabase.ITable)tar, "ErrorDes", "Rule", "LayerName").Single());
+        }
+
         /// <summary>J11: 查看方案 lists the task scheme's category, item and rule.</summary>
         [Fact]
         public void SchemeViewListsTheSchemeItems()
