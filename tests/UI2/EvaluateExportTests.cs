@@ -205,6 +205,26 @@ namespace Valralia.Tests.UI2
             Assert.Equal(new object[] { "面自相交", "2001", "LXDW" }, UI4Data.Rows((ESRI.ArcGIS.Geodatabase.ITable)tar, "ErrorDes", "Rule", "LayerName").Single());
         }
 
+        /// <summary>J10: the delineation report's header row 2 holds 划出's 小计 alone and one 其中：耕地 cell over its four columns.</summary>
+        [Fact]
+        public void AreaReportHeaderJoinsTheFourCultivatedLandCells()
+        {
+            string root = TestData.NewFolder();
+            string data = Path.Combine(root, "450000广西壮族自治区第07批", "450100南宁市", "450102兴宁区", "data.mdb");
+            TestData.NewWorkspace(data);
+            CheckTask task = TestData.OpenTask(root, data, TestData.Scheme("方案"));
+            string doc = Path.Combine(root, "report.doc");
+
+            new ExportAreaReportEx { CheckTaskList = new System.Collections.Generic.List<CheckTask> { task }, FullName = doc }.CreatReoprt();
+
+            using (FileStream fs = File.OpenRead(doc))
+            {
+                string[] row2 = new XWPFDocument(fs).Tables[0].Rows[1].GetTableCells().Skip(9)
+                    .Select(c => c.GetText() + ":" + (c.GetCTTc().tcPr.gridSpan == null ? "1" : c.GetCTTc().tcPr.gridSpan.val)).ToArray();
+                Assert.Equal(new[] { "小计:1", "其中：耕地:4", "其中：建设用地:1", "其中：其他用地:1" }, row2);
+            }
+        }
+
         /// <summary>J11: 查看方案 lists the task scheme's category, item and rule.</summary>
         [Fact]
         public void SchemeViewListsTheSchemeItems()
