@@ -746,9 +746,9 @@ namespace Valralia.ADF.GIS.CheckerUI
                     pRow.Store();
                 }
             }
-            catch
-            { 
-            
+            catch (Exception err)
+            {
+                TraceHandler.AddErrorMsg(err);
             }       
         }
 
@@ -814,9 +814,9 @@ namespace Valralia.ADF.GIS.CheckerUI
                     }
                 }
             }
-            catch
-            { 
-            
+            catch (Exception err)
+            {
+                TraceHandler.AddErrorMsg(err);
             }
         }
 
@@ -960,9 +960,9 @@ namespace Valralia.ADF.GIS.CheckerUI
                     pRow.Store();
                 }
             }
-            catch
-            { 
-            
+            catch (Exception err)
+            {
+                TraceHandler.AddErrorMsg(err);
             }
         }
 
@@ -1016,9 +1016,9 @@ namespace Valralia.ADF.GIS.CheckerUI
                     }
                 }
             }
-            catch
-            { 
-            
+            catch (Exception err)
+            {
+                TraceHandler.AddErrorMsg(err);
             }
         }
 
@@ -1076,9 +1076,9 @@ namespace Valralia.ADF.GIS.CheckerUI
                     pRow.Store();
                 }
             }
-            catch
-            { 
-            
+            catch (Exception err)
+            {
+                TraceHandler.AddErrorMsg(err);
             }
         }
 
@@ -1118,9 +1118,9 @@ namespace Valralia.ADF.GIS.CheckerUI
                     pRow.Store();
                 }
             }
-            catch
-            { 
-            
+            catch (Exception err)
+            {
+                TraceHandler.AddErrorMsg(err);
             }
         }
     }
