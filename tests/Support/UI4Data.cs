@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using ESRI.ArcGIS.Geodatabase;
@@ -72,6 +73,17 @@ namespace Valralia.Tests
             for (IRow row = cursor.NextRow(); row != null; row = cursor.NextRow())
                 rows.Add(fields.Select(f => row.get_Value(row.Fields.FindField(f))).ToArray());
             return rows;
+        }
+
+        /// <summary>Writes the cells, row by row, to the first sheet of a new .xls file.</summary>
+        public static void WriteSheet(string xls, string[][] cells)
+        {
+            NPOI.HSSF.UserModel.HSSFWorkbook book = new NPOI.HSSF.UserModel.HSSFWorkbook();
+            NPOI.SS.UserModel.ISheet sheet = book.CreateSheet("Sheet1");
+            for (int i = 0; i < cells.Length; i++)
+                for (int j = 0; j < cells[i].Length; j++)
+                    (sheet.GetRow(i) ?? sheet.CreateRow(i)).CreateCell(j).SetCellValue(cells[i][j]);
+            using (FileStream fs = File.Create(xls)) book.Write(fs);
         }
 
         /// <summary>A log record as an importer writes it.</summary>

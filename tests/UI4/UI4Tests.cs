@@ -262,6 +262,53 @@ namespace Valralia.Tests.UI4
             Assert.Equal(new object[] { "450101", "101", 1200.0 }, rows[0]);
         }
 
+        /// <summary>J25: in the main indicator sheet a name or attribute not in the dictionary skips only its row or field; the rows after it are stored.</summary>
+        [Fact]
+        public void IndicatorSheetKeepsRowsAfterAnUnknownName()
+        {
+            string dir = TestData.NewFolder();
+            string xls = Path.Combine(dir, "zykzzb.xls");
+            string[][] cells = { new[] { "主要控制指标表" }, new[] { "指标", "基期年", "目标年", "规划目标年", "属性" }, new[] { "", "面积", "面积", "面积", "" },
+                new[] { "未列指标", "1", "2", "3", "约束性" }, new[] { "耕地保有量", "1200", "", "1000", "未列属性" }, new[] { "基本农田保护面积", "900", "850", "800", "约束性" } };
+            UI4Data.WriteSheet(xls, cells);
+
+            IWorkspace ws = TestData.NewWorkspace(Path.Combine(dir, "gh.mdb"));
+            esriFieldType d = esriFieldType.esriFieldTypeDouble;
+            TestData.AddTable(ws, "T_ZYKZZB", new[] { TestData.F("XZQDM"), TestData.F("ZBDM"), TestData.F("JQNMJ", d), TestData.F("JQMBNMJ", d), TestData.F("GHMBNMJ", d), TestData.F("ZBSXDM") });
+
+            Excel2Mdb import = new Excel2Mdb();
+            import.XZQDM = "450101";
+            string dic = Path.Combine(dir, "error.mdb");
+            File.Copy(Path.Combine(Application.StartupPath, "Template", "error.mdb"), dic);
+            Assert.True(CommonUtil.InitDB(dic));
+            DBHelper.GlobalDBHelper.DoSQL("insert into DicManager(F_DICKEY,F_DICNAME) values ('ZB','规划主要控制指标代码')");
+            DBHelper.GlobalDBHelper.DoSQL("insert into DicManager(F_DICKEY,F_DICNAME) values ('SX','规划主要控制指标属性代码')");
+            DBHelper.GlobalDBHelper.DoSQL("insert into DicDetail(F_ID,F_COCE,F_NAME,F_DICKEY) values (1,'101','耕地保有量','ZB')");
+            DBHelper.GlobalDBHelper.DoSQL("insert into DicDetail(F_ID,F_COCE,F_NAME,F_DICKEY) values (2,'102','基本农田保护面积','ZB')");
+            DBHelper.GlobalDBHelper.DoSQL("insert into DicDetail(F_ID,F_COCE,F_NAME,F_DICKEY) values (3,'1','约束性','SX')");
+
+            import.TDLYZYTKZBB2Mdb(xls, ws, "ZYKZZB");
+
+            List<object[]> rows = UI4Data.Rows(((IFeatureWorkspace)ws).OpenTable("T_ZYKZZB"), "XZQDM", "ZBDM", "JQNMJ", "JQMBNMJ", "GHMBNMJ", "ZBSXDM");
+            Assert.Equal(2, rows.Count);
+            Assert.Equal(new object[] { "450101", "101", 1200.0, 0.0, 1000.0, DBNull.Value }, rows[0]);
+            Assert.Equal(new object[] { "450101", "102", 900.0, 850.0, 800.0, "1" }, rows[1]);
+        }
+
+        /// <summary>J25: a sheet read with its header row as column names keeps its rows when an area cell is empty.</summary>
+        [Fact]
+        public void SheetWithEmptyAreaCellIsRead()
+        {
+            string xls = Path.Combine(TestData.NewFolder(), "mj.xls");
+            string[][] cells = { new[] { "ZBDM", "JQNMJ" }, new[] { "101", "" }, new[] { "102", "12.5" } };
+            UI4Data.WriteSheet(xls, cells);
+
+            DataTable table = Excel2Mdb.GetExcelTableByComEx(xls, 1);
+
+            Assert.NotNull(table);
+            Assert.Equal(new object[] { "101", DBNull.Value, "102", 12.5 }, table.Rows.Cast<DataRow>().SelectMany(r => r.ItemArray).ToArray());
+        }
+
         /// <summary>J26: a personal geodatabase is created and a shapefile's features copied into it, a field renamed by the map.</summary>
         [Fact]
         public void PersonalGeodatabaseReceivesShapefileFeatures()
