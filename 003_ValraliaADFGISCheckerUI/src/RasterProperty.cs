@@ -4,6 +4,7 @@ using ESRI.ArcGIS.DataSourcesRaster;
 using ESRI.ArcGIS.DataManagementTools;
 using ESRI.ArcGIS.Geometry;
 using Valralia.ADF.MIS.Utility.Log;
+using Valralia.ADF.MIS.Utility.DevExpressEx;
 using Valralia.ADF.GIS.Utility;
 using ESRI.ArcGIS.Carto;
 using System.Xml.Serialization;
@@ -978,8 +979,7 @@ namespace Valralia.ADF.GIS.CheckerUI
         #region 公共方法
         /// <summary>
         /// Rebuilds a fresh remote instance from the dataset, so the export always re-reads the
-        /// connection details. Exceptions here are discarded without logging, unlike the base
-        /// export.
+        /// connection details. Errors are shown to the user.
         /// </summary>
         public override void ExportToXML()
         {
@@ -1010,6 +1010,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             }
             catch (Exception eX)
             {
+                DevMessageUtil.ShowErrorMessage(eX.Message);
             }
         }
         #endregion
