@@ -1030,6 +1030,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     else
                     {
                         pGeometry = pTopoOp.Union(pFeature.ShapeCopy);
+                        pTopoOp = pGeometry as ITopologicalOperator;
                     }
                 }
 
