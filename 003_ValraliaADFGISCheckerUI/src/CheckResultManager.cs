@@ -867,7 +867,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 //必要的图层打开后,添加要素到要素集
                 this.Add2FeatureSelection(featureLayer, currentError);
                 //加亮关联图层
-                this.AddRelFeature2Selection(featureLayer, currentError);
+                this.AddRelFeature2Selection(relpLayer as IFeatureLayer, currentError);
 
                 //依据错误体闪烁
                 if (currentError.ErrLocation != null)
@@ -986,7 +986,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
 
                 // Unlike Add2FeatureSelection, the selection is not cleared here, so related
-                // features join the error feature already selected.
+                // features join whatever the layer already has selected.
                 IFeatureSelection pFeatureSelection = pLayer as IFeatureSelection;
                 string strFIDLst = currentError.RelatedFeatures;
                 if (string.IsNullOrEmpty(strFIDLst))
