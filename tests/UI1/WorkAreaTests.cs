@@ -211,11 +211,11 @@ namespace Valralia.Tests.UI1
             var view = (DevExpress.XtraGrid.Views.Grid.GridView)typeof(UCErrorList).GetField("_view", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(list);
             view.FocusedRowHandle = list.Errors.IndexOf(list.Errors.First(e => e.ErrorFeatureOID == 3));
             UI1Data.All(list).OfType<ToolStrip>().First().Items.Cast<ToolStripItem>().First(i => i.Text == "定位").PerformClick();
-            // The view is centred on the error's parcel (20..30, 0..10).
+            // The view is centred on the error's parcel (20..30, 0..10) and holds it whole.
             ESRI.ArcGIS.Geometry.IEnvelope extent = WorkArea.UCMapPreview.MainMap.Extent;
             Assert.Equal(25, (extent.XMin + extent.XMax) / 2, 3);
             Assert.Equal(5, (extent.YMin + extent.YMax) / 2, 3);
-            Assert.True(extent.Width < 10);
+            Assert.InRange(extent.Width, 10.0, 30.0);
         }
 
         /// <summary>画点 on the map with a finding on DLTB (图斑边界有误); returns its category.</summary>
