@@ -218,6 +218,20 @@ namespace Valralia.Tests.UI1
             Assert.InRange(extent.Width, 10.0, 30.0);
         }
 
+        [Fact]
+        public void J5_ErrorIsLocatedOnAllItsRelatedFeatures()
+        {
+            CheckTask task = NewAndOpenTask();
+            LoadAllData();
+            // A KZD error whose related features are the three DLTB parcels, not listed in order.
+            CheckError error = new CheckError { LayerName = "KZD", ErrorOldOID = 1, RelatedLayerName = "DLTB", RelatedFeatures = "2,1,3", CheckObjectFile = _mdb };
+            Valralia.ADF.GIS.CheckerUI.LocationHelper.LocateAutoCheckError(error, WorkArea.UCMapPreview.MainMap.Map, task);
+            // The view is centred on the three parcels together (0..30, 0..10).
+            ESRI.ArcGIS.Geometry.IEnvelope extent = WorkArea.UCMapPreview.MainMap.Extent;
+            Assert.Equal(15, (extent.XMin + extent.XMax) / 2, 3);
+            Assert.Equal(5, (extent.YMin + extent.YMax) / 2, 3);
+        }
+
         /// <summary>画点 on the map with a finding on DLTB (图斑边界有误); returns its category.</summary>
         string DrawFinding()
         {
