@@ -537,6 +537,25 @@ namespace Valralia.Tests.UI4
             Assert.Equal(new[] { "215", "200", "100", "120" }, new[] { value("上"), value("下"), value("左"), value("右") });
         }
 
+        /// <summary>J29: a projected raster exports its latitude of origin, not its central meridian, as 起始纬度.</summary>
+        [Fact]
+        public void ProjectedRasterExportsItsLatitudeOfOrigin()
+        {
+            string dir = TestData.NewFolder();
+            File.WriteAllText(Path.Combine(dir, "dem.asc"), "ncols 1\nnrows 1\nxllcorner 0\nyllcorner 0\ncellsize 5\n1\n");
+            IRasterDataset ds = ((IRasterWorkspace)new RasterWorkspaceFactoryClass().OpenFromFile(dir, 0)).OpenRasterDataset("dem.asc");
+            // CGCS2000 3-degree Gauss-Kruger zone at 114E: latitude of origin 0.
+            ((IRasterProps)ds.CreateDefaultRaster()).SpatialReference = new SpatialReferenceEnvironmentClass().CreateProjectedCoordinateSystem(4547);
+            string xml = Path.Combine(dir, "dem.xml");
+
+            UI4Data.WhenFileDialog(xml);
+            new LocalRasterPropetry(ds).ExportToXML();
+
+            XElement root = XDocument.Load(xml).Root;
+            Func<string, string> value = n => root.Descendants().First(e => e.Name.LocalName == n).Value;
+            Assert.Equal(new[] { "114", "0" }, new[] { value("中央经线"), value("起始纬度") });
+        }
+
         /// <summary>J29: the link-point commands are enabled by the shared helper and delete its points.</summary>
         [Fact]
         public void LinkPointCommandsShowAndDeletePoints()
