@@ -277,15 +277,12 @@ namespace Valralia.ADF.GIS.CheckerCore
             #endregion
             // 创建目标图层
             IObjectClassDescription ocDescr = new FeatureClassDescriptionClass();
-            IFeatureClassDescription pFDesc = ocDescr as IFeatureClassDescription;
             IFeatureClass pFeatureClass = null;
 
             try
             {
-                // The shape field name comes from a fresh FeatureClassDescription, not from
-                // fcSource.ShapeFieldName as in the dataset overload.
                 pFeatureClass = targetWorkspace.CreateFeatureClass(targetFcName, targetfields, ocDescr.InstanceCLSID, ocDescr.ClassExtensionCLSID,
-                    fcSource.FeatureType, pFDesc.ShapeFieldName, strConfigKeyWord);
+                    fcSource.FeatureType, fcSource.ShapeFieldName, strConfigKeyWord);
                 return pFeatureClass;
             }
             catch (Exception ex)
@@ -364,14 +361,13 @@ namespace Valralia.ADF.GIS.CheckerCore
             pfLdChk.Validate(fields, out eFerrors, out targetfields);
             // 创建目标图层
             IObjectClassDescription ocDescr = new FeatureClassDescriptionClass();
-            IFeatureClassDescription pFDesc = ocDescr as IFeatureClassDescription;
             IFeatureClass pFeatureClass = null;
             try
             {
 
 
                 pFeatureClass = targetWorkspace.CreateFeatureClass(targetFcName, targetfields, ocDescr.InstanceCLSID, ocDescr.ClassExtensionCLSID,
-                    fcSource.FeatureType, pFDesc.ShapeFieldName, strConfigKeyWord);
+                    fcSource.FeatureType, fcSource.ShapeFieldName, strConfigKeyWord);
                 return pFeatureClass;
             }
             catch (Exception ex)
@@ -448,7 +444,6 @@ namespace Valralia.ADF.GIS.CheckerCore
             var targetLabelPropeties = (ISymbolCollection)targetLabelEngineProperties.Clone();
 
 
-            IFeatureClassDescription targetFeatDesc = (IFeatureClassDescription)targetOcDescription;
 
             //说明：如果要素层被标注过，不要直接把属性中的“使用输出设置”设为True
             //请使用ILabelEngineLayerProperties的UseOutput属性，不要直接修改GDB中的字段
@@ -470,7 +465,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                                                                  targetfields,
                                                                  targetOcDescription.InstanceCLSID,
                                                                  targetOcDescription.ClassExtensionCLSID,
-                                                                 targetFeatDesc.ShapeFieldName,
+                                                                 fcSource.ShapeFieldName,
                                                                  strConfigKeyWord,
                                                                  targetDataset,
                                                                  null,
@@ -493,7 +488,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                                                                     targetfields,
                                                                     targetOcDescription.InstanceCLSID,
                                                                     targetOcDescription.ClassExtensionCLSID,
-                                                                    targetFeatDesc.ShapeFieldName,
+                                                                    fcSource.ShapeFieldName,
                                                                     strConfigKeyWord,
                                                                     targetDataset,
                                                                     null,
@@ -609,7 +604,6 @@ namespace Valralia.ADF.GIS.CheckerCore
             var targetLabelPropeties = (ISymbolCollection)targetLabelEngineProperties.Clone();
 
 
-            IFeatureClassDescription targetFeatDesc = (IFeatureClassDescription)targetOcDescription;
 
             //说明：如果要素层被标注过，不要直接把属性中的“使用输出设置”设为True
             //请使用ILabelEngineLayerProperties的UseOutput属性，不要直接修改GDB中的字段
@@ -629,7 +623,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                                                                  targetfields,
                                                                  targetOcDescription.InstanceCLSID,
                                                                  targetOcDescription.ClassExtensionCLSID,
-                                                                 targetFeatDesc.ShapeFieldName,
+                                                                 fcSource.ShapeFieldName,
                                                                  strConfigKeyWord,
                                                                  targetDataset,
                                                                  null,
@@ -649,7 +643,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                                                                  targetfields,
                                                                  targetOcDescription.InstanceCLSID,
                                                                  targetOcDescription.ClassExtensionCLSID,
-                                                                 targetFeatDesc.ShapeFieldName,
+                                                                 fcSource.ShapeFieldName,
                                                                  strConfigKeyWord,
                                                                  targetDataset,
                                                                  null,

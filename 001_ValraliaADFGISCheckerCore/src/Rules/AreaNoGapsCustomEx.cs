@@ -195,9 +195,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 DataTransferManger.ClearTopolgyDataset(this.TopologyDatasetName, pFeatureWorkspace);
 
                 IObjectClassDescription classDescription = new FeatureClassDescriptionClass();
-                IFeatureClassDescription featureClassDescription = (IFeatureClassDescription)classDescription;
 
-                editLayer = featureDataset.CreateFeatureClass("AreaNoGapsCustomEx", pFcls.Fields, classDescription.InstanceCLSID, classDescription.ClassExtensionCLSID, esriFeatureType.esriFTSimple, featureClassDescription.ShapeFieldName, null);
+                editLayer = featureDataset.CreateFeatureClass("AreaNoGapsCustomEx", pFcls.Fields, classDescription.InstanceCLSID, classDescription.ClassExtensionCLSID, esriFeatureType.esriFTSimple, pFcls.ShapeFieldName, null);
             }
             catch (Exception ex)
             {

@@ -312,12 +312,11 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 IFeatureClass pLayer = _polyFclsContainer[0];
                 
                 IObjectClassDescription objectClassDescription = new FeatureClassDescriptionClass();
-                IFeatureClassDescription pFCDesc = (IFeatureClassDescription)objectClassDescription;
 
                 // Fixed name "AreaUnion". Creating it fails when a class of that name already
                 // exists in the dataset, and null is returned.
                 unionFeatureClass = pFeatureDataset.CreateFeatureClass("AreaUnion", pLayer.Fields, objectClassDescription.InstanceCLSID,
-                    objectClassDescription.ClassExtensionCLSID, esriFeatureType.esriFTSimple, pFCDesc.ShapeFieldName, null);
+                    objectClassDescription.ClassExtensionCLSID, esriFeatureType.esriFTSimple, pLayer.ShapeFieldName, null);
             }
             catch (Exception ex)
             {
