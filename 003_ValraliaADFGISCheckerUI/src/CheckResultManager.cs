@@ -146,9 +146,8 @@ namespace Valralia.ADF.GIS.CheckerUI
             xw.WriteStartElement("入库日志");
             for (int i = 0; i < this.errorRecords.Count; i++)
             {
-                // XmlWriter takes the second argument as a namespace URI. The running number (1,
-                // 2, ...) therefore appears as a namespace value on each element, not as its text.
-                xw.WriteStartElement("编号", (i + 1).ToString());
+                xw.WriteStartElement("编号");
+                xw.WriteString((i + 1).ToString());
                 foreach (PropertyInfo propInfo in propInfos)
                 {
                     object o = propInfo.GetValue(this.errorRecords[i], null);
@@ -868,7 +867,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 //必要的图层打开后,添加要素到要素集
                 this.Add2FeatureSelection(featureLayer, currentError);
                 //加亮关联图层
-                this.AddRelFeature2Selection(featureLayer, currentError);
+                this.AddRelFeature2Selection(relpLayer as IFeatureLayer, currentError);
 
                 //依据错误体闪烁
                 if (currentError.ErrLocation != null)
@@ -987,7 +986,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 }
 
                 // Unlike Add2FeatureSelection, the selection is not cleared here, so related
-                // features join the error feature already selected.
+                // features join whatever the layer already has selected.
                 IFeatureSelection pFeatureSelection = pLayer as IFeatureSelection;
                 string strFIDLst = currentError.RelatedFeatures;
                 if (string.IsNullOrEmpty(strFIDLst))
@@ -1031,6 +1030,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     else
                     {
                         pGeometry = pTopoOp.Union(pFeature.ShapeCopy);
+                        pTopoOp = pGeometry as ITopologicalOperator;
                     }
                 }
 

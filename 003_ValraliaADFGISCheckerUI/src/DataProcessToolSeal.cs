@@ -379,9 +379,9 @@ namespace Valralia.ADF.GIS.CheckerUI
             IFeatureClass pFClass = null;
             try
             {
-                // Created with no class ids, an empty keyword, the source's feature type and
-                // "Shape" as the shape field name. A failure gives null and is not logged.
-                pFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFields, null, null, pType, "Shape", "");
+                // Created with no class ids, an empty keyword, and the source's feature type and
+                // shape field name. A failure gives null and is not logged.
+                pFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFields, null, null, pType, fcSource.ShapeFieldName, "");
                 return pFClass;
             }
             catch (Exception)
@@ -426,7 +426,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             try
             {
                 // Failures here are logged, unlike in the overload that takes a spatial reference.
-                IFeatureClass pFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFields, null, null, pType, "Shape", "");
+                IFeatureClass pFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFields, null, null, pType, fcSource.ShapeFieldName, "");
                 return pFClass;
             }
             catch (Exception ex)
@@ -1287,11 +1287,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                         fTargetBuffer.Shape = pGeom;
                         if (fTargetBuffer.Shape == null)
                         {
-                            if (fTargetBuffer.Shape.SpatialReference.Name != pGeom.SpatialReference.Name)
-                            {
-                                Valralia.ADF.MIS.Utility.Core.TraceHandler.AddDebugMsg("空间参考不一致！");
-                                return false;
-                            }
+                            fSourceFeat = fSourceCur.NextFeature();
                             continue;
                         }
                     }
@@ -2710,6 +2706,10 @@ namespace Valralia.ADF.GIS.CheckerUI
                     }
                     fSourceFeat = fSourceCur.NextFeature();
                 }
+                if (nCount > 0)
+                {
+                    fTargetCur.Flush();
+                }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
                 if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
@@ -2859,6 +2859,10 @@ namespace Valralia.ADF.GIS.CheckerUI
                         nCount = 0;
                     }
                     fSourceFeat = fSourceCur.NextFeature();
+                }
+                if (nCount > 0)
+                {
+                    fTargetCur.Flush();
                 }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
@@ -3216,7 +3220,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     return pField;
                 }
             }
-            return pField;
+            return null;
         }
         /// <summary>
         /// 根据字段名称获取字段
@@ -3621,16 +3625,15 @@ namespace Valralia.ADF.GIS.CheckerUI
             pFieldChecker.ValidateWorkspace = pDesWorkspace;
             IEnumFieldError pEnumFieldError = null;
             pFieldChecker.Validate(pSrcFlds, out pEnumFieldError, out pNewFlds);
-            // The simple feature description supplies the class ids and the shape field name, so
-            // the new class is a plain feature class even when the source is not.
+            // The simple feature description supplies the class ids, so the new class is a plain
+            // feature class even when the source is not.
             IObjectClassDescription m_ObjectClassDescription = new FeatureClassDescriptionClass();
-            IFeatureClassDescription m_FeatureClassDescription = m_ObjectClassDescription as IFeatureClassDescription;
 
             try
             {
                 // A class created inside a feature dataset takes the dataset's spatial reference.
                 IFeatureClass pNewFClass = pNewFeatureDataset.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                    fcSource.FeatureType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                    fcSource.FeatureType, fcSource.ShapeFieldName, strConfigKeyWord);
                 return pNewFClass;
             }
             catch (Exception ex)
@@ -3640,7 +3643,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 try
                 {
                     IFeatureClass pNewFClass = pNewFeatureDataset.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                        fcSource.FeatureType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                        fcSource.FeatureType, fcSource.ShapeFieldName, strConfigKeyWord);
                     return pNewFClass;
                 }
                 catch (Exception e2)
@@ -3707,12 +3710,11 @@ namespace Valralia.ADF.GIS.CheckerUI
             IEnumFieldError pEnumFieldError = null;
             pFieldChecker.Validate(pClnFds, out pEnumFieldError, out pNewFlds);
             IObjectClassDescription m_ObjectClassDescription = new FeatureClassDescriptionClass();
-            IFeatureClassDescription m_FeatureClassDescription = m_ObjectClassDescription as IFeatureClassDescription;
 
             try
             {
                 IFeatureClass pNewFClass = pNewFeatureDataset.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                    fcSource.FeatureType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                    fcSource.FeatureType, fcSource.ShapeFieldName, strConfigKeyWord);
                 return pNewFClass;
             }
             catch ( Exception ex)
@@ -3768,12 +3770,11 @@ namespace Valralia.ADF.GIS.CheckerUI
                 pNewFlds1.AddField(pExtFieldsOfDest.get_Field(i));
             }
             IObjectClassDescription m_ObjectClassDescription = new FeatureClassDescriptionClass();
-            IFeatureClassDescription m_FeatureClassDescription = m_ObjectClassDescription as IFeatureClassDescription;
 
             try
             {
                 IFeatureClass pNewFClass = pNewFeatureDataset.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                    fcSource.FeatureType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                    fcSource.FeatureType, fcSource.ShapeFieldName, strConfigKeyWord);
                 return pNewFClass;
             }
             catch (Exception ex)
@@ -3814,13 +3815,12 @@ namespace Valralia.ADF.GIS.CheckerUI
             pFieldChecker.Validate(pSrcFlds, out pEnumFieldError, out pNewFlds);
 
             IObjectClassDescription m_ObjectClassDescription = new FeatureClassDescriptionClass();
-            IFeatureClassDescription m_FeatureClassDescription = m_ObjectClassDescription as IFeatureClassDescription;
 
             esriFeatureType pType = fcSource.FeatureType;
             try
             {
                 IFeatureClass pNewFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                        pType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                        pType, fcSource.ShapeFieldName, strConfigKeyWord);
                 return pNewFClass;
             }
             catch (Exception ex)
@@ -3829,7 +3829,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 try
                 {
                      IFeatureClass pNewFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                        pType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                        pType, fcSource.ShapeFieldName, strConfigKeyWord);
                      return pNewFClass;
                 }
                 catch (Exception e1)
@@ -3889,12 +3889,11 @@ namespace Valralia.ADF.GIS.CheckerUI
             pFieldChecker.Validate(pSrcFlds, out pEnumFieldError, out pNewFlds);
             
             IObjectClassDescription m_ObjectClassDescription = new FeatureClassDescriptionClass();
-            IFeatureClassDescription m_FeatureClassDescription = m_ObjectClassDescription as IFeatureClassDescription;
             esriFeatureType pType = fcSource.FeatureType;
             try
             {
                 IFeatureClass pFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                pType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                pType, fcSource.ShapeFieldName, strConfigKeyWord);
                 return pFClass;
             }
             catch (Exception ex)
@@ -3902,7 +3901,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 try
                 {
                     IFeatureClass pFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                    pType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                    pType, fcSource.ShapeFieldName, strConfigKeyWord);
                     return pFClass;
                 }
                 catch (Exception ex1)
@@ -3952,12 +3951,11 @@ namespace Valralia.ADF.GIS.CheckerUI
             IEnumFieldError pEnumFieldError = null;
             pFieldChecker.Validate(pClnFds, out pEnumFieldError, out pNewFlds);
             IObjectClassDescription m_ObjectClassDescription = new FeatureClassDescriptionClass();
-            IFeatureClassDescription m_FeatureClassDescription = m_ObjectClassDescription as IFeatureClassDescription;
             esriFeatureType pType = fcSource.FeatureType;
             try
             {
                 IFeatureClass pNewFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                pType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                pType, fcSource.ShapeFieldName, strConfigKeyWord);
                 return pNewFClass;
             }
             catch (Exception ex)
@@ -4005,12 +4003,11 @@ namespace Valralia.ADF.GIS.CheckerUI
                 pNewFlds1.AddField(pExtFieldsOfDest.get_Field(i));
             }
             IObjectClassDescription m_ObjectClassDescription = new FeatureClassDescriptionClass();
-            IFeatureClassDescription m_FeatureClassDescription = m_ObjectClassDescription as IFeatureClassDescription;
             esriFeatureType pType = fcSource.FeatureType;
             try
             {
                 IFeatureClass pNewFClass = targetWorkspace.CreateFeatureClass(targetFcName, pNewFlds, m_ObjectClassDescription.InstanceCLSID, m_ObjectClassDescription.ClassExtensionCLSID,
-                pType, m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord);
+                pType, fcSource.ShapeFieldName, strConfigKeyWord);
                 return pNewFClass;
             }
             catch (Exception ex)
@@ -4089,7 +4086,6 @@ namespace Valralia.ADF.GIS.CheckerUI
             // The symbol collection is cloned, so the new class gets its own copy of the source's
             // symbols.
             ISymbolCollection pSCloned = pCln.Clone() as ISymbolCollection;
-            IFeatureClassDescription m_FeatureClassDescription = (IFeatureClassDescription)pObjectClassDescription;
             // A single label class that is not feature-linked and creates no unplaced elements, so
             // the new class holds standalone annotation.
             IAnnotateLayerProperties pAnnoProperties = new LabelEngineLayerPropertiesClass();
@@ -4104,7 +4100,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             {
             // Created inside pFds, so the class takes that dataset's spatial reference.
             IFeatureClass pNewAFC = pFeaturWorkspaceAnno.CreateAnnotationClass(targetFcName, pNewFlds, pObjectClassDescription.InstanceCLSID, pObjectClassDescription.ClassExtensionCLSID,
-                m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord, pFds, null, annoPropCols, pGraphicsLayerScale, pSCloned, false);
+                fcSource.ShapeFieldName, strConfigKeyWord, pFds, null, annoPropCols, pGraphicsLayerScale, pSCloned, false);
                 
             return pNewAFC;
             }
@@ -4164,7 +4160,6 @@ namespace Valralia.ADF.GIS.CheckerUI
             ISymbolCollection pSymbolCollection = pSourceAnnoClass.SymbolCollection;
             pCln = pSymbolCollection as IClone;
             ISymbolCollection pSCloned = pCln.Clone() as ISymbolCollection;
-            IFeatureClassDescription m_FeatureClassDescription = (IFeatureClassDescription)pObjectClassDescription;
             IAnnotateLayerProperties pAnnoProperties = new LabelEngineLayerPropertiesClass();
             pAnnoProperties.FeatureLinked = false;
             pAnnoProperties.AddUnplacedToGraphicsContainer = false;
@@ -4177,7 +4172,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             {
             // Created standalone in the workspace; null is passed for the feature dataset.
             IFeatureClass pNewAFC = pFeaturWorkspaceAnno.CreateAnnotationClass(targetFcName, pNewFlds, pObjectClassDescription.InstanceCLSID, pObjectClassDescription.ClassExtensionCLSID,
-                m_FeatureClassDescription.ShapeFieldName, strConfigKeyWord, null, null, annoPropCols, pGraphicsLayerScale, pSCloned, false);
+                fcSource.ShapeFieldName, strConfigKeyWord, null, null, annoPropCols, pGraphicsLayerScale, pSCloned, false);
                 return pNewAFC;
                 }
             catch(Exception ex)
@@ -4454,7 +4449,15 @@ namespace Valralia.ADF.GIS.CheckerUI
             IFeatureDatasetName pOutFDSName = null;
 
             //查看要素数据集是否存在,若存在则设置到要素类名称中
-            IFeatureDataset pFD = pOutFeatWKS.OpenFeatureDataset(sOutDataSetName);
+            IFeatureDataset pFD = null;
+            try
+            {
+                pFD = pOutFeatWKS.OpenFeatureDataset(sOutDataSetName);
+            }
+            catch (Exception)
+            {
+                pFD = null;
+            }
             // When the output dataset opens, the class is created inside it. Otherwise it goes
             // straight into the workspace.
             if (pFD != null)
@@ -5010,6 +5013,10 @@ namespace Valralia.ADF.GIS.CheckerUI
                     }
                     fSourceFeat = fSourceCur.NextFeature();
                 }
+                if (nCount > 0)
+                {
+                    fTargetCur.Flush();
+                }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);
                 if (Marshal.IsComObject(fTargetCur)) Marshal.ReleaseComObject(fTargetCur);
@@ -5527,6 +5534,10 @@ namespace Valralia.ADF.GIS.CheckerUI
                         nCount = 0;
                     }
                     fSourceFeat = fSourceCur.NextFeature();
+                }
+                if (nCount > 0)
+                {
+                    fTargetCur.Flush();
                 }
                 pEditWorkspace.StopEditOperation();
                 pEditWorkspace.StopEditing(true);

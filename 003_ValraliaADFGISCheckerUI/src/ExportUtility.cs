@@ -50,8 +50,8 @@ namespace Valralia.ADF.GIS.CheckerUI
             IWorkspace WorkspaceSource = dataSoucre.Workspace;
             IWorkspace WorkspaceTarget = targetWorkspace as IWorkspace;
 
-            IFields Intabfields = fcSource.Fields;
-            // The six error fields are appended to the collection read from the source class, so
+            IFields Intabfields = (IFields)((IClone)fcSource.Fields).Clone();
+            // The six error fields are appended to a copy of the collection read from the source class, so
             // the validated schema is the source schema plus ErrorOID, LayerName, ErrorDes, Rule,
             // ErrorLevel and ErrorOldOID.
             AddErrorDesFields(ref Intabfields);
@@ -66,20 +66,19 @@ namespace Valralia.ADF.GIS.CheckerUI
             FieldChecker.Validate(Intabfields, out EnumFieldError, out OutTargetFields);
 
             IObjectClassDescription pOCD = new FeatureClassDescription();
-            IFeatureClassDescription pFCD = (IFeatureClassDescription)pOCD;
             IFeatureClass PReturnfc = null;
 
             try
             {
                 // The CLSID and extension come from a FeatureClassDescription, while the feature
-                // type is copied from the source class.
+                // type and shape field name are copied from the source class.
                 PReturnfc = targetWorkspace.CreateFeatureClass(
                     targetFcName,
                     OutTargetFields,
                     (UID)pOCD.InstanceCLSID,
                     (UID)pOCD.ClassExtensionCLSID,
                     fcSource.FeatureType,
-                    pFCD.ShapeFieldName,
+                    fcSource.ShapeFieldName,
                     strConfigKeyWord);
                 return PReturnfc;
             }
@@ -105,7 +104,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             IWorkspace WorkspaceSource = dataSoucre.Workspace;
             IWorkspace WorkspaceTarget = targetWorkspace as IWorkspace;
 
-            IFields Intabfields = fcSource.Fields;
+            IFields Intabfields = (IFields)((IClone)fcSource.Fields).Clone();
             AddErrorDesFields(ref Intabfields);
             // 2. Validate fields
             IFields OutTargetFields = null;
@@ -120,8 +119,8 @@ namespace Valralia.ADF.GIS.CheckerUI
 
             try
             {
-                // Unlike the overload above, the CLSID and extension are passed as null, the
-                // keyword is empty, and the shape field name is taken from the source class.
+                // Unlike the overload above, the CLSID and extension are passed as null and the
+                // keyword is empty.
                 createdFeatClass = targetWorkspace.CreateFeatureClass(
                     targetFcName,
                     OutTargetFields, null, null,

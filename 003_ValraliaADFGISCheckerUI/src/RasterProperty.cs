@@ -4,6 +4,7 @@ using ESRI.ArcGIS.DataSourcesRaster;
 using ESRI.ArcGIS.DataManagementTools;
 using ESRI.ArcGIS.Geometry;
 using Valralia.ADF.MIS.Utility.Log;
+using Valralia.ADF.MIS.Utility.DevExpressEx;
 using Valralia.ADF.GIS.Utility;
 using ESRI.ArcGIS.Carto;
 using System.Xml.Serialization;
@@ -639,7 +640,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                         // already read are kept.
                         try
                         {
-                            m_Latitude_Of_Origin = pProject.LongitudeOfOrigin.ToString();
+                            m_Latitude_Of_Origin = pProject.CentralParallel.ToString();
                         }
                         catch (Exception)
                         {
@@ -824,7 +825,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 case rstPixelType.PT_ULONG: return "32 bit";
                 case rstPixelType.PT_LONG: return "32 bit";
                 case rstPixelType.PT_FLOAT: return "32 bit";
-                case rstPixelType.PT_DOUBLE: return "32 bit";
+                case rstPixelType.PT_DOUBLE: return "64 bit";
                 default: return "";
             }
 
@@ -978,8 +979,7 @@ namespace Valralia.ADF.GIS.CheckerUI
         #region 公共方法
         /// <summary>
         /// Rebuilds a fresh remote instance from the dataset, so the export always re-reads the
-        /// connection details. Exceptions here are discarded without logging, unlike the base
-        /// export.
+        /// connection details. Errors are shown to the user.
         /// </summary>
         public override void ExportToXML()
         {
@@ -1010,6 +1010,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             }
             catch (Exception eX)
             {
+                DevMessageUtil.ShowErrorMessage(eX.Message);
             }
         }
         #endregion

@@ -167,6 +167,64 @@ namespace Valralia.Tests.UI2
             }
         }
 
+        /// <summary>J10: exporting the same layer twice leaves the source class's fields as they were, and both copies get the error fields once.</summary>
+        [Fact]
+        public void ErrorLayerExportKeepsTheSourceFields()
+        {
+            string dir = TestData.NewFolder();
+            IFeatureClass src = TestData.AddFeatureClass(TestData.NewWorkspace(Path.Combine(dir, "src.mdb")), "DLTB", esriGeometryType.esriGeometryPolygon,
+                new[] { TestData.F("DLMC") }, new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "水田" });
+            int before = src.Fields.FieldCount;
+            IFeatureWorkspace target = (IFeatureWorkspace)TestData.NewWorkspace(Path.Combine(dir, "out.mdb"));
+
+            IFeatureClass first = ExportUtility.CreateFeatureClass(ref src, ref target, "DLTB", "");
+            IFeatureClass second = ExportUtility.CreateFeatureClass(ref src, ref target, "DLTB2", "");
+
+            Assert.Equal(before, src.Fields.FieldCount);
+            Assert.Equal(first.Fields.FieldCount, second.Fields.FieldCount);
+        }
+
+        /// <summary>J10: the error copy of a layer with no attribute of its own still carries the error's description, rule and layer.</summary>
+        [Fact]
+        public void ErrorCopyOfLayerWithoutAttributesKeepsErrorFields()
+        {
+            string dir = TestData.NewFolder();
+            IFeatureClass src = TestData.AddFeatureClass(TestData.NewWorkspace(Path.Combine(dir, "data.mdb")), "LXDW", esriGeometryType.esriGeometryPolygon,
+                new (string, esriFieldType)[0], new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))" });
+            IFeatureWorkspace target = (IFeatureWorkspace)TestData.NewWorkspace(Path.Combine(dir, "errors.mdb"));
+            IFeatureClass tar = ExportUtility.CreateFeatureClass(ref src, ref target, "LXDW", "");
+            DataTable errors = new DataTable();
+            errors.Columns.Add("ErrorOID", typeof(int));
+            errors.Columns.Add("ErrorOldOID", typeof(int));
+            foreach (string c in new[] { "LayerName", "Rule", "ErrorDes", "ErrorLevel" }) errors.Columns.Add(c);
+            errors.Rows.Add(1, 1, "LXDW_面", "2001", "面自相交", "重");
+
+            TransferResult result;
+            Assert.True(new ErrorFeatureCopyOp().CopyFeatures(src, tar, errors.Select(), out result));
+
+            Assert.Equal(new object[] { "面自相交", "2001", "LXDW" }, UI4Data.Rows((ESRI.ArcGIS.Geodatabase.ITable)tar, "ErrorDes", "Rule", "LayerName").Single());
+        }
+
+        /// <summary>J10: the delineation report's header row 2 holds 划出's 小计 alone and one 其中：耕地 cell over its four columns.</summary>
+        [Fact]
+        public void AreaReportHeaderJoinsTheFourCultivatedLandCells()
+        {
+            string root = TestData.NewFolder();
+            string data = Path.Combine(root, "450000广西壮族自治区第07批", "450100南宁市", "450102兴宁区", "data.mdb");
+            TestData.NewWorkspace(data);
+            CheckTask task = TestData.OpenTask(root, data, TestData.Scheme("方案"));
+            string doc = Path.Combine(root, "report.doc");
+
+            new ExportAreaReportEx { CheckTaskList = new System.Collections.Generic.List<CheckTask> { task }, FullName = doc }.CreatReoprt();
+
+            using (FileStream fs = File.OpenRead(doc))
+            {
+                string[] row2 = new XWPFDocument(fs).Tables[0].Rows[1].GetTableCells().Skip(9)
+                    .Select(c => c.GetText() + ":" + (c.GetCTTc().tcPr.gridSpan == null ? "1" : c.GetCTTc().tcPr.gridSpan.val)).ToArray();
+                Assert.Equal(new[] { "小计:1", "其中：耕地:4", "其中：建设用地:1", "其中：其他用地:1" }, row2);
+            }
+        }
+
         /// <summary>J11: 查看方案 lists the task scheme's category, item and rule.</summary>
         [Fact]
         public void SchemeViewListsTheSchemeItems()

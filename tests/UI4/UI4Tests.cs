@@ -81,6 +81,27 @@ namespace Valralia.Tests.UI4
             Assert.Contains(tree.ChildNodes, n => n.Name == "*市" && n.VailidFileType == EnumVailidFileType.Miss);
         }
 
+        /// <summary>J24: the batch builder goes through a county folder without a vector folder (its stray file is redundant) and a vector folder whose layer is named by its bare key (a name error).</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void CountyWithoutVectorFolderOrWithBareLayerNameIsChecked(bool vector)
+        {
+            SystemPathUtility.EnsureSysDirectorys();
+            string root = Path.Combine(TestData.NewFolder(), "450101南宁第07批基本农田数据库电子成果数据");
+            string county = Path.Combine(root, "450100南宁市", "450102兴宁区");
+            Directory.CreateDirectory(county);
+            File.WriteAllText(Path.Combine(county, "说明.txt"), "x");
+            if (vector) TestData.AddFeatureClass(TestData.NewWorkspace(Path.Combine(county, "1.矢量数据")), "XZQ", esriGeometryType.esriGeometryPolygon, new[] { TestData.F("XZQDM") });
+
+            ValidDirNode tree = new DataStructureValidityBatch().CreateFileTree(root, "2020", EnumTreeType.checkData);
+
+            ValidDirNode countyNode = (ValidDirNode)((ValidDirNode)tree.ChildNodes.Single(n => n.Name == "450100南宁市")).ChildNodes.Single();
+            Assert.Equal(EnumVailidFileType.More, countyNode.ChildNodes.Single(n => n.Name == "说明.txt").VailidFileType);
+            if (vector)
+                Assert.Equal(EnumVailidFileType.LayerNameError, ((ValidDirNode)countyNode.ChildNodes.Single(n => n.Name == "1.矢量数据")).ChildNodes.Single(n => n.Name == "XZQ").VailidFileType);
+        }
+
         /// <summary>J24: the main window's structure check, no task open, asks for a delivery folder and shows its tree, each part with its state (layers by the shipped scheme).</summary>
         [Fact]
         public void StructureCheckShowsMissingRedundantAndMisnamedParts()
@@ -241,6 +262,53 @@ namespace Valralia.Tests.UI4
             Assert.Equal(new object[] { "450101", "101", 1200.0 }, rows[0]);
         }
 
+        /// <summary>J25: in the main indicator sheet a name or attribute not in the dictionary skips only its row or field; the rows after it are stored.</summary>
+        [Fact]
+        public void IndicatorSheetKeepsRowsAfterAnUnknownName()
+        {
+            string dir = TestData.NewFolder();
+            string xls = Path.Combine(dir, "zykzzb.xls");
+            string[][] cells = { new[] { "主要控制指标表" }, new[] { "指标", "基期年", "目标年", "规划目标年", "属性" }, new[] { "", "面积", "面积", "面积", "" },
+                new[] { "未列指标", "1", "2", "3", "约束性" }, new[] { "耕地保有量", "1200", "", "1000", "未列属性" }, new[] { "基本农田保护面积", "900", "850", "800", "约束性" } };
+            UI4Data.WriteSheet(xls, cells);
+
+            IWorkspace ws = TestData.NewWorkspace(Path.Combine(dir, "gh.mdb"));
+            esriFieldType d = esriFieldType.esriFieldTypeDouble;
+            TestData.AddTable(ws, "T_ZYKZZB", new[] { TestData.F("XZQDM"), TestData.F("ZBDM"), TestData.F("JQNMJ", d), TestData.F("JQMBNMJ", d), TestData.F("GHMBNMJ", d), TestData.F("ZBSXDM") });
+
+            Excel2Mdb import = new Excel2Mdb();
+            import.XZQDM = "450101";
+            string dic = Path.Combine(dir, "error.mdb");
+            File.Copy(Path.Combine(Application.StartupPath, "Template", "error.mdb"), dic);
+            Assert.True(CommonUtil.InitDB(dic));
+            DBHelper.GlobalDBHelper.DoSQL("insert into DicManager(F_DICKEY,F_DICNAME) values ('ZB','规划主要控制指标代码')");
+            DBHelper.GlobalDBHelper.DoSQL("insert into DicManager(F_DICKEY,F_DICNAME) values ('SX','规划主要控制指标属性代码')");
+            DBHelper.GlobalDBHelper.DoSQL("insert into DicDetail(F_ID,F_COCE,F_NAME,F_DICKEY) values (1,'101','耕地保有量','ZB')");
+            DBHelper.GlobalDBHelper.DoSQL("insert into DicDetail(F_ID,F_COCE,F_NAME,F_DICKEY) values (2,'102','基本农田保护面积','ZB')");
+            DBHelper.GlobalDBHelper.DoSQL("insert into DicDetail(F_ID,F_COCE,F_NAME,F_DICKEY) values (3,'1','约束性','SX')");
+
+            import.TDLYZYTKZBB2Mdb(xls, ws, "ZYKZZB");
+
+            List<object[]> rows = UI4Data.Rows(((IFeatureWorkspace)ws).OpenTable("T_ZYKZZB"), "XZQDM", "ZBDM", "JQNMJ", "JQMBNMJ", "GHMBNMJ", "ZBSXDM");
+            Assert.Equal(2, rows.Count);
+            Assert.Equal(new object[] { "450101", "101", 1200.0, 0.0, 1000.0, DBNull.Value }, rows[0]);
+            Assert.Equal(new object[] { "450101", "102", 900.0, 850.0, 800.0, "1" }, rows[1]);
+        }
+
+        /// <summary>J25: a sheet read with its header row as column names keeps its rows when an area cell is empty.</summary>
+        [Fact]
+        public void SheetWithEmptyAreaCellIsRead()
+        {
+            string xls = Path.Combine(TestData.NewFolder(), "mj.xls");
+            string[][] cells = { new[] { "ZBDM", "JQNMJ" }, new[] { "101", "" }, new[] { "102", "12.5" } };
+            UI4Data.WriteSheet(xls, cells);
+
+            DataTable table = Excel2Mdb.GetExcelTableByComEx(xls, 1);
+
+            Assert.NotNull(table);
+            Assert.Equal(new object[] { "101", DBNull.Value, "102", 12.5 }, table.Rows.Cast<DataRow>().SelectMany(r => r.ItemArray).ToArray());
+        }
+
         /// <summary>J26: a personal geodatabase is created and a shapefile's features copied into it, a field renamed by the map.</summary>
         [Fact]
         public void PersonalGeodatabaseReceivesShapefileFeatures()
@@ -326,6 +394,22 @@ namespace Valralia.Tests.UI4
             IFeatureClass back = ((IFeatureWorkspace)TestData.OpenWorkspace(Path.Combine(dir, "b.gdb"))).OpenFeatureClass("DLTB2");
             Assert.Equal("JBNT", back.FeatureDataset.Name);
             Assert.Equal(new[] { "水田", "旱地" }, UI4Data.Rows((ITable)back, "DLMC").Select(r => r[0]).ToArray());
+        }
+
+        /// <summary>J26: converting into a feature dataset the target does not hold puts the class straight into the workspace.</summary>
+        [Fact]
+        public void GeodatabaseClassIsConvertedIntoTheWorkspaceWhenTheDatasetIsMissing()
+        {
+            string dir = TestData.NewFolder();
+            IFeatureClass src = TestData.AddFeatureClass(TestData.NewWorkspace(Path.Combine(dir, "a.mdb")), "DLTB", esriGeometryType.esriGeometryPolygon,
+                new[] { TestData.F("DLMC") }, new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "水田" });
+            IFeatureWorkspace target = (IFeatureWorkspace)TestData.NewWorkspace(Path.Combine(dir, "b.gdb"));
+
+            Assert.True(DataProcessToolSeal.ConvertFeatureData(src, null, ref target, esriSpatialRelEnum.esriSpatialRelIntersects, "DLTB2", "JBNT"));
+
+            IFeatureClass back = ((IFeatureWorkspace)TestData.OpenWorkspace(Path.Combine(dir, "b.gdb"))).OpenFeatureClass("DLTB2");
+            Assert.Null(back.FeatureDataset);
+            Assert.Equal("水田", UI4Data.Rows((ITable)back, "DLMC").Single()[0]);
         }
 
         /// <summary>J27: the stored errors of a check item are listed in the error list and exported to XML from its toolbar.</summary>
@@ -451,6 +535,25 @@ namespace Valralia.Tests.UI4
             Assert.Equal(dir, value("文件夹"));
             Assert.Equal("文件型栅格", value("数据类型"));
             Assert.Equal(new[] { "215", "200", "100", "120" }, new[] { value("上"), value("下"), value("左"), value("右") });
+        }
+
+        /// <summary>J29: a projected raster exports its latitude of origin, not its central meridian, as 起始纬度.</summary>
+        [Fact]
+        public void ProjectedRasterExportsItsLatitudeOfOrigin()
+        {
+            string dir = TestData.NewFolder();
+            File.WriteAllText(Path.Combine(dir, "dem.asc"), "ncols 1\nnrows 1\nxllcorner 0\nyllcorner 0\ncellsize 5\n1\n");
+            IRasterDataset ds = ((IRasterWorkspace)new RasterWorkspaceFactoryClass().OpenFromFile(dir, 0)).OpenRasterDataset("dem.asc");
+            // CGCS2000 3-degree Gauss-Kruger zone at 114E: latitude of origin 0.
+            ((IRasterProps)ds.CreateDefaultRaster()).SpatialReference = new SpatialReferenceEnvironmentClass().CreateProjectedCoordinateSystem(4547);
+            string xml = Path.Combine(dir, "dem.xml");
+
+            UI4Data.WhenFileDialog(xml);
+            new LocalRasterPropetry(ds).ExportToXML();
+
+            XElement root = XDocument.Load(xml).Root;
+            Func<string, string> value = n => root.Descendants().First(e => e.Name.LocalName == n).Value;
+            Assert.Equal(new[] { "114", "0" }, new[] { value("中央经线"), value("起始纬度") });
         }
 
         /// <summary>J29: the link-point commands are enabled by the shared helper and delete its points.</summary>
