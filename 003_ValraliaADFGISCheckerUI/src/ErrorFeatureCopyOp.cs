@@ -239,12 +239,10 @@ namespace Valralia.ADF.GIS.CheckerUI
                             {
                                 string fieldName = aryCommonFields[i].ToString();
                                 // A failing field is swallowed, so one bad value does not stop the
-                                // other fields. The error fields are rewritten for every common
-                                // field.
+                                // other fields.
                                 try
                                 {
                                     CopyFieldValueByName(ref srcFeature, ref trgFB, fieldName);
-                                    SetErrorFieldValue(trgFB, pRow);
                                 }
                                 catch (System.Exception ex2)
                                 {
