@@ -69,25 +69,25 @@ namespace Valralia.ADF.GIS.Utility
         }
 
         /// <summary>
-        /// The projection zone of the sheet: <paramref name="ZoneNO"/> is the zone width (3 for 1:10,000 and
-        /// larger scales, otherwise 6) and <paramref name="MidDegree"/> the zone number holding the sheet's centre.
+        /// The projection zone of the sheet: <paramref name="zoneWidth"/> is the zone width (3 for 1:10,000 and
+        /// larger scales, otherwise 6) and <paramref name="zoneNumber"/> the zone number holding the sheet's centre.
         /// Both are 0 for an invalid number.
         /// </summary>
-        public static void GetZoneNO(string mapNumber, out int ZoneNO, out int MidDegree)
+        public static void GetZoneNO(string mapNumber, out int zoneWidth, out int zoneNumber)
         {
-            ZoneNO = 0; MidDegree = 0;
+            zoneWidth = 0; zoneNumber = 0;
             double w, s, e, n; int scale;
             if (!Parse(mapNumber, out w, out s, out e, out n, out scale)) return;
             double lon = (w + e) / 2;
             if (scale <= 10000)
             {
-                ZoneNO = 3;
-                MidDegree = (int)Math.Floor((lon + 1.5) / 3);
+                zoneWidth = 3;
+                zoneNumber = (int)Math.Floor((lon + 1.5) / 3);
             }
             else
             {
-                ZoneNO = 6;
-                MidDegree = (int)Math.Floor(lon / 6) + 1;
+                zoneWidth = 6;
+                zoneNumber = (int)Math.Floor(lon / 6) + 1;
             }
         }
 
