@@ -44,7 +44,7 @@ namespace Valralia.ADF.GIS.GeoDB
             IEnvelope env = new EnvelopeClass();
             env.PutCoords(point.X - tolerance, point.Y - tolerance, point.X + tolerance, point.Y + tolerance);
             env.SpatialReference = point.SpatialReference;
-            IdentifyMap(map, (IGeometry)env, layer, identifyType, out selected);
+            IdentifyMap(map, env, layer, identifyType, out selected);
         }
 
         /// <summary>Identifies the features that intersect the geometry: in the chosen layer, or in every visible feature layer.</summary>
