@@ -226,8 +226,7 @@ namespace ESRI.ArcGIS.Geodatabase
 
         internal virtual IEnumerable<string> ListTables(bool fcOnly)
         {
-            var names = Rows("SELECT name FROM sqlite_master WHERE type IN ('table','view') ORDER BY rowid").Select(r => (string)r[0]).Where(n => !GdbUtil.IsSys(n)).ToList();
-            return names;
+            return Rows("SELECT name FROM sqlite_master WHERE type IN ('table','view') ORDER BY rowid").Select(r => (string)r[0]).Where(n => !GdbUtil.IsSys(n)).ToList();
         }
         internal List<string> DatasetNames() => Rows("SELECT Name FROM GDB_Datasets ORDER BY rowid").Select(r => (string)r[0]).ToList();
 
