@@ -25,8 +25,8 @@ namespace ESRI.ArcGIS.Geometry
         public IProjection CreateProjection(int projectionType) => SrCodes.Projection(projectionType);
         public IPrimeMeridian CreatePrimeMeridian(int primeMeridianType)
         {
-            if (primeMeridianType != 8901) throw new ArgumentException("Unknown prime meridian code " + primeMeridianType);
-            return new PrimeMeridianClass { Name = "Greenwich", FactoryCode = 8901, Longitude = 0 };
+            if (primeMeridianType != (int)esriSRPrimeMType.esriSRPrimeM_Greenwich) throw new ArgumentException("Unknown prime meridian code " + primeMeridianType);
+            return new PrimeMeridianClass { Name = "Greenwich", FactoryCode = (int)esriSRPrimeMType.esriSRPrimeM_Greenwich, Longitude = 0 };
         }
         public ISpatialReference ConstructHighPrecisionSpatialReference(ISpatialReference inSR, int xyClusterTolerance, int zClusterTolerance, int mClusterTolerance)
         {
@@ -61,8 +61,8 @@ namespace ESRI.ArcGIS.Geometry
             {
                 Name = g.name, FactoryCode = code,
                 Datum = new DatumClass { Name = g.datum, FactoryCode = g.datumCode, Spheroid = new SpheroidClass { Name = s.name, FactoryCode = s.code, SemiMajorAxis = s.a, Flattening = 1 / s.invf } },
-                PrimeMeridian = new PrimeMeridianClass { Name = "Greenwich", FactoryCode = 8901 },
-                CoordinateUnit = (IAngularUnit)Unit(9102)
+                PrimeMeridian = new PrimeMeridianClass { Name = "Greenwich", FactoryCode = (int)esriSRPrimeMType.esriSRPrimeM_Greenwich },
+                CoordinateUnit = (IAngularUnit)Unit((int)esriSRUnitType.esriSRUnit_Degree)
             };
             r.ConstructFromHorizon(); r.SetDefaultXYResolution(); r.SetDefaultXYTolerance();
             return r;
@@ -136,8 +136,8 @@ namespace ESRI.ArcGIS.Geometry
             var r = new ProjectedCoordinateSystemClass
             {
                 Name = name, FactoryCode = code, GeographicCoordinateSystem = Gcs(g),
-                Projection = new ProjectionClass { Name = proj, FactoryCode = proj == "Gauss_Kruger" ? 43005 : 43006 },
-                CoordinateUnit = (ILinearUnit)Unit(9001)
+                Projection = new ProjectionClass { Name = proj, FactoryCode = proj == "Gauss_Kruger" ? (int)esriSRProjectionType.esriSRProjection_GaussKruger : (int)esriSRProjectionType.esriSRProjection_TransverseMercator },
+                CoordinateUnit = (ILinearUnit)Unit((int)esriSRUnitType.esriSRUnit_Meter)
             };
             r.SetParam("False_Easting", fe); r.SetParam("False_Northing", fn); r.SetParam("Central_Meridian", cm);
             r.SetParam("Scale_Factor", k); r.SetParam("Latitude_Of_Origin", 0);
@@ -291,10 +291,10 @@ namespace ESRI.ArcGIS.Geometry
             if (sn != null) sph.FactoryCode = Authority(sn);
             g.Datum = new DatumClass { Name = dn == null ? "" : Str(dn, 0), Spheroid = sph, FactoryCode = dn == null ? 0 : Authority(dn) };
             var pm = Child(n, "PRIMEM");
-            g.PrimeMeridian = new PrimeMeridianClass { Name = pm == null ? "Greenwich" : Str(pm, 0), Longitude = pm == null ? 0 : Dbl(pm, 1), FactoryCode = pm != null && Str(pm, 0) == "Greenwich" ? 8901 : 0 };
+            g.PrimeMeridian = new PrimeMeridianClass { Name = pm == null ? "Greenwich" : Str(pm, 0), Longitude = pm == null ? 0 : Dbl(pm, 1), FactoryCode = pm != null && Str(pm, 0) == "Greenwich" ? (int)esriSRPrimeMType.esriSRPrimeM_Greenwich : 0 };
             var un = Child(n, "UNIT");
             double rpu = un == null ? Math.PI / 180 : Dbl(un, 1);
-            g.CoordinateUnit = new AngularUnitClass { Name = un == null ? "Degree" : Str(un, 0), RadiansPerUnit = rpu, FactoryCode = Math.Abs(rpu - Math.PI / 180) < 1e-12 ? 9102 : 0 };
+            g.CoordinateUnit = new AngularUnitClass { Name = un == null ? "Degree" : Str(un, 0), RadiansPerUnit = rpu, FactoryCode = Math.Abs(rpu - Math.PI / 180) < 1e-12 ? (int)esriSRUnitType.esriSRUnit_Degree : 0 };
             g.FactoryCode = Authority(n);
             if (g.FactoryCode == 0) g.FactoryCode = SrCodes.CodeOf(g.Name, false);
             g.ConstructFromHorizon(); g.SetDefaultXYResolution(); g.SetDefaultXYTolerance();
@@ -308,12 +308,12 @@ namespace ESRI.ArcGIS.Geometry
             p.GeographicCoordinateSystem = gn == null ? null : Geographic(gn);
             var pr = Child(n, "PROJECTION");
             string pname = pr == null ? "" : EsriName(Str(pr, 0));
-            p.Projection = new ProjectionClass { Name = pname, FactoryCode = pname == "Gauss_Kruger" ? 43005 : pname == "Transverse_Mercator" ? 43006 : 0 };
+            p.Projection = new ProjectionClass { Name = pname, FactoryCode = pname == "Gauss_Kruger" ? (int)esriSRProjectionType.esriSRProjection_GaussKruger : pname == "Transverse_Mercator" ? (int)esriSRProjectionType.esriSRProjection_TransverseMercator : 0 };
             foreach (var prm in n.Args.OfType<Node>().Where(c => string.Equals(c.Key, "PARAMETER", StringComparison.OrdinalIgnoreCase)))
                 p.Parameters.Add(new ParameterClass { Name = EsriName(Str(prm, 0)), Value = Dbl(prm, 1) });
             var un = n.Args.OfType<Node>().LastOrDefault(c => string.Equals(c.Key, "UNIT", StringComparison.OrdinalIgnoreCase));
             double mpu = un == null ? 1 : Dbl(un, 1);
-            p.CoordinateUnit = new LinearUnitClass { Name = un == null ? "Meter" : Str(un, 0), MetersPerUnit = mpu, FactoryCode = mpu == 1 ? 9001 : 0 };
+            p.CoordinateUnit = new LinearUnitClass { Name = un == null ? "Meter" : Str(un, 0), MetersPerUnit = mpu, FactoryCode = mpu == 1 ? (int)esriSRUnitType.esriSRUnit_Meter : 0 };
             p.FactoryCode = Authority(n);
             if (p.FactoryCode == 0) p.FactoryCode = SrCodes.CodeOf(p.Name, true);
             p.ConstructFromHorizon(); p.SetDefaultXYResolution(); p.SetDefaultXYTolerance();
