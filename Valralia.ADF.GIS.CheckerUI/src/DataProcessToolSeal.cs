@@ -3126,7 +3126,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 string mName = srcList[i].ToString();
                 // Both lists hold upper-cased names, so the comparison ignores the case used in
                 // each class.
-                if (desList.Contains((object)mName.ToUpper()))
+                if (desList.Contains(mName.ToUpper()))
                 {
                     fldSrc = GetFieldByFieldName(mName, ref srcClass).Name;
                     fldDes = GetFieldByFieldName(mName, ref desClass).Name;
@@ -3160,7 +3160,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             for (int i = 0; i < srcList.Count; i++)
             {
                 string mName = srcList[i].ToString();
-                if (desList.Contains((object)mName.ToUpper()))
+                if (desList.Contains(mName.ToUpper()))
                 {
                     fldSrc=GetFieldByFieldName(mName, ref srcClass);
                     fldDes=GetFieldByFieldName(mName, ref desClass);
@@ -3279,7 +3279,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             for (i = 0; i < pFields.FieldCount; i++)
             {
                 pField = pFields.get_Field(i);
-                if (!pNFlds.Contains((object)pField.Name.ToUpper()))
+                if (!pNFlds.Contains(pField.Name.ToUpper()))
                 {
                     pVsFlds.Add(pField.Name.ToUpper());
                 }
@@ -3306,7 +3306,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             for (i = 0; i < pFields.FieldCount; i++)
             {
                 pField = pFields.get_Field(i);
-                if (!pNFlds.Contains((object)pField.Name.ToUpper()))
+                if (!pNFlds.Contains(pField.Name.ToUpper()))
                 {
                     pVsFlds.Add(pField.Name.ToUpper());
                 }

@@ -1736,7 +1736,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 CheckGeometry pCheckGeometry = new CheckGeometry();
                 string strTableName = "ResultTable";
 
-                pCheckGeometry.in_features = (object)inFeatures;
+                pCheckGeometry.in_features = inFeatures;
                 pCheckGeometry.out_table = topoWks.PathName + "\\" + strTableName;
 
                 pGP.Execute(pCheckGeometry, null);
