@@ -78,7 +78,7 @@ namespace Valralia.ADF.GIS.CheckerUI.TaskView
                 if (xmlDoc.DocumentElement.HasChildNodes)
                 {
                     int count = xmlDoc.DocumentElement.ChildNodes.Count;
-                    int num2 = 0;
+                    int childCount = 0;
                     XmlNode node = null;
                     for (int i = 0; i < count; i++)
                     {
@@ -96,14 +96,14 @@ namespace Valralia.ADF.GIS.CheckerUI.TaskView
                             //图层的数量
                             if (node.HasChildNodes)
                             {
-                                num2 = node.ChildNodes.Count;
-                                for (int k = 0; k < num2; k++)
+                                childCount = node.ChildNodes.Count;
+                                for (int k = 0; k < childCount; k++)
                                 {
-                                    XmlNode node3 = node.ChildNodes[k];
+                                    XmlNode childNode = node.ChildNodes[k];
                                     // Children without a recognised GeometryType come back as null
                                     // and are left out, which is how non-layer entries under a
                                     // Dataset are passed over.
-                                    MyLayer layer = GetLayerFromNode(node3);
+                                    MyLayer layer = GetLayerFromNode(childNode);
                                     if (layer != null)
                                     {
                                         // Keys must be unique. A repeated layer name makes Add
@@ -378,33 +378,33 @@ namespace Valralia.ADF.GIS.CheckerUI.TaskView
         {
             try
             {
-                string str = "";
-                string str2 = "";
-                string str3 = "";
-                string str4 = "";
-                string str5 = "";
+                string nameText = "";
+                string aliasNameText = "";
+                string typeText = "";
+                string lengthText = "";
+                string precisionText = "";
                 // Missing child elements stay "". If a name repeats, the last one wins.
                 foreach (XmlNode node in node_Field.ChildNodes)
                 {
                     if (node.Name == "Name")
                     {
-                        str = node.InnerText;
+                        nameText = node.InnerText;
                     }
                     if (node.Name == "AliasName")
                     {
-                        str2 = node.InnerText;
+                        aliasNameText = node.InnerText;
                     }
                     if (node.Name == "Type")
                     {
-                        str3 = node.InnerText;
+                        typeText = node.InnerText;
                     }
                     if (node.Name == "Length")
                     {
-                        str4 = node.InnerText;
+                        lengthText = node.InnerText;
                     }
                     if (node.Name == "Precision")
                     {
-                        str5 = node.InnerText;
+                        precisionText = node.InnerText;
                     }
                 }
                 MyField field = new MyField();
@@ -413,11 +413,11 @@ namespace Valralia.ADF.GIS.CheckerUI.TaskView
                     // Name and AliasName are assigned crosswise here, and GetFieldAliasName
                     // matches FieldName against its argument, so the two must be read as one pair
                     // when either changes.
-                    field.FieldName = str2;
-                    field.FieldAliasName = str;
+                    field.FieldName = aliasNameText;
+                    field.FieldAliasName = nameText;
                     // Type text not listed below leaves FieldType at its default of String. Only
                     // the numeric and text cases read Length or Precision.
-                    switch (str3)
+                    switch (typeText)
                     {
                         case "短整型":
                             field.FieldType = esriFieldType.esriFieldTypeSmallInteger;
@@ -433,14 +433,14 @@ namespace Valralia.ADF.GIS.CheckerUI.TaskView
                             // Convert.ToInt32("") throws FormatException, so the field is logged
                             // and dropped. For example, Length "8" with Precision "2" gives
                             // precision 8 and scale 2.
-                            field.FieldPrecision = Convert.ToInt32(str4);
-                            field.FieldScale = Convert.ToInt32(str5);
+                            field.FieldPrecision = Convert.ToInt32(lengthText);
+                            field.FieldScale = Convert.ToInt32(precisionText);
                             break;
 
                         case "双精度":
                             field.FieldType = esriFieldType.esriFieldTypeDouble;
-                            field.FieldPrecision = Convert.ToInt32(str4);
-                            field.FieldScale = Convert.ToInt32(str5);
+                            field.FieldPrecision = Convert.ToInt32(lengthText);
+                            field.FieldScale = Convert.ToInt32(precisionText);
                             break;
 
                         case "文本型":
@@ -448,7 +448,7 @@ namespace Valralia.ADF.GIS.CheckerUI.TaskView
                                 field.FieldType = esriFieldType.esriFieldTypeString;
                                 // For example, Length "50" gives FieldLength 50. If Length is
                                 // absent, this throws and the field is dropped.
-                                field.FieldLength = Convert.ToInt32(str4);
+                                field.FieldLength = Convert.ToInt32(lengthText);
                                 break;
                             }
                         case "日期型":
