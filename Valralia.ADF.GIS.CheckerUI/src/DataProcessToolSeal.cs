@@ -3190,9 +3190,9 @@ namespace Valralia.ADF.GIS.CheckerUI
         {
             // FindField returns -1 for an unknown name, and get_Field(-1) then throws, so the name
             // must exist in the class.
-            int num = fc.FindField(name);
+            int fieldIndex = fc.FindField(name);
             IFields pFields = fc.Fields;
-            IField pField = pFields.get_Field(num);
+            IField pField = pFields.get_Field(fieldIndex);
             return pField;
         }
         /// <summary>
@@ -3231,9 +3231,9 @@ namespace Valralia.ADF.GIS.CheckerUI
         public static IField GetFieldByFieldName(string name, ref IFeature fc)
         {
             // As with the class overload, the name must exist, because get_Field(-1) throws.
-            int num = fc.Fields.FindField(name);
+            int fieldIndex = fc.Fields.FindField(name);
             IFields pFields = fc.Fields;
-            IField pField = pFields.get_Field(num);
+            IField pField = pFields.get_Field(fieldIndex);
             return pField;
         }
         /// <summary>
