@@ -678,8 +678,8 @@ sum(HCJBNTJSYD) as HCJBNTJSYD,sum(HCJBNTQTYD)as HCJBNTQTYD from GDAreaCountEx gr
                 // Worksheets are indexed from 1 in Excel, so this takes the first sheet.
                 Worksheet sheet1 = (Worksheet)book.Worksheets.get_Item(1);
 
-                Range range7 = (Range)sheet1.Rows.get_Item(row, Type.Missing);
-                range7.Delete(XlInsertShiftDirection.xlShiftDown);
+                Range rowRange = (Range)sheet1.Rows.get_Item(row, Type.Missing);
+                rowRange.Delete(XlInsertShiftDirection.xlShiftDown);
 
                 book.Save();
             }

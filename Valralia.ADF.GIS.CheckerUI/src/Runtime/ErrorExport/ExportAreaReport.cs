@@ -397,9 +397,9 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime.ErrorExport
             {
                 // Quit gets false so Word does not keep unsaved changes. The document was already
                 // saved above.
-                object missing1 = false;
+                object saveChanges = false;
                 wordDoc.Close(ref missing, ref missing, ref missing);
-                wordApp.Quit(ref missing1, ref missing, ref missing);
+                wordApp.Quit(ref saveChanges, ref missing, ref missing);
                 if (System.Runtime.InteropServices.Marshal.IsComObject(wordApp)) System.Runtime.InteropServices.Marshal.ReleaseComObject(wordApp);
             }
         }
