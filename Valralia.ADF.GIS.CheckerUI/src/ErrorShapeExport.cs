@@ -189,17 +189,17 @@ namespace Valralia.ADF.GIS.CheckerUI
 
                 //创建错误点 线 面及错误属性表
                 IFeatureClass pFeaClsPoint =
-                    ExportUtility.CreateFeatureClass(targetWorkspace as object, "点错误", pGeo.SpatialReference,
+                    ExportUtility.CreateFeatureClass(targetWorkspace, "点错误", pGeo.SpatialReference,
                     esriFeatureType.esriFTSimple, esriGeometryType.esriGeometryPoint, null, null, null, "");
                 lstFea.Add(pFeaClsPoint);
 
                 IFeatureClass pFeaClsLine =
-                    ExportUtility.CreateFeatureClass(targetWorkspace as object, "线错误", pGeo.SpatialReference,
+                    ExportUtility.CreateFeatureClass(targetWorkspace, "线错误", pGeo.SpatialReference,
                     esriFeatureType.esriFTSimple, esriGeometryType.esriGeometryPolyline, null, null, null, "");
                 lstFea.Add(pFeaClsLine);
 
                 IFeatureClass pFeaClsPolygon =
-                    ExportUtility.CreateFeatureClass(targetWorkspace as object, "面错误", pGeo.SpatialReference,
+                    ExportUtility.CreateFeatureClass(targetWorkspace, "面错误", pGeo.SpatialReference,
                     esriFeatureType.esriFTSimple, esriGeometryType.esriGeometryPolygon, null, null, null, "");
                 lstFea.Add(pFeaClsPolygon);
 
