@@ -1157,9 +1157,8 @@ namespace Valralia.ADF.GIS.CheckerUI
             // ignores case.
             string expression = "^" + modelName.Replace("*", @"\d").Replace("#", ".*") + "$";
 
-            string temp = System.IO.Path.GetFileName(RealName);
-            bool bres = Regex.IsMatch(temp, expression, RegexOptions.IgnoreCase);
-            return bres;
+            string fileName = System.IO.Path.GetFileName(RealName);
+            return Regex.IsMatch(fileName, expression, RegexOptions.IgnoreCase);
         }
 
         private void CheckNodesValid(string rootpath, GwDataObject gwDataObject)

@@ -91,8 +91,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             }
 
             IDataset pDataset = (IDataset)pFeatureClass;
-            string p_InstanceName = pDataset.Name;
-            return p_InstanceName;
+            return pDataset.Name;
         }
 
 
