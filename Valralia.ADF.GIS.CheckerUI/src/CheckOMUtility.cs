@@ -923,11 +923,11 @@ namespace Valralia.ADF.GIS.CheckerUI
         /// </summary>
         /// <param name="sCheckOM"></param>
         /// <param name="pObject"></param>
-        public static void SaveAs(enumCheckOMType sCheckOM, object pObject, ref bool flag)
+        public static void SaveAs(enumCheckOMType sCheckOM, object pObject, ref bool saved)
         {
             try
             {
-                flag = false;
+                saved = false;
                 InitDialogEx(sCheckOM);
                 if (SaveDlg.ShowDialog() == DialogResult.OK)
                 {
@@ -946,7 +946,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                         (pObject as GwDataObject).Name = strName;
                     }
                     SerializationUtility.SerializationBin(pObject, strFileName);
-                    flag = true;
+                    saved = true;
                 }
             }
             catch (Exception e)

@@ -109,15 +109,15 @@ namespace Valralia.ADF.GIS.CheckerUI
         /// 限制小论位数
         /// </summary>
         /// <param name="txt"></param>
-        /// <param name="num"></param>
+        /// <param name="decimals"></param>
         /// <returns></returns>
-        public static string GetRangeDecimal(string txt, int num)
+        public static string GetRangeDecimal(string txt, int decimals)
         {
             try
             {
                 if (txt.Contains("-"))
                 {
-                    // Scientific-notation path, for example "1.5E-3" with num 2 gives 1.5 times
+                    // Scientific-notation path, for example "1.5E-3" with decimals 2 gives 1.5 times
                     // 0.001, which is 0.0015, then 0.00 and "0.00". Text holding a minus sign but
                     // no "E", such as a plain "-3.14", makes Substring throw, so the catch returns
                     // the text unchanged.
@@ -127,7 +127,7 @@ namespace Valralia.ADF.GIS.CheckerUI
 
                     double _Val = _A * _C;
 
-                    txt = Math.Round(_Val, num).ToString("F" + num);
+                    txt = Math.Round(_Val, decimals).ToString("F" + decimals);
                     return txt;
                 }
                 Decimal _Vl = 0;
@@ -135,13 +135,13 @@ namespace Valralia.ADF.GIS.CheckerUI
                 // with no minus sign also becomes "0".
                 Decimal.TryParse(txt, out _Vl);
 
-                // Decimal rounding here sends midpoints to the even digit, so "2.345" with num 2
+                // Decimal rounding here sends midpoints to the even digit, so "2.345" with decimals 2
                 // gives 2.34.
-                _Vl = Math.Round(_Vl, num);
+                _Vl = Math.Round(_Vl, decimals);
                 if (_Vl != 0)
                 {
                     // "0.######" drops trailing zeros and keeps at most six places, so "3.10" with
-                    // num 2 returns "3.1".
+                    // decimals 2 returns "3.1".
                     return _Vl.ToString("0.######");
                 }
                 // Zero skips the trimming format and prints with the decimal's own scale.
