@@ -15,7 +15,7 @@ using Valralia.ADF.GIS.CheckerUI.Runtime;
 using Xunit;
 using static Valralia.Tests.UI1Data;
 
-namespace Valralia.Tests.UI1
+namespace Valralia.Tests.WorkArea
 {
     /// <summary>J2-J7 from the main window's buttons on a task made through the task list.</summary>
     public class WorkAreaTests : IDisposable
