@@ -13,7 +13,7 @@ using Valralia.ADF.GIS.CheckerUI;
 using Valralia.ADF.GIS.CheckerUI.Runtime;
 using Xunit;
 
-namespace Valralia.Tests.UI2
+namespace Valralia.Tests.ResultsAndTools
 {
     /// <summary>J12, J13, J21, J22: check log, settings, geometry check, DOM edge join.</summary>
     public class ToolTests

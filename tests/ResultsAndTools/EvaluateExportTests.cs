@@ -14,7 +14,7 @@ using Valralia.ADF.GIS.CheckerUI.Runtime.Evaluate.UI;
 using Valralia.ADF.GIS.CheckerUI.SchemeView;
 using Xunit;
 
-namespace Valralia.Tests.UI2
+namespace Valralia.Tests.ResultsAndTools
 {
     /// <summary>J8-J11: evaluation, Word statistics, task export and scheme view, each from its ribbon button.</summary>
     public class EvaluateExportTests
