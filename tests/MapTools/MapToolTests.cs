@@ -14,7 +14,7 @@ using Valralia.ADF.GIS.CheckerUI.Runtime;
 using Valralia.ADF.GIS.OpenDataDialog;
 using Xunit;
 
-namespace Valralia.Tests.UI3
+namespace Valralia.Tests.MapTools
 {
     /// <summary>The main window sized as on a screen, and driving its dialogs.</summary>
     internal static class Ui

@@ -16,7 +16,7 @@ using Valralia.ADF.GIS.CheckerUI.Private.TaskMgr;
 using Valralia.ADF.GIS.CheckerUI.Runtime.AreaCount;
 using Xunit;
 
-namespace Valralia.Tests.UI3
+namespace Valralia.Tests.MapTools
 {
     /// <summary>J19-J20 on the task the user opened: its sheet's frame, feature counts and farmland area statistics.</summary>
     public class TaskToolTests : IDisposable
