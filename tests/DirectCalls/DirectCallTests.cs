@@ -22,10 +22,10 @@ using Valralia.ADF.GIS.CheckerUI.Runtime.LogManager;
 using Valralia.ADF.MIS.DB.Public;
 using Xunit;
 
-namespace Valralia.Tests.UI4
+namespace Valralia.Tests.DirectCalls
 {
     /// <summary>J23-J30: public calls of the UI part that the program does not reach.</summary>
-    public class UI4Tests
+    public class DirectCallTests
     {
         /// <summary>J23: a scheme is named in FormNew, saved, and opened again through the open dialog.</summary>
         [Fact]
