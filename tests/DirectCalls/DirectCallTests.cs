@@ -115,7 +115,7 @@ namespace Valralia.Tests.DirectCalls
                 File.WriteAllText(Path.Combine(docs, "说明.txt"), "x");
                 IWorkspace ws = TestData.NewWorkspace(Path.Combine(root, "450100南宁市", "450102兴宁区", "1.矢量数据", "4501022020sde.mdb"));
                 TestData.AddFeatureClass(ws, "DLTB", esriGeometryType.esriGeometryPolygon, new[] { TestData.F("DLBM") });
-                session.Form = UI1Data.StartMain();
+                session.Form = WorkAreaData.StartMain();
 
                 UI2Session.WhenFolderDialog(root);
                 session.Click("CheckDataStructure");

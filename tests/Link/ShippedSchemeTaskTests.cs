@@ -12,7 +12,7 @@ using Valralia.ADF.MIS.DB.Public;
 using Valralia.ADF.MIS.DB.Public.Interface;
 using Xunit;
 using static Valralia.Tests.TestData;
-using static Valralia.Tests.UI1Data;
+using static Valralia.Tests.WorkAreaData;
 
 namespace Valralia.Tests.Link
 {
@@ -38,33 +38,33 @@ namespace Valralia.Tests.Link
             AddTable(ws, "JBNTXZDJB", new[] { F("XZQDM") }, new object[] { "420100" });
             string scheme = Path.Combine(Application.StartupPath, "Scheme", "基本检查方案.ckschm");
 
-            var form = UI1Data.StartMain();
+            var form = WorkAreaData.StartMain();
             CheckTask created = null;
             try
             {
-                UI1Data.WhenShown<FormTaskList>(list =>
+                WorkAreaData.WhenShown<FormTaskList>(list =>
                 {
-                    UI1Data.WhenShown<FormNewTask>(dlg =>
+                    WorkAreaData.WhenShown<FormNewTask>(dlg =>
                     {
-                        List<TextBox> boxes = UI1Data.All(dlg).OfType<TextBox>().ToList();
+                        List<TextBox> boxes = WorkAreaData.All(dlg).OfType<TextBox>().ToList();
                         boxes[0].Text = name;
                         boxes[1].Text = work;
                         boxes[3].Text = mdb;
                         boxes[4].Text = scheme;
-                        UI1Data.ClickButton(dlg, "确定");
+                        WorkAreaData.ClickButton(dlg, "确定");
                     });
-                    UI1Data.ClickButton(list, "新建");
+                    WorkAreaData.ClickButton(list, "新建");
                     created = list.SelectedTask;
-                    UI1Data.ClickButton(list, "关闭");
+                    WorkAreaData.ClickButton(list, "关闭");
                 });
                 form.Buttons["InitSelectTask"].PerformClick();
                 // The program is started again: the task is read back from its .cktsk and opened.
-                UI1Data.CloseOthers(form);
-                form = UI1Data.StartMain();
-                UI1Data.WhenShown<FormTaskList>(list =>
+                WorkAreaData.CloseOthers(form);
+                form = WorkAreaData.StartMain();
+                WorkAreaData.WhenShown<FormTaskList>(list =>
                 {
-                    foreach (ListViewItem item in UI1Data.All(list).OfType<ListView>().First().Items) item.Selected = ((CheckTask)item.Tag).Name == name;
-                    UI1Data.ClickButton(list, "打开");
+                    foreach (ListViewItem item in WorkAreaData.All(list).OfType<ListView>().First().Items) item.Selected = ((CheckTask)item.Tag).Name == name;
+                    WorkAreaData.ClickButton(list, "打开");
                 });
                 form.Buttons["InitSelectTask"].PerformClick();
                 CheckTask task = ApplicationUtility.CurrentRuntime.CurrentTask;
@@ -73,11 +73,11 @@ namespace Valralia.Tests.Link
                 Assert.NotSame(created, task);
 
                 string log = null;
-                UI1Data.WhenShown<Form>(dlg =>
+                WorkAreaData.WhenShown<Form>(dlg =>
                 {
-                    UI1Data.ClickButton(dlg, "开始检查");
-                    log = UI1Data.All(dlg).OfType<Valralia.ADF.GIS.CheckerUI.Runtime.UCBatchExcuteRuntime>().Single().LogText;
-                    UI1Data.ClickButton(dlg, "关闭");
+                    WorkAreaData.ClickButton(dlg, "开始检查");
+                    log = WorkAreaData.All(dlg).OfType<Valralia.ADF.GIS.CheckerUI.Runtime.UCBatchExcuteRuntime>().Single().LogText;
+                    WorkAreaData.ClickButton(dlg, "关闭");
                 }, f => f.Name == "AutoForm");
                 form.Buttons["InitExcuteAutoCheck"].PerformClick();
 
@@ -91,23 +91,23 @@ namespace Valralia.Tests.Link
 
                 // 全部数据 into the map, 自动检查结果, the dangle item, 定位 on its first dangle: the view centres on that point.
                 var area = form.MainPanel.Controls.OfType<Valralia.ADF.GIS.CheckerUI.Runtime.UCMapPreviewControl>().Single();
-                ListBox schemes = UI1Data.All(area).OfType<ListBox>().First(l => l.Items.Count > 0 && l.Items[0].ToString() == "全部数据");
+                ListBox schemes = WorkAreaData.All(area).OfType<ListBox>().First(l => l.Items.Count > 0 && l.Items[0].ToString() == "全部数据");
                 schemes.SelectedIndex = 0;
                 Raise(schemes, "OnDoubleClick", System.EventArgs.Empty);
                 form.Buttons["InitAutoCheck"].PerformClick();
-                TreeView tree = UI1Data.All(area).OfType<Valralia.ADF.GIS.CheckerUI.Runtime.UCErrorResultEx>().Single().Tree;
+                TreeView tree = WorkAreaData.All(area).OfType<Valralia.ADF.GIS.CheckerUI.Runtime.UCErrorResultEx>().Single().Tree;
                 TreeNode node = tree.Nodes.Cast<TreeNode>().SelectMany(Flatten).Single(n => (n.Tag as CheckItem)?.CheckItemCode == "D001");
                 Raise(tree, "OnNodeMouseDoubleClick", new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 2, 0, 0));
-                var list = UI1Data.All(form).OfType<Valralia.ADF.GIS.CheckerUI.Runtime.UCErrorList>().Single();
+                var list = WorkAreaData.All(form).OfType<Valralia.ADF.GIS.CheckerUI.Runtime.UCErrorList>().Single();
                 IPoint dangle = (IPoint)ErrorLoactionInfo.GetLocationInfo(list.FocusedError.ID).Element.Geometry;
-                UI1Data.All(list).OfType<ToolStrip>().First().Items.Cast<ToolStripItem>().First(i => i.Text == "定位").PerformClick();
+                WorkAreaData.All(list).OfType<ToolStrip>().First().Items.Cast<ToolStripItem>().First(i => i.Text == "定位").PerformClick();
                 IEnvelope extent = area.UCMapPreview.MainMap.Extent;
                 Assert.Equal(dangle.X, (extent.XMin + extent.XMax) / 2, 3);
                 Assert.Equal(dangle.Y, (extent.YMin + extent.YMax) / 2, 3);
             }
             finally
             {
-                UI1Data.CloseOthers(form);
+                WorkAreaData.CloseOthers(form);
                 string folder = Path.Combine(Application.StartupPath, "CheckTasks", Path.GetFileName(work));
                 if (Directory.Exists(folder)) Directory.Delete(folder, true);
             }

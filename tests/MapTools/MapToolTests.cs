@@ -37,7 +37,7 @@ namespace Valralia.Tests.MapTools
             form.Dispose();
         }
 
-        public static T Find<T>(Control c, string name) where T : Control => UI1Data.All(c).OfType<T>().First(x => x.Name == name);
+        public static T Find<T>(Control c, string name) where T : Control => WorkAreaData.All(c).OfType<T>().First(x => x.Name == name);
     }
 
     /// <summary>J14-J19: the map tools of the main window, each run from its ribbon button, on data the user adds.</summary>
@@ -60,7 +60,7 @@ namespace Valralia.Tests.MapTools
         private void Click(string button) => _form.Buttons[button].PerformClick();
 
         /// <summary>A dock panel of the work area, by its title.</summary>
-        private Control Panel(string title) => UI1Data.All(_workArea).OfType<Label>().First(l => l.Text == title).Parent.Parent;
+        private Control Panel(string title) => WorkAreaData.All(_workArea).OfType<Label>().First(l => l.Text == title).Parent.Parent;
 
         private static void PressEnter(Control c) =>
             typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { new KeyEventArgs(Keys.Enter) });
@@ -84,14 +84,14 @@ namespace Valralia.Tests.MapTools
         /// <summary>Adds data through the open-data dialog as a user does: types the location, picks the names, OK.</summary>
         private void AddData(string location, params string[] names)
         {
-            UI1Data.WhenShown<GwOpenDataDialog>(dlg =>
+            WorkAreaData.WhenShown<GwOpenDataDialog>(dlg =>
             {
-                TextBox path = UI1Data.All(dlg).OfType<TextBox>().Single();
+                TextBox path = WorkAreaData.All(dlg).OfType<TextBox>().Single();
                 path.Text = location;
                 PressEnter(path);
-                ListView list = UI1Data.All(dlg).OfType<ListView>().Single();
+                ListView list = WorkAreaData.All(dlg).OfType<ListView>().Single();
                 foreach (ListViewItem item in list.Items) item.Selected = names.Contains(item.Text);
-                UI1Data.All(dlg).OfType<Button>().Single(b => b.Text == "确定").PerformClick();
+                WorkAreaData.All(dlg).OfType<Button>().Single(b => b.Text == "确定").PerformClick();
             });
             Click("InitAddData");
         }
@@ -119,11 +119,11 @@ namespace Valralia.Tests.MapTools
             Click("View_EagleVisible");
             Assert.False(scheme.Visible);
             Assert.True(toc.Visible);
-            Assert.Equal(layers, UI1Data.All(toc).OfType<TreeView>().Single().Nodes.Cast<TreeNode>().Select(n => n.Text));
+            Assert.Equal(layers, WorkAreaData.All(toc).OfType<TreeView>().Single().Nodes.Cast<TreeNode>().Select(n => n.Text));
             Assert.True(eagle.Visible);
-            Assert.Equal(layers.Length, UI1Data.All(eagle).OfType<AxMapControl>().Single().LayerCount);
+            Assert.Equal(layers.Length, WorkAreaData.All(eagle).OfType<AxMapControl>().Single().LayerCount);
             // Closing the legend panel itself releases its button.
-            UI1Data.All(toc).OfType<Button>().Single(b => b.Text == "×").PerformClick();
+            WorkAreaData.All(toc).OfType<Button>().Single(b => b.Text == "×").PerformClick();
             Assert.False(toc.Visible);
             Assert.False(_form.Buttons["View_MapLegendVisible"].Down);
             Assert.True(_form.Buttons["View_EagleVisible"].Down);
@@ -221,7 +221,7 @@ namespace Valralia.Tests.MapTools
             ComboBox layers = Ui.Find<ComboBox>(dlg, "cmbLayer");
             layers.SelectedIndex = layers.Items.IndexOf(layer);
             DoubleClick(Ui.Find<ListBox>(dlg, "lstFields"), field);
-            UI1Data.All(dlg).OfType<Button>().Single(b => b.Text == "=").PerformClick();
+            WorkAreaData.All(dlg).OfType<Button>().Single(b => b.Text == "=").PerformClick();
             Ui.Find<Button>(dlg, "btnUnique").PerformClick();
             DoubleClick(Ui.Find<ListBox>(dlg, "lstValues"), value);
             Assert.Equal(field + " = " + value, Ui.Find<TextBox>(dlg, "txtWhere").Text);
@@ -238,7 +238,7 @@ namespace Valralia.Tests.MapTools
             Assert.Equal(new[] { 1 }, Selected("DLTB"));
 
             // The points that lie within the selected parcel.
-            UI1Data.WhenShown<Valralia.ADF.GIS.GeoQuery.SpatialQueryDialog>(dlg =>
+            WorkAreaData.WhenShown<Valralia.ADF.GIS.GeoQuery.SpatialQueryDialog>(dlg =>
             {
                 CheckedListBox targets = Ui.Find<CheckedListBox>(dlg, "lstLayers");
                 targets.SetItemChecked(targets.Items.IndexOf("DLTB"), false);
@@ -252,7 +252,7 @@ namespace Valralia.Tests.MapTools
             // Within 8 of point 3: the point itself and parcel 2 (5 away), not parcel 1.
             Map.Map.ClearSelection();
             SqlSelect("XZDW", "GB", "'1003'");
-            UI1Data.WhenShown<Valralia.ADF.GIS.GeoQuery.BufferDialog>(dlg =>
+            WorkAreaData.WhenShown<Valralia.ADF.GIS.GeoQuery.BufferDialog>(dlg =>
             {
                 Ui.Find<NumericUpDown>(dlg, "numDistance").Value = 8;
                 Ui.Find<Button>(dlg, "btnOK").PerformClick();
@@ -349,7 +349,7 @@ namespace Valralia.Tests.MapTools
         public void J19_InvalidSheetNumberDrawsNoFrame()
         {
             bool stayedOpen = false;
-            UI1Data.WhenShown<FormDrawFrameInMap>(dlg =>
+            WorkAreaData.WhenShown<FormDrawFrameInMap>(dlg =>
             {
                 Ui.Find<TextBox>(dlg, "txtMapNumbers").Text = "J50D003005 X99Z";
                 Ui.Find<Button>(dlg, "btnOK").PerformClick();

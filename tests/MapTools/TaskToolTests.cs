@@ -67,10 +67,10 @@ namespace Valralia.Tests.MapTools
             new FileCheckTaskOper(string.Empty).SaveTask(_task);
 
             _form = Ui.Start();
-            UI1Data.WhenShown<FormTaskList>(dlg =>
+            WorkAreaData.WhenShown<FormTaskList>(dlg =>
             {
-                foreach (ListViewItem item in UI1Data.All(dlg).OfType<ListView>().First().Items) item.Selected = ((CheckTask)item.Tag).Name == _task.Name;
-                UI1Data.All(dlg).OfType<Button>().First(b => b.Text == "打开").PerformClick();
+                foreach (ListViewItem item in WorkAreaData.All(dlg).OfType<ListView>().First().Items) item.Selected = ((CheckTask)item.Tag).Name == _task.Name;
+                WorkAreaData.All(dlg).OfType<Button>().First(b => b.Text == "打开").PerformClick();
             });
             _form.Buttons["InitSelectTask"].PerformClick();
         }
@@ -90,7 +90,7 @@ namespace Valralia.Tests.MapTools
         [Fact]
         public void J19_FrameOfTheTasksSheetIsDrawn()
         {
-            UI1Data.WhenShown<FormDrawFrameInMap>(dlg => Ui.Find<Button>(dlg, "btnOK").PerformClick());
+            WorkAreaData.WhenShown<FormDrawFrameInMap>(dlg => Ui.Find<Button>(dlg, "btnOK").PerformClick());
             _form.Buttons["InitMapFrameTool"].PerformClick();
 
             ESRI.ArcGIS.Controls.AxMapControl map = _form.MainPanel.Controls.OfType<Valralia.ADF.GIS.CheckerUI.Runtime.UCMapPreviewControl>().Single().UCMapPreview.MainMap;
@@ -113,7 +113,7 @@ namespace Valralia.Tests.MapTools
         {
             string[][] rows = null;
             string total = null;
-            UI1Data.WhenShown<XtraForm>(dlg =>
+            WorkAreaData.WhenShown<XtraForm>(dlg =>
             {
                 rows = Ui.Find<ListView>(dlg, "lvFeatureCount").Items.Cast<ListViewItem>()
                     .Select(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()).ToArray();
@@ -134,7 +134,7 @@ namespace Valralia.Tests.MapTools
             string folder = Path.Combine(_root, "export");
             Directory.CreateDirectory(folder);
             DataRow shown = null;
-            UI1Data.WhenShown<FormAreaCountEx>(dlg =>
+            WorkAreaData.WhenShown<FormAreaCountEx>(dlg =>
             {
                 shown = ((DataTable)Ui.Find<GridControl>(dlg, "gridControlData").DataSource).Rows[1];
                 WhenFolderDialog(folder);
@@ -163,7 +163,7 @@ namespace Valralia.Tests.MapTools
         private static void WhenFolderDialog(string folder)
         {
             Type formType = typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic);
-            UI1Data.WhenShown<Form>(dlg =>
+            WorkAreaData.WhenShown<Form>(dlg =>
             {
                 FolderBrowserDialog owner = (FolderBrowserDialog)formType.GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dlg);
                 owner.SelectedPath = folder;

@@ -29,11 +29,11 @@ namespace Valralia.Tests.ResultsAndTools
                 s.Start();
                 DataTable table = null;
                 string scoreText = null;
-                UI1Data.WhenShown<FormEvaluate>(dlg =>
+                WorkAreaData.WhenShown<FormEvaluate>(dlg =>
                 {
                     UCCheckEvaluate uc = dlg.Controls.OfType<UCCheckEvaluate>().Single();
                     table = uc.QualityTable;
-                    scoreText = UI1Data.All(uc).OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t.Contains("扣分得分"));
+                    scoreText = WorkAreaData.All(uc).OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t.Contains("扣分得分"));
                     dlg.Close();
                 });
                 s.Click("InitEvaluate");
@@ -59,7 +59,7 @@ namespace Valralia.Tests.ResultsAndTools
                 UCCheckEvaluate uc = new UCCheckEvaluate();
                 uc.CheckTaskList = new System.Collections.Generic.List<CheckTask> { s.Task };
                 uc.InitObjects();
-                string scoreText = UI1Data.All(uc).OfType<Label>().Select(l => l.Text).First(t => t.Contains("扣分得分"));
+                string scoreText = WorkAreaData.All(uc).OfType<Label>().Select(l => l.Text).First(t => t.Contains("扣分得分"));
                 Assert.Contains("扣分得分：50.0", scoreText);
                 Assert.Contains("结论：不合格", scoreText);
             }
@@ -82,11 +82,11 @@ namespace Valralia.Tests.ResultsAndTools
                 s.RunCheck();
                 s.Start();
                 string[] rows = null, bars = null;
-                UI1Data.WhenShown<FormEvaluate>(dlg =>
+                WorkAreaData.WhenShown<FormEvaluate>(dlg =>
                 {
                     UCCheckEvaluate uc = dlg.Controls.OfType<UCCheckEvaluate>().Single();
                     rows = uc.QualityTable.Rows.Cast<DataRow>().Select(r => r[QualityStatisticUtil.CONST_ELEMENTNAME] + ":" + r[QualityStatisticUtil.CONST_SUBELEMENTMARK]).ToArray();
-                    bars = UI1Data.All(uc).OfType<DevExpress.XtraCharts.ChartControl>().Single().Series[0].Points.Select(p => p.Argument + ":" + p.Values[0]).ToArray();
+                    bars = WorkAreaData.All(uc).OfType<DevExpress.XtraCharts.ChartControl>().Single().Series[0].Points.Select(p => p.Argument + ":" + p.Values[0]).ToArray();
                     dlg.Close();
                 });
                 s.Click("InitEvaluate");
@@ -142,11 +142,11 @@ namespace Valralia.Tests.ResultsAndTools
                 s.Start();
                 string outDir = Path.Combine(s.Root, "out");
                 string log = null;
-                UI1Data.WhenShown<FormTaskExport>(dlg =>
+                WorkAreaData.WhenShown<FormTaskExport>(dlg =>
                 {
                     dlg.OutputFolder = outDir;
                     dlg.SetItemChecked("错误要素按图层（个人数据库）", true);
-                    UI1Data.All(dlg).OfType<Button>().Single(b => b.Text == "导出").PerformClick();
+                    WorkAreaData.All(dlg).OfType<Button>().Single(b => b.Text == "导出").PerformClick();
                     log = dlg.LogText;
                     dlg.Close();
                 });
@@ -233,7 +233,7 @@ namespace Valralia.Tests.ResultsAndTools
             {
                 s.Start();
                 string[] nodes = null;
-                UI1Data.WhenShown<FormViewScheme>(dlg =>
+                WorkAreaData.WhenShown<FormViewScheme>(dlg =>
                 {
                     nodes = Flatten(dlg.SchemeTree.Nodes).Select(n => n.Text).ToArray();
                     dlg.Close();

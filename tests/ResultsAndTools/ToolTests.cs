@@ -25,11 +25,11 @@ namespace Valralia.Tests.ResultsAndTools
             using (UI2Session s = new UI2Session())
             {
                 s.Start();
-                UI1Data.WhenShown<Form>(dlg =>
+                WorkAreaData.WhenShown<Form>(dlg =>
                 {
-                    UCBatchExcuteRuntime run = UI1Data.All(dlg).OfType<UCBatchExcuteRuntime>().Single();
-                    UI1Data.All(run).OfType<Button>().Single(b => b.Text == "开始检查").PerformClick();
-                    UI1Data.All(run).OfType<Button>().Single(b => b.Text == "关闭").PerformClick();
+                    UCBatchExcuteRuntime run = WorkAreaData.All(dlg).OfType<UCBatchExcuteRuntime>().Single();
+                    WorkAreaData.All(run).OfType<Button>().Single(b => b.Text == "开始检查").PerformClick();
+                    WorkAreaData.All(run).OfType<Button>().Single(b => b.Text == "关闭").PerformClick();
                     dlg.Close();
                 }, f => f.Name == "AutoForm");
                 s.Click("InitExcuteAutoCheck");
@@ -101,9 +101,9 @@ namespace Valralia.Tests.ResultsAndTools
                     s.Start();
                     s.Click("InitSysEnvironmentSetting");
                     FrmSysEnviromentSetting dlg = Application.OpenForms.OfType<FrmSysEnviromentSetting>().Single(f => f.Visible);
-                    UI1Data.All(dlg).OfType<NumericUpDown>().Single(c => c.Name == "spnReferenceScale").Value = 5000;
-                    UI1Data.All(dlg).OfType<NumericUpDown>().Single(c => c.Name == "spnSubmitCount").Value = 321;
-                    UI1Data.All(dlg).OfType<Button>().Single(b => b.Text == "确定").PerformClick();
+                    WorkAreaData.All(dlg).OfType<NumericUpDown>().Single(c => c.Name == "spnReferenceScale").Value = 5000;
+                    WorkAreaData.All(dlg).OfType<NumericUpDown>().Single(c => c.Name == "spnSubmitCount").Value = 321;
+                    WorkAreaData.All(dlg).OfType<Button>().Single(b => b.Text == "确定").PerformClick();
                     Assert.False(dlg.Visible);
                     UCMapPreviewControl workArea = s.Form.MainPanel.Controls.OfType<UCMapPreviewControl>().Single();
                     Assert.Equal(5000, workArea.UCMapPreview.MapControl.MainMap.Map.ReferenceScale);

@@ -173,8 +173,8 @@ namespace Valralia.Tests.Rules
             CheckTask task = RulesData.OpenTask(root, new[] { Item("X2", "非空", new NotNull { CheckFields = RulesData.Fields(road["NAME"]) }) }, road);
             FrmSysEnviromentSetting settings = FrmSysEnviromentSetting.GetSingle();
             settings.Init(null);
-            CheckBox cap = UI1Data.All(settings).OfType<CheckBox>().Single(c => c.Name == "chkIsOpenMaxErrorCountDef");
-            NumericUpDown max = UI1Data.All(settings).OfType<NumericUpDown>().Single(c => c.Name == "spnMaxErrorCount");
+            CheckBox cap = WorkAreaData.All(settings).OfType<CheckBox>().Single(c => c.Name == "chkIsOpenMaxErrorCountDef");
+            NumericUpDown max = WorkAreaData.All(settings).OfType<NumericUpDown>().Single(c => c.Name == "spnMaxErrorCount");
             bool capBefore = cap.Checked;
             decimal maxBefore = max.Value;
             try

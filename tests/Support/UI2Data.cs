@@ -70,9 +70,9 @@ namespace Valralia.Tests
             Form = new FrmMain();
             Form.Show();
             Application.DoEvents();
-            UI1Data.WhenShown<FormTaskList>(dlg =>
+            WorkAreaData.WhenShown<FormTaskList>(dlg =>
             {
-                ListView list = UI1Data.All(dlg).OfType<ListView>().First();
+                ListView list = WorkAreaData.All(dlg).OfType<ListView>().First();
                 foreach (ListViewItem it in list.Items) it.Selected = ((CheckTask)it.Tag).Name == Task.Name;
                 dlg.OpenSelected();
             });

@@ -34,7 +34,7 @@ namespace Valralia.Tests
                 // In the window as large as the screen, every ribbon button lies within its group's box and its page.
                 form.Bounds = Screen.PrimaryScreen.WorkingArea;
                 Application.DoEvents();
-                List<Control> buttons = UI1Data.All(form.Controls.OfType<RibbonControl>().Single()).Where(c => c.Tag is BarItem).ToList();
+                List<Control> buttons = WorkAreaData.All(form.Controls.OfType<RibbonControl>().Single()).Where(c => c.Tag is BarItem).ToList();
                 Assert.Equal(38, buttons.Count);
                 Assert.All(buttons, b =>
                 {

@@ -13,7 +13,7 @@ using Valralia.ADF.GIS.CheckerUI;
 using Valralia.ADF.GIS.CheckerUI.Private.TaskMgr;
 using Valralia.ADF.GIS.CheckerUI.Runtime;
 using Xunit;
-using static Valralia.Tests.UI1Data;
+using static Valralia.Tests.WorkAreaData;
 
 namespace Valralia.Tests.WorkArea
 {
@@ -28,14 +28,14 @@ namespace Valralia.Tests.WorkArea
 
         public WorkAreaTests()
         {
-            _mdb = UI1Data.DataAndScheme(_root, out _scheme, manual: true);
+            _mdb = WorkAreaData.DataAndScheme(_root, out _scheme, manual: true);
             _work = Path.Combine(_root, "工作" + Guid.NewGuid().ToString("N").Substring(0, 8));
-            _form = UI1Data.StartMain();
+            _form = WorkAreaData.StartMain();
         }
 
         public void Dispose()
         {
-            UI1Data.CloseOthers(_form);
+            WorkAreaData.CloseOthers(_form);
             string folder = Path.Combine(Application.StartupPath, "CheckTasks", Path.GetFileName(_work));
             if (Directory.Exists(folder)) Directory.Delete(folder, true);
         }
@@ -44,30 +44,30 @@ namespace Valralia.Tests.WorkArea
 
         void Click(string button) => _form.Buttons[button].PerformClick();
 
-        static ListView List(Form dlg) => UI1Data.All(dlg).OfType<ListView>().First();
+        static ListView List(Form dlg) => WorkAreaData.All(dlg).OfType<ListView>().First();
 
         /// <summary>新建 in the task list: name, work folder, data.mdb, scheme file (the test's, unless given), 确定.</summary>
         void NewTask(FormTaskList list, string scheme = null)
         {
-            UI1Data.WhenShown<FormNewTask>(dlg =>
+            WorkAreaData.WhenShown<FormNewTask>(dlg =>
             {
-                List<TextBox> boxes = UI1Data.All(dlg).OfType<TextBox>().ToList();
+                List<TextBox> boxes = WorkAreaData.All(dlg).OfType<TextBox>().ToList();
                 boxes[0].Text = _name;
                 boxes[1].Text = _work;
                 boxes[3].Text = _mdb;
                 boxes[4].Text = scheme ?? _scheme;
-                UI1Data.ClickButton(dlg, "确定");
+                WorkAreaData.ClickButton(dlg, "确定");
             });
-            UI1Data.ClickButton(list, "新建");
+            WorkAreaData.ClickButton(list, "新建");
         }
 
         /// <summary>选择任务 → 新建 → 打开.</summary>
         CheckTask NewAndOpenTask(string scheme = null)
         {
-            UI1Data.WhenShown<FormTaskList>(list =>
+            WorkAreaData.WhenShown<FormTaskList>(list =>
             {
                 NewTask(list, scheme);
-                UI1Data.ClickButton(list, "打开");
+                WorkAreaData.ClickButton(list, "打开");
             });
             Click("InitSelectTask");
             return ApplicationUtility.CurrentRuntime.CurrentTask;
@@ -78,7 +78,7 @@ namespace Valralia.Tests.WorkArea
         /// <summary>Double-click on "全部数据" in the map-scheme panel.</summary>
         void LoadAllData()
         {
-            ListBox schemes = UI1Data.All(WorkArea).OfType<ListBox>().First(l => l.Items.Count > 0 && l.Items[0].ToString() == "全部数据");
+            ListBox schemes = WorkAreaData.All(WorkArea).OfType<ListBox>().First(l => l.Items.Count > 0 && l.Items[0].ToString() == "全部数据");
             schemes.SelectedIndex = 0;
             Raise(schemes, "OnDoubleClick", EventArgs.Empty);
         }
@@ -95,7 +95,7 @@ namespace Valralia.Tests.WorkArea
             Assert.Equal(new[] { EnumCheckObjectType.CatalogType, EnumCheckObjectType.VectorType }, task.DataObjectLst.Select(o => o.CheckObjectType).ToArray());
 
             List<string> shown = null;
-            UI1Data.WhenShown<FormMetaView>(dlg =>
+            WorkAreaData.WhenShown<FormMetaView>(dlg =>
             {
                 shown = dlg.Items.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToList();
                 dlg.Close();
@@ -118,12 +118,12 @@ namespace Valralia.Tests.WorkArea
             Assert.Equal(new[] { "1001", "2001" }, task.Scheme.CheckItems.Select(i => i.CheckItemCode).ToArray());
 
             int left = -1;
-            UI1Data.WhenShown<FormTaskList>(list =>
+            WorkAreaData.WhenShown<FormTaskList>(list =>
             {
                 foreach (ListViewItem item in List(list).Items) item.Selected = ((CheckTask)item.Tag).Name == _name;
-                UI1Data.ClickButton(list, "删除");
+                WorkAreaData.ClickButton(list, "删除");
                 left = List(list).Items.Cast<ListViewItem>().Count(i => ((CheckTask)i.Tag).Name == _name);
-                UI1Data.ClickButton(list, "关闭");
+                WorkAreaData.ClickButton(list, "关闭");
             });
             Click("InitSelectTask");
             Assert.Equal(0, left);
@@ -136,9 +136,9 @@ namespace Valralia.Tests.WorkArea
         {
             CheckTask task = NewAndOpenTask();
             string[] rows = null;
-            UI1Data.WhenShown<DevExpress.XtraEditors.XtraForm>(dlg =>
+            WorkAreaData.WhenShown<DevExpress.XtraEditors.XtraForm>(dlg =>
             {
-                rows = UI1Data.All(dlg).OfType<ListView>().Single().Items.Cast<ListViewItem>().Select(i => i.SubItems[0].Text + ":" + i.SubItems[3].Text).ToArray();
+                rows = WorkAreaData.All(dlg).OfType<ListView>().Single().Items.Cast<ListViewItem>().Select(i => i.SubItems[0].Text + ":" + i.SubItems[3].Text).ToArray();
                 dlg.Close();
             }, f => f.Text == "要素个数统计");
             Click("View_Locate");
@@ -151,11 +151,11 @@ namespace Valralia.Tests.WorkArea
         string RunAutoCheck()
         {
             string log = null;
-            UI1Data.WhenShown<Form>(dlg =>
+            WorkAreaData.WhenShown<Form>(dlg =>
             {
-                UI1Data.ClickButton(dlg, "开始检查");
-                log = UI1Data.All(dlg).OfType<UCBatchExcuteRuntime>().Single().LogText;
-                UI1Data.ClickButton(dlg, "关闭");
+                WorkAreaData.ClickButton(dlg, "开始检查");
+                log = WorkAreaData.All(dlg).OfType<UCBatchExcuteRuntime>().Single().LogText;
+                WorkAreaData.ClickButton(dlg, "关闭");
             }, f => f.Name == "AutoForm");
             Click("InitExcuteAutoCheck");
             return log;
@@ -167,11 +167,11 @@ namespace Valralia.Tests.WorkArea
             CheckTask first = NewAndOpenTask();
             DateTime created = SerializationUtility.DeSerializationBin<CheckTask>(TaskFile).CreationTime;
             int listed = -1;
-            UI1Data.WhenShown<FormTaskList>(list =>
+            WorkAreaData.WhenShown<FormTaskList>(list =>
             {
                 NewTask(list);
                 listed = List(list).Items.Cast<ListViewItem>().Count(i => ((CheckTask)i.Tag).Name == _name);
-                UI1Data.ClickButton(list, "关闭");
+                WorkAreaData.ClickButton(list, "关闭");
             });
             Click("InitSelectTask");
 
@@ -200,17 +200,17 @@ namespace Valralia.Tests.WorkArea
             LoadAllData();
             Click("InitAutoCheck");
 
-            TreeView tree = UI1Data.All(WorkArea).OfType<UCErrorResultEx>().Single().Tree;
+            TreeView tree = WorkAreaData.All(WorkArea).OfType<UCErrorResultEx>().Single().Tree;
             TreeNode itemNode = tree.Nodes.Cast<TreeNode>().SelectMany(Flatten).Single(n => n.Tag is CheckItem);
             Assert.Equal("地类名称非空(2)", itemNode.Text);
             Raise(tree, "OnNodeMouseDoubleClick", new TreeNodeMouseClickEventArgs(itemNode, MouseButtons.Left, 2, 0, 0));
 
-            UCErrorList list = UI1Data.All(_form).OfType<UCErrorList>().Single();
+            UCErrorList list = WorkAreaData.All(_form).OfType<UCErrorList>().Single();
             Assert.Equal(new[] { 2, 3 }, list.Errors.Select(e => e.ErrorFeatureOID).OrderBy(i => i).ToArray());
 
             var view = (DevExpress.XtraGrid.Views.Grid.GridView)typeof(UCErrorList).GetField("_view", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(list);
             view.FocusedRowHandle = list.Errors.IndexOf(list.Errors.First(e => e.ErrorFeatureOID == 3));
-            UI1Data.All(list).OfType<ToolStrip>().First().Items.Cast<ToolStripItem>().First(i => i.Text == "定位").PerformClick();
+            WorkAreaData.All(list).OfType<ToolStrip>().First().Items.Cast<ToolStripItem>().First(i => i.Text == "定位").PerformClick();
             // The view is centred on the error's parcel (20..30, 0..10) and holds it whole.
             ESRI.ArcGIS.Geometry.IEnvelope extent = WorkArea.UCMapPreview.MainMap.Extent;
             Assert.Equal(25, (extent.XMin + extent.XMax) / 2, 3);
@@ -235,15 +235,15 @@ namespace Valralia.Tests.WorkArea
         /// <summary>画点 on the map with a finding on DLTB (图斑边界有误); returns its category.</summary>
         string DrawFinding()
         {
-            UI1Data.All(WorkArea).OfType<ToolStrip>().SelectMany(b => b.Items.Cast<ToolStripItem>()).First(i => i.Text == "画点").PerformClick();
+            WorkAreaData.All(WorkArea).OfType<ToolStrip>().SelectMany(b => b.Items.Cast<ToolStripItem>()).First(i => i.Text == "画点").PerformClick();
             ESRI.ArcGIS.SystemUI.ITool tool = WorkArea.UCMapPreview.MainMap.CurrentTool;
             string category = null;
-            UI1Data.WhenShown<FormArtiCheckInfo>(dlg =>
+            WorkAreaData.WhenShown<FormArtiCheckInfo>(dlg =>
             {
                 category = dlg.Category;
                 dlg.LayerName = "DLTB";
                 dlg.Description = "图斑边界有误";
-                UI1Data.ClickButton(dlg, "确定");
+                WorkAreaData.ClickButton(dlg, "确定");
             });
             tool.OnMouseDown(1, 0, 20, 20);
             tool.OnDblClick();
@@ -260,10 +260,10 @@ namespace Valralia.Tests.WorkArea
             string category = DrawFinding();
 
             // The manual results: the manual item in the work area's check-item tree (人工检查 mode).
-            TreeView tree = UI1Data.All(WorkArea).OfType<UCErrorResultEx>().Single().Tree;
+            TreeView tree = WorkAreaData.All(WorkArea).OfType<UCErrorResultEx>().Single().Tree;
             TreeNode itemNode = tree.Nodes.Cast<TreeNode>().SelectMany(Flatten).Single(n => n.Tag is CheckItem);
             Raise(tree, "OnNodeMouseDoubleClick", new TreeNodeMouseClickEventArgs(itemNode, MouseButtons.Left, 2, 0, 0));
-            UCErrorList list = UI1Data.All(_form).OfType<UCErrorList>().Single();
+            UCErrorList list = WorkAreaData.All(_form).OfType<UCErrorList>().Single();
             ICheckError finding = list.Errors.Single();
             Assert.False(string.IsNullOrEmpty(category));
             Assert.Equal("2001", finding.CheckItemCode);
@@ -280,11 +280,11 @@ namespace Valralia.Tests.WorkArea
             Click("InitExcuteAcitCheck");
             DrawFinding();
 
-            TreeView tree = UI1Data.All(WorkArea).OfType<UCErrorResultEx>().Single().Tree;
+            TreeView tree = WorkAreaData.All(WorkArea).OfType<UCErrorResultEx>().Single().Tree;
             Raise(tree, "OnNodeMouseDoubleClick", new TreeNodeMouseClickEventArgs(tree.Nodes.Cast<TreeNode>().SelectMany(Flatten).Single(n => n.Tag is CheckItem), MouseButtons.Left, 2, 0, 0));
-            UCErrorList list = UI1Data.All(_form).OfType<UCErrorList>().Single();
+            UCErrorList list = WorkAreaData.All(_form).OfType<UCErrorList>().Single();
             LoactionInfo drawn = ArtiCheckInfo.GetLocationInfo(list.Errors.Single().ID);
-            UI1Data.All(list).OfType<ToolStrip>().First().Items.Cast<ToolStripItem>().First(i => i.Text == "定位").PerformClick();
+            WorkAreaData.All(list).OfType<ToolStrip>().First().Items.Cast<ToolStripItem>().First(i => i.Text == "定位").PerformClick();
             // The view is centred on the drawn point.
             ESRI.ArcGIS.Geometry.IEnvelope extent = WorkArea.UCMapPreview.MainMap.Extent;
             Assert.Equal(drawn.XMin, (extent.XMin + extent.XMax) / 2, 3);
@@ -302,13 +302,13 @@ namespace Valralia.Tests.WorkArea
             // K1 measured 0.3 east and 0.4 north of the map (0.5 off), K2 1.0 south of it.
             string file = Path.Combine(_root, "检查点.txt");
             File.WriteAllText(file, "点名,X,Y\nK1,5.3,5.4\nK2,15,4\n");
-            UI1Data.WhenShown<FormPlanePositionError>(dlg =>
+            WorkAreaData.WhenShown<FormPlanePositionError>(dlg =>
             {
                 dlg.LoadFile(file);
-                UI1Data.ClickButton(dlg, "确定");
+                WorkAreaData.ClickButton(dlg, "确定");
             });
-            UCErrorList list = UI1Data.All(_form).OfType<UCErrorList>().Single();
-            var import = UI1Data.All(list).OfType<ToolStrip>().First().Items.OfType<ToolStripDropDownButton>().Single(i => i.Text == "导入坐标");
+            UCErrorList list = WorkAreaData.All(_form).OfType<UCErrorList>().Single();
+            var import = WorkAreaData.All(list).OfType<ToolStrip>().First().Items.OfType<ToolStripDropDownButton>().Single(i => i.Text == "导入坐标");
             import.DropDownItems.Cast<ToolStripItem>().First(i => i.Text == "平面位置精度").PerformClick();
 
             Assert.Equal(new[] { 0.5, 1.0 }, list.Errors.Select(e => Math.Round(e.PositionPrecisionInfo.DistanceError, 6)).OrderBy(d => d).ToArray());
@@ -337,12 +337,12 @@ namespace Valralia.Tests.WorkArea
             NewAndOpenTask(Path.Combine(Application.StartupPath, "Scheme", "基本检查方案.ckschm"));
             LoadAllData();
             Click("InitExcuteAcitCheck");
-            Assert.Single(UI1Data.All(WorkArea).OfType<Valralia.ADF.GIS.CheckerRules.UCVectorRasterChecker>());
+            Assert.Single(WorkAreaData.All(WorkArea).OfType<Valralia.ADF.GIS.CheckerRules.UCVectorRasterChecker>());
             DrawFinding();
 
             // 人工检查结果: the work area's check-item tree holds the manual item with its finding.
             Click("InitArctiCheck");
-            TreeView tree = UI1Data.All(WorkArea).OfType<UCErrorResultEx>().Single().Tree;
+            TreeView tree = WorkAreaData.All(WorkArea).OfType<UCErrorResultEx>().Single().Tree;
             Assert.Equal("保护图斑图数一致性(1)", tree.Nodes.Cast<TreeNode>().SelectMany(Flatten).Single(n => n.Tag is CheckItem).Text);
         }
 
@@ -350,7 +350,7 @@ namespace Valralia.Tests.WorkArea
         public void J5_CheckResultDockShowsTheOpenedTaskAndItsAutoCheckErrors()
         {
             CheckTask task = NewAndOpenTask();
-            var result = UI1Data.All(_form).OfType<Valralia.ADF.GIS.CheckerUI.Runtime.Evaluate.UI.UCCheckResult>().Single();
+            var result = WorkAreaData.All(_form).OfType<Valralia.ADF.GIS.CheckerUI.Runtime.Evaluate.UI.UCCheckResult>().Single();
             Assert.Same(task, result.CurrentTask);
 
             RunAutoCheck();

@@ -13,12 +13,12 @@ using Valralia.ADF.GIS.CheckerUI;
 namespace Valralia.Tests
 {
     /// <summary>
-    /// UI1 data: data.mdb with DLTB (3 parcels, the 2nd and 3rd with an empty DLMC), KZD (control
+    /// The work-area tests' data: data.mdb with DLTB (3 parcels, the 2nd and 3rd with an empty DLMC), KZD (control
     /// points K1 at 5,5 and K2 at 15,5) and a scheme
     /// file (.ckschm) whose one item 1001 checks DLMC not null; the main window and "when dialog X
     /// opens, do Y".
     /// </summary>
-    public static class UI1Data
+    public static class WorkAreaData
     {
         /// <summary>Makes root\data\data.mdb and root\方案.ckschm; returns the mdb path.</summary>
         /// <remarks>With manual, the scheme also holds manual item 2001 (人工检查).</remarks>
