@@ -106,7 +106,7 @@ namespace Valralia.Tests.DirectCalls
         [Fact]
         public void StructureCheckShowsMissingRedundantAndMisnamedParts()
         {
-            using (UI2Session session = new UI2Session())
+            using (CheckedTaskSession session = new CheckedTaskSession())
             {
                 string root = Path.Combine(session.Root, "450101南宁第07批基本农田数据库电子成果数据");
                 string docs = Path.Combine(root, "0.省级数据库建设文档");
@@ -117,7 +117,7 @@ namespace Valralia.Tests.DirectCalls
                 TestData.AddFeatureClass(ws, "DLTB", esriGeometryType.esriGeometryPolygon, new[] { TestData.F("DLBM") });
                 session.Form = WorkAreaData.StartMain();
 
-                UI2Session.WhenFolderDialog(root);
+                CheckedTaskSession.WhenFolderDialog(root);
                 session.Click("CheckDataStructure");
                 FormDataStructureValidity form = Application.OpenForms.OfType<FormDataStructureValidity>().Single();
                 UI4Data.Find<TextBox>(form).Text = "2020";

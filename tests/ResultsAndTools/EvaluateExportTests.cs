@@ -23,7 +23,7 @@ namespace Valralia.Tests.ResultsAndTools
         [Fact]
         public void EvaluationShowsScoresFromTheStoredErrors()
         {
-            using (UI2Session s = new UI2Session())
+            using (CheckedTaskSession s = new CheckedTaskSession())
             {
                 s.RunCheck();
                 s.Start();
@@ -52,7 +52,7 @@ namespace Valralia.Tests.ResultsAndTools
         [Fact]
         public void EvaluationFloorsTheScoreAndFailsTheTask()
         {
-            using (UI2Session s = new UI2Session())
+            using (CheckedTaskSession s = new CheckedTaskSession())
             {
                 s.Task.Scheme.CheckItems[0].ErrorType = enumErrorType.ErrorType3;
                 s.RunCheck();
@@ -72,7 +72,7 @@ namespace Valralia.Tests.ResultsAndTools
         [Fact]
         public void EvaluationScoresAndChartsEachNestedFamily()
         {
-            using (UI2Session s = new UI2Session())
+            using (CheckedTaskSession s = new CheckedTaskSession())
             {
                 CheckItemType family = new CheckItemType("面积检查");
                 family.ChildItems.Add(TestData.Item("1002", "图斑面积非空", TestData.NotNullRule(TestData.OpenWorkspace(s.DataPath), "DLTB", "TBMJ")));
@@ -109,13 +109,13 @@ namespace Valralia.Tests.ResultsAndTools
         [Fact]
         public void Export2WordWritesTheTaskFigures()
         {
-            using (UI2Session s = new UI2Session())
+            using (CheckedTaskSession s = new CheckedTaskSession())
             {
                 s.RunCheck();
                 s.Start();
                 string outDir = Path.Combine(s.Root, "word");
                 Directory.CreateDirectory(outDir);
-                UI2Session.WhenFolderDialog(outDir);
+                CheckedTaskSession.WhenFolderDialog(outDir);
                 s.Click("InitExport2Word");
                 string text = DocText(Path.Combine(outDir, "DLG_" + s.Task.Name + ".doc"));
                 Assert.Contains("项目名称|" + s.Task.Name, text);
@@ -135,7 +135,7 @@ namespace Valralia.Tests.ResultsAndTools
             {
                 CheckDataset = RulesData.Dataset(RulesData.Class("LXDW", enumFeatureLayerType.FTPolygon))
             });
-            using (UI2Session s = new UI2Session(ws => TestData.AddFeatureClass(ws, "LXDW", esriGeometryType.esriGeometryPolygon,
+            using (CheckedTaskSession s = new CheckedTaskSession(ws => TestData.AddFeatureClass(ws, "LXDW", esriGeometryType.esriGeometryPolygon,
                 new[] { TestData.F("DLMC") }, new object[] { "POLYGON((0 0,10 10,10 0,0 10,0 0))", "b" }), selfIntersect))
             {
                 s.RunCheck();
@@ -229,7 +229,7 @@ namespace Valralia.Tests.ResultsAndTools
         [Fact]
         public void SchemeViewListsTheSchemeItems()
         {
-            using (UI2Session s = new UI2Session())
+            using (CheckedTaskSession s = new CheckedTaskSession())
             {
                 s.Start();
                 string[] nodes = null;

@@ -22,7 +22,7 @@ namespace Valralia.Tests.ResultsAndTools
         [Fact]
         public void CheckLogIsWrittenAndOpened()
         {
-            using (UI2Session s = new UI2Session())
+            using (CheckedTaskSession s = new CheckedTaskSession())
             {
                 s.Start();
                 WorkAreaData.WhenShown<Form>(dlg =>
@@ -63,7 +63,7 @@ namespace Valralia.Tests.ResultsAndTools
         [InlineData("InitRulesView")]
         public void HelpDocumentsOpen(string button)
         {
-            using (UI2Session s = new UI2Session())
+            using (CheckedTaskSession s = new CheckedTaskSession())
             {
                 s.Start();
                 string bin = Path.Combine(s.Root, "bin");
@@ -94,7 +94,7 @@ namespace Valralia.Tests.ResultsAndTools
             string iniBefore = File.Exists(ini) ? File.ReadAllText(ini) : null;
             System.Configuration.Configuration config = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None);
             string configBefore = File.Exists(config.FilePath) ? File.ReadAllText(config.FilePath) : null;
-            using (UI2Session s = new UI2Session())
+            using (CheckedTaskSession s = new CheckedTaskSession())
             {
                 try
                 {
@@ -127,7 +127,7 @@ namespace Valralia.Tests.ResultsAndTools
         [InlineData("shapes", 1)] // shapefile FIDs start at 0
         public void GeometryCheckListsTheSelfIntersectingPolygon(string dataName, int featureId)
         {
-            using (UI2Session s = new UI2Session(dataName, ws => TestData.AddFeatureClass(ws, "LXDW", esriGeometryType.esriGeometryPolygon,
+            using (CheckedTaskSession s = new CheckedTaskSession(dataName, ws => TestData.AddFeatureClass(ws, "LXDW", esriGeometryType.esriGeometryPolygon,
                 new[] { TestData.F("DLMC") },
                 new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "a" },
                 new object[] { "POLYGON((0 0,10 10,10 0,0 10,0 0))", "b" })))
@@ -148,7 +148,7 @@ namespace Valralia.Tests.ResultsAndTools
         [Fact]
         public void DomJoinControlOpensWithTheRasterLayers()
         {
-            using (UI2Session s = new UI2Session())
+            using (CheckedTaskSession s = new CheckedTaskSession())
             {
                 s.Start();
                 string dom = Path.Combine(s.Root, "dom");
@@ -160,7 +160,7 @@ namespace Valralia.Tests.ResultsAndTools
                     File.WriteAllText(Path.Combine(dom, name + ".pgw"), "0.2\n0\n0\n-0.2\n" + x + "\n3.9\n");
                 }
                 MainFormGenerator generator = (MainFormGenerator)typeof(FrmMain).GetField("_generator", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s.Form);
-                UI2Session.WhenFolderDialog(dom);
+                CheckedTaskSession.WhenFolderDialog(dom);
                 generator.ImagesJBCheck();
                 UCDOMJBCheckPro uc = s.Form.MainPanel.Controls.OfType<UCDOMJBCheckPro>().Single();
                 Assert.Equal(new[] { "a.png", "b.png" }, uc.CheckedRasLayers.Cast<IRasterLayer>().Select(l => l.Name).ToArray());

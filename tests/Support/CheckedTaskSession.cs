@@ -18,7 +18,7 @@ namespace Valralia.Tests
     /// the main window started over it, the task picked in the task list as a user picks it, and
     /// "when dialog X opens, do Y" for the modal dialogs the buttons open.
     /// </summary>
-    public sealed class UI2Session : IDisposable
+    public sealed class CheckedTaskSession : IDisposable
     {
         public readonly string Root = TestData.NewFolder();
         public readonly string DataPath;
@@ -31,12 +31,12 @@ namespace Valralia.Tests
         /// error type 1) checks DLMC not null; the check run by CheckTaskContainer.Start (2 errors
         /// in error.mdb); the task saved to the program's task folder.
         /// </summary>
-        public UI2Session(Action<IWorkspace> moreData = null, params CheckItem[] moreItems) : this("data.mdb", moreData, moreItems)
+        public CheckedTaskSession(Action<IWorkspace> moreData = null, params CheckItem[] moreItems) : this("data.mdb", moreData, moreItems)
         {
         }
 
         /// <summary>The same over data\dataName: a .mdb, or a shapefile folder.</summary>
-        public UI2Session(string dataName, Action<IWorkspace> moreData, params CheckItem[] moreItems)
+        public CheckedTaskSession(string dataName, Action<IWorkspace> moreData, params CheckItem[] moreItems)
         {
             DataPath = Path.Combine(Root, "data", dataName);
             IWorkspace ws = TestData.NewWorkspace(DataPath);
