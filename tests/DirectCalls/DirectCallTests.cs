@@ -37,7 +37,7 @@ namespace Valralia.Tests.DirectCalls
             try
             {
                 string created;
-                UI4Data.WhenDialog<FormNew>(f => { f.CheckOMName = name; f.Accept(); });
+                DirectCallData.WhenDialog<FormNew>(f => { f.CheckOMName = name; f.Accept(); });
                 Assert.True(CheckOMUtility.Create(enumCheckOMType.CheckScheme, out created));
                 Assert.Equal(name, created);
 
@@ -45,7 +45,7 @@ namespace Valralia.Tests.DirectCalls
                 Assert.True(File.Exists(file));
                 Assert.Contains(name, CheckOMUtility.GetCheckOMs(enumCheckOMType.CheckScheme));
 
-                UI4Data.WhenFileDialog(file);
+                DirectCallData.WhenFileDialog(file);
                 string opened;
                 CheckScheme scheme = CheckOMUtility.Open<CheckScheme>(enumCheckOMType.CheckScheme, out opened);
                 Assert.Equal(name, opened);
@@ -120,13 +120,13 @@ namespace Valralia.Tests.DirectCalls
                 CheckedTaskSession.WhenFolderDialog(root);
                 session.Click("CheckDataStructure");
                 FormDataStructureValidity form = Application.OpenForms.OfType<FormDataStructureValidity>().Single();
-                UI4Data.Find<TextBox>(form).Text = "2020";
-                UI4Data.Find<Button>(form).PerformClick();
+                DirectCallData.Find<TextBox>(form).Text = "2020";
+                DirectCallData.Find<Button>(form).PerformClick();
 
                 List<ValidFileSystem> shown = new List<ValidFileSystem>();
                 Action<TreeNodeCollection> collect = null;
                 collect = nodes => { foreach (TreeNode n in nodes) { shown.Add((ValidFileSystem)n.Tag); collect(n.Nodes); } };
-                collect(UI4Data.Find<TreeView>(form).Nodes);
+                collect(DirectCallData.Find<TreeView>(form).Nodes);
                 Assert.Contains(shown, n => n.Name == "450101第07批基本农田数据库预检报告.pdf" && n.VailidFileType == EnumVailidFileType.Miss);
                 Assert.Contains(shown, n => n.Name == "说明.txt" && n.VailidFileType == EnumVailidFileType.More);
                 Assert.Contains(shown, n => n.Name == "450101第08批基本农田数据库建设成果报告.pdf" && n.VailidFileType == EnumVailidFileType.FileNameError);
@@ -257,7 +257,7 @@ namespace Valralia.Tests.DirectCalls
 
             import.GHKZZBB2Mdb(xls, ws, "GHKZZB");
 
-            List<object[]> rows = UI4Data.Rows(((IFeatureWorkspace)ws).OpenTable("T_GHKZZB"), "XZQDM", "ZBLXDM", "MJ");
+            List<object[]> rows = DirectCallData.Rows(((IFeatureWorkspace)ws).OpenTable("T_GHKZZB"), "XZQDM", "ZBLXDM", "MJ");
             Assert.Single(rows);
             Assert.Equal(new object[] { "450101", "101", 1200.0 }, rows[0]);
         }
@@ -270,7 +270,7 @@ namespace Valralia.Tests.DirectCalls
             string xls = Path.Combine(dir, "zykzzb.xls");
             string[][] cells = { new[] { "主要控制指标表" }, new[] { "指标", "基期年", "目标年", "规划目标年", "属性" }, new[] { "", "面积", "面积", "面积", "" },
                 new[] { "未列指标", "1", "2", "3", "约束性" }, new[] { "耕地保有量", "1200", "", "1000", "未列属性" }, new[] { "基本农田保护面积", "900", "850", "800", "约束性" } };
-            UI4Data.WriteSheet(xls, cells);
+            DirectCallData.WriteSheet(xls, cells);
 
             IWorkspace ws = TestData.NewWorkspace(Path.Combine(dir, "gh.mdb"));
             esriFieldType d = esriFieldType.esriFieldTypeDouble;
@@ -289,7 +289,7 @@ namespace Valralia.Tests.DirectCalls
 
             import.TDLYZYTKZBB2Mdb(xls, ws, "ZYKZZB");
 
-            List<object[]> rows = UI4Data.Rows(((IFeatureWorkspace)ws).OpenTable("T_ZYKZZB"), "XZQDM", "ZBDM", "JQNMJ", "JQMBNMJ", "GHMBNMJ", "ZBSXDM");
+            List<object[]> rows = DirectCallData.Rows(((IFeatureWorkspace)ws).OpenTable("T_ZYKZZB"), "XZQDM", "ZBDM", "JQNMJ", "JQMBNMJ", "GHMBNMJ", "ZBSXDM");
             Assert.Equal(2, rows.Count);
             Assert.Equal(new object[] { "450101", "101", 1200.0, 0.0, 1000.0, DBNull.Value }, rows[0]);
             Assert.Equal(new object[] { "450101", "102", 900.0, 850.0, 800.0, "1" }, rows[1]);
@@ -301,7 +301,7 @@ namespace Valralia.Tests.DirectCalls
         {
             string xls = Path.Combine(TestData.NewFolder(), "mj.xls");
             string[][] cells = { new[] { "ZBDM", "JQNMJ" }, new[] { "101", "" }, new[] { "102", "12.5" } };
-            UI4Data.WriteSheet(xls, cells);
+            DirectCallData.WriteSheet(xls, cells);
 
             DataTable table = Excel2Mdb.GetExcelTableByComEx(xls, 1);
 
@@ -332,7 +332,7 @@ namespace Valralia.Tests.DirectCalls
             Assert.Equal(2, CopyOp.CopyFeatures(src, tar, null, map, true));
 
             IFeatureClass back = ((IFeatureWorkspace)TestData.OpenWorkspace(Path.Combine(dir, "new.mdb"))).OpenFeatureClass("DLTB");
-            List<object[]> rows = UI4Data.Rows((ITable)back, "BZ");
+            List<object[]> rows = DirectCallData.Rows((ITable)back, "BZ");
             Assert.Equal(new[] { "水田", "旱地" }, rows.Select(r => r[0]).ToArray());
             Assert.Equal(100.0, ((IArea)back.GetFeature(2).Shape).Area, 6);
         }
@@ -355,7 +355,7 @@ namespace Valralia.Tests.DirectCalls
 
             Assert.True(DataProcessToolSeal.CopyFeatures(ref src, ref tar, pairs));
 
-            object[] row = UI4Data.Rows((ITable)tar, "DLMC", "BZ").Single();
+            object[] row = DirectCallData.Rows((ITable)tar, "DLMC", "BZ").Single();
             Assert.Equal(expectedDlmc, Convert.ToString(row[0] is DBNull ? "" : row[0]));
             Assert.Equal(expectedBz, Convert.ToString(row[1] is DBNull ? "" : row[1]));
             Assert.Equal(100.0, ((IArea)tar.GetFeature(1).Shape).Area, 6);
@@ -376,7 +376,7 @@ namespace Valralia.Tests.DirectCalls
 
             Assert.True(convert ? DataProcessToolSeal.ConvertFeature(src, tar) : DataProcessToolSeal.CopyFeatures(ref src, ref tar));
 
-            Assert.Equal(new object[] { "011", "水田", 100.0 }, UI4Data.Rows((ITable)tar, "DLBM", "DLMC", "TBMJ").Single());
+            Assert.Equal(new object[] { "011", "水田", 100.0 }, DirectCallData.Rows((ITable)tar, "DLBM", "DLMC", "TBMJ").Single());
         }
 
         /// <summary>J26: a personal geodatabase's feature class is converted into a feature dataset of a file geodatabase, with its features and attributes.</summary>
@@ -393,7 +393,7 @@ namespace Valralia.Tests.DirectCalls
 
             IFeatureClass back = ((IFeatureWorkspace)TestData.OpenWorkspace(Path.Combine(dir, "b.gdb"))).OpenFeatureClass("DLTB2");
             Assert.Equal("JBNT", back.FeatureDataset.Name);
-            Assert.Equal(new[] { "水田", "旱地" }, UI4Data.Rows((ITable)back, "DLMC").Select(r => r[0]).ToArray());
+            Assert.Equal(new[] { "水田", "旱地" }, DirectCallData.Rows((ITable)back, "DLMC").Select(r => r[0]).ToArray());
         }
 
         /// <summary>J26: converting into a feature dataset the target does not hold puts the class straight into the workspace.</summary>
@@ -409,7 +409,7 @@ namespace Valralia.Tests.DirectCalls
 
             IFeatureClass back = ((IFeatureWorkspace)TestData.OpenWorkspace(Path.Combine(dir, "b.gdb"))).OpenFeatureClass("DLTB2");
             Assert.Null(back.FeatureDataset);
-            Assert.Equal("水田", UI4Data.Rows((ITable)back, "DLMC").Single()[0]);
+            Assert.Equal("水田", DirectCallData.Rows((ITable)back, "DLMC").Single()[0]);
         }
 
         /// <summary>J27: the stored errors of a check item are listed in the error list and exported to XML from its toolbar.</summary>
@@ -427,8 +427,8 @@ namespace Valralia.Tests.DirectCalls
             {
                 list.ShowErrors("2001", enumCheckErrorType.AutoCheck);
                 Assert.Equal(2, list.Errors.Count);
-                UI4Data.WhenFileDialog(xml);
-                UI4Data.Find<ToolStrip>(list).Items.Cast<ToolStripItem>().Single(i => i.Text == "导出XML").PerformClick();
+                DirectCallData.WhenFileDialog(xml);
+                DirectCallData.Find<ToolStrip>(list).Items.Cast<ToolStripItem>().Single(i => i.Text == "导出XML").PerformClick();
             }
 
             XElement[] errors = XDocument.Load(xml).Root.Elements().ToArray();
@@ -480,7 +480,7 @@ namespace Valralia.Tests.DirectCalls
                 preview.Init();
                 preview.SourceTable = table;
                 preview.BoundData();
-                DevExpress.XtraGrid.GridControl grid = UI4Data.Find<DevExpress.XtraGrid.GridControl>(preview);
+                DevExpress.XtraGrid.GridControl grid = DirectCallData.Find<DevExpress.XtraGrid.GridControl>(preview);
                 DataTable shown = ((DataView)grid.DataSource).Table;
                 Assert.Equal(3, shown.Rows.Count);
                 Assert.Equal("450102", shown.Rows[1]["XZQDM"].ToString());
@@ -508,7 +508,7 @@ namespace Valralia.Tests.DirectCalls
                 preview.Init();
                 preview.SourceTable = table;
                 preview.BoundData();
-                DataTable shown = ((DataView)UI4Data.Find<DevExpress.XtraGrid.GridControl>(preview).DataSource).Table;
+                DataTable shown = ((DataView)DirectCallData.Find<DevExpress.XtraGrid.GridControl>(preview).DataSource).Table;
                 Assert.Equal(new[] { "水田", "旱地" }, shown.Rows.Cast<DataRow>().Select(r => r["DLMC"].ToString()).ToArray());
                 string shapeColumn = ((IFeatureClass)table).ShapeFieldName;
                 Assert.Equal("Polygon", shown.Rows[0][shapeColumn].ToString());
@@ -525,7 +525,7 @@ namespace Valralia.Tests.DirectCalls
             string xml = Path.Combine(dir, "dem.xml");
 
             LocalRasterPropetry prop = new LocalRasterPropetry(ds);
-            UI4Data.WhenFileDialog(xml);
+            DirectCallData.WhenFileDialog(xml);
             prop.ExportToXML();
 
             XElement root = XDocument.Load(xml).Root;
@@ -548,7 +548,7 @@ namespace Valralia.Tests.DirectCalls
             ((IRasterProps)ds.CreateDefaultRaster()).SpatialReference = new SpatialReferenceEnvironmentClass().CreateProjectedCoordinateSystem(4547);
             string xml = Path.Combine(dir, "dem.xml");
 
-            UI4Data.WhenFileDialog(xml);
+            DirectCallData.WhenFileDialog(xml);
             new LocalRasterPropetry(ds).ExportToXML();
 
             XElement root = XDocument.Load(xml).Root;
@@ -587,8 +587,8 @@ namespace Valralia.Tests.DirectCalls
         {
             string xml = Path.Combine(TestData.NewFolder(), "log.xml");
             LogsManager logs = new LogsManager();
-            logs.LogRecords.Add(new UI4Data.LogRecord { LayerName = "DLTB", LogInfo = "入库3条", ResultLog = "成功", IsSuccessed = true });
-            logs.LogRecords.Add(new UI4Data.LogRecord { LayerName = "XZQ", LogInfo = "入库0条", ResultLog = "字段缺失", IsSuccessed = false });
+            logs.LogRecords.Add(new DirectCallData.LogRecord { LayerName = "DLTB", LogInfo = "入库3条", ResultLog = "成功", IsSuccessed = true });
+            logs.LogRecords.Add(new DirectCallData.LogRecord { LayerName = "XZQ", LogInfo = "入库0条", ResultLog = "字段缺失", IsSuccessed = false });
 
             Assert.True(logs.ExportToXML(xml));
             XElement[] records = XDocument.Load(xml).Root.Elements().ToArray();

@@ -202,7 +202,7 @@ namespace Valralia.Tests.ResultsAndTools
             TransferResult result;
             Assert.True(new ErrorFeatureCopyOp().CopyFeatures(src, tar, errors.Select(), out result));
 
-            Assert.Equal(new object[] { "面自相交", "2001", "LXDW" }, UI4Data.Rows((ESRI.ArcGIS.Geodatabase.ITable)tar, "ErrorDes", "Rule", "LayerName").Single());
+            Assert.Equal(new object[] { "面自相交", "2001", "LXDW" }, DirectCallData.Rows((ESRI.ArcGIS.Geodatabase.ITable)tar, "ErrorDes", "Rule", "LayerName").Single());
         }
 
         /// <summary>J10: the delineation report's header row 2 holds 划出's 小计 alone and one 其中：耕地 cell over its four columns.</summary>

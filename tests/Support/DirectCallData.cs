@@ -8,8 +8,8 @@ using Valralia.ADF.GIS.CheckerUI;
 
 namespace Valralia.Tests
 {
-    /// <summary>Helpers of the UI4 tests: answering modal dialogs as a user would, reading rows back.</summary>
-    public static class UI4Data
+    /// <summary>Helpers of the direct-call tests: answering modal dialogs as a user would, reading rows back.</summary>
+    public static class DirectCallData
     {
         /// <summary>When a visible form of type T that match accepts opens (within 10 s), hands it to act once.</summary>
         public static void WhenDialog<T>(Action<T> act, Func<T, bool> match = null) where T : Form
