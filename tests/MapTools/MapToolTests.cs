@@ -100,7 +100,7 @@ namespace Valralia.Tests.MapTools
         [Theory]
         [InlineData("data.mdb")]
         [InlineData("shapes")]
-        public void J14_AddDataPutsLayersInMapAndPanelsAndGraphicsFollowTheButtons(string location)
+        public void AddDataPutsLayersInMapAndPanelsAndGraphicsFollowTheButtons(string location)
         {
             string data = MakeData(location);
             bool folder = !location.EndsWith(".mdb");
@@ -159,7 +159,7 @@ namespace Valralia.Tests.MapTools
         [InlineData("click", new[] { "DLTB:1" })]
         [InlineData("box", new[] { "DLTB:1", "XZDW:1" })]
         [InlineData("DLTB", new[] { "DLTB:1" })]
-        public void J15_IdentifyListsTheClickedFeaturesFieldsWithDictionaryAliases(string how, string[] expected)
+        public void IdentifyListsTheClickedFeaturesFieldsWithDictionaryAliases(string how, string[] expected)
         {
             AddData(MakeData(), "DLTB", "XZDW");
             Valralia.ADF.MIS.Core.AppRoot.DB.DoSQL("insert into DICLAYERFIELD(Field_name, Field_alias) values('QSDWMC', '权属单位名称')");
@@ -230,7 +230,7 @@ namespace Valralia.Tests.MapTools
         }
 
         [Fact]
-        public void J16_SqlSpatialAndBufferQueriesSelectTheExpectedFeatures()
+        public void SqlSpatialAndBufferQueriesSelectTheExpectedFeatures()
         {
             AddData(MakeData(), "DLTB", "XZDW");
 
@@ -266,7 +266,7 @@ namespace Valralia.Tests.MapTools
         }
 
         [Fact]
-        public void J17_ExportViewWritesTheMapPicture()
+        public void ExportViewWritesTheMapPicture()
         {
             AddData(MakeData(), "DLTB");
             // Without a user the save dialog takes its default answer: 地图视图.jpg in the current folder.
@@ -309,7 +309,7 @@ namespace Valralia.Tests.MapTools
         [Theory]
         [InlineData("InitViewPointAngle", "有向点符号配置.ini", "[DXD]\r\nA1 有向点\r\n")]
         [InlineData("InitViewLineAngle", "有向线符号配置.ini", "[DXX]\r\n100 有向线\r\n")]
-        public void J18_DirectionSymbolsAreAddedForTheProfilesCodes(string button, string profile, string text)
+        public void DirectionSymbolsAreAddedForTheProfilesCodes(string button, string profile, string text)
         {
             IWorkspace ws = TestData.NewWorkspace(Path.Combine(_root, "dir.mdb"));
             TestData.AddFeatureClass(ws, "DXD", esriGeometryType.esriGeometryPoint, new[] { TestData.F("GB"), TestData.F("Angle", esriFieldType.esriFieldTypeDouble) },
@@ -346,7 +346,7 @@ namespace Valralia.Tests.MapTools
 
         /// <summary>A list holding an invalid sheet number is refused: the dialog stays open and Cancel draws nothing.</summary>
         [Fact]
-        public void J19_InvalidSheetNumberDrawsNoFrame()
+        public void InvalidSheetNumberDrawsNoFrame()
         {
             bool stayedOpen = false;
             WorkAreaData.WhenShown<FormDrawFrameInMap>(dlg =>

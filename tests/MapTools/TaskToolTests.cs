@@ -88,7 +88,7 @@ namespace Valralia.Tests.MapTools
         /// millimetre.
         /// </summary>
         [Fact]
-        public void J19_FrameOfTheTasksSheetIsDrawn()
+        public void FrameOfTheTasksSheetIsDrawn()
         {
             WorkAreaData.WhenShown<FormDrawFrameInMap>(dlg => Ui.Find<Button>(dlg, "btnOK").PerformClick());
             _form.Buttons["InitMapFrameTool"].PerformClick();
@@ -109,7 +109,7 @@ namespace Valralia.Tests.MapTools
         }
 
         [Fact]
-        public void J20_FeatureCountsMatchTheData()
+        public void FeatureCountsMatchTheData()
         {
             string[][] rows = null;
             string total = null;
@@ -129,7 +129,7 @@ namespace Valralia.Tests.MapTools
         }
 
         [Fact]
-        public void J20_FarmlandAreasMatchTheDataAndExportToExcel()
+        public void FarmlandAreasMatchTheDataAndExportToExcel()
         {
             string folder = Path.Combine(_root, "export");
             Directory.CreateDirectory(folder);

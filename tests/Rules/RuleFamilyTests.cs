@@ -23,7 +23,7 @@ namespace Valralia.Tests.Rules
         }
 
         [Fact]
-        public void R1_AttributeRules_ReportNullAndDuplicateValues()
+        public void AttributeRules_ReportNullAndDuplicateValues()
         {
             IWorkspace ws = Mdb(out string root);
             AddFeatureClass(ws, "ROAD", Line, new[] { F("NAME"), F("CODE") },
@@ -44,7 +44,7 @@ namespace Valralia.Tests.Rules
         }
 
         [Fact]
-        public void R2_TableRules_ReportEmptyCells()
+        public void TableRules_ReportEmptyCells()
         {
             IWorkspace ws = Mdb(out string root);
             AddTable(ws, "DJB", new[] { F("BH"), F("MJ", esriFieldType.esriFieldTypeDouble) },
@@ -58,7 +58,7 @@ namespace Valralia.Tests.Rules
 
         /// <summary>Text cells holding '' are empty too, in a local database as elsewhere; enum rules check nulls (and blank codes) by default.</summary>
         [Fact]
-        public void R2_TableRules_ReportBlankTextAndNullCodes()
+        public void TableRules_ReportBlankTextAndNullCodes()
         {
             IWorkspace ws = Mdb(out string root);
             AddTable(ws, "DJB", new[] { F("BH"), F("DM") },
@@ -77,7 +77,7 @@ namespace Valralia.Tests.Rules
         }
 
         [Fact]
-        public void R3_StructureRules_CompareDataModelWithData()
+        public void StructureRules_CompareDataModelWithData()
         {
             IWorkspace ws = Mdb(out string root);
             AddFeatureClass(ws, "ROAD", Line, new[] { F("NAME"), F("EXTRA") }, new object[] { "LINESTRING(0 0,1 1)", "a", "b" });
@@ -93,7 +93,7 @@ namespace Valralia.Tests.Rules
         }
 
         [Fact]
-        public void R4_TopologyRules_ReportDanglesThroughTheTopology()
+        public void TopologyRules_ReportDanglesThroughTheTopology()
         {
             IWorkspace ws = Mdb(out string root);
             RulesData.AddFeatureClass(ws, "ROAD", Line, new UnknownCoordinateSystemClass(),
@@ -106,7 +106,7 @@ namespace Valralia.Tests.Rules
         }
 
         [Fact]
-        public void R5_GeometryRules_ReportHoles()
+        public void GeometryRules_ReportHoles()
         {
             IWorkspace ws = Mdb(out string root);
             RulesData.AddFeatureClass(ws, "PARCEL", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(),
@@ -120,7 +120,7 @@ namespace Valralia.Tests.Rules
 
         /// <summary>The sharp corner (10 0) comes after a straight vertex (5 0) of the ring and is still reported.</summary>
         [Fact]
-        public void R5_LessAngle_ReportsASharpCornerAfterAStraightVertex()
+        public void LessAngle_ReportsASharpCornerAfterAStraightVertex()
         {
             IWorkspace ws = Mdb(out string root);
             RulesData.AddFeatureClass(ws, "PARCEL", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(),
@@ -137,7 +137,7 @@ namespace Valralia.Tests.Rules
         /// area's boundary (1); 必须穿过面要素 (MustNotCross = false) reports the lines crossing no area (1, 3).
         /// </summary>
         [Fact]
-        public void R5_LineAreaRules_WithTheOptionOff_ReportTheLinesOnABoundaryOrCrossingNoArea()
+        public void LineAreaRules_WithTheOptionOff_ReportTheLinesOnABoundaryOrCrossingNoArea()
         {
             IWorkspace ws = Mdb(out string root);
             RulesData.AddFeatureClass(ws, "AREA", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(),
@@ -155,7 +155,7 @@ namespace Valralia.Tests.Rules
 
         /// <summary>Two lines that cross are one connected piece although their union has four paths; only the group of two apart lines is reported.</summary>
         [Fact]
-        public void R5_ConnectivityCheck_ReportsOnlyTheGroupWhoseLinesAreApart()
+        public void ConnectivityCheck_ReportsOnlyTheGroupWhoseLinesAreApart()
         {
             IWorkspace ws = Mdb(out string root);
             AddFeatureClass(ws, "ROAD", Line, new[] { F("NAME") },
@@ -170,7 +170,7 @@ namespace Valralia.Tests.Rules
 
         /// <summary>Line 2 meets line 1 and line 3 at shared vertices: each pair is reported once, and no line with itself.</summary>
         [Fact]
-        public void R5_RealNodeCheck_ReportsEachCrossingPairOnce()
+        public void RealNodeCheck_ReportsEachCrossingPairOnce()
         {
             IWorkspace ws = Mdb(out string root);
             RulesData.AddFeatureClass(ws, "ROAD", Line, new UnknownCoordinateSystemClass(),
@@ -189,7 +189,7 @@ namespace Valralia.Tests.Rules
 
         /// <summary>A point inside a polygon of the first of two target layers is reported once, not again for the second layer.</summary>
         [Fact]
-        public void R5_PointProperlyInsideMiltiArea_ReportsAPointInsideOnceOverTwoTargets()
+        public void PointProperlyInsideMiltiArea_ReportsAPointInsideOnceOverTwoTargets()
         {
             IWorkspace ws = Mdb(out string root);
             RulesData.AddFeatureClass(ws, "JZD", esriGeometryType.esriGeometryPoint, new UnknownCoordinateSystemClass(), "POINT(5 5)", "POINT(50 50)");
@@ -204,7 +204,7 @@ namespace Valralia.Tests.Rules
         }
 
         [Fact]
-        public void R5_ElevationConsistency_ReportsPointsThatDisagreeWithTheContourSurface()
+        public void ElevationConsistency_ReportsPointsThatDisagreeWithTheContourSurface()
         {
             IWorkspace ws = Mdb(out string root);
             var gc = new[] { F("GC", esriFieldType.esriFieldTypeDouble) };
@@ -222,7 +222,7 @@ namespace Valralia.Tests.Rules
         }
 
         [Fact]
-        public void R5_ContourElevationRule_ChecksTheContoursAfterOneWithoutElevation()
+        public void ContourElevationRule_ChecksTheContoursAfterOneWithoutElevation()
         {
             IWorkspace ws = Mdb(out string root);
             var fields = new[] { F("GB"), F("GC", esriFieldType.esriFieldTypeDouble) };
@@ -238,7 +238,7 @@ namespace Valralia.Tests.Rules
         }
 
         [Fact]
-        public void R6_GeoprocessingRules_ReportSelfIntersectingPolygon()
+        public void GeoprocessingRules_ReportSelfIntersectingPolygon()
         {
             IWorkspace ws = Mdb(out string root);
             RulesData.AddFeatureClass(ws, "PARCEL", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(),
@@ -251,7 +251,7 @@ namespace Valralia.Tests.Rules
         }
 
         [Fact]
-        public void R7_MathematicalBasis_ReportsLayerInAnotherCoordinateSystem()
+        public void MathematicalBasis_ReportsLayerInAnotherCoordinateSystem()
         {
             IWorkspace ws = Mdb(out string root);
             ISpatialReferenceFactory3 srf = new SpatialReferenceEnvironmentClass();
@@ -266,7 +266,7 @@ namespace Valralia.Tests.Rules
         }
 
         [Fact]
-        public void R8_EdgeMatching_ReportsSliverAlongTheSheetFrame()
+        public void EdgeMatching_ReportsSliverAlongTheSheetFrame()
         {
             // Map sheet J50G001001 (1:10000): longitude 114 to 114.0625, latitude 39.9583 to 40; the data file is named by the sheet.
             // The rule builds the frame in the Gauss-Kruger 3-degree zone 38 (central meridian 114, so the west edge is x 38500000).
@@ -286,7 +286,7 @@ namespace Valralia.Tests.Rules
         }
 
         [Fact]
-        public void R8_EdgeMatching_ReportsMismatchedPairsAlongTheSharedEdgeOfProjectedSheets()
+        public void EdgeMatching_ReportsMismatchedPairsAlongTheSharedEdgeOfProjectedSheets()
         {
             // Sheets J50G001001 and its right neighbour J50G001002 share the meridian 114.0625E; on CGCS2000 3-degree zone 38
             // (TM series, Snyder eqs. 8-9/8-10) that edge runs through x 38505339.451 at 39.97N, 38505338.673 at 39.98N and
@@ -311,7 +311,7 @@ namespace Valralia.Tests.Rules
         }
 
         [Fact]
-        public void R9_FileRules_ReportPathsToMissingFiles()
+        public void FileRules_ReportPathsToMissingFiles()
         {
             IWorkspace ws = Mdb(out string root);
             AddTable(ws, "ZP", new[] { F("WJLJ") }, new object[] { "a.jpg" }, new object[] { "b.jpg" });
@@ -329,7 +329,7 @@ namespace Valralia.Tests.Rules
         }
 
         [Fact]
-        public void R10_ManualVectorRasterRule_OpensItsControlWithRasterAndVector()
+        public void ManualVectorRasterRule_OpensItsControlWithRasterAndVector()
         {
             IWorkspace ws = Mdb(out string root);
             RulesData.AddFeatureClass(ws, "JBNTBHTB", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(), "POLYGON((0 0,10 0,10 10,0 10,0 0))");

@@ -84,7 +84,7 @@ namespace Valralia.Tests.WorkArea
         }
 
         [Fact]
-        public void J3_TaskDataLoadsIntoTheMapAndItsMetadataShows()
+        public void TaskDataLoadsIntoTheMapAndItsMetadataShows()
         {
             CheckTask task = NewAndOpenTask();
             LoadAllData();
@@ -108,7 +108,7 @@ namespace Valralia.Tests.WorkArea
         }
 
         [Fact]
-        public void J2_TaskIsCreatedOpenedAndDeletedFromTheTaskList()
+        public void TaskIsCreatedOpenedAndDeletedFromTheTaskList()
         {
             CheckTask task = NewAndOpenTask();
 
@@ -132,7 +132,7 @@ namespace Valralia.Tests.WorkArea
 
         /// <summary>A new task's layers reach its topology.gdb: 要素统计 counts them there (DLTB also as DLTBGJ, which the area statistics read).</summary>
         [Fact]
-        public void J2_NewTaskDataReachesItsTopologyDatabase()
+        public void NewTaskDataReachesItsTopologyDatabase()
         {
             CheckTask task = NewAndOpenTask();
             string[] rows = null;
@@ -162,7 +162,7 @@ namespace Valralia.Tests.WorkArea
         }
 
         [Fact]
-        public void J2_ANewTaskWithATakenNameIsRefusedAndTheFirstKept()
+        public void ANewTaskWithATakenNameIsRefusedAndTheFirstKept()
         {
             CheckTask first = NewAndOpenTask();
             DateTime created = SerializationUtility.DeSerializationBin<CheckTask>(TaskFile).CreationTime;
@@ -181,7 +181,7 @@ namespace Valralia.Tests.WorkArea
         }
 
         [Fact]
-        public void J4_AutoCheckStoresTheNullErrorsInTheTaskErrorMdb()
+        public void AutoCheckStoresTheNullErrorsInTheTaskErrorMdb()
         {
             CheckTask task = NewAndOpenTask();
             string log = RunAutoCheck();
@@ -193,7 +193,7 @@ namespace Valralia.Tests.WorkArea
         }
     
         [Fact]
-        public void J5_ErrorListShowsTheErrorsAndLocatesOneOnTheMap()
+        public void ErrorListShowsTheErrorsAndLocatesOneOnTheMap()
         {
             CheckTask task = NewAndOpenTask();
             RunAutoCheck();
@@ -219,7 +219,7 @@ namespace Valralia.Tests.WorkArea
         }
 
         [Fact]
-        public void J5_ErrorIsLocatedOnAllItsRelatedFeatures()
+        public void ErrorIsLocatedOnAllItsRelatedFeatures()
         {
             CheckTask task = NewAndOpenTask();
             LoadAllData();
@@ -251,7 +251,7 @@ namespace Valralia.Tests.WorkArea
         }
 
         [Fact]
-        public void J6_DrawnFindingIsStoredAndShownInTheManualResults()
+        public void DrawnFindingIsStoredAndShownInTheManualResults()
         {
             CheckTask task = NewAndOpenTask();
             LoadAllData();
@@ -273,7 +273,7 @@ namespace Valralia.Tests.WorkArea
         }
 
         [Fact]
-        public void J6_DrawnFindingIsLocatedOnTheMap()
+        public void DrawnFindingIsLocatedOnTheMap()
         {
             NewAndOpenTask();
             LoadAllData();
@@ -292,7 +292,7 @@ namespace Valralia.Tests.WorkArea
         }
 
         [Fact]
-        public void J7_ImportedCoordinatesGiveThePlanePositionErrors()
+        public void ImportedCoordinatesGiveThePlanePositionErrors()
         {
             CheckTask task = NewAndOpenTask();
             LoadAllData();
@@ -319,7 +319,7 @@ namespace Valralia.Tests.WorkArea
         void CatalogMenu(string text) => WorkArea.ucTaskCatalog.Tree.ContextMenuStrip.Items.Cast<ToolStripItem>().First(i => i.Text == text).PerformClick();
 
         [Fact]
-        public void J6_ManualCheckAfterTheAutoCheckEnablesItsResultsAndFinishesTheTask()
+        public void ManualCheckAfterTheAutoCheckEnablesItsResultsAndFinishesTheTask()
         {
             NewAndOpenTask();
             RunAutoCheck();
@@ -332,7 +332,7 @@ namespace Valralia.Tests.WorkArea
 
         /// <summary>The shipped scheme's manual item: 人工检查 opens its control, 人工检查结果 shows the finding drawn meanwhile.</summary>
         [Fact]
-        public void J6_ShippedSchemeManualCheckOpensItsControlAndShowsTheFinding()
+        public void ShippedSchemeManualCheckOpensItsControlAndShowsTheFinding()
         {
             NewAndOpenTask(Path.Combine(Application.StartupPath, "Scheme", "基本检查方案.ckschm"));
             LoadAllData();
@@ -347,7 +347,7 @@ namespace Valralia.Tests.WorkArea
         }
 
         [Fact]
-        public void J5_CheckResultDockShowsTheOpenedTaskAndItsAutoCheckErrors()
+        public void CheckResultDockShowsTheOpenedTaskAndItsAutoCheckErrors()
         {
             CheckTask task = NewAndOpenTask();
             var result = WorkAreaData.All(_form).OfType<Valralia.ADF.GIS.CheckerUI.Runtime.Evaluate.UI.UCCheckResult>().Single();
