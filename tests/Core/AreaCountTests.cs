@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Valralia.Tests.Core
 {
-    /// <summary>C9: farmland moved out of protection, split by land class and slope grade, stored in GDAreaCount.</summary>
+    /// <summary>Farmland moved out of protection, split by land class and slope grade, stored in GDAreaCount.</summary>
     public class AreaCountTests
     {
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Valralia.Tests.Core
 {
-    /// <summary>C5: errors, manual findings, bookmarks and dictionaries stored in the task's error.mdb and queried back.</summary>
+    /// <summary>Errors, manual findings, bookmarks and dictionaries stored in the task's error.mdb and queried back.</summary>
     public class ErrorStoreTests
     {
         [Fact]

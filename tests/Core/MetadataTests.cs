@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Valralia.Tests.Core
 {
-    /// <summary>C8: metadata files (text, Excel, mdb) read into a metadata check model; map-sheet numbers.</summary>
+    /// <summary>Metadata files (text, Excel, mdb) read into a metadata check model; map-sheet numbers.</summary>
     public class MetadataTests
     {
         public MetadataTests()

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Valralia.Tests.Core
 {
-    /// <summary>C6: the score of a checked task and the quality strategies chosen per evaluation unit.</summary>
+    /// <summary>The score of a checked task and the quality strategies chosen per evaluation unit.</summary>
     public class QualityTests
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Valralia.Tests.Core
 {
-    /// <summary>C7: error statistics of a checked task exported to Word (from the templates) and to Excel.</summary>
+    /// <summary>Error statistics of a checked task exported to Word (from the templates) and to Excel.</summary>
     public class ReportTests
     {
         static string DocText(string file)

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Valralia.Tests.Core
 {
-    /// <summary>C4: a task opened from the template, a scheme run by CheckTaskContainer.Start, errors read back from error.mdb.</summary>
+    /// <summary>A task opened from the template, a scheme run by CheckTaskContainer.Start, errors read back from error.mdb.</summary>
     public class RunCheckTests
     {
         /// <summary>Three parcels, two with an empty DLMC: the scheme's NotNull item stores two errors.</summary>

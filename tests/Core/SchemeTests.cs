@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Valralia.Tests.Core
 {
-    /// <summary>C2: a scheme stored as a TBCHECK_SCHEME blob, loaded, initialised and its items listed by type.</summary>
+    /// <summary>A scheme stored as a TBCHECK_SCHEME blob, loaded, initialised and its items listed by type.</summary>
     public class SchemeTests
     {
         static CheckItem Item(string code, EnumCheckObjectType type, bool manual = false)

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Valralia.Tests.Core
 {
-    /// <summary>C1: start-up as the main form runs it: system folders, metadata parser config, runtime, databases.</summary>
+    /// <summary>Start-up as the main form runs it: system folders, metadata parser config, runtime, databases.</summary>
     public class StartupTests
     {
         [Fact]

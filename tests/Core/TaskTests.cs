@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Valralia.Tests.Core
 {
-    /// <summary>C3: a checked task saved to its .cktsk and read back; its scheme found from the task folder.</summary>
+    /// <summary>A checked task saved to its .cktsk and read back; its scheme found from the task folder.</summary>
     public class TaskTests
     {
         [Fact]

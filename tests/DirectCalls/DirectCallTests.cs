@@ -24,10 +24,10 @@ using Xunit;
 
 namespace Valralia.Tests.DirectCalls
 {
-    /// <summary>J23-J30: public calls of the UI part that the program does not reach.</summary>
+    /// <summary>Public calls of the UI part that the program does not reach.</summary>
     public class DirectCallTests
     {
-        /// <summary>J23: a scheme is named in FormNew, saved, and opened again through the open dialog.</summary>
+        /// <summary>A scheme is named in FormNew, saved, and opened again through the open dialog.</summary>
         [Fact]
         public void SchemeIsCreatedSavedAndOpenedAgain()
         {
@@ -54,7 +54,7 @@ namespace Valralia.Tests.DirectCalls
             finally { File.Delete(file); }
         }
 
-        /// <summary>J24: a delivery folder with one report missing, one with the wrong batch and a stray file, through both tree builders.</summary>
+        /// <summary>A delivery folder with one report missing, one with the wrong batch and a stray file, through both tree builders.</summary>
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -81,7 +81,7 @@ namespace Valralia.Tests.DirectCalls
             Assert.Contains(tree.ChildNodes, n => n.Name == "*市" && n.VailidFileType == EnumVailidFileType.Miss);
         }
 
-        /// <summary>J24: the batch builder goes through a county folder without a vector folder (its stray file is redundant) and a vector folder whose layer is named by its bare key (a name error).</summary>
+        /// <summary>The batch builder goes through a county folder without a vector folder (its stray file is redundant) and a vector folder whose layer is named by its bare key (a name error).</summary>
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -102,7 +102,7 @@ namespace Valralia.Tests.DirectCalls
                 Assert.Equal(EnumVailidFileType.LayerNameError, ((ValidDirNode)countyNode.ChildNodes.Single(n => n.Name == "1.矢量数据")).ChildNodes.Single(n => n.Name == "XZQ").VailidFileType);
         }
 
-        /// <summary>J24: the main window's structure check, no task open, asks for a delivery folder and shows its tree, each part with its state (layers by the shipped scheme).</summary>
+        /// <summary>The main window's structure check, no task open, asks for a delivery folder and shows its tree, each part with its state (layers by the shipped scheme).</summary>
         [Fact]
         public void StructureCheckShowsMissingRedundantAndMisnamedParts()
         {
@@ -134,7 +134,7 @@ namespace Valralia.Tests.DirectCalls
             }
         }
 
-        /// <summary>J23: FormNew refuses a name already saved (in any case) and empty names; a deleted scheme is gone.</summary>
+        /// <summary>FormNew refuses a name already saved (in any case) and empty names; a deleted scheme is gone.</summary>
         [Fact]
         public void UsedSchemeNameIsRefusedAndDeletedSchemeIsGone()
         {
@@ -164,7 +164,7 @@ namespace Valralia.Tests.DirectCalls
             finally { File.Delete(file); }
         }
 
-        /// <summary>J23: a data model set as default is the default read back.</summary>
+        /// <summary>A data model set as default is the default read back.</summary>
         [Fact]
         public void DefaultModelIsSavedAndReadBack()
         {
@@ -186,7 +186,7 @@ namespace Valralia.Tests.DirectCalls
             }
         }
 
-        /// <summary>J23: the last scheme named in the shipped LastScheme.ini (its name ends with the input type) is loaded for that input.</summary>
+        /// <summary>The last scheme named in the shipped LastScheme.ini (its name ends with the input type) is loaded for that input.</summary>
         [Fact]
         public void LastSchemeIsLoadedForItsInputType()
         {
@@ -196,7 +196,7 @@ namespace Valralia.Tests.DirectCalls
             Assert.Null(Util.LoadScheme(enumInputType.enumVCTFile));
         }
 
-        /// <summary>J24: a wrong root name stops the check; a city folder without counties lacks them; a county folder must share the city's first four digits.</summary>
+        /// <summary>A wrong root name stops the check; a city folder without counties lacks them; a county folder must share the city's first four digits.</summary>
         [Theory]
         [InlineData("450101南宁第7批基本农田数据库电子成果数据", null, null, EnumVailidFileType.FloderNameError)]
         [InlineData("450101南宁第07批基本农田数据库电子成果数据", "450100南宁市", null, EnumVailidFileType.Exist)]
@@ -229,7 +229,7 @@ namespace Valralia.Tests.DirectCalls
             Assert.Equal(EnumVailidFileType.Miss, cityNode.ChildNodes.Single().VailidFileType);
         }
 
-        /// <summary>J25: a planning sheet's indicator lands in its table with its dictionary code; old rows, the total row and indicators not in the dictionary are not kept.</summary>
+        /// <summary>A planning sheet's indicator lands in its table with its dictionary code; old rows, the total row and indicators not in the dictionary are not kept.</summary>
         [Fact]
         public void ExcelSheetLandsInItsTable()
         {
@@ -262,7 +262,7 @@ namespace Valralia.Tests.DirectCalls
             Assert.Equal(new object[] { "450101", "101", 1200.0 }, rows[0]);
         }
 
-        /// <summary>J25: in the main indicator sheet a name or attribute not in the dictionary skips only its row or field; the rows after it are stored.</summary>
+        /// <summary>In the main indicator sheet a name or attribute not in the dictionary skips only its row or field; the rows after it are stored.</summary>
         [Fact]
         public void IndicatorSheetKeepsRowsAfterAnUnknownName()
         {
@@ -295,7 +295,7 @@ namespace Valralia.Tests.DirectCalls
             Assert.Equal(new object[] { "450101", "102", 900.0, 850.0, 800.0, "1" }, rows[1]);
         }
 
-        /// <summary>J25: a sheet read with its header row as column names keeps its rows when an area cell is empty.</summary>
+        /// <summary>A sheet read with its header row as column names keeps its rows when an area cell is empty.</summary>
         [Fact]
         public void SheetWithEmptyAreaCellIsRead()
         {
@@ -309,7 +309,7 @@ namespace Valralia.Tests.DirectCalls
             Assert.Equal(new object[] { "101", DBNull.Value, "102", 12.5 }, table.Rows.Cast<DataRow>().SelectMany(r => r.ItemArray).ToArray());
         }
 
-        /// <summary>J26: a personal geodatabase is created and a shapefile's features copied into it, a field renamed by the map.</summary>
+        /// <summary>A personal geodatabase is created and a shapefile's features copied into it, a field renamed by the map.</summary>
         [Fact]
         public void PersonalGeodatabaseReceivesShapefileFeatures()
         {
@@ -337,7 +337,7 @@ namespace Valralia.Tests.DirectCalls
             Assert.Equal(100.0, ((IArea)back.GetFeature(2).Shape).Area, 6);
         }
 
-        /// <summary>J26: the data tool copies a shapefile into a personal geodatabase class: same-named fields by default, else by the field pairs given.</summary>
+        /// <summary>The data tool copies a shapefile into a personal geodatabase class: same-named fields by default, else by the field pairs given.</summary>
         [Theory]
         [InlineData(null, "水田", "")]
         [InlineData("DLMC>BZ", "", "水田")]
@@ -361,7 +361,7 @@ namespace Valralia.Tests.DirectCalls
             Assert.Equal(100.0, ((IArea)tar.GetFeature(1).Shape).Area, 6);
         }
 
-        /// <summary>J26: copying or converting a shapefile's features into a personal geodatabase class keeps the values of the fields both hold.</summary>
+        /// <summary>Copying or converting a shapefile's features into a personal geodatabase class keeps the values of the fields both hold.</summary>
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -379,7 +379,7 @@ namespace Valralia.Tests.DirectCalls
             Assert.Equal(new object[] { "011", "水田", 100.0 }, DirectCallData.Rows((ITable)tar, "DLBM", "DLMC", "TBMJ").Single());
         }
 
-        /// <summary>J26: a personal geodatabase's feature class is converted into a feature dataset of a file geodatabase, with its features and attributes.</summary>
+        /// <summary>A personal geodatabase's feature class is converted into a feature dataset of a file geodatabase, with its features and attributes.</summary>
         [Fact]
         public void GeodatabaseClassIsConvertedIntoAnother()
         {
@@ -396,7 +396,7 @@ namespace Valralia.Tests.DirectCalls
             Assert.Equal(new[] { "水田", "旱地" }, DirectCallData.Rows((ITable)back, "DLMC").Select(r => r[0]).ToArray());
         }
 
-        /// <summary>J26: converting into a feature dataset the target does not hold puts the class straight into the workspace.</summary>
+        /// <summary>Converting into a feature dataset the target does not hold puts the class straight into the workspace.</summary>
         [Fact]
         public void GeodatabaseClassIsConvertedIntoTheWorkspaceWhenTheDatasetIsMissing()
         {
@@ -412,7 +412,7 @@ namespace Valralia.Tests.DirectCalls
             Assert.Equal("水田", DirectCallData.Rows((ITable)back, "DLMC").Single()[0]);
         }
 
-        /// <summary>J27: the stored errors of a check item are listed in the error list and exported to XML from its toolbar.</summary>
+        /// <summary>The stored errors of a check item are listed in the error list and exported to XML from its toolbar.</summary>
         [Fact]
         public void ErrorListExportsStoredErrorsToXml()
         {
@@ -440,7 +440,7 @@ namespace Valralia.Tests.DirectCalls
             Assert.False(File.Exists(Path.Combine(dir, "none.xml")));
         }
 
-        /// <summary>J27: an error of the current task is located: its layer joins the map and the view zooms to the source feature.</summary>
+        /// <summary>An error of the current task is located: its layer joins the map and the view zooms to the source feature.</summary>
         [Fact]
         public void ErrorIsLocatedOnTheMap()
         {
@@ -464,7 +464,7 @@ namespace Valralia.Tests.DirectCalls
             }
         }
 
-        /// <summary>J28: a personal geodatabase table is found by its catalog path and previewed row by row.</summary>
+        /// <summary>A personal geodatabase table is found by its catalog path and previewed row by row.</summary>
         [Fact]
         public void TablePreviewsItsRows()
         {
@@ -488,7 +488,7 @@ namespace Valralia.Tests.DirectCalls
             }
         }
 
-        /// <summary>J28: a feature class (personal geodatabase or shapefile) previews its rows, the shape column as its geometry kind.</summary>
+        /// <summary>A feature class (personal geodatabase or shapefile) previews its rows, the shape column as its geometry kind.</summary>
         [Theory]
         [InlineData("data.mdb", EnumCatalogDataType.PGDBFeatureClass, "DLTB")]
         [InlineData("shp", EnumCatalogDataType.Shapefile, "DLTB.shp")]
@@ -515,7 +515,7 @@ namespace Valralia.Tests.DirectCalls
             }
         }
 
-        /// <summary>J29: a raster's properties are exported to the XML file picked in the save dialog.</summary>
+        /// <summary>A raster's properties are exported to the XML file picked in the save dialog.</summary>
         [Fact]
         public void RasterPropertiesExportToXml()
         {
@@ -537,7 +537,7 @@ namespace Valralia.Tests.DirectCalls
             Assert.Equal(new[] { "215", "200", "100", "120" }, new[] { value("上"), value("下"), value("左"), value("右") });
         }
 
-        /// <summary>J29: a projected raster exports its latitude of origin, not its central meridian, as 起始纬度.</summary>
+        /// <summary>A projected raster exports its latitude of origin, not its central meridian, as 起始纬度.</summary>
         [Fact]
         public void ProjectedRasterExportsItsLatitudeOfOrigin()
         {
@@ -556,7 +556,7 @@ namespace Valralia.Tests.DirectCalls
             Assert.Equal(new[] { "114", "0" }, new[] { value("中央经线"), value("起始纬度") });
         }
 
-        /// <summary>J29: the link-point commands are enabled by the shared helper and delete its points.</summary>
+        /// <summary>The link-point commands are enabled by the shared helper and delete its points.</summary>
         [Fact]
         public void LinkPointCommandsShowAndDeletePoints()
         {
@@ -581,7 +581,7 @@ namespace Valralia.Tests.DirectCalls
             }
         }
 
-        /// <summary>J30: log records are exported to XML and shown in the log result panel.</summary>
+        /// <summary>Log records are exported to XML and shown in the log result panel.</summary>
         [Fact]
         public void LogRecordsExportAndShow()
         {
@@ -608,7 +608,7 @@ namespace Valralia.Tests.DirectCalls
             }
         }
 
-        /// <summary>J30: a user is added to the UserManager table of a copy of Tasks.mdb and listed.</summary>
+        /// <summary>A user is added to the UserManager table of a copy of Tasks.mdb and listed.</summary>
         [Fact]
         public void UserIsAddedAndListed()
         {

@@ -10,7 +10,7 @@ using static Valralia.Tests.TestData;
 
 namespace Valralia.Tests.GP
 {
-    /// <summary>R6: geoprocessing rules run through CheckItem.Execute over the stand-in Geoprocessor, on data with known faults.</summary>
+    /// <summary>Geoprocessing rules run through CheckItem.Execute over the stand-in Geoprocessor, on data with known faults.</summary>
     public class GeoprocessingRuleTests
     {
         static IWorkspace Mdb(out string root)

@@ -16,7 +16,7 @@ using static Valralia.Tests.WorkAreaData;
 
 namespace Valralia.Tests.Link
 {
-    /// <summary>J2 + J4 + J5 with the shipped scheme: its data model reaches the data of a task made in the task list and read back from its file; a dangle is located from the error list.</summary>
+    /// <summary>Task list, auto check and error list with the shipped scheme: its data model reaches the data of a task made in the task list and read back from its file; a dangle is located from the error list.</summary>
     public class ShippedSchemeTaskTests
     {
         [Fact]

@@ -40,7 +40,7 @@ namespace Valralia.Tests.MapTools
         public static T Find<T>(Control c, string name) where T : Control => WorkAreaData.All(c).OfType<T>().First(x => x.Name == name);
     }
 
-    /// <summary>J14-J19: the map tools of the main window, each run from its ribbon button, on data the user adds.</summary>
+    /// <summary>The map tools of the main window, each run from its ribbon button, on data the user adds.</summary>
     public class MapToolTests : IDisposable
     {
         private readonly FrmMain _form;

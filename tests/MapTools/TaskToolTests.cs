@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Valralia.Tests.MapTools
 {
-    /// <summary>J19-J20 on the task the user opened: its sheet's frame, feature counts and farmland area statistics.</summary>
+    /// <summary>Tools on the task the user opened: its sheet's frame, feature counts and farmland area statistics.</summary>
     public class TaskToolTests : IDisposable
     {
         private readonly string _root = TestData.NewFolder();

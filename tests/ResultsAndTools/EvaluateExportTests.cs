@@ -16,10 +16,10 @@ using Xunit;
 
 namespace Valralia.Tests.ResultsAndTools
 {
-    /// <summary>J8-J11: evaluation, Word statistics, task export and scheme view, each from its ribbon button.</summary>
+    /// <summary>Evaluation, Word statistics, task export and scheme view, each from its ribbon button.</summary>
     public class EvaluateExportTests
     {
-        /// <summary>J8: 质量评价 shows the item's confirmed errors and the deduction score (100 - 2 x 10).</summary>
+        /// <summary>质量评价 shows the item's confirmed errors and the deduction score (100 - 2 x 10).</summary>
         [Fact]
         public void EvaluationShowsScoresFromTheStoredErrors()
         {
@@ -46,7 +46,7 @@ namespace Valralia.Tests.ResultsAndTools
         }
 
         /// <summary>
-        /// J8: deductions are floored at 50 (2 errors of type 3 would give 0) and a score under 80
+        /// Deductions are floored at 50 (2 errors of type 3 would give 0) and a score under 80
         /// concludes 不合格.
         /// </summary>
         [Fact]
@@ -66,7 +66,7 @@ namespace Valralia.Tests.ResultsAndTools
         }
 
         /// <summary>
-        /// J8: with families nested under one root type (as the shipped scheme nests them) each family
+        /// With families nested under one root type (as the shipped scheme nests them) each family
         /// is scored and charted, with its items listed under it.
         /// </summary>
         [Fact]
@@ -105,7 +105,7 @@ namespace Valralia.Tests.ResultsAndTools
             }
         }
 
-        /// <summary>J9: 导出统计表 writes the DLG report into the chosen folder with the task's name and its rule's error count.</summary>
+        /// <summary>导出统计表 writes the DLG report into the chosen folder with the task's name and its rule's error count.</summary>
         [Fact]
         public void Export2WordWritesTheTaskFigures()
         {
@@ -124,7 +124,7 @@ namespace Valralia.Tests.ResultsAndTools
         }
 
         /// <summary>
-        /// J10: 成果输出 exports the Word statistics of the task into the chosen folder, the located
+        /// 成果输出 exports the Word statistics of the task into the chosen folder, the located
         /// error (the self-intersecting parcel found by AreaNotSelfIntersectCheck) as an error shape,
         /// and the faulty features by layer into a personal geodatabase.
         /// </summary>
@@ -167,7 +167,7 @@ namespace Valralia.Tests.ResultsAndTools
             }
         }
 
-        /// <summary>J10: exporting the same layer twice leaves the source class's fields as they were, and both copies get the error fields once.</summary>
+        /// <summary>Exporting the same layer twice leaves the source class's fields as they were, and both copies get the error fields once.</summary>
         [Fact]
         public void ErrorLayerExportKeepsTheSourceFields()
         {
@@ -184,7 +184,7 @@ namespace Valralia.Tests.ResultsAndTools
             Assert.Equal(first.Fields.FieldCount, second.Fields.FieldCount);
         }
 
-        /// <summary>J10: the error copy of a layer with no attribute of its own still carries the error's description, rule and layer.</summary>
+        /// <summary>The error copy of a layer with no attribute of its own still carries the error's description, rule and layer.</summary>
         [Fact]
         public void ErrorCopyOfLayerWithoutAttributesKeepsErrorFields()
         {
@@ -205,7 +205,7 @@ namespace Valralia.Tests.ResultsAndTools
             Assert.Equal(new object[] { "面自相交", "2001", "LXDW" }, DirectCallData.Rows((ESRI.ArcGIS.Geodatabase.ITable)tar, "ErrorDes", "Rule", "LayerName").Single());
         }
 
-        /// <summary>J10: the delineation report's header row 2 holds 划出's 小计 alone and one 其中：耕地 cell over its four columns.</summary>
+        /// <summary>The delineation report's header row 2 holds 划出's 小计 alone and one 其中：耕地 cell over its four columns.</summary>
         [Fact]
         public void AreaReportHeaderJoinsTheFourCultivatedLandCells()
         {
@@ -225,7 +225,7 @@ namespace Valralia.Tests.ResultsAndTools
             }
         }
 
-        /// <summary>J11: 查看方案 lists the task scheme's category, item and rule.</summary>
+        /// <summary>查看方案 lists the task scheme's category, item and rule.</summary>
         [Fact]
         public void SchemeViewListsTheSchemeItems()
         {

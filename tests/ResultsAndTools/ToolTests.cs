@@ -15,10 +15,10 @@ using Xunit;
 
 namespace Valralia.Tests.ResultsAndTools
 {
-    /// <summary>J12, J13, J21, J22: check log, settings, geometry check, DOM edge join.</summary>
+    /// <summary>Check log, settings, geometry check, DOM edge join.</summary>
     public class ToolTests
     {
-        /// <summary>J12: the auto check writes 检查日志.log in the task folder; 检查日志 opens it with notepad.exe.</summary>
+        /// <summary>The auto check writes 检查日志.log in the task folder; 检查日志 opens it with notepad.exe.</summary>
         [Fact]
         public void CheckLogIsWrittenAndOpened()
         {
@@ -57,7 +57,7 @@ namespace Valralia.Tests.ResultsAndTools
             }
         }
 
-        /// <summary>J12: 帮助 and 质检细则 open the shipped documents.</summary>
+        /// <summary>帮助 and 质检细则 open the shipped documents.</summary>
         [Theory(Skip = "Mono 6.8 on Linux cannot shell-open a non-executable document: Process.Start(file.chm) throws Win32Exception (Access denied) before any handler (xdg-open) is started.")]
         [InlineData("InitSysHelp")]
         [InlineData("InitRulesView")]
@@ -86,7 +86,7 @@ namespace Valralia.Tests.ResultsAndTools
             }
         }
 
-        /// <summary>J13: 环境设置 applies the reference scale to the map and the submit count to Config\SysConfig.ini.</summary>
+        /// <summary>环境设置 applies the reference scale to the map and the submit count to Config\SysConfig.ini.</summary>
         [Fact]
         public void SettingsApplyToMapAndConfig()
         {
@@ -119,7 +119,7 @@ namespace Valralia.Tests.ResultsAndTools
         }
 
         /// <summary>
-        /// J21: 几何检查 runs CheckGeometry over the task's data (a personal geodatabase, or shapefiles
+        /// 几何检查 runs CheckGeometry over the task's data (a personal geodatabase, or shapefiles
         /// named with .shp); 几何检查结果 lists the self-intersecting parcel.
         /// </summary>
         [Theory]
@@ -144,7 +144,7 @@ namespace Valralia.Tests.ResultsAndTools
             }
         }
 
-        /// <summary>J22: the DOM edge-join control opens with the folder's two images as raster layers and finds their join.</summary>
+        /// <summary>The DOM edge-join control opens with the folder's two images as raster layers and finds their join.</summary>
         [Fact]
         public void DomJoinControlOpensWithTheRasterLayers()
         {

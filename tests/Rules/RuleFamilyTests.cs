@@ -10,7 +10,7 @@ using static Valralia.Tests.TestData;
 
 namespace Valralia.Tests.Rules
 {
-    /// <summary>R1-R9: real rules of each family run through CheckItem.Execute on data with known faults; the errors read back from the task's error.mdb.</summary>
+    /// <summary>Real rules of each family run through CheckItem.Execute on data with known faults; the errors read back from the task's error.mdb.</summary>
     public class RuleFamilyTests
     {
         const enumFieldType S = enumFieldType.FieldTypeString;

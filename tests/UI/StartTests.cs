@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Valralia.Tests
 {
-    /// <summary>J1: the licence check at the start, and the main window behind it.</summary>
+    /// <summary>The licence check at the start, and the main window behind it.</summary>
     public class StartTests
     {
         [Fact]

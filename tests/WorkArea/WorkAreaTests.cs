@@ -17,7 +17,7 @@ using static Valralia.Tests.WorkAreaData;
 
 namespace Valralia.Tests.WorkArea
 {
-    /// <summary>J2-J7 from the main window's buttons on a task made through the task list.</summary>
+    /// <summary>The work area, driven by the main window's buttons on a task made through the task list.</summary>
     public class WorkAreaTests : IDisposable
     {
         readonly string _root = TestData.NewFolder();

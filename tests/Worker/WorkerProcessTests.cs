@@ -11,7 +11,7 @@ using Xunit;
 namespace Valralia.Tests.Worker
 {
     /// <summary>
-    /// C4, worker-process mode (IsItemMultiProcess): CheckScheme saves a copy of the task and its items in
+    /// The check in worker-process mode (IsItemMultiProcess): CheckScheme saves a copy of the task and its items in
     /// MultiProcessInfo\ProcessParameter.psp and starts SingleChecker.exe through SingleProcessCheckItem;
     /// the worker runs the items, stores their errors in the task's error.mdb and lists them in ItemExcuted.txt.
     /// </summary>
