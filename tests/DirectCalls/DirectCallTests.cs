@@ -32,7 +32,7 @@ namespace Valralia.Tests.DirectCalls
         public void SchemeIsCreatedSavedAndOpenedAgain()
         {
             SystemPathUtility.EnsureSysDirectorys();
-            string name = "ui4_" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            string name = "scheme_" + Guid.NewGuid().ToString("N").Substring(0, 6);
             string file = Path.Combine(SystemPathUtility.SchemeFolder.Replace('\\', Path.DirectorySeparatorChar), name + ".ckschm");
             try
             {
@@ -139,7 +139,7 @@ namespace Valralia.Tests.DirectCalls
         public void UsedSchemeNameIsRefusedAndDeletedSchemeIsGone()
         {
             SystemPathUtility.EnsureSysDirectorys();
-            string name = "Ui4Used_" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            string name = "UsedName_" + Guid.NewGuid().ToString("N").Substring(0, 6);
             string file = Path.Combine(SystemPathUtility.SchemeFolder.Replace('\\', Path.DirectorySeparatorChar), name + ".ckschm");
             try
             {
