@@ -19,7 +19,7 @@ namespace Valralia.Tests.GP
             return NewWorkspace(Path.Combine(root, "data.mdb"));
         }
 
-        /// <summary>The task's layers copied into its topology.gdb by the Core's data provider (002's topology rules read them there).</summary>
+        /// <summary>The task's layers copied into its topology.gdb by the Core's data provider (the topology rules of Valralia.ADF.GIS.CheckerRules read them there).</summary>
         static void CopyToTopology(CheckTask task, IWorkspace data, params string[] layers)
         {
             task.InitTopoWorkspace();
