@@ -290,12 +290,12 @@ namespace Valralia.ADF.GIS.CheckerRules
         /// <summary>
         /// 检验比例因子
         /// </summary>
-        /// <param name="p"></param>
-        /// <param name="p_2"></param>
+        /// <param name="layerScaleFactor"></param>
+        /// <param name="referenceScaleFactor"></param>
         /// <returns></returns>
-        private bool checkScaleFactor(double p, double p_2)
+        private bool checkScaleFactor(double layerScaleFactor, double referenceScaleFactor)
         {
-            if (!this.isEqual(p, p_2))
+            if (!this.isEqual(layerScaleFactor, referenceScaleFactor))
             {
                 return false;
             }
@@ -305,12 +305,12 @@ namespace Valralia.ADF.GIS.CheckerRules
         /// <summary>
         /// 检验中央子午线
         /// </summary>
-        /// <param name="p_2"></param>
-        /// <param name="p"></param>
+        /// <param name="referenceCentralMeridian"></param>
+        /// <param name="layerCentralMeridian"></param>
         /// <returns></returns>
-        private bool checkFalseCentralMeridian(double p, double p_2)
+        private bool checkFalseCentralMeridian(double layerCentralMeridian, double referenceCentralMeridian)
         {
-            if (!this.isEqual(p, p_2))
+            if (!this.isEqual(layerCentralMeridian, referenceCentralMeridian))
             {
                 return false;
             }
@@ -320,12 +320,12 @@ namespace Valralia.ADF.GIS.CheckerRules
         /// <summary>
         /// 检验北偏
         /// </summary>
-        /// <param name="p"></param>
-        /// <param name="p_2"></param>
+        /// <param name="layerFalseNorthing"></param>
+        /// <param name="referenceFalseNorthing"></param>
         /// <returns></returns>
-        private bool checkFalseNorthing(double p, double p_2)
+        private bool checkFalseNorthing(double layerFalseNorthing, double referenceFalseNorthing)
         {
-            if (!this.isEqual(p, p_2))
+            if (!this.isEqual(layerFalseNorthing, referenceFalseNorthing))
             {
                 return false;
             }
@@ -335,12 +335,12 @@ namespace Valralia.ADF.GIS.CheckerRules
         /// <summary>
         /// 检验东偏
         /// </summary>
-        /// <param name="p_2"></param>
-        /// <param name="p"></param>
+        /// <param name="referenceFalseEasting"></param>
+        /// <param name="layerFalseEasting"></param>
         /// <returns></returns>
-        private bool checkFalseEasting(double p, double p_2)
+        private bool checkFalseEasting(double layerFalseEasting, double referenceFalseEasting)
         {
-            if (!this.isEqual(p, p_2))
+            if (!this.isEqual(layerFalseEasting, referenceFalseEasting))
             {
                 return false;
             }
