@@ -143,7 +143,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 IGeometry geoLocate = error.ErrorLocateInfo.Element.Geometry;
 
                 //基本农田保护片块
-                string strOriginName1 = ((IDataset)(IDataset)oraiginFeatureClass).Name;
+                string strOriginName1 = ((IDataset)oraiginFeatureClass).Name;
                 string strOriginName2 = base.TranslateLayerName(strOriginName1);
 
                 strErrDesc = string.Format("{0}({1})图层标识码(BSM)为{2}的要素跨了村界", strOriginName2, strOriginName1, featureid);

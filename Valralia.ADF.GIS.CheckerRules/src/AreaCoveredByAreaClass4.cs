@@ -36,7 +36,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     return false;
                 }
             }
-            IFeatureClass planCls = this.DestinationClass.GetSourceFeatureClass() as IFeatureClass;
+            IFeatureClass planCls = this.DestinationClass.GetSourceFeatureClass();
             if(planCls == null)
             {
                  AddLogMessage("规划基本农田调整(GHJBNTTZ)图层不存在或为空，跳过该检查");
@@ -47,7 +47,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             // be polygon layers.
             if (OriginDataset.CheckClassList.Count > 0)
             {
-                actualClass = OriginDataset.CheckClassList[0].GetSourceFeatureClass() as IFeatureClass;
+                actualClass = OriginDataset.CheckClassList[0].GetSourceFeatureClass();
             }
             if(actualClass == null)
             {

@@ -102,7 +102,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 base.Execute();
                 
                 //1.遍历HRHC层要素，若HRHCLXDM = 2,则开始检查 HCYY\SJXMMC\PZJG\PZWH\PZRQ是否为空，根据资料所述，若该记录HRHCLXDM = 2，则其余几个字段不应为空
-                IFeatureClass hrhcFeatureClass = _chkClass.GetSourceFeatureClass() as IFeatureClass;
+                IFeatureClass hrhcFeatureClass = _chkClass.GetSourceFeatureClass();
                 if (hrhcFeatureClass == null)
                 {
                     AddLogMessage("划入划出图层不存在，将跳过此检查项");

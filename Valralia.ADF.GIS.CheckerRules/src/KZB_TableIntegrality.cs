@@ -288,7 +288,7 @@ namespace Valralia.ADF.GIS.CheckerRules
 
             for (int j = 0; j < oriTBS.Count; j++)
             {
-                CheckTable dd = oriTBS[j] as CheckTable;
+                CheckTable dd = oriTBS[j];
                 if (dd != null)
                 {
                     tanchuangList.Add(dd.Name);
@@ -296,7 +296,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             }
             for (int j = 0; j < desTBS.Count; j++)
             {
-                ITable dd = desTBS[j] as ITable;
+                ITable dd = desTBS[j];
                 if (dd != null)
                 {
                     string layerName = ((IDataset)dd).Name;
@@ -349,7 +349,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 }
                 else
                 {
-                    CheckTable ck = oriTBS[i] as CheckTable;
+                    CheckTable ck = oriTBS[i];
 
                     ITable featrueClass = ck.GetSourceTableClass();
 
@@ -441,7 +441,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             ArrayList newNameList = new ArrayList();
             for (int i = 0; i < lstCheckFCS.Count; i++)
             {
-                CheckClass ifc = lstCheckFCS[i] as CheckClass;
+                CheckClass ifc = lstCheckFCS[i];
                 if (ifc != null)
                 {
                     newNameList.Add(ifc.Name.ToUpper());
@@ -461,7 +461,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             ArrayList newNameList = new ArrayList();
             for (int i = 0; i < lstCheckTB.Count; i++)
             {
-                CheckTable ifc = lstCheckTB[i] as CheckTable;
+                CheckTable ifc = lstCheckTB[i];
                 if (ifc != null)
                 {
                     newNameList.Add(ifc.Name.ToUpper());

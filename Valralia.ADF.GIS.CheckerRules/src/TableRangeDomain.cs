@@ -342,17 +342,17 @@ namespace Valralia.ADF.GIS.CheckerRules
                 ItemInfoCur cur1 = arrayList[0] as ItemInfoCur;
                 ItemInfoCur cur2 = arrayList[1] as ItemInfoCur;
                 
-                if (!string.IsNullOrEmpty((cur1 as ItemInfoCur).ToString()))
+                if (!string.IsNullOrEmpty(cur1.ToString()))
                 {
                     // Two-character operators are replaced before "<" and ">", so "<=" becomes
                     // 小于等于 rather than 小于=.
-                    codeRange += (cur1 as ItemInfoCur).ToString().Replace("<=", "小于等于").
+                    codeRange += cur1.ToString().Replace("<=", "小于等于").
                         Replace(">=", "大于等于").Replace("<", "小于").Replace(">", "大于").Replace("!=", "不等于");
                 }
-                if (!string.IsNullOrEmpty((cur2 as ItemInfoCur).ToString()))
+                if (!string.IsNullOrEmpty(cur2.ToString()))
                 {
                     codeRange +="并且";
-                    codeRange += (cur2 as ItemInfoCur).ToString().Replace("<=", "小于等于").
+                    codeRange += cur2.ToString().Replace("<=", "小于等于").
                     Replace(">=", "大于等于").Replace("<", "小于").Replace(">", "大于").Replace("!=", "不等于");
                 }
             }

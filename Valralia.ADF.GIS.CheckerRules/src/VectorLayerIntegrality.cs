@@ -62,7 +62,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             IList<CheckClass> ltCheckFCS = this.GetModelCheckClassList();
             IList<CheckTable> ltCheckTBS = this.GetModelCheckTableList();
 
-            IWorkspace ws = ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.DataSourceLink.DLGDataSource.Workspace as IWorkspace;
+            IWorkspace ws = ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.DataSourceLink.DLGDataSource.Workspace;
 
             // A null workspace passes through both casts and leaves arrayFC empty, so every
             // required layer is then reported as missing.
@@ -144,7 +144,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 }
                 else
                 {
-                    CheckClass checkFC = oriFCS[i] as CheckClass;
+                    CheckClass checkFC = oriFCS[i];
                     // The empty and geometry checks use the class that the rule entry resolves
                     // itself, not the workspace class matched by name above.
                     IFeatureClass ipDesFC = checkFC.GetSourceFeatureClass();
@@ -273,7 +273,7 @@ namespace Valralia.ADF.GIS.CheckerRules
 
             for (int i = 0; i < oriTBS.Count; i++)
             {
-                CheckTable checkFC = oriTBS[i] as CheckTable;
+                CheckTable checkFC = oriTBS[i];
                 if (checkFC != null)
                 {
                     arrayRuleTBS.Add(checkFC.Name);
@@ -325,7 +325,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 }
                 else
                 {
-                    CheckTable checkFC = oriTBS[i] as CheckTable;
+                    CheckTable checkFC = oriTBS[i];
                     ITable ipDesFC = checkFC.GetSourceTableClass();
                     IQueryFilter queryFilter = new QueryFilterClass();
                     queryFilter.WhereClause = "";
