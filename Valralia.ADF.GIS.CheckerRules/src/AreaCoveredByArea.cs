@@ -166,7 +166,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         cError.ErrorOldOID = row.OID;
                         cError.LayerName = (orignFeatureClass as IDataset).Name;
                         cError.RelatedLayerName = (destinationFeatureClass as IDataset).Name;
-                        cError.Rule = this as Valralia.ADF.GIS.CheckerCore.Rules.IRule;
+                        cError.Rule = this;
                         cError.ErrorLocateInfo = GetLoacation(tempFeature);
                         SetErrorExtentKeyValue(ref cError, tempFeature);
                         ProcessErrorLevel(originClass, tempFeature, ref cError);
@@ -496,7 +496,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         cError.ErrorOldOID = row.OID;
                         cError.LayerName = (orignFeatureClass as IDataset).Name;
                         cError.RelatedLayerName = (destinationFeatureClass as IDataset).Name;
-                        cError.Rule = this as Valralia.ADF.GIS.CheckerCore.Rules.IRule;
+                        cError.Rule = this;
                         cError.ErrorLocateInfo = GetLoacation(tempFeature);
                         SetErrorExtentKeyValue(ref cError, tempFeature);
                         ProcessErrorLevel(originClass, tempFeature, ref cError);

@@ -173,7 +173,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 #region 看是否存在在行政区边界以外的片块
                 // Starts from an empty polygon and unions each village polygon in turn; with no
                 // village features the union stays empty.
-                IGeometry object_xzqxian = new PolygonClass() as IGeometry;
+                IGeometry object_xzqxian = new PolygonClass();
                 xzqCursor = xzqFClass.Search(null, false);
                 while ((fe = xzqCursor.NextFeature()) != null)
                 {

@@ -71,7 +71,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             int totalCount = 0;
             int curCount = 0;
             string whereClause = string.Empty;
-            IQueryFilter qf = new QueryFilterClass() as IQueryFilter;
+            IQueryFilter qf = new QueryFilterClass();
             foreach (CheckField pCheckField in existFields)
             {
                 whereClause = GetWhereClause(this, pCheckField.CheckTable.Name);
@@ -125,7 +125,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         if (tempValueCount > 1)
                         {
                             ed = new CheckError();
-                            ed.Rule = (Valralia.ADF.GIS.CheckerCore.Rules.IRule)this;
+                            ed.Rule = this;
                             ed.LayerName = pCheckField.CheckTable.Name;
                             ed.ErrorDescription = string.Format("{0}({1})表{2}({3})字段取值有重复，重复值为{4}",
                                                                 pCheckField.CheckTable.AliasName,

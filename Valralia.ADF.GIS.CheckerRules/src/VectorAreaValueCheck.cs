@@ -125,7 +125,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         error.ErrorOldOID = pCurFeature.OID;
                         error.LayerName = ((IDataset)pFeatureClass).Name;
                         error.RelatedLayerName = ((IDataset)pFeatureClass).Name;
-                        error.Rule = (Valralia.ADF.GIS.CheckerCore.Rules.IRule)this;
+                        error.Rule = this;
                         error.ErrorLocateInfo = GetLoacation(pCurFeature);
                         SetErrorExtentKeyValue(ref error, pCurFeature);
 
