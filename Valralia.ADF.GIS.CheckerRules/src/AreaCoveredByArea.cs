@@ -371,8 +371,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     pqueryfilter.WhereClause = string.Format("\"BSM\"={0}", value_bsm);
                 }
                 IFeatureCursor pfeatcursor = featClass.Search(pqueryfilter, false);
-                IFeature pfeat = pfeatcursor.NextFeature();
-                return pfeat;
+                return pfeatcursor.NextFeature();
             }
             catch (Exception ex)
             {

@@ -333,8 +333,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     IQueryFilter pQF = new QueryFilterClass();
                     pQF.WhereClause=string.Format("OBJECTID={0}", oidValue);
                     pFeaCur = pFeaCls.Search(pQF, false);
-                    IFeature pFea = pFeaCur.NextFeature();
-                    return pFea;
+                    return pFeaCur.NextFeature();
                 }
             }
             catch (Exception ex)

@@ -477,8 +477,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 }
 
                 IFeatureCursor pFeatCur = featClass.Search(pQueryFilter, false);
-                IFeature pfeat = pFeatCur.NextFeature();
-                return pfeat;
+                return pFeatCur.NextFeature();
             }
             catch (Exception ex)
             {

@@ -184,8 +184,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     : "(" + queryFilter.WhereClause + ") AND (" + tableWhere + ")";
             }
 
-            int rowCount = pFeatureClass.RowCount(queryFilter);
-            return rowCount;
+            return pFeatureClass.RowCount(queryFilter);
         }
 
         /// <summary>

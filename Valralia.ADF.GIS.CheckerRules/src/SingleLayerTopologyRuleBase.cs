@@ -102,8 +102,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             {
                 // Classes are opened by CheckClass name. A class that fails to open yields null,
                 // and the caller skips it.
-                IFeatureClass pFC = pFW.OpenFeatureClass(strName);
-                return pFC;
+                return pFW.OpenFeatureClass(strName);
             }
             catch(Exception ex)
             {

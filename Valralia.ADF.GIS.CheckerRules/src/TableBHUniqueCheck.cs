@@ -174,8 +174,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     ? tableWhere
                     : "(" + queryFilter.WhereClause + ") AND (" + tableWhere + ")";
             }
-            int count = pFeatureClass.RowCount(queryFilter);
-            return count;
+            return pFeatureClass.RowCount(queryFilter);
         }
 
         /// <summary>

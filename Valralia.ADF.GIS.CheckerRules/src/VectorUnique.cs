@@ -213,8 +213,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         {
             try
             {
-                DataTable dt = new DataTable();
-                return dt;
+                return new DataTable();
             }
             catch (Exception ex)
             {
@@ -249,8 +248,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             }
 
 
-            int CountNum = pTable.RowCount(queryfilter);
-            return CountNum;
+            return pTable.RowCount(queryfilter);
         }
         /// <summary>
         /// 获取值出现的数量
@@ -274,8 +272,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             }
 
 
-            int CountNum = pFeatureClass.FeatureCount(queryfilter);
-            return CountNum;
+            return pFeatureClass.FeatureCount(queryfilter);
         }
 
         /// <summary>
