@@ -239,14 +239,14 @@ namespace Valralia.ADF.GIS.CheckerRules
                                 }
                             }
 
-                            // Despite its name, pClipTable is the original check layer, not the
-                            // clipped copy. Its rows are walked and looked up in pDic, so a BSM
+                            // pCheckTable is the original check layer, not the clipped copy.
+                            // Its rows are walked and looked up in pDic, so a BSM
                             // missing from the clipped copy means the clip dropped that feature
                             // entirely.
-                            ITable pClipTable = pCheckFeatClass as ITable;
-                            int iCurrentCount = pClipTable.RowCount(null);
+                            ITable pCheckTable = pCheckFeatClass as ITable;
+                            int iCurrentCount = pCheckTable.RowCount(null);
                             int iCurrentIndex = 0;
-                            ICursor pCursor = pClipTable.Search(null, false);
+                            ICursor pCursor = pCheckTable.Search(null, false);
                             IRow pRow = null;
                             string messageLog = "";
                             while ((pRow = pCursor.NextRow()) != null)
@@ -282,7 +282,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                                     if (!string.IsNullOrEmpty(messageLog))
                                     {
                                         //查询BSM值在克隆表中是否为多行
-                                        List<IRow> featList = GetRepeatRows(pClipTable, strBSM);
+                                        List<IRow> featList = GetRepeatRows(pCheckTable, strBSM);
 
                                         if (featList.Count > 1)
                                         {
