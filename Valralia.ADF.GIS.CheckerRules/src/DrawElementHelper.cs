@@ -219,9 +219,9 @@ namespace Valralia.ADF.GIS.CheckerRules
                     ISegmentCollection segCollection = (ISegmentCollection)pline;
                     // Type.Missing for both the before and after positions appends the segment at
                     // the end of the collection.
-                    object c = Type.Missing;
-                    object d = Type.Missing;
-                    segCollection.AddSegment((ISegment)geom, ref c, ref d);
+                    object before = Type.Missing;
+                    object after = Type.Missing;
+                    segCollection.AddSegment((ISegment)geom, ref before, ref after);
   
                     pEle = new LineElement();
                     pEle.Geometry = pline;
@@ -346,9 +346,9 @@ namespace Valralia.ADF.GIS.CheckerRules
                 {
                     IPolyline pline = new PolylineClass();
                     ISegmentCollection segCollection = (ISegmentCollection)pline;
-                    object c = Type.Missing;
-                    object d = Type.Missing;
-                    segCollection.AddSegment((ISegment)geom, ref c, ref d);
+                    object before = Type.Missing;
+                    object after = Type.Missing;
+                    segCollection.AddSegment((ISegment)geom, ref before, ref after);
 
                     pEle = new LineElement();
                     pEle.Geometry = pline;
