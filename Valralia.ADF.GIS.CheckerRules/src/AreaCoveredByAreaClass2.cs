@@ -39,36 +39,36 @@ namespace Valralia.ADF.GIS.CheckerRules
                     return false;
                 }
             }
-            // OriginClass holds the administrative (XZQ) layer, read from DestinationClass, as the
+            // xzqClass holds the administrative (XZQ) layer, read from DestinationClass, as the
             // log message below states.
-            IFeatureClass OriginClass = DestinationClass.GetSourceFeatureClass();
-            if (OriginClass == null)
+            IFeatureClass xzqClass = DestinationClass.GetSourceFeatureClass();
+            if (xzqClass == null)
             {
                 AddLogMessage("行政区（XZQ）图层不存在或为空，跳过该项检查");
                 return false;
             }
-            IFeatureClass DestinationClass1 = null;
+            IFeatureClass jbntbhpkClass = null;
             // Only the first check class is taken as the farmland parcel layer. An empty list
             // leaves it null, so the check is skipped.
             if (OriginDataset.CheckClassList.Count > 0)
             {
-                DestinationClass1 = OriginDataset.CheckClassList[0].GetSourceFeatureClass();
+                jbntbhpkClass = OriginDataset.CheckClassList[0].GetSourceFeatureClass();
             }
-            if (DestinationClass1 == null)
+            if (jbntbhpkClass == null)
             {
                 AddLogMessage("基本农田保护片块（JBNTBHPK）图层不存在或为空，跳过该项检查");
                 return false;
             }
 
             // FindField returns -1 when the field is absent.
-            if (OriginClass.Fields.FindField("XZQDM") < 0)
+            if (xzqClass.Fields.FindField("XZQDM") < 0)
             {
                 AddLogMessage("行政区（XZQ）图层行政区代码（XZQDM）字段不存在，跳过该检查");
                 return false;
             }
             // The check is skipped unless CheckXZQDMViliage returns true for the administrative
             // layer.
-            if (!CheckXZQDMViliage(OriginClass))
+            if (!CheckXZQDMViliage(xzqClass))
             {
                 AddLogMessage("行政区（XZQ）图层中行政区代码（XZQDM）字段值不是村级代码，跳过该检查");
                 return false;
