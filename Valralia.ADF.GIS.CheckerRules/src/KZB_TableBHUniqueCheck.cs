@@ -159,7 +159,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         /// <param name="field"></param>
         /// <param name="value"></param>
         /// <returns></returns>
-        private int GetValueCount(string value, ITable pFeatureClass, CheckField checkField)
+        private int GetValueCount(string value, ITable pTable, CheckField checkField)
         {
             IQueryFilter queryFilter = new QueryFilterClass();
             //frmQuery rules 查询定义中的对应字串型和数量型的描述
@@ -184,7 +184,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     : "(" + queryFilter.WhereClause + ") AND (" + tableWhere + ")";
             }
 
-            return pFeatureClass.RowCount(queryFilter);
+            return pTable.RowCount(queryFilter);
         }
 
         /// <summary>
@@ -205,11 +205,11 @@ namespace Valralia.ADF.GIS.CheckerRules
         /// <summary>
         /// 获取字段在表中的唯一值列表
         /// </summary>
-        /// <param name="featureClass"></param>
+        /// <param name="table"></param>
         /// <param name="checkField"></param>
         /// <param name="count"></param>
         /// <returns></returns>
-        public IList<string> GetUniqueValues(ITable featureClass, CheckField checkField, ref int count)
+        public IList<string> GetUniqueValues(ITable table, CheckField checkField, ref int count)
         {
             IList<string> theValues = new List<string>();
 
@@ -229,15 +229,15 @@ namespace Valralia.ADF.GIS.CheckerRules
                 ICursor cursor = null;
                 if (queryFilter.WhereClause == "")
                 {
-                    cursor = featureClass.Search(null, false);
+                    cursor = table.Search(null, false);
                 }
                 else
                 {
-                    cursor = featureClass.Search(queryFilter, false);
+                    cursor = table.Search(queryFilter, false);
 
                 }
                 // Returned through count for progress; it uses the same filter as the cursor.
-                count = featureClass.RowCount(queryFilter);
+                count = table.RowCount(queryFilter);
                 // Unique values come from the filtered cursor and are kept as strings, which are
                 // later written back into query text.
                 IDataStatistics dataStatistics = new DataStatisticsClass();

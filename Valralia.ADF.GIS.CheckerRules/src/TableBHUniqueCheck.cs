@@ -155,7 +155,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         /// Double, Single, Int16 and Int32 values are inserted unquoted. For any other field type,
         /// only the table's where clause is set.
         /// </summary>
-        private int GetValueCount(string value, ITable pFeatureClass, CheckField checkField)
+        private int GetValueCount(string value, ITable pTable, CheckField checkField)
         {
             IQueryFilter queryFilter = new QueryFilterClass();
             if (checkField.FieldType == enumFieldType.FieldTypeString)
@@ -174,7 +174,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     ? tableWhere
                     : "(" + queryFilter.WhereClause + ") AND (" + tableWhere + ")";
             }
-            return pFeatureClass.RowCount(queryFilter);
+            return pTable.RowCount(queryFilter);
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         /// table's where clause. count receives the filtered row count. Any exception is logged and
         /// the values gathered so far are returned.
         /// </summary>
-        public IList<string> GetUniqueValues(ITable featureClass, CheckField checkField, ref int count)
+        public IList<string> GetUniqueValues(ITable table, CheckField checkField, ref int count)
         {
             IList<string> UniqueValues = new List<string>();
             try
@@ -216,13 +216,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                 ICursor pCursor = null;
                 if (queryFilter.WhereClause == "")
                 {
-                    pCursor = featureClass.Search(null, false);
+                    pCursor = table.Search(null, false);
                 }
                 else
                 {
-                    pCursor = featureClass.Search(queryFilter, false);
+                    pCursor = table.Search(queryFilter, false);
                 }
-                count = featureClass.RowCount(queryFilter);
+                count = table.RowCount(queryFilter);
                 //Statistics UniqueValues
                 IDataStatistics pDataStatistics = new DataStatisticsClass();
                 pDataStatistics.Field = checkField.Name;
