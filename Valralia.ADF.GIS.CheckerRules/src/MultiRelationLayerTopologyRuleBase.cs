@@ -219,13 +219,11 @@ namespace Valralia.ADF.GIS.CheckerRules
         protected bool BuildTopology()
         {
             this.TopologyName = TopologyUtility.GetTopologyName(this);
-            bool bSucc = false;
 
             // topoFeatureDataset is set by ValidateTopoDataset, so CheckParaValid must have
             // succeeded before this call.
             StopEdit(topoFeatureDataset);
-            bSucc = CreateTopology(topoFeatureDataset, this.TopologyName, ref currentTopology);
-            return bSucc;
+            return CreateTopology(topoFeatureDataset, this.TopologyName, ref currentTopology);
         }
         /// <summary>
         ///构造错误结果的个体标示 

@@ -268,15 +268,11 @@ namespace Valralia.ADF.GIS.CheckerRules
             // topology's name.
             TopologyName = TopologyUtility.GetTopologyName(this);
 
-            bool bRet = false;
-
             //停止编辑态
             StopEdit(topoFeatureDataset);
 
             //创建拓扑
-            bRet = CreateTopology(topoFeatureDataset, TopologyName, ref currentTopology);
-
-            return bRet;
+            return CreateTopology(topoFeatureDataset, TopologyName, ref currentTopology);
         }
 
         /// <summary>

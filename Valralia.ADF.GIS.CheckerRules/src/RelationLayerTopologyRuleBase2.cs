@@ -324,12 +324,10 @@ namespace Valralia.ADF.GIS.CheckerRules
             this.TopologyName = TopologyUtility.GetTopologyName(this);
             // Requires ValidateTopoDataset to have succeeded first. The edit session must be
             // stopped before the topology is created.
-            bool bRes = false;
             //停止编辑，如果不先停止，后面的拓扑建立不成功
             this.StopEdit(topoFeatureDataset);
             //创建拓扑
-            bRes = CreateTopology(topoFeatureDataset, TopologyName, ref currentTopology);
-            return bRes;
+            return CreateTopology(topoFeatureDataset, TopologyName, ref currentTopology);
         }
         #endregion
 
