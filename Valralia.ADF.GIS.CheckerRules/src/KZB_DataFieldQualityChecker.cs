@@ -75,31 +75,31 @@ namespace Valralia.ADF.GIS.CheckerRules
             // name, or has no source table. Validation passes only if at least one table is left.
             // An empty list gives 0 == 0 and fails too.
             IList<CheckTable> lstClasses = this.GetModelCheckTableList();
-            int flag = 0;
-            foreach (CheckTable temp in lstClasses)
+            int skippedCount = 0;
+            foreach (CheckTable checkTable in lstClasses)
             {
 
-                if (temp == null)
+                if (checkTable == null)
                 {
-                    flag++;
+                    skippedCount++;
                     continue;
                 }
                 //待检数据中过滤出基本农田保护片块责任扩展表/基本农田现状登记表
-                if (temp.Name.ToUpper() == "TDLYZYTKZBB" || temp.Name.ToUpper() == "JBNTXZDJB")
+                if (checkTable.Name.ToUpper() == "TDLYZYTKZBB" || checkTable.Name.ToUpper() == "JBNTXZDJB")
                 {
-                    flag++;
+                    skippedCount++;
                     continue;
                 }
-                ITable pTable = temp.GetSourceTableClass();
+                ITable pTable = checkTable.GetSourceTableClass();
                 //如果不是要素层则跳过
                 if (pTable == null)
                 {
-                    flag++;
+                    skippedCount++;
                     continue;
                 }
             }
 
-            if (flag == lstClasses.Count)
+            if (skippedCount == lstClasses.Count)
             {
                 this.AddLogMessage("待检数据中没有基本农田保护片块责任扩展表或者扩展表名称错误");
                 return false;

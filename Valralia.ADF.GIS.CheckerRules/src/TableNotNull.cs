@@ -126,13 +126,13 @@ namespace Valralia.ADF.GIS.CheckerRules
             // Rebuilt on each validation. Fields whose table cannot be opened are dropped without
             // a message. Execute reads only this list, so CheckParaValid must run first.
             existFields = new List<CheckField>();
-            foreach (CheckField temp in this.CheckFields.Fields)
+            foreach (CheckField checkField in this.CheckFields.Fields)
             {
-                ITable pTable = temp.GetSourceTable();
+                ITable pTable = checkField.GetSourceTable();
                 //业务判断，如果图层不存在则不添加到检查集合
                 if (pTable != null)
                 {
-                    existFields.Add(temp);
+                    existFields.Add(checkField);
                 }
             }
             if (existFields.Count == 0)
