@@ -265,7 +265,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             intersectArg.output_type = "LINE";
             geoprocessor.Execute(intersectArg, null);
             string strMsg = "";
-            bool flag = true;
+            bool succeeded = true;
             // Failure is detected by any message containing "ERROR", in any case. The check then
             // fails with that message.
             for (int i = 0; i < geoprocessor.MessageCount; i++)
@@ -273,16 +273,16 @@ namespace Valralia.ADF.GIS.CheckerRules
                 strMsg = geoprocessor.GetMessage(i);
                 if (strMsg.ToUpper().IndexOf("ERROR") >= 0)
                 {
-                    flag = false;
+                    succeeded = false;
                     break;
                 }
             }
-            if (!flag)
+            if (!succeeded)
             {
                 throw new Exception(strMsg);
             }
 
-            if (flag)
+            if (succeeded)
             {
                 //产生线FID和面FID对应的表
                 IFeatureClass pFeatCls = (pWorkspace as IFeatureWorkspace).OpenFeatureClass(outputFeatureclass);

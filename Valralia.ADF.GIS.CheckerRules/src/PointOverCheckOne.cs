@@ -161,7 +161,7 @@ namespace Valralia.ADF.GIS.CheckerRules
 			// class read below.
 			GP.Execute(pInt, null);
 			string msg = "";
-			bool flag = false;
+			bool hasError = false;
 			// Any message containing "ERROR" in any case marks the run as failed. Later steps are
 			// then skipped, but temporary classes are still deleted.
 			for (int i = 0; i < GP.MessageCount; i++)
@@ -169,11 +169,11 @@ namespace Valralia.ADF.GIS.CheckerRules
 				msg = GP.GetMessage(i);
 				if (msg.ToUpper().IndexOf("ERROR") >= 0)
 				{
-					flag = true;
+					hasError = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!hasError)
 			{
 				pInt.in_features = inputClass + ";" + interClass;
 				pInt.out_feature_class = "dataset\\" + interClass + "_1";
@@ -181,18 +181,18 @@ namespace Valralia.ADF.GIS.CheckerRules
 				pInt.output_type = "INPUT";
 				pInt.cluster_tolerance = topologyTolerance;
 				GP.Execute(pInt, null);
-				flag = false;
+				hasError = false;
 				for (int i = 0; i < GP.MessageCount; i++)
 				{
 					msg = GP.GetMessage(i);
 					if (msg.ToUpper().IndexOf("ERROR") >= 0)
 					{
-						flag = true;
+						hasError = true;
 						break;
 					}
 				}
 			}
-			if (!flag)
+			if (!hasError)
 			{
                 //此处增加对点重叠错误结果的去重，采用无序不可重复的数据对象保证去重的功能
                 ErrOIDMatchContainer matchContainer = new ErrOIDMatchContainer();

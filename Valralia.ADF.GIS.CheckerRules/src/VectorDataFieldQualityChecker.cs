@@ -349,7 +349,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         {
             //清除不匹配的字段。例如检查的图层比实际定义的规范缺少两个字段，也会显示字段顺序不一致，而事实上字段顺序是一致的。
             ClearUnMatchedFields(ref desFlds, ref defaultFlds, missedFields, AddedFields);
-            bool flag = false;
+            bool fieldsOrderDifferent = false;
             string real_order = string.Empty;
             string right_order = string.Empty;
             for (int i = 0; i < defaultFlds.Count; i++)
@@ -358,17 +358,17 @@ namespace Valralia.ADF.GIS.CheckerRules
                 {
                     if (defaultFlds[i].ToString().ToUpper() != (desFlds[i].ToString().ToUpper()))
                     {
-                        flag = true;
+                        fieldsOrderDifferent = true;
                         break;
                     }
                 }
                 catch (System.Exception ex)
                 {
-                    flag = true;
+                    fieldsOrderDifferent = true;
                     break;
                 }
             }
-            if (flag)//顺序不一致
+            if (fieldsOrderDifferent)//顺序不一致
             {
                 right_order = GetFieldsOrder(defaultFlds);
                 real_order = GetFieldsOrder(desFlds);
