@@ -380,14 +380,14 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
         /// <summary>
         /// 检查多余的文件夹
         /// </summary>
-        /// <param name="dirs"></param>
+        /// <param name="parentDir"></param>
         /// <param name="curDataObject"></param>
-        private bool CheckRedundanceFolder(DirectoryInfo dir1, GwDataObject curDataObject)
+        private bool CheckRedundanceFolder(DirectoryInfo parentDir, GwDataObject curDataObject)
         {
             // Recurses into every folder matched by a model child, so redundancy is reported at
             // any depth. There is no catch, so an IO error propagates to Execute; this runs last,
             // so earlier findings are already in results.
-            DirectoryInfo[] dirs = dir1.GetDirectories();
+            DirectoryInfo[] dirs = parentDir.GetDirectories();
             string errDesc = @"..\{0}中{1}文件夹冗余";
             string dirName = string.Empty;
             bool isExit = false;
