@@ -248,8 +248,8 @@ namespace Valralia.ADF.GIS.CheckerRules
                         string value_bsm = pFeature.get_Value(bsm).ToString();
                         string errorMessage = string.Empty;
 
-                        string value3 = System.Convert.ToString(pFeature.get_Value(_hrhcCheck_HRHCTBBH_index));
-                        if (string.IsNullOrEmpty(value3.Trim()))
+                        string hrhcTbbhValue = System.Convert.ToString(pFeature.get_Value(_hrhcCheck_HRHCTBBH_index));
+                        if (string.IsNullOrEmpty(hrhcTbbhValue.Trim()))
                         {
                             errorMessage = string.Format("基本农田划入划出（JBNTHRHC）层，标识码(BSM)为{0}的" + field.AliasName + "（" + field.Name + "）值为空，取值不符合《调整版》要求", value_bsm);
                             AddError(pFeature, errorMessage, field);
