@@ -191,36 +191,36 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             return false;
         }
 
-        private bool checkScaleFactor(double p, double p_2)
+        private bool checkScaleFactor(double sourceScaleFactor, double templateScaleFactor)
         {
-            if (!isEqual(p, p_2))
+            if (!isEqual(sourceScaleFactor, templateScaleFactor))
             {
                 return false;
             }
             return true;
         }
 
-        private bool checkFalseCentralMeridian(double p, double p_2)
+        private bool checkFalseCentralMeridian(double sourceCentralMeridian, double templateCentralMeridian)
         {
-            if (!isEqual(p, p_2))
+            if (!isEqual(sourceCentralMeridian, templateCentralMeridian))
             {
                 return false;
             }
             return true;
         }
 
-        private bool checkFalseNorthing(double p, double p_2)
+        private bool checkFalseNorthing(double sourceFalseNorthing, double templateFalseNorthing)
         {
-            if (!isEqual(p, p_2))
+            if (!isEqual(sourceFalseNorthing, templateFalseNorthing))
             {
                 return false;
             }
             return true;
         }
 
-        private bool checkFalseEasting(double p, double p_2)
+        private bool checkFalseEasting(double sourceFalseEasting, double templateFalseEasting)
         {
-            if (!isEqual(p, p_2))
+            if (!isEqual(sourceFalseEasting, templateFalseEasting))
             {
                 return false;
             }
