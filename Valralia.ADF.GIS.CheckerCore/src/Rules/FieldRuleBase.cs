@@ -194,7 +194,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         /// unquoted, so it must be a valid numeric literal. Dates go through to_date and must
         /// follow the yyyy-mm-dd HH24:MI:SS layout.
         /// </summary>
-        private string getSqlString(enumFieldType enumFieldType, string p)
+        private string getSqlString(enumFieldType enumFieldType, string fieldName)
         {
             string whereClause = "";
             if (ApplicationUtility.CurCheckItem.WhereClauses != null && ApplicationUtility.CurCheckItem.WhereClauses.CheckItemClauses != null)
@@ -208,25 +208,25 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             switch (enumFieldType)
             {
                 case enumFieldType.FieldTypeShort:
-                    subSql = p + " <> " + valueForCheck;
+                    subSql = fieldName + " <> " + valueForCheck;
                     break;
                 case enumFieldType.FieldTypeFloat:
-                    subSql = p + " <> " + valueForCheck;
+                    subSql = fieldName + " <> " + valueForCheck;
                     break;
                 case enumFieldType.FieldTypeString:
-                    subSql = p + " <> '" + quotedValue + "'";
+                    subSql = fieldName + " <> '" + quotedValue + "'";
                     break;
                 case enumFieldType.FieldTDateTime:
-                    subSql = p + "<> to_date('" + quotedValue + "','yyyy-mm-dd HH24:MI:SS')";
+                    subSql = fieldName + "<> to_date('" + quotedValue + "','yyyy-mm-dd HH24:MI:SS')";
                     break;
                 case enumFieldType.FieldTypeLong:
-                    subSql = p + " <> " + valueForCheck;
+                    subSql = fieldName + " <> " + valueForCheck;
                     break;
                 case enumFieldType.FieldTypeDouble:
-                    subSql = p + " <> " + valueForCheck;
+                    subSql = fieldName + " <> " + valueForCheck;
                     break;
                 case enumFieldType.FieldTypeOID:
-                    subSql = p + " <> " + valueForCheck;
+                    subSql = fieldName + " <> " + valueForCheck;
                     break;
                 case enumFieldType.FieldTypeUnknown:
                     break;
@@ -241,12 +241,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 // In SQL, AND binds tighter than OR, so the OR is grouped and the extra clause
                 // applies to NULL rows as well.
-                subSql = "(" + (subSql == "" ? "" : subSql + " or ") + p + " IS NULL) and (" + whereClause + ")";
+                subSql = "(" + (subSql == "" ? "" : subSql + " or ") + fieldName + " IS NULL) and (" + whereClause + ")";
 
             }
             else
             {
-                subSql = (subSql == "" ? "" : subSql + " or ") + p + " IS NULL";
+                subSql = (subSql == "" ? "" : subSql + " or ") + fieldName + " IS NULL";
             }
             
             return subSql;

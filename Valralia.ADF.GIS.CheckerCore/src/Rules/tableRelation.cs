@@ -255,7 +255,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         /// Strings and dates are quoted with embedded single quotes doubled, e.g. a'b becomes
         /// 'a''b'. Unknown, OID, geometry and blob types yield an empty string.
         /// </summary>
-        private string getSqlString(enumFieldType enumFieldType, string p, string value)
+        private string getSqlString(enumFieldType enumFieldType, string fieldName, string value)
         {
             string retsql = "";
             // Doubling quotes keeps a quote in the value from ending the SQL literal; a null value
@@ -265,34 +265,34 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 case enumFieldType.FieldTypeShort:
                     {
-                        retsql = p + " = " + value;
+                        retsql = fieldName + " = " + value;
                         break;
                     }
                 case enumFieldType.FieldTypeFloat:
                     {
-                        retsql = p + " = " + value;
+                        retsql = fieldName + " = " + value;
                         break;
                     }
                 case enumFieldType.FieldTypeString:
                     {
-                        retsql = p + " = " + "'" + quotedValue + "'";
+                        retsql = fieldName + " = " + "'" + quotedValue + "'";
                         break;
                     }
                 case enumFieldType.FieldTDateTime:
                     {
                         // Uses the SQL to_date function, so the value text must follow the
                         // yyyy-mm-dd HH24:MI:SS pattern.
-                        retsql = p + "= to_date('" + quotedValue + "','yyyy-mm-dd HH24:MI:SS')";
+                        retsql = fieldName + "= to_date('" + quotedValue + "','yyyy-mm-dd HH24:MI:SS')";
                         break;
                     }
                 case enumFieldType.FieldTypeLong:
                     {
-                        retsql = p + " = " + value;
+                        retsql = fieldName + " = " + value;
                         break;
                     }
                 case enumFieldType.FieldTypeDouble:
                     {
-                        retsql = p + " = " + value;
+                        retsql = fieldName + " = " + value;
                         break;
                     }
                 case enumFieldType.FieldTypeUnknown:
