@@ -603,13 +603,13 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 ESRI.ArcGIS.Analyst3DTools.CreateTin pCreatTin = new ESRI.ArcGIS.Analyst3DTools.CreateTin();
                 pCreatTin.spatial_reference = null;
                 //矢量图层与结果Tin的保存路径
-                pCreatTin.out_tin = (object)tinPath;
+                pCreatTin.out_tin = tinPath;
                 gp.ExecuteGPProcess(pCreatTin, true);
                 ESRI.ArcGIS.Analyst3DTools.EditTin pEditTin = new ESRI.ArcGIS.Analyst3DTools.EditTin();
-                pEditTin.in_tin = (object)tinPath;
+                pEditTin.in_tin = tinPath;
                 // Space-separated tokens: input feature path, height field, no tag field, surface
                 // type hardline, then false.
-                pEditTin.in_features = (object)(terlFilePath + " " + lineElevationField.Name + " <None> hardline false");
+                pEditTin.in_features = terlFilePath + " " + lineElevationField.Name + " <None> hardline false";
                 gp.ExecuteGPProcess(pEditTin, true);
                 return true;
             }

@@ -188,7 +188,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 pLinePseudos.OnProgressCountChange += new LinePseudos.ProgressEventHandler(linePseudos_OnProgressCountChange);
                 pLinePseudos.OnProgressPositionChange += new LinePseudos.ProgressEventHandler(linePseudos_OnProgressPositionChange);
                 //待检查数据用检查类设定的参数过滤
-                string strFilter = GetWhereClause(this, ((IDataset)(object)pFeatClass).Name);
+                string strFilter = GetWhereClause(this, ((IDataset)pFeatClass).Name);
                 // A blank filter leaves WhereClause unset, so the whole layer is checked.
                 if (strFilter.Trim() != "")
                 {
@@ -213,7 +213,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         error.ErrorFeatureOID = pErrorPseudos.ObjectID;
                         error.ErrorOldOID = pErrorPseudos.ObjectID;
                         error.Tag = pFeatClass.GetFeature(pErrorPseudos.ObjectID);
-                        error.LayerName = ((IDataset)(object)pFeatClass).Name;
+                        error.LayerName = ((IDataset)pFeatClass).Name;
                         error.ErrorDescription = string.Format("要素ID为{0}的线存在伪节点", pErrorPseudos.ObjectID);
 
                         // ptList holds zero, one or two flagged end points for each line.

@@ -193,8 +193,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 pFeatCursor = ptFeatClass.Search(pQueryFilter, false);
 
                 IFeature pFeat = pFeatCursor.NextFeature();
-                string strLayerName = ((IDataset)(object)ptFeatClass).Name;
-                string strRelatedLayerName = ((IDataset)(object)plFeatClass).Name;
+                string strLayerName = ((IDataset)ptFeatClass).Name;
+                string strRelatedLayerName = ((IDataset)plFeatClass).Name;
                 while (pFeat != null)
                 {
                     iPos++;

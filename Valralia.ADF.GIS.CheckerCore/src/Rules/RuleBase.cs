@@ -2269,7 +2269,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 IFeature pFeat = null;
                 while ((pFeat = pCurosr.NextFeature()) != null)
                 {
-                    string xzqdm = ((object)pFeat.get_Value(pFeat.Fields.FindField("XZQDM"))).ToString();
+                    string xzqdm = pFeat.get_Value(pFeat.Fields.FindField("XZQDM")).ToString();
                     if (string.IsNullOrEmpty(xzqdm))
                     {
                         return false;
