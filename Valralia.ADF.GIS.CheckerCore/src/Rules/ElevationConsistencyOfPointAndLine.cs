@@ -201,8 +201,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     AddLogMessage("检查出现异常,原因：构建Tin失败！");
                     return false;
                 }
-                bool blnRet = CheckLayerByTin(terpFeatureClass, pTin);
-                return blnRet;
+                return CheckLayerByTin(terpFeatureClass, pTin);
             }
             catch (Exception ex)
             {
@@ -268,8 +267,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 
             // The surface is reopened from the saved file, and a null return here makes Execute
             // report a build failure.
-            ITin pTin = OpenTin(strTmpTinFilePath);
-            return pTin;
+            return OpenTin(strTmpTinFilePath);
         }
 
         private bool CheckLayerByTin(IFeatureClass terpFClass, ITin tin)
@@ -533,8 +531,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             string tinFilePath = strPath + @"\" + "Tin_TERL"; 
             CreatTin(tempWorkspace, tinFilePath, terlFClass);
 
-            ITin pTin=OpenTin(tinFilePath);
-            return pTin;
+            return OpenTin(tinFilePath);
         }
 
         /// <summary>
@@ -548,8 +545,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 pTinAdvanced.Init(tinFilePath);
                 (pTinAdvanced as ITinEdit).StartEditing();
                 (pTinAdvanced as ITinEdit).StopEditing(true);
-                ITin pTin = pTinAdvanced;
-                return pTin;
+                return pTinAdvanced;
             }
             catch (Exception ex)
             {

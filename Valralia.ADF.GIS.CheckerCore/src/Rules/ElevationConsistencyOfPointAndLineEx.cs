@@ -559,8 +559,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 
             terlFClass.Select(qFilter, esriSelectionType.esriSelectionTypeIDSet, esriSelectionOption.esriSelectionOptionNormal, (terlFClass as IDataset).Workspace);
             CreatTin(terlFilePath, tinPath);
-            ITin tin = OpenTin(tinPath);
-            return tin;
+            return OpenTin(tinPath);
         }
 
         /// <summary>

@@ -576,8 +576,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         /// <returns></returns>
         private int getAllCount(List<CheckField> pFields, DataTable enumTable)
         {
-            int iCount = 0;
-            return iCount;
+            return 0;
         }
 
         /// <summary>

@@ -130,9 +130,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 IList<IPoint> pPoints = null;
                 for (int i = 0; i < 4; i++)
                 {
-                    IGeometry unionGeo = unionGeometry;
                     num++;                    
-                    pointData = CommonUtil.GetFlagPoint(unionGeo, i); 
+                    pointData = CommonUtil.GetFlagPoint(unionGeometry, i); 
                     //原图层的图廓点
                     pointMap = CommonUtil.GetFlagPoint(mapPolygon, i); 
                     //标准图廓点

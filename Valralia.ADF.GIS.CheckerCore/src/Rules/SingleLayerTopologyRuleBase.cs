@@ -102,8 +102,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             try {
                 // Any failure to open the class is logged and returned as null. The caller then
                 // skips that layer instead of stopping.
-                IFeatureClass fClass = pFeatureWk.OpenFeatureClass(className);
-                return fClass;
+                return pFeatureWk.OpenFeatureClass(className);
             } catch (Exception ex) {
                 MIS.Utility.Log.LogHelper.Error.Append(ex);
                 return null;
