@@ -132,7 +132,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     if ((srcFc as ITable).RowCount(null) != (checkIssuedFC as ITable).RowCount(null))
                     {
                         CheckError checkError = new CheckError();
-                        checkError.ErrorDescription = string.Format("要素类{0}与下发要素类中要素数量不相等。", ((IFeatureClass)srcFc).AliasName);
+                        checkError.ErrorDescription = string.Format("要素类{0}与下发要素类中要素数量不相等。", srcFc.AliasName);
                         checkError.ErrorFeatureOID = -1;
                         checkError.ErrorOldOID = -1;
                         checkError.LayerName = fcName; 
@@ -143,7 +143,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     CheckIfAllFieldsMatch(srcFc, checkIssuedFC);
                     // This is a recycling cursor, so each feature is valid only until the next
                     // NextFeature call and must not be kept.
-                    IFeatureCursor searchFC = ((IFeatureClass)srcFc).Search(null, true);
+                    IFeatureCursor searchFC = srcFc.Search(null, true);
                     IFeature feature = searchFC.NextFeature();
                     while (feature!=null)
                     {

@@ -371,7 +371,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 
                     pPoint = pFeature.Shape as IPoint;
 
-                    double TinZvalue = pSurface.get_Z((double)pPoint.X, (double)pPoint.Y);
+                    double TinZvalue = pSurface.get_Z(pPoint.X, pPoint.Y);
                     // get_Z gives NaN where the point lies outside the surface's data area. Such
                     // points are skipped rather than flagged.
                     if (double.IsNaN(TinZvalue))

@@ -630,7 +630,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 // The feature dataset must already exist in the topology workspace. A failure to
                 // open it is logged and returns false.
-                topoFeatureDataset = (pFeatureWorkspace as IFeatureWorkspace).OpenFeatureDataset(this.TopologyDatasetName);
+                topoFeatureDataset = pFeatureWorkspace.OpenFeatureDataset(this.TopologyDatasetName);
             }
             catch(Exception ex)
             {

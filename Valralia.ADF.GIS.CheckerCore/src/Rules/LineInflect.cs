@@ -616,7 +616,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 return 0;
             }
 
-            double fSlope = (double)(pt2.Y - pt1.Y) / (double)(pt2.X - pt1.X);
+            double fSlope = (pt2.Y - pt1.Y) / (pt2.X - pt1.X);
             return fSlope;
         }
         #endregion

@@ -498,10 +498,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         {
             IGeometry geoPolygon = polygon;
             ITopologicalOperator topo = geoPolygon as ITopologicalOperator;
-            IGeometry geometryBoundary = topo.Boundary as IGeometry;
+            IGeometry geometryBoundary = topo.Boundary;
             IProximityOperator proxiOpera = queryPoint as IProximityOperator;
 
-            double distance = proxiOpera.ReturnDistance(geometryBoundary as IGeometry);
+            double distance = proxiOpera.ReturnDistance(geometryBoundary);
             if (distance < searchRadius)
                 return true;
             else

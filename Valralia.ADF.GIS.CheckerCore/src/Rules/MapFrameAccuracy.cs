@@ -1217,7 +1217,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 //Unit,线性单位
                 double pUnitValue = 1;
                 object missing = System.Reflection.Missing.Value;
-                string unitnameIs = "Meter" as string;
+                string unitnameIs = "Meter";
 
                 IUnit pUnit = pSrfactory.CreateUnit((int)esriSRUnitType.esriSRUnit_Meter);
 
@@ -1304,7 +1304,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 //Unit,线性单位
                 double pUnitValue = 1;
                 object missing = System.Reflection.Missing.Value;
-                string unitnameIs = "Meter" as string;
+                string unitnameIs = "Meter";
 
                 IUnit pUnit = pSrfactory.CreateUnit((int)esriSRUnitType.esriSRUnit_Meter);
 
@@ -1388,7 +1388,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 //Unit,线性单位
                 double pUnitValue = 1;
                 object missing = System.Reflection.Missing.Value;
-                string unitnameIs = "Meter" as string;
+                string unitnameIs = "Meter";
 
                 IUnit pUnit = pSrfactory.CreateUnit((int)esriSRUnitType.esriSRUnit_Meter);
 
@@ -1503,13 +1503,13 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 ISpheroid pSpheroid = new SpheroidClass();
                 IDatum pDatum = new DatumClass();
 
-                string gcs2000 = "GCS2000" as string;
+                string gcs2000 = "GCS2000";
                 double pSemiMajorAxis = 6378137;
 
                 double pFalttening = 1 / 298.257222101;
 
                 ((ISpheroidEdit)pSpheroid).DefineEx(gcs2000, null, null, null, ref pSemiMajorAxis, ref pFalttening);
-                ((IDatumEdit)pDatum).DefineEx(gcs2000, null, null, null, (ISpheroid)pSpheroid);
+                ((IDatumEdit)pDatum).DefineEx(gcs2000, null, null, null, pSpheroid);
 
 
                 IUnit pUnit = pSrf.CreateUnit((int)esriSRUnitType.esriSRUnit_Degree);
