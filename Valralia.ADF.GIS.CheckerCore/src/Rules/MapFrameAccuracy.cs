@@ -885,8 +885,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             if (GetLBFormMapNum(mapNo, ref startX, ref endX, ref startY, ref endY, ref scale))
             {
                 //定义地理坐标参考
-                ISpatialReferenceFactory failed = new SpatialReferenceEnvironmentClass();
-                IGeographicCoordinateSystem GeoSRef = failed.CreateGeographicCoordinateSystem((int)esriSRGeoCSType.esriSRGeoCS_Xian1980);
+                ISpatialReferenceFactory pSrfactory = new SpatialReferenceEnvironmentClass();
+                IGeographicCoordinateSystem GeoSRef = pSrfactory.CreateGeographicCoordinateSystem((int)esriSRGeoCSType.esriSRGeoCS_Xian1980);
 
 
                 ISpatialReference ISpatialRef = (ISpatialReference)GeoSRef;
@@ -1461,10 +1461,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         {
 
             //定义地理坐标参考
-            ISpatialReferenceFactory failed = new SpatialReferenceEnvironmentClass();
+            ISpatialReferenceFactory pSrfactory = new SpatialReferenceEnvironmentClass();
 
             ISpatialReference ISpatialRef = null;
-            ISpatialRef = failed.CreateGeographicCoordinateSystem((int)esriSRGeoCSType.esriSRGeoCS_Xian1980);
+            ISpatialRef = pSrfactory.CreateGeographicCoordinateSystem((int)esriSRGeoCSType.esriSRGeoCS_Xian1980);
             return ISpatialRef;
 
         }
@@ -1476,10 +1476,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         {
 
             //定义地理坐标参考
-            ISpatialReferenceFactory failed = new SpatialReferenceEnvironmentClass();
+            ISpatialReferenceFactory pSrfactory = new SpatialReferenceEnvironmentClass();
 
             ISpatialReference ISpatialRef = null;
-            ISpatialRef = failed.CreateGeographicCoordinateSystem((int)esriSRGeoCSType.esriSRGeoCS_Beijing1954);
+            ISpatialRef = pSrfactory.CreateGeographicCoordinateSystem((int)esriSRGeoCSType.esriSRGeoCS_Beijing1954);
             return ISpatialRef;
 
 
