@@ -250,7 +250,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             ITinEdit pTinEdit = new TinClass();
             pTinEdit.InitNew(ipEnvelop);
            
-            object bRefresh = false;
+            object useShapeZ = false;
 
             // Contours are added as mass points, so only their vertex heights shape the surface.
             pTinEdit.AddFromFeatureClass(terpFClass,
@@ -258,11 +258,11 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 heightFld,
                 null,
                 esriTinSurfaceType.esriTinMassPoint,
-                ref bRefresh);
-            object objTrue = true;
+                ref useShapeZ);
+            object overwrite = true;
             // Passing true as the overwrite flag lets each run replace the file left in the work
             // path.
-            pTinEdit.SaveAs(strTmpTinFilePath, ref objTrue);
+            pTinEdit.SaveAs(strTmpTinFilePath, ref overwrite);
             pTinEdit.StopEditing(true);
 
             // The surface is reopened from the saved file, and a null return here makes Execute

@@ -261,15 +261,15 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             ITinEdit tinEdit = new TinClass();
             tinEdit.InitNew(tinExtent);
 
-            object softBreakLines = false;
-            // The ref object carries the soft/hard flag for the added features; false keeps them
-            // as hard.
-            tinEdit.AddFromFeatureClass(terpFClass, qFilter, heightFld, null, esriTinSurfaceType.esriTinMassPoint, ref softBreakLines);
+            object useShapeZ = false;
+            // The ref object tells whether heights come from the shapes' Z values; false takes
+            // them from heightFld.
+            tinEdit.AddFromFeatureClass(terpFClass, qFilter, heightFld, null, esriTinSurfaceType.esriTinMassPoint, ref useShapeZ);
 
-            object storeDates = true;
+            object overwrite = true;
             // The surface is saved to disk and reopened through OpenTin. A failed open returns
             // null, and Execute then stops.
-            tinEdit.SaveAs(tinFilePath, ref storeDates);
+            tinEdit.SaveAs(tinFilePath, ref overwrite);
             tinEdit.StopEditing(true);
 
             ITin tin = OpenTin(tinFilePath);
