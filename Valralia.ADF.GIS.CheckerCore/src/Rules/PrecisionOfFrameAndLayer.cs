@@ -230,13 +230,13 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         }
         
         /// <summary>
-        /// flag follows the corner order used in CheckFeatureClass. Any other value gets a generic
+        /// cornerIndex follows the corner order used in CheckFeatureClass. Any other value gets a generic
         /// label.
         /// </summary>
-        private string GetErrorDesp(int flag, double factPrecision)
+        private string GetErrorDesp(int cornerIndex, double factPrecision)
         {
             string cornerType;
-            switch (flag)
+            switch (cornerIndex)
             {
                 case 0:
                     cornerType = "左下角点";

@@ -141,8 +141,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 				//获取字段值
 				object fieldValue = pRow.get_Value(pRow.Fields.FindField(checkField.Name));
 				bool hasValue = fieldValue != null && !(fieldValue is DBNull);
-				double typeid = hasValue ? System.Convert.ToDouble(fieldValue) : 0;
-				if (hasValue && !this.CheckRange(typeid, lstDigiValueInfos))
+				double numericValue = hasValue ? System.Convert.ToDouble(fieldValue) : 0;
+				if (hasValue && !this.CheckRange(numericValue, lstDigiValueInfos))
 				{
 					checkerr = new CheckError();
 					checkerr.Rule = this;
@@ -154,7 +154,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 					{
 						checkerr.LayerName = checkField.CheckTable.Name;
 					}
-					checkerr.ErrorDescription = "[" + checkField.ToString() + "]的值为:" + typeid + ",设定的值域范围为:" + wheretest ;
+					checkerr.ErrorDescription = "[" + checkField.ToString() + "]的值为:" + numericValue + ",设定的值域范围为:" + wheretest ;
 					checkerr.FieldName = checkField.Name;
 					checkerr.ErrorFeatureOID =pRow.OID ;
 					checkerr.ErrorOldOID =pRow.OID ;
@@ -206,13 +206,13 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 			while (pFeature != null)
 			{
 				//获取字段值
-				double typeid = System.Convert.ToDouble( pFeature.get_Value( pFeature.Fields.FindField( checkField.Name  )));
-				if (!this.CheckRange(typeid, checkField.DigiValueInfos))
+				double numericValue = System.Convert.ToDouble( pFeature.get_Value( pFeature.Fields.FindField( checkField.Name  )));
+				if (!this.CheckRange(numericValue, checkField.DigiValueInfos))
 				{
 					checkerr = new CheckError();
 					checkerr.Rule = this;
 					checkerr.LayerName = checkField.CheckClass.Name;
-					checkerr.ErrorDescription = "[" + checkField.ToString() + "]的值为:" + typeid + ",设定的值域范围为:" + wheretest ;
+					checkerr.ErrorDescription = "[" + checkField.ToString() + "]的值为:" + numericValue + ",设定的值域范围为:" + wheretest ;
 					checkerr.FieldName = checkField.Name;
 					checkerr.ErrorFeatureOID = pFeature.OID;
 					checkerr.ErrorOldOID = pFeature.OID;
