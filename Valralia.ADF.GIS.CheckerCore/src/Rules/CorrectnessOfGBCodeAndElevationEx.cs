@@ -443,17 +443,17 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 return elevDist[0];
             }
 
-            int temp = 0;
-            double tempDist = 0;
+            int maxCount = 0;
+            double mostFrequentDist = 0;
             for (int i = 0; i < elevDist.Count; i++)
             {
-                if (getCount(elevDistList, elevDist[i]) > temp)
+                if (getCount(elevDistList, elevDist[i]) > maxCount)
                 {
-                    temp = getCount(elevDistList, elevDist[i]);
-                    tempDist = elevDist[i];
+                    maxCount = getCount(elevDistList, elevDist[i]);
+                    mostFrequentDist = elevDist[i];
                 }
             }
-            return tempDist;
+            return mostFrequentDist;
         }
 
         /// <summary>

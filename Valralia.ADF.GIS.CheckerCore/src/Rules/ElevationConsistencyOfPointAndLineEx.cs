@@ -794,17 +794,17 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 return elevDistOnly[0];
             }
-            int tempCount = 0;
-            double temp = 0;
+            int maxCount = 0;
+            double mostFrequentDist = 0;
             for (int t = 0; t < elevDistOnly.Count; t++)
             {
-                if (getCount(elevDistList, elevDistOnly[t]) > tempCount)
+                if (getCount(elevDistList, elevDistOnly[t]) > maxCount)
                 {
-                    tempCount = getCount(elevDistList, elevDistOnly[t]);
-                    temp = elevDistOnly[t];
+                    maxCount = getCount(elevDistList, elevDistOnly[t]);
+                    mostFrequentDist = elevDistOnly[t];
                 }
             }
-            return temp;
+            return mostFrequentDist;
         }
         /// <summary>
         /// 获取高值差出现的次数
