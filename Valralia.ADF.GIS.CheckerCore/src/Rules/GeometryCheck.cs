@@ -144,7 +144,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 
                 gp.Execute(cg, null);
 
-                bool isSingal = false;
+                bool hasError = false;
                 string ss = string.Empty;
                 // Any message containing ERROR, in any case, skips reading the table for this
                 // layer. No errors are added and nothing is logged.
@@ -153,11 +153,11 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     ss = gp.GetMessage(j);
                     if (ss.ToUpper().IndexOf("ERROR") >= 0)
                     {
-                        isSingal = true;
+                        hasError = true;
                         break;
                     }
                 }
-                if (!isSingal)
+                if (!hasError)
                 {
                     ITable pPointTable = ((IFeatureWorkspace)workspace).OpenTable("outTable");
                     ICursor pPointCursor = pPointTable.Search(null, false);

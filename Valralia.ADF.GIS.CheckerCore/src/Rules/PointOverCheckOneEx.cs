@@ -155,20 +155,20 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             gp.Execute(intTool, null);
 
             string Message = "";
-            bool Issucceed = false;
-            // Issucceed becomes true when any message contains "ERROR" in any letter case. True
+            bool hasError = false;
+            // hasError becomes true when any message contains "ERROR" in any letter case. True
             // stops all later steps and the check fails with that message.
             for (int i = 0; i < gp.MessageCount; i++)
             {
                 Message = gp.GetMessage(i);
                 if (Message.ToUpper().IndexOf("ERROR") >= 0)
                 {
-                    Issucceed = true;
+                    hasError = true;
                     break;                    
                 }
             }
 
-            if (!Issucceed)
+            if (!hasError)
             {
                 // The second pass intersects the source layer with the first pass output, given as
                 // a semicolon-separated input list.
@@ -181,24 +181,24 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 
                 // Reset so only the messages read after the second run decide whether the query
                 // step runs.
-                Issucceed = false;
+                hasError = false;
                 for (int i = 0; i < gp.MessageCount; i++)
                 {
                     Message = gp.GetMessage(i);
                     if (Message.ToUpper().IndexOf("ERROR") >= 0)
                     {
-                        Issucceed = true;
+                        hasError = true;
                         break;
                     }
                 }
             }
-            if (Issucceed)
+            if (hasError)
             {
                 throw new Exception(Message);
             }
 
 
-            if (!Issucceed)
+            if (!hasError)
             {
                 try
                 {
