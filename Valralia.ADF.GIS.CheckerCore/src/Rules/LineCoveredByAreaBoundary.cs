@@ -659,15 +659,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 
             // Any open edit session on the topology dataset is saved and closed first, because a
             // topology cannot be created during an edit session.
-            bool iResult = false;
 
             //尝试终止编辑状态
             StopEdit(topoFeatureDataset);
 
             //建立拓扑
-            iResult = CreateTopology(topoFeatureDataset, this.TopologyName, ref currentTopology);
-
-            return iResult;
+            return CreateTopology(topoFeatureDataset, this.TopologyName, ref currentTopology);
         }
 
         public bool BeginCheck(IRule rule)

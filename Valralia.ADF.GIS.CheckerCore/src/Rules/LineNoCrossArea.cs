@@ -308,8 +308,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 
 			IHitTest hitTest =(IHitTest) polygon;
 			// Only boundary parts are tested, so a point well inside the polygon returns false.
-			bool iBoundryHit = hitTest.HitTest(queryPoint,searchRadius,esriGeometryHitPartType.esriGeometryPartBoundary,queryPoint,ref hitDistance,ref hitPartIndex,ref boundryHitSegmentIndex,ref boundryHit);
-			return iBoundryHit;
+			return hitTest.HitTest(queryPoint,searchRadius,esriGeometryHitPartType.esriGeometryPartBoundary,queryPoint,ref hitDistance,ref hitPartIndex,ref boundryHitSegmentIndex,ref boundryHit);
 		}
 
 		#endregion

@@ -489,9 +489,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             IHitTest hitTest= (IHitTest)polygon;
             // queryPoint is also passed as the hit-point output, so on a hit it is overwritten
             // with the nearest boundary point. True when the boundary is within searchRadius.
-            bool bo= hitTest.HitTest(queryPoint, searchRadius, esriGeometryHitPartType.esriGeometryPartBoundary, 
+            return hitTest.HitTest(queryPoint, searchRadius, esriGeometryHitPartType.esriGeometryPartBoundary, 
                 queryPoint,ref d, ref hitPartIndex, ref hitSegIndex, ref bRightSide);
-                return bo;
         }
 
         private bool IsLineEndPointInAreaBoundy2(IPolygon polygon, IPoint queryPoint, double searchRadius)

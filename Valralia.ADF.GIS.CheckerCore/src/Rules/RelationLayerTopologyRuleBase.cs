@@ -279,12 +279,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         {
             TopologyName = TopologyUtility.GetTopologyName(this);
 
-            bool bRes = false;
             //将编辑状态中的内容提交，否则在拓扑中创建数据集失败
             StopEdit(topoFeatureDataset);
             //创建拓扑
-            bRes = CreateTopology(topoFeatureDataset, TopologyName, ref currentTopology);
-            return bRes;
+            return CreateTopology(topoFeatureDataset, TopologyName, ref currentTopology);
         }
 
 

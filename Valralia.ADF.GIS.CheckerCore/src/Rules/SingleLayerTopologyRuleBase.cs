@@ -300,14 +300,11 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             // already be set by ValidateTopoDataset, which Execute runs first.
             TopologyName = TopologyUtility.GetTopologyName(this);
             List<CheckClass> classList = checkFD.CheckClassList;
-            bool buildTopoSuc = false;
-
             //创建拓扑之前，首先停止编辑
             StopEdit(topoFeatureDataset);
 
             //创建拓扑
-            buildTopoSuc = CreateTopology(topoFeatureDataset, TopologyName, ref currentTopology);
-            return buildTopoSuc;
+            return CreateTopology(topoFeatureDataset, TopologyName, ref currentTopology);
         }
     }
 }
