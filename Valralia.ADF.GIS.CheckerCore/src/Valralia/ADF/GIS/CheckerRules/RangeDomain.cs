@@ -61,9 +61,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         /// <returns></returns>
         public override bool Execute()
         {
-            bool flag;
-            flag = base.Execute();
-            if (!flag)
+            if (!base.Execute())
                 return false;
 
             int allCount = 0;
