@@ -308,12 +308,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules.DLG.TopologyRule.Interact
                         // length, so it ends one probe length past that vertex on the far side.
                         // With tempPt (0,1), segment length 1 and probe 5 the end is (0,-5), to
                         // the right of the travel direction.
-                        double dis1 = (destLine.Length + this._contourValue) * (destLine.FromPoint.X - destLine.ToPoint.X) / destLine.Length + destLine.ToPoint.X;
-                        double dis2 = (destLine.Length + this._contourValue) * (destLine.FromPoint.Y - destLine.ToPoint.Y) / destLine.Length + destLine.ToPoint.Y;
+                        double probeEndX = (destLine.Length + this._contourValue) * (destLine.FromPoint.X - destLine.ToPoint.X) / destLine.Length + destLine.ToPoint.X;
+                        double probeEndY = (destLine.Length + this._contourValue) * (destLine.FromPoint.Y - destLine.ToPoint.Y) / destLine.Length + destLine.ToPoint.Y;
                         // The probe end is kept in its own point, so a retry builds its probe
                         // from the first vertex again.
                         IPoint probeEnd = new PointClass();
-                        probeEnd.PutCoords(dis1, dis2);
+                        probeEnd.PutCoords(probeEndX, probeEndY);
 
                         destLine.PutCoords(toPoint, probeEnd);
 
