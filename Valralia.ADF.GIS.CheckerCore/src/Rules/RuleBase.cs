@@ -575,26 +575,26 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 // errors there are two batches of 200. With 150 errors there is one batch of 150.
                 int m = checkErrors.Count / submitCount;
                 int n = checkErrors.Count % submitCount;
-                int tempCount = 0;
-                int count = 0;
+                int batchCount = 0;
+                int locationErrorId = 0;
                 int errorAttrIndex = 0;
 
                 // With m == 0 there is still one pass. For a non-empty list it takes the n
                 // remaining errors. For an empty list GetRange fails inside GetCheckError, an
                 // empty list comes back, and the loop stops.
                 if (m == 0)
-                    tempCount = 1;
+                    batchCount = 1;
                 else if (m > 0 && n > 0)
-                    tempCount = m + 1;
+                    batchCount = m + 1;
                 else if (m > 0 && n == 0)
-                    tempCount = m;
+                    batchCount = m;
 
-                for (int i = 0; i < tempCount; i++)
+                for (int i = 0; i < batchCount; i++)
                 {
                     List<CheckError> arrError = new List<CheckError>();
                     // Only the last pass uses the remainder n as its length; every other pass
                     // takes a full submitCount.
-                    if (i + 1 == tempCount && n > 0)
+                    if (i + 1 == batchCount && n > 0)
                     {
                         arrError = GetCheckError(checkErrors, i * submitCount, n);
                     }
@@ -615,9 +615,9 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     // the IDs already stored. Within the batch, IDs run errorAttrIndex,
                     // errorAttrIndex + 1 and so on, in list order.
                     errorAttrIndex = ApplicationUtility.GlobalDBHelper.GetNextValidID(CheckErrorDAL.TABLE_NAME, CheckErrorDAL.F_ERRORID);
-                    // count keeps the batch's first error ID so that the location rows reuse the
+                    // locationErrorId keeps the batch's first error ID so that the location rows reuse the
                     // same numbers.
-                    count = errorAttrIndex;
+                    locationErrorId = errorAttrIndex;
                     foreach (CheckError errObj in arrError)
                     {
                         DataRow newRow = dss.Tables[0].NewRow();
@@ -721,18 +721,18 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         {
                             if (errObj.ErrorLocateInfo == null)
                             {
-                                // count still advances for an error without location info, so each
+                                // locationErrorId still advances for an error without location info, so each
                                 // location row's F_ID equals the error ID given to the same error
                                 // above. E.g. with IDs 101, 102 and 103 and the second error
                                 // unlocated, the location rows get 101 and 103.
-                                count++;
+                                locationErrorId++;
                                 continue;
                             }
                             ErrorLoactionInfo locationInfo = errObj.ErrorLocateInfo;
                             DataRow newRow = dsLocatInfo.Tables[0].NewRow();
                             dsLocatInfo.Tables[0].Rows.Add(newRow);
                             newRow.BeginEdit();
-                            newRow[ErrorLoactionInfoDAL.Fld_F_ID] = count;
+                            newRow[ErrorLoactionInfoDAL.Fld_F_ID] = locationErrorId;
                             newRow[ErrorLoactionInfoDAL.Fld_F_ELEMENTTYPE] = Convert.ToInt32(locationInfo.ElementType);
                             newRow[ErrorLoactionInfoDAL.Fld_F_XMin] = locationInfo.XMin;
                             newRow[ErrorLoactionInfoDAL.Fld_F_YMin] = locationInfo.YMin;
@@ -761,7 +761,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                                 }
                             }
                             newRow.EndEdit();
-                            count++;
+                            locationErrorId++;
                         }
                         InsertRows(ApplicationUtility.GlobalDBHelper.ActiveConnection, dsLocatInfo.Tables[0], ErrorLoactionInfoDAL.TABLE_NAME);
                     }
