@@ -241,7 +241,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 // returns 0.
                 int oldIdIndex = lineLayer.FindField("OldOID");
                 IFeature pFeature = null;
-                int tmpIdion = 0;
+                int oldOID = 0;
 
                 foreach (int iTemp in lstRightOID)
                 {
@@ -251,13 +251,13 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     pFeature = lineLayer.GetFeature(iTemp);
                     // 经过分析只有临时拓扑图层是按照OldOID排序的
                     // 同名要素时，OldOID不一致
-                    tmpIdion = this.FindOIDFromTopLayer(iTemp, pFeature, oldIdIndex);
-                    info.ErrorOldOID = tmpIdion;
+                    oldOID = this.FindOIDFromTopLayer(iTemp, pFeature, oldIdIndex);
+                    info.ErrorOldOID = oldOID;
 
                     info.LayerName = this._lineClass.Name;
                     info.RelatedLayerName = this._relLayer;
                     info.ErrorDescription = "图层[" + this._lineClass.Name + "]的要素OID为"
-                        + tmpIdion.ToString() + "的要素与面中的图形有重合边界";
+                        + oldOID.ToString() + "的要素与面中的图形有重合边界";
                     info.Rule = this;
                     info.IsTopoRule = 1;                   
 
