@@ -154,7 +154,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 bool isExist = false;
 
-                ISpatialReference serialRef = (pFcls as IGeoDataset).SpatialReference;
+                ISpatialReference spatialRef = (pFcls as IGeoDataset).SpatialReference;
 
                 IEnumDatasetName enumDatasetName = (pFeatureWorkspace as IWorkspace).get_DatasetNames(esriDatasetType.esriDTFeatureDataset);
 
@@ -177,7 +177,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 }
                 else
                 {
-                    featureDataset = pFeatureWorkspace.CreateFeatureDataset(this.TopologyDatasetName, serialRef);
+                    featureDataset = pFeatureWorkspace.CreateFeatureDataset(this.TopologyDatasetName, spatialRef);
                 }
             }
             catch (Exception ex)

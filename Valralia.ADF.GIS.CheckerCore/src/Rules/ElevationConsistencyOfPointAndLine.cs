@@ -383,11 +383,11 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     // elevDist. For example, with elevDist 10 and a surface height of 123.4, the
                     // remainder is 3.4, so the allowed range is 120 to 130. A height of exactly
                     // 120 has remainder 0 and widens the range to 110 to 130.
-                    double No = TinZvalue % elevDist;
-                    if (No != 0) 
+                    double remainder = TinZvalue % elevDist;
+                    if (remainder != 0) 
                     {
-                        minZ = TinZvalue - No;
-                        maxZ = TinZvalue + (elevDist-No);
+                        minZ = TinZvalue - remainder;
+                        maxZ = TinZvalue + (elevDist-remainder);
 
                     }
                     else
