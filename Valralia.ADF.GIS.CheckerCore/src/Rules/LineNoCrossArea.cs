@@ -142,11 +142,11 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 				IQueryFilter pQueryFilter = null;
 				// The layer's where clause, if any, limits both the count and the cursor, so the
 				// progress total matches the features visited.
-				string check = GetWhereClause(this, (featClass as IDataset).Name);
-				if(!string.IsNullOrEmpty(check))
+				string whereClause = GetWhereClause(this, (featClass as IDataset).Name);
+				if(!string.IsNullOrEmpty(whereClause))
 				{
 					pQueryFilter = new QueryFilterClass();
-					pQueryFilter.WhereClause = check;
+					pQueryFilter.WhereClause = whereClause;
 				}
 				ProgressEventArgs args = new ProgressEventArgs();
 				count = featClass.FeatureCount(pQueryFilter);
@@ -221,10 +221,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 				filter.SpatialRel =esriSpatialRelEnum.esriSpatialRelRelation;
 				filter.SpatialRelDescription ="T********";
 				//过滤条件
-				string check = GetWhereClause(this, (pFeatClass as IDataset).Name);
-				if(!string.IsNullOrEmpty(check))
+				string whereClause = GetWhereClause(this, (pFeatClass as IDataset).Name);
+				if(!string.IsNullOrEmpty(whereClause))
 				{
-					filter.WhereClause = check;
+					filter.WhereClause = whereClause;
 				}
 				IFeatureCursor curFeature =  pFeatClass .Search(filter,false  );
 				IFeature feature=curFeature.NextFeature ();

@@ -131,11 +131,11 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 IQueryFilter queryFilter = null;
 
                 //获取图层自身设置的空间过滤和属性过滤
-                string targetSet = GetWhereClause(this, ((IDataset)_checkLayers[i]).Name);
-                if (!String.IsNullOrEmpty(targetSet))
+                string whereClause = GetWhereClause(this, ((IDataset)_checkLayers[i]).Name);
+                if (!String.IsNullOrEmpty(whereClause))
                 {
                     queryFilter = new QueryFilterClass();
-                    queryFilter.WhereClause = targetSet;
+                    queryFilter.WhereClause = whereClause;
                 }
                 total += _checkLayers[i].FeatureCount(queryFilter);
             }
@@ -177,11 +177,11 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             string layerName = ((IDataset)pFcls).Name;
 
             //获取图层自身设置的空间过滤和属性过滤
-            string targetSet = GetWhereClause(this, layerName);
-            if (!String.IsNullOrEmpty(targetSet))
+            string whereClause = GetWhereClause(this, layerName);
+            if (!String.IsNullOrEmpty(whereClause))
             {
                 queryFilter = new QueryFilterClass();
-                queryFilter.WhereClause = targetSet;
+                queryFilter.WhereClause = whereClause;
             }
 
             ITopologicalOperator pTopOpertor = null;
