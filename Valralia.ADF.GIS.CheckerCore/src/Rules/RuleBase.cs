@@ -1628,8 +1628,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     if (rowSpans.Contains(j))
                     {
                         //需要合并
-                        int rowIndex = GetRowSpanNum(dt, i, j);
-                        sb.Append(@"<td rowspan=" + rowIndex + @" style='border:solid windowtext 1.0pt;border-top:none; padding:0cm 5.4pt 0cm 5.4pt;height:21.65pt'>");
+                        int rowSpan = GetRowSpanNum(dt, i, j);
+                        sb.Append(@"<td rowspan=" + rowSpan + @" style='border:solid windowtext 1.0pt;border-top:none; padding:0cm 5.4pt 0cm 5.4pt;height:21.65pt'>");
                         sb.Append("<p class=MsoNormal align=center style='text-align:center;text-indent:0cm'><span style='font-size:9.0pt;line-height:150%'>" + dt.Rows[i][j].ToString() + "</span></p>");
                         sb.Append("</td>");
                     }
