@@ -128,8 +128,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             ITable destTable = this.checkDesField.GetSourceTable();
             if (destTable == null)
             {
-                IFeatureClass destFeature = this.checkDesField.GetSourceFeatureClass();
-                destTable = destFeature as ITable;
+                IFeatureClass destFeatureClass = this.checkDesField.GetSourceFeatureClass();
+                destTable = destFeatureClass as ITable;
             }
             IField m_mainfield = this.checkDesField.GetSourceField();
 
@@ -202,8 +202,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             ITable destTable = this.checkDesField.GetSourceTable();
             if (destTable == null)
             {
-                IFeatureClass destFeature = this.checkDesField.GetSourceFeatureClass();
-                destTable = destFeature as ITable;
+                IFeatureClass destFeatureClass = this.checkDesField.GetSourceFeatureClass();
+                destTable = destFeatureClass as ITable;
             }
             IField m_mainfield = this.checkDesField.GetSourceField();
 
