@@ -273,7 +273,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 }
                 CommonUtil.ReleaseComObject(pFeatureCursor);
             }
-            int iValue = 0;
+            int iAreaOId = 0;
             IFeature pLineFeature = null;
             IFeature pAreaFeature = null;
             int intOldIdIndex = pLineFeatureClass.FindField("OldOID");
@@ -285,9 +285,9 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 if (pHashTable.ContainsKey(iLineOId))
                 {
                     //解析OID
-                    iValue = int.Parse(pHashTable[iLineOId].ToString());
+                    iAreaOId = int.Parse(pHashTable[iLineOId].ToString());
                     pLineFeature = pLineFeatureClass.GetFeature(iLineOId);
-                    pAreaFeature = pAreaFeatureClass.GetFeature(iValue);
+                    pAreaFeature = pAreaFeatureClass.GetFeature(iAreaOId);
 
                     // Values are compared as case-sensitive text. An integer 12 matches the text
                     // "12", and a null field reads as an empty string, so null matches an empty
@@ -307,7 +307,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                                             iLineOId,
                                             this._sourceCheckField.Name,
                                             this._targetCheckField.CheckClassName,
-                                            iValue,
+                                            iAreaOId,
                                             this._targetCheckField.Name);
                         pResultItem.LayerName = this._sourceCheckField.CheckClassName;
                         pResultItem.RelatedLayerName = this._targetCheckField.CheckClassName;
