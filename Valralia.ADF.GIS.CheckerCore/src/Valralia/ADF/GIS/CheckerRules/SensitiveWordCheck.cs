@@ -86,7 +86,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                 //存储每条检查结果
                 CheckerCore.CheckError error = null;
                 string log = string.Empty;
-                string fieldValue = string.Empty;
+                string sensitiveWords = string.Empty;
                 //循环查询结果集，进行敏感词检查
                 foreach (CheckerCore.CheckField cf in existFields)
                 {
@@ -109,7 +109,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         tmpCount++;
                         //获取字段值
                         tmpVal = pFeature.get_Value(index).ToString();
-                        if (isContain(tmpVal, ref fieldValue))
+                        if (isContain(tmpVal, ref sensitiveWords))
                         {
                             //构造result
                             error = new CheckerCore.CheckError();
@@ -119,7 +119,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                             error.Tag = pFeature;
                             error.FieldName = cf.Name;
                             error.LayerName = cf.CheckClassName;
-                            log = string.Format("图层{0}:要素{1}的字段{2}值包含敏感词【{3}】",cf.CheckClassName,pFeature.OID,cf.Name,fieldValue);
+                            log = string.Format("图层{0}:要素{1}的字段{2}值包含敏感词【{3}】",cf.CheckClassName,pFeature.OID,cf.Name,sensitiveWords);
                             error.ErrorDescription = log;
                             results.Add(error);
                         }
