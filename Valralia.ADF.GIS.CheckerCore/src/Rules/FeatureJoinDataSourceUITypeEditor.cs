@@ -68,12 +68,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             return feaJoinDS;
         }
 
-        private void OpenFiles(ref ArrayList m_lstFeatureClass)
+        private void OpenFiles(ref ArrayList lstFeatureClass)
         {
             try
             {
                 // The list is emptied first, so entries from an earlier call never remain.
-                m_lstFeatureClass.Clear();
+                lstFeatureClass.Clear();
                 GwOpenDataDialog openDialog = new GwOpenDataDialog();
                 //添加数据过滤
                 openDialog.AddFilter(enumFilter.eFilterFeatureClass);
@@ -111,7 +111,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                         // Open() opens the dataset behind the name, and the result is used as a
                         // feature class.
                         iFeaClass = (IFeatureClass)iName.Open();
-                        m_lstFeatureClass.Add(iFeaClass);
+                        lstFeatureClass.Add(iFeaClass);
                     }//if
                 }//for
             }
