@@ -48,10 +48,10 @@ namespace Valralia.ADF.GIS.CheckerCore
                     checkField = new CheckField();
                 CheckFields fields = new CheckFields();
                 if (fields != null)
-                    fields.Fields.Add((object)checkField);
+                    fields.Fields.Add(checkField);
                 if (ApplicationUtility.ApplicationMode == enumApplicationMode.DesignMode || ApplicationUtility.ApplicationMode == enumApplicationMode.DesktopMode || ApplicationUtility.ApplicationMode == enumApplicationMode.RuntimeMode)
                 {
-                    GwDataObject gwDataObject = (GwDataObject)null;
+                    GwDataObject gwDataObject = null;
                     // The designer's data object takes precedence over the running task's catalog
                     // data object.
                     if (ApplicationUtility.CurrentDesigner.CurrentGwDataObject != null)
@@ -63,19 +63,19 @@ namespace Valralia.ADF.GIS.CheckerCore
                         this.frmFieldSelect.InitObject(gwDataObject);
                         this.frmFieldSelect.Multiselect = false;
                         this.frmFieldSelect.SetFields(fields);
-                        if (this.frmFieldSelect.ShowDialog().Equals((object)System.Windows.Forms.DialogResult.OK))
+                        if (this.frmFieldSelect.ShowDialog().Equals(System.Windows.Forms.DialogResult.OK))
                         {
                             fields = this.frmFieldSelect.GetSelectFields();
                             // Confirming with nothing selected returns null, which clears the
                             // property.
                             if (fields == null || fields.Fields.Count == 0)
-                                return (object)null;
+                                return null;
                             // With several fields selected the user is warned, and the first one
                             // is still used.
                             if (fields.Fields.Count > 1)
                                 DevMessageUtil.ShowMessageDialog("只能选择一个字段!");
                             checkField = fields[0];
-                            return (object)checkField;
+                            return checkField;
                         }
                     }
                 }

@@ -173,8 +173,8 @@ namespace Valralia.ADF.GIS.CheckerCore
             int iError = 0;      //失败处理总数
             int editreFresh = 0;
             ITopologicalOperator2 pTopologicalOperator = null;
-            IGeoDataset srcGeoFC = ((IGeoDataset)((object)srcFC));
-            IGeoDataset trgGeoFC = ((IGeoDataset)((object)trgFC));
+            IGeoDataset srcGeoFC = ((IGeoDataset)srcFC);
+            IGeoDataset trgGeoFC = ((IGeoDataset)trgFC);
             ISpatialReference srcSpatialReference = srcGeoFC.SpatialReference;
             ISpatialReference trgSpatialReference = trgGeoFC.SpatialReference;
             bool needProject = false;
@@ -724,8 +724,8 @@ namespace Valralia.ADF.GIS.CheckerCore
             }
 
             //进行空间参考的判断以及投影
-            IGeoDataset srcGeoFC = ((IGeoDataset)((object)srcFC));
-            IGeoDataset trgGeoFC = ((IGeoDataset)((object)trgFC));
+            IGeoDataset srcGeoFC = ((IGeoDataset)srcFC);
+            IGeoDataset trgGeoFC = ((IGeoDataset)trgFC);
             ISpatialReference srcSpatialReference = srcGeoFC.SpatialReference;
             ISpatialReference trgSpatialReference = trgGeoFC.SpatialReference;
             bool needProject = false;
