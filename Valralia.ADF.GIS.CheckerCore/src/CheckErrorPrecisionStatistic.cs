@@ -45,11 +45,11 @@ namespace Valralia.ADF.GIS.CheckerCore
                     Font font = new Font("宋体", 21f, FontStyle.Regular);
                     // Sets the font on sheet row 1, from column 1 across the table width.
                     util.SetFont(1, 1, 1, excel.Columns.Count, font);
-                    int num = 0;
-                    int num2 = 0;
+                    int pointCount = 0;
+                    int rowOffset = 0;
                     // Order of the else-if chain matters: matching is by substring, so the first
                     // label a cell contains wins. Footer labels must come after the 序号 row in scan
-                    // order, because they read the final point count num.
+                    // order, because they read the final pointCount.
                     for (int i = 0; i < excel.Rows.Count; i++)
                     {
                         for (int j = 0; j < excel.Columns.Count; j++)
@@ -79,7 +79,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                             {
                                 // Points flagged IsException are skipped: they are neither written
                                 // nor counted. If the template holds 序号 more than once, every
-                                // match writes all points again and num keeps growing.
+                                // match writes all points again and pointCount keeps growing.
                                 for (int k = 0; k < lstCheckError.Count; k++)
                                 {
                                     ICheckError error = lstCheckError[k];
@@ -87,44 +87,44 @@ namespace Valralia.ADF.GIS.CheckerCore
                                     {
                                         // The template supplies the first data row, and each later
                                         // point inserts a row first. This pushes everything below
-                                        // down by num − 1 rows.
-                                        if (num > 0)
+                                        // down by pointCount − 1 rows.
+                                        if (pointCount > 0)
                                         {
-                                            util.InsertRow((i + num2) + 3, (i + num2) + 2);
+                                            util.InsertRow((i + rowOffset) + 3, (i + rowOffset) + 2);
                                         }
                                         // Data starts two sheet rows below the 序号 row and fills
-                                        // columns j+1, j+3, j+4 and j+6. num and num2 always
+                                        // columns j+1, j+3, j+4 and j+6. pointCount and rowOffset always
                                         // advance together.
-                                        util.SetCellText((i + num2) + 3, j + 1, this.GetValue(error.ElevationPointErrorInfo.DotMark));
-                                        util.SetCellText((i + num2) + 3, j + 3, this.GetValue(error.ElevationPointErrorInfo.ReferenceElevationValue));
-                                        util.SetCellText((i + num2) + 3, j + 4, this.GetValue(error.ElevationPointErrorInfo.MapElevationValue));
-                                        util.SetCellText((i + num2) + 3, j + 6, this.GetValue(error.ElevationPointErrorInfo.DValue));
-                                        num++;
-                                        num2++;
+                                        util.SetCellText((i + rowOffset) + 3, j + 1, this.GetValue(error.ElevationPointErrorInfo.DotMark));
+                                        util.SetCellText((i + rowOffset) + 3, j + 3, this.GetValue(error.ElevationPointErrorInfo.ReferenceElevationValue));
+                                        util.SetCellText((i + rowOffset) + 3, j + 4, this.GetValue(error.ElevationPointErrorInfo.MapElevationValue));
+                                        util.SetCellText((i + rowOffset) + 3, j + 6, this.GetValue(error.ElevationPointErrorInfo.DValue));
+                                        pointCount++;
+                                        rowOffset++;
                                     }
                                 }
                             }
                             else if (this.IsFixedName(excel.Rows[i][j].ToString(), "检测点数量"))
                             {
-                                // The label's original sheet row i + 1 has moved down by the num −
-                                // 1 inserted rows, giving i + num. Example: a label at table row
+                                // The label's original sheet row i + 1 has moved down by the pointCount −
+                                // 1 inserted rows, giving i + pointCount. Example: a label at table row
                                 // 10 with 4 points lands on sheet row 14.
-                                util.SetCellText(i + num, j + 1, excel.Rows[i][j].ToString() + num);
+                                util.SetCellText(i + pointCount, j + 1, excel.Rows[i][j].ToString() + pointCount);
                             }
                             else if (this.IsFixedName(excel.Rows[i][j].ToString(), "日期") && this.IsFixedName(excel.Rows[i][j - 4].ToString(), "检查者"))
                             {
                                 // Reached only when 检查者 sits four columns to the left. A 日期 cell
                                 // in the first four columns makes j − 4 negative, so the indexer
                                 // throws and the export ends in the catch.
-                                util.SetCellText(i + num, j + 1, excel.Rows[i][j].ToString() + DateTime.Now.ToString("yyyy年MM月dd日"));
+                                util.SetCellText(i + pointCount, j + 1, excel.Rows[i][j].ToString() + DateTime.Now.ToString("yyyy年MM月dd日"));
                             }
                             else if (this.IsFixedName(excel.Rows[i][j].ToString(), "统计中误差值：±"))
                             {
                                 // This is an R1C1 relative formula: the root of the sum of squares
-                                // over the count. It spans the num rows from num + 2 to 3 rows
+                                // over the count. It spans the pointCount rows from pointCount + 2 to 3 rows
                                 // above the target cell, and the columns from one left to one
-                                // right of it. Example: num = 5 gives R[-7] to R[-3].
-                                util.SetCellText(i + num, j + 3, string.Format("=SQRT((SUMSQ(R[-{0}]C[-1]:R[-{1}]C[1]))/COUNT(R[-{0}]C[-1]:R[-{1}]C[1]))", num + 2, 3));
+                                // right of it. Example: pointCount = 5 gives R[-7] to R[-3].
+                                util.SetCellText(i + pointCount, j + 3, string.Format("=SQRT((SUMSQ(R[-{0}]C[-1]:R[-{1}]C[1]))/COUNT(R[-{0}]C[-1]:R[-{1}]C[1]))", pointCount + 2, 3));
                             }
                         }
                     }
@@ -164,8 +164,8 @@ namespace Valralia.ADF.GIS.CheckerCore
                     enumMapScale noScale = 0;
                     Font font = new Font("宋体", 21f, FontStyle.Regular);
                     util.SetFont(1, 1, 1, excel.Columns.Count, font);
-                    int num = 0;
-                    int num2 = 0;
+                    int pointCount = 0;
+                    int rowOffset = 0;
                     ArrayList errorList = new ArrayList();
                     double meanSquareError = 0.0;
                     int grossErrorCount = 0;
@@ -196,19 +196,19 @@ namespace Valralia.ADF.GIS.CheckerCore
                                     ICheckError error = lstCheckError[k];
                                     if (!error.IsException)
                                     {
-                                        if (num > 0)
+                                        if (pointCount > 0)
                                         {
-                                            util.InsertRow((i + num2) + 3, (i + num2) + 2);
+                                            util.InsertRow((i + rowOffset) + 3, (i + rowOffset) + 2);
                                         }
-                                        util.SetCellText((i + num2) + 3, j + 1, this.GetValue(error.ElevationPointErrorInfo.DotMark));
-                                        util.SetCellText((i + num2) + 3, j + 3, this.GetValue(error.ElevationPointErrorInfo.ReferenceElevationValue));
-                                        util.SetCellText((i + num2) + 3, j + 4, this.GetValue(error.ElevationPointErrorInfo.MapElevationValue));
-                                        util.SetCellText((i + num2) + 3, j + 6, this.GetValue(error.ElevationPointErrorInfo.DValue));
+                                        util.SetCellText((i + rowOffset) + 3, j + 1, this.GetValue(error.ElevationPointErrorInfo.DotMark));
+                                        util.SetCellText((i + rowOffset) + 3, j + 3, this.GetValue(error.ElevationPointErrorInfo.ReferenceElevationValue));
+                                        util.SetCellText((i + rowOffset) + 3, j + 4, this.GetValue(error.ElevationPointErrorInfo.MapElevationValue));
+                                        util.SetCellText((i + rowOffset) + 3, j + 6, this.GetValue(error.ElevationPointErrorInfo.DValue));
                                         // Only these DValue entries feed the statistics. They are
                                         // boxed here, and GetErrorValue unboxes them as double.
                                         errorList.Add(error.ElevationPointErrorInfo.DValue);
-                                        num++;
-                                        num2++;
+                                        pointCount++;
+                                        rowOffset++;
                                     }
                                 }
                                 // Runs after all points are written, so every footer label after
@@ -219,33 +219,33 @@ namespace Valralia.ADF.GIS.CheckerCore
                             {
                                 // Writes the bare count two columns right of the label rather than
                                 // appending it to the label text.
-                                util.SetCellText(i + num, j + 3, num.ToString());
+                                util.SetCellText(i + pointCount, j + 3, pointCount.ToString());
                             }
                             else if (this.IsFixedName(excel.Rows[i][j].ToString(), "日期") && this.IsFixedName(excel.Rows[i][j - 4].ToString(), "检查者"))
                             {
-                                util.SetCellText(i + num, j + 1, excel.Rows[i][j].ToString() + DateTime.Now.ToString("yyyy年MM月dd日"));
+                                util.SetCellText(i + pointCount, j + 1, excel.Rows[i][j].ToString() + DateTime.Now.ToString("yyyy年MM月dd日"));
                             }
                             else if (this.IsFixedName(excel.Rows[i][j].ToString(), "统计中误差值：±"))
                             {
                                 // For fewer than 20 points this holds the mean absolute error
                                 // rather than a root mean square.
-                                util.SetCellText(i + num, j + 3, meanSquareError.ToString("f3"));
+                                util.SetCellText(i + pointCount, j + 3, meanSquareError.ToString("f3"));
                             }
                             else if (this.IsFixedName(excel.Rows[i][j].ToString(), "粗差数量（个）："))
                             {
-                                util.SetCellText(i + num, j + 1, excel.Rows[i][j].ToString() + grossErrorCount.ToString());
+                                util.SetCellText(i + pointCount, j + 1, excel.Rows[i][j].ToString() + grossErrorCount.ToString());
                             }
                             else if (this.IsFixedName(excel.Rows[i][j].ToString(), "粗差率（％）："))
                             {
                                 // The rate is a percentage already rounded to three places by
                                 // GetErrorValue.
-                                util.SetCellText(i + num, j + 1, excel.Rows[i][j].ToString() + coarseRate.ToString("f3"));
+                                util.SetCellText(i + pointCount, j + 1, excel.Rows[i][j].ToString() + coarseRate.ToString("f3"));
                             }
                             else if (this.IsFixedName(excel.Rows[i][j].ToString(), "中误差允许值："))
                             {
                                 // This label needs a non-null item; a null one throws and ends the
                                 // export in the catch.
-                                util.SetCellText(i + num, j + 1, excel.Rows[i][j].ToString() + item.ErrorIn0.ToString("f3"));
+                                util.SetCellText(i + pointCount, j + 1, excel.Rows[i][j].ToString() + item.ErrorIn0.ToString("f3"));
                             }
                         }
                     }
@@ -283,7 +283,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     enumMapScale noScale = 0;
                     Font font = new Font("宋体", 21f, FontStyle.Regular);
                     util.SetFont(1, 1, 1, excel.Columns.Count, font);
-                    int num = 0;
+                    int pointCount = 0;
                     for (int i = 0; i < excel.Rows.Count; i++)
                     {
                         for (int j = 0; j < excel.Columns.Count; j++)
@@ -310,40 +310,40 @@ namespace Valralia.ADF.GIS.CheckerCore
                                     ICheckError error = lstCheckError[k];
                                     if (!error.IsException)
                                     {
-                                        if (num > 0)
+                                        if (pointCount > 0)
                                         {
-                                            util.InsertRow((num + i) + 4);
+                                            util.InsertRow((pointCount + i) + 4);
                                         }
-                                        util.SetCellText((num + i) + 4, j + 2, this.GetValue(error.PositionPrecisionInfo.DotMark));
-                                        util.SetCellText((num + i) + 4, j + 4, this.GetValue(error.PositionPrecisionInfo.ReferenceX));
-                                        util.SetCellText((num + i) + 4, j + 5, this.GetValue(error.PositionPrecisionInfo.ReferenceY));
-                                        util.SetCellText((num + i) + 4, j + 6, this.GetValue(error.PositionPrecisionInfo.MapX));
-                                        util.SetCellText((num + i) + 4, j + 9, this.GetValue(error.PositionPrecisionInfo.MapY));
-                                        util.SetCellText((num + i) + 4, j + 10, this.GetValue(error.PositionPrecisionInfo.ErrorX));
-                                        util.SetCellText((num + i) + 4, j + 13, this.GetValue(error.PositionPrecisionInfo.ErrorY));
-                                        util.SetCellText((num + i) + 4, j + 14, this.GetValue(error.PositionPrecisionInfo.DistanceError));
-                                        num++;
+                                        util.SetCellText((pointCount + i) + 4, j + 2, this.GetValue(error.PositionPrecisionInfo.DotMark));
+                                        util.SetCellText((pointCount + i) + 4, j + 4, this.GetValue(error.PositionPrecisionInfo.ReferenceX));
+                                        util.SetCellText((pointCount + i) + 4, j + 5, this.GetValue(error.PositionPrecisionInfo.ReferenceY));
+                                        util.SetCellText((pointCount + i) + 4, j + 6, this.GetValue(error.PositionPrecisionInfo.MapX));
+                                        util.SetCellText((pointCount + i) + 4, j + 9, this.GetValue(error.PositionPrecisionInfo.MapY));
+                                        util.SetCellText((pointCount + i) + 4, j + 10, this.GetValue(error.PositionPrecisionInfo.ErrorX));
+                                        util.SetCellText((pointCount + i) + 4, j + 13, this.GetValue(error.PositionPrecisionInfo.ErrorY));
+                                        util.SetCellText((pointCount + i) + 4, j + 14, this.GetValue(error.PositionPrecisionInfo.DistanceError));
+                                        pointCount++;
                                     }
                                 }
                             }
                             else if (this.IsFixedName(excel.Rows[i][j].ToString(), "检测点数量"))
                             {
-                                // The original sheet row i + 2, moved down by num − 1 inserted
-                                // rows, gives i + num + 1.
-                                util.SetCellText((i + num) + 1, j + 2, excel.Rows[i][j].ToString() + num);
+                                // The original sheet row i + 2, moved down by pointCount − 1 inserted
+                                // rows, gives i + pointCount + 1.
+                                util.SetCellText((i + pointCount) + 1, j + 2, excel.Rows[i][j].ToString() + pointCount);
                             }
                             else if (this.IsFixedName(excel.Rows[i][j].ToString(), "日期") && this.IsFixedName(excel.Rows[i][j - 5].ToString(), "检查者"))
                             {
                                 // Here 检查者 must sit five columns to the left, so a 日期 cell needs
                                 // column index 5 or more.
-                                util.SetCellText((i + num) + 1, j + 2, excel.Rows[i][j].ToString() + DateTime.Now.ToString("yyyy年MM月dd日"));
+                                util.SetCellText((i + pointCount) + 1, j + 2, excel.Rows[i][j].ToString() + DateTime.Now.ToString("yyyy年MM月dd日"));
                             }
                             else if (this.IsFixedName(excel.Rows[i][j].ToString(), "统计中误差值：±"))
                             {
-                                // The formula takes column C[2] over the num rows from num + 2 to
-                                // 3 rows above. It divides by num rather than COUNT, so with num 0
+                                // The formula takes column C[2] over the pointCount rows from pointCount + 2 to
+                                // 3 rows above. It divides by pointCount rather than COUNT, so with pointCount 0
                                 // the cell evaluates to #DIV/0!.
-                                util.SetCellText((i + num) + 1, j + 5, string.Format("=SQRT((SUMSQ(R[-{0}]C[2]:R[-{1}]C[2]))/{2})", num + 2, 3, num));
+                                util.SetCellText((i + pointCount) + 1, j + 5, string.Format("=SQRT((SUMSQ(R[-{0}]C[2]:R[-{1}]C[2]))/{2})", pointCount + 2, 3, pointCount));
                             }
                         }
                     }
@@ -380,7 +380,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     enumMapScale noScale = 0;
                     Font font = new Font("宋体", 21f, FontStyle.Regular);
                     util.SetFont(1, 1, 1, excel.Columns.Count, font);
-                    int num = 0;
+                    int pointCount = 0;
                     ArrayList errorList = new ArrayList();
                     double meanSquareError = 0.0;
                     int grossErrorCount = 0;
@@ -411,47 +411,47 @@ namespace Valralia.ADF.GIS.CheckerCore
                                     ICheckError error = lstCheckError[k];
                                     if (!error.IsException)
                                     {
-                                        if (num > 0)
+                                        if (pointCount > 0)
                                         {
-                                            util.InsertRow((num + i) + 4);
+                                            util.InsertRow((pointCount + i) + 4);
                                         }
-                                        util.SetCellText((num + i) + 4, j + 2, this.GetValue(error.PositionPrecisionInfo.DotMark));
-                                        util.SetCellText((num + i) + 4, j + 4, this.GetValue(error.PositionPrecisionInfo.ReferenceX));
-                                        util.SetCellText((num + i) + 4, j + 5, this.GetValue(error.PositionPrecisionInfo.ReferenceY));
-                                        util.SetCellText((num + i) + 4, j + 6, this.GetValue(error.PositionPrecisionInfo.MapX));
-                                        util.SetCellText((num + i) + 4, j + 9, this.GetValue(error.PositionPrecisionInfo.MapY));
-                                        util.SetCellText((num + i) + 4, j + 10, this.GetValue(error.PositionPrecisionInfo.ErrorX));
-                                        util.SetCellText((num + i) + 4, j + 13, this.GetValue(error.PositionPrecisionInfo.ErrorY));
-                                        util.SetCellText((num + i) + 4, j + 14, this.GetValue(error.PositionPrecisionInfo.DistanceError));
+                                        util.SetCellText((pointCount + i) + 4, j + 2, this.GetValue(error.PositionPrecisionInfo.DotMark));
+                                        util.SetCellText((pointCount + i) + 4, j + 4, this.GetValue(error.PositionPrecisionInfo.ReferenceX));
+                                        util.SetCellText((pointCount + i) + 4, j + 5, this.GetValue(error.PositionPrecisionInfo.ReferenceY));
+                                        util.SetCellText((pointCount + i) + 4, j + 6, this.GetValue(error.PositionPrecisionInfo.MapX));
+                                        util.SetCellText((pointCount + i) + 4, j + 9, this.GetValue(error.PositionPrecisionInfo.MapY));
+                                        util.SetCellText((pointCount + i) + 4, j + 10, this.GetValue(error.PositionPrecisionInfo.ErrorX));
+                                        util.SetCellText((pointCount + i) + 4, j + 13, this.GetValue(error.PositionPrecisionInfo.ErrorY));
+                                        util.SetCellText((pointCount + i) + 4, j + 14, this.GetValue(error.PositionPrecisionInfo.DistanceError));
                                         errorList.Add(error.PositionPrecisionInfo.DistanceError);
-                                        num++;
+                                        pointCount++;
                                     }
                                 }
                                 this.GetErrorValue(errorList, item, ref meanSquareError, ref grossErrorCount, ref coarseRate);
                             }
                             else if (this.IsFixedName(excel.Rows[i][j].ToString(), "检测点数量"))
                             {
-                                util.SetCellText((i + num) + 1, j + 2, excel.Rows[i][j].ToString() + num);
+                                util.SetCellText((i + pointCount) + 1, j + 2, excel.Rows[i][j].ToString() + pointCount);
                             }
                             else if (this.IsFixedName(excel.Rows[i][j].ToString(), "日期") && this.IsFixedName(excel.Rows[i][j - 5].ToString(), "检查者"))
                             {
-                                util.SetCellText((i + num) + 1, j + 2, excel.Rows[i][j].ToString() + DateTime.Now.ToString("yyyy年MM月dd日"));
+                                util.SetCellText((i + pointCount) + 1, j + 2, excel.Rows[i][j].ToString() + DateTime.Now.ToString("yyyy年MM月dd日"));
                             }
                             else if (this.IsFixedName(excel.Rows[i][j].ToString(), "统计中误差值：±"))
                             {
-                                util.SetCellText((i + num) + 1, j + 5, meanSquareError.ToString("f3"));
+                                util.SetCellText((i + pointCount) + 1, j + 5, meanSquareError.ToString("f3"));
                             }
                             else if (this.IsFixedName(excel.Rows[i][j].ToString(), "粗差数量（个）："))
                             {
-                                util.SetCellText((i + num) + 1, j + 2, excel.Rows[i][j].ToString() + grossErrorCount.ToString());
+                                util.SetCellText((i + pointCount) + 1, j + 2, excel.Rows[i][j].ToString() + grossErrorCount.ToString());
                             }
                             else if (this.IsFixedName(excel.Rows[i][j].ToString(), "粗差率（％）："))
                             {
-                                util.SetCellText((i + num) + 1, j + 2, excel.Rows[i][j].ToString() + coarseRate.ToString("f3"));
+                                util.SetCellText((i + pointCount) + 1, j + 2, excel.Rows[i][j].ToString() + coarseRate.ToString("f3"));
                             }
                             else if (this.IsFixedName(excel.Rows[i][j].ToString(), "中误差允许值："))
                             {
-                                util.SetCellText((i + num) + 1, j + 2, excel.Rows[i][j].ToString() + item.ErrorIn0.ToString("f3"));
+                                util.SetCellText((i + pointCount) + 1, j + 2, excel.Rows[i][j].ToString() + item.ErrorIn0.ToString("f3"));
                             }
                         }
                     }
@@ -478,25 +478,25 @@ namespace Valralia.ADF.GIS.CheckerCore
                 // overwritten below.
                 grossErrorCount = 0;
                 coarseRate = 0.0;
-                double num2 = this.GetError(item);
-                double num3 = 0.0;
-                int num4 = 0;
+                double grossErrorLimit = this.GetError(item);
+                double errorSum = 0.0;
+                int nonGrossCount = 0;
                 try
                 {
                     // The test is on the absolute value, so values beyond the threshold count as
-                    // gross. The rest are squared into num3 and counted in num4. Any exception
+                    // gross. The rest are squared into errorSum and counted in nonGrossCount. Any exception
                     // here, such as an element that does not unbox to double, is swallowed and
                     // leaves partial totals.
-                    foreach (double num5 in errorList)
+                    foreach (double errorValue in errorList)
                     {
-                        if (Math.Abs(num5) > num2)
+                        if (Math.Abs(errorValue) > grossErrorLimit)
                         {
                             grossErrorCount++;
                         }
                         else
                         {
-                            num3 += Math.Pow(num5, 2.0);
-                            num4++;
+                            errorSum += Math.Pow(errorValue, 2.0);
+                            nonGrossCount++;
                         }
                     }
                 }
@@ -506,30 +506,30 @@ namespace Valralia.ADF.GIS.CheckerCore
                 // Default result: the root of the non-gross squares over the full count. It is
                 // kept when item is null or of another precision type and there are 20 or more
                 // points.
-                meanSquareError = Math.Sqrt(num3 / ((double) errorList.Count));
+                meanSquareError = Math.Sqrt(errorSum / ((double) errorList.Count));
                 // Under 20 points the result is instead the mean absolute value of all entries,
                 // gross ones included. Example: 0.1, 0.2 and −0.5 give 0.8 / 3 = 0.267.
                 if (errorList.Count < 20)
                 {
-                    num3 = 0.0;
-                    foreach (double num6 in errorList)
+                    errorSum = 0.0;
+                    foreach (double errorValue in errorList)
                     {
-                        num3 += Math.Abs(num6);
+                        errorSum += Math.Abs(errorValue);
                     }
-                    meanSquareError = num3 / ((double) errorList.Count);
+                    meanSquareError = errorSum / ((double) errorList.Count);
                 }
                 else if (item != null)
                 {
                     if (item.PrecisionType == enumQulityPrecision.PrecisionHigh)
                     {
                         // Common precision: root mean square over the non-gross points only.
-                        meanSquareError = Math.Sqrt(num3 / ((double) num4));
+                        meanSquareError = Math.Sqrt(errorSum / ((double) nonGrossCount));
                     }
                     else if (item.PrecisionType == enumQulityPrecision.PrecisionSame)
                     {
                         // Same precision: the sum is divided by twice the non-gross count.
                         // Example: squares summing to 0.08 over 4 points give √(0.08 / 8) = 0.1.
-                        meanSquareError = Math.Sqrt(num3 / ((double) (2 * num4)));
+                        meanSquareError = Math.Sqrt(errorSum / ((double) (2 * nonGrossCount)));
                     }
                 }
                 // Decimal arithmetic with AwayFromZero rounding to three places. Example: 1 gross
@@ -554,7 +554,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         /// </summary>
         private double GetError(QualityItem item)
         {
-            double num = 0.0;
+            double limit = 0.0;
             if (item != null)
             {
                 if (item.PrecisionType == enumQulityPrecision.PrecisionHigh)
@@ -563,10 +563,10 @@ namespace Valralia.ADF.GIS.CheckerCore
                 }
                 if (item.PrecisionType == enumQulityPrecision.PrecisionSame)
                 {
-                    num = 2.0 * Math.Sqrt((double) 2.0) * item.ErrorIn0;
+                    limit = 2.0 * Math.Sqrt((double) 2.0) * item.ErrorIn0;
                 }
             }
-            return num;
+            return limit;
         }
 
         /// <summary>
