@@ -103,18 +103,18 @@ namespace Valralia.ADF.GIS.CheckerCore
             {
                 for (int i = 0; i < this.childItems.Count; i++)
                 {
-                    object temp = childItems[i];
-                    if (temp is CheckClass)
+                    object childItem = childItems[i];
+                    if (childItem is CheckClass)
                     {
-                        ((CheckClass)temp).Workspace = this.dlgWorkspace;
+                        ((CheckClass)childItem).Workspace = this.dlgWorkspace;
                     }
-                    if (temp is CheckDataset)
+                    if (childItem is CheckDataset)
                     {
-                        ((CheckDataset)temp).Workspace = this.dlgWorkspace;
+                        ((CheckDataset)childItem).Workspace = this.dlgWorkspace;
                     }
-                    if (temp is CheckTable)
+                    if (childItem is CheckTable)
                     {
-                        ((CheckTable)temp).Workspace = this.dlgWorkspace;
+                        ((CheckTable)childItem).Workspace = this.dlgWorkspace;
                     }
                 }
             }
@@ -134,18 +134,18 @@ namespace Valralia.ADF.GIS.CheckerCore
                 // turn, and items after it are searched when it holds no match.
                 for (int i = 0; i < this.childItems.Count; i++)
                 {
-                    object temp = childItems[i];
-                    if (temp is CheckClass)
+                    object childItem = childItems[i];
+                    if (childItem is CheckClass)
                     {
-                        cc = temp as CheckClass;
+                        cc = childItem as CheckClass;
                         if (cc.Name == name)
                         {
                             return cc;
                         }
                     }
-                    if (temp is CheckDataset)
+                    if (childItem is CheckDataset)
                     {
-                        cd = temp as CheckDataset;
+                        cd = childItem as CheckDataset;
                         cc = cd[name];
                         if (cc != null)
                         {

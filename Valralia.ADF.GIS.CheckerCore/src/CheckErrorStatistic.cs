@@ -552,10 +552,10 @@ namespace Valralia.ADF.GIS.CheckerCore
                         {
                             if (item is CheckItemType)
                             {
-                                CheckItemType temp = (item as CheckItemType);
-                                if (!types.Contains(temp) && IsExsitItem(temp, type))
+                                CheckItemType childType = (item as CheckItemType);
+                                if (!types.Contains(childType) && IsExsitItem(childType, type))
                                 {
-                                    types.Add(temp);
+                                    types.Add(childType);
                                 }
                             }
                             else if (item is CheckItem)
@@ -581,7 +581,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         //判断检查目录下ItemType是否包含检查项
         private bool IsExsitItem(CheckItemType itemType, EnumCheckObjectType type)
         {
-            bool temp = false;
+            bool found = false;
             try
             {
                 // Depth-first search that returns true at the first item of exactly this type.
@@ -597,8 +597,8 @@ namespace Valralia.ADF.GIS.CheckerCore
                     }
                     if (item is CheckItem)
                     {
-                        CheckItem temps = item as CheckItem;
-                        if (temps.CheckObjectType == type)
+                        CheckItem checkItem = item as CheckItem;
+                        if (checkItem.CheckObjectType == type)
                         {
                             return true;
                         }
@@ -610,7 +610,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 LogHelper.Error.Append(ex);
                 return false;
             }
-            return temp;
+            return found;
         }
 
         //获取错误地物坐标
