@@ -571,8 +571,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 return;
             }
 
-            string str = "检查项:" + message;
-            InvokeLogMessage(pRule, str, true);
+            InvokeLogMessage(pRule, "检查项:" + message, true);
         }
 
         /// <summary>

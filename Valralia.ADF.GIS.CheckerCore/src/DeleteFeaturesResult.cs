@@ -32,12 +32,10 @@ namespace Valralia.ADF.GIS.CheckerCore
 
         public override string ToString()
         {
-            string str = string.Empty;
             string usingTime = Utility.CommonUtil.GetElapsedTimeString(startTime, endTime);
             // For example, completeFCount 120 and totalFCount 150 put 120 and then 150 into the
             // message.
-            str = "图层:" + srcFCName + "导入结束,成功导入要素 " + completeFCount + " 个,共 " + totalFCount + "个要素,用时: " + usingTime;
-            return str;
+            return "图层:" + srcFCName + "导入结束,成功导入要素 " + completeFCount + " 个,共 " + totalFCount + "个要素,用时: " + usingTime;
         }
     }
 
