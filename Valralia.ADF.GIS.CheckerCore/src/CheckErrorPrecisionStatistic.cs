@@ -563,7 +563,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 }
                 if (item.PrecisionType == enumQulityPrecision.PrecisionSame)
                 {
-                    limit = 2.0 * Math.Sqrt((double) 2.0) * item.ErrorIn0;
+                    limit = 2.0 * Math.Sqrt(2.0) * item.ErrorIn0;
                 }
             }
             return limit;

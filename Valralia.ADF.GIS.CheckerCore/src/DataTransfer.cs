@@ -107,7 +107,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         public DataTransfer()
         {
             // By default, pending inserts are flushed every 1000 records.
-            flashTag = (int)1000;
+            flashTag = 1000;
             isModifyError = false;
         }
         #endregion
