@@ -176,7 +176,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         }
 
         #region 私有方法
-        private void DrawLine(int x, int y, int z)
+        private void DrawLine(int x, int y, int mouseAction)
         {
             ILine line = new LineClass();
             double length = 0;
@@ -185,8 +185,8 @@ namespace Valralia.ADF.GIS.CheckerCore
             if (curScreenPoint == null)
                 return;
 
-            // z is 1 for a mouse down, 2 for a move and 3 for a finish.
-            if (z == 1 && _lineFeedback == null)
+            // mouseAction is 1 for a mouse down, 2 for a move and 3 for a finish.
+            if (mouseAction == 1 && _lineFeedback == null)
             {
                 // Each new line resets the running length to 0.
                 _totallength = 0;
@@ -199,7 +199,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             else
                 if (_lineFeedback != null)
                 {
-                    switch (z)
+                    switch (mouseAction)
                     {
                         case 1: //按下  
                             {

@@ -115,10 +115,10 @@ namespace Valralia.ADF.GIS.CheckerCore
         }
 
         /// <summary>
-        /// z selects the step: 1 adds a vertex, 2 moves the rubber band, 3 finishes. A move or
+        /// mouseAction selects the step: 1 adds a vertex, 2 moves the rubber band, 3 finishes. A move or
         /// finish with no sketch in progress does nothing.
         /// </summary>
-        private void DrawLine( int x, int y, int z)
+        private void DrawLine( int x, int y, int mouseAction)
         {
             ILine pLine = new LineClass();
             double dblLength = 0;
@@ -129,7 +129,7 @@ namespace Valralia.ADF.GIS.CheckerCore
 
             // The first click of a sketch resets the running length and anchors the feedback at
             // the clicked point.
-            if (z == 1 && _lineFeedback == null)
+            if (mouseAction == 1 && _lineFeedback == null)
             {
                 _totallength = 0;
                 _lineFeedback = new NewLineFeedbackClass();
@@ -140,7 +140,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             }
             if (_lineFeedback == null)
                 return;
-            switch (z)
+            switch (mouseAction)
             {
                 case 1:
                     // Each committed segment adds its map-unit length, e.g. (0,0) to (3,4) adds 5.

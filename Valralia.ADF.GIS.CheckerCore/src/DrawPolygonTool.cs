@@ -83,13 +83,13 @@ namespace Valralia.ADF.GIS.CheckerCore
 		/// with no sketch are ignored. A double click finishes only once at least three vertices
 		/// exist.
 		/// </summary>
-		private void DrawPolygon(int x, int y, int z)//z==1 鼠标左键按下 z==2 鼠标移动 z==3 鼠标双击
+		private void DrawPolygon(int x, int y, int mouseAction)//mouseAction==1 鼠标左键按下 mouseAction==2 鼠标移动 mouseAction==3 鼠标双击
 		{
 			object missing = Type.Missing;
 			// Converts screen pixels to map units. A double click passes 0,0, which is harmless
 			// because finishing never uses this point.
 			IPoint pPoint = _hookHelper.ActiveView.ScreenDisplay.DisplayTransformation.ToMapPoint(x, y);
-			if (z == 1 && _newPolygonFeedback == null)
+			if (mouseAction == 1 && _newPolygonFeedback == null)
 			{
 				_newPolygonFeedback = new NewPolygonFeedbackClass();
 				_newPolygonFeedback.Start(pPoint);
@@ -105,7 +105,7 @@ namespace Valralia.ADF.GIS.CheckerCore
 				{
 					return;
 				}
-				switch (z)
+				switch (mouseAction)
 				{
 					case 1: //mouse down
 						_newPolygonFeedback.AddPoint(pPoint);
