@@ -741,13 +741,13 @@ namespace Valralia.ADF.GIS.CheckerCore
                 List<string> notHideDictoryNameLst = new List<string>() { "质检结果", "质检任务_" };
                 foreach (string notHideStr in notHideDictoryNameLst)
                 {
-                    foreach (string path11 in directoryList)
+                    foreach (string directoryPath in directoryList)
                     {
-                        DirectoryInfo file = new DirectoryInfo(path11);
-                        if (!file.Name.Contains("质检结果") && !file.Name.Contains("质检任务"))
+                        DirectoryInfo directory = new DirectoryInfo(directoryPath);
+                        if (!directory.Name.Contains("质检结果") && !directory.Name.Contains("质检任务"))
                         {
-                            FileAttributes att = File.GetAttributes(path11);
-                            File.SetAttributes(path11, att | FileAttributes.Hidden);
+                            FileAttributes att = File.GetAttributes(directoryPath);
+                            File.SetAttributes(directoryPath, att | FileAttributes.Hidden);
                         }
                     }
                 }
@@ -767,14 +767,14 @@ namespace Valralia.ADF.GIS.CheckerCore
             {
                 List<string> notRemoveDictoryNameLst = new List<string>() { "质检结果", "质检任务_" + name };
                 string[] directoryList = Directory.GetDirectories(workPath);
-                foreach (string path11 in directoryList)
+                foreach (string directoryPath in directoryList)
                 {
-                    DirectoryInfo file = new DirectoryInfo(path11);
-                    if (!notRemoveDictoryNameLst.Contains(file.Name))
+                    DirectoryInfo directory = new DirectoryInfo(directoryPath);
+                    if (!notRemoveDictoryNameLst.Contains(directory.Name))
                     {
                         try
                         {
-                            file.Delete(true);
+                            directory.Delete(true);
                         }
                         catch
                         {
