@@ -979,16 +979,16 @@ namespace Valralia.ADF.GIS.CheckerCore
         //获取自动检查错误自动检查项错误个数
         private int GetAutoCheckErrorCount(string itemCode, string layerName)
         {
-            string strString = string.Empty;
+            string whereClause = string.Empty;
             int errors = 0;
             try
             {
                 // Exceptions are left out with <> 1. Under SQL null rules, a row whose flag is
                 // NULL fails this test and is not counted either.
-                strString = string.Format(" {0}='{1}' and {2}='{3}' and {4} <> 1 and {5} = {6}", CheckErrorDAL.F_CHECKITEMCODE, EscapeSqlValue(itemCode), CheckErrorDAL.F_LAYERNAME, EscapeSqlValue(layerName)
+                whereClause = string.Format(" {0}='{1}' and {2}='{3}' and {4} <> 1 and {5} = {6}", CheckErrorDAL.F_CHECKITEMCODE, EscapeSqlValue(itemCode), CheckErrorDAL.F_LAYERNAME, EscapeSqlValue(layerName)
                     , CheckErrorDAL.F_ISEXCEPTION, CheckErrorDAL.F_ClassifyFlag,Convert.ToInt32( enumCheckErrorType.AutoCheck));
                 // Counted in the table named by TableName.
-                errors = CheckErrorDAL.Singleton.SelectCountInSpecialTable(strString,_tableName);
+                errors = CheckErrorDAL.Singleton.SelectCountInSpecialTable(whereClause,_tableName);
             }
             catch (Exception ex)
             {
@@ -1001,14 +1001,14 @@ namespace Valralia.ADF.GIS.CheckerCore
         //获取人工检查错误自动检查项错误个数
         private int GetArtiCheckErrorCount(string itemName, string layerName)
         {
-            string strString = string.Empty;
+            string whereClause = string.Empty;
             int errors = 0;
             try
             {
-                strString = string.Format(" {0}='{1}' and {2}='{3}' and {4} <> 1 and {5} = {6}", CheckErrorDAL.F_CheckItemName, EscapeSqlValue(itemName), CheckErrorDAL.F_LAYERNAME, EscapeSqlValue(layerName)
+                whereClause = string.Format(" {0}='{1}' and {2}='{3}' and {4} <> 1 and {5} = {6}", CheckErrorDAL.F_CheckItemName, EscapeSqlValue(itemName), CheckErrorDAL.F_LAYERNAME, EscapeSqlValue(layerName)
                     , CheckErrorDAL.F_ISEXCEPTION, CheckErrorDAL.F_ClassifyFlag, Convert.ToInt32(enumCheckErrorType.ArticialCheck));
                 // Counted with SelectCount, not in TableName.
-                errors = CheckErrorDAL.Singleton.SelectCount(strString);
+                errors = CheckErrorDAL.Singleton.SelectCount(whereClause);
             }
             catch (Exception ex)
             {
