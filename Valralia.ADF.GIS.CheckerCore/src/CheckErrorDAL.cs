@@ -1760,7 +1760,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 {
                     error = checkErrors[0];
                 }
-                result = (ICheckError)error;
+                result = error;
 
             }
             catch (Exception ex)
