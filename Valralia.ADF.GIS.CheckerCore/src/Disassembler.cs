@@ -29,9 +29,9 @@ namespace Valralia.ADF.GIS.CheckerCore
                 linestr = linestr.Trim();
 
                 value = getStringBerforeSpace(linestr, out linestr);
-                foreach (char char2 in value)
+                foreach (char ch in value)
                 {
-                    if (!Char.IsDigit(char2))
+                    if (!Char.IsDigit(ch))
                         return result;
                 }
                 result.Add(value);
@@ -107,12 +107,12 @@ namespace Valralia.ADF.GIS.CheckerCore
                 }
                 result = strTMP.Split(CHAR_SEPARATOR)[0];
 
-                int indexofQguecao = -1;
+                int restStart = -1;
 
                 //找到取出结果result的最后一个开始位置，并把之后的字符串视为leftString
-                indexofQguecao = strValue.IndexOf(result);
-                indexofQguecao = indexofQguecao + result.Length;
-                leftString = strValue.Substring(indexofQguecao).Trim();
+                restStart = strValue.IndexOf(result);
+                restStart = restStart + result.Length;
+                leftString = strValue.Substring(restStart).Trim();
             }
             else
             {
