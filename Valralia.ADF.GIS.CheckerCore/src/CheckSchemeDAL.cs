@@ -35,8 +35,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             object obj = null;
             try
             {
-                string scheme = CONST_CheckScheme;
-                string where = string.Format("F_Type='{0}' And F_ID={1}", scheme, id);
+                string where = string.Format("F_Type='{0}' And F_ID={1}", CONST_CheckScheme, id);
                 byte[] bytes = db.ReadBlob2Bytes(where, "TBCHECK_SCHEME", "F_CONTENT");
 
                 MemoryStream tm = new MemoryStream();

@@ -531,8 +531,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             // IControlPrecision2.
             if (targetSpatialReference != null)
             {
-                var pSR = targetSpatialReference;
-                IControlPrecision2 pCP = (IControlPrecision2)pSR;
+                IControlPrecision2 pCP = (IControlPrecision2)targetSpatialReference;
                 pCP.IsHighPrecision = true;
             }
 
@@ -878,8 +877,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             //=====================
             if (pSpatialReference != null)
             {
-                ISpatialReference pSpaRef = pSpatialReference;
-                IControlPrecision2 pCp = pSpaRef as IControlPrecision2;
+                IControlPrecision2 pCp = pSpatialReference as IControlPrecision2;
                 // Forces high precision on the caller's object, so the change remains after
                 // return.
                 pCp.IsHighPrecision = true;
