@@ -248,8 +248,8 @@ namespace Valralia.ADF.GIS.CheckerCore
                             object oRow = table.Rows[index_Row];
                             table.Rows.Add(ref oRow);
 
-                            int y = index_Row - col_index_Row;
-                            wordOp.FillCell(table, index_Row, 1, y.ToString());
+                            int serialNumber = index_Row - col_index_Row;
+                            wordOp.FillCell(table, index_Row, 1, serialNumber.ToString());
                             wordOp.FillCell(table, index_Row, 2, "目录正确性检查");
                             wordOp.FillCell(table, index_Row, 3, errorDesc);
                             wordOp.FillCell(table, index_Row, 5, "");
@@ -357,8 +357,8 @@ namespace Valralia.ADF.GIS.CheckerCore
 
                                 // Serial numbers start at 1 because the first data row is
                                 // col_index_Row + 1.
-                                int y = index_Row - col_index_Row;
-                                wordOp.FillCell(table, index_Row, 1, y.ToString());
+                                int serialNumber = index_Row - col_index_Row;
+                                wordOp.FillCell(table, index_Row, 1, serialNumber.ToString());
                                 wordOp.FillCell(table, index_Row, 2, itemType.Name);
                                 // Only the first error that has an image is shown, and the loop
                                 // stops after it.
