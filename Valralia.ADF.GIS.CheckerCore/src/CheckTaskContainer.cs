@@ -331,7 +331,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                                 allSuccess = allSuccess + task.Scheme.SuccessCount;
                                 allError = allError + task.Scheme.ErrorCount;
                                 DateTime dt_e1 = DateTime.Now;
-                                string msize = GetTimeSpan(dt_s1, dt_e1);
+                                string objectElapsed = GetTimeSpan(dt_s1, dt_e1);
                             }
                             //重新记录质检项成功和失败数量
                             singleSucCount = 0;
@@ -346,8 +346,8 @@ namespace Valralia.ADF.GIS.CheckerCore
                         InvokeTaskLogMessage(this, message, false);
                         EndTaskCheck();
                         DateTime dt_e = DateTime.Now;
-                        string mSize = GetTimeSpan(dt_s, dt_e);
-                        message = string.Format("{0} {3}：{1} 质检完成。共耗时:{2}", DateTime.Now.ToString(), name, mSize,"任务");
+                        string taskElapsed = GetTimeSpan(dt_s, dt_e);
+                        message = string.Format("{0} {3}：{1} 质检完成。共耗时:{2}", DateTime.Now.ToString(), name, taskElapsed,"任务");
                         _currentTaskLog = _currentTaskLog + message + "\n";
                         InvokeTaskLogMessage(this, message, false);
                         task.HasAutoChecked = true;
