@@ -1419,17 +1419,17 @@ namespace Valralia.ADF.GIS.CheckerCore
         public static IField GetFieldByFieldName(string name, ref IFeatureClass fc)
         {
             // The name must exist in fc; callers pass only names found in both field lists.
-            int lpName = fc.FindField(name);
+            int fieldIndex = fc.FindField(name);
             IFields lpFields = fc.Fields;
-            IField field = lpFields.get_Field(lpName);
+            IField field = lpFields.get_Field(fieldIndex);
             return field;
         }
 
         public static IField GetFieldByFieldName(string name, ref ITable fc)
         {
-            int lpName = fc.FindField(name);
+            int fieldIndex = fc.FindField(name);
             IFields lpFields = fc.Fields;
-            IField field = lpFields.get_Field(lpName);
+            IField field = lpFields.get_Field(fieldIndex);
             return field;
         }
         /// <summary>
