@@ -1036,14 +1036,14 @@ namespace Valralia.ADF.GIS.CheckerCore
                     case EnumCheckObjectType.VectorType:
                         if (ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.CheckObject != null)
                         {
-                            int scheme = (int)(ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.CheckObject as CheckDataStruct).Scale;
+                            int vectorScale = (int)(ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.CheckObject as CheckDataStruct).Scale;
                         }
                         break;
                     case EnumCheckObjectType.RasterDOMType:
                     case EnumCheckObjectType.RasterDEMType:
                         if (ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.CheckObject != null)
                         {
-                            int num = (int)(ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.CheckObject as RasterDataModel).Scale;
+                            int rasterScale = (int)(ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.CheckObject as RasterDataModel).Scale;
                         }
                         break;
                     case EnumCheckObjectType.MetaDataTypeDLG:
@@ -1053,7 +1053,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     case EnumCheckObjectType.CatalogType:
                         if (ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.CheckObject != null)
                         {
-                            int meta = (int)(ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.CheckObject as MetaDataModel).Scale;
+                            int metaScale = (int)(ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.CheckObject as MetaDataModel).Scale;
                         }
                         break;
                     case EnumCheckObjectType.TableType:
