@@ -1365,37 +1365,37 @@ namespace Valralia.ADF.GIS.CheckerCore
                 foreach (DataRow dr in table.Rows)
                 {
                     checkError = new CheckError();
-                    checkError.ID = (System.Int32)dr.ValidateDataRow_N(F_ERRORID);
-                    checkError.CheckItemCategory = (System.String)dr.ValidateDataRow_S(F_CHECKITEMCATEGORY);
-                    checkError.ErrorDescription = (System.String)dr.ValidateDataRow_S(F_ERRORDESCRIPTION);
-                    checkError.ErrorLevel = (System.String)dr.ValidateDataRow_S(F_ERRORLEVEL);
-                    checkError.ErrorFeatureOID = (System.Int32)dr.ValidateDataRow_N(F_ERRORFEATUREOID);
-                    checkError.ErrorOldOID = (System.Int32)dr.ValidateDataRow_N(F_ERROROLDOID);
-                    checkError.FieldName = (System.String)dr.ValidateDataRow_S(F_FIELDNAME);
-                    checkError.IsException = ((System.Int32)dr.ValidateDataRow_N(F_ISEXCEPTION)) > 0;
-                    checkError.ExceptionDesc = (System.String)dr.ValidateDataRow_S(F_EXCEPTIONDESC);
-                    checkError.LayerName = (System.String)dr.ValidateDataRow_S(F_LAYERNAME);
-                    checkError.RelatedLayerName = (System.String)dr.ValidateDataRow_S(F_RELATEDLAYERNAME);
-                    checkError.RelatedFeatures = (System.String)dr.ValidateDataRow_S(F_RELATEDFEATURES);
+                    checkError.ID = dr.ValidateDataRow_N(F_ERRORID);
+                    checkError.CheckItemCategory = dr.ValidateDataRow_S(F_CHECKITEMCATEGORY);
+                    checkError.ErrorDescription = dr.ValidateDataRow_S(F_ERRORDESCRIPTION);
+                    checkError.ErrorLevel = dr.ValidateDataRow_S(F_ERRORLEVEL);
+                    checkError.ErrorFeatureOID = dr.ValidateDataRow_N(F_ERRORFEATUREOID);
+                    checkError.ErrorOldOID = dr.ValidateDataRow_N(F_ERROROLDOID);
+                    checkError.FieldName = dr.ValidateDataRow_S(F_FIELDNAME);
+                    checkError.IsException = dr.ValidateDataRow_N(F_ISEXCEPTION) > 0;
+                    checkError.ExceptionDesc = dr.ValidateDataRow_S(F_EXCEPTIONDESC);
+                    checkError.LayerName = dr.ValidateDataRow_S(F_LAYERNAME);
+                    checkError.RelatedLayerName = dr.ValidateDataRow_S(F_RELATEDLAYERNAME);
+                    checkError.RelatedFeatures = dr.ValidateDataRow_S(F_RELATEDFEATURES);
 
                     checkError.Rule = new RuleBase();
-                    checkError.Rule.CheckItemCategory = (System.String)dr.ValidateDataRow_S(F_CHECKITEMCATEGORY);
-                    checkError.Rule.AliasName = (System.String)dr.ValidateDataRow_S(F_RULE);
-                    checkError.Rule.Name = (System.String)dr.ValidateDataRow_S(F_RULEID);
+                    checkError.Rule.CheckItemCategory = dr.ValidateDataRow_S(F_CHECKITEMCATEGORY);
+                    checkError.Rule.AliasName = dr.ValidateDataRow_S(F_RULE);
+                    checkError.Rule.Name = dr.ValidateDataRow_S(F_RULEID);
 
-                    checkError.TaskDataFile = (System.String)dr.ValidateDataRow_S(F_TASKDATAFILE);
-                    checkError.CheckObjectFile = (System.String)dr.ValidateDataRow_S(F_CHECKOBJECTFILE);
-                    checkError.CheckItemCode = (System.String)dr.ValidateDataRow_S(F_CHECKITEMCODE);
+                    checkError.TaskDataFile = dr.ValidateDataRow_S(F_TASKDATAFILE);
+                    checkError.CheckObjectFile = dr.ValidateDataRow_S(F_CHECKOBJECTFILE);
+                    checkError.CheckItemCode = dr.ValidateDataRow_S(F_CHECKITEMCODE);
                     checkError.IsModify = Convert.ToBoolean(dr.ValidateDataRow_N(F_ISMODIFY));
-                    checkError.ModifyDesc = (System.String)dr.ValidateDataRow_S(F_MODIFYDESC);
-                    checkError.CheckItemName = (System.String)dr.ValidateDataRow_S(F_CheckItemName);
-                    checkError.Classify = (enumCheckErrorType)(System.Int32)dr.ValidateDataRow_N(F_ClassifyFlag);
-                    checkError.FeatureLevel = (enumFeatureLevel)(System.Int32)dr.ValidateDataRow_N(F_ErrorFeatureLevel);
+                    checkError.ModifyDesc = dr.ValidateDataRow_S(F_MODIFYDESC);
+                    checkError.CheckItemName = dr.ValidateDataRow_S(F_CheckItemName);
+                    checkError.Classify = (enumCheckErrorType)dr.ValidateDataRow_N(F_ClassifyFlag);
+                    checkError.FeatureLevel = (enumFeatureLevel)dr.ValidateDataRow_N(F_ErrorFeatureLevel);
                     //获取定位要素
                     checkError.ErrorLocateInfo = ErrorLoactionInfo.GetLocationInfo(checkError.ID);
-                    checkError.ExtentKey = (System.String)dr.ValidateDataRow_S(F_EXTENTKEY);
-                    checkError.ExtentValue = (System.String)dr.ValidateDataRow_S(F_EXTENTVALUE);
-                    checkError.ErrorFeatureBSM = (System.String)dr.ValidateDataRow_S(F_ERRORFEATUREBSM);
+                    checkError.ExtentKey = dr.ValidateDataRow_S(F_EXTENTKEY);
+                    checkError.ExtentValue = dr.ValidateDataRow_S(F_EXTENTVALUE);
+                    checkError.ErrorFeatureBSM = dr.ValidateDataRow_S(F_ERRORFEATUREBSM);
                     checkErros.Add(checkError);
 
                     //检查错误轨迹
@@ -1552,34 +1552,34 @@ namespace Valralia.ADF.GIS.CheckerCore
                 foreach (DataRow dr in table.Rows)
                 {
                     checkError = new CheckError();
-                    checkError.ID = (System.Int32)dr.ValidateDataRow_N(F_ERRORID);
-                    checkError.CheckItemCategory = (System.String)dr.ValidateDataRow_S(F_CHECKITEMCATEGORY);
-                    checkError.ErrorDescription = (System.String)dr.ValidateDataRow_S(F_ERRORDESCRIPTION);
-                    checkError.ErrorLevel = (System.String)dr.ValidateDataRow_S(F_ERRORLEVEL);
-                    checkError.ErrorFeatureOID = (System.Int32)dr.ValidateDataRow_N(F_ERRORFEATUREOID);
-                    checkError.ErrorOldOID = (System.Int32)dr.ValidateDataRow_N(F_ERROROLDOID);
-                    checkError.FieldName = (System.String)dr.ValidateDataRow_S(F_FIELDNAME);
-                    checkError.IsException = ((System.Int32)dr.ValidateDataRow_N(F_ISEXCEPTION)) > 0;
-                    checkError.ExceptionDesc = (System.String)dr.ValidateDataRow_S(F_EXCEPTIONDESC);
-                    checkError.LayerName = (System.String)dr.ValidateDataRow_S(F_LAYERNAME);
-                    checkError.RelatedLayerName = (System.String)dr.ValidateDataRow_S(F_RELATEDLAYERNAME);
-                    checkError.RelatedFeatures = (System.String)dr.ValidateDataRow_S(F_RELATEDFEATURES);
+                    checkError.ID = dr.ValidateDataRow_N(F_ERRORID);
+                    checkError.CheckItemCategory = dr.ValidateDataRow_S(F_CHECKITEMCATEGORY);
+                    checkError.ErrorDescription = dr.ValidateDataRow_S(F_ERRORDESCRIPTION);
+                    checkError.ErrorLevel = dr.ValidateDataRow_S(F_ERRORLEVEL);
+                    checkError.ErrorFeatureOID = dr.ValidateDataRow_N(F_ERRORFEATUREOID);
+                    checkError.ErrorOldOID = dr.ValidateDataRow_N(F_ERROROLDOID);
+                    checkError.FieldName = dr.ValidateDataRow_S(F_FIELDNAME);
+                    checkError.IsException = dr.ValidateDataRow_N(F_ISEXCEPTION) > 0;
+                    checkError.ExceptionDesc = dr.ValidateDataRow_S(F_EXCEPTIONDESC);
+                    checkError.LayerName = dr.ValidateDataRow_S(F_LAYERNAME);
+                    checkError.RelatedLayerName = dr.ValidateDataRow_S(F_RELATEDLAYERNAME);
+                    checkError.RelatedFeatures = dr.ValidateDataRow_S(F_RELATEDFEATURES);
 
                     checkError.Rule = new RuleBase();
-                    checkError.Rule.CheckItemCategory = (System.String)dr.ValidateDataRow_S(F_CHECKITEMCATEGORY);
-                    checkError.Rule.AliasName = (System.String)dr.ValidateDataRow_S(F_RULE);
-                    checkError.Rule.Name = (System.String)dr.ValidateDataRow_S(F_RULEID);
-                    checkError.TaskDataFile = (System.String)dr.ValidateDataRow_S(F_TASKDATAFILE);
-                    checkError.CheckObjectFile = (System.String)dr.ValidateDataRow_S(F_CHECKOBJECTFILE);
-                    checkError.CheckItemCode = (System.String)dr.ValidateDataRow_S(F_CHECKITEMCODE);
+                    checkError.Rule.CheckItemCategory = dr.ValidateDataRow_S(F_CHECKITEMCATEGORY);
+                    checkError.Rule.AliasName = dr.ValidateDataRow_S(F_RULE);
+                    checkError.Rule.Name = dr.ValidateDataRow_S(F_RULEID);
+                    checkError.TaskDataFile = dr.ValidateDataRow_S(F_TASKDATAFILE);
+                    checkError.CheckObjectFile = dr.ValidateDataRow_S(F_CHECKOBJECTFILE);
+                    checkError.CheckItemCode = dr.ValidateDataRow_S(F_CHECKITEMCODE);
                     checkError.IsModify = Convert.ToBoolean(dr.ValidateDataRow_N(F_ISMODIFY));
-                    checkError.ModifyDesc = (System.String)dr.ValidateDataRow_S(F_MODIFYDESC);
-                    checkError.CheckItemName = (System.String)dr.ValidateDataRow_S(F_CheckItemName);
-                    checkError.Classify = (enumCheckErrorType)(System.Int32)dr.ValidateDataRow_N(F_ClassifyFlag);
-                    checkError.FeatureLevel = (enumFeatureLevel)(System.Int32)dr.ValidateDataRow_N(F_ErrorFeatureLevel);
-                    checkError.ExtentKey = (System.String)dr.ValidateDataRow_S(F_EXTENTKEY);
-                    checkError.ExtentValue = (System.String)dr.ValidateDataRow_S(F_EXTENTVALUE);
-                    checkError.ErrorFeatureBSM = (System.String)dr.ValidateDataRow_S(F_ERRORFEATUREBSM);
+                    checkError.ModifyDesc = dr.ValidateDataRow_S(F_MODIFYDESC);
+                    checkError.CheckItemName = dr.ValidateDataRow_S(F_CheckItemName);
+                    checkError.Classify = (enumCheckErrorType)dr.ValidateDataRow_N(F_ClassifyFlag);
+                    checkError.FeatureLevel = (enumFeatureLevel)dr.ValidateDataRow_N(F_ErrorFeatureLevel);
+                    checkError.ExtentKey = dr.ValidateDataRow_S(F_EXTENTKEY);
+                    checkError.ExtentValue = dr.ValidateDataRow_S(F_EXTENTVALUE);
+                    checkError.ErrorFeatureBSM = dr.ValidateDataRow_S(F_ERRORFEATUREBSM);
 
                     checkErros.Add(checkError);
                 }
@@ -1603,33 +1603,33 @@ namespace Valralia.ADF.GIS.CheckerCore
                 {
                     checkerror = new CheckErrorDAL();
                     checkerror.Model = new CheckError();
-                    checkerror.Model.CheckItemCategory = (System.String)dr.ValidateDataRow_S(F_CHECKITEMCATEGORY);
-                    checkerror.Model.ErrorDescription = (System.String)dr.ValidateDataRow_S(F_ERRORDESCRIPTION);
-                    checkerror.Model.ID = (System.Int32)dr.ValidateDataRow_N(F_ERRORID);
-                    checkerror.Model.ErrorLevel = (System.String)dr.ValidateDataRow_S(F_ERRORLEVEL);
-                    checkerror.Model.ErrorFeatureOID = (System.Int32)dr.ValidateDataRow_N(F_ERRORFEATUREOID);
-                    checkerror.Model.ErrorOldOID = (System.Int32)dr.ValidateDataRow_N(F_ERROROLDOID);
-                    checkerror.Model.FieldName = (System.String)dr.ValidateDataRow_S(F_FIELDNAME);
-                    checkerror.Model.IsException = ((System.Int32)dr.ValidateDataRow_N(F_ISEXCEPTION)) > 0;
-                    checkerror.Model.ExceptionDesc = (System.String)dr.ValidateDataRow_S(F_EXCEPTIONDESC);
-                    checkerror.Model.LayerName = (System.String)dr.ValidateDataRow_S(F_LAYERNAME);
-                    checkerror.Model.RelatedLayerName = (System.String)dr.ValidateDataRow_S(F_RELATEDLAYERNAME);
-                    checkerror.Model.RelatedFeatures = (System.String)dr.ValidateDataRow_S(F_RELATEDFEATURES);
+                    checkerror.Model.CheckItemCategory = dr.ValidateDataRow_S(F_CHECKITEMCATEGORY);
+                    checkerror.Model.ErrorDescription = dr.ValidateDataRow_S(F_ERRORDESCRIPTION);
+                    checkerror.Model.ID = dr.ValidateDataRow_N(F_ERRORID);
+                    checkerror.Model.ErrorLevel = dr.ValidateDataRow_S(F_ERRORLEVEL);
+                    checkerror.Model.ErrorFeatureOID = dr.ValidateDataRow_N(F_ERRORFEATUREOID);
+                    checkerror.Model.ErrorOldOID = dr.ValidateDataRow_N(F_ERROROLDOID);
+                    checkerror.Model.FieldName = dr.ValidateDataRow_S(F_FIELDNAME);
+                    checkerror.Model.IsException = dr.ValidateDataRow_N(F_ISEXCEPTION) > 0;
+                    checkerror.Model.ExceptionDesc = dr.ValidateDataRow_S(F_EXCEPTIONDESC);
+                    checkerror.Model.LayerName = dr.ValidateDataRow_S(F_LAYERNAME);
+                    checkerror.Model.RelatedLayerName = dr.ValidateDataRow_S(F_RELATEDLAYERNAME);
+                    checkerror.Model.RelatedFeatures = dr.ValidateDataRow_S(F_RELATEDFEATURES);
                     checkerror.Model.Rule = new RuleBase();
-                    checkerror.Model.Rule.AliasName = (System.String)dr.ValidateDataRow_S(F_RULE);
-                    checkerror.Model.Rule.Name = (System.String)dr.ValidateDataRow_S(F_RULEID);
-                    checkerror.Model.TaskDataFile = (System.String)dr.ValidateDataRow_S(F_TASKDATAFILE);
-                    checkerror.Model.CheckObjectFile = (System.String)dr.ValidateDataRow_S(F_CHECKOBJECTFILE);
+                    checkerror.Model.Rule.AliasName = dr.ValidateDataRow_S(F_RULE);
+                    checkerror.Model.Rule.Name = dr.ValidateDataRow_S(F_RULEID);
+                    checkerror.Model.TaskDataFile = dr.ValidateDataRow_S(F_TASKDATAFILE);
+                    checkerror.Model.CheckObjectFile = dr.ValidateDataRow_S(F_CHECKOBJECTFILE);
 
-                    checkerror.Model.ExtentKey = (System.String)dr.ValidateDataRow_S(F_EXTENTKEY);
-                    checkerror.Model.ExtentValue = (System.String)dr.ValidateDataRow_S(F_EXTENTVALUE);
+                    checkerror.Model.ExtentKey = dr.ValidateDataRow_S(F_EXTENTKEY);
+                    checkerror.Model.ExtentValue = dr.ValidateDataRow_S(F_EXTENTVALUE);
 
-                    checkerror.Model.CheckItemCode = (System.String)dr.ValidateDataRow_S(F_CHECKITEMCODE);
+                    checkerror.Model.CheckItemCode = dr.ValidateDataRow_S(F_CHECKITEMCODE);
                     checkerror.Model.IsModify = Convert.ToBoolean(dr.ValidateDataRow_N(F_ISMODIFY));
-                    checkerror.Model.ModifyDesc = (System.String)dr.ValidateDataRow_S(F_MODIFYDESC);
-                    checkerror.Model.CheckItemName = (System.String)dr.ValidateDataRow_S(F_CheckItemName);
-                    checkerror.Model.Classify = (enumCheckErrorType)(System.Int32)dr.ValidateDataRow_N(F_ClassifyFlag);
-                    checkerror.Model.FeatureLevel = (enumFeatureLevel)(System.Int32)dr.ValidateDataRow_N(F_ErrorFeatureLevel);
+                    checkerror.Model.ModifyDesc = dr.ValidateDataRow_S(F_MODIFYDESC);
+                    checkerror.Model.CheckItemName = dr.ValidateDataRow_S(F_CheckItemName);
+                    checkerror.Model.Classify = (enumCheckErrorType)dr.ValidateDataRow_N(F_ClassifyFlag);
+                    checkerror.Model.FeatureLevel = (enumFeatureLevel)dr.ValidateDataRow_N(F_ErrorFeatureLevel);
 
                     //检查错误轨迹
                     try
