@@ -29,7 +29,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             set
             {
                 checkClass = value;
-                IFeatureClass pFeatureClass = (IFeatureClass)checkClass.GetSourceFeatureClass();
+                IFeatureClass pFeatureClass = checkClass.GetSourceFeatureClass();
                 if (pFeatureClass != null)
                 {
                     InitSubtypes(pFeatureClass);

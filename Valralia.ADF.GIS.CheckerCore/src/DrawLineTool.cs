@@ -233,7 +233,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             pColor.Red = _textColor.R;
             pColor.Green = _textColor.G;
             pColor.Blue = _textColor.B;
-            textSym.Color = pColor as IColor;
+            textSym.Color = pColor;
 
             stdole.IFontDisp font = new stdole.StdFontClass() as stdole.IFontDisp;
             font.Name = "宋体";
