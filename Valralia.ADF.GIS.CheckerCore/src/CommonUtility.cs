@@ -936,7 +936,7 @@ namespace Valralia.ADF.GIS.CheckerCore
 
                         IPointCollection pPtCol2 = pFea2.ShapeCopy as IPointCollection;
                         int pt2PtCount = pPtCol2.PointCount;
-                        int nTmp = -1;
+                        int touchVertexIndex = -1;
                         // The last vertex is skipped because in a closed ring it repeats the
                         // first. ObjectIsEqual needs the touch point to coincide exactly with a
                         // vertex.
@@ -945,7 +945,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                             IPoint pPt2 = pPtCol2.get_Point(i);
                             if (ObjectIsEqual(pPt2, pPt))
                             {
-                                nTmp = i;
+                                touchVertexIndex = i;
                                 break;
                             }
                         }
@@ -953,7 +953,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                         // If the touch point is not a vertex of feature 2, vertices of feature 1
                         // are searched and distances are then measured to feature 2. That is why
                         // pro1 is switched here.
-                        if (nTmp == -1)
+                        if (touchVertexIndex == -1)
                         {
                             pro1 = pFea2.ShapeCopy as IProximityOperator;
                             pPtCol2 = pFea1.ShapeCopy as IPointCollection;
@@ -963,7 +963,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                                 IPoint pPt1 = pPtCol2.get_Point(i);
                                 if (ObjectIsEqual(pPt1, pPt))
                                 {
-                                    nTmp = i;
+                                    touchVertexIndex = i;
                                     break;
                                 }
                             }
@@ -973,24 +973,24 @@ namespace Valralia.ADF.GIS.CheckerCore
 
                         // A touch point that is a vertex of neither polygon cannot be judged and
                         // is reported as enumOthers.
-                        if (nTmp == -1)
+                        if (touchVertexIndex == -1)
                         {
                             ErrType = enumMatchErrorType.enumOthers;
                             return false;
                         }
                         IPoint pNextPoint = null;
                         IPoint pPrevPoint = null;
-                        if (nTmp > -1)
+                        if (touchVertexIndex > -1)
                         {
-                            if (nTmp == 0)
+                            if (touchVertexIndex == 0)
                             {
                                 pNextPoint = pPtCol2.get_Point(1);
                                 pPrevPoint = pPtCol2.get_Point(pt2PtCount - 1);
                             }
                             else
                             {
-                                pNextPoint = pPtCol2.get_Point(nTmp + 1);
-                                pPrevPoint = pPtCol2.get_Point(nTmp - 1);
+                                pNextPoint = pPtCol2.get_Point(touchVertexIndex + 1);
+                                pPrevPoint = pPtCol2.get_Point(touchVertexIndex - 1);
                             }
                         }
 
