@@ -787,7 +787,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         /// <summary>
         /// 例外处理
         /// </summary>
-        /// <param name="ErrorPath"></param>
+        /// <param name="errorPath"></param>
         /// <returns></returns>
         private bool Exception(string errorPath)
         {
