@@ -281,11 +281,11 @@ namespace Valralia.ADF.GIS.CheckerCore
             string result = string.Empty;
             if (ts.TotalSeconds >= 1)
             {
-                result = string.Format("{0}小时{1}分{2}秒", (object)ts.Hours, (object)ts.Minutes, (object)ts.Seconds);
+                result = string.Format("{0}小时{1}分{2}秒", ts.Hours, ts.Minutes, ts.Seconds);
             }
             else
             {
-                result = string.Format("{0}毫秒", (object)ts.Milliseconds);
+                result = string.Format("{0}毫秒", ts.Milliseconds);
             }
 
             return result;
