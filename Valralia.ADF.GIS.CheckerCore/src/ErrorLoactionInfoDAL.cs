@@ -338,9 +338,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 {
                     strSql = strSql + " where " + whereClause;
                 }
-                DataTable dt = ApplicationUtility.GlobalDBHelper.DoQueryEx(TABLE_NAME, strSql, true);
-
-                return dt;
+                return ApplicationUtility.GlobalDBHelper.DoQueryEx(TABLE_NAME, strSql, true);
             }
             catch (Exception err)
             {

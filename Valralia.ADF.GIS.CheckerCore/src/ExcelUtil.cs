@@ -325,8 +325,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         {
             // The column letters and the row number make an A1 address, for example "B" and 3 give
             // "B3".
-            Range range = _xlsApp.get_Range(p_startColChars + p_startRowIndex.ToString(), p_endColChars + p_endRowIndex.ToString());
-            return range;
+            return _xlsApp.get_Range(p_startColChars + p_startRowIndex.ToString(), p_endColChars + p_endRowIndex.ToString());
         }
 
         /// <summary>

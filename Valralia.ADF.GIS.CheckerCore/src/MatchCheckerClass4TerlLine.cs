@@ -113,8 +113,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             {
                 return false;
             }
-            bool isResult = MatchEdgeBothSideCheck_Ex2();
-            return isResult;
+            return MatchEdgeBothSideCheck_Ex2();
         }
        
         /// <summary>

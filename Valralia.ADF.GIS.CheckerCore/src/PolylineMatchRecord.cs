@@ -42,8 +42,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         /// </summary>
         public List<IMatchLogRecord> AutoMatchFeature()
         {
-            List<IMatchLogRecord> List = new List<IMatchLogRecord>();
-            return List;
+            return new List<IMatchLogRecord>();
         }
 
         public List<IMatchLogRecord> AutoMatchFeature(bool BeforeHand, out IGeometry ResultGeometry)
@@ -65,8 +64,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         /// </summary>
         public IMatchLogRecord Match2Features(ref IFeature fea1, IFeature fea2)
         {
-            IMatchLogRecord Log = null;
-            return Log;
+            return null;
         }
 
 

@@ -89,9 +89,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             simpleMarkerSymbol.Color = g;
             simpleMarkerSymbol.Size = 5;
             simpleMarkerSymbol.Style = esriSimpleMarkerStyle.esriSMSDiamond;
-            ISymbol symbol = (ISymbol)simpleMarkerSymbol;
-
-            return symbol;
+            return (ISymbol)simpleMarkerSymbol;
         }
 
         private static ESRI.ArcGIS.Display.RgbColor GetColor(int r, int g, int b)

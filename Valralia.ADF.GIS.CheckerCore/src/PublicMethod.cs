@@ -29,9 +29,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             // Every EnumValuesEx shows as the same fixed text "字典", whatever its contents.
             if (destinationType == typeof(string) && value is EnumValuesEx)
             {
-                string str = "字典";
-                
-                return str;
+                return "字典";
             }
             return base.ConvertTo(context, culture, value, destinationType);
         }

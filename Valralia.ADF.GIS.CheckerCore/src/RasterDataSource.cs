@@ -133,8 +133,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             {
                 workspaceFactory = new RasterWorkspaceFactoryClass();
                 workspace = (IRasterWorkspace)workspaceFactory.OpenFromFile(path, 0);
-                IRasterDataset dataset = workspace.OpenRasterDataset(name);
-                return dataset;
+                return workspace.OpenRasterDataset(name);
             }
             catch (Exception)
             {

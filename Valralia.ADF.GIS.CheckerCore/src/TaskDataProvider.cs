@@ -109,8 +109,7 @@ namespace Valralia.ADF.GIS.CheckerCore
 
             try
             {
-                IFeatureClass pFC = pFWS.OpenFeatureClass(name);
-                return pFC;
+                return pFWS.OpenFeatureClass(name);
             }
             catch (Exception ex)
             {

@@ -355,8 +355,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
         }
         private static VectorSpatialReference GetSpatialReference(IFeatureClass pFeatureClass)
         {
-            VectorSpatialReference vectorSpatialRef = new VectorSpatialReference();
-            return vectorSpatialRef;
+            return new VectorSpatialReference();
         }
 
         public static enumFeatureLayerType GetLayerType(esriGeometryType pGeoType, esriFeatureType pFeatureType)

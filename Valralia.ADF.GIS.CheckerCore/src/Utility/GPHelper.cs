@@ -220,8 +220,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
                 string templatePath = Application.StartupPath + "\\Template\\temp.mdb";
                 File.Copy(templatePath, path, true);
             }
-            IWorkspace pWorkspace = WorkspaceUtil.OpenPGDB(path);
-            return pWorkspace;
+            return WorkspaceUtil.OpenPGDB(path);
         }
 
         /// <summary>

@@ -1832,8 +1832,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
                 {
                     // GetInterval succeeds for 1:1,000,000 but leaves the grid size at 0, so only
                     // the letter and column are returned.
-                    string s = strI + strJ;
-                    return s;
+                    return strI + strJ;
                 }
                 else
                 {
