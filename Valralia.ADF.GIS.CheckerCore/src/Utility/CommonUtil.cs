@@ -871,7 +871,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
             }
             // The cursor is recycling: each NextFeature reuses the same feature object, so copy
             // values before advancing. Returns null when the layer or its class is missing.
-            return ml.Search(GetSpatialFilter(geo, relType, ml.FeatureClass.ShapeFieldName), true) as IFeatureCursor;
+            return ml.Search(GetSpatialFilter(geo, relType, ml.FeatureClass.ShapeFieldName), true);
         }
 
         /// <summary>
