@@ -512,12 +512,12 @@ namespace Valralia.ADF.GIS.CheckerCore
             enumMapScale scale = ((MetaDataModel)ApplicationUtility.CurrentRuntime.CurrentTask.CurrentCheckObject.CheckObject).Scale;
             if ((scale == enumMapScale.scale_50w)
                 || (scale == enumMapScale.scale_25w)
-                || (scale == (enumMapScale)7)
-                || (scale == (enumMapScale)8)
-                || (scale == (enumMapScale)9)
-                || (scale == (enumMapScale)10)
-                || (scale == (enumMapScale)11)
-                || (scale == (enumMapScale)12)
+                || (scale == enumMapScale.enumMS_250000)
+                || (scale == enumMapScale.enumMS_100000)
+                || (scale == enumMapScale.enumMS_50000)
+                || (scale == enumMapScale.enumMS_25000)
+                || (scale == enumMapScale.enumMS_10000)
+                || (scale == enumMapScale.enumMS_5000)
                 || (scale == (enumMapScale)16))
             {
                 string resMapNO = string.Empty;

@@ -108,11 +108,11 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
         /// <summary>
         /// Infers the scale from the number itself. A hyphen routes the number to the 1:2,000,000
         /// check only, and any other number goes to the general validator, which also sets
-        /// scaleType. When a hyphenated number fails, scaleType stays (enumMapScale)0.
+        /// scaleType. When a hyphenated number fails, scaleType stays enumMapScale.enumNULL.
         /// </summary>
         public static bool IsScaleMatch(string mapNo, out enumMapScale scaleType)
         {
-            scaleType = (enumMapScale)0;
+            scaleType = enumMapScale.enumNULL;
             bool bRes = false;
             
             // mapNo must not be null: Contains would throw, and nothing here catches it.
