@@ -951,25 +951,25 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
             polygon.SpatialReference = spatialRsysem;
             if (GetLBFormMapNum(MapNumber, ref pLongitude1, ref pLongitude2, ref pLatitude1, ref pLatitude2, ref pScale))
             {
-                IPoint tempPolygon = new PointClass();
-                IPoint tempPolygon2 = new PointClass();
-                IPoint tempPolygon3 = new PointClass();
-                IPoint tempPolygon4 = new PointClass();
-                tempPolygon.PutCoords(pLongitude1, pLatitude1);
+                IPoint swCorner = new PointClass();
+                IPoint nwCorner = new PointClass();
+                IPoint neCorner = new PointClass();
+                IPoint seCorner = new PointClass();
+                swCorner.PutCoords(pLongitude1, pLatitude1);
                 // The corners go south-west, north-west, north-east, south-east and back to the
                 // first point. This is clockwise, the order ArcObjects expects for an outer ring,
                 // and the ring is explicitly closed.
-                tempPolygon2.PutCoords(pLongitude1, pLatitude2);
-                tempPolygon3.PutCoords(pLongitude2, pLatitude2);
-                tempPolygon4.PutCoords(pLongitude2, pLatitude1);
+                nwCorner.PutCoords(pLongitude1, pLatitude2);
+                neCorner.PutCoords(pLongitude2, pLatitude2);
+                seCorner.PutCoords(pLongitude2, pLatitude1);
                 IPointCollection tempPointCollection = new PolygonClass();
                 object o = Type.Missing;
                 object o1 = Type.Missing;
-                tempPointCollection.AddPoint(tempPolygon, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon2, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon3, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon4, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon, ref o, ref o1);
+                tempPointCollection.AddPoint(swCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(nwCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(neCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(seCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(swCorner, ref o, ref o1);
                 polygon = (IPolygon)tempPointCollection;
                 // The polygon cast from the point collection has no spatial reference yet, and
                 // Project needs the source reference set first.
@@ -990,22 +990,22 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
             IPolygon polygon = new PolygonClass();
             if (GetLBFormMapNum(MapNumber, ref pLongitude1, ref pLongitude2, ref pLatitude1, ref pLatitude2, ref pScale))
             {
-                IPoint tempPolygon = new PointClass();
-                IPoint tempPolygon2 = new PointClass();
-                IPoint tempPolygon3 = new PointClass();
-                IPoint tempPolygon4 = new PointClass();
-                tempPolygon.PutCoords(pLongitude1, pLatitude1);
-                tempPolygon2.PutCoords(pLongitude1, pLatitude2);
-                tempPolygon3.PutCoords(pLongitude2, pLatitude2);
-                tempPolygon4.PutCoords(pLongitude2, pLatitude1);
+                IPoint swCorner = new PointClass();
+                IPoint nwCorner = new PointClass();
+                IPoint neCorner = new PointClass();
+                IPoint seCorner = new PointClass();
+                swCorner.PutCoords(pLongitude1, pLatitude1);
+                nwCorner.PutCoords(pLongitude1, pLatitude2);
+                neCorner.PutCoords(pLongitude2, pLatitude2);
+                seCorner.PutCoords(pLongitude2, pLatitude1);
                 IPointCollection tempPointCollection = new PolygonClass();
                 object o = Type.Missing;
                 object o1 = Type.Missing;
-                tempPointCollection.AddPoint(tempPolygon, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon2, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon3, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon4, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon, ref o, ref o1);
+                tempPointCollection.AddPoint(swCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(nwCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(neCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(seCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(swCorner, ref o, ref o1);
                 polygon = (IPolygon)tempPointCollection;
             }
             return polygon;
@@ -1022,22 +1022,22 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
             IPolygon polygon = new PolygonClass();
             if (GetLBFromMapNo2K(MapNumber, out dSWX, out dSWY, out dNEX, out dNEY))
             {
-                IPoint tempPolygon = new PointClass();
-                IPoint tempPolygon2 = new PointClass();
-                IPoint tempPolygon3 = new PointClass();
-                IPoint tempPolygon4 = new PointClass();
-                tempPolygon.PutCoords(dSWX, dSWY);
-                tempPolygon2.PutCoords(dSWX, dNEY);
-                tempPolygon3.PutCoords(dNEX, dNEY);
-                tempPolygon4.PutCoords(dNEX, dSWY);
+                IPoint swCorner = new PointClass();
+                IPoint nwCorner = new PointClass();
+                IPoint neCorner = new PointClass();
+                IPoint seCorner = new PointClass();
+                swCorner.PutCoords(dSWX, dSWY);
+                nwCorner.PutCoords(dSWX, dNEY);
+                neCorner.PutCoords(dNEX, dNEY);
+                seCorner.PutCoords(dNEX, dSWY);
                 IPointCollection tempPointCollection = new PolygonClass();
                 object o = Type.Missing;
                 object o1 = Type.Missing;
-                tempPointCollection.AddPoint(tempPolygon, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon2, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon3, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon4, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon, ref o, ref o1);
+                tempPointCollection.AddPoint(swCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(nwCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(neCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(seCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(swCorner, ref o, ref o1);
                 polygon = (IPolygon)tempPointCollection;
             }
             return polygon;
