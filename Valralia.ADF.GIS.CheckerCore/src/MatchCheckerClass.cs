@@ -284,10 +284,10 @@ namespace Valralia.ADF.GIS.CheckerCore
                     }
                     IDataset ds1 = checkFeatureClass1 as IDataset;
 
-                    string strPath2 = ds1.Workspace.PathName;
-                    string strPath3 = "";
+                    string insideWorkspacePath = ds1.Workspace.PathName;
+                    string outsideWorkspacePath = "";
                     IDataset ds2 = checkFeatureClass2 as IDataset;
-                    strPath3 = ds2.Workspace.PathName;
+                    outsideWorkspacePath = ds2.Workspace.PathName;
                     int index1 = 0;
                     int index2 = 0;
                     int index3 = 0;
@@ -371,20 +371,20 @@ namespace Valralia.ADF.GIS.CheckerCore
                     // For left and top neighbours the method returns true at once, which ends the
                     // run without examining this boundary or any later one. If no path matches,
                     // SegIndex stays -1 and the method returns false.
-                    if (strPath3 == _joinHelper.RightJoinDataPath)
+                    if (outsideWorkspacePath == _joinHelper.RightJoinDataPath)
                     {
                         SegIndex = index4;
                     }
-                    else if (strPath3 == _joinHelper.BottomJoinDataPath)
+                    else if (outsideWorkspacePath == _joinHelper.BottomJoinDataPath)
                     {
                         SegIndex = index1;
                     }
-                    else if (strPath3 == _joinHelper.LeftJoinDataPath)
+                    else if (outsideWorkspacePath == _joinHelper.LeftJoinDataPath)
                     {
                         SegIndex = index2;
                         return true;
                     }
-                    else if (strPath3 == _joinHelper.TopJoinDataPath)
+                    else if (outsideWorkspacePath == _joinHelper.TopJoinDataPath)
                     {
                         SegIndex = index3;
 
@@ -477,10 +477,10 @@ namespace Valralia.ADF.GIS.CheckerCore
             }
             IDataset ds1 = checkFeatureClass1 as IDataset;
 
-            string strPath2 = System.IO.Path.GetFileNameWithoutExtension(ds1.Workspace.PathName);
-            string strPath3 = "";
+            string insideSheetName = System.IO.Path.GetFileNameWithoutExtension(ds1.Workspace.PathName);
+            string outsideSheetName = "";
             IDataset ds2 = checkFeatureClass2 as IDataset;
-            strPath3 = System.IO.Path.GetFileNameWithoutExtension(ds2.Workspace.PathName);
+            outsideSheetName = System.IO.Path.GetFileNameWithoutExtension(ds2.Workspace.PathName);
 
             try
             {
