@@ -1612,21 +1612,21 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
             // "2分钟5秒", 7 s gives "7秒", and 250 ms gives "0.25秒".
             string result = string.Empty;
 
-            TimeSpan ts1 = new TimeSpan(startTime.Ticks);
-            TimeSpan ts2 = new TimeSpan(endTime.Ticks);
-            TimeSpan ts3 = ts1.Subtract(ts2).Duration();
+            TimeSpan startSpan = new TimeSpan(startTime.Ticks);
+            TimeSpan endSpan = new TimeSpan(endTime.Ticks);
+            TimeSpan elapsed = startSpan.Subtract(endSpan).Duration();
 
-            if (ts3.Minutes >= 1)
+            if (elapsed.Minutes >= 1)
             {
-                result = ts3.Minutes.ToString() + "分钟" + ts3.Seconds.ToString() + "秒";
+                result = elapsed.Minutes.ToString() + "分钟" + elapsed.Seconds.ToString() + "秒";
             }
-            else if ((ts3.Minutes < 1) && (ts3.Seconds >= 1))
+            else if ((elapsed.Minutes < 1) && (elapsed.Seconds >= 1))
             {
-                result = ts3.Seconds.ToString() + "秒";
+                result = elapsed.Seconds.ToString() + "秒";
             }
             else
             {
-                result = (Convert.ToDouble(ts3.Milliseconds) / 1000).ToString("0.00") + "秒";
+                result = (Convert.ToDouble(elapsed.Milliseconds) / 1000).ToString("0.00") + "秒";
             }
             return result;
         }
