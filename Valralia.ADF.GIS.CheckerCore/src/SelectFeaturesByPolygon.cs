@@ -143,7 +143,6 @@ namespace Valralia.ADF.GIS.CheckerCore
             {
                 IPolygon polygon = _polyFeed.Stop();
                 _useFlag = false;
-                IGeometry p1 = polygon;
                 // Rejects a missing, empty or zero-width polygon, for example when every click
                 // landed on the same vertical line.
                 if (polygon == null || polygon.IsEmpty || polygon.Envelope.Width == 0)
@@ -157,12 +156,12 @@ namespace Valralia.ADF.GIS.CheckerCore
                     {
                         // Simplify repairs self-intersections caused by the click order before the
                         // shape is used for selection.
-                        if (p1 is ITopologicalOperator)
+                        if (polygon is ITopologicalOperator)
                         {
-                            ITopologicalOperator topo = (ITopologicalOperator)p1;
+                            ITopologicalOperator topo = (ITopologicalOperator)polygon;
                             topo.Simplify();
                         }
-                        _map.SelectByShape(p1, selEnvTemp, false);
+                        _map.SelectByShape(polygon, selEnvTemp, false);
 
                         // The count covers every layer, so non-point features also count toward
                         // the two.
