@@ -172,12 +172,12 @@ namespace Valralia.ADF.GIS.CheckerCore
                     InsideSegmentBuffer.SpatialReference=SpatialReference;
                     OutsideSegmentBuffer.SpatialReference = SpatialReference;
                     ISpatialFilter pSpatialFilterOut = new SpatialFilterClass();
-                    pSpatialFilterOut.Geometry = InsideSegmentBuffer as IGeometry;
+                    pSpatialFilterOut.Geometry = InsideSegmentBuffer;
                     pSpatialFilterOut.GeometryField=checkFeatureClass2.ShapeFieldName ;
                     pSpatialFilterOut.SpatialRel=esriSpatialRelEnum.esriSpatialRelIntersects;
                     ISelectionSet FeaturesSetOut = checkFeatureClass2.Select(pSpatialFilterOut, esriSelectionType.esriSelectionTypeSnapshot, esriSelectionOption.esriSelectionOptionNormal, null);
                     ISpatialFilter pSpatialFilterIn = new SpatialFilterClass();
-                    pSpatialFilterIn.Geometry = OutsideSegmentBuffer as IGeometry;
+                    pSpatialFilterIn.Geometry = OutsideSegmentBuffer;
                     pSpatialFilterIn.GeometryField = checkFeatureClass1.ShapeFieldName;
                     pSpatialFilterIn.SpatialRel = esriSpatialRelEnum.esriSpatialRelIntersects;            
                     ISelectionSet FeaturesSetInside = checkFeatureClass1.Select(pSpatialFilterIn, esriSelectionType.esriSelectionTypeSnapshot, esriSelectionOption.esriSelectionOptionNormal, null);
@@ -418,12 +418,12 @@ namespace Valralia.ADF.GIS.CheckerCore
 
                     //依据设置内外Buffer，对内外两方要素的分别设置
                     ISpatialFilter pSpatialFilterOut = new SpatialFilterClass();
-                    pSpatialFilterOut.Geometry =InsideSegmentBuffer as IGeometry;
+                    pSpatialFilterOut.Geometry =InsideSegmentBuffer;
                     pSpatialFilterOut.GeometryField = checkFeatureClass2.ShapeFieldName;
                     pSpatialFilterOut.SpatialRel = esriSpatialRelEnum.esriSpatialRelIntersects;
                     ISelectionSet FeaturesSetOut = checkFeatureClass2.Select(pSpatialFilterOut, esriSelectionType.esriSelectionTypeSnapshot, esriSelectionOption.esriSelectionOptionNormal, null);
                     ISpatialFilter pSpatialFilterIn = new SpatialFilterClass();
-                    pSpatialFilterIn.Geometry = OutsideSegmentBuffer as IGeometry;
+                    pSpatialFilterIn.Geometry = OutsideSegmentBuffer;
                     pSpatialFilterIn.GeometryField = checkFeatureClass1.ShapeFieldName;
                     pSpatialFilterIn.SpatialRel = esriSpatialRelEnum.esriSpatialRelIntersects;
                     ISelectionSet FeaturesSetInside = checkFeatureClass1.Select(pSpatialFilterIn, esriSelectionType.esriSelectionTypeSnapshot, esriSelectionOption.esriSelectionOptionNormal, null);

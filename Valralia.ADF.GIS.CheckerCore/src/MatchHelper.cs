@@ -77,12 +77,12 @@ namespace Valralia.ADF.GIS.CheckerCore
                 }
 
                 IProximityOperator pProximityOperator1 = (IProximityOperator)pPoint11;
-                value11 = pProximityOperator1.ReturnDistance((IGeometry)pPoint21);
-                value12 = pProximityOperator1.ReturnDistance((IGeometry)pPoint22);
+                value11 = pProximityOperator1.ReturnDistance(pPoint21);
+                value12 = pProximityOperator1.ReturnDistance(pPoint22);
 
                 IProximityOperator pProximityOperator2 = (IProximityOperator)pPoint12;
-                value21 = pProximityOperator2.ReturnDistance((IGeometry)pPoint21);
-                value22 = pProximityOperator2.ReturnDistance((IGeometry)pPoint22);
+                value21 = pProximityOperator2.ReturnDistance(pPoint21);
+                value22 = pProximityOperator2.ReturnDistance(pPoint22);
 
                 if (value11 < minValue)
                 {
@@ -153,12 +153,12 @@ namespace Valralia.ADF.GIS.CheckerCore
                     return enumMatchCheckResult.enumCanMatch;
                 }
                 IProximityOperator pProximityOperator1 = (IProximityOperator)pPL1.FromPoint;
-                value11 = pProximityOperator1.ReturnDistance((IGeometry)pPL2.FromPoint);
-                value12 = pProximityOperator1.ReturnDistance((IGeometry)pPL2.ToPoint);
+                value11 = pProximityOperator1.ReturnDistance(pPL2.FromPoint);
+                value12 = pProximityOperator1.ReturnDistance(pPL2.ToPoint);
 
                 IProximityOperator pProximityOperator2 = (IProximityOperator)pPL1.ToPoint;
-                value21 = pProximityOperator2.ReturnDistance((IGeometry)pPL2.FromPoint);
-                value22 = pProximityOperator2.ReturnDistance((IGeometry)pPL2.ToPoint);
+                value21 = pProximityOperator2.ReturnDistance(pPL2.FromPoint);
+                value22 = pProximityOperator2.ReturnDistance(pPL2.ToPoint);
 
                 if (value11 < minValue)
                 {
