@@ -423,13 +423,13 @@ namespace Valralia.ADF.GIS.CheckerCore
                             if (featuresInOld.Count == 0 && featuresOutOld.Count > 0)
                             {
                                 //添加错误日志（未找到接边要素）
-                                string message2 = string.Format("图幅{0}中图层{1}在接边容差范围内未找到可接边要素", dataSetName1, _checkFeatureClass1.AliasName);
-                                this.InvokeLogMessage(message2, true);
+                                string message = string.Format("图幅{0}中图层{1}在接边容差范围内未找到可接边要素", dataSetName1, _checkFeatureClass1.AliasName);
+                                this.InvokeLogMessage(message, true);
 
                                 IErrorMatchRecord pRecord = new ErrorMatchRecord();
                                 pRecord.OID1 = -1;
                                 pRecord.ErrorType = enumMatchErrorType.enumNoFeature;
-                                pRecord.ErrorDescription = message2;
+                                pRecord.ErrorDescription = message;
                                 pRecord.InFeatureClassName = pDataSet1.Name;
                                 pRecord.OutFeatureClassName = pDataSet2.Name;
                                 this._checkResults.Add(pRecord);
@@ -980,13 +980,13 @@ namespace Valralia.ADF.GIS.CheckerCore
                 break;
             }
             int oid = -1;
-            string className1 = (this._checkFeatureClass1 as IDataset).Name;
-            string className0 = className1;
-            // className0, the plain dataset name, fills the record's class fields. className1 may
+            string classLabel = (this._checkFeatureClass1 as IDataset).Name;
+            string className = classLabel;
+            // className, the plain dataset name, fills the record's class fields. classLabel may
             // carry an alias in brackets and appears only in the text.
-            if (className1 != this._checkFeatureClass2.AliasName)
+            if (classLabel != this._checkFeatureClass2.AliasName)
             {
-                className1 = string.Format("{0}[{1}]", className1, this._checkFeatureClass2.AliasName);
+                classLabel = string.Format("{0}[{1}]", classLabel, this._checkFeatureClass2.AliasName);
             }
             string inDataSetName = System.IO.Path.GetFileNameWithoutExtension((this._checkFeatureClass1 as IDataset).
                 Workspace.PathName);
@@ -1005,10 +1005,10 @@ namespace Valralia.ADF.GIS.CheckerCore
                     {
                         pErrRecord.OID1 = oid;
                         pErrRecord.ErrorType = enumMatchErrorType.enumNoFeature;
-                        pErrRecord.ErrorDescription = string.Format("图幅{0}中图层{1}的要素{2}与", inDataSetName, className1, oid) +
+                        pErrRecord.ErrorDescription = string.Format("图幅{0}中图层{1}的要素{2}与", inDataSetName, classLabel, oid) +
                             string.Format("{0} 接边图幅{1}在接边容差范围：[{2}] 内未找到可以匹配的接边要素", dirString, outDataSetName, _checkItem.Tolerance4JoinValue);
-                        pErrRecord.InFeatureClassName = className0;
-                        pErrRecord.OutFeatureClassName = className0;
+                        pErrRecord.InFeatureClassName = className;
+                        pErrRecord.OutFeatureClassName = className;
                         pErrRecords.Add(pErrRecord);
                     }
                 }
@@ -1026,11 +1026,11 @@ namespace Valralia.ADF.GIS.CheckerCore
                     {
                         pErrRecord = new ErrorMatchRecord();
                         pErrRecord.OID1 = key;
-                        pErrRecord.InFeatureClassName = className0;
-                        pErrRecord.OutFeatureClassName = className0;
+                        pErrRecord.InFeatureClassName = className;
+                        pErrRecord.OutFeatureClassName = className;
                         pErrRecord.ErrorType = enumMatchErrorType.enumInToleranceDiffAtt;
-                        pErrRecord.ErrorDescription = string.Format("图幅{0}中图层{1}:要素{2}", inDataSetName, className1, key)
-                            + "和" + string.Format(dirString + "图幅{0}中图层{1}:要素{2}", outDataSetName, className1, errOid)
+                        pErrRecord.ErrorDescription = string.Format("图幅{0}中图层{1}:要素{2}", inDataSetName, classLabel, key)
+                            + "和" + string.Format(dirString + "图幅{0}中图层{1}:要素{2}", outDataSetName, classLabel, errOid)
                             + "在接边范围内但属性不相同";
                         pErrRecords.Add(pErrRecord);
                     }
@@ -1048,11 +1048,11 @@ namespace Valralia.ADF.GIS.CheckerCore
             List<IErrorMatchRecord> pErrRecords = new List<IErrorMatchRecord>();
             IErrorMatchRecord pErrRecord = null;
 
-            string className1 = (this._checkFeatureClass2 as IDataset).Name;
-            string className0 = className1;
-            if (className1 != this._checkFeatureClass2.AliasName)
+            string classLabel = (this._checkFeatureClass2 as IDataset).Name;
+            string className = classLabel;
+            if (classLabel != this._checkFeatureClass2.AliasName)
             {
-                className1 = string.Format("{0}[{1}]", className1, this._checkFeatureClass2.AliasName);
+                classLabel = string.Format("{0}[{1}]", classLabel, this._checkFeatureClass2.AliasName);
             }
             string inDataSetName = System.IO.Path.GetFileNameWithoutExtension((this._checkFeatureClass1 as IDataset).
                 Workspace.PathName);
@@ -1087,9 +1087,9 @@ namespace Valralia.ADF.GIS.CheckerCore
                 pErrRecord.OID1 = -1;
                 pErrRecord.ErrorType = enumMatchErrorType.enumNoFeature;
                 pErrRecord.ErrorDescription = string.Format("图幅{0}的图层{1}内未找到可以与{2}图幅{3}中的要素{4}可以接边的要素",
-                    inDataSetName, className1, dirString, outDataSetName, oid);
-                pErrRecord.InFeatureClassName = className0;
-                pErrRecord.OutFeatureClassName = className0;
+                    inDataSetName, classLabel, dirString, outDataSetName, oid);
+                pErrRecord.InFeatureClassName = className;
+                pErrRecord.OutFeatureClassName = className;
                 pErrRecords.Add(pErrRecord);
             }
 
