@@ -948,17 +948,17 @@ namespace Valralia.ADF.GIS.CheckerCore
 
                 IFields2 pFields = new FieldsClass();
                 IFieldsEdit pFieldsEdit = pFields as IFieldsEdit;
-                IField pField2 = new FieldClass();
+                IField pField = new FieldClass();
                 // The OID field comes first. This position is relied on when fields are paired by
                 // index below.
-                IFieldEdit pFieldEdit = pField2 as IFieldEdit;
+                IFieldEdit pFieldEdit = pField as IFieldEdit;
                 pFieldEdit.Name_2 = "OID";
                 pFieldEdit.Type_2 = esriFieldType.esriFieldTypeOID;
-                pFieldsEdit.AddField(pField2);
+                pFieldsEdit.AddField(pField);
                 for (int i = 0; i <= inDataTable.Columns.Count - 1; i++)
                 {
-                    pField2 = new FieldClass();
-                    pFieldEdit = pField2 as IFieldEdit;
+                    pField = new FieldClass();
+                    pFieldEdit = pField as IFieldEdit;
                     pFieldEdit.Name_2 = inDataTable.Columns[i].ColumnName;
                     // Column types without a mapping below stay esriFieldTypeString. Decimal is
                     // stored as Double.
@@ -987,7 +987,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                         pFieldEdit.Type_2 = esriFieldType.esriFieldTypeDate;
                     }
 
-                    pFieldsEdit.AddField(pField2);
+                    pFieldsEdit.AddField(pField);
                 }
 
                 //如果存在，则删除

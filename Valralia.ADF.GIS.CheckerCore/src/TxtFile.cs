@@ -59,10 +59,10 @@ namespace Valralia.ADF.GIS.CheckerCore
                     }
                     else
                     {
-                        using (StreamWriter writer2 = info.AppendText())
+                        using (StreamWriter writer = info.AppendText())
                         {
-                            writer2.WriteLine(Value);
-                            writer2.Close();
+                            writer.WriteLine(Value);
+                            writer.Close();
                         }
                     }
                 }

@@ -57,11 +57,11 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
 
         public bool Contains(ErrOIDMatch errMatch)
         {
-            ErrOIDMatch errM2 = null;
+            ErrOIDMatch storedMatch = null;
             for (int i = 0; i < errOIDMatchContainer.Count; i++)
             {
-                errM2 = errOIDMatchContainer[i];
-                if (errM2.Equals(errMatch))
+                storedMatch = errOIDMatchContainer[i];
+                if (storedMatch.Equals(errMatch))
                 {
                     return true;
                 }
@@ -84,12 +84,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
 
         public bool ContainsRevertMatch(int firstOID, int secOID)
         {
-            ErrOIDMatch errM2 = null;
+            ErrOIDMatch storedMatch = null;
             for (int i = 0; i < errOIDMatchContainer.Count; i++)
             {
-                errM2 = errOIDMatchContainer[i];
+                storedMatch = errOIDMatchContainer[i];
                 // Matches the swapped order only. A pair like (4,4) counts as its own reverse.
-                if (errM2.FirstOID == secOID && errM2.SecOID == firstOID)
+                if (storedMatch.FirstOID == secOID && storedMatch.SecOID == firstOID)
                 {
                     return true;
                 }
