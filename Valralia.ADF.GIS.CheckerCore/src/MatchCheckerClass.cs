@@ -1655,14 +1655,13 @@ namespace Valralia.ADF.GIS.CheckerCore
 
                     while (pFeatOut != null)
                     {
-                        IFeature pFeatOut1 = pFeatOut;
                         enumMatchErrorType ErrorType = enumMatchErrorType.enumNone;
 
-                        if (CommonUtility.CanMatch2Features(pFeatIn, pFeatOut1, checkItem.Tolerance4JoinValue, fieldIndexList, ref ErrorType))
+                        if (CommonUtility.CanMatch2Features(pFeatIn, pFeatOut, checkItem.Tolerance4JoinValue, fieldIndexList, ref ErrorType))
                         {
                             isRight = true;
                             RightIn.Add(pFeatIn);
-                            RightOut.Add(pFeatOut1);
+                            RightOut.Add(pFeatOut);
                         }
                         else
                         {
