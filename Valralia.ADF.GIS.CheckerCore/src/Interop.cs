@@ -936,7 +936,7 @@ namespace Valralia.ADF.GIS.CheckerCore {
             string sFieldStr = whereClause == null || whereClause.Trim() == string.Empty ? "" : " WHERE " + whereClause;
             string sql = "SELECT * FROM DicDetail " + sFieldStr;
             System.Data.DataTable dtTable = MIS.DB.Public.DBHelper.GlobalDBHelper.DoQueryEx(TABLE_NAME, sql, true);
-            return CheckDicManagerDAL2CheckDicManager(DataTable2CheckErrorDAL(dtTable));
+            return CheckDicDetailDAL2CheckDicDetail(DataTable2CheckDicDetailDAL(dtTable));
         }
         public IList<CheckDicDetail> SelectViaItemID(string code)
         {
@@ -949,7 +949,7 @@ namespace Valralia.ADF.GIS.CheckerCore {
         /// <summary>
         /// 系统检查数据字典数据传输层 -> 系统检查数据字典数据模型层
         /// </summary>
-        public static IList<CheckDicDetail> CheckDicManagerDAL2CheckDicManager(IList<CheckDicDetailDAL> dals)
+        public static IList<CheckDicDetail> CheckDicDetailDAL2CheckDicDetail(IList<CheckDicDetailDAL> dals)
         {
             IList<CheckDicDetail> daos = new List<CheckDicDetail>();
             if (dals != null && dals.Count > 0)
@@ -973,7 +973,7 @@ namespace Valralia.ADF.GIS.CheckerCore {
         /// </summary>
         /// <param name="obj">数据表的数据模型</param>
         /// <returns>数据DAL对象</returns>
-        public static CheckDicDetailDAL CheckError2CheckErrorDAL(CheckDicDetail obj)
+        public static CheckDicDetailDAL CheckDicDetail2CheckDicDetailDAL(CheckDicDetail obj)
         {
             CheckDicDetailDAL dal = new CheckDicDetailDAL();
             dal._dicKey = obj.DicKey;
@@ -988,14 +988,14 @@ namespace Valralia.ADF.GIS.CheckerCore {
         /// </summary>
         /// <param name="obj">DAL数据传输对象</param>
         /// <returns>数据表的数据模型</returns>
-        public static CheckDicDetail CheckDicDetail2CheckDicDetailDAL(CheckDicDetailDAL obj)
+        public static CheckDicDetail CheckDicDetailDAL2CheckDicDetail(CheckDicDetailDAL obj)
         {
-            CheckDicDetail dal = new CheckDicDetail();
-            dal.DicCode = obj._dicCode;
-            dal.DicKey = obj._dicKey;
-            dal.DicName = obj._dicName;
-            dal.Fid = obj._fid;
-            return dal;
+            CheckDicDetail detail = new CheckDicDetail();
+            detail.DicCode = obj._dicCode;
+            detail.DicKey = obj._dicKey;
+            detail.DicName = obj._dicName;
+            detail.Fid = obj._fid;
+            return detail;
         }
 
         /// <summary>
@@ -1003,7 +1003,7 @@ namespace Valralia.ADF.GIS.CheckerCore {
         /// </summary>
         /// <param name="table">DataTable</param>
         /// <returns>DAL对象List</returns>
-        public static IList<CheckDicDetailDAL> DataTable2CheckErrorDAL(System.Data.DataTable table)
+        public static IList<CheckDicDetailDAL> DataTable2CheckDicDetailDAL(System.Data.DataTable table)
         {
             IList<CheckDicDetailDAL> objs = new List<CheckDicDetailDAL>();
             if (table != null && table.Rows.Count > 0)
