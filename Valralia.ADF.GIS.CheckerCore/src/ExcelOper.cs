@@ -502,13 +502,13 @@ namespace Valralia.ADF.GIS.CheckerCore
                {
                    return;
                }
-               DirectoryInfo dd = new DirectoryInfo(dirFullName);
+               DirectoryInfo dir = new DirectoryInfo(dirFullName);
                // Only .xlsx files are deleted. The temp copies made from .xls files also end in
                // .xlsx.
-               FileInfo[] ffs = dd.GetFiles("*.xlsx");
-               foreach (var ff in ffs)
+               FileInfo[] files = dir.GetFiles("*.xlsx");
+               foreach (var file in files)
                {
-                   ff.Delete();
+                   file.Delete();
                }
            }
            catch
