@@ -48,7 +48,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 GCSClass gcs = (GCSClass)value;
 
                 // This keeps the most recently converted value on this converter instance.
-                this.gcsClass = gcs as GCSClass;
+                this.gcsClass = gcs;
 
                 // Each datum's display text comes from the enum mapping in EnumMapHelper, so
                 // renaming a datum's label there changes what the property grid shows.

@@ -615,7 +615,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                         // Polygon fallback: the in polygon is clipped with a buffer of the join
                         // tolerance. More than one part in the result triggers the vertex
                         // comparison against both remaining and claimed out features.
-                        if (flag == enumMatchCheckResult.enumUnMatch && (inFeature as IFeature).Shape.GeometryType == esriGeometryType.esriGeometryPolygon)
+                        if (flag == enumMatchCheckResult.enumUnMatch && inFeature.Shape.GeometryType == esriGeometryType.esriGeometryPolygon)
                         {
                             IPolygon pLeftBuffer = CommonUtility.LineBuffer(pSegment, _checkItem.Tolerance4JoinValue);
                             IGeometry pGeometry1 = inFeature.Shape;
