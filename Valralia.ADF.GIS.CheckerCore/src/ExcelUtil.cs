@@ -308,9 +308,8 @@ namespace Valralia.ADF.GIS.CheckerCore
         public Range GetRange(int p_startRowIndex, int p_startColIndex, int p_endRowIndex, int p_endColIndex)
         {
             // _xlsApp.Cells refers to the active sheet of the application.
-            Range range = _xlsApp.get_Range(_xlsApp.Cells[p_startRowIndex, p_startColIndex],
+            return _xlsApp.get_Range(_xlsApp.Cells[p_startRowIndex, p_startColIndex],
                 _xlsApp.Cells[p_endRowIndex, p_endColIndex]);
-            return range;
         }
 
         /// <summary>

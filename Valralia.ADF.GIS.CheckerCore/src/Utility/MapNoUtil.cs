@@ -1844,11 +1844,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
                         return string.Empty;
                     }
                     // 根据下面格式生成最终图号
-                    string s1 = strI + strJ +
+                    return strI + strJ +
                            strAssist +
                            x1.ToString("000")
                            + y1.ToString("000");
-                    return s1;
                 }
             }
             catch (Exception e)
