@@ -53,13 +53,13 @@ namespace Valralia.ADF.GIS.CheckerCore
             }
             if (value is string)
             {
-                EnumValuesEx p;
+                EnumValuesEx enumValues;
 
                 try
                 {
                     string str = (string)value;
-                    p = new EnumValuesEx();
-                    return p;
+                    enumValues = new EnumValuesEx();
+                    return enumValues;
                 }
                 catch
                 {
