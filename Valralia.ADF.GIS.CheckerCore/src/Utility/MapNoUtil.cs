@@ -1794,8 +1794,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
             string strI;
             string strJ;
             long lAssist;
-            long lAssist0;
-            long lAssist1;
+            long colNo;
+            long rowNo;
             string strAssist;
             double lJianJu;
             double lWeiJu;
@@ -1810,12 +1810,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
                 y += 0.00000001;
                 // The row letter comes from 4° bands (A = 0–4°), and the column from 6° bands with
                 // 31 starting at 0°. 31.9°N, 114.3°E gives H and 50.
-                lAssist1 = (int)(y / 4) + 1;
-                lAssist0 = (int)(x / 6) + 31;
-                char ch = Convert.ToChar(lAssist1 + 64);
+                rowNo = (int)(y / 4) + 1;
+                colNo = (int)(x / 6) + 31;
+                char ch = Convert.ToChar(rowNo + 64);
                 strI = ch.ToString();
-                strJ = lAssist0.ToString("00");
-                if (lAssist0 > 60)
+                strJ = colNo.ToString("00");
+                if (colNo > 60)
                 {
                     return string.Empty;
                 }
