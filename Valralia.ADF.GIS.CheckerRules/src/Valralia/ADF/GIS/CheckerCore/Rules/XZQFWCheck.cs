@@ -62,7 +62,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 return false;
             }
             //设置拓扑规则类型
-            this.topologyRuleType = (esriTopologyRuleType)38;
+            this.topologyRuleType = esriTopologyRuleType.esriTRTAreaBoundaryCoveredByAreaBoundary;
             //建立拓扑
             if (!base.BuildTopology())
             {
