@@ -53,15 +53,15 @@ namespace Valralia.ADF.GIS.CheckerCore
                 // Each datum's display text comes from the enum mapping in EnumMapHelper, so
                 // renaming a datum's label there changes what the property grid shows.
                 if (gcsClass.GcsType == enumDatum.enumCUSTOM)
-                    strInfo = EnumMapHelper.GetStringFromEnum((Enum)gcsClass.GcsType);
+                    strInfo = EnumMapHelper.GetStringFromEnum(gcsClass.GcsType);
                 else if (gcsClass.GcsType == enumDatum.enumXIAN1980)
-                    strInfo = EnumMapHelper.GetStringFromEnum((Enum)gcsClass.GcsType);
+                    strInfo = EnumMapHelper.GetStringFromEnum(gcsClass.GcsType);
                 else if (gcsClass.GcsType == enumDatum.enumBEIJING1954)
-                    strInfo = EnumMapHelper.GetStringFromEnum((Enum)gcsClass.GcsType);
+                    strInfo = EnumMapHelper.GetStringFromEnum(gcsClass.GcsType);
                 else if (gcsClass.GcsType == enumDatum.enumCGCS2000)
-                    strInfo = EnumMapHelper.GetStringFromEnum((Enum)gcsClass.GcsType);
+                    strInfo = EnumMapHelper.GetStringFromEnum(gcsClass.GcsType);
                 else
-                    strInfo = EnumMapHelper.GetStringFromEnum((Enum)gcsClass.GcsType);     
+                    strInfo = EnumMapHelper.GetStringFromEnum(gcsClass.GcsType);     
 
                 return strInfo;
             }
@@ -104,7 +104,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     enumDatum? found = null;
                     foreach (enumDatum d in Enum.GetValues(typeof(enumDatum)))
                     {
-                        if (EnumMapHelper.GetStringFromEnum((Enum)d) == _value)
+                        if (EnumMapHelper.GetStringFromEnum(d) == _value)
                             found = d;
                     }
                     gcs.GcsType = found ?? (enumDatum)Enum.Parse(typeof(enumDatum), _value, true);

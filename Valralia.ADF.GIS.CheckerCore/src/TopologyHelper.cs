@@ -1490,14 +1490,14 @@ namespace Valralia.ADF.GIS.CheckerCore
                 ErrorLocation errorLoc = null;
                 // Points and multipoints go into LocationPoints as "X,Y" strings, polygons put
                 // every vertex into LocationPoint4Polygon, and polylines fill LocationEnv only.
-                if ((ESRI.ArcGIS.Geometry.esriGeometryType)pTopErrFeature.ShapeType == ESRI.ArcGIS.Geometry.esriGeometryType.esriGeometryPoint)
+                if (pTopErrFeature.ShapeType == ESRI.ArcGIS.Geometry.esriGeometryType.esriGeometryPoint)
                 {
                     errorLoc = new ErrorLocation();
                     errorLoc.LocationPoints = new List<string>();
                     ESRI.ArcGIS.Geometry.IPoint point = (((ESRI.ArcGIS.Geodatabase.IFeature)pTopErrFeature).Shape as ESRI.ArcGIS.Geometry.IPoint);
                     errorLoc.LocationPoints.Add(string.Format("{0},{1}", point.X, point.Y));
                 }
-                else if ((ESRI.ArcGIS.Geometry.esriGeometryType)pTopErrFeature.ShapeType == ESRI.ArcGIS.Geometry.esriGeometryType.esriGeometryMultipoint)
+                else if (pTopErrFeature.ShapeType == ESRI.ArcGIS.Geometry.esriGeometryType.esriGeometryMultipoint)
                 {
                     errorLoc = new ErrorLocation();
                     errorLoc.LocationPoints = new List<string>();
@@ -1509,7 +1509,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                         errorLoc.LocationPoints.Add(string.Format("{0},{1}", point.X, point.Y));
                     }
                 }
-                else if ((ESRI.ArcGIS.Geometry.esriGeometryType)pTopErrFeature.ShapeType == ESRI.ArcGIS.Geometry.esriGeometryType.esriGeometryPolyline)
+                else if (pTopErrFeature.ShapeType == ESRI.ArcGIS.Geometry.esriGeometryType.esriGeometryPolyline)
                 {
                     errorLoc = new ErrorLocation();
                     ESRI.ArcGIS.Geometry.IPolyline polyline = (((ESRI.ArcGIS.Geodatabase.IFeature)pTopErrFeature).Shape as ESRI.ArcGIS.Geometry.IPolyline);
@@ -1525,7 +1525,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                         errorLoc.LocationEnv = CommonUtil.ConvertEnvelopeToLst(polyline.Envelope);
                     }
                 }
-                else if ((ESRI.ArcGIS.Geometry.esriGeometryType)pTopErrFeature.ShapeType == ESRI.ArcGIS.Geometry.esriGeometryType.esriGeometryPolygon)
+                else if (pTopErrFeature.ShapeType == ESRI.ArcGIS.Geometry.esriGeometryType.esriGeometryPolygon)
                 {
                     errorLoc = new ErrorLocation();
                     errorLoc.LocationPoint4Polygon = new List<string>();

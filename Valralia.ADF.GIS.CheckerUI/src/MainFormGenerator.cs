@@ -1147,8 +1147,8 @@ namespace Valralia.ADF.GIS.CheckerUI
             _operationType = operationType;
             AddTaskContainerToUI();
 
-            ((Control)ucBatchExcuteRuntime).Show();
-            ((Control)ucBatchExcuteRuntime).BringToFront();
+            ucBatchExcuteRuntime.Show();
+            ucBatchExcuteRuntime.BringToFront();
             // Auto mode hides the error list dock and shows the batch control. That control must
             // already exist, which needs AutoCheck mode and a current container.
             _dockPnlErrorList.Visibility = DockVisibility.Hidden;

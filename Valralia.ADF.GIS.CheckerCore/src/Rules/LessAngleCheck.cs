@@ -73,7 +73,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 IFeatureClass pFeatClass = null;
                 this.lstFeatureClass = new List<IFeatureClass>();
                 this.lstCheckClass = new Dictionary<IFeatureClass, CheckClass>();
-                foreach (CheckClass chkclass in (this.checkFD as CheckDataset).CheckClassList)
+                foreach (CheckClass chkclass in this.checkFD.CheckClassList)
                 {
                     // Non-polygon classes are only collected for the log message and are never
                     // searched.
@@ -105,7 +105,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 }
                 if (nValidCount == 0)
                 {
-                    base.AddLogMessage("待检数据集中参加拓扑的图层：" + (this.checkFD as CheckDataset).ToString() + "均不是面图层，将不会进行检查！");
+                    base.AddLogMessage("待检数据集中参加拓扑的图层：" + this.checkFD.ToString() + "均不是面图层，将不会进行检查！");
                     return false;
                 }
                 else

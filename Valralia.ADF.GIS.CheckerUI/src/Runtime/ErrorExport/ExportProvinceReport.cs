@@ -58,7 +58,7 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime.ErrorExport
                 oWordDoc = oWordApplication.Documents.Add(ref Nothing, ref Nothing, ref Nothing, ref Nothing);
 
                 //1.标题
-                object objStart = (int)0, objEnd = (int)0;
+                object objStart = 0, objEnd = 0;
                 Microsoft.Office.Interop.Word.Range wordRange = oWordDoc.Range(ref objStart, ref objEnd);
                 // Two levels above the first task's folder is the province batch folder (county,
                 // then city, then province). The task list must be non-empty; otherwise the index
@@ -350,8 +350,8 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime.ErrorExport
             // The range covers the whole last paragraph, so setting its Text replaces that
             // paragraph. Callers write only when the last paragraph is the empty one left by a
             // previous text ending in NewLine.
-            objStart = (int)wordDoc.Paragraphs.Last.Range.Start;
-            objEnd = (int)wordDoc.Paragraphs.Last.Range.End;
+            objStart = wordDoc.Paragraphs.Last.Range.Start;
+            objEnd = wordDoc.Paragraphs.Last.Range.End;
             wordRange = wordDoc.Range(ref objStart, ref objEnd);
         }
 
