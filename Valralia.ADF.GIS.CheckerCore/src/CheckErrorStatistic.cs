@@ -248,8 +248,8 @@ namespace Valralia.ADF.GIS.CheckerCore
                             object oRow = table.Rows[index_Row];
                             table.Rows.Add(ref oRow);
 
-                            int y = index_Row - col_index_Row;
-                            wordOp.FillCell(table, index_Row, 1, y.ToString());
+                            int serialNumber = index_Row - col_index_Row;
+                            wordOp.FillCell(table, index_Row, 1, serialNumber.ToString());
                             wordOp.FillCell(table, index_Row, 2, "目录正确性检查");
                             wordOp.FillCell(table, index_Row, 3, errorDesc);
                             wordOp.FillCell(table, index_Row, 5, "");
@@ -357,8 +357,8 @@ namespace Valralia.ADF.GIS.CheckerCore
 
                                 // Serial numbers start at 1 because the first data row is
                                 // col_index_Row + 1.
-                                int y = index_Row - col_index_Row;
-                                wordOp.FillCell(table, index_Row, 1, y.ToString());
+                                int serialNumber = index_Row - col_index_Row;
+                                wordOp.FillCell(table, index_Row, 1, serialNumber.ToString());
                                 wordOp.FillCell(table, index_Row, 2, itemType.Name);
                                 // Only the first error that has an image is shown, and the loop
                                 // stops after it.
@@ -552,10 +552,10 @@ namespace Valralia.ADF.GIS.CheckerCore
                         {
                             if (item is CheckItemType)
                             {
-                                CheckItemType temp = (item as CheckItemType);
-                                if (!types.Contains(temp) && IsExsitItem(temp, type))
+                                CheckItemType childType = (item as CheckItemType);
+                                if (!types.Contains(childType) && IsExsitItem(childType, type))
                                 {
-                                    types.Add(temp);
+                                    types.Add(childType);
                                 }
                             }
                             else if (item is CheckItem)
@@ -581,7 +581,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         //判断检查目录下ItemType是否包含检查项
         private bool IsExsitItem(CheckItemType itemType, EnumCheckObjectType type)
         {
-            bool temp = false;
+            bool found = false;
             try
             {
                 // Depth-first search that returns true at the first item of exactly this type.
@@ -597,8 +597,8 @@ namespace Valralia.ADF.GIS.CheckerCore
                     }
                     if (item is CheckItem)
                     {
-                        CheckItem temps = item as CheckItem;
-                        if (temps.CheckObjectType == type)
+                        CheckItem checkItem = item as CheckItem;
+                        if (checkItem.CheckObjectType == type)
                         {
                             return true;
                         }
@@ -610,7 +610,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 LogHelper.Error.Append(ex);
                 return false;
             }
-            return temp;
+            return found;
         }
 
         //获取错误地物坐标
@@ -979,16 +979,16 @@ namespace Valralia.ADF.GIS.CheckerCore
         //获取自动检查错误自动检查项错误个数
         private int GetAutoCheckErrorCount(string itemCode, string layerName)
         {
-            string strString = string.Empty;
+            string whereClause = string.Empty;
             int errors = 0;
             try
             {
                 // Exceptions are left out with <> 1. Under SQL null rules, a row whose flag is
                 // NULL fails this test and is not counted either.
-                strString = string.Format(" {0}='{1}' and {2}='{3}' and {4} <> 1 and {5} = {6}", CheckErrorDAL.F_CHECKITEMCODE, EscapeSqlValue(itemCode), CheckErrorDAL.F_LAYERNAME, EscapeSqlValue(layerName)
+                whereClause = string.Format(" {0}='{1}' and {2}='{3}' and {4} <> 1 and {5} = {6}", CheckErrorDAL.F_CHECKITEMCODE, EscapeSqlValue(itemCode), CheckErrorDAL.F_LAYERNAME, EscapeSqlValue(layerName)
                     , CheckErrorDAL.F_ISEXCEPTION, CheckErrorDAL.F_ClassifyFlag,Convert.ToInt32( enumCheckErrorType.AutoCheck));
                 // Counted in the table named by TableName.
-                errors = CheckErrorDAL.Singleton.SelectCountInSpecialTable(strString,_tableName);
+                errors = CheckErrorDAL.Singleton.SelectCountInSpecialTable(whereClause,_tableName);
             }
             catch (Exception ex)
             {
@@ -1001,14 +1001,14 @@ namespace Valralia.ADF.GIS.CheckerCore
         //获取人工检查错误自动检查项错误个数
         private int GetArtiCheckErrorCount(string itemName, string layerName)
         {
-            string strString = string.Empty;
+            string whereClause = string.Empty;
             int errors = 0;
             try
             {
-                strString = string.Format(" {0}='{1}' and {2}='{3}' and {4} <> 1 and {5} = {6}", CheckErrorDAL.F_CheckItemName, EscapeSqlValue(itemName), CheckErrorDAL.F_LAYERNAME, EscapeSqlValue(layerName)
+                whereClause = string.Format(" {0}='{1}' and {2}='{3}' and {4} <> 1 and {5} = {6}", CheckErrorDAL.F_CheckItemName, EscapeSqlValue(itemName), CheckErrorDAL.F_LAYERNAME, EscapeSqlValue(layerName)
                     , CheckErrorDAL.F_ISEXCEPTION, CheckErrorDAL.F_ClassifyFlag, Convert.ToInt32(enumCheckErrorType.ArticialCheck));
                 // Counted with SelectCount, not in TableName.
-                errors = CheckErrorDAL.Singleton.SelectCount(strString);
+                errors = CheckErrorDAL.Singleton.SelectCount(whereClause);
             }
             catch (Exception ex)
             {

@@ -107,7 +107,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         public DataTransfer()
         {
             // By default, pending inserts are flushed every 1000 records.
-            flashTag = (int)1000;
+            flashTag = 1000;
             isModifyError = false;
         }
         #endregion
@@ -173,8 +173,8 @@ namespace Valralia.ADF.GIS.CheckerCore
             int iError = 0;      //失败处理总数
             int editreFresh = 0;
             ITopologicalOperator2 pTopologicalOperator = null;
-            IGeoDataset srcGeoFC = ((IGeoDataset)((object)srcFC));
-            IGeoDataset trgGeoFC = ((IGeoDataset)((object)trgFC));
+            IGeoDataset srcGeoFC = ((IGeoDataset)srcFC);
+            IGeoDataset trgGeoFC = ((IGeoDataset)trgFC);
             ISpatialReference srcSpatialReference = srcGeoFC.SpatialReference;
             ISpatialReference trgSpatialReference = trgGeoFC.SpatialReference;
             bool needProject = false;
@@ -724,8 +724,8 @@ namespace Valralia.ADF.GIS.CheckerCore
             }
 
             //进行空间参考的判断以及投影
-            IGeoDataset srcGeoFC = ((IGeoDataset)((object)srcFC));
-            IGeoDataset trgGeoFC = ((IGeoDataset)((object)trgFC));
+            IGeoDataset srcGeoFC = ((IGeoDataset)srcFC);
+            IGeoDataset trgGeoFC = ((IGeoDataset)trgFC);
             ISpatialReference srcSpatialReference = srcGeoFC.SpatialReference;
             ISpatialReference trgSpatialReference = trgGeoFC.SpatialReference;
             bool needProject = false;
@@ -1419,17 +1419,17 @@ namespace Valralia.ADF.GIS.CheckerCore
         public static IField GetFieldByFieldName(string name, ref IFeatureClass fc)
         {
             // The name must exist in fc; callers pass only names found in both field lists.
-            int lpName = fc.FindField(name);
+            int fieldIndex = fc.FindField(name);
             IFields lpFields = fc.Fields;
-            IField field = lpFields.get_Field(lpName);
+            IField field = lpFields.get_Field(fieldIndex);
             return field;
         }
 
         public static IField GetFieldByFieldName(string name, ref ITable fc)
         {
-            int lpName = fc.FindField(name);
+            int fieldIndex = fc.FindField(name);
             IFields lpFields = fc.Fields;
-            IField field = lpFields.get_Field(lpName);
+            IField field = lpFields.get_Field(fieldIndex);
             return field;
         }
         /// <summary>

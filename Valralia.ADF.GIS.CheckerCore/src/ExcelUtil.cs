@@ -308,9 +308,8 @@ namespace Valralia.ADF.GIS.CheckerCore
         public Range GetRange(int p_startRowIndex, int p_startColIndex, int p_endRowIndex, int p_endColIndex)
         {
             // _xlsApp.Cells refers to the active sheet of the application.
-            Range range = _xlsApp.get_Range(_xlsApp.Cells[p_startRowIndex, p_startColIndex],
+            return _xlsApp.get_Range(_xlsApp.Cells[p_startRowIndex, p_startColIndex],
                 _xlsApp.Cells[p_endRowIndex, p_endColIndex]);
-            return range;
         }
 
         /// <summary>
@@ -325,8 +324,7 @@ namespace Valralia.ADF.GIS.CheckerCore
         {
             // The column letters and the row number make an A1 address, for example "B" and 3 give
             // "B3".
-            Range range = _xlsApp.get_Range(p_startColChars + p_startRowIndex.ToString(), p_endColChars + p_endRowIndex.ToString());
-            return range;
+            return _xlsApp.get_Range(p_startColChars + p_startRowIndex.ToString(), p_endColChars + p_endRowIndex.ToString());
         }
 
         /// <summary>

@@ -172,12 +172,12 @@ namespace Valralia.ADF.GIS.CheckerCore
                     InsideSegmentBuffer.SpatialReference=SpatialReference;
                     OutsideSegmentBuffer.SpatialReference = SpatialReference;
                     ISpatialFilter pSpatialFilterOut = new SpatialFilterClass();
-                    pSpatialFilterOut.Geometry = InsideSegmentBuffer as IGeometry;
+                    pSpatialFilterOut.Geometry = InsideSegmentBuffer;
                     pSpatialFilterOut.GeometryField=checkFeatureClass2.ShapeFieldName ;
                     pSpatialFilterOut.SpatialRel=esriSpatialRelEnum.esriSpatialRelIntersects;
                     ISelectionSet FeaturesSetOut = checkFeatureClass2.Select(pSpatialFilterOut, esriSelectionType.esriSelectionTypeSnapshot, esriSelectionOption.esriSelectionOptionNormal, null);
                     ISpatialFilter pSpatialFilterIn = new SpatialFilterClass();
-                    pSpatialFilterIn.Geometry = OutsideSegmentBuffer as IGeometry;
+                    pSpatialFilterIn.Geometry = OutsideSegmentBuffer;
                     pSpatialFilterIn.GeometryField = checkFeatureClass1.ShapeFieldName;
                     pSpatialFilterIn.SpatialRel = esriSpatialRelEnum.esriSpatialRelIntersects;            
                     ISelectionSet FeaturesSetInside = checkFeatureClass1.Select(pSpatialFilterIn, esriSelectionType.esriSelectionTypeSnapshot, esriSelectionOption.esriSelectionOptionNormal, null);
@@ -284,10 +284,10 @@ namespace Valralia.ADF.GIS.CheckerCore
                     }
                     IDataset ds1 = checkFeatureClass1 as IDataset;
 
-                    string strPath2 = ds1.Workspace.PathName;
-                    string strPath3 = "";
+                    string insideWorkspacePath = ds1.Workspace.PathName;
+                    string outsideWorkspacePath = "";
                     IDataset ds2 = checkFeatureClass2 as IDataset;
-                    strPath3 = ds2.Workspace.PathName;
+                    outsideWorkspacePath = ds2.Workspace.PathName;
                     int index1 = 0;
                     int index2 = 0;
                     int index3 = 0;
@@ -371,20 +371,20 @@ namespace Valralia.ADF.GIS.CheckerCore
                     // For left and top neighbours the method returns true at once, which ends the
                     // run without examining this boundary or any later one. If no path matches,
                     // SegIndex stays -1 and the method returns false.
-                    if (strPath3 == _joinHelper.RightJoinDataPath)
+                    if (outsideWorkspacePath == _joinHelper.RightJoinDataPath)
                     {
                         SegIndex = index4;
                     }
-                    else if (strPath3 == _joinHelper.BottomJoinDataPath)
+                    else if (outsideWorkspacePath == _joinHelper.BottomJoinDataPath)
                     {
                         SegIndex = index1;
                     }
-                    else if (strPath3 == _joinHelper.LeftJoinDataPath)
+                    else if (outsideWorkspacePath == _joinHelper.LeftJoinDataPath)
                     {
                         SegIndex = index2;
                         return true;
                     }
-                    else if (strPath3 == _joinHelper.TopJoinDataPath)
+                    else if (outsideWorkspacePath == _joinHelper.TopJoinDataPath)
                     {
                         SegIndex = index3;
 
@@ -418,12 +418,12 @@ namespace Valralia.ADF.GIS.CheckerCore
 
                     //依据设置内外Buffer，对内外两方要素的分别设置
                     ISpatialFilter pSpatialFilterOut = new SpatialFilterClass();
-                    pSpatialFilterOut.Geometry =InsideSegmentBuffer as IGeometry;
+                    pSpatialFilterOut.Geometry =InsideSegmentBuffer;
                     pSpatialFilterOut.GeometryField = checkFeatureClass2.ShapeFieldName;
                     pSpatialFilterOut.SpatialRel = esriSpatialRelEnum.esriSpatialRelIntersects;
                     ISelectionSet FeaturesSetOut = checkFeatureClass2.Select(pSpatialFilterOut, esriSelectionType.esriSelectionTypeSnapshot, esriSelectionOption.esriSelectionOptionNormal, null);
                     ISpatialFilter pSpatialFilterIn = new SpatialFilterClass();
-                    pSpatialFilterIn.Geometry = OutsideSegmentBuffer as IGeometry;
+                    pSpatialFilterIn.Geometry = OutsideSegmentBuffer;
                     pSpatialFilterIn.GeometryField = checkFeatureClass1.ShapeFieldName;
                     pSpatialFilterIn.SpatialRel = esriSpatialRelEnum.esriSpatialRelIntersects;
                     ISelectionSet FeaturesSetInside = checkFeatureClass1.Select(pSpatialFilterIn, esriSelectionType.esriSelectionTypeSnapshot, esriSelectionOption.esriSelectionOptionNormal, null);
@@ -477,10 +477,10 @@ namespace Valralia.ADF.GIS.CheckerCore
             }
             IDataset ds1 = checkFeatureClass1 as IDataset;
 
-            string strPath2 = System.IO.Path.GetFileNameWithoutExtension(ds1.Workspace.PathName);
-            string strPath3 = "";
+            string insideSheetName = System.IO.Path.GetFileNameWithoutExtension(ds1.Workspace.PathName);
+            string outsideSheetName = "";
             IDataset ds2 = checkFeatureClass2 as IDataset;
-            strPath3 = System.IO.Path.GetFileNameWithoutExtension(ds2.Workspace.PathName);
+            outsideSheetName = System.IO.Path.GetFileNameWithoutExtension(ds2.Workspace.PathName);
 
             try
             {
@@ -1655,14 +1655,13 @@ namespace Valralia.ADF.GIS.CheckerCore
 
                     while (pFeatOut != null)
                     {
-                        IFeature pFeatOut1 = pFeatOut;
                         enumMatchErrorType ErrorType = enumMatchErrorType.enumNone;
 
-                        if (CommonUtility.CanMatch2Features(pFeatIn, pFeatOut1, checkItem.Tolerance4JoinValue, fieldIndexList, ref ErrorType))
+                        if (CommonUtility.CanMatch2Features(pFeatIn, pFeatOut, checkItem.Tolerance4JoinValue, fieldIndexList, ref ErrorType))
                         {
                             isRight = true;
                             RightIn.Add(pFeatIn);
-                            RightOut.Add(pFeatOut1);
+                            RightOut.Add(pFeatOut);
                         }
                         else
                         {

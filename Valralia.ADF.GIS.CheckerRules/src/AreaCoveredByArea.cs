@@ -166,7 +166,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         cError.ErrorOldOID = row.OID;
                         cError.LayerName = (orignFeatureClass as IDataset).Name;
                         cError.RelatedLayerName = (destinationFeatureClass as IDataset).Name;
-                        cError.Rule = this as Valralia.ADF.GIS.CheckerCore.Rules.IRule;
+                        cError.Rule = this;
                         cError.ErrorLocateInfo = GetLoacation(tempFeature);
                         SetErrorExtentKeyValue(ref cError, tempFeature);
                         ProcessErrorLevel(originClass, tempFeature, ref cError);
@@ -371,8 +371,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     pqueryfilter.WhereClause = string.Format("\"BSM\"={0}", value_bsm);
                 }
                 IFeatureCursor pfeatcursor = featClass.Search(pqueryfilter, false);
-                IFeature pfeat = pfeatcursor.NextFeature();
-                return pfeat;
+                return pfeatcursor.NextFeature();
             }
             catch (Exception ex)
             {
@@ -496,7 +495,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         cError.ErrorOldOID = row.OID;
                         cError.LayerName = (orignFeatureClass as IDataset).Name;
                         cError.RelatedLayerName = (destinationFeatureClass as IDataset).Name;
-                        cError.Rule = this as Valralia.ADF.GIS.CheckerCore.Rules.IRule;
+                        cError.Rule = this;
                         cError.ErrorLocateInfo = GetLoacation(tempFeature);
                         SetErrorExtentKeyValue(ref cError, tempFeature);
                         ProcessErrorLevel(originClass, tempFeature, ref cError);

@@ -71,7 +71,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             int totalCount = 0;
             int curCount = 0;
             string whereClause = string.Empty;
-            IQueryFilter qf = new QueryFilterClass() as IQueryFilter;
+            IQueryFilter qf = new QueryFilterClass();
             foreach (CheckField pCheckField in existFields)
             {
                 whereClause = GetWhereClause(this, pCheckField.CheckTable.Name);
@@ -125,7 +125,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                         if (tempValueCount > 1)
                         {
                             ed = new CheckError();
-                            ed.Rule = (Valralia.ADF.GIS.CheckerCore.Rules.IRule)this;
+                            ed.Rule = this;
                             ed.LayerName = pCheckField.CheckTable.Name;
                             ed.ErrorDescription = string.Format("{0}({1})表{2}({3})字段取值有重复，重复值为{4}",
                                                                 pCheckField.CheckTable.AliasName,
@@ -155,7 +155,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         /// Double, Single, Int16 and Int32 values are inserted unquoted. For any other field type,
         /// only the table's where clause is set.
         /// </summary>
-        private int GetValueCount(string value, ITable pFeatureClass, CheckField checkField)
+        private int GetValueCount(string value, ITable pTable, CheckField checkField)
         {
             IQueryFilter queryFilter = new QueryFilterClass();
             if (checkField.FieldType == enumFieldType.FieldTypeString)
@@ -174,8 +174,7 @@ namespace Valralia.ADF.GIS.CheckerRules
                     ? tableWhere
                     : "(" + queryFilter.WhereClause + ") AND (" + tableWhere + ")";
             }
-            int count = pFeatureClass.RowCount(queryFilter);
-            return count;
+            return pTable.RowCount(queryFilter);
         }
 
         /// <summary>
@@ -198,7 +197,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         /// table's where clause. count receives the filtered row count. Any exception is logged and
         /// the values gathered so far are returned.
         /// </summary>
-        public IList<string> GetUniqueValues(ITable featureClass, CheckField checkField, ref int count)
+        public IList<string> GetUniqueValues(ITable table, CheckField checkField, ref int count)
         {
             IList<string> UniqueValues = new List<string>();
             try
@@ -217,13 +216,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                 ICursor pCursor = null;
                 if (queryFilter.WhereClause == "")
                 {
-                    pCursor = featureClass.Search(null, false);
+                    pCursor = table.Search(null, false);
                 }
                 else
                 {
-                    pCursor = featureClass.Search(queryFilter, false);
+                    pCursor = table.Search(queryFilter, false);
                 }
-                count = featureClass.RowCount(queryFilter);
+                count = table.RowCount(queryFilter);
                 //Statistics UniqueValues
                 IDataStatistics pDataStatistics = new DataStatisticsClass();
                 pDataStatistics.Field = checkField.Name;

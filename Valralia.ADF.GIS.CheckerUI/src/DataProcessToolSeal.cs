@@ -3126,7 +3126,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 string mName = srcList[i].ToString();
                 // Both lists hold upper-cased names, so the comparison ignores the case used in
                 // each class.
-                if (desList.Contains((object)mName.ToUpper()))
+                if (desList.Contains(mName.ToUpper()))
                 {
                     fldSrc = GetFieldByFieldName(mName, ref srcClass).Name;
                     fldDes = GetFieldByFieldName(mName, ref desClass).Name;
@@ -3160,7 +3160,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             for (int i = 0; i < srcList.Count; i++)
             {
                 string mName = srcList[i].ToString();
-                if (desList.Contains((object)mName.ToUpper()))
+                if (desList.Contains(mName.ToUpper()))
                 {
                     fldSrc=GetFieldByFieldName(mName, ref srcClass);
                     fldDes=GetFieldByFieldName(mName, ref desClass);
@@ -3190,9 +3190,9 @@ namespace Valralia.ADF.GIS.CheckerUI
         {
             // FindField returns -1 for an unknown name, and get_Field(-1) then throws, so the name
             // must exist in the class.
-            int num = fc.FindField(name);
+            int fieldIndex = fc.FindField(name);
             IFields pFields = fc.Fields;
-            IField pField = pFields.get_Field(num);
+            IField pField = pFields.get_Field(fieldIndex);
             return pField;
         }
         /// <summary>
@@ -3231,9 +3231,9 @@ namespace Valralia.ADF.GIS.CheckerUI
         public static IField GetFieldByFieldName(string name, ref IFeature fc)
         {
             // As with the class overload, the name must exist, because get_Field(-1) throws.
-            int num = fc.Fields.FindField(name);
+            int fieldIndex = fc.Fields.FindField(name);
             IFields pFields = fc.Fields;
-            IField pField = pFields.get_Field(num);
+            IField pField = pFields.get_Field(fieldIndex);
             return pField;
         }
         /// <summary>
@@ -3279,7 +3279,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             for (i = 0; i < pFields.FieldCount; i++)
             {
                 pField = pFields.get_Field(i);
-                if (!pNFlds.Contains((object)pField.Name.ToUpper()))
+                if (!pNFlds.Contains(pField.Name.ToUpper()))
                 {
                     pVsFlds.Add(pField.Name.ToUpper());
                 }
@@ -3306,7 +3306,7 @@ namespace Valralia.ADF.GIS.CheckerUI
             for (i = 0; i < pFields.FieldCount; i++)
             {
                 pField = pFields.get_Field(i);
-                if (!pNFlds.Contains((object)pField.Name.ToUpper()))
+                if (!pNFlds.Contains(pField.Name.ToUpper()))
                 {
                     pVsFlds.Add(pField.Name.ToUpper());
                 }

@@ -10,7 +10,7 @@ using static Valralia.Tests.TestData;
 
 namespace Valralia.Tests.GP
 {
-    /// <summary>R6: geoprocessing rules run through CheckItem.Execute over the stand-in Geoprocessor, on data with known faults.</summary>
+    /// <summary>Geoprocessing rules run through CheckItem.Execute over the stand-in Geoprocessor, on data with known faults.</summary>
     public class GeoprocessingRuleTests
     {
         static IWorkspace Mdb(out string root)
@@ -19,7 +19,7 @@ namespace Valralia.Tests.GP
             return NewWorkspace(Path.Combine(root, "data.mdb"));
         }
 
-        /// <summary>The task's layers copied into its topology.gdb by the Core's data provider (002's topology rules read them there).</summary>
+        /// <summary>The task's layers copied into its topology.gdb by the Core's data provider (the topology rules of Valralia.ADF.GIS.CheckerRules read them there).</summary>
         static void CopyToTopology(CheckTask task, IWorkspace data, params string[] layers)
         {
             task.InitTopoWorkspace();

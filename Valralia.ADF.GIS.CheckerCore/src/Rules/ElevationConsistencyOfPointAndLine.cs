@@ -201,8 +201,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     AddLogMessage("检查出现异常,原因：构建Tin失败！");
                     return false;
                 }
-                bool blnRet = CheckLayerByTin(terpFeatureClass, pTin);
-                return blnRet;
+                return CheckLayerByTin(terpFeatureClass, pTin);
             }
             catch (Exception ex)
             {
@@ -251,7 +250,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             ITinEdit pTinEdit = new TinClass();
             pTinEdit.InitNew(ipEnvelop);
            
-            object bRefresh = false;
+            object useShapeZ = false;
 
             // Contours are added as mass points, so only their vertex heights shape the surface.
             pTinEdit.AddFromFeatureClass(terpFClass,
@@ -259,17 +258,16 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 heightFld,
                 null,
                 esriTinSurfaceType.esriTinMassPoint,
-                ref bRefresh);
-            object objTrue = true;
+                ref useShapeZ);
+            object overwrite = true;
             // Passing true as the overwrite flag lets each run replace the file left in the work
             // path.
-            pTinEdit.SaveAs(strTmpTinFilePath, ref objTrue);
+            pTinEdit.SaveAs(strTmpTinFilePath, ref overwrite);
             pTinEdit.StopEditing(true);
 
             // The surface is reopened from the saved file, and a null return here makes Execute
             // report a build failure.
-            ITin pTin = OpenTin(strTmpTinFilePath);
-            return pTin;
+            return OpenTin(strTmpTinFilePath);
         }
 
         private bool CheckLayerByTin(IFeatureClass terpFClass, ITin tin)
@@ -373,7 +371,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 
                     pPoint = pFeature.Shape as IPoint;
 
-                    double TinZvalue = pSurface.get_Z((double)pPoint.X, (double)pPoint.Y);
+                    double TinZvalue = pSurface.get_Z(pPoint.X, pPoint.Y);
                     // get_Z gives NaN where the point lies outside the surface's data area. Such
                     // points are skipped rather than flagged.
                     if (double.IsNaN(TinZvalue))
@@ -385,11 +383,11 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     // elevDist. For example, with elevDist 10 and a surface height of 123.4, the
                     // remainder is 3.4, so the allowed range is 120 to 130. A height of exactly
                     // 120 has remainder 0 and widens the range to 110 to 130.
-                    double No = TinZvalue % elevDist;
-                    if (No != 0) 
+                    double remainder = TinZvalue % elevDist;
+                    if (remainder != 0) 
                     {
-                        minZ = TinZvalue - No;
-                        maxZ = TinZvalue + (elevDist-No);
+                        minZ = TinZvalue - remainder;
+                        maxZ = TinZvalue + (elevDist-remainder);
 
                     }
                     else
@@ -533,8 +531,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             string tinFilePath = strPath + @"\" + "Tin_TERL"; 
             CreatTin(tempWorkspace, tinFilePath, terlFClass);
 
-            ITin pTin=OpenTin(tinFilePath);
-            return pTin;
+            return OpenTin(tinFilePath);
         }
 
         /// <summary>
@@ -548,8 +545,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 pTinAdvanced.Init(tinFilePath);
                 (pTinAdvanced as ITinEdit).StartEditing();
                 (pTinAdvanced as ITinEdit).StopEditing(true);
-                ITin pTin = pTinAdvanced;
-                return pTin;
+                return pTinAdvanced;
             }
             catch (Exception ex)
             {

@@ -261,15 +261,15 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             ITinEdit tinEdit = new TinClass();
             tinEdit.InitNew(tinExtent);
 
-            object softBreakLines = false;
-            // The ref object carries the soft/hard flag for the added features; false keeps them
-            // as hard.
-            tinEdit.AddFromFeatureClass(terpFClass, qFilter, heightFld, null, esriTinSurfaceType.esriTinMassPoint, ref softBreakLines);
+            object useShapeZ = false;
+            // The ref object tells whether heights come from the shapes' Z values; false takes
+            // them from heightFld.
+            tinEdit.AddFromFeatureClass(terpFClass, qFilter, heightFld, null, esriTinSurfaceType.esriTinMassPoint, ref useShapeZ);
 
-            object storeDates = true;
+            object overwrite = true;
             // The surface is saved to disk and reopened through OpenTin. A failed open returns
             // null, and Execute then stops.
-            tinEdit.SaveAs(tinFilePath, ref storeDates);
+            tinEdit.SaveAs(tinFilePath, ref overwrite);
             tinEdit.StopEditing(true);
 
             ITin tin = OpenTin(tinFilePath);
@@ -559,8 +559,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 
             terlFClass.Select(qFilter, esriSelectionType.esriSelectionTypeIDSet, esriSelectionOption.esriSelectionOptionNormal, (terlFClass as IDataset).Workspace);
             CreatTin(terlFilePath, tinPath);
-            ITin tin = OpenTin(tinPath);
-            return tin;
+            return OpenTin(tinPath);
         }
 
         /// <summary>
@@ -603,13 +602,13 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 ESRI.ArcGIS.Analyst3DTools.CreateTin pCreatTin = new ESRI.ArcGIS.Analyst3DTools.CreateTin();
                 pCreatTin.spatial_reference = null;
                 //矢量图层与结果Tin的保存路径
-                pCreatTin.out_tin = (object)tinPath;
+                pCreatTin.out_tin = tinPath;
                 gp.ExecuteGPProcess(pCreatTin, true);
                 ESRI.ArcGIS.Analyst3DTools.EditTin pEditTin = new ESRI.ArcGIS.Analyst3DTools.EditTin();
-                pEditTin.in_tin = (object)tinPath;
+                pEditTin.in_tin = tinPath;
                 // Space-separated tokens: input feature path, height field, no tag field, surface
                 // type hardline, then false.
-                pEditTin.in_features = (object)(terlFilePath + " " + lineElevationField.Name + " <None> hardline false");
+                pEditTin.in_features = terlFilePath + " " + lineElevationField.Name + " <None> hardline false";
                 gp.ExecuteGPProcess(pEditTin, true);
                 return true;
             }
@@ -795,17 +794,17 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 return elevDistOnly[0];
             }
-            int tempCount = 0;
-            double temp = 0;
+            int maxCount = 0;
+            double mostFrequentDist = 0;
             for (int t = 0; t < elevDistOnly.Count; t++)
             {
-                if (getCount(elevDistList, elevDistOnly[t]) > tempCount)
+                if (getCount(elevDistList, elevDistOnly[t]) > maxCount)
                 {
-                    tempCount = getCount(elevDistList, elevDistOnly[t]);
-                    temp = elevDistOnly[t];
+                    maxCount = getCount(elevDistList, elevDistOnly[t]);
+                    mostFrequentDist = elevDistOnly[t];
                 }
             }
-            return temp;
+            return mostFrequentDist;
         }
         /// <summary>
         /// 获取高值差出现的次数

@@ -273,7 +273,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 }
                 CommonUtil.ReleaseComObject(pFeatureCursor);
             }
-            int iValue = 0;
+            int iAreaOId = 0;
             IFeature pLineFeature = null;
             IFeature pAreaFeature = null;
             int intOldIdIndex = pLineFeatureClass.FindField("OldOID");
@@ -285,9 +285,9 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 if (pHashTable.ContainsKey(iLineOId))
                 {
                     //解析OID
-                    iValue = int.Parse(pHashTable[iLineOId].ToString());
+                    iAreaOId = int.Parse(pHashTable[iLineOId].ToString());
                     pLineFeature = pLineFeatureClass.GetFeature(iLineOId);
-                    pAreaFeature = pAreaFeatureClass.GetFeature(iValue);
+                    pAreaFeature = pAreaFeatureClass.GetFeature(iAreaOId);
 
                     // Values are compared as case-sensitive text. An integer 12 matches the text
                     // "12", and a null field reads as an empty string, so null matches an empty
@@ -307,7 +307,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                                             iLineOId,
                                             this._sourceCheckField.Name,
                                             this._targetCheckField.CheckClassName,
-                                            iValue,
+                                            iAreaOId,
                                             this._targetCheckField.Name);
                         pResultItem.LayerName = this._sourceCheckField.CheckClassName;
                         pResultItem.RelatedLayerName = this._targetCheckField.CheckClassName;
@@ -630,7 +630,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 // The feature dataset must already exist in the topology workspace. A failure to
                 // open it is logged and returns false.
-                topoFeatureDataset = (pFeatureWorkspace as IFeatureWorkspace).OpenFeatureDataset(this.TopologyDatasetName);
+                topoFeatureDataset = pFeatureWorkspace.OpenFeatureDataset(this.TopologyDatasetName);
             }
             catch(Exception ex)
             {
@@ -659,15 +659,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
 
             // Any open edit session on the topology dataset is saved and closed first, because a
             // topology cannot be created during an edit session.
-            bool iResult = false;
 
             //尝试终止编辑状态
             StopEdit(topoFeatureDataset);
 
             //建立拓扑
-            iResult = CreateTopology(topoFeatureDataset, this.TopologyName, ref currentTopology);
-
-            return iResult;
+            return CreateTopology(topoFeatureDataset, this.TopologyName, ref currentTopology);
         }
 
         public bool BeginCheck(IRule rule)

@@ -489,19 +489,18 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             IHitTest hitTest= (IHitTest)polygon;
             // queryPoint is also passed as the hit-point output, so on a hit it is overwritten
             // with the nearest boundary point. True when the boundary is within searchRadius.
-            bool bo= hitTest.HitTest(queryPoint, searchRadius, esriGeometryHitPartType.esriGeometryPartBoundary, 
+            return hitTest.HitTest(queryPoint, searchRadius, esriGeometryHitPartType.esriGeometryPartBoundary, 
                 queryPoint,ref d, ref hitPartIndex, ref hitSegIndex, ref bRightSide);
-                return bo;
         }
 
         private bool IsLineEndPointInAreaBoundy2(IPolygon polygon, IPoint queryPoint, double searchRadius)
         {
             IGeometry geoPolygon = polygon;
             ITopologicalOperator topo = geoPolygon as ITopologicalOperator;
-            IGeometry geometryBoundary = topo.Boundary as IGeometry;
+            IGeometry geometryBoundary = topo.Boundary;
             IProximityOperator proxiOpera = queryPoint as IProximityOperator;
 
-            double distance = proxiOpera.ReturnDistance(geometryBoundary as IGeometry);
+            double distance = proxiOpera.ReturnDistance(geometryBoundary);
             if (distance < searchRadius)
                 return true;
             else

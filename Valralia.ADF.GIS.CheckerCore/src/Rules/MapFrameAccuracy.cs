@@ -885,8 +885,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             if (GetLBFormMapNum(mapNo, ref startX, ref endX, ref startY, ref endY, ref scale))
             {
                 //定义地理坐标参考
-                ISpatialReferenceFactory failed = new SpatialReferenceEnvironmentClass();
-                IGeographicCoordinateSystem GeoSRef = failed.CreateGeographicCoordinateSystem((int)esriSRGeoCSType.esriSRGeoCS_Xian1980);
+                ISpatialReferenceFactory pSrfactory = new SpatialReferenceEnvironmentClass();
+                IGeographicCoordinateSystem GeoSRef = pSrfactory.CreateGeographicCoordinateSystem((int)esriSRGeoCSType.esriSRGeoCS_Xian1980);
 
 
                 ISpatialReference ISpatialRef = (ISpatialReference)GeoSRef;
@@ -1217,7 +1217,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 //Unit,线性单位
                 double pUnitValue = 1;
                 object missing = System.Reflection.Missing.Value;
-                string unitnameIs = "Meter" as string;
+                string unitnameIs = "Meter";
 
                 IUnit pUnit = pSrfactory.CreateUnit((int)esriSRUnitType.esriSRUnit_Meter);
 
@@ -1304,7 +1304,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 //Unit,线性单位
                 double pUnitValue = 1;
                 object missing = System.Reflection.Missing.Value;
-                string unitnameIs = "Meter" as string;
+                string unitnameIs = "Meter";
 
                 IUnit pUnit = pSrfactory.CreateUnit((int)esriSRUnitType.esriSRUnit_Meter);
 
@@ -1388,7 +1388,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 //Unit,线性单位
                 double pUnitValue = 1;
                 object missing = System.Reflection.Missing.Value;
-                string unitnameIs = "Meter" as string;
+                string unitnameIs = "Meter";
 
                 IUnit pUnit = pSrfactory.CreateUnit((int)esriSRUnitType.esriSRUnit_Meter);
 
@@ -1461,10 +1461,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         {
 
             //定义地理坐标参考
-            ISpatialReferenceFactory failed = new SpatialReferenceEnvironmentClass();
+            ISpatialReferenceFactory pSrfactory = new SpatialReferenceEnvironmentClass();
 
             ISpatialReference ISpatialRef = null;
-            ISpatialRef = failed.CreateGeographicCoordinateSystem((int)esriSRGeoCSType.esriSRGeoCS_Xian1980);
+            ISpatialRef = pSrfactory.CreateGeographicCoordinateSystem((int)esriSRGeoCSType.esriSRGeoCS_Xian1980);
             return ISpatialRef;
 
         }
@@ -1476,10 +1476,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         {
 
             //定义地理坐标参考
-            ISpatialReferenceFactory failed = new SpatialReferenceEnvironmentClass();
+            ISpatialReferenceFactory pSrfactory = new SpatialReferenceEnvironmentClass();
 
             ISpatialReference ISpatialRef = null;
-            ISpatialRef = failed.CreateGeographicCoordinateSystem((int)esriSRGeoCSType.esriSRGeoCS_Beijing1954);
+            ISpatialRef = pSrfactory.CreateGeographicCoordinateSystem((int)esriSRGeoCSType.esriSRGeoCS_Beijing1954);
             return ISpatialRef;
 
 
@@ -1503,13 +1503,13 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 ISpheroid pSpheroid = new SpheroidClass();
                 IDatum pDatum = new DatumClass();
 
-                string gcs2000 = "GCS2000" as string;
+                string gcs2000 = "GCS2000";
                 double pSemiMajorAxis = 6378137;
 
                 double pFalttening = 1 / 298.257222101;
 
                 ((ISpheroidEdit)pSpheroid).DefineEx(gcs2000, null, null, null, ref pSemiMajorAxis, ref pFalttening);
-                ((IDatumEdit)pDatum).DefineEx(gcs2000, null, null, null, (ISpheroid)pSpheroid);
+                ((IDatumEdit)pDatum).DefineEx(gcs2000, null, null, null, pSpheroid);
 
 
                 IUnit pUnit = pSrf.CreateUnit((int)esriSRUnitType.esriSRUnit_Degree);

@@ -130,9 +130,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 IList<IPoint> pPoints = null;
                 for (int i = 0; i < 4; i++)
                 {
-                    IGeometry unionGeo = unionGeometry;
                     num++;                    
-                    pointData = CommonUtil.GetFlagPoint(unionGeo, i); 
+                    pointData = CommonUtil.GetFlagPoint(unionGeometry, i); 
                     //原图层的图廓点
                     pointMap = CommonUtil.GetFlagPoint(mapPolygon, i); 
                     //标准图廓点
@@ -231,13 +230,13 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         }
         
         /// <summary>
-        /// flag follows the corner order used in CheckFeatureClass. Any other value gets a generic
+        /// cornerIndex follows the corner order used in CheckFeatureClass. Any other value gets a generic
         /// label.
         /// </summary>
-        private string GetErrorDesp(int flag, double factPrecision)
+        private string GetErrorDesp(int cornerIndex, double factPrecision)
         {
             string cornerType;
-            switch (flag)
+            switch (cornerIndex)
             {
                 case 0:
                     cornerType = "左下角点";

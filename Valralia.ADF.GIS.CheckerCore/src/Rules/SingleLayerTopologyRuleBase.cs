@@ -102,8 +102,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             try {
                 // Any failure to open the class is logged and returned as null. The caller then
                 // skips that layer instead of stopping.
-                IFeatureClass fClass = pFeatureWk.OpenFeatureClass(className);
-                return fClass;
+                return pFeatureWk.OpenFeatureClass(className);
             } catch (Exception ex) {
                 MIS.Utility.Log.LogHelper.Error.Append(ex);
                 return null;
@@ -301,14 +300,11 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             // already be set by ValidateTopoDataset, which Execute runs first.
             TopologyName = TopologyUtility.GetTopologyName(this);
             List<CheckClass> classList = checkFD.CheckClassList;
-            bool buildTopoSuc = false;
-
             //创建拓扑之前，首先停止编辑
             StopEdit(topoFeatureDataset);
 
             //创建拓扑
-            buildTopoSuc = CreateTopology(topoFeatureDataset, TopologyName, ref currentTopology);
-            return buildTopoSuc;
+            return CreateTopology(topoFeatureDataset, TopologyName, ref currentTopology);
         }
     }
 }

@@ -951,25 +951,25 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
             polygon.SpatialReference = spatialRsysem;
             if (GetLBFormMapNum(MapNumber, ref pLongitude1, ref pLongitude2, ref pLatitude1, ref pLatitude2, ref pScale))
             {
-                IPoint tempPolygon = new PointClass();
-                IPoint tempPolygon2 = new PointClass();
-                IPoint tempPolygon3 = new PointClass();
-                IPoint tempPolygon4 = new PointClass();
-                tempPolygon.PutCoords(pLongitude1, pLatitude1);
+                IPoint swCorner = new PointClass();
+                IPoint nwCorner = new PointClass();
+                IPoint neCorner = new PointClass();
+                IPoint seCorner = new PointClass();
+                swCorner.PutCoords(pLongitude1, pLatitude1);
                 // The corners go south-west, north-west, north-east, south-east and back to the
                 // first point. This is clockwise, the order ArcObjects expects for an outer ring,
                 // and the ring is explicitly closed.
-                tempPolygon2.PutCoords(pLongitude1, pLatitude2);
-                tempPolygon3.PutCoords(pLongitude2, pLatitude2);
-                tempPolygon4.PutCoords(pLongitude2, pLatitude1);
+                nwCorner.PutCoords(pLongitude1, pLatitude2);
+                neCorner.PutCoords(pLongitude2, pLatitude2);
+                seCorner.PutCoords(pLongitude2, pLatitude1);
                 IPointCollection tempPointCollection = new PolygonClass();
                 object o = Type.Missing;
                 object o1 = Type.Missing;
-                tempPointCollection.AddPoint(tempPolygon, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon2, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon3, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon4, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon, ref o, ref o1);
+                tempPointCollection.AddPoint(swCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(nwCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(neCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(seCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(swCorner, ref o, ref o1);
                 polygon = (IPolygon)tempPointCollection;
                 // The polygon cast from the point collection has no spatial reference yet, and
                 // Project needs the source reference set first.
@@ -990,22 +990,22 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
             IPolygon polygon = new PolygonClass();
             if (GetLBFormMapNum(MapNumber, ref pLongitude1, ref pLongitude2, ref pLatitude1, ref pLatitude2, ref pScale))
             {
-                IPoint tempPolygon = new PointClass();
-                IPoint tempPolygon2 = new PointClass();
-                IPoint tempPolygon3 = new PointClass();
-                IPoint tempPolygon4 = new PointClass();
-                tempPolygon.PutCoords(pLongitude1, pLatitude1);
-                tempPolygon2.PutCoords(pLongitude1, pLatitude2);
-                tempPolygon3.PutCoords(pLongitude2, pLatitude2);
-                tempPolygon4.PutCoords(pLongitude2, pLatitude1);
+                IPoint swCorner = new PointClass();
+                IPoint nwCorner = new PointClass();
+                IPoint neCorner = new PointClass();
+                IPoint seCorner = new PointClass();
+                swCorner.PutCoords(pLongitude1, pLatitude1);
+                nwCorner.PutCoords(pLongitude1, pLatitude2);
+                neCorner.PutCoords(pLongitude2, pLatitude2);
+                seCorner.PutCoords(pLongitude2, pLatitude1);
                 IPointCollection tempPointCollection = new PolygonClass();
                 object o = Type.Missing;
                 object o1 = Type.Missing;
-                tempPointCollection.AddPoint(tempPolygon, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon2, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon3, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon4, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon, ref o, ref o1);
+                tempPointCollection.AddPoint(swCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(nwCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(neCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(seCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(swCorner, ref o, ref o1);
                 polygon = (IPolygon)tempPointCollection;
             }
             return polygon;
@@ -1022,22 +1022,22 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
             IPolygon polygon = new PolygonClass();
             if (GetLBFromMapNo2K(MapNumber, out dSWX, out dSWY, out dNEX, out dNEY))
             {
-                IPoint tempPolygon = new PointClass();
-                IPoint tempPolygon2 = new PointClass();
-                IPoint tempPolygon3 = new PointClass();
-                IPoint tempPolygon4 = new PointClass();
-                tempPolygon.PutCoords(dSWX, dSWY);
-                tempPolygon2.PutCoords(dSWX, dNEY);
-                tempPolygon3.PutCoords(dNEX, dNEY);
-                tempPolygon4.PutCoords(dNEX, dSWY);
+                IPoint swCorner = new PointClass();
+                IPoint nwCorner = new PointClass();
+                IPoint neCorner = new PointClass();
+                IPoint seCorner = new PointClass();
+                swCorner.PutCoords(dSWX, dSWY);
+                nwCorner.PutCoords(dSWX, dNEY);
+                neCorner.PutCoords(dNEX, dNEY);
+                seCorner.PutCoords(dNEX, dSWY);
                 IPointCollection tempPointCollection = new PolygonClass();
                 object o = Type.Missing;
                 object o1 = Type.Missing;
-                tempPointCollection.AddPoint(tempPolygon, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon2, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon3, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon4, ref o, ref o1);
-                tempPointCollection.AddPoint(tempPolygon, ref o, ref o1);
+                tempPointCollection.AddPoint(swCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(nwCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(neCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(seCorner, ref o, ref o1);
+                tempPointCollection.AddPoint(swCorner, ref o, ref o1);
                 polygon = (IPolygon)tempPointCollection;
             }
             return polygon;
@@ -1794,8 +1794,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
             string strI;
             string strJ;
             long lAssist;
-            long lAssist0;
-            long lAssist1;
+            long colNo;
+            long rowNo;
             string strAssist;
             double lJianJu;
             double lWeiJu;
@@ -1810,12 +1810,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
                 y += 0.00000001;
                 // The row letter comes from 4° bands (A = 0–4°), and the column from 6° bands with
                 // 31 starting at 0°. 31.9°N, 114.3°E gives H and 50.
-                lAssist1 = (int)(y / 4) + 1;
-                lAssist0 = (int)(x / 6) + 31;
-                char ch = Convert.ToChar(lAssist1 + 64);
+                rowNo = (int)(y / 4) + 1;
+                colNo = (int)(x / 6) + 31;
+                char ch = Convert.ToChar(rowNo + 64);
                 strI = ch.ToString();
-                strJ = lAssist0.ToString("00");
-                if (lAssist0 > 60)
+                strJ = colNo.ToString("00");
+                if (colNo > 60)
                 {
                     return string.Empty;
                 }
@@ -1832,8 +1832,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
                 {
                     // GetInterval succeeds for 1:1,000,000 but leaves the grid size at 0, so only
                     // the letter and column are returned.
-                    string s = strI + strJ;
-                    return s;
+                    return strI + strJ;
                 }
                 else
                 {
@@ -1845,11 +1844,10 @@ namespace Valralia.ADF.GIS.CheckerCore.Utility
                         return string.Empty;
                     }
                     // 根据下面格式生成最终图号
-                    string s1 = strI + strJ +
+                    return strI + strJ +
                            strAssist +
                            x1.ToString("000")
                            + y1.ToString("000");
-                    return s1;
                 }
             }
             catch (Exception e)

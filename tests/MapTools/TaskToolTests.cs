@@ -16,9 +16,9 @@ using Valralia.ADF.GIS.CheckerUI.Private.TaskMgr;
 using Valralia.ADF.GIS.CheckerUI.Runtime.AreaCount;
 using Xunit;
 
-namespace Valralia.Tests.UI3
+namespace Valralia.Tests.MapTools
 {
-    /// <summary>J19-J20 on the task the user opened: its sheet's frame, feature counts and farmland area statistics.</summary>
+    /// <summary>Tools on the task the user opened: its sheet's frame, feature counts and farmland area statistics.</summary>
     public class TaskToolTests : IDisposable
     {
         private readonly string _root = TestData.NewFolder();
@@ -67,10 +67,10 @@ namespace Valralia.Tests.UI3
             new FileCheckTaskOper(string.Empty).SaveTask(_task);
 
             _form = Ui.Start();
-            UI1Data.WhenShown<FormTaskList>(dlg =>
+            WorkAreaData.WhenShown<FormTaskList>(dlg =>
             {
-                foreach (ListViewItem item in UI1Data.All(dlg).OfType<ListView>().First().Items) item.Selected = ((CheckTask)item.Tag).Name == _task.Name;
-                UI1Data.All(dlg).OfType<Button>().First(b => b.Text == "打开").PerformClick();
+                foreach (ListViewItem item in WorkAreaData.All(dlg).OfType<ListView>().First().Items) item.Selected = ((CheckTask)item.Tag).Name == _task.Name;
+                WorkAreaData.All(dlg).OfType<Button>().First(b => b.Text == "打开").PerformClick();
             });
             _form.Buttons["InitSelectTask"].PerformClick();
         }
@@ -88,9 +88,9 @@ namespace Valralia.Tests.UI3
         /// millimetre.
         /// </summary>
         [Fact]
-        public void J19_FrameOfTheTasksSheetIsDrawn()
+        public void FrameOfTheTasksSheetIsDrawn()
         {
-            UI1Data.WhenShown<FormDrawFrameInMap>(dlg => Ui.Find<Button>(dlg, "btnOK").PerformClick());
+            WorkAreaData.WhenShown<FormDrawFrameInMap>(dlg => Ui.Find<Button>(dlg, "btnOK").PerformClick());
             _form.Buttons["InitMapFrameTool"].PerformClick();
 
             ESRI.ArcGIS.Controls.AxMapControl map = _form.MainPanel.Controls.OfType<Valralia.ADF.GIS.CheckerUI.Runtime.UCMapPreviewControl>().Single().UCMapPreview.MainMap;
@@ -109,11 +109,11 @@ namespace Valralia.Tests.UI3
         }
 
         [Fact]
-        public void J20_FeatureCountsMatchTheData()
+        public void FeatureCountsMatchTheData()
         {
             string[][] rows = null;
             string total = null;
-            UI1Data.WhenShown<XtraForm>(dlg =>
+            WorkAreaData.WhenShown<XtraForm>(dlg =>
             {
                 rows = Ui.Find<ListView>(dlg, "lvFeatureCount").Items.Cast<ListViewItem>()
                     .Select(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()).ToArray();
@@ -129,12 +129,12 @@ namespace Valralia.Tests.UI3
         }
 
         [Fact]
-        public void J20_FarmlandAreasMatchTheDataAndExportToExcel()
+        public void FarmlandAreasMatchTheDataAndExportToExcel()
         {
             string folder = Path.Combine(_root, "export");
             Directory.CreateDirectory(folder);
             DataRow shown = null;
-            UI1Data.WhenShown<FormAreaCountEx>(dlg =>
+            WorkAreaData.WhenShown<FormAreaCountEx>(dlg =>
             {
                 shown = ((DataTable)Ui.Find<GridControl>(dlg, "gridControlData").DataSource).Rows[1];
                 WhenFolderDialog(folder);
@@ -163,7 +163,7 @@ namespace Valralia.Tests.UI3
         private static void WhenFolderDialog(string folder)
         {
             Type formType = typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic);
-            UI1Data.WhenShown<Form>(dlg =>
+            WorkAreaData.WhenShown<Form>(dlg =>
             {
                 FolderBrowserDialog owner = (FolderBrowserDialog)formType.GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dlg);
                 owner.SelectedPath = folder;

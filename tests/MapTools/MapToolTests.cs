@@ -14,7 +14,7 @@ using Valralia.ADF.GIS.CheckerUI.Runtime;
 using Valralia.ADF.GIS.OpenDataDialog;
 using Xunit;
 
-namespace Valralia.Tests.UI3
+namespace Valralia.Tests.MapTools
 {
     /// <summary>The main window sized as on a screen, and driving its dialogs.</summary>
     internal static class Ui
@@ -37,10 +37,10 @@ namespace Valralia.Tests.UI3
             form.Dispose();
         }
 
-        public static T Find<T>(Control c, string name) where T : Control => UI1Data.All(c).OfType<T>().First(x => x.Name == name);
+        public static T Find<T>(Control c, string name) where T : Control => WorkAreaData.All(c).OfType<T>().First(x => x.Name == name);
     }
 
-    /// <summary>J14-J19: the map tools of the main window, each run from its ribbon button, on data the user adds.</summary>
+    /// <summary>The map tools of the main window, each run from its ribbon button, on data the user adds.</summary>
     public class MapToolTests : IDisposable
     {
         private readonly FrmMain _form;
@@ -60,7 +60,7 @@ namespace Valralia.Tests.UI3
         private void Click(string button) => _form.Buttons[button].PerformClick();
 
         /// <summary>A dock panel of the work area, by its title.</summary>
-        private Control Panel(string title) => UI1Data.All(_workArea).OfType<Label>().First(l => l.Text == title).Parent.Parent;
+        private Control Panel(string title) => WorkAreaData.All(_workArea).OfType<Label>().First(l => l.Text == title).Parent.Parent;
 
         private static void PressEnter(Control c) =>
             typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { new KeyEventArgs(Keys.Enter) });
@@ -84,14 +84,14 @@ namespace Valralia.Tests.UI3
         /// <summary>Adds data through the open-data dialog as a user does: types the location, picks the names, OK.</summary>
         private void AddData(string location, params string[] names)
         {
-            UI1Data.WhenShown<GwOpenDataDialog>(dlg =>
+            WorkAreaData.WhenShown<GwOpenDataDialog>(dlg =>
             {
-                TextBox path = UI1Data.All(dlg).OfType<TextBox>().Single();
+                TextBox path = WorkAreaData.All(dlg).OfType<TextBox>().Single();
                 path.Text = location;
                 PressEnter(path);
-                ListView list = UI1Data.All(dlg).OfType<ListView>().Single();
+                ListView list = WorkAreaData.All(dlg).OfType<ListView>().Single();
                 foreach (ListViewItem item in list.Items) item.Selected = names.Contains(item.Text);
-                UI1Data.All(dlg).OfType<Button>().Single(b => b.Text == "确定").PerformClick();
+                WorkAreaData.All(dlg).OfType<Button>().Single(b => b.Text == "确定").PerformClick();
             });
             Click("InitAddData");
         }
@@ -100,7 +100,7 @@ namespace Valralia.Tests.UI3
         [Theory]
         [InlineData("data.mdb")]
         [InlineData("shapes")]
-        public void J14_AddDataPutsLayersInMapAndPanelsAndGraphicsFollowTheButtons(string location)
+        public void AddDataPutsLayersInMapAndPanelsAndGraphicsFollowTheButtons(string location)
         {
             string data = MakeData(location);
             bool folder = !location.EndsWith(".mdb");
@@ -119,11 +119,11 @@ namespace Valralia.Tests.UI3
             Click("View_EagleVisible");
             Assert.False(scheme.Visible);
             Assert.True(toc.Visible);
-            Assert.Equal(layers, UI1Data.All(toc).OfType<TreeView>().Single().Nodes.Cast<TreeNode>().Select(n => n.Text));
+            Assert.Equal(layers, WorkAreaData.All(toc).OfType<TreeView>().Single().Nodes.Cast<TreeNode>().Select(n => n.Text));
             Assert.True(eagle.Visible);
-            Assert.Equal(layers.Length, UI1Data.All(eagle).OfType<AxMapControl>().Single().LayerCount);
+            Assert.Equal(layers.Length, WorkAreaData.All(eagle).OfType<AxMapControl>().Single().LayerCount);
             // Closing the legend panel itself releases its button.
-            UI1Data.All(toc).OfType<Button>().Single(b => b.Text == "×").PerformClick();
+            WorkAreaData.All(toc).OfType<Button>().Single(b => b.Text == "×").PerformClick();
             Assert.False(toc.Visible);
             Assert.False(_form.Buttons["View_MapLegendVisible"].Down);
             Assert.True(_form.Buttons["View_EagleVisible"].Down);
@@ -159,7 +159,7 @@ namespace Valralia.Tests.UI3
         [InlineData("click", new[] { "DLTB:1" })]
         [InlineData("box", new[] { "DLTB:1", "XZDW:1" })]
         [InlineData("DLTB", new[] { "DLTB:1" })]
-        public void J15_IdentifyListsTheClickedFeaturesFieldsWithDictionaryAliases(string how, string[] expected)
+        public void IdentifyListsTheClickedFeaturesFieldsWithDictionaryAliases(string how, string[] expected)
         {
             AddData(MakeData(), "DLTB", "XZDW");
             Valralia.ADF.MIS.Core.AppRoot.DB.DoSQL("insert into DICLAYERFIELD(Field_name, Field_alias) values('QSDWMC', '权属单位名称')");
@@ -221,7 +221,7 @@ namespace Valralia.Tests.UI3
             ComboBox layers = Ui.Find<ComboBox>(dlg, "cmbLayer");
             layers.SelectedIndex = layers.Items.IndexOf(layer);
             DoubleClick(Ui.Find<ListBox>(dlg, "lstFields"), field);
-            UI1Data.All(dlg).OfType<Button>().Single(b => b.Text == "=").PerformClick();
+            WorkAreaData.All(dlg).OfType<Button>().Single(b => b.Text == "=").PerformClick();
             Ui.Find<Button>(dlg, "btnUnique").PerformClick();
             DoubleClick(Ui.Find<ListBox>(dlg, "lstValues"), value);
             Assert.Equal(field + " = " + value, Ui.Find<TextBox>(dlg, "txtWhere").Text);
@@ -230,7 +230,7 @@ namespace Valralia.Tests.UI3
         }
 
         [Fact]
-        public void J16_SqlSpatialAndBufferQueriesSelectTheExpectedFeatures()
+        public void SqlSpatialAndBufferQueriesSelectTheExpectedFeatures()
         {
             AddData(MakeData(), "DLTB", "XZDW");
 
@@ -238,7 +238,7 @@ namespace Valralia.Tests.UI3
             Assert.Equal(new[] { 1 }, Selected("DLTB"));
 
             // The points that lie within the selected parcel.
-            UI1Data.WhenShown<Valralia.ADF.GIS.GeoQuery.SpatialQueryDialog>(dlg =>
+            WorkAreaData.WhenShown<Valralia.ADF.GIS.GeoQuery.SpatialQueryDialog>(dlg =>
             {
                 CheckedListBox targets = Ui.Find<CheckedListBox>(dlg, "lstLayers");
                 targets.SetItemChecked(targets.Items.IndexOf("DLTB"), false);
@@ -252,7 +252,7 @@ namespace Valralia.Tests.UI3
             // Within 8 of point 3: the point itself and parcel 2 (5 away), not parcel 1.
             Map.Map.ClearSelection();
             SqlSelect("XZDW", "GB", "'1003'");
-            UI1Data.WhenShown<Valralia.ADF.GIS.GeoQuery.BufferDialog>(dlg =>
+            WorkAreaData.WhenShown<Valralia.ADF.GIS.GeoQuery.BufferDialog>(dlg =>
             {
                 Ui.Find<NumericUpDown>(dlg, "numDistance").Value = 8;
                 Ui.Find<Button>(dlg, "btnOK").PerformClick();
@@ -266,7 +266,7 @@ namespace Valralia.Tests.UI3
         }
 
         [Fact]
-        public void J17_ExportViewWritesTheMapPicture()
+        public void ExportViewWritesTheMapPicture()
         {
             AddData(MakeData(), "DLTB");
             // Without a user the save dialog takes its default answer: 地图视图.jpg in the current folder.
@@ -309,7 +309,7 @@ namespace Valralia.Tests.UI3
         [Theory]
         [InlineData("InitViewPointAngle", "有向点符号配置.ini", "[DXD]\r\nA1 有向点\r\n")]
         [InlineData("InitViewLineAngle", "有向线符号配置.ini", "[DXX]\r\n100 有向线\r\n")]
-        public void J18_DirectionSymbolsAreAddedForTheProfilesCodes(string button, string profile, string text)
+        public void DirectionSymbolsAreAddedForTheProfilesCodes(string button, string profile, string text)
         {
             IWorkspace ws = TestData.NewWorkspace(Path.Combine(_root, "dir.mdb"));
             TestData.AddFeatureClass(ws, "DXD", esriGeometryType.esriGeometryPoint, new[] { TestData.F("GB"), TestData.F("Angle", esriFieldType.esriFieldTypeDouble) },
@@ -346,10 +346,10 @@ namespace Valralia.Tests.UI3
 
         /// <summary>A list holding an invalid sheet number is refused: the dialog stays open and Cancel draws nothing.</summary>
         [Fact]
-        public void J19_InvalidSheetNumberDrawsNoFrame()
+        public void InvalidSheetNumberDrawsNoFrame()
         {
             bool stayedOpen = false;
-            UI1Data.WhenShown<FormDrawFrameInMap>(dlg =>
+            WorkAreaData.WhenShown<FormDrawFrameInMap>(dlg =>
             {
                 Ui.Find<TextBox>(dlg, "txtMapNumbers").Text = "J50D003005 X99Z";
                 Ui.Find<Button>(dlg, "btnOK").PerformClick();

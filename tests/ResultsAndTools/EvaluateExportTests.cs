@@ -14,26 +14,26 @@ using Valralia.ADF.GIS.CheckerUI.Runtime.Evaluate.UI;
 using Valralia.ADF.GIS.CheckerUI.SchemeView;
 using Xunit;
 
-namespace Valralia.Tests.UI2
+namespace Valralia.Tests.ResultsAndTools
 {
-    /// <summary>J8-J11: evaluation, Word statistics, task export and scheme view, each from its ribbon button.</summary>
+    /// <summary>Evaluation, Word statistics, task export and scheme view, each from its ribbon button.</summary>
     public class EvaluateExportTests
     {
-        /// <summary>J8: 质量评价 shows the item's confirmed errors and the deduction score (100 - 2 x 10).</summary>
+        /// <summary>质量评价 shows the item's confirmed errors and the deduction score (100 - 2 x 10).</summary>
         [Fact]
         public void EvaluationShowsScoresFromTheStoredErrors()
         {
-            using (UI2Session s = new UI2Session())
+            using (CheckedTaskSession s = new CheckedTaskSession())
             {
                 s.RunCheck();
                 s.Start();
                 DataTable table = null;
                 string scoreText = null;
-                UI1Data.WhenShown<FormEvaluate>(dlg =>
+                WorkAreaData.WhenShown<FormEvaluate>(dlg =>
                 {
                     UCCheckEvaluate uc = dlg.Controls.OfType<UCCheckEvaluate>().Single();
                     table = uc.QualityTable;
-                    scoreText = UI1Data.All(uc).OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t.Contains("扣分得分"));
+                    scoreText = WorkAreaData.All(uc).OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t.Contains("扣分得分"));
                     dlg.Close();
                 });
                 s.Click("InitEvaluate");
@@ -46,33 +46,33 @@ namespace Valralia.Tests.UI2
         }
 
         /// <summary>
-        /// J8: deductions are floored at 50 (2 errors of type 3 would give 0) and a score under 80
+        /// Deductions are floored at 50 (2 errors of type 3 would give 0) and a score under 80
         /// concludes 不合格.
         /// </summary>
         [Fact]
         public void EvaluationFloorsTheScoreAndFailsTheTask()
         {
-            using (UI2Session s = new UI2Session())
+            using (CheckedTaskSession s = new CheckedTaskSession())
             {
                 s.Task.Scheme.CheckItems[0].ErrorType = enumErrorType.ErrorType3;
                 s.RunCheck();
                 UCCheckEvaluate uc = new UCCheckEvaluate();
                 uc.CheckTaskList = new System.Collections.Generic.List<CheckTask> { s.Task };
                 uc.InitObjects();
-                string scoreText = UI1Data.All(uc).OfType<Label>().Select(l => l.Text).First(t => t.Contains("扣分得分"));
+                string scoreText = WorkAreaData.All(uc).OfType<Label>().Select(l => l.Text).First(t => t.Contains("扣分得分"));
                 Assert.Contains("扣分得分：50.0", scoreText);
                 Assert.Contains("结论：不合格", scoreText);
             }
         }
 
         /// <summary>
-        /// J8: with families nested under one root type (as the shipped scheme nests them) each family
+        /// With families nested under one root type (as the shipped scheme nests them) each family
         /// is scored and charted, with its items listed under it.
         /// </summary>
         [Fact]
         public void EvaluationScoresAndChartsEachNestedFamily()
         {
-            using (UI2Session s = new UI2Session())
+            using (CheckedTaskSession s = new CheckedTaskSession())
             {
                 CheckItemType family = new CheckItemType("面积检查");
                 family.ChildItems.Add(TestData.Item("1002", "图斑面积非空", TestData.NotNullRule(TestData.OpenWorkspace(s.DataPath), "DLTB", "TBMJ")));
@@ -82,11 +82,11 @@ namespace Valralia.Tests.UI2
                 s.RunCheck();
                 s.Start();
                 string[] rows = null, bars = null;
-                UI1Data.WhenShown<FormEvaluate>(dlg =>
+                WorkAreaData.WhenShown<FormEvaluate>(dlg =>
                 {
                     UCCheckEvaluate uc = dlg.Controls.OfType<UCCheckEvaluate>().Single();
                     rows = uc.QualityTable.Rows.Cast<DataRow>().Select(r => r[QualityStatisticUtil.CONST_ELEMENTNAME] + ":" + r[QualityStatisticUtil.CONST_SUBELEMENTMARK]).ToArray();
-                    bars = UI1Data.All(uc).OfType<DevExpress.XtraCharts.ChartControl>().Single().Series[0].Points.Select(p => p.Argument + ":" + p.Values[0]).ToArray();
+                    bars = WorkAreaData.All(uc).OfType<DevExpress.XtraCharts.ChartControl>().Single().Series[0].Points.Select(p => p.Argument + ":" + p.Values[0]).ToArray();
                     dlg.Close();
                 });
                 s.Click("InitEvaluate");
@@ -105,17 +105,17 @@ namespace Valralia.Tests.UI2
             }
         }
 
-        /// <summary>J9: 导出统计表 writes the DLG report into the chosen folder with the task's name and its rule's error count.</summary>
+        /// <summary>导出统计表 writes the DLG report into the chosen folder with the task's name and its rule's error count.</summary>
         [Fact]
         public void Export2WordWritesTheTaskFigures()
         {
-            using (UI2Session s = new UI2Session())
+            using (CheckedTaskSession s = new CheckedTaskSession())
             {
                 s.RunCheck();
                 s.Start();
                 string outDir = Path.Combine(s.Root, "word");
                 Directory.CreateDirectory(outDir);
-                UI2Session.WhenFolderDialog(outDir);
+                CheckedTaskSession.WhenFolderDialog(outDir);
                 s.Click("InitExport2Word");
                 string text = DocText(Path.Combine(outDir, "DLG_" + s.Task.Name + ".doc"));
                 Assert.Contains("项目名称|" + s.Task.Name, text);
@@ -124,7 +124,7 @@ namespace Valralia.Tests.UI2
         }
 
         /// <summary>
-        /// J10: 成果输出 exports the Word statistics of the task into the chosen folder, the located
+        /// 成果输出 exports the Word statistics of the task into the chosen folder, the located
         /// error (the self-intersecting parcel found by AreaNotSelfIntersectCheck) as an error shape,
         /// and the faulty features by layer into a personal geodatabase.
         /// </summary>
@@ -135,18 +135,18 @@ namespace Valralia.Tests.UI2
             {
                 CheckDataset = RulesData.Dataset(RulesData.Class("LXDW", enumFeatureLayerType.FTPolygon))
             });
-            using (UI2Session s = new UI2Session(ws => TestData.AddFeatureClass(ws, "LXDW", esriGeometryType.esriGeometryPolygon,
+            using (CheckedTaskSession s = new CheckedTaskSession(ws => TestData.AddFeatureClass(ws, "LXDW", esriGeometryType.esriGeometryPolygon,
                 new[] { TestData.F("DLMC") }, new object[] { "POLYGON((0 0,10 10,10 0,0 10,0 0))", "b" }), selfIntersect))
             {
                 s.RunCheck();
                 s.Start();
                 string outDir = Path.Combine(s.Root, "out");
                 string log = null;
-                UI1Data.WhenShown<FormTaskExport>(dlg =>
+                WorkAreaData.WhenShown<FormTaskExport>(dlg =>
                 {
                     dlg.OutputFolder = outDir;
                     dlg.SetItemChecked("错误要素按图层（个人数据库）", true);
-                    UI1Data.All(dlg).OfType<Button>().Single(b => b.Text == "导出").PerformClick();
+                    WorkAreaData.All(dlg).OfType<Button>().Single(b => b.Text == "导出").PerformClick();
                     log = dlg.LogText;
                     dlg.Close();
                 });
@@ -167,7 +167,7 @@ namespace Valralia.Tests.UI2
             }
         }
 
-        /// <summary>J10: exporting the same layer twice leaves the source class's fields as they were, and both copies get the error fields once.</summary>
+        /// <summary>Exporting the same layer twice leaves the source class's fields as they were, and both copies get the error fields once.</summary>
         [Fact]
         public void ErrorLayerExportKeepsTheSourceFields()
         {
@@ -184,7 +184,7 @@ namespace Valralia.Tests.UI2
             Assert.Equal(first.Fields.FieldCount, second.Fields.FieldCount);
         }
 
-        /// <summary>J10: the error copy of a layer with no attribute of its own still carries the error's description, rule and layer.</summary>
+        /// <summary>The error copy of a layer with no attribute of its own still carries the error's description, rule and layer.</summary>
         [Fact]
         public void ErrorCopyOfLayerWithoutAttributesKeepsErrorFields()
         {
@@ -202,10 +202,10 @@ namespace Valralia.Tests.UI2
             TransferResult result;
             Assert.True(new ErrorFeatureCopyOp().CopyFeatures(src, tar, errors.Select(), out result));
 
-            Assert.Equal(new object[] { "面自相交", "2001", "LXDW" }, UI4Data.Rows((ESRI.ArcGIS.Geodatabase.ITable)tar, "ErrorDes", "Rule", "LayerName").Single());
+            Assert.Equal(new object[] { "面自相交", "2001", "LXDW" }, DirectCallData.Rows((ESRI.ArcGIS.Geodatabase.ITable)tar, "ErrorDes", "Rule", "LayerName").Single());
         }
 
-        /// <summary>J10: the delineation report's header row 2 holds 划出's 小计 alone and one 其中：耕地 cell over its four columns.</summary>
+        /// <summary>The delineation report's header row 2 holds 划出's 小计 alone and one 其中：耕地 cell over its four columns.</summary>
         [Fact]
         public void AreaReportHeaderJoinsTheFourCultivatedLandCells()
         {
@@ -225,15 +225,15 @@ namespace Valralia.Tests.UI2
             }
         }
 
-        /// <summary>J11: 查看方案 lists the task scheme's category, item and rule.</summary>
+        /// <summary>查看方案 lists the task scheme's category, item and rule.</summary>
         [Fact]
         public void SchemeViewListsTheSchemeItems()
         {
-            using (UI2Session s = new UI2Session())
+            using (CheckedTaskSession s = new CheckedTaskSession())
             {
                 s.Start();
                 string[] nodes = null;
-                UI1Data.WhenShown<FormViewScheme>(dlg =>
+                WorkAreaData.WhenShown<FormViewScheme>(dlg =>
                 {
                     nodes = Flatten(dlg.SchemeTree.Nodes).Select(n => n.Text).ToArray();
                     dlg.Close();

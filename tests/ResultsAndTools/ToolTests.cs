@@ -13,23 +13,23 @@ using Valralia.ADF.GIS.CheckerUI;
 using Valralia.ADF.GIS.CheckerUI.Runtime;
 using Xunit;
 
-namespace Valralia.Tests.UI2
+namespace Valralia.Tests.ResultsAndTools
 {
-    /// <summary>J12, J13, J21, J22: check log, settings, geometry check, DOM edge join.</summary>
+    /// <summary>Check log, settings, geometry check, DOM edge join.</summary>
     public class ToolTests
     {
-        /// <summary>J12: the auto check writes 检查日志.log in the task folder; 检查日志 opens it with notepad.exe.</summary>
+        /// <summary>The auto check writes 检查日志.log in the task folder; 检查日志 opens it with notepad.exe.</summary>
         [Fact]
         public void CheckLogIsWrittenAndOpened()
         {
-            using (UI2Session s = new UI2Session())
+            using (CheckedTaskSession s = new CheckedTaskSession())
             {
                 s.Start();
-                UI1Data.WhenShown<Form>(dlg =>
+                WorkAreaData.WhenShown<Form>(dlg =>
                 {
-                    UCBatchExcuteRuntime run = UI1Data.All(dlg).OfType<UCBatchExcuteRuntime>().Single();
-                    UI1Data.All(run).OfType<Button>().Single(b => b.Text == "开始检查").PerformClick();
-                    UI1Data.All(run).OfType<Button>().Single(b => b.Text == "关闭").PerformClick();
+                    UCBatchExcuteRuntime run = WorkAreaData.All(dlg).OfType<UCBatchExcuteRuntime>().Single();
+                    WorkAreaData.All(run).OfType<Button>().Single(b => b.Text == "开始检查").PerformClick();
+                    WorkAreaData.All(run).OfType<Button>().Single(b => b.Text == "关闭").PerformClick();
                     dlg.Close();
                 }, f => f.Name == "AutoForm");
                 s.Click("InitExcuteAutoCheck");
@@ -57,13 +57,13 @@ namespace Valralia.Tests.UI2
             }
         }
 
-        /// <summary>J12: 帮助 and 质检细则 open the shipped documents.</summary>
+        /// <summary>帮助 and 质检细则 open the shipped documents.</summary>
         [Theory(Skip = "Mono 6.8 on Linux cannot shell-open a non-executable document: Process.Start(file.chm) throws Win32Exception (Access denied) before any handler (xdg-open) is started.")]
         [InlineData("InitSysHelp")]
         [InlineData("InitRulesView")]
         public void HelpDocumentsOpen(string button)
         {
-            using (UI2Session s = new UI2Session())
+            using (CheckedTaskSession s = new CheckedTaskSession())
             {
                 s.Start();
                 string bin = Path.Combine(s.Root, "bin");
@@ -86,7 +86,7 @@ namespace Valralia.Tests.UI2
             }
         }
 
-        /// <summary>J13: 环境设置 applies the reference scale to the map and the submit count to Config\SysConfig.ini.</summary>
+        /// <summary>环境设置 applies the reference scale to the map and the submit count to Config\SysConfig.ini.</summary>
         [Fact]
         public void SettingsApplyToMapAndConfig()
         {
@@ -94,16 +94,16 @@ namespace Valralia.Tests.UI2
             string iniBefore = File.Exists(ini) ? File.ReadAllText(ini) : null;
             System.Configuration.Configuration config = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None);
             string configBefore = File.Exists(config.FilePath) ? File.ReadAllText(config.FilePath) : null;
-            using (UI2Session s = new UI2Session())
+            using (CheckedTaskSession s = new CheckedTaskSession())
             {
                 try
                 {
                     s.Start();
                     s.Click("InitSysEnvironmentSetting");
                     FrmSysEnviromentSetting dlg = Application.OpenForms.OfType<FrmSysEnviromentSetting>().Single(f => f.Visible);
-                    UI1Data.All(dlg).OfType<NumericUpDown>().Single(c => c.Name == "spnReferenceScale").Value = 5000;
-                    UI1Data.All(dlg).OfType<NumericUpDown>().Single(c => c.Name == "spnSubmitCount").Value = 321;
-                    UI1Data.All(dlg).OfType<Button>().Single(b => b.Text == "确定").PerformClick();
+                    WorkAreaData.All(dlg).OfType<NumericUpDown>().Single(c => c.Name == "spnReferenceScale").Value = 5000;
+                    WorkAreaData.All(dlg).OfType<NumericUpDown>().Single(c => c.Name == "spnSubmitCount").Value = 321;
+                    WorkAreaData.All(dlg).OfType<Button>().Single(b => b.Text == "确定").PerformClick();
                     Assert.False(dlg.Visible);
                     UCMapPreviewControl workArea = s.Form.MainPanel.Controls.OfType<UCMapPreviewControl>().Single();
                     Assert.Equal(5000, workArea.UCMapPreview.MapControl.MainMap.Map.ReferenceScale);
@@ -119,7 +119,7 @@ namespace Valralia.Tests.UI2
         }
 
         /// <summary>
-        /// J21: 几何检查 runs CheckGeometry over the task's data (a personal geodatabase, or shapefiles
+        /// 几何检查 runs CheckGeometry over the task's data (a personal geodatabase, or shapefiles
         /// named with .shp); 几何检查结果 lists the self-intersecting parcel.
         /// </summary>
         [Theory]
@@ -127,7 +127,7 @@ namespace Valralia.Tests.UI2
         [InlineData("shapes", 1)] // shapefile FIDs start at 0
         public void GeometryCheckListsTheSelfIntersectingPolygon(string dataName, int featureId)
         {
-            using (UI2Session s = new UI2Session(dataName, ws => TestData.AddFeatureClass(ws, "LXDW", esriGeometryType.esriGeometryPolygon,
+            using (CheckedTaskSession s = new CheckedTaskSession(dataName, ws => TestData.AddFeatureClass(ws, "LXDW", esriGeometryType.esriGeometryPolygon,
                 new[] { TestData.F("DLMC") },
                 new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "a" },
                 new object[] { "POLYGON((0 0,10 10,10 0,0 10,0 0))", "b" })))
@@ -144,11 +144,11 @@ namespace Valralia.Tests.UI2
             }
         }
 
-        /// <summary>J22: the DOM edge-join control opens with the folder's two images as raster layers and finds their join.</summary>
+        /// <summary>The DOM edge-join control opens with the folder's two images as raster layers and finds their join.</summary>
         [Fact]
         public void DomJoinControlOpensWithTheRasterLayers()
         {
-            using (UI2Session s = new UI2Session())
+            using (CheckedTaskSession s = new CheckedTaskSession())
             {
                 s.Start();
                 string dom = Path.Combine(s.Root, "dom");
@@ -160,7 +160,7 @@ namespace Valralia.Tests.UI2
                     File.WriteAllText(Path.Combine(dom, name + ".pgw"), "0.2\n0\n0\n-0.2\n" + x + "\n3.9\n");
                 }
                 MainFormGenerator generator = (MainFormGenerator)typeof(FrmMain).GetField("_generator", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s.Form);
-                UI2Session.WhenFolderDialog(dom);
+                CheckedTaskSession.WhenFolderDialog(dom);
                 generator.ImagesJBCheck();
                 UCDOMJBCheckPro uc = s.Form.MainPanel.Controls.OfType<UCDOMJBCheckPro>().Single();
                 Assert.Equal(new[] { "a.png", "b.png" }, uc.CheckedRasLayers.Cast<IRasterLayer>().Select(l => l.Name).ToArray());

@@ -22,22 +22,22 @@ using Valralia.ADF.GIS.CheckerUI.Runtime.LogManager;
 using Valralia.ADF.MIS.DB.Public;
 using Xunit;
 
-namespace Valralia.Tests.UI4
+namespace Valralia.Tests.DirectCalls
 {
-    /// <summary>J23-J30: public calls of the UI part that the program does not reach.</summary>
-    public class UI4Tests
+    /// <summary>Public calls of the UI part that the program does not reach.</summary>
+    public class DirectCallTests
     {
-        /// <summary>J23: a scheme is named in FormNew, saved, and opened again through the open dialog.</summary>
+        /// <summary>A scheme is named in FormNew, saved, and opened again through the open dialog.</summary>
         [Fact]
         public void SchemeIsCreatedSavedAndOpenedAgain()
         {
             SystemPathUtility.EnsureSysDirectorys();
-            string name = "ui4_" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            string name = "scheme_" + Guid.NewGuid().ToString("N").Substring(0, 6);
             string file = Path.Combine(SystemPathUtility.SchemeFolder.Replace('\\', Path.DirectorySeparatorChar), name + ".ckschm");
             try
             {
                 string created;
-                UI4Data.WhenDialog<FormNew>(f => { f.CheckOMName = name; f.Accept(); });
+                DirectCallData.WhenDialog<FormNew>(f => { f.CheckOMName = name; f.Accept(); });
                 Assert.True(CheckOMUtility.Create(enumCheckOMType.CheckScheme, out created));
                 Assert.Equal(name, created);
 
@@ -45,7 +45,7 @@ namespace Valralia.Tests.UI4
                 Assert.True(File.Exists(file));
                 Assert.Contains(name, CheckOMUtility.GetCheckOMs(enumCheckOMType.CheckScheme));
 
-                UI4Data.WhenFileDialog(file);
+                DirectCallData.WhenFileDialog(file);
                 string opened;
                 CheckScheme scheme = CheckOMUtility.Open<CheckScheme>(enumCheckOMType.CheckScheme, out opened);
                 Assert.Equal(name, opened);
@@ -54,7 +54,7 @@ namespace Valralia.Tests.UI4
             finally { File.Delete(file); }
         }
 
-        /// <summary>J24: a delivery folder with one report missing, one with the wrong batch and a stray file, through both tree builders.</summary>
+        /// <summary>A delivery folder with one report missing, one with the wrong batch and a stray file, through both tree builders.</summary>
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -81,7 +81,7 @@ namespace Valralia.Tests.UI4
             Assert.Contains(tree.ChildNodes, n => n.Name == "*市" && n.VailidFileType == EnumVailidFileType.Miss);
         }
 
-        /// <summary>J24: the batch builder goes through a county folder without a vector folder (its stray file is redundant) and a vector folder whose layer is named by its bare key (a name error).</summary>
+        /// <summary>The batch builder goes through a county folder without a vector folder (its stray file is redundant) and a vector folder whose layer is named by its bare key (a name error).</summary>
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -102,11 +102,11 @@ namespace Valralia.Tests.UI4
                 Assert.Equal(EnumVailidFileType.LayerNameError, ((ValidDirNode)countyNode.ChildNodes.Single(n => n.Name == "1.矢量数据")).ChildNodes.Single(n => n.Name == "XZQ").VailidFileType);
         }
 
-        /// <summary>J24: the main window's structure check, no task open, asks for a delivery folder and shows its tree, each part with its state (layers by the shipped scheme).</summary>
+        /// <summary>The main window's structure check, no task open, asks for a delivery folder and shows its tree, each part with its state (layers by the shipped scheme).</summary>
         [Fact]
         public void StructureCheckShowsMissingRedundantAndMisnamedParts()
         {
-            using (UI2Session session = new UI2Session())
+            using (CheckedTaskSession session = new CheckedTaskSession())
             {
                 string root = Path.Combine(session.Root, "450101南宁第07批基本农田数据库电子成果数据");
                 string docs = Path.Combine(root, "0.省级数据库建设文档");
@@ -115,18 +115,18 @@ namespace Valralia.Tests.UI4
                 File.WriteAllText(Path.Combine(docs, "说明.txt"), "x");
                 IWorkspace ws = TestData.NewWorkspace(Path.Combine(root, "450100南宁市", "450102兴宁区", "1.矢量数据", "4501022020sde.mdb"));
                 TestData.AddFeatureClass(ws, "DLTB", esriGeometryType.esriGeometryPolygon, new[] { TestData.F("DLBM") });
-                session.Form = UI1Data.StartMain();
+                session.Form = WorkAreaData.StartMain();
 
-                UI2Session.WhenFolderDialog(root);
+                CheckedTaskSession.WhenFolderDialog(root);
                 session.Click("CheckDataStructure");
                 FormDataStructureValidity form = Application.OpenForms.OfType<FormDataStructureValidity>().Single();
-                UI4Data.Find<TextBox>(form).Text = "2020";
-                UI4Data.Find<Button>(form).PerformClick();
+                DirectCallData.Find<TextBox>(form).Text = "2020";
+                DirectCallData.Find<Button>(form).PerformClick();
 
                 List<ValidFileSystem> shown = new List<ValidFileSystem>();
                 Action<TreeNodeCollection> collect = null;
                 collect = nodes => { foreach (TreeNode n in nodes) { shown.Add((ValidFileSystem)n.Tag); collect(n.Nodes); } };
-                collect(UI4Data.Find<TreeView>(form).Nodes);
+                collect(DirectCallData.Find<TreeView>(form).Nodes);
                 Assert.Contains(shown, n => n.Name == "450101第07批基本农田数据库预检报告.pdf" && n.VailidFileType == EnumVailidFileType.Miss);
                 Assert.Contains(shown, n => n.Name == "说明.txt" && n.VailidFileType == EnumVailidFileType.More);
                 Assert.Contains(shown, n => n.Name == "450101第08批基本农田数据库建设成果报告.pdf" && n.VailidFileType == EnumVailidFileType.FileNameError);
@@ -134,12 +134,12 @@ namespace Valralia.Tests.UI4
             }
         }
 
-        /// <summary>J23: FormNew refuses a name already saved (in any case) and empty names; a deleted scheme is gone.</summary>
+        /// <summary>FormNew refuses a name already saved (in any case) and empty names; a deleted scheme is gone.</summary>
         [Fact]
         public void UsedSchemeNameIsRefusedAndDeletedSchemeIsGone()
         {
             SystemPathUtility.EnsureSysDirectorys();
-            string name = "Ui4Used_" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            string name = "UsedName_" + Guid.NewGuid().ToString("N").Substring(0, 6);
             string file = Path.Combine(SystemPathUtility.SchemeFolder.Replace('\\', Path.DirectorySeparatorChar), name + ".ckschm");
             try
             {
@@ -164,7 +164,7 @@ namespace Valralia.Tests.UI4
             finally { File.Delete(file); }
         }
 
-        /// <summary>J23: a data model set as default is the default read back.</summary>
+        /// <summary>A data model set as default is the default read back.</summary>
         [Fact]
         public void DefaultModelIsSavedAndReadBack()
         {
@@ -186,7 +186,7 @@ namespace Valralia.Tests.UI4
             }
         }
 
-        /// <summary>J23: the last scheme named in the shipped LastScheme.ini (its name ends with the input type) is loaded for that input.</summary>
+        /// <summary>The last scheme named in the shipped LastScheme.ini (its name ends with the input type) is loaded for that input.</summary>
         [Fact]
         public void LastSchemeIsLoadedForItsInputType()
         {
@@ -196,7 +196,7 @@ namespace Valralia.Tests.UI4
             Assert.Null(Util.LoadScheme(enumInputType.enumVCTFile));
         }
 
-        /// <summary>J24: a wrong root name stops the check; a city folder without counties lacks them; a county folder must share the city's first four digits.</summary>
+        /// <summary>A wrong root name stops the check; a city folder without counties lacks them; a county folder must share the city's first four digits.</summary>
         [Theory]
         [InlineData("450101南宁第7批基本农田数据库电子成果数据", null, null, EnumVailidFileType.FloderNameError)]
         [InlineData("450101南宁第07批基本农田数据库电子成果数据", "450100南宁市", null, EnumVailidFileType.Exist)]
@@ -229,7 +229,7 @@ namespace Valralia.Tests.UI4
             Assert.Equal(EnumVailidFileType.Miss, cityNode.ChildNodes.Single().VailidFileType);
         }
 
-        /// <summary>J25: a planning sheet's indicator lands in its table with its dictionary code; old rows, the total row and indicators not in the dictionary are not kept.</summary>
+        /// <summary>A planning sheet's indicator lands in its table with its dictionary code; old rows, the total row and indicators not in the dictionary are not kept.</summary>
         [Fact]
         public void ExcelSheetLandsInItsTable()
         {
@@ -257,12 +257,12 @@ namespace Valralia.Tests.UI4
 
             import.GHKZZBB2Mdb(xls, ws, "GHKZZB");
 
-            List<object[]> rows = UI4Data.Rows(((IFeatureWorkspace)ws).OpenTable("T_GHKZZB"), "XZQDM", "ZBLXDM", "MJ");
+            List<object[]> rows = DirectCallData.Rows(((IFeatureWorkspace)ws).OpenTable("T_GHKZZB"), "XZQDM", "ZBLXDM", "MJ");
             Assert.Single(rows);
             Assert.Equal(new object[] { "450101", "101", 1200.0 }, rows[0]);
         }
 
-        /// <summary>J25: in the main indicator sheet a name or attribute not in the dictionary skips only its row or field; the rows after it are stored.</summary>
+        /// <summary>In the main indicator sheet a name or attribute not in the dictionary skips only its row or field; the rows after it are stored.</summary>
         [Fact]
         public void IndicatorSheetKeepsRowsAfterAnUnknownName()
         {
@@ -270,7 +270,7 @@ namespace Valralia.Tests.UI4
             string xls = Path.Combine(dir, "zykzzb.xls");
             string[][] cells = { new[] { "主要控制指标表" }, new[] { "指标", "基期年", "目标年", "规划目标年", "属性" }, new[] { "", "面积", "面积", "面积", "" },
                 new[] { "未列指标", "1", "2", "3", "约束性" }, new[] { "耕地保有量", "1200", "", "1000", "未列属性" }, new[] { "基本农田保护面积", "900", "850", "800", "约束性" } };
-            UI4Data.WriteSheet(xls, cells);
+            DirectCallData.WriteSheet(xls, cells);
 
             IWorkspace ws = TestData.NewWorkspace(Path.Combine(dir, "gh.mdb"));
             esriFieldType d = esriFieldType.esriFieldTypeDouble;
@@ -289,19 +289,19 @@ namespace Valralia.Tests.UI4
 
             import.TDLYZYTKZBB2Mdb(xls, ws, "ZYKZZB");
 
-            List<object[]> rows = UI4Data.Rows(((IFeatureWorkspace)ws).OpenTable("T_ZYKZZB"), "XZQDM", "ZBDM", "JQNMJ", "JQMBNMJ", "GHMBNMJ", "ZBSXDM");
+            List<object[]> rows = DirectCallData.Rows(((IFeatureWorkspace)ws).OpenTable("T_ZYKZZB"), "XZQDM", "ZBDM", "JQNMJ", "JQMBNMJ", "GHMBNMJ", "ZBSXDM");
             Assert.Equal(2, rows.Count);
             Assert.Equal(new object[] { "450101", "101", 1200.0, 0.0, 1000.0, DBNull.Value }, rows[0]);
             Assert.Equal(new object[] { "450101", "102", 900.0, 850.0, 800.0, "1" }, rows[1]);
         }
 
-        /// <summary>J25: a sheet read with its header row as column names keeps its rows when an area cell is empty.</summary>
+        /// <summary>A sheet read with its header row as column names keeps its rows when an area cell is empty.</summary>
         [Fact]
         public void SheetWithEmptyAreaCellIsRead()
         {
             string xls = Path.Combine(TestData.NewFolder(), "mj.xls");
             string[][] cells = { new[] { "ZBDM", "JQNMJ" }, new[] { "101", "" }, new[] { "102", "12.5" } };
-            UI4Data.WriteSheet(xls, cells);
+            DirectCallData.WriteSheet(xls, cells);
 
             DataTable table = Excel2Mdb.GetExcelTableByComEx(xls, 1);
 
@@ -309,7 +309,7 @@ namespace Valralia.Tests.UI4
             Assert.Equal(new object[] { "101", DBNull.Value, "102", 12.5 }, table.Rows.Cast<DataRow>().SelectMany(r => r.ItemArray).ToArray());
         }
 
-        /// <summary>J26: a personal geodatabase is created and a shapefile's features copied into it, a field renamed by the map.</summary>
+        /// <summary>A personal geodatabase is created and a shapefile's features copied into it, a field renamed by the map.</summary>
         [Fact]
         public void PersonalGeodatabaseReceivesShapefileFeatures()
         {
@@ -332,12 +332,12 @@ namespace Valralia.Tests.UI4
             Assert.Equal(2, CopyOp.CopyFeatures(src, tar, null, map, true));
 
             IFeatureClass back = ((IFeatureWorkspace)TestData.OpenWorkspace(Path.Combine(dir, "new.mdb"))).OpenFeatureClass("DLTB");
-            List<object[]> rows = UI4Data.Rows((ITable)back, "BZ");
+            List<object[]> rows = DirectCallData.Rows((ITable)back, "BZ");
             Assert.Equal(new[] { "水田", "旱地" }, rows.Select(r => r[0]).ToArray());
             Assert.Equal(100.0, ((IArea)back.GetFeature(2).Shape).Area, 6);
         }
 
-        /// <summary>J26: the data tool copies a shapefile into a personal geodatabase class: same-named fields by default, else by the field pairs given.</summary>
+        /// <summary>The data tool copies a shapefile into a personal geodatabase class: same-named fields by default, else by the field pairs given.</summary>
         [Theory]
         [InlineData(null, "水田", "")]
         [InlineData("DLMC>BZ", "", "水田")]
@@ -355,13 +355,13 @@ namespace Valralia.Tests.UI4
 
             Assert.True(DataProcessToolSeal.CopyFeatures(ref src, ref tar, pairs));
 
-            object[] row = UI4Data.Rows((ITable)tar, "DLMC", "BZ").Single();
+            object[] row = DirectCallData.Rows((ITable)tar, "DLMC", "BZ").Single();
             Assert.Equal(expectedDlmc, Convert.ToString(row[0] is DBNull ? "" : row[0]));
             Assert.Equal(expectedBz, Convert.ToString(row[1] is DBNull ? "" : row[1]));
             Assert.Equal(100.0, ((IArea)tar.GetFeature(1).Shape).Area, 6);
         }
 
-        /// <summary>J26: copying or converting a shapefile's features into a personal geodatabase class keeps the values of the fields both hold.</summary>
+        /// <summary>Copying or converting a shapefile's features into a personal geodatabase class keeps the values of the fields both hold.</summary>
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -376,10 +376,10 @@ namespace Valralia.Tests.UI4
 
             Assert.True(convert ? DataProcessToolSeal.ConvertFeature(src, tar) : DataProcessToolSeal.CopyFeatures(ref src, ref tar));
 
-            Assert.Equal(new object[] { "011", "水田", 100.0 }, UI4Data.Rows((ITable)tar, "DLBM", "DLMC", "TBMJ").Single());
+            Assert.Equal(new object[] { "011", "水田", 100.0 }, DirectCallData.Rows((ITable)tar, "DLBM", "DLMC", "TBMJ").Single());
         }
 
-        /// <summary>J26: a personal geodatabase's feature class is converted into a feature dataset of a file geodatabase, with its features and attributes.</summary>
+        /// <summary>A personal geodatabase's feature class is converted into a feature dataset of a file geodatabase, with its features and attributes.</summary>
         [Fact]
         public void GeodatabaseClassIsConvertedIntoAnother()
         {
@@ -393,10 +393,10 @@ namespace Valralia.Tests.UI4
 
             IFeatureClass back = ((IFeatureWorkspace)TestData.OpenWorkspace(Path.Combine(dir, "b.gdb"))).OpenFeatureClass("DLTB2");
             Assert.Equal("JBNT", back.FeatureDataset.Name);
-            Assert.Equal(new[] { "水田", "旱地" }, UI4Data.Rows((ITable)back, "DLMC").Select(r => r[0]).ToArray());
+            Assert.Equal(new[] { "水田", "旱地" }, DirectCallData.Rows((ITable)back, "DLMC").Select(r => r[0]).ToArray());
         }
 
-        /// <summary>J26: converting into a feature dataset the target does not hold puts the class straight into the workspace.</summary>
+        /// <summary>Converting into a feature dataset the target does not hold puts the class straight into the workspace.</summary>
         [Fact]
         public void GeodatabaseClassIsConvertedIntoTheWorkspaceWhenTheDatasetIsMissing()
         {
@@ -409,10 +409,10 @@ namespace Valralia.Tests.UI4
 
             IFeatureClass back = ((IFeatureWorkspace)TestData.OpenWorkspace(Path.Combine(dir, "b.gdb"))).OpenFeatureClass("DLTB2");
             Assert.Null(back.FeatureDataset);
-            Assert.Equal("水田", UI4Data.Rows((ITable)back, "DLMC").Single()[0]);
+            Assert.Equal("水田", DirectCallData.Rows((ITable)back, "DLMC").Single()[0]);
         }
 
-        /// <summary>J27: the stored errors of a check item are listed in the error list and exported to XML from its toolbar.</summary>
+        /// <summary>The stored errors of a check item are listed in the error list and exported to XML from its toolbar.</summary>
         [Fact]
         public void ErrorListExportsStoredErrorsToXml()
         {
@@ -427,8 +427,8 @@ namespace Valralia.Tests.UI4
             {
                 list.ShowErrors("2001", enumCheckErrorType.AutoCheck);
                 Assert.Equal(2, list.Errors.Count);
-                UI4Data.WhenFileDialog(xml);
-                UI4Data.Find<ToolStrip>(list).Items.Cast<ToolStripItem>().Single(i => i.Text == "导出XML").PerformClick();
+                DirectCallData.WhenFileDialog(xml);
+                DirectCallData.Find<ToolStrip>(list).Items.Cast<ToolStripItem>().Single(i => i.Text == "导出XML").PerformClick();
             }
 
             XElement[] errors = XDocument.Load(xml).Root.Elements().ToArray();
@@ -440,7 +440,7 @@ namespace Valralia.Tests.UI4
             Assert.False(File.Exists(Path.Combine(dir, "none.xml")));
         }
 
-        /// <summary>J27: an error of the current task is located: its layer joins the map and the view zooms to the source feature.</summary>
+        /// <summary>An error of the current task is located: its layer joins the map and the view zooms to the source feature.</summary>
         [Fact]
         public void ErrorIsLocatedOnTheMap()
         {
@@ -464,7 +464,7 @@ namespace Valralia.Tests.UI4
             }
         }
 
-        /// <summary>J28: a personal geodatabase table is found by its catalog path and previewed row by row.</summary>
+        /// <summary>A personal geodatabase table is found by its catalog path and previewed row by row.</summary>
         [Fact]
         public void TablePreviewsItsRows()
         {
@@ -480,7 +480,7 @@ namespace Valralia.Tests.UI4
                 preview.Init();
                 preview.SourceTable = table;
                 preview.BoundData();
-                DevExpress.XtraGrid.GridControl grid = UI4Data.Find<DevExpress.XtraGrid.GridControl>(preview);
+                DevExpress.XtraGrid.GridControl grid = DirectCallData.Find<DevExpress.XtraGrid.GridControl>(preview);
                 DataTable shown = ((DataView)grid.DataSource).Table;
                 Assert.Equal(3, shown.Rows.Count);
                 Assert.Equal("450102", shown.Rows[1]["XZQDM"].ToString());
@@ -488,7 +488,7 @@ namespace Valralia.Tests.UI4
             }
         }
 
-        /// <summary>J28: a feature class (personal geodatabase or shapefile) previews its rows, the shape column as its geometry kind.</summary>
+        /// <summary>A feature class (personal geodatabase or shapefile) previews its rows, the shape column as its geometry kind.</summary>
         [Theory]
         [InlineData("data.mdb", EnumCatalogDataType.PGDBFeatureClass, "DLTB")]
         [InlineData("shp", EnumCatalogDataType.Shapefile, "DLTB.shp")]
@@ -508,14 +508,14 @@ namespace Valralia.Tests.UI4
                 preview.Init();
                 preview.SourceTable = table;
                 preview.BoundData();
-                DataTable shown = ((DataView)UI4Data.Find<DevExpress.XtraGrid.GridControl>(preview).DataSource).Table;
+                DataTable shown = ((DataView)DirectCallData.Find<DevExpress.XtraGrid.GridControl>(preview).DataSource).Table;
                 Assert.Equal(new[] { "水田", "旱地" }, shown.Rows.Cast<DataRow>().Select(r => r["DLMC"].ToString()).ToArray());
                 string shapeColumn = ((IFeatureClass)table).ShapeFieldName;
                 Assert.Equal("Polygon", shown.Rows[0][shapeColumn].ToString());
             }
         }
 
-        /// <summary>J29: a raster's properties are exported to the XML file picked in the save dialog.</summary>
+        /// <summary>A raster's properties are exported to the XML file picked in the save dialog.</summary>
         [Fact]
         public void RasterPropertiesExportToXml()
         {
@@ -525,7 +525,7 @@ namespace Valralia.Tests.UI4
             string xml = Path.Combine(dir, "dem.xml");
 
             LocalRasterPropetry prop = new LocalRasterPropetry(ds);
-            UI4Data.WhenFileDialog(xml);
+            DirectCallData.WhenFileDialog(xml);
             prop.ExportToXML();
 
             XElement root = XDocument.Load(xml).Root;
@@ -537,7 +537,7 @@ namespace Valralia.Tests.UI4
             Assert.Equal(new[] { "215", "200", "100", "120" }, new[] { value("上"), value("下"), value("左"), value("右") });
         }
 
-        /// <summary>J29: a projected raster exports its latitude of origin, not its central meridian, as 起始纬度.</summary>
+        /// <summary>A projected raster exports its latitude of origin, not its central meridian, as 起始纬度.</summary>
         [Fact]
         public void ProjectedRasterExportsItsLatitudeOfOrigin()
         {
@@ -548,7 +548,7 @@ namespace Valralia.Tests.UI4
             ((IRasterProps)ds.CreateDefaultRaster()).SpatialReference = new SpatialReferenceEnvironmentClass().CreateProjectedCoordinateSystem(4547);
             string xml = Path.Combine(dir, "dem.xml");
 
-            UI4Data.WhenFileDialog(xml);
+            DirectCallData.WhenFileDialog(xml);
             new LocalRasterPropetry(ds).ExportToXML();
 
             XElement root = XDocument.Load(xml).Root;
@@ -556,7 +556,7 @@ namespace Valralia.Tests.UI4
             Assert.Equal(new[] { "114", "0" }, new[] { value("中央经线"), value("起始纬度") });
         }
 
-        /// <summary>J29: the link-point commands are enabled by the shared helper and delete its points.</summary>
+        /// <summary>The link-point commands are enabled by the shared helper and delete its points.</summary>
         [Fact]
         public void LinkPointCommandsShowAndDeletePoints()
         {
@@ -581,14 +581,14 @@ namespace Valralia.Tests.UI4
             }
         }
 
-        /// <summary>J30: log records are exported to XML and shown in the log result panel.</summary>
+        /// <summary>Log records are exported to XML and shown in the log result panel.</summary>
         [Fact]
         public void LogRecordsExportAndShow()
         {
             string xml = Path.Combine(TestData.NewFolder(), "log.xml");
             LogsManager logs = new LogsManager();
-            logs.LogRecords.Add(new UI4Data.LogRecord { LayerName = "DLTB", LogInfo = "入库3条", ResultLog = "成功", IsSuccessed = true });
-            logs.LogRecords.Add(new UI4Data.LogRecord { LayerName = "XZQ", LogInfo = "入库0条", ResultLog = "字段缺失", IsSuccessed = false });
+            logs.LogRecords.Add(new DirectCallData.LogRecord { LayerName = "DLTB", LogInfo = "入库3条", ResultLog = "成功", IsSuccessed = true });
+            logs.LogRecords.Add(new DirectCallData.LogRecord { LayerName = "XZQ", LogInfo = "入库0条", ResultLog = "字段缺失", IsSuccessed = false });
 
             Assert.True(logs.ExportToXML(xml));
             XElement[] records = XDocument.Load(xml).Root.Elements().ToArray();
@@ -608,7 +608,7 @@ namespace Valralia.Tests.UI4
             }
         }
 
-        /// <summary>J30: a user is added to the UserManager table of a copy of Tasks.mdb and listed.</summary>
+        /// <summary>A user is added to the UserManager table of a copy of Tasks.mdb and listed.</summary>
         [Fact]
         public void UserIsAddedAndListed()
         {
