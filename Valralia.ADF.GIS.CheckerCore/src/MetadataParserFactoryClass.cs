@@ -59,7 +59,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                         }
                         else
                         {
-                            parser = ReflectorOper.CreateExcelParserClass();
+                            parser = ReflectorOper.CreateMDBParserClass();
                         }
                         break;
                     default:

@@ -82,6 +82,27 @@ namespace Valralia.Tests.Core
         }
 
         [Fact]
+        public void MdbMetadataFileIsReadByTheConfiguredMdbParser()
+        {
+            string file = Path.Combine(TestData.NewFolder(), "meta.mdb");
+            TestData.NewWorkspace(file);
+            AccessDBHelper db = new AccessDBHelper { DBPath = file };
+            Assert.True(db.connect());
+            db.DoSQL("CREATE TABLE METADATA (sjmc TEXT(50))");
+            db.DisConnect();
+            XmlConfig config = XmlConfig.Instance(SystemPathUtility.XmlConfigFilePath);
+            config.WriteAttribute("MetadataFileParser", "mdbformatmetadatafilepaser", "assemblyname", "Valralia.ADF.GIS.CheckerCore");
+            config.WriteAttribute("MetadataFileParser", "mdbformatmetadatafilepaser", "namespace", "Valralia.ADF.GIS.CheckerCore");
+            config.WriteAttribute("MetadataFileParser", "mdbformatmetadatafilepaser", "classname", "MDBMetadataParserClass");
+            config.WriteAttribute("MetadataFileParser", "mdbformatmetadatafilepaser", "default", "false");
+            try
+            {
+                Assert.Equal(new[] { "SJMC" }, MetaDataModelUtility.ImportMetadataTemplate(file).Select(f => f.Name).ToArray());
+            }
+            finally { config.WriteAttribute("MetadataFileParser", "mdbformatmetadatafilepaser", "default", "true"); }
+        }
+
+        [Fact]
         public void MapSheetNumberGivesItsScaleAndCorners()
         {
             Assert.True(MapNoUtil.ValidMapNO("J50G001001", out enumMapScale s));
