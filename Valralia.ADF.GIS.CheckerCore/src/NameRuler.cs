@@ -86,7 +86,9 @@ namespace Valralia.ADF.GIS.CheckerCore
             }
             else
             {
-                clone.CustomNameRuler = this._customNameRuler;
+                clone.CustomNameRuler = new CustomNameRuler(this._customNameRuler.Type, this._customNameRuler.CustomString);
+                clone.CustomNameRuler.Placeholder.Name = this._customNameRuler.Placeholder.Name;
+                clone.CustomNameRuler.Placeholder.Placeholders.AddRange(this._customNameRuler.Placeholder.Placeholders);
             }
 
             return clone;

@@ -102,6 +102,17 @@ namespace Valralia.Tests.DirectCalls
                 Assert.Equal(EnumVailidFileType.LayerNameError, ((ValidDirNode)countyNode.ChildNodes.Single(n => n.Name == "1.矢量数据")).ChildNodes.Single(n => n.Name == "XZQ").VailidFileType);
         }
 
+        /// <summary>A cloned name rule gets its own custom rule: editing the clone's leaves the original as it was.</summary>
+        [Fact]
+        public void ClonedNameRuleKeepsItsOwnCustomRule()
+        {
+            NameRuler original = new NameRuler(EnumCustomNameRulerType.String, "JBNT");
+            NameRuler clone = original.Clone();
+            clone.CustomNameRuler.CustomString = "XZQ";
+            Assert.Equal("JBNT", original.CustomNameRuler.CustomString);
+            Assert.Equal("XZQ", clone.CustomNameRuler.CustomString);
+        }
+
         /// <summary>The main window's structure check, no task open, asks for a delivery folder and shows its tree, each part with its state (layers by the shipped scheme).</summary>
         [Fact]
         public void StructureCheckShowsMissingRedundantAndMisnamedParts()
