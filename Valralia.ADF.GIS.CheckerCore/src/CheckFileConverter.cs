@@ -37,8 +37,9 @@ namespace Valralia.ADF.GIS.CheckerCore
             {
                 if (value is string && value != null)
                 {
-                    //空
-                    return null;
+                    CheckFile checkFile = new CheckFile();
+                    checkFile.FilePath = (string)value;
+                    return checkFile;
                 }
                 return base.ConvertFrom(context, culture, value);            
             }
