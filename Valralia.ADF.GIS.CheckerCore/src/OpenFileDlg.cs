@@ -167,14 +167,24 @@ namespace Valralia.ADF.GIS.CheckerCore
         }
         public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value)
         {
-            if (value is CheckFields)
+            if (value is string)
             {
                 try
                 {
                     string[] fe = ((string)value).Split(';');
                     CheckFields fields = new CheckFields();
-                    //转换为字符
-                    return fields.ToString();
+                    //由字符转换：每段为“类名.字段名”或“字段名”
+                    foreach (string f in fe)
+                    {
+                        if (f.Trim() == "")
+                            continue;
+                        int dot = f.LastIndexOf('.');
+                        CheckField field = new CheckField();
+                        field.CheckClassName = f.Substring(0, Math.Max(dot, 0));
+                        field.Name = f.Substring(dot + 1);
+                        fields.Fields.Add(field);
+                    }
+                    return fields;
                 }
                 catch
                 {
