@@ -266,10 +266,12 @@ namespace Valralia.ADF.GIS.CheckerCore
                 {
                     if (InOrOut == 0)
                     {
-                        arrayFeatures.Add(pCurFeat);
+                        if (FeatureInGeometry(pCurFeat, pMatchGeo))
+                            arrayFeatures.Add(pCurFeat);
                     }
                     else if (InOrOut == 1)
                     {
+                        if (!FeatureInGeometry(pCurFeat, pMatchGeo))
                             arrayFeatures.Add(pCurFeat);
                     }
                     pCurFeat = pfeatcursor.NextFeature();

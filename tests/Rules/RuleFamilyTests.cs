@@ -310,6 +310,23 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new List<string> { "ROAD:-1", "ROAD:2", "ROAD:3" }, RulesData.Run(item));
         }
 
+        /// <summary>Of the features selected near a sheet edge, only those mostly inside (0) or not (1) the sheet frame are kept.</summary>
+        [Fact]
+        public void EdgeMatching_SelectedFeaturesAreSplitByTheSheetFrame()
+        {
+            IWorkspace ws = Mdb(out _);
+            IFeatureClass parcels = RulesData.AddFeatureClass(ws, "PARCEL", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(),
+                "POLYGON((1 1,4 1,4 4,1 4,1 1))", "POLYGON((20 1,24 1,24 4,20 4,20 1))");
+            ISelectionSet selected = parcels.Select(null, esriSelectionType.esriSelectionTypeSnapshot, esriSelectionOption.esriSelectionOptionNormal, null);
+            IGeometry frame = Geometry("POLYGON((0 0,10 0,10 10,0 10,0 0))", esriGeometryType.esriGeometryPolygon);
+            List<IFeature> inside = new List<IFeature>(), outside = new List<IFeature>();
+
+            Assert.True(CommonUtility.GetFeatures(selected, ref inside, 0, frame));
+            Assert.True(CommonUtility.GetFeatures(selected, ref outside, 1, frame));
+            Assert.Equal(new[] { 1 }, inside.ConvertAll(f => f.OID));
+            Assert.Equal(new[] { 2 }, outside.ConvertAll(f => f.OID));
+        }
+
         [Fact]
         public void FileRules_ReportPathsToMissingFiles()
         {
