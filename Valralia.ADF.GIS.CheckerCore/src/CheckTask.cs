@@ -879,7 +879,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 ITopologyContainer topologyContainer = featureDataset as ITopologyContainer;
                 ITopology aTopology = null;
                 IDataset pDataset = null;
-                for (int i = 0; i < topologyContainer.TopologyCount; i++)
+                for (int i = topologyContainer.TopologyCount - 1; i >= 0; i--)
                 {
                     aTopology = topologyContainer.get_Topology(i);
                     if (aTopology == null) continue;

@@ -73,7 +73,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 {
                     IDataset topodataset = null;
                     int topo_count = pTC.TopologyCount;
-                    for (int j = 0; j < topo_count; j++)
+                    for (int j = topo_count - 1; j >= 0; j--)
                     {
                         // Topologies are removed before the subsets, so the classes taking part in
                         // them are no longer bound to a topology when deleted below.

@@ -66,7 +66,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 ESRI.ArcGIS.Geodatabase.ITopologyContainer2 topologyContainer = featureDataset as ESRI.ArcGIS.Geodatabase.ITopologyContainer2;
                 // Every existing topology that reports it can be deleted is removed before the new
                 // one is created. Topologies that cannot be deleted are left in place.
-                for (int index = 0; index < topologyContainer.TopologyCount; index++)
+                for (int index = topologyContainer.TopologyCount - 1; index >= 0; index--)
                 {
                     topo = topologyContainer.get_Topology(index);
                     dataset = (ESRI.ArcGIS.Geodatabase.IDataset)topo;
@@ -2023,7 +2023,7 @@ namespace Valralia.ADF.GIS.CheckerCore
             }
 
             ESRI.ArcGIS.Geodatabase.ITopology pTopo = null;
-            for (int i = 0; i < ntopoIndex; ++i)
+            for (int i = ntopoIndex - 1; i >= 0; --i)
             {
                 pTopo = pTopoCon.get_Topology(i);
                 // DeleteTopology logs its own failures, so one topology that cannot be deleted

@@ -105,6 +105,44 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new List<string> { "ROAD:4", "ROAD:4" }, RulesData.Run(item));
         }
 
+        /// <summary>A feature dataset named dataset holding a line class and the topologies T1 and T2.</summary>
+        static ITopologyContainer TwoTopologies(IWorkspace ws)
+        {
+            ITopologyContainer topologies = (ITopologyContainer)AddFeatureClass(ws, "dataset", "ROAD", Line, new UnknownCoordinateSystemClass(), new (string, esriFieldType)[0]).FeatureDataset;
+            topologies.CreateTopology("T1", 0, -1, "");
+            topologies.CreateTopology("T2", 0, -1, "");
+            return topologies;
+        }
+
+        /// <summary>Creating a topology removes every topology the dataset held, and DeleteAllTopologies removes them all.</summary>
+        [Fact]
+        public void TopologyHelper_RemovesEveryTopologyOfTheDataset()
+        {
+            ITopologyContainer topologies = TwoTopologies(Mdb(out _));
+            TopologyHelper helper = new TopologyHelper();
+
+            Assert.NotNull(helper.CreateTopology((IFeatureDataset)topologies, "T3", 0));
+            Assert.Equal(1, topologies.TopologyCount);
+            topologies.CreateTopology("T4", 0, -1, "");
+            helper.DeleteAllTopologies((IFeatureDataset)topologies);
+            Assert.Equal(0, topologies.TopologyCount);
+        }
+
+        /// <summary>Clearing a topology dataset, or the task's topology database, removes every topology the dataset held.</summary>
+        [Fact]
+        public void TopologyDataset_IsClearedOfEveryTopology()
+        {
+            IWorkspace ws = Mdb(out string root);
+            CheckTask task = RulesData.OpenTask(root, new CheckItem[0]);
+            task.InitTopoWorkspace();
+            ITopologyContainer inData = TwoTopologies(ws), inTask = TwoTopologies(task.TopoWorkspace);
+
+            Assert.True(DataTransferManger.ClearTopolgyDataset("dataset", (IFeatureWorkspace)ws));
+            task.ClearTopology();
+            Assert.Equal(0, inData.TopologyCount);
+            Assert.Equal(0, inTask.TopologyCount);
+        }
+
         [Fact]
         public void GeometryRules_ReportHoles()
         {
