@@ -108,6 +108,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                     this.results.AddRange(featureErrors);
                 }
             }
+            //删除拓扑数据集
+            if (!this.DeleteTopoDataset())
+            {
+                return false;
+            }
             return true;
         }
 

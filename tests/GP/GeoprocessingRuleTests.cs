@@ -43,6 +43,22 @@ namespace Valralia.Tests.GP
             Assert.Equal(new List<string> { layer + ":1" }, RulesData.Run(item));
         }
 
+        /// <summary>A line running over itself is reported, and the topology dataset the rule built is not left in the task's temporary topology database.</summary>
+        [Fact]
+        public void LineNoSelfOverlap_ReportsOverlapAndRemovesItsTopology()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "ROAD", esriGeometryType.esriGeometryPolyline, new UnknownCoordinateSystemClass(), "LINESTRING(0 0,10 0,5 0)", "LINESTRING(0 5,10 5)");
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine);
+            LineNoSelfOverlap rule = new LineNoSelfOverlap { CheckDataset = RulesData.Dataset(road) };
+            CheckItem item = Item("L1", "线自重叠", rule);
+            CheckTask task = RulesData.OpenTask(root, new[] { item }, road);
+            CopyToTopology(task, ws, "ROAD");
+
+            Assert.Equal(new List<string> { "ROAD:1" }, RulesData.Run(item));
+            Assert.False(DataTransferManger.IsExistOfFeatureDataset((IFeatureWorkspace)task.TopoWorkspaceTemp, rule.TopologyDatasetName));
+        }
+
         [Fact]
         public void PointOverCheckTwo_ReportsPointOnAPointOfTheOtherLayer()
         {
