@@ -59,7 +59,8 @@ namespace Valralia.ADF.GIS.CheckerCore
                 else if (pGeo.GeometryType == esriGeometryType.esriGeometryPolyline)//线
                 {
                     IPolyline pPyLn = pGeo as IPolyline;
-                    IPointCollection pPtCol = pPyLn as IPointCollection;
+                    IPointCollection pPtCol = pPolygon as IPointCollection;
+                    pPtCol.AddPointCollection(pPyLn as IPointCollection);
                     for (int i = 0; i < pPtCol.PointCount; i++)
                     {
                         IPoint pPt = pPtCol.get_Point(i);

@@ -365,6 +365,18 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new[] { 2 }, outside.ConvertAll(f => f.OID));
         }
 
+        /// <summary>A line's flat buffer is the polygon between the line and its copy shifted by the distance in x and y; the line itself is left as it was.</summary>
+        [Fact]
+        public void EdgeMatching_FlatBufferOfALineIsAPolygonAndLeavesTheLine()
+        {
+            IGeometry line = Geometry("LINESTRING(0 0,10 0)", Line);
+
+            IPolygon buffer = Assert.IsAssignableFrom<IPolygon>(CommonUtility.BufferFlat(line, 5));
+            Assert.Equal(50, ((IArea)buffer).Area, 6);
+            Assert.Equal(10, ((IPolyline)line).Length, 6);
+            Assert.Equal(0, ((IPolyline)line).FromPoint.X);
+        }
+
         [Fact]
         public void FileRules_ReportPathsToMissingFiles()
         {
