@@ -275,6 +275,23 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new List<string> { "TERL:1", "TERL:2" }, RulesData.Run(item));
         }
 
+        /// <summary>The scarp (1, elevation 100) has contour 110 on its left and 90 on its right; its own elevation is on neither side.</summary>
+        [Fact]
+        public void DirectionOfFeature_ComparesTheContoursBesideAScarpWithoutItsOwnElevation()
+        {
+            IWorkspace ws = Mdb(out string root);
+            AddFeatureClass(ws, "TERL", Line, new[] { F("GB"), F("GC", esriFieldType.esriFieldTypeDouble) }, new object[] { "LINESTRING(0 0,0 30)", "K", 100.0 },
+                new object[] { "LINESTRING(-3 0,-3 30)", "S", 110.0 }, new object[] { "LINESTRING(3 0,3 30)", "S", 90.0 });
+            CheckClass terl = RulesData.Class("TERL", enumFeatureLayerType.FTLine, ("GB", S), ("GC", enumFieldType.FieldTypeDouble));
+            EnumValues codes = new EnumValues();
+            codes.Values["K"] = "K";
+            CheckItem item = Item("E6", "地物朝向", new Valralia.ADF.GIS.CheckerCore.Rules.DLG.TopologyRule.Interact.DirectionOfFeature
+                { ContourLineLayer = terl, ContourValue = 5, ContourValueField = terl["GC"], GBField = terl["GB"], Dictionary = codes });
+            RulesData.OpenTask(root, new[] { item }, terl);
+
+            Assert.Equal(new List<string> { "TERL:1" }, RulesData.Run(item));
+        }
+
         [Fact]
         public void GeoprocessingRules_ReportSelfIntersectingPolygon()
         {

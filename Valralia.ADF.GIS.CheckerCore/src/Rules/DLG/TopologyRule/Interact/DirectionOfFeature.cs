@@ -174,7 +174,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules.DLG.TopologyRule.Interact
                 int oid = ContourLineFeature.OID;
 
                 //获得左边最小值
-                IFeatureCursor featureCursorLeft = GetBufferFeatures(esriBufferConstructionSideEnum.esriBufferLeft, _contourValue, bufferConstruction, ContourLineFeature.Shape, ContourLineClass);
+                IFeatureCursor featureCursorLeft = GetBufferFeatures(esriBufferConstructionSideEnum.esriBufferLeft, _contourValue, bufferConstruction, ContourLineFeature.Shape, ContourLineClass, oid);
                 // A feature is flagged when every elevation within one interval on its left is
                 // strictly higher than every elevation on its right. Example: left {105, 110} and
                 // right {95, 100} give 105 > 100.
@@ -182,7 +182,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules.DLG.TopologyRule.Interact
                 if (System.Runtime.InteropServices.Marshal.IsComObject(featureCursorLeft)) System.Runtime.InteropServices.Marshal.ReleaseComObject(featureCursorLeft);
 
                 //获得右边最大值
-                IFeatureCursor featureCursorRight = GetBufferFeatures(esriBufferConstructionSideEnum.esriBufferRight, _contourValue, bufferConstruction, ContourLineFeature.Shape, ContourLineClass);
+                IFeatureCursor featureCursorRight = GetBufferFeatures(esriBufferConstructionSideEnum.esriBufferRight, _contourValue, bufferConstruction, ContourLineFeature.Shape, ContourLineClass, oid);
                 double maxRightValue = getMaxValue(featureCursorRight, ic);
                 if (System.Runtime.InteropServices.Marshal.IsComObject(featureCursorRight)) System.Runtime.InteropServices.Marshal.ReleaseComObject(featureCursorRight);
 
@@ -263,7 +263,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules.DLG.TopologyRule.Interact
         }
 
 
-        private IFeatureCursor GetBufferFeatures(esriBufferConstructionSideEnum side, Double distance, IBufferConstruction bufferObj, IGeometry geometry, IFeatureClass layer)
+        private IFeatureCursor GetBufferFeatures(esriBufferConstructionSideEnum side, Double distance, IBufferConstruction bufferObj, IGeometry geometry, IFeatureClass layer, int oid)
         {
             ISpatialFilter spatialFilter = new SpatialFilterClass();
             IBufferConstructionProperties properties = bufferObj as IBufferConstructionProperties;
@@ -284,8 +284,9 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules.DLG.TopologyRule.Interact
 
             spatialFilter.Geometry = outputBag.get_Geometry(0);
             spatialFilter.SpatialRel = esriSpatialRelEnum.esriSpatialRelIntersects;
-            // Contours with elevation 0 are also excluded, so 0 cannot serve as a real height.
-            spatialFilter.WhereClause = _contourValueField.Name + " IS NOT NULL AND " + _contourValueField.Name + " <> 0";
+            // Contours with elevation 0 are also excluded, so 0 cannot serve as a real height. The
+            // feature itself lies on both side buffers and is left out.
+            spatialFilter.WhereClause = _contourValueField.Name + " IS NOT NULL AND " + _contourValueField.Name + " <> 0 AND " + layer.OIDFieldName + " <> " + oid;
             return layer.Search(spatialFilter, false);
         }
 
