@@ -394,6 +394,30 @@ namespace Valralia.Tests.Rules
             Assert.Equal(0, ((IPolyline)line).FromPoint.X);
         }
 
+        /// <summary>
+        /// The right neighbour of J50G001001 is stored in zone 38 without its zone number (CM 114E): point 1 has its
+        /// namesake across the shared edge there, point 2 does not; the neighbour keeps its spatial reference.
+        /// </summary>
+        [Fact]
+        public void FeatureJoinUnique_ReadsANeighbourInAnotherSystemWithoutAlteringIt()
+        {
+            string root = NewFolder();
+            ISpatialReferenceFactory3 srf = new SpatialReferenceEnvironmentClass();
+            var name = new[] { F("NAME") };
+            string neighbour = Path.Combine(root, "J50G001002", "J50G001002.mdb");
+            RulesData.AddFeatureClass(NewWorkspace(Path.Combine(root, "J50G001001", "J50G001001.mdb")), "GCP", esriGeometryType.esriGeometryPoint,
+                srf.CreateProjectedCoordinateSystem(4526), name, new object[] { "POINT(38505339 4426200)", "a" }, new object[] { "POINT(38505338.3 4427310)", "b" });
+            RulesData.AddFeatureClass(NewWorkspace(neighbour), "GCP", esriGeometryType.esriGeometryPoint,
+                srf.CreateProjectedCoordinateSystem(4547), name, new object[] { "POINT(505339.9 4426200)", "a" }, new object[] { "POINT(505339.1 4427310)", "c" });
+            CheckClass gcp = RulesData.Class("GCP", enumFeatureLayerType.FTPoint, ("NAME", S));
+            CheckItem item = Item("H3", "邻接图幅要素", new FeatureJoinUnqiue { CheckFields = RulesData.Fields(gcp["NAME"]) });
+            RulesData.OpenTask(root, Path.Combine("J50G001001", "J50G001001.mdb"), new[] { item }, gcp);
+
+            Assert.Equal(new List<string> { "GCP:1" }, RulesData.Run(item));
+            IFeatureClass stored = ((IFeatureWorkspace)OpenWorkspace(neighbour)).OpenFeatureClass("GCP");
+            Assert.Equal(4547, ((IGeoDataset)stored).SpatialReference.FactoryCode);
+        }
+
         [Fact]
         public void FileRules_ReportPathsToMissingFiles()
         {

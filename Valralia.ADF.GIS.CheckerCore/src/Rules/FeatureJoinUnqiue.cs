@@ -226,6 +226,13 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 count = sourcePolyInnerString.Count;
                 // The same filter, with the base layer's where clause, queries the neighbour; this
                 // holds because the neighbour layer was opened under the same layer name.
+                // The band is in the base layer's coordinates; a neighbour stored in another
+                // spatial reference is searched with the band projected into it.
+                if (CommonUtil.IsNeedProject((pOrgFeatureClass as IGeoDataset).SpatialReference, (pTargetFeatClass as IGeoDataset).SpatialReference))
+                {
+                    frameOuterBuffer.SpatialReference = (pOrgFeatureClass as IGeoDataset).SpatialReference;
+                    frameOuterBuffer.Project((pTargetFeatClass as IGeoDataset).SpatialReference);
+                }
                 spatialFilter.Geometry = frameOuterBuffer;
                 List<IFeature> targetPolyInnerString = GetFeaturesByFilter(spatialFilter, pTargetFeatClass);
 
@@ -405,9 +412,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         #endregion
 
         /// <summary>
-        /// Unlike the contour rule, this rewrites the neighbour's stored spatial reference to the
-        /// base one when they differ, changing the neighbour's schema rather than projecting its
-        /// coordinates.
+        /// Like the contour rule, this leaves the neighbour's stored spatial reference as it is;
+        /// CheckNeighboMapExistSameFeature projects the search band into it when they differ.
         /// </summary>
         bool CheckAndAlertSpatial(ref IFeatureClass pClass, ref ISpatialReference pBaseSpatial, string mapNumber)
         {
@@ -418,8 +424,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 {
                     pSpatial = (pClass as IGeoDataset).SpatialReference;
                     if (CommonUtil.IsNeedProject(pBaseSpatial, pSpatial))
-                    {//需要改变相邻图幅的准换系统
-                        AlterSpatialReference(pBaseSpatial, pClass);
+                    {//相邻图幅的坐标系统不同时，只在内存中投影查询范围
                         return true;
                     }
                     else
