@@ -259,6 +259,26 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new List<string> { "TERP:2", "TERP:4" }, RulesData.Run(item));
         }
 
+        /// <summary>
+        /// In longitude and latitude a river bending within a few hundredths of a degree crosses contours 110 and 100
+        /// downhill at steep angles: neither a flow nor a climb error.
+        /// </summary>
+        [Fact]
+        public void RiverFlowDirection_InDegrees_ReportsNoClimbForARiverCrossingContoursSteeply()
+        {
+            IWorkspace ws = Mdb(out string root);
+            ISpatialReference cgcs = new SpatialReferenceEnvironmentClass().CreateGeographicCoordinateSystem(4490);
+            RulesData.AddFeatureClass(ws, "HYDL", Line, cgcs, "LINESTRING(114 39.99,114.01 40,114.005 40.01,114.015 40.02,114.01 40.03)");
+            RulesData.AddFeatureClass(ws, "TERL", Line, cgcs, new[] { F("GC", esriFieldType.esriFieldTypeDouble) },
+                new object[] { "LINESTRING(113.9 40,114.1 40)", 110.0 }, new object[] { "LINESTRING(113.9 40.02,114.1 40.02)", 100.0 });
+            CheckClass hydl = RulesData.Class("HYDL", enumFeatureLayerType.FTLine);
+            CheckClass terl = RulesData.Class("TERL", enumFeatureLayerType.FTLine, ("GC", enumFieldType.FieldTypeDouble));
+            CheckItem item = Item("E4", "水系流向", new RiverFlowDirection { CheckClass = hydl, ElevationField = terl["GC"] });
+            RulesData.OpenTask(root, new[] { item }, hydl, terl);
+
+            Assert.Empty(RulesData.Run(item));
+        }
+
         [Fact]
         public void ContourElevationRule_ChecksTheContoursAfterOneWithoutElevation()
         {

@@ -508,11 +508,11 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             double generalCriterion = 0.3;
             if (polyline.SpatialReference == null || polyline.SpatialReference is IGeographicCoordinateSystem)
             {
-                generalCriterion = 0.3;
+                generalCriterion = 3.5e-06;
             }
             else
             {
-                generalCriterion = 3.5e-06;
+                generalCriterion = 0.3;
             }
 
             IPolyline tmpPolyline = null;
