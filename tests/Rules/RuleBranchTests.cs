@@ -136,6 +136,27 @@ namespace Valralia.Tests.Rules
 
         static CheckTask ApplicationUtilityTask() => Valralia.ADF.GIS.CheckerCore.Utility.ApplicationUtility.CurrentRuntime.CurrentTask;
 
+        /// <summary>要素关系检查 over a date source field and a numeric one: REF row 2 holds a date and a text found in no source row.</summary>
+        [Fact]
+        public void FeatureRelationCheck_QuotesDatesAndReportsTextMatchingNoNumber()
+        {
+            string root = NewFolder();
+            IWorkspace ws = NewWorkspace(Path.Combine(root, "data.mdb"));
+            AddTable(ws, "SRC", new[] { F("D", esriFieldType.esriFieldTypeDate), F("N", esriFieldType.esriFieldTypeInteger) },
+                new object[] { new System.DateTime(2020, 1, 2), 1 });
+            AddTable(ws, "REF", new[] { F("RD", esriFieldType.esriFieldTypeDate), F("RN") },
+                new object[] { new System.DateTime(2020, 1, 2), "1" }, new object[] { new System.DateTime(2021, 5, 6), "abc" });
+            System.Data.DataTable config = new System.Data.DataTable();
+            for (int i = 0; i < 8; i++) config.Columns.Add("C" + i);
+            config.Rows.Add(); config.Rows.Add();
+            config.Rows.Add(null, null, null, "SRC", "D", null, "REF", "RD");
+            config.Rows.Add(null, null, null, "SRC", "N", null, "REF", "RN");
+            CheckItem item = Item("R1", "要素关系", new Valralia.ADF.GIS.CheckerCore.Rules.FeatureRelationCheck { CigTable = new CongigTable { CigTable = config } });
+            RulesData.OpenTask(root, new[] { item });
+
+            Assert.Equal(new List<string> { "REF:2", "REF:2" }, RulesData.Run(item));
+        }
+
         [Fact]
         public void MissingFieldAndEmptyLayer_AreReportedOrSkipped()
         {

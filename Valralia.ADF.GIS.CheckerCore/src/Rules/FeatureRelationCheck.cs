@@ -237,16 +237,22 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                             continue;
                         }
                         string queryStr = string.Empty;
-                        // The literal's form follows the source field type: strings are quoted
-                        // with inner quotes doubled, all other types use the target value's
-                        // ToString text unquoted.
-                        if (curCig.Fields.get_Field(befIndex).Type == esriFieldType.esriFieldTypeString)
+                        // The literal's form follows the source field type: strings and GUIDs are
+                        // quoted with inner quotes doubled, dates go between # signs and numbers
+                        // are written unquoted. A target value that reads as no date or number
+                        // cannot equal the source value, so its clause matches no row.
+                        esriFieldType srcType = curCig.Fields.get_Field(befIndex).Type;
+                        if (srcType == esriFieldType.esriFieldTypeString || srcType == esriFieldType.esriFieldTypeGUID || srcType == esriFieldType.esriFieldTypeGlobalID)
                         {
                             queryStr = curCigFd + " = '" + tarValue.ToString().Replace("'", "''") + "'";
                         }
+                        else if (srcType == esriFieldType.esriFieldTypeDate)
+                        {
+                            queryStr = DateTime.TryParse(tarValue.ToString(), out DateTime dateValue) ? curCigFd + " = #" + dateValue.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "#" : "1 = 0";
+                        }
                         else
                         {
-                            queryStr = curCigFd + " = " + tarValue.ToString();
+                            queryStr = double.TryParse(tarValue.ToString(), out double numberValue) ? curCigFd + " = " + numberValue.ToString(System.Globalization.CultureInfo.InvariantCulture) : "1 = 0";
                         }
                         IQueryFilter filter = new QueryFilterClass();
                         filter.WhereClause = queryStr;
