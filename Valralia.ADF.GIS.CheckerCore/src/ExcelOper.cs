@@ -196,7 +196,7 @@ namespace Valralia.ADF.GIS.CheckerCore
            // The new sheet is added after the last existing one (the After argument), so existing
            // sheets keep their content.
            Worksheet xlSheet = (Worksheet)excelDoc.Sheets.Add(missing, excelDoc.Sheets[excelDoc.Sheets.Count], missing, missing);
-           xlSheet.Name = "";
+           xlSheet.Name = dt.TableName;
            // Start row and column are 1-based Excel coordinates, and the range matches the array
            // size. For example, rowStart 2 and colStart 1 with 3 rows and 4 columns fill A2:D4.
            // Column headers are not written.
@@ -238,7 +238,7 @@ namespace Valralia.ADF.GIS.CheckerCore
            Workbook excelDoc = excelApp.Workbooks.Open(excelPath, missing, missing, missing,
                    missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing);
            Worksheet xlSheet = (Worksheet)excelDoc.Sheets.Add(missing, excelDoc.Sheets[excelDoc.Sheets.Count], missing, missing);
-           xlSheet.Name = "";
+           xlSheet.Name = ((IDataset)dt).Name;
 
            xlSheet.get_Range(xlSheet.Cells[rowStart, colStart], xlSheet.Cells[rowStart + rows - 1, colStart + cols - 1]).Value2 = chr;
 

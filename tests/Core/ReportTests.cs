@@ -105,6 +105,7 @@ namespace Valralia.Tests.Core
                 IWorkbook back = new HSSFWorkbook(fs);
                 Assert.Equal(3, back.NumberOfSheets);
                 Assert.Equal("说明", back.GetSheetName(0));
+                Assert.Equal("ERRORINFO", back.GetSheetName(2));
                 ISheet sheet = back.GetSheetAt(2);
                 Assert.Equal("1001", sheet.GetRow(0).GetCell(0).StringCellValue);
                 Assert.Equal("DLTB", sheet.GetRow(1).GetCell(3).StringCellValue);
