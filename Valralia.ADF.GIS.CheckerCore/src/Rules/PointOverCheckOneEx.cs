@@ -234,6 +234,12 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     {
                         String fidVal = row["FID_" + sourceClsName].ToString();
                         String fid1Val = row["FID_" + sourceClsName + "_1"].ToString();
+                        // An empty filter list means no where clause for the layer. Otherwise a
+                        // pair is reported only when the clause selects its first point.
+                        if (_filterOids.Count > 0 && !_filterOids.Contains(Convert.ToInt32(fidVal)))
+                        {
+                            continue;
+                        }
 
                         CheckError err = new CheckError();
                         // An empty or non-numeric FID makes Convert.ToInt32 throw and ends the
