@@ -438,6 +438,31 @@ namespace Valralia.Tests.Rules
             Assert.Equal(4547, ((IGeoDataset)stored).SpatialReference.FactoryCode);
         }
 
+        /// <summary>
+        /// 下发数据一致性检查: the delivered small parcel 2 lies in the issued parcel, but its buffer holds
+        /// no issued parcel, so parcel 2 is reported (beside the differing feature count).
+        /// </summary>
+        [Fact]
+        public void DataConsistency_ReportsTheDeliveredFeatureThatHoldsNoIssuedFeature()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "PARCEL", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(),
+                "POLYGON((20 20,30 20,30 30,20 30,20 20))", "POLYGON((1 1,2 1,2 2,1 2,1 1))");
+            string issued = Path.Combine(NewFolder(), "issued.mdb");
+            RulesData.AddFeatureClass(NewWorkspace(issued), "PARCEL", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(),
+                "POLYGON((0 0,10 0,10 10,0 10,0 0))");
+            System.Data.DataTable config = new System.Data.DataTable();
+            for (int i = 0; i < 8; i++) config.Columns.Add("C" + i);
+            config.Rows.Add(); config.Rows.Add();
+            config.Rows.Add(null, null, null, "PARCEL", null, null, "PARCEL", null);
+            DataSourceContainer sources = new DataSourceContainer();
+            sources.DataSources.Add(new AccessDataSource { DataFileName = issued });
+            CheckItem item = Item("C1", "下发数据一致性", new DataConsistency { DsContainer = sources, CigTable = new CongigTable { CigTable = config } });
+            RulesData.OpenTask(root, new[] { item });
+
+            Assert.Equal(new List<string> { "PARCEL:-1", "PARCEL:2" }, RulesData.Run(item));
+        }
+
         [Fact]
         public void FileRules_ReportPathsToMissingFiles()
         {

@@ -194,13 +194,13 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 ITopologicalOperator topo1 = nextFeature.Shape as ITopologicalOperator;
                 IGeometry geometry1 = topo1.Buffer(this._tolerance);
                 //以图形套图形,可以解决复杂点的空间精度差异
-                CheckFeature((IFeatureClass)srcFeat.Class, geometry1);
+                CheckFeature((IFeatureClass)srcFeat.Class, geometry1, nextFeature.OID);
             }
                    
             ComReleaser.ReleaseCOMObject(cursor);
         }
         //以图形套图形,可以解决复杂点的空间精度差异
-        private void CheckFeature(IFeatureClass fc,IGeometry geo)
+        private void CheckFeature(IFeatureClass fc,IGeometry geo, int featureOID)
         {
             try
             {
@@ -219,9 +219,9 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                 if (nextFeature == null)
                 {
                     CheckError checkError = new CheckError();
-                    checkError.ErrorDescription = string.Format("要素类{0}中要素ID为{1}的要素与下发数据空间位置不匹配。", fcName, 1);
-                    checkError.ErrorFeatureOID = 1;
-                    checkError.ErrorOldOID = 1;
+                    checkError.ErrorDescription = string.Format("要素类{0}中要素ID为{1}的要素与下发数据空间位置不匹配。", fcName, featureOID);
+                    checkError.ErrorFeatureOID = featureOID;
+                    checkError.ErrorOldOID = featureOID;
                     checkError.LayerName = fcName;
                     checkError.Rule = this;
                     this.results.Add(checkError);
