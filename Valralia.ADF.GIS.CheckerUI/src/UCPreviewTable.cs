@@ -775,7 +775,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 {
                     // Layers are matched by the identity of their feature class object.
                     if (pFeatLayer.FeatureClass != pFeatCls) continue;
-                    break;
+                    return pLayer;
                 }
                 else if (pLayer is IGroupLayer)
                 {
@@ -791,7 +791,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     }
                 }
             }
-            return pLayer;
+            return null;
         }
         #endregion
         /// <summary>

@@ -526,6 +526,31 @@ namespace Valralia.Tests.DirectCalls
             }
         }
 
+        /// <summary>Focusing a previewed feature selects it on no layer when the map shows only another feature class.</summary>
+        [Fact]
+        public void FeaturePreviewSelectsNothingOnALayerOfAnotherClass()
+        {
+            string mdb = Path.Combine(TestData.NewFolder(), "data.mdb");
+            IWorkspace ws = TestData.NewWorkspace(mdb);
+            TestData.AddFeatureClass(ws, "DLTB", esriGeometryType.esriGeometryPolygon, new[] { TestData.F("DLMC") },
+                new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "水田" }, new object[] { "POLYGON((10 0,20 0,20 10,10 10,10 0))", "旱地" });
+            IFeatureClass road = TestData.AddFeatureClass(ws, "ROAD", esriGeometryType.esriGeometryPolyline, new (string, esriFieldType)[0],
+                new object[] { "LINESTRING(0 0,1 1)" }, new object[] { "LINESTRING(1 1,2 2)" });
+
+            using (ESRI.ArcGIS.Controls.AxMapControl map = new ESRI.ArcGIS.Controls.AxMapControl())
+            using (UCPreviewTable preview = new UCPreviewTable())
+            {
+                map.Map.AddLayer(new ESRI.ArcGIS.Carto.FeatureLayerClass { FeatureClass = road });
+                preview.Init();
+                preview.SetMapControl(map);
+                preview.SourceTable = DataPreview.GetTable(Path.Combine(mdb, "DLTB"), EnumCatalogDataType.PGDBFeatureClass);
+                preview.BoundData();
+                ((DevExpress.XtraGrid.Views.Grid.GridView)DirectCallData.Find<DevExpress.XtraGrid.GridControl>(preview).MainView).FocusedRowHandle = 1;
+
+                Assert.Equal(0, map.Map.SelectionCount);
+            }
+        }
+
         /// <summary>A raster's properties are exported to the XML file picked in the save dialog.</summary>
         [Fact]
         public void RasterPropertiesExportToXml()
