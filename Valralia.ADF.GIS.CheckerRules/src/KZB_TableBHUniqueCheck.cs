@@ -166,12 +166,14 @@ namespace Valralia.ADF.GIS.CheckerRules
             if ((checkField.FieldType == enumFieldType.FieldTypeString))//string
             {
                 // String values are quoted, with embedded single quotes doubled. Integer, small
-                // integer, OID and GUID values are inserted unquoted.
+                // integer, double, single, OID and GUID values are inserted unquoted.
                 queryFilter.WhereClause = checkField.Name + " = '" + (value == null ? value : value.Replace("'", "''")) + "'";
             }
             else if ((checkField.FieldType == enumFieldType.FieldTypeOID) ||
                 (checkField.FieldType == enumFieldType.FieldTypeLong) ||
                 (checkField.FieldType == enumFieldType.FieldTypeShort) ||
+                (checkField.FieldType == enumFieldType.FieldTypeDouble) ||
+                (checkField.FieldType == enumFieldType.FieldTypeFloat) ||
                 (checkField.FieldType == enumFieldType.FieldTypeUnknown))//Integer,Double, single
             {
                 queryFilter.WhereClause = checkField.Name + " = " + value;

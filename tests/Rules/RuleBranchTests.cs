@@ -115,6 +115,20 @@ namespace Valralia.Tests.Rules
             Assert.Empty(RulesData.Run(tableItem));
         }
 
+        /// <summary>扩展表编号唯一 over a double field: only the repeated value 1 is reported, not 2 as well.</summary>
+        [Fact]
+        public void ExtensionTableUnique_CountsEachValueOfADoubleField()
+        {
+            string root = NewFolder();
+            AddTable(NewWorkspace(Path.Combine(root, "data.mdb")), "KZB", new[] { F("BH", esriFieldType.esriFieldTypeDouble) },
+                new object[] { 1.0 }, new object[] { 1.0 }, new object[] { 2.0 });
+            CheckTable kzb = RulesData.Table("KZB", ("BH", enumFieldType.FieldTypeDouble));
+            CheckItem item = Item("U1", "扩展表编号唯一", new KZB_TableBHUniqueCheck { CheckFields = RulesData.Fields(kzb["BH"]) });
+            RulesData.OpenTask(root, new[] { item }, kzb);
+
+            Assert.Equal(new List<string> { "KZB:-1" }, RulesData.Run(item));
+        }
+
         [Theory]
         [InlineData("data.mdb", 1)]
         [InlineData("data.gdb", 1)]
