@@ -59,7 +59,8 @@ namespace Valralia.ADF.GIS.CheckerCore
                 else if (pGeo.GeometryType == esriGeometryType.esriGeometryPolyline)//线
                 {
                     IPolyline pPyLn = pGeo as IPolyline;
-                    IPointCollection pPtCol = pPyLn as IPointCollection;
+                    IPointCollection pPtCol = pPolygon as IPointCollection;
+                    pPtCol.AddPointCollection(pPyLn as IPointCollection);
                     for (int i = 0; i < pPtCol.PointCount; i++)
                     {
                         IPoint pPt = pPtCol.get_Point(i);
@@ -266,10 +267,12 @@ namespace Valralia.ADF.GIS.CheckerCore
                 {
                     if (InOrOut == 0)
                     {
-                        arrayFeatures.Add(pCurFeat);
+                        if (FeatureInGeometry(pCurFeat, pMatchGeo))
+                            arrayFeatures.Add(pCurFeat);
                     }
                     else if (InOrOut == 1)
                     {
+                        if (!FeatureInGeometry(pCurFeat, pMatchGeo))
                             arrayFeatures.Add(pCurFeat);
                     }
                     pCurFeat = pfeatcursor.NextFeature();

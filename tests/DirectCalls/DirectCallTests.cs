@@ -102,6 +102,17 @@ namespace Valralia.Tests.DirectCalls
                 Assert.Equal(EnumVailidFileType.LayerNameError, ((ValidDirNode)countyNode.ChildNodes.Single(n => n.Name == "1.矢量数据")).ChildNodes.Single(n => n.Name == "XZQ").VailidFileType);
         }
 
+        /// <summary>A cloned name rule gets its own custom rule: editing the clone's leaves the original as it was.</summary>
+        [Fact]
+        public void ClonedNameRuleKeepsItsOwnCustomRule()
+        {
+            NameRuler original = new NameRuler(EnumCustomNameRulerType.String, "JBNT");
+            NameRuler clone = original.Clone();
+            clone.CustomNameRuler.CustomString = "XZQ";
+            Assert.Equal("JBNT", original.CustomNameRuler.CustomString);
+            Assert.Equal("XZQ", clone.CustomNameRuler.CustomString);
+        }
+
         /// <summary>The main window's structure check, no task open, asks for a delivery folder and shows its tree, each part with its state (layers by the shipped scheme).</summary>
         [Fact]
         public void StructureCheckShowsMissingRedundantAndMisnamedParts()
@@ -512,6 +523,31 @@ namespace Valralia.Tests.DirectCalls
                 Assert.Equal(new[] { "水田", "旱地" }, shown.Rows.Cast<DataRow>().Select(r => r["DLMC"].ToString()).ToArray());
                 string shapeColumn = ((IFeatureClass)table).ShapeFieldName;
                 Assert.Equal("Polygon", shown.Rows[0][shapeColumn].ToString());
+            }
+        }
+
+        /// <summary>Focusing a previewed feature selects it on no layer when the map shows only another feature class.</summary>
+        [Fact]
+        public void FeaturePreviewSelectsNothingOnALayerOfAnotherClass()
+        {
+            string mdb = Path.Combine(TestData.NewFolder(), "data.mdb");
+            IWorkspace ws = TestData.NewWorkspace(mdb);
+            TestData.AddFeatureClass(ws, "DLTB", esriGeometryType.esriGeometryPolygon, new[] { TestData.F("DLMC") },
+                new object[] { "POLYGON((0 0,10 0,10 10,0 10,0 0))", "水田" }, new object[] { "POLYGON((10 0,20 0,20 10,10 10,10 0))", "旱地" });
+            IFeatureClass road = TestData.AddFeatureClass(ws, "ROAD", esriGeometryType.esriGeometryPolyline, new (string, esriFieldType)[0],
+                new object[] { "LINESTRING(0 0,1 1)" }, new object[] { "LINESTRING(1 1,2 2)" });
+
+            using (ESRI.ArcGIS.Controls.AxMapControl map = new ESRI.ArcGIS.Controls.AxMapControl())
+            using (UCPreviewTable preview = new UCPreviewTable())
+            {
+                map.Map.AddLayer(new ESRI.ArcGIS.Carto.FeatureLayerClass { FeatureClass = road });
+                preview.Init();
+                preview.SetMapControl(map);
+                preview.SourceTable = DataPreview.GetTable(Path.Combine(mdb, "DLTB"), EnumCatalogDataType.PGDBFeatureClass);
+                preview.BoundData();
+                ((DevExpress.XtraGrid.Views.Grid.GridView)DirectCallData.Find<DevExpress.XtraGrid.GridControl>(preview).MainView).FocusedRowHandle = 1;
+
+                Assert.Equal(0, map.Map.SelectionCount);
             }
         }
 

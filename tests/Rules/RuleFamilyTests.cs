@@ -105,6 +105,44 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new List<string> { "ROAD:4", "ROAD:4" }, RulesData.Run(item));
         }
 
+        /// <summary>A feature dataset named dataset holding a line class and the topologies T1 and T2.</summary>
+        static ITopologyContainer TwoTopologies(IWorkspace ws)
+        {
+            ITopologyContainer topologies = (ITopologyContainer)AddFeatureClass(ws, "dataset", "ROAD", Line, new UnknownCoordinateSystemClass(), new (string, esriFieldType)[0]).FeatureDataset;
+            topologies.CreateTopology("T1", 0, -1, "");
+            topologies.CreateTopology("T2", 0, -1, "");
+            return topologies;
+        }
+
+        /// <summary>Creating a topology removes every topology the dataset held, and DeleteAllTopologies removes them all.</summary>
+        [Fact]
+        public void TopologyHelper_RemovesEveryTopologyOfTheDataset()
+        {
+            ITopologyContainer topologies = TwoTopologies(Mdb(out _));
+            TopologyHelper helper = new TopologyHelper();
+
+            Assert.NotNull(helper.CreateTopology((IFeatureDataset)topologies, "T3", 0));
+            Assert.Equal(1, topologies.TopologyCount);
+            topologies.CreateTopology("T4", 0, -1, "");
+            helper.DeleteAllTopologies((IFeatureDataset)topologies);
+            Assert.Equal(0, topologies.TopologyCount);
+        }
+
+        /// <summary>Clearing a topology dataset, or the task's topology database, removes every topology the dataset held.</summary>
+        [Fact]
+        public void TopologyDataset_IsClearedOfEveryTopology()
+        {
+            IWorkspace ws = Mdb(out string root);
+            CheckTask task = RulesData.OpenTask(root, new CheckItem[0]);
+            task.InitTopoWorkspace();
+            ITopologyContainer inData = TwoTopologies(ws), inTask = TwoTopologies(task.TopoWorkspace);
+
+            Assert.True(DataTransferManger.ClearTopolgyDataset("dataset", (IFeatureWorkspace)ws));
+            task.ClearTopology();
+            Assert.Equal(0, inData.TopologyCount);
+            Assert.Equal(0, inTask.TopologyCount);
+        }
+
         [Fact]
         public void GeometryRules_ReportHoles()
         {
@@ -221,6 +259,26 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new List<string> { "TERP:2", "TERP:4" }, RulesData.Run(item));
         }
 
+        /// <summary>
+        /// In longitude and latitude a river bending within a few hundredths of a degree crosses contours 110 and 100
+        /// downhill at steep angles: neither a flow nor a climb error.
+        /// </summary>
+        [Fact]
+        public void RiverFlowDirection_InDegrees_ReportsNoClimbForARiverCrossingContoursSteeply()
+        {
+            IWorkspace ws = Mdb(out string root);
+            ISpatialReference cgcs = new SpatialReferenceEnvironmentClass().CreateGeographicCoordinateSystem(4490);
+            RulesData.AddFeatureClass(ws, "HYDL", Line, cgcs, "LINESTRING(114 39.99,114.01 40,114.005 40.01,114.015 40.02,114.01 40.03)");
+            RulesData.AddFeatureClass(ws, "TERL", Line, cgcs, new[] { F("GC", esriFieldType.esriFieldTypeDouble) },
+                new object[] { "LINESTRING(113.9 40,114.1 40)", 110.0 }, new object[] { "LINESTRING(113.9 40.02,114.1 40.02)", 100.0 });
+            CheckClass hydl = RulesData.Class("HYDL", enumFeatureLayerType.FTLine);
+            CheckClass terl = RulesData.Class("TERL", enumFeatureLayerType.FTLine, ("GC", enumFieldType.FieldTypeDouble));
+            CheckItem item = Item("E4", "水系流向", new RiverFlowDirection { CheckClass = hydl, ElevationField = terl["GC"] });
+            RulesData.OpenTask(root, new[] { item }, hydl, terl);
+
+            Assert.Empty(RulesData.Run(item));
+        }
+
         [Fact]
         public void ContourElevationRule_ChecksTheContoursAfterOneWithoutElevation()
         {
@@ -235,6 +293,23 @@ namespace Valralia.Tests.Rules
 
             // The interval comes out 10: contour 1 has no elevation (read as 0) and contour 2 lies between two levels.
             Assert.Equal(new List<string> { "TERL:1", "TERL:2" }, RulesData.Run(item));
+        }
+
+        /// <summary>The scarp (1, elevation 100) has contour 110 on its left and 90 on its right; its own elevation is on neither side.</summary>
+        [Fact]
+        public void DirectionOfFeature_ComparesTheContoursBesideAScarpWithoutItsOwnElevation()
+        {
+            IWorkspace ws = Mdb(out string root);
+            AddFeatureClass(ws, "TERL", Line, new[] { F("GB"), F("GC", esriFieldType.esriFieldTypeDouble) }, new object[] { "LINESTRING(0 0,0 30)", "K", 100.0 },
+                new object[] { "LINESTRING(-3 0,-3 30)", "S", 110.0 }, new object[] { "LINESTRING(3 0,3 30)", "S", 90.0 });
+            CheckClass terl = RulesData.Class("TERL", enumFeatureLayerType.FTLine, ("GB", S), ("GC", enumFieldType.FieldTypeDouble));
+            EnumValues codes = new EnumValues();
+            codes.Values["K"] = "K";
+            CheckItem item = Item("E6", "地物朝向", new Valralia.ADF.GIS.CheckerCore.Rules.DLG.TopologyRule.Interact.DirectionOfFeature
+                { ContourLineLayer = terl, ContourValue = 5, ContourValueField = terl["GC"], GBField = terl["GB"], Dictionary = codes });
+            RulesData.OpenTask(root, new[] { item }, terl);
+
+            Assert.Equal(new List<string> { "TERL:1" }, RulesData.Run(item));
         }
 
         [Fact]
@@ -308,6 +383,84 @@ namespace Valralia.Tests.Rules
 
             // Road 2 unmatched on both sides (the neighbour's as OID -1), road 3 with different attributes; road 1 passes.
             Assert.Equal(new List<string> { "ROAD:-1", "ROAD:2", "ROAD:3" }, RulesData.Run(item));
+        }
+
+        /// <summary>Of the features selected near a sheet edge, only those mostly inside (0) or not (1) the sheet frame are kept.</summary>
+        [Fact]
+        public void EdgeMatching_SelectedFeaturesAreSplitByTheSheetFrame()
+        {
+            IWorkspace ws = Mdb(out _);
+            IFeatureClass parcels = RulesData.AddFeatureClass(ws, "PARCEL", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(),
+                "POLYGON((1 1,4 1,4 4,1 4,1 1))", "POLYGON((20 1,24 1,24 4,20 4,20 1))");
+            ISelectionSet selected = parcels.Select(null, esriSelectionType.esriSelectionTypeSnapshot, esriSelectionOption.esriSelectionOptionNormal, null);
+            IGeometry frame = Geometry("POLYGON((0 0,10 0,10 10,0 10,0 0))", esriGeometryType.esriGeometryPolygon);
+            List<IFeature> inside = new List<IFeature>(), outside = new List<IFeature>();
+
+            Assert.True(CommonUtility.GetFeatures(selected, ref inside, 0, frame));
+            Assert.True(CommonUtility.GetFeatures(selected, ref outside, 1, frame));
+            Assert.Equal(new[] { 1 }, inside.ConvertAll(f => f.OID));
+            Assert.Equal(new[] { 2 }, outside.ConvertAll(f => f.OID));
+        }
+
+        /// <summary>A line's flat buffer is the polygon between the line and its copy shifted by the distance in x and y; the line itself is left as it was.</summary>
+        [Fact]
+        public void EdgeMatching_FlatBufferOfALineIsAPolygonAndLeavesTheLine()
+        {
+            IGeometry line = Geometry("LINESTRING(0 0,10 0)", Line);
+
+            IPolygon buffer = Assert.IsAssignableFrom<IPolygon>(CommonUtility.BufferFlat(line, 5));
+            Assert.Equal(50, ((IArea)buffer).Area, 6);
+            Assert.Equal(10, ((IPolyline)line).Length, 6);
+            Assert.Equal(0, ((IPolyline)line).FromPoint.X);
+        }
+
+        /// <summary>
+        /// The right neighbour of J50G001001 is stored in zone 38 without its zone number (CM 114E): point 1 has its
+        /// namesake across the shared edge there, point 2 does not; the neighbour keeps its spatial reference.
+        /// </summary>
+        [Fact]
+        public void FeatureJoinUnique_ReadsANeighbourInAnotherSystemWithoutAlteringIt()
+        {
+            string root = NewFolder();
+            ISpatialReferenceFactory3 srf = new SpatialReferenceEnvironmentClass();
+            var name = new[] { F("NAME") };
+            string neighbour = Path.Combine(root, "J50G001002", "J50G001002.mdb");
+            RulesData.AddFeatureClass(NewWorkspace(Path.Combine(root, "J50G001001", "J50G001001.mdb")), "GCP", esriGeometryType.esriGeometryPoint,
+                srf.CreateProjectedCoordinateSystem(4526), name, new object[] { "POINT(38505339 4426200)", "a" }, new object[] { "POINT(38505338.3 4427310)", "b" });
+            RulesData.AddFeatureClass(NewWorkspace(neighbour), "GCP", esriGeometryType.esriGeometryPoint,
+                srf.CreateProjectedCoordinateSystem(4547), name, new object[] { "POINT(505339.9 4426200)", "a" }, new object[] { "POINT(505339.1 4427310)", "c" });
+            CheckClass gcp = RulesData.Class("GCP", enumFeatureLayerType.FTPoint, ("NAME", S));
+            CheckItem item = Item("H3", "邻接图幅要素", new FeatureJoinUnqiue { CheckFields = RulesData.Fields(gcp["NAME"]) });
+            RulesData.OpenTask(root, Path.Combine("J50G001001", "J50G001001.mdb"), new[] { item }, gcp);
+
+            Assert.Equal(new List<string> { "GCP:1" }, RulesData.Run(item));
+            IFeatureClass stored = ((IFeatureWorkspace)OpenWorkspace(neighbour)).OpenFeatureClass("GCP");
+            Assert.Equal(4547, ((IGeoDataset)stored).SpatialReference.FactoryCode);
+        }
+
+        /// <summary>
+        /// 下发数据一致性检查: the delivered small parcel 2 lies in the issued parcel, but its buffer holds
+        /// no issued parcel, so parcel 2 is reported (beside the differing feature count).
+        /// </summary>
+        [Fact]
+        public void DataConsistency_ReportsTheDeliveredFeatureThatHoldsNoIssuedFeature()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "PARCEL", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(),
+                "POLYGON((20 20,30 20,30 30,20 30,20 20))", "POLYGON((1 1,2 1,2 2,1 2,1 1))");
+            string issued = Path.Combine(NewFolder(), "issued.mdb");
+            RulesData.AddFeatureClass(NewWorkspace(issued), "PARCEL", esriGeometryType.esriGeometryPolygon, new UnknownCoordinateSystemClass(),
+                "POLYGON((0 0,10 0,10 10,0 10,0 0))");
+            System.Data.DataTable config = new System.Data.DataTable();
+            for (int i = 0; i < 8; i++) config.Columns.Add("C" + i);
+            config.Rows.Add(); config.Rows.Add();
+            config.Rows.Add(null, null, null, "PARCEL", null, null, "PARCEL", null);
+            DataSourceContainer sources = new DataSourceContainer();
+            sources.DataSources.Add(new AccessDataSource { DataFileName = issued });
+            CheckItem item = Item("C1", "下发数据一致性", new DataConsistency { DsContainer = sources, CigTable = new CongigTable { CigTable = config } });
+            RulesData.OpenTask(root, new[] { item });
+
+            Assert.Equal(new List<string> { "PARCEL:-1", "PARCEL:2" }, RulesData.Run(item));
         }
 
         [Fact]
