@@ -118,7 +118,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             List<CheckError> lstFindTopoErrors = new List<CheckError>();
             foreach (CheckClass pCkClass in checkFD.CheckClassList)
             {
-                th.GetTopoErrorFeature(currentTopology, this.topologyRuleType, this, pCkClass.Name, ref lstFindTopoErrors);
+                th.GetTopoErrorFeature(pCkClass, currentTopology, this.topologyRuleType, this, pCkClass.Name, ref lstFindTopoErrors);
                 if (lstFindTopoErrors.Count > 0)
                     results.AddRange(lstFindTopoErrors);
             }
