@@ -1181,7 +1181,9 @@ namespace Valralia.ADF.GIS.CheckerCore
 
                     if (srcFieldIndex != -1)
                     {
-                        err.ErrorOldOID = System.Convert.ToInt32(m_feature.get_Value(srcFieldIndex));
+                        object bsmvalue = m_feature.get_Value(srcFieldIndex);
+                        // ErrorOldOID holds BSM. A null value becomes -1.
+                        err.ErrorOldOID = bsmvalue == System.DBNull.Value ? -1 : System.Convert.ToInt32(bsmvalue);
                     }
 
                     SetErrorExtentKeyValue(ref err, m_feature);
@@ -1448,9 +1450,9 @@ namespace Valralia.ADF.GIS.CheckerCore
 
         public void SetErrorBSMValue(ESRI.ArcGIS.Geodatabase.IFeature feature, ref CheckError error)
         {
-            // -1 stands for "no value". A missing feature (a gap has none), a missing BSM field or
-            // a failed read leaves ErrorFeatureBSM unchanged, and a stored BSM of -1 is treated the
-            // same way. A BSM of 1052 is stored as "1052".
+            // -1 stands for "no value". A missing feature (a gap has none), a missing BSM field,
+            // a failed read or a null BSM leaves ErrorFeatureBSM unchanged, and a stored BSM of -1
+            // is treated the same way. A BSM of 1052 is stored as "1052".
             object value = -1;
 
             int index = feature == null ? -1 : feature.Fields.FindField("BSM");
@@ -1469,7 +1471,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                     value = -1;
                 }
             }
-            if (Convert.ToInt32(value)==-1)
+            if (value == System.DBNull.Value || Convert.ToInt32(value)==-1)
             {
                 return;
             }
@@ -1757,7 +1759,9 @@ namespace Valralia.ADF.GIS.CheckerCore
 
                     if (oidIndex != -1)
                     {
-                        err.ErrorOldOID = Convert.ToInt32(m_feature.get_Value(oidIndex));
+                        object bsmvalue = m_feature.get_Value(oidIndex);
+                        // ErrorOldOID holds BSM. A null value becomes -1.
+                        err.ErrorOldOID = bsmvalue == System.DBNull.Value ? -1 : Convert.ToInt32(bsmvalue);
                     }
 
 

@@ -318,5 +318,21 @@ namespace Valralia.Tests.GP
 
             Assert.Equal(new List<string> { "JBNTBHTB:2" }, RulesData.Run(item));
         }
+
+        /// <summary>A topology error whose origin patch holds a null BSM is still reported, and so are the errors after it.</summary>
+        [Fact]
+        public void AreaCoveredByAreaClass2_ReportsPatchesWithANullBsm()
+        {
+            IWorkspace ws = Mdb(out string root);
+            RulesData.AddFeatureClass(ws, "XZQ", Polygon, new UnknownCoordinateSystemClass(), new[] { F("XZQDM") }, new object[] { Square, "110101001001" });
+            RulesData.AddFeatureClass(ws, "JBNTBHPK", Polygon, new UnknownCoordinateSystemClass(), new[] { F("BSM", esriFieldType.esriFieldTypeInteger) },
+                new object[] { "POLYGON((12 12,14 12,14 14,12 14,12 12))", null }, new object[] { "POLYGON((16 16,18 16,18 18,16 18,16 16))", 2 });
+            CheckClass xzq = RulesData.Class("XZQ", enumFeatureLayerType.FTPolygon), pk = RulesData.Class("JBNTBHPK", enumFeatureLayerType.FTPolygon);
+            CheckItem item = Item("T3", "跨村界", new AreaCoveredByAreaClass2 { OriginDataset = RulesData.Dataset(pk), DestinationClass = xzq });
+            CheckTask task = RulesData.OpenTask(root, new[] { item }, xzq, pk);
+            CopyToTopology(task, ws, "JBNTBHPK", "XZQ");
+
+            Assert.Equal(new List<string> { "JBNTBHPK:1", "JBNTBHPK:2" }, RulesData.Run(item));
+        }
     }
 }
