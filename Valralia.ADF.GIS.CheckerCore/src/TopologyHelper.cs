@@ -449,6 +449,8 @@ namespace Valralia.ADF.GIS.CheckerCore
                     minIDs[0] = topoErrFeat.OriginOID;
                     // The one-element OID array fetches only this error's origin feature, and
                     // NextFeature is called once. true requests a recycling cursor.
+                    // A failed fetch leaves no feature rather than the previous error's.
+                    m_feature = null;
                     resultCursor = pGeoDB.GetFeatures(OriginClass, ref minIDs, true);
                     m_feature = resultCursor.NextFeature();
                     if (m_feature != null)
@@ -699,6 +701,8 @@ namespace Valralia.ADF.GIS.CheckerCore
                     minIDs[0] = topoErrFeat.OriginOID;
                     // Only this error's origin feature is fetched, through a one-element OID array
                     // and a recycling cursor.
+                    // A failed fetch leaves no feature rather than the previous error's.
+                    m_feature = null;
                     resultCursor = pGeoDB.GetFeatures(OriginClass, ref minIDs, true);
                     m_feature = resultCursor.NextFeature();
                     if (m_feature != null)
@@ -939,6 +943,8 @@ namespace Valralia.ADF.GIS.CheckerCore
                     }
                     minIDs = new int[1];
                     minIDs[0] = topoErrFeat.OriginOID;
+                    // A failed fetch leaves no feature rather than the previous error's.
+                    m_feature = null;
                     resultCursor = pGeoDB.GetFeatures(OriginClass, ref minIDs, true);
                     m_feature = resultCursor.NextFeature();
                     // An error whose origin feature can no longer be fetched is also skipped, so
@@ -1374,6 +1380,8 @@ namespace Valralia.ADF.GIS.CheckerCore
                             {
                                 minIDs = new int[1];
                                 minIDs[0] = topoErrFeat.OriginOID;
+                                // A failed fetch leaves no feature rather than the previous error's.
+                                m_feature = null;
                                 resultCursor = pGeoDB.GetFeatures(OriginClass, ref minIDs, true);
                                 m_feature = resultCursor.NextFeature();
 
