@@ -231,5 +231,18 @@ namespace Valralia.Tests.Rules
                 settings.Dispose();
             }
         }
+
+        /// <summary>A feature whose BSM is null gives the promised -1 and leaves the error's BSM unset.</summary>
+        [Fact]
+        public void BsmHelpers_TakeANullBsmAsNoValue()
+        {
+            IFeatureClass fc = AddFeatureClass(NewWorkspace(Path.Combine(NewFolder(), "data.mdb")), "ROAD", esriGeometryType.esriGeometryPolyline,
+                new[] { F("BSM", esriFieldType.esriFieldTypeInteger) }, new object[] { "LINESTRING(0 0,1 1)", null });
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            object[] args = { fc.GetFeature(1), new CheckError() };
+            Assert.Equal(-1, typeof(RuleBase).GetMethod("GetErrorBSMValue", flags).Invoke(new RuleBase(), new[] { args[0] }));
+            typeof(RuleBase).GetMethod("SetErrorBSMValue", flags).Invoke(new RuleBase(), args);
+            Assert.Null(((CheckError)args[1]).ErrorFeatureBSM);
+        }
     }
 }

@@ -1171,8 +1171,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         /// <returns></returns>
         protected int GetErrorBSMValue(IFeature feature)
         {
-            // Returns -1 when the feature has no BSM field or reading it throws; otherwise the
-            // value converted to int.
+            // Returns -1 when the feature has no BSM field, its BSM is null or reading it throws;
+            // otherwise the value converted to int.
             object value = -1;
             int fieldIndex = feature.Fields.FindField("BSM");
             if (fieldIndex < 0)
@@ -1190,7 +1190,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     value = -1;
                 }
             }
-            return Convert.ToInt32(value);
+            return value == DBNull.Value ? -1 : Convert.ToInt32(value);
         }
         /// <summary>
         /// 把错误要素的唯一号赋值给错误对象
@@ -1216,9 +1216,9 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     value = -1;
                 }
             }
-            // A -1 value leaves the error's ErrorFeatureBSM untouched; any other value is stored
-            // as text.
-            if(Convert.ToInt32(value)!=-1)
+            // A -1 or null value leaves the error's ErrorFeatureBSM untouched; any other value is
+            // stored as text.
+            if(value != DBNull.Value && Convert.ToInt32(value)!=-1)
             {
                 error.ErrorFeatureBSM = value.ToString();
             }
