@@ -244,5 +244,22 @@ namespace Valralia.Tests.Rules
             typeof(RuleBase).GetMethod("SetErrorBSMValue", flags).Invoke(new RuleBase(), args);
             Assert.Null(((CheckError)args[1]).ErrorFeatureBSM);
         }
+
+        /// <summary>Rows sharing a merged value get one spanning cell: the second row writes only its own cell.</summary>
+        [Fact]
+        public void HtmlTable_WritesAMergedCellOnlyInTheFirstRowOfItsSpan()
+        {
+            var dt = new System.Data.DataTable();
+            dt.Columns.Add("A");
+            dt.Columns.Add("B");
+            dt.Rows.Add("x", "1");
+            dt.Rows.Add("x", "2");
+            dt.Rows.Add("y", "3");
+            string html = (string)typeof(RuleBase).GetMethod("DataTableToHtmlTable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null,
+                new[] { typeof(System.Data.DataTable), typeof(List<int>) }, null).Invoke(new RuleBase(), new object[] { dt, new List<int> { 0 } });
+            string[] rows = html.Split(new[] { "<tr" }, System.StringSplitOptions.None);
+            Assert.Equal(new[] { 2, 2, 1, 2 }, rows.Skip(1).Select(r => r.Split(new[] { "<td" }, System.StringSplitOptions.None).Length - 1));
+            Assert.Contains("rowspan=2 ", rows[2]);
+        }
     }
 }

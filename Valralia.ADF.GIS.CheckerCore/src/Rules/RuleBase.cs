@@ -1566,8 +1566,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
         }
 
         /// <summary>
-        /// Counts this row plus every later row with the same text in colIndex, contiguous or not.
-        /// From row 0, the values A, B, A give 2. The last row always gives 1.
+        /// Counts this row plus the rows right after it with the same text in colIndex. From row 0,
+        /// the values A, A, B, A give 2. The last row always gives 1.
         /// </summary>
         private int GetRowSpanNum(DataTable dt, int rowIndex, int colIndex)
         {
@@ -1584,6 +1584,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 if (dt.Rows[i][colIndex].ToString() == strRow)
                     rowSpanNum++;
+                else
+                    break;
             }
 
             return rowSpanNum;
@@ -1628,6 +1630,9 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
                     if (rowSpans.Contains(j))
                     {
                         //需要合并
+                        // A cell equal to the one above lies inside that cell's span and is not written.
+                        if (i > 0 && dt.Rows[i - 1][j].ToString() == dt.Rows[i][j].ToString())
+                            continue;
                         int rowSpan = GetRowSpanNum(dt, i, j);
                         sb.Append(@"<td rowspan=" + rowSpan + @" style='border:solid windowtext 1.0pt;border-top:none; padding:0cm 5.4pt 0cm 5.4pt;height:21.65pt'>");
                         sb.Append("<p class=MsoNormal align=center style='text-align:center;text-indent:0cm'><span style='font-size:9.0pt;line-height:150%'>" + dt.Rows[i][j].ToString() + "</span></p>");
