@@ -449,22 +449,16 @@ namespace Valralia.ADF.GIS.CheckerCore
                         pG.Project(pGeo.SpatialReference);
                     }
 
-                    // The line's segments are closed into a polygon so a two-dimensional
-                    // intersection with pGeo can be taken.
-                    ISegmentCollection pNewSG = new PolygonClass();
-                    ISegmentCollection pSG = pG as ISegmentCollection;
-                    pNewSG.AddSegmentCollection(pSG);
-                    IPolygon pPgon = pNewSG as IPolygon;
-                    pPgon.Close();
-
-                    IGeometry pInter = pTopo.Intersect(pPgon, esriGeometryDimension.esriGeometry2Dimension);
+                    // The part of the line within pGeo must be longer than half the line, strictly.
+                    // With a line 10 long, 6 within counts and 5 does not.
+                    IGeometry pInter = pTopo.Intersect(pG, esriGeometryDimension.esriGeometry1Dimension);
                     if (pInter == null)
                         return false;
                     if (pInter.IsEmpty)
                         return false;
 
                     IPolyline pLn = pFea.ShapeCopy as IPolyline;
-                    if (pPgon.Length > pLn.Length * 0.5)
+                    if ((pInter as IPolyline).Length > pLn.Length * 0.5)
                         return true;
 
                 }

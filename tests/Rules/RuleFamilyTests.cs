@@ -508,5 +508,21 @@ namespace Valralia.Tests.Rules
                 Assert.IsAssignableFrom<ESRI.ArcGIS.Carto.IRasterLayer>(uc.ucCheckMap.Map.get_Layer(0));
             }
         }
+
+        /// <summary>A line counts as inside the sheet frame when more than half its length lies within it, straight or bent.</summary>
+        [Fact]
+        public void EdgeMatching_SelectedLinesAreSplitByTheirLengthWithinTheSheetFrame()
+        {
+            IFeatureClass roads = RulesData.AddFeatureClass(Mdb(out _), "ROAD", Line, new UnknownCoordinateSystemClass(),
+                "LINESTRING(1 5,8 5)", "LINESTRING(9 5,11 5,11 8,30 8)", "LINESTRING(2 5,12 5)");
+            ISelectionSet selected = roads.Select(null, esriSelectionType.esriSelectionTypeSnapshot, esriSelectionOption.esriSelectionOptionNormal, null);
+            IGeometry frame = Geometry("POLYGON((0 0,10 0,10 10,0 10,0 0))", esriGeometryType.esriGeometryPolygon);
+            List<IFeature> inside = new List<IFeature>(), outside = new List<IFeature>();
+
+            Assert.True(CommonUtility.GetFeatures(selected, ref inside, 0, frame));
+            Assert.True(CommonUtility.GetFeatures(selected, ref outside, 1, frame));
+            Assert.Equal(new[] { 1, 3 }, inside.ConvertAll(f => f.OID));
+            Assert.Equal(new[] { 2 }, outside.ConvertAll(f => f.OID));
+        }
     }
 }
