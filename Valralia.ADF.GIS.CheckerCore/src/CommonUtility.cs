@@ -78,11 +78,14 @@ namespace Valralia.ADF.GIS.CheckerCore
                 }
                 else if (pGeo.GeometryType == esriGeometryType.esriGeometryPolygon)
                 {
-                    IPointCollection pPtCol = pGeo as IPointCollection;
+                    // A polygon gives a copy shifted by distance in x and y; the polygon passed in
+                    // is left as it was.
+                    IPointCollection pPtCol = (pGeo as IClone).Clone() as IPointCollection;
                     for (int i = 0; i < pPtCol.PointCount; i++)
                     {
                         IPoint pPt = pPtCol.get_Point(i);
                         pPt.PutCoords(pPt.X + distance, pPt.Y + distance);
+                        pPtCol.UpdatePoint(i, pPt);
                     }
                     pPy = pPtCol as IPolygon;
                     return pPy;

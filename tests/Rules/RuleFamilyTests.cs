@@ -524,5 +524,16 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new[] { 1, 3 }, inside.ConvertAll(f => f.OID));
             Assert.Equal(new[] { 2 }, outside.ConvertAll(f => f.OID));
         }
+
+        /// <summary>A polygon's flat buffer is its copy shifted by the distance in x and y; the polygon itself is left as it was.</summary>
+        [Fact]
+        public void EdgeMatching_FlatBufferOfAPolygonIsItsShiftedCopy()
+        {
+            IGeometry square = Geometry("POLYGON((0 0,10 0,10 10,0 10,0 0))", esriGeometryType.esriGeometryPolygon);
+
+            IEnvelope moved = Assert.IsAssignableFrom<IPolygon>(CommonUtility.BufferFlat(square, 5)).Envelope;
+            Assert.Equal(new[] { 5.0, 5.0, 15.0, 15.0 }, new[] { moved.XMin, moved.YMin, moved.XMax, moved.YMax });
+            Assert.Equal(0, square.Envelope.XMin);
+        }
     }
 }
