@@ -372,11 +372,11 @@ namespace Valralia.ADF.GIS.CheckerCore
         /// <returns></returns>
         public static bool IsWhitespaceString(string value)
         {
-            //表达式"^[\f\n\r\t\v]+$"或 表达式 "^[\\f\\n\\r\\t\\v]+$"
-            string patternStr = @"^[\f\n\r\t\v]+$";
-            // Not wrapped in try, so a null value makes Regex.IsMatch throw. The class holds only
-            // form feed, newline, carriage return, tab and vertical tab, so a plain space fails,
-            // as does the empty string.
+            //表达式"^[ \f\n\r\t\v]+$"或 表达式 "^[ \\f\\n\\r\\t\\v]+$"
+            string patternStr = @"^[ \f\n\r\t\v]+$";
+            // Not wrapped in try, so a null value makes Regex.IsMatch throw. The class holds the
+            // space, form feed, newline, carriage return, tab and vertical tab; the empty string
+            // fails.
             if (!Regex.IsMatch(value, patternStr))
             {
                 return false;

@@ -132,5 +132,12 @@ namespace Valralia.Tests.Core
         {
             Assert.False(MapNoUtil.ValidMapNO(mapNo, out enumMapScale s));
         }
+
+        [Fact]
+        public void StringOfSpacesIsWhitespace()
+        {
+            Assert.True(ValueValidationUtility.IsWhitespaceString("   "));
+            Assert.False(ValueValidationUtility.IsWhitespaceString(" a "));
+        }
     }
 }
