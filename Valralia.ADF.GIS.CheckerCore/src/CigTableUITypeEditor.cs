@@ -10,8 +10,8 @@ namespace Valralia.ADF.GIS.CheckerCore
     public class CigTableUITypeEditor : UITypeEditor
     {
         /// <summary>
-        /// One instance is created per editor object, and the same instance is returned on every
-        /// accepted edit.
+        /// Each accepted edit gives a new instance, so a table already given to another property
+        /// is left as it was.
         /// </summary>
         private CongigTable cigTable = new CongigTable();
 
@@ -31,6 +31,7 @@ namespace Valralia.ADF.GIS.CheckerCore
                 if (fTemp.ShowDialog() == DialogResult.OK)
                 {
 
+                    cigTable = new CongigTable();
                     cigTable.CigTable = fTemp.CigTable;
                     cigTable.TableName = "配置信息表";
                     return cigTable;

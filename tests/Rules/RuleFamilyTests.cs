@@ -535,5 +535,22 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new[] { 5.0, 5.0, 15.0, 15.0 }, new[] { moved.XMin, moved.YMin, moved.XMax, moved.YMax });
             Assert.Equal(0, square.Envelope.XMin);
         }
+
+        /// <summary>Configuration tables read in turn through one editor go to their own properties; the first stays when the second is read.</summary>
+        [Fact]
+        public void ConfigTableEditor_GivesEachEditItsOwnTable()
+        {
+            CigTableUITypeEditor editor = new CigTableUITypeEditor();
+            System.Data.DataTable[] read = { new System.Data.DataTable("a"), new System.Data.DataTable("b") };
+            var given = new List<CongigTable>();
+            foreach (System.Data.DataTable table in read)
+            {
+                DirectCallData.WhenDialog<FormExcelToDt>(f => { typeof(FormExcelToDt).GetProperty("CigTable").SetValue(f, table); f.DialogResult = System.Windows.Forms.DialogResult.OK; });
+                given.Add((CongigTable)editor.EditValue(null, null, null));
+            }
+
+            Assert.Same(read[0], given[0].CigTable);
+            Assert.Same(read[1], given[1].CigTable);
+        }
     }
 }
