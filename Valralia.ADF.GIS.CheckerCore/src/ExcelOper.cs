@@ -551,6 +551,14 @@ namespace Valralia.ADF.GIS.CheckerCore
                    names[i - 1] = name;
 
                }
+               workbook.Close(false, System.Type.Missing, System.Type.Missing);
+               try
+               {
+                   apps.Quit(); //ERROR CODE :80010105 
+               }
+               catch (System.Exception ex)
+               {
+               }
                return names;
            }
            catch
@@ -594,6 +602,14 @@ namespace Valralia.ADF.GIS.CheckerCore
                        string name = sheet.Name;
                        names[i - 1] = name;
 
+                   }
+                   workbook.Close(false, System.Type.Missing, System.Type.Missing);
+                   try
+                   {
+                       apps.Quit(); //ERROR CODE :80010105 
+                   }
+                   catch (System.Exception ex)
+                   {
                    }
                    return names;
                }
