@@ -294,6 +294,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     return bReturn;
                 }
                 int ncount = default(int);
+                bool bCreated = true;
                 IWorkspaceEdit pWorkSpaceEdit = workSpace as IWorkspaceEdit;
                 //开始编辑
                 pWorkSpaceEdit.StartEditing(true);
@@ -337,7 +338,9 @@ namespace Valralia.ADF.GIS.CheckerUI
                         if (pFeatureClass == null)
                         {
                             // A null class means the geometry type is unsupported or creation
-                            // failed. The error is dropped.
+                            // failed. The error is dropped; a failed point, line or polygon class,
+                            // as when one of that name is already there, fails the whole fill.
+                            bCreated &= pGeometry.GeometryType != esriGeometryType.esriGeometryPoint && pGeometry.GeometryType != esriGeometryType.esriGeometryPolyline && pGeometry.GeometryType != esriGeometryType.esriGeometryPolygon;
                             continue;
                         }
                         // A new buffered cursor is opened for every error. It is flushed before
@@ -386,7 +389,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                 workSpace = null;
                 pWorkSpaceEdit = null;
                 GC.Collect();
-                bReturn = true;
+                bReturn = bCreated;
             }
             catch (Exception ex)
             {

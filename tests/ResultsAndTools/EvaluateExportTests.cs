@@ -249,5 +249,19 @@ namespace Valralia.Tests.ResultsAndTools
 
         private static System.Collections.Generic.IEnumerable<TreeNode> Flatten(TreeNodeCollection nodes) =>
             nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Flatten(n.Nodes)));
+
+        /// <summary>Error shapes written a second time to the same path report failure, as the class of that name is there already.</summary>
+        [Fact]
+        public void ErrorShapesWrittenAgainToTheSamePathReportFailure()
+        {
+            string shp = Path.Combine(TestData.NewFolder(), "错误图形.shp");
+            ESRI.ArcGIS.Carto.IElement element = new ESRI.ArcGIS.Carto.PolygonElementClass();
+            element.Geometry = TestData.Geometry("POLYGON((0 0,6 0,6 2,0 2,0 0))", esriGeometryType.esriGeometryPolygon);
+            var errors = new System.Collections.Generic.List<ICheckError> { new CheckError { CheckItemName = "面自相交", ErrorLocateInfo = new ErrorLoactionInfo { Element = element } } };
+            ISpatialReference sr = new UnknownCoordinateSystemClass();
+            Assert.Equal(0, new GenerateShapeFile(shp, errors, sr, esriGeometryType.esriGeometryPoint).CreateSpaceData());
+            Assert.Equal(3, new GenerateShapeFile(shp, errors, sr, esriGeometryType.esriGeometryPoint).CreateSpaceData());
+            Assert.Equal(1, ((IFeatureWorkspace)TestData.OpenWorkspace(Path.GetDirectoryName(shp))).OpenFeatureClass("错误图形_gon").FeatureCount(null));
+        }
     }
 }
