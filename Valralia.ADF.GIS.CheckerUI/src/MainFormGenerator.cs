@@ -2725,9 +2725,9 @@ namespace Valralia.ADF.GIS.CheckerUI
 
                     while (pDTInDataset != null)
                     {
-                        // Topologies inside a feature dataset are skipped so only layer-capable
-                        // datasets go into the list.
-                        if (pDTInDataset is ITopology)
+                        // Topologies, relationship classes and other subsets that are not feature
+                        // classes are skipped so only layer-capable datasets go into the list.
+                        if (!(pDTInDataset is IFeatureClass))
                         {
                             pDTInDataset = pEnumDTInDataset.Next();
                             continue;

@@ -356,5 +356,20 @@ namespace Valralia.Tests.WorkArea
             RunAutoCheck();
             Assert.Equal(2, result.Result.Rows.Cast<System.Data.DataRow>().Single(r => (string)r["检查项编号"] == "1001")["错误数"]);
         }
+
+        /// <summary>Loading the task data puts in every feature class of a feature dataset that also holds a table.</summary>
+        [Fact]
+        public void TaskDataLoadsTheFeatureClassesBesideATableInAFeatureDataset()
+        {
+            IWorkspace ws = TestData.OpenWorkspace(_mdb);
+            TestData.AddTable(ws, "QSDW", new[] { TestData.F("QSDWMC") });
+            TestData.AddFeatureClass(ws, "DS", "XZDW", ESRI.ArcGIS.Geometry.esriGeometryType.esriGeometryPolyline, new ESRI.ArcGIS.Geometry.UnknownCoordinateSystemClass(), new (string, esriFieldType)[0]);
+            ws.ExecuteSQL("UPDATE GDB_FeatureClasses SET Dataset = 'DS' WHERE Name = 'QSDW'");
+            NewAndOpenTask();
+            LoadAllData();
+
+            AxMapControl map = WorkArea.UCMapPreview.MainMap;
+            Assert.Equal(new[] { "DLTB", "KZD", "XZDW" }, Enumerable.Range(0, map.LayerCount).Select(i => ((IDataset)((IFeatureLayer)map.get_Layer(i)).FeatureClass).Name).OrderBy(n => n).ToArray());
+        }
     }
 }
