@@ -362,10 +362,11 @@ namespace Valralia.ADF.GIS.CheckerUI
             // The elapsed time comes from Environment.TickCount and is shown in milliseconds.
             long lngStart = System.Environment.TickCount;
             int t = 0;
-            // t is the number of rows already loaded into the grid. Nothing is fetched once it
-            // reaches the total count.
-            t = this.TableMainView.RowCount;
-            this.CurrentRowNum = this.TableMainView.RowCount;
+            // t is the number of rows already loaded into the grid, counted in the loaded table
+            // and not in the view, which a filter or grouping shortens; none before a table is
+            // bound. Nothing is fetched once it reaches the total count.
+            t = this.CurrentDataTable == null ? 0 : this.CurrentDataTable.Rows.Count;
+            this.CurrentRowNum = t;
             if (t < TableRowCount)
             {
                 DataTable tempDatatable = new DataTable();
@@ -392,7 +393,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                         {
                             GetDataFormITable(pCurTable, ref tempDatatable, t + 1, 10000);
                             this.CurrentDataTable = MergeTwoTable(CurrentDataTable, tempDatatable);
-                            t = this.TableMainView.RowCount;
+                            t = this.CurrentDataTable.Rows.Count;
                             tempDatatable.Rows.Clear();
                         }
                     }
@@ -400,7 +401,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     {
                         GetDataFormITable(pCurTable, ref tempDatatable, t + 1, TableRowCount);
                         this.CurrentDataTable = MergeTwoTable(CurrentDataTable, tempDatatable);
-                        t = this.TableMainView.RowCount;
+                        t = this.CurrentDataTable.Rows.Count;
                         tempDatatable.Rows.Clear();
                     }
                     e.Button.Enabled = true;
@@ -423,14 +424,14 @@ namespace Valralia.ADF.GIS.CheckerUI
                             tempDatatable = this.EmptyDataTable.Clone();
                             GetDataFormITable(pCurTable, ref tempDatatable, t + 1, 10);
                             this.CurrentDataTable = MergeTwoTable(CurrentDataTable, tempDatatable);
-                            t = this.TableMainView.RowCount;
+                            t = this.CurrentDataTable.Rows.Count;
                             tempDatatable.Rows.Clear();
                             tempDatatable = null;
 
                         }
                     }
                 }
-                this.CurrentRowNum = this.TableMainView.RowCount;
+                this.CurrentRowNum = this.CurrentDataTable.Rows.Count;
 
             }
             long lngEnd = System.Environment.TickCount;

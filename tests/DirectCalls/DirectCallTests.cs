@@ -664,5 +664,25 @@ namespace Valralia.Tests.DirectCalls
             Assert.True(user.Delete());
             Assert.DoesNotContain(UserManagerDAL.GetUserManagerDAL().Select(db).Rows.Cast<DataRow>(), r => r["ID"].ToString() == "u1");
         }
+
+        /// <summary>Last, pressed while a filter shows fewer rows than are loaded, loads each row of the table once.</summary>
+        [Fact]
+        public void TablePreviewLastUnderAFilterLoadsEachRowOnce()
+        {
+            string mdb = Path.Combine(TestData.NewFolder(), "data.mdb");
+            TestData.AddTable(TestData.NewWorkspace(mdb), "GDMJ", new[] { TestData.F("N") }, Enumerable.Range(0, 1003).Select(i => new object[] { i.ToString() }).ToArray());
+            using (UCPreviewTable preview = new UCPreviewTable())
+            {
+                preview.Init();
+                preview.SourceTable = DataPreview.GetTable(Path.Combine(mdb, "GDMJ"), EnumCatalogDataType.PGDBTable);
+                preview.BoundData();
+                DataTable shown = ((DataView)DirectCallData.Find<DevExpress.XtraGrid.GridControl>(preview).DataSource).Table;
+                shown.DefaultView.RowFilter = "N = '5'";
+                DevExpress.XtraEditors.ControlNavigator navigator = DirectCallData.Find<DevExpress.XtraEditors.ControlNavigator>(preview);
+                navigator.PerformClick(navigator.Buttons.Last);
+                Assert.Equal(1003, shown.Rows.Count);
+                Assert.Equal("1002", shown.Rows[1002]["N"].ToString());
+            }
+        }
     }
 }
