@@ -748,8 +748,8 @@ namespace Valralia.ADF.GIS.CheckerUI
         }
 
         /// <summary>
-        /// Scans the bands in order and reports only the first band that has a colour map. No
-        /// colour map on any band, or any error, gives "缺失".
+        /// Scans the bands in order and reports only the first band that has a colour map, by the
+        /// first of its colours (OLE colours). No colour map on any band, or any error, gives "缺失".
         /// </summary>
         private String GetColormapInfo(IRasterBandCollection pRasterCol)
         {
@@ -767,7 +767,7 @@ namespace Valralia.ADF.GIS.CheckerUI
                     {
                         pColormap = pBand.Colormap;
                         Object colors = pColormap.Colors;
-                        System.Drawing.Color color = (System.Drawing.Color)colors;
+                        System.Drawing.Color color = System.Drawing.ColorTranslator.FromOle(Convert.ToInt32(((Array)colors).GetValue(0)));
                         return "R:" + color.R + " G:" + color.G + " B:" + color.B;
                     }
                 }

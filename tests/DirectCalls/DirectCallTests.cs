@@ -665,6 +665,15 @@ namespace Valralia.Tests.DirectCalls
             Assert.DoesNotContain(UserManagerDAL.GetUserManagerDAL().Select(db).Rows.Cast<DataRow>(), r => r["ID"].ToString() == "u1");
         }
 
+        /// <summary>A band with a colour map shows its first colour, given as an OLE colour.</summary>
+        [Fact]
+        public void RasterColormapShowsItsFirstColour()
+        {
+            string text = (string)typeof(RasterProperty).GetMethod("GetColormapInfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(new RasterProperty(), new object[] { new ColormapBand() });
+            Assert.Equal("R:255 G:128 B:0", text);
+        }
+
         /// <summary>Last, pressed while a filter shows fewer rows than are loaded, loads each row of the table once.</summary>
         [Fact]
         public void TablePreviewLastUnderAFilterLoadsEachRowOnce()
@@ -683,6 +692,21 @@ namespace Valralia.Tests.DirectCalls
                 Assert.Equal(1003, shown.Rows.Count);
                 Assert.Equal("1002", shown.Rows[1002]["N"].ToString());
             }
+        }
+
+        /// <summary>One band whose colour map starts with orange (OLE colours keep red in the low byte).</summary>
+        private class ColormapBand : IRasterBandCollection, IRasterBand, IRasterColormap
+        {
+            public int Count => 1;
+            public IRasterBand Item(int index) => this;
+            public IRasterBand get_BandByName(string name) => this;
+            public IEnumRasterBand Bands => null;
+            public string Bandname => "Band_1";
+            public IRasterColormap Colormap => this;
+            public void HasColormap(out bool hasColormap) { hasColormap = true; }
+            public void HasStatistics(out bool hasStatistics) { hasStatistics = false; }
+            public IRasterStatistics Statistics => null;
+            public object Colors => new[] { 0x0080FF, 0xFFFFFF };
         }
     }
 }
