@@ -395,10 +395,10 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime.ErrorExport
             }
             finally
             {
-                // Quit gets false so Word does not keep unsaved changes. The document was already
-                // saved above.
+                // Close and Quit get false so Word neither keeps nor asks about unsaved changes,
+                // as when an error came before the save above.
                 object saveChanges = false;
-                wordDoc.Close(ref missing, ref missing, ref missing);
+                wordDoc.Close(ref saveChanges, ref missing, ref missing);
                 wordApp.Quit(ref saveChanges, ref missing, ref missing);
                 if (System.Runtime.InteropServices.Marshal.IsComObject(wordApp)) System.Runtime.InteropServices.Marshal.ReleaseComObject(wordApp);
             }
