@@ -692,10 +692,10 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime.ErrorExport
             }
             finally
             {
-                // The document was already written by SaveAs2000. Passing false makes Quit discard
-                // unsaved changes instead of prompting.
+                // Close and Quit get false so Word neither keeps nor asks about unsaved changes,
+                // as when an error came before SaveAs2000.
                 object isCloseWord = false;
-                wordDoc.Close(ref missing, ref missing, ref missing);
+                wordDoc.Close(ref isCloseWord, ref missing, ref missing);
                 wordApp.Quit(ref isCloseWord, ref missing, ref missing);
                 // This releases the runtime callable wrapper so this object does not keep the Word
                 // process alive.

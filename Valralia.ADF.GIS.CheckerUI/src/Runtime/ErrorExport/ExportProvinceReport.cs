@@ -263,8 +263,9 @@ namespace Valralia.ADF.GIS.CheckerUI.Runtime.ErrorExport
             finally
             {
                 object falseObj = false;
-                oWordDoc.Close(ref Nothing, ref Nothing, ref Nothing);
-                // false tells Word not to save changes when quitting. Releasing the COM object
+                oWordDoc.Close(ref falseObj, ref Nothing, ref Nothing);
+                // false tells Word not to save changes, nor ask, when closing the document (as
+                // when an error came before the save) and when quitting. Releasing the COM object
                 // lets the Word process end.
                 oWordApplication.Quit(ref falseObj, ref Nothing, ref Nothing);
                 if (System.Runtime.InteropServices.Marshal.IsComObject(oWordApplication)) System.Runtime.InteropServices.Marshal.ReleaseComObject(oWordApplication);
