@@ -99,9 +99,8 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             {
                 // For each pair of crossing lines in LineLayer, every crossing point is tested
                 // against TargetClass and one error is added per point that breaks the
-                // MustNotHaveFeature option. The method returns false only when the base check
-                // fails or the line class is missing. Exceptions thrown during the scan are logged
-                // and true is still returned.
+                // MustNotHaveFeature option. The method returns false when the base check fails,
+                // the line class is missing, or the scan throws; the exception is then logged.
                 if (!base.Execute()) return false;
                 IFeatureClass lineFeaturecLass = _LineLayer.GetSourceFeatureClass();
                 IFeatureClass targetFeatureClass = _TargetClass.GetSourceFeatureClass();
@@ -239,6 +238,7 @@ namespace Valralia.ADF.GIS.CheckerCore.Rules
             catch (Exception ex)
             {
                 Valralia.ADF.MIS.Utility.Log.LogHelper.Error.Append(ex);
+                return false;
             }
 
             return true;
