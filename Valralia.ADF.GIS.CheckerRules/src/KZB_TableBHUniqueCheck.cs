@@ -113,6 +113,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                 ITable pTable = field.GetSourceTable();
                 //获取UniqueValues
                 IList<string> fieldUniqueValues = GetUniqueValues(pTable, field, ref innerCount);//获取到的所有的值是同一个编号字段取值情况列表
+                // A table whose values cannot be read leaves the check incomplete, so it fails.
+                if (fieldUniqueValues == null)
+                {
+                    return false;
+                }
                 // Progress advances by the table's whole filtered row count once its unique values
                 // are collected.
                 currentCount = currentCount + innerCount;
@@ -252,13 +257,14 @@ namespace Valralia.ADF.GIS.CheckerRules
                     object obj = enumerator.Current;
                     theValues.Add(obj.ToString());
                 }
-                // On an exception the error is logged and the values gathered so far are returned;
-                // count stays unchanged if it had not yet been set.
+                // On an exception the error is logged and null is returned, not the values gathered
+                // so far; count stays unchanged if it had not yet been set.
                 ComReleaser.ReleaseCOMObject(cursor);
             }
             catch (Exception ex)
             {
                 LogHelper.Error.Append(ex);
+                return null;
             }
             return theValues;
         }

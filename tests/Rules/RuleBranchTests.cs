@@ -261,5 +261,28 @@ namespace Valralia.Tests.Rules
             Assert.Equal(new[] { 2, 2, 1, 2 }, rows.Skip(1).Select(r => r.Split(new[] { "<td" }, System.StringSplitOptions.None).Length - 1));
             Assert.Contains("rowspan=2 ", rows[2]);
         }
+
+        /// <summary>
+        /// A scan that fails is not shown as success: 扩展表编号唯一 over a field DJB lacks, and
+        /// 两线相交处必须有其他地物 whose target layer NODE is not in the data, leave their items not run.
+        /// </summary>
+        [Fact]
+        public void FailedScans_LeaveTheItemNotRun()
+        {
+            string root = NewFolder();
+            Data(Path.Combine(root, "data.mdb"));
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S));
+            CheckClass node = RulesData.Class("NODE", enumFeatureLayerType.FTPoint);
+            CheckTable djb = RulesData.Table("DJB", ("NOFIELD", S));
+            CheckItem unique = Item("F1", "扩展表编号唯一", new KZB_TableBHUniqueCheck { CheckFields = RulesData.Fields(djb["NOFIELD"]) });
+            CheckItem crossing = Item("F2", "相交处地物", new InteractPointMustCoveredByPointEx { LineLayer = road, TargetClass = node });
+            CheckTask task = RulesData.OpenTask(root, new[] { unique, crossing }, road, node, djb);
+            task.Scheme.ChkTask = task;
+
+            unique.Execute();
+            crossing.Execute();
+            Assert.True(unique.IsExecuteError);
+            Assert.True(crossing.IsExecuteError);
+        }
     }
 }
