@@ -552,5 +552,29 @@ namespace Valralia.Tests.Rules
             Assert.Same(read[0], given[0].CigTable);
             Assert.Same(read[1], given[1].CigTable);
         }
+
+        /// <summary>
+        /// 目录及文件规范性: folder A of the catalog model must hold a subfolder SUB and the file
+        /// 质量检查报告.doc; A is delivered empty, so the missing file is reported.
+        /// </summary>
+        [Fact]
+        public void CatalogIntegrality_ReportsAMissingFileBesideANecessarySubfolder()
+        {
+            Mdb(out string root);
+            Directory.CreateDirectory(Path.Combine(root, "A"));
+            DataFolder a = new DataFolder { Name = "A", DataNameRuler = new NameRuler() };
+            a.AddChild(new DataFolder { Name = "SUB", Necessary = true, DataNameRuler = new NameRuler() });
+            a.AddChild(new DataFile { Name = "质量检查报告", FileExtension = ".doc", Necessary = true, DataNameRuler = new NameRuler() });
+            DataPackage catalog = new DataPackage { Name = Path.GetFileName(root), CheckObjectType = EnumCheckObjectType.CatalogType };
+            catalog.AddChild(a);
+            var rule = new Valralia.ADF.GIS.CheckerRules.Rules.CatalogIntegrality();
+            CheckScheme scheme = Scheme("S", Item("K1", "目录", rule));
+            scheme.CatalogDataObject = catalog;
+            OpenTask(root, Path.Combine(root, "data.mdb"), scheme);
+            scheme.ChkTask = Valralia.ADF.GIS.CheckerCore.Utility.ApplicationUtility.CurrentRuntime.CurrentTask;
+
+            Assert.True(scheme.CheckItems[0].Execute());
+            Assert.Contains(rule.Results, e => e.ErrorDescription == @"..\A中质量检查报告.doc文件缺失");
+        }
     }
 }

@@ -347,13 +347,13 @@ namespace Valralia.ADF.GIS.CheckerRules.Rules
                         }
                     }
                     //缺少文件
-                    if (!isCheck && obj.Necessary)
+                    // Only files are reported here: a necessary subfolder never matches a file, so
+                    // it is passed over and the children after it are still checked.
+                    if (!isCheck && obj.Necessary && obj.ObjectType == EnumObjectType.DataFile)
                     {
                         // The placeholder "[测区号]" in a name rule stands for Xzqdm followed by
                         // DataYear. With "123456" and "2020" it becomes "1234562020".
                         string areaCode = ApplicationUtility.CurrentRuntime.CurrentTask.Xzqdm + ApplicationUtility.CurrentRuntime.CurrentTask.DataYear;
-                        // The cast expects every necessary child here to be a DataFile. Any other
-                        // type throws, and the catch stops the check of the remaining children.
                         fileName = obj.Name + ((DataFile)obj).FileExtension;
                         // The two fixed report names keep their model name, with no code or year.
                         if(obj.Name == "质量检查报告" || obj.Name == "质量检查结果记录")
