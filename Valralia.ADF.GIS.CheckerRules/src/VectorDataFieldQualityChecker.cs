@@ -286,13 +286,13 @@ namespace Valralia.ADF.GIS.CheckerRules
                     if (!string.IsNullOrEmpty(fieldValue))
                     {
                         string[] splitValues = fieldValue.Split(new char[] { '.' });
-                        if (splitValues.Length > 1 && splitValues[1].Length - 1 > tarField.FloatLength)
+                        if (splitValues.Length > 1 && splitValues[1].Length > tarField.FloatLength)
                         {
                             //assg error
                             CheckError error = new CheckError();
                             error.Rule = this;
                             error.LayerName = layerName;
-                            error.ErrorDescription = string.Format("{0}({1})图层字段{2}({3})的小数位数错误，应该为{4}，实际为{5}", TranslateLayerName(layerName), layerName, tarField.AliasName, tarField.Name, tarField.FloatLength, (splitValues[1].Length - 1));
+                            error.ErrorDescription = string.Format("{0}({1})图层字段{2}({3})的小数位数错误，应该为{4}，实际为{5}", TranslateLayerName(layerName), layerName, tarField.AliasName, tarField.Name, tarField.FloatLength, splitValues[1].Length);
                             error.ErrorOldOID = -1;
                             error.ErrorFeatureOID = -1;
                             error.FieldName = tarField.Name;
@@ -309,8 +309,9 @@ namespace Valralia.ADF.GIS.CheckerRules
 
 
         /// <summary>
-        /// Only non-numeric fields are compared by length. Double, Single, Integer and SmallInteger
-        /// fields are never reported here. At most one error is added per field.
+        /// Non-numeric fields are compared by length, with at most one error per field. Double and
+        /// Single fields have their values' decimal places checked by CheckPrecision. Integer and
+        /// SmallInteger fields are never reported here.
         /// </summary>
         private void CheckFieldIsRight(IField srcField, CheckField tarField, string layerName)
         {
@@ -334,6 +335,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                     error.FieldName = fieldName;
                     this.results.Add(error);
                 }
+            }
+            else if (srcField.Type != esriFieldType.esriFieldTypeInteger)
+            {
+                this.CheckPrecision(srcField, tarField, layerName);
             }
         }
 

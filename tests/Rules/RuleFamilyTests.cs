@@ -576,5 +576,20 @@ namespace Valralia.Tests.Rules
             Assert.True(scheme.CheckItems[0].Execute());
             Assert.Contains(rule.Results, e => e.ErrorDescription == @"..\A中质量检查报告.doc文件缺失");
         }
+
+        /// <summary>图层属性字段的长度、小数位数: MJ allows 2 decimal places, and only the value with 3 is reported.</summary>
+        [Fact]
+        public void VectorFieldQuality_ReportsValuesWithTooManyDecimalPlaces()
+        {
+            IWorkspace ws = Mdb(out string root);
+            AddFeatureClass(ws, "ROAD", Line, new[] { F("MJ", esriFieldType.esriFieldTypeDouble) },
+                new object[] { "LINESTRING(0 0,1 1)", 1.25 }, new object[] { "LINESTRING(1 1,2 2)", 1.125 });
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("MJ", enumFieldType.FieldTypeDouble));
+            road["MJ"].FloatLength = 2;
+            CheckItem item = Item("Q1", "字段小数位数", new VectorDataFieldQualityChecker());
+            RulesData.OpenTask(root, new[] { item }, road);
+
+            Assert.Equal(new List<string> { "ROAD:-1:MJ" }, RulesData.Run(item, true));
+        }
     }
 }
