@@ -105,6 +105,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                 // GetUniqueValues sets tempNum to this table's filtered row count, so progress
                 // moves forward one table at a time.
                 UniqueValues = GetUniqueValues(pfc, pCheckField, ref tempNum);
+                // A table whose values cannot be read leaves the check incomplete, so it fails.
+                if (UniqueValues == null)
+                {
+                    return false;
+                }
                 curCount = curCount + tempNum;
                 args.CurrentValue = curCount;
                 args.Message = "正在检查" + pCheckField.Name;
@@ -195,7 +200,7 @@ namespace Valralia.ADF.GIS.CheckerRules
         /// <summary>
         /// Returns the distinct values of the field, as strings, over the rows that match the
         /// table's where clause. count receives the filtered row count. Any exception is logged and
-        /// the values gathered so far are returned.
+        /// null is returned, not the values gathered so far.
         /// </summary>
         public IList<string> GetUniqueValues(ITable table, CheckField checkField, ref int count)
         {
@@ -244,6 +249,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             catch (Exception e)
             {
                 Valralia.ADF.MIS.Utility.Log.LogHelper.Error.Append(e);
+                return null;
             }
             return UniqueValues;
         }

@@ -83,6 +83,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                 int Count = 0;
                 IFeatureClass featureClass = checkField.GetSourceFeatureClass();
                 IList<string> UniqueValues = GetUniqueValues(featureClass, checkField, ref Count);
+                // A layer whose values cannot be read leaves the check incomplete, so it fails.
+                if (UniqueValues == null)
+                {
+                    return false;
+                }
                 // Progress advances by the filtered feature count of each field, so it ends at the
                 // total computed above.
                 currentIndex += Count;
@@ -348,8 +353,9 @@ namespace Valralia.ADF.GIS.CheckerRules
             }
             catch (Exception ex)
             {
-                // After a failure the values gathered so far are still returned.
+                // After a failure null is returned, not the values gathered so far.
                 LogHelper.Error.Append(ex);
+                return null;
             }
             return UniqueValues;
         }

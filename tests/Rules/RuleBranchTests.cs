@@ -263,26 +263,32 @@ namespace Valralia.Tests.Rules
         }
 
         /// <summary>
-        /// A scan that fails is not shown as success: 扩展表编号唯一 over a field DJB lacks, and
-        /// 两线相交处必须有其他地物 whose target layer NODE is not in the data, leave their items not run.
+        /// A scan that fails is not shown as success: the unique-value rules over a field DJB or ROAD
+        /// lacks, and 两线相交处必须有其他地物 whose target layer NODE is not in the data, leave their
+        /// items not run.
         /// </summary>
         [Fact]
         public void FailedScans_LeaveTheItemNotRun()
         {
             string root = NewFolder();
             Data(Path.Combine(root, "data.mdb"));
-            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S));
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S), ("NOFIELD", S));
             CheckClass node = RulesData.Class("NODE", enumFeatureLayerType.FTPoint);
             CheckTable djb = RulesData.Table("DJB", ("NOFIELD", S));
             CheckItem unique = Item("F1", "扩展表编号唯一", new KZB_TableBHUniqueCheck { CheckFields = RulesData.Fields(djb["NOFIELD"]) });
             CheckItem crossing = Item("F2", "相交处地物", new InteractPointMustCoveredByPointEx { LineLayer = road, TargetClass = node });
-            CheckTask task = RulesData.OpenTask(root, new[] { unique, crossing }, road, node, djb);
+            CheckItem tableUnique = Item("F3", "表格编号唯一", new TableBHUniqueCheck { CheckFields = RulesData.Fields(djb["NOFIELD"]) });
+            CheckItem layerUnique = Item("F4", "图层唯一", new VectorUnique { CheckFields = RulesData.Fields(road["NOFIELD"]) });
+            CheckItem valueUnique = Item("F5", "唯一值", new Unique { CheckFields = RulesData.Fields(road["NOFIELD"]) });
+            CheckItem[] items = { unique, crossing, tableUnique, layerUnique, valueUnique };
+            CheckTask task = RulesData.OpenTask(root, items, road, node, djb);
             task.Scheme.ChkTask = task;
 
-            unique.Execute();
-            crossing.Execute();
-            Assert.True(unique.IsExecuteError);
-            Assert.True(crossing.IsExecuteError);
+            foreach (CheckItem item in items)
+            {
+                item.Execute();
+            }
+            Assert.Empty(items.Where(i => !i.IsExecuteError).Select(i => i.Name));
         }
     }
 }

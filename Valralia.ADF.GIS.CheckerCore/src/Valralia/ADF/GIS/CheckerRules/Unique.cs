@@ -68,6 +68,11 @@ namespace Valralia.ADF.GIS.CheckerRules
                 int fieldNotNullCount = 0;
                 IFeatureClass featureClass = checkField.GetSourceFeatureClass();
                 IList<String> uniqueValues = GetUniqueValues(featureClass, checkField, ref fieldNotNullCount);
+                // A layer whose values cannot be read leaves the check incomplete, so it fails.
+                if (uniqueValues == null)
+                {
+                    return false;
+                }
                 progressIndex += fieldNotNullCount;
                 progressEventArgs.CurrentValue = progressIndex;
                 progressEventArgs.Message = "正在检查" + checkField.Name;
@@ -148,6 +153,7 @@ namespace Valralia.ADF.GIS.CheckerRules
             catch (Exception ex)
             {
                 Valralia.ADF.MIS.Utility.Log.LogHelper.Error.Append(ex);
+                return null;
             }
             return results;
         }
