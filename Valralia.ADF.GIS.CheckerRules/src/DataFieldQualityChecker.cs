@@ -109,7 +109,8 @@ namespace Valralia.ADF.GIS.CheckerRules
 
         /// <summary>
         /// Compares each table's actual fields with its configured CheckFields, leaving out
-        /// excepted fields, and reports length mismatches on non-numeric fields. Once the base
+        /// excepted fields, and reports length mismatches on non-numeric fields and values with too
+        /// many decimal places in double and single fields. Once the base
         /// check passes it always returns true; exceptions are only logged.
         /// </summary>
         public override bool Execute()
@@ -334,8 +335,8 @@ namespace Valralia.ADF.GIS.CheckerRules
             try
             {   
                 // Scans every row of the field's source table and reports each value whose digits
-                // after the decimal point, less one, exceed FloatLength. For "12.345" that is 3 -
-                // 1 = 2, reported when FloatLength is below 2. Null values become an empty string
+                // after the decimal point exceed FloatLength. For "12.345" that is 3, reported
+                // when FloatLength is below 3. Null values become an empty string
                 // through DBNull.ToString and are skipped.
                 ITable ptab = tarField.GetSourceTable();
                 ICursor cursor = ptab.Search(null, false);
@@ -350,12 +351,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                     string[] parts = fieldValue.Split('.');
                     if (parts.Length > 1)
                     {
-                        if (parts[1].Length - 1 > tarField.FloatLength)
+                        if (parts[1].Length > tarField.FloatLength)
                         {
                             CheckError ae = new CheckError();
                             ae.Rule = this;
                             ae.LayerName = layerName;
-                            ae.ErrorDescription = string.Format("{0}({1})表格字段{2}的小数位数错误，应该为{3}，实际为{4}", TranslateLayerName(layerName), layerName, tarField.AliasName, tarField.Name, tarField.FloatLength, (parts[1].Length - 1));
+                            ae.ErrorDescription = string.Format("{0}({1})表格字段{2}的小数位数错误，应该为{3}，实际为{4}", TranslateLayerName(layerName), layerName, tarField.AliasName, tarField.Name, tarField.FloatLength, parts[1].Length);
                             ae.ErrorOldOID = -1;
                             ae.ErrorFeatureOID = -1;
                             ae.FieldName = tarField.Name;
@@ -375,8 +376,9 @@ namespace Valralia.ADF.GIS.CheckerRules
         #region CheckFieldisRight
 
         /// <summary>
-        /// Only non-numeric fields are compared, and only on Length. Double, integer, single and
-        /// small-integer fields are never reported here.
+        /// Non-numeric fields are compared on Length. Double and single fields have their values'
+        /// decimal places checked by CheckPrecision. Integer and small-integer fields are never
+        /// reported here.
         /// </summary>
         private void CheckFieldIsRight(IField srcField, CheckField tarField, string layerName)
         {
@@ -401,6 +403,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                         se.FieldName = fieldName;
                         results.Add(se);
                     }
+                }
+                else if (srcField.Type == esriFieldType.esriFieldTypeDouble || srcField.Type == esriFieldType.esriFieldTypeSingle)
+                {
+                    CheckPrecision(srcField, tarField, layerName);
                 }
             }
             catch (Exception ex)

@@ -346,12 +346,12 @@ namespace Valralia.ADF.GIS.CheckerRules
                         string[] str2 = str.Split('.');
                         if (str2.Length > 1)
                         {
-                            if (str2[1].Length - 1 > tarField.FloatLength)
+                            if (str2[1].Length > tarField.FloatLength)
                             {
                                 CheckError checkError = new CheckError();
                                 checkError.Rule = this;
                                 checkError.LayerName = layerName;
-                                checkError.ErrorDescription = string.Format("{0}({1})表格字段{2}({3})的小数位数错误，应该为{4}，实际为{5}", TranslateLayerName(layerName),layerName,  tarField.AliasName, tarField.Name,  tarField.FloatLength, str2[1].Length - 1);
+                                checkError.ErrorDescription = string.Format("{0}({1})表格字段{2}({3})的小数位数错误，应该为{4}，实际为{5}", TranslateLayerName(layerName),layerName,  tarField.AliasName, tarField.Name,  tarField.FloatLength, str2[1].Length);
                                 // -1 in both OID fields marks a table-level error that is not tied
                                 // to any row.
                                 checkError.ErrorOldOID = -1;
@@ -381,7 +381,8 @@ namespace Valralia.ADF.GIS.CheckerRules
                 string strFieldOldName = tarField.Name;
                 // Only non-numeric types have their length compared. Double, Single, Integer and
                 // SmallInteger are exempt. Any other type must match the standard length exactly:
-                // standard 50, actual 30 reports an error saying it should be 50 and is 30.
+                // standard 50, actual 30 reports an error saying it should be 50 and is 30. Double
+                // and Single values have their decimal places checked by CheckPrecision instead.
                 if (srcField.Type != esriFieldType.esriFieldTypeDouble &&
                     srcField.Type != esriFieldType.esriFieldTypeInteger &&
                     srcField.Type != esriFieldType.esriFieldTypeSingle &&
@@ -399,6 +400,10 @@ namespace Valralia.ADF.GIS.CheckerRules
                         checkError.FieldName = strFieldOldName;
                         results.Add(checkError);
                     } 
+                }
+                else if (srcField.Type == esriFieldType.esriFieldTypeDouble || srcField.Type == esriFieldType.esriFieldTypeSingle)
+                {
+                    CheckPrecision(srcField, tarField, layerName);
                 }
             }
             catch (Exception e)

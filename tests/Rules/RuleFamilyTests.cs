@@ -577,19 +577,25 @@ namespace Valralia.Tests.Rules
             Assert.Contains(rule.Results, e => e.ErrorDescription == @"..\A中质量检查报告.doc文件缺失");
         }
 
-        /// <summary>图层属性字段的长度、小数位数: MJ allows 2 decimal places, and only the value with 3 is reported.</summary>
+        /// <summary>图层、表格和扩展表属性字段的长度、小数位数: MJ allows 2 decimal places, and only the value with 3 is reported.</summary>
         [Fact]
         public void VectorFieldQuality_ReportsValuesWithTooManyDecimalPlaces()
         {
             IWorkspace ws = Mdb(out string root);
             AddFeatureClass(ws, "ROAD", Line, new[] { F("MJ", esriFieldType.esriFieldTypeDouble) },
                 new object[] { "LINESTRING(0 0,1 1)", 1.25 }, new object[] { "LINESTRING(1 1,2 2)", 1.125 });
+            AddTable(ws, "DJB", new[] { F("MJ", esriFieldType.esriFieldTypeDouble) }, new object[] { 1.25 }, new object[] { 1.125 });
             CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("MJ", enumFieldType.FieldTypeDouble));
-            road["MJ"].FloatLength = 2;
+            CheckTable djb = RulesData.Table("DJB", ("MJ", enumFieldType.FieldTypeDouble));
+            road["MJ"].FloatLength = djb["MJ"].FloatLength = 2;
             CheckItem item = Item("Q1", "字段小数位数", new VectorDataFieldQualityChecker());
-            RulesData.OpenTask(root, new[] { item }, road);
+            CheckItem table = Item("Q2", "表格字段小数位数", new DataFieldQualityChecker());
+            CheckItem extension = Item("Q3", "扩展表字段小数位数", new KZB_DataFieldQualityChecker());
+            RulesData.OpenTask(root, new[] { item, table, extension }, road, djb);
 
             Assert.Equal(new List<string> { "ROAD:-1:MJ" }, RulesData.Run(item, true));
+            Assert.Equal(new List<string> { "DJB:-1:MJ" }, RulesData.Run(table, true));
+            Assert.Equal(new List<string> { "DJB:-1:MJ" }, RulesData.Run(extension, true));
         }
     }
 }
