@@ -78,11 +78,14 @@ namespace Valralia.ADF.GIS.CheckerCore
                 }
                 else if (pGeo.GeometryType == esriGeometryType.esriGeometryPolygon)
                 {
-                    IPointCollection pPtCol = pGeo as IPointCollection;
+                    // A polygon gives a copy shifted by distance in x and y; the polygon passed in
+                    // is left as it was.
+                    IPointCollection pPtCol = (pGeo as IClone).Clone() as IPointCollection;
                     for (int i = 0; i < pPtCol.PointCount; i++)
                     {
                         IPoint pPt = pPtCol.get_Point(i);
                         pPt.PutCoords(pPt.X + distance, pPt.Y + distance);
+                        pPtCol.UpdatePoint(i, pPt);
                     }
                     pPy = pPtCol as IPolygon;
                     return pPy;
@@ -449,22 +452,16 @@ namespace Valralia.ADF.GIS.CheckerCore
                         pG.Project(pGeo.SpatialReference);
                     }
 
-                    // The line's segments are closed into a polygon so a two-dimensional
-                    // intersection with pGeo can be taken.
-                    ISegmentCollection pNewSG = new PolygonClass();
-                    ISegmentCollection pSG = pG as ISegmentCollection;
-                    pNewSG.AddSegmentCollection(pSG);
-                    IPolygon pPgon = pNewSG as IPolygon;
-                    pPgon.Close();
-
-                    IGeometry pInter = pTopo.Intersect(pPgon, esriGeometryDimension.esriGeometry2Dimension);
+                    // The part of the line within pGeo must be longer than half the line, strictly.
+                    // With a line 10 long, 6 within counts and 5 does not.
+                    IGeometry pInter = pTopo.Intersect(pG, esriGeometryDimension.esriGeometry1Dimension);
                     if (pInter == null)
                         return false;
                     if (pInter.IsEmpty)
                         return false;
 
                     IPolyline pLn = pFea.ShapeCopy as IPolyline;
-                    if (pPgon.Length > pLn.Length * 0.5)
+                    if ((pInter as IPolyline).Length > pLn.Length * 0.5)
                         return true;
 
                 }

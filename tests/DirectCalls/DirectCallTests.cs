@@ -664,5 +664,49 @@ namespace Valralia.Tests.DirectCalls
             Assert.True(user.Delete());
             Assert.DoesNotContain(UserManagerDAL.GetUserManagerDAL().Select(db).Rows.Cast<DataRow>(), r => r["ID"].ToString() == "u1");
         }
+
+        /// <summary>A band with a colour map shows its first colour, given as an OLE colour.</summary>
+        [Fact]
+        public void RasterColormapShowsItsFirstColour()
+        {
+            string text = (string)typeof(RasterProperty).GetMethod("GetColormapInfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(new RasterProperty(), new object[] { new ColormapBand() });
+            Assert.Equal("R:255 G:128 B:0", text);
+        }
+
+        /// <summary>Last, pressed while a filter shows fewer rows than are loaded, loads each row of the table once.</summary>
+        [Fact]
+        public void TablePreviewLastUnderAFilterLoadsEachRowOnce()
+        {
+            string mdb = Path.Combine(TestData.NewFolder(), "data.mdb");
+            TestData.AddTable(TestData.NewWorkspace(mdb), "GDMJ", new[] { TestData.F("N") }, Enumerable.Range(0, 1003).Select(i => new object[] { i.ToString() }).ToArray());
+            using (UCPreviewTable preview = new UCPreviewTable())
+            {
+                preview.Init();
+                preview.SourceTable = DataPreview.GetTable(Path.Combine(mdb, "GDMJ"), EnumCatalogDataType.PGDBTable);
+                preview.BoundData();
+                DataTable shown = ((DataView)DirectCallData.Find<DevExpress.XtraGrid.GridControl>(preview).DataSource).Table;
+                shown.DefaultView.RowFilter = "N = '5'";
+                DevExpress.XtraEditors.ControlNavigator navigator = DirectCallData.Find<DevExpress.XtraEditors.ControlNavigator>(preview);
+                navigator.PerformClick(navigator.Buttons.Last);
+                Assert.Equal(1003, shown.Rows.Count);
+                Assert.Equal("1002", shown.Rows[1002]["N"].ToString());
+            }
+        }
+
+        /// <summary>One band whose colour map starts with orange (OLE colours keep red in the low byte).</summary>
+        private class ColormapBand : IRasterBandCollection, IRasterBand, IRasterColormap
+        {
+            public int Count => 1;
+            public IRasterBand Item(int index) => this;
+            public IRasterBand get_BandByName(string name) => this;
+            public IEnumRasterBand Bands => null;
+            public string Bandname => "Band_1";
+            public IRasterColormap Colormap => this;
+            public void HasColormap(out bool hasColormap) { hasColormap = true; }
+            public void HasStatistics(out bool hasStatistics) { hasStatistics = false; }
+            public IRasterStatistics Statistics => null;
+            public object Colors => new[] { 0x0080FF, 0xFFFFFF };
+        }
     }
 }

@@ -231,5 +231,64 @@ namespace Valralia.Tests.Rules
                 settings.Dispose();
             }
         }
+
+        /// <summary>A feature whose BSM is null gives the promised -1 and leaves the error's BSM unset.</summary>
+        [Fact]
+        public void BsmHelpers_TakeANullBsmAsNoValue()
+        {
+            IFeatureClass fc = AddFeatureClass(NewWorkspace(Path.Combine(NewFolder(), "data.mdb")), "ROAD", esriGeometryType.esriGeometryPolyline,
+                new[] { F("BSM", esriFieldType.esriFieldTypeInteger) }, new object[] { "LINESTRING(0 0,1 1)", null });
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            object[] args = { fc.GetFeature(1), new CheckError() };
+            Assert.Equal(-1, typeof(RuleBase).GetMethod("GetErrorBSMValue", flags).Invoke(new RuleBase(), new[] { args[0] }));
+            typeof(RuleBase).GetMethod("SetErrorBSMValue", flags).Invoke(new RuleBase(), args);
+            Assert.Null(((CheckError)args[1]).ErrorFeatureBSM);
+        }
+
+        /// <summary>Rows sharing a merged value get one spanning cell: the second row writes only its own cell.</summary>
+        [Fact]
+        public void HtmlTable_WritesAMergedCellOnlyInTheFirstRowOfItsSpan()
+        {
+            var dt = new System.Data.DataTable();
+            dt.Columns.Add("A");
+            dt.Columns.Add("B");
+            dt.Rows.Add("x", "1");
+            dt.Rows.Add("x", "2");
+            dt.Rows.Add("y", "3");
+            string html = (string)typeof(RuleBase).GetMethod("DataTableToHtmlTable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null,
+                new[] { typeof(System.Data.DataTable), typeof(List<int>) }, null).Invoke(new RuleBase(), new object[] { dt, new List<int> { 0 } });
+            string[] rows = html.Split(new[] { "<tr" }, System.StringSplitOptions.None);
+            Assert.Equal(new[] { 2, 2, 1, 2 }, rows.Skip(1).Select(r => r.Split(new[] { "<td" }, System.StringSplitOptions.None).Length - 1));
+            Assert.Contains("rowspan=2 ", rows[2]);
+        }
+
+        /// <summary>
+        /// A scan that fails is not shown as success: the unique-value rules over a field DJB or ROAD
+        /// lacks, and 两线相交处必须有其他地物 whose target layer NODE is not in the data, leave their
+        /// items not run.
+        /// </summary>
+        [Fact]
+        public void FailedScans_LeaveTheItemNotRun()
+        {
+            string root = NewFolder();
+            Data(Path.Combine(root, "data.mdb"));
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("NAME", S), ("NOFIELD", S));
+            CheckClass node = RulesData.Class("NODE", enumFeatureLayerType.FTPoint);
+            CheckTable djb = RulesData.Table("DJB", ("NOFIELD", S));
+            CheckItem unique = Item("F1", "扩展表编号唯一", new KZB_TableBHUniqueCheck { CheckFields = RulesData.Fields(djb["NOFIELD"]) });
+            CheckItem crossing = Item("F2", "相交处地物", new InteractPointMustCoveredByPointEx { LineLayer = road, TargetClass = node });
+            CheckItem tableUnique = Item("F3", "表格编号唯一", new TableBHUniqueCheck { CheckFields = RulesData.Fields(djb["NOFIELD"]) });
+            CheckItem layerUnique = Item("F4", "图层唯一", new VectorUnique { CheckFields = RulesData.Fields(road["NOFIELD"]) });
+            CheckItem valueUnique = Item("F5", "唯一值", new Unique { CheckFields = RulesData.Fields(road["NOFIELD"]) });
+            CheckItem[] items = { unique, crossing, tableUnique, layerUnique, valueUnique };
+            CheckTask task = RulesData.OpenTask(root, items, road, node, djb);
+            task.Scheme.ChkTask = task;
+
+            foreach (CheckItem item in items)
+            {
+                item.Execute();
+            }
+            Assert.Empty(items.Where(i => !i.IsExecuteError).Select(i => i.Name));
+        }
     }
 }

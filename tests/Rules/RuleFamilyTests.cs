@@ -508,5 +508,94 @@ namespace Valralia.Tests.Rules
                 Assert.IsAssignableFrom<ESRI.ArcGIS.Carto.IRasterLayer>(uc.ucCheckMap.Map.get_Layer(0));
             }
         }
+
+        /// <summary>A line counts as inside the sheet frame when more than half its length lies within it, straight or bent.</summary>
+        [Fact]
+        public void EdgeMatching_SelectedLinesAreSplitByTheirLengthWithinTheSheetFrame()
+        {
+            IFeatureClass roads = RulesData.AddFeatureClass(Mdb(out _), "ROAD", Line, new UnknownCoordinateSystemClass(),
+                "LINESTRING(1 5,8 5)", "LINESTRING(9 5,11 5,11 8,30 8)", "LINESTRING(2 5,12 5)");
+            ISelectionSet selected = roads.Select(null, esriSelectionType.esriSelectionTypeSnapshot, esriSelectionOption.esriSelectionOptionNormal, null);
+            IGeometry frame = Geometry("POLYGON((0 0,10 0,10 10,0 10,0 0))", esriGeometryType.esriGeometryPolygon);
+            List<IFeature> inside = new List<IFeature>(), outside = new List<IFeature>();
+
+            Assert.True(CommonUtility.GetFeatures(selected, ref inside, 0, frame));
+            Assert.True(CommonUtility.GetFeatures(selected, ref outside, 1, frame));
+            Assert.Equal(new[] { 1, 3 }, inside.ConvertAll(f => f.OID));
+            Assert.Equal(new[] { 2 }, outside.ConvertAll(f => f.OID));
+        }
+
+        /// <summary>A polygon's flat buffer is its copy shifted by the distance in x and y; the polygon itself is left as it was.</summary>
+        [Fact]
+        public void EdgeMatching_FlatBufferOfAPolygonIsItsShiftedCopy()
+        {
+            IGeometry square = Geometry("POLYGON((0 0,10 0,10 10,0 10,0 0))", esriGeometryType.esriGeometryPolygon);
+
+            IEnvelope moved = Assert.IsAssignableFrom<IPolygon>(CommonUtility.BufferFlat(square, 5)).Envelope;
+            Assert.Equal(new[] { 5.0, 5.0, 15.0, 15.0 }, new[] { moved.XMin, moved.YMin, moved.XMax, moved.YMax });
+            Assert.Equal(0, square.Envelope.XMin);
+        }
+
+        /// <summary>Configuration tables read in turn through one editor go to their own properties; the first stays when the second is read.</summary>
+        [Fact]
+        public void ConfigTableEditor_GivesEachEditItsOwnTable()
+        {
+            CigTableUITypeEditor editor = new CigTableUITypeEditor();
+            System.Data.DataTable[] read = { new System.Data.DataTable("a"), new System.Data.DataTable("b") };
+            var given = new List<CongigTable>();
+            foreach (System.Data.DataTable table in read)
+            {
+                DirectCallData.WhenDialog<FormExcelToDt>(f => { typeof(FormExcelToDt).GetProperty("CigTable").SetValue(f, table); f.DialogResult = System.Windows.Forms.DialogResult.OK; });
+                given.Add((CongigTable)editor.EditValue(null, null, null));
+            }
+
+            Assert.Same(read[0], given[0].CigTable);
+            Assert.Same(read[1], given[1].CigTable);
+        }
+
+        /// <summary>
+        /// 目录及文件规范性: folder A of the catalog model must hold a subfolder SUB and the file
+        /// 质量检查报告.doc; A is delivered empty, so the missing file is reported.
+        /// </summary>
+        [Fact]
+        public void CatalogIntegrality_ReportsAMissingFileBesideANecessarySubfolder()
+        {
+            Mdb(out string root);
+            Directory.CreateDirectory(Path.Combine(root, "A"));
+            DataFolder a = new DataFolder { Name = "A", DataNameRuler = new NameRuler() };
+            a.AddChild(new DataFolder { Name = "SUB", Necessary = true, DataNameRuler = new NameRuler() });
+            a.AddChild(new DataFile { Name = "质量检查报告", FileExtension = ".doc", Necessary = true, DataNameRuler = new NameRuler() });
+            DataPackage catalog = new DataPackage { Name = Path.GetFileName(root), CheckObjectType = EnumCheckObjectType.CatalogType };
+            catalog.AddChild(a);
+            var rule = new Valralia.ADF.GIS.CheckerRules.Rules.CatalogIntegrality();
+            CheckScheme scheme = Scheme("S", Item("K1", "目录", rule));
+            scheme.CatalogDataObject = catalog;
+            OpenTask(root, Path.Combine(root, "data.mdb"), scheme);
+            scheme.ChkTask = Valralia.ADF.GIS.CheckerCore.Utility.ApplicationUtility.CurrentRuntime.CurrentTask;
+
+            Assert.True(scheme.CheckItems[0].Execute());
+            Assert.Contains(rule.Results, e => e.ErrorDescription == @"..\A中质量检查报告.doc文件缺失");
+        }
+
+        /// <summary>图层、表格和扩展表属性字段的长度、小数位数: MJ allows 2 decimal places, and only the value with 3 is reported.</summary>
+        [Fact]
+        public void VectorFieldQuality_ReportsValuesWithTooManyDecimalPlaces()
+        {
+            IWorkspace ws = Mdb(out string root);
+            AddFeatureClass(ws, "ROAD", Line, new[] { F("MJ", esriFieldType.esriFieldTypeDouble) },
+                new object[] { "LINESTRING(0 0,1 1)", 1.25 }, new object[] { "LINESTRING(1 1,2 2)", 1.125 });
+            AddTable(ws, "DJB", new[] { F("MJ", esriFieldType.esriFieldTypeDouble) }, new object[] { 1.25 }, new object[] { 1.125 });
+            CheckClass road = RulesData.Class("ROAD", enumFeatureLayerType.FTLine, ("MJ", enumFieldType.FieldTypeDouble));
+            CheckTable djb = RulesData.Table("DJB", ("MJ", enumFieldType.FieldTypeDouble));
+            road["MJ"].FloatLength = djb["MJ"].FloatLength = 2;
+            CheckItem item = Item("Q1", "字段小数位数", new VectorDataFieldQualityChecker());
+            CheckItem table = Item("Q2", "表格字段小数位数", new DataFieldQualityChecker());
+            CheckItem extension = Item("Q3", "扩展表字段小数位数", new KZB_DataFieldQualityChecker());
+            RulesData.OpenTask(root, new[] { item, table, extension }, road, djb);
+
+            Assert.Equal(new List<string> { "ROAD:-1:MJ" }, RulesData.Run(item, true));
+            Assert.Equal(new List<string> { "DJB:-1:MJ" }, RulesData.Run(table, true));
+            Assert.Equal(new List<string> { "DJB:-1:MJ" }, RulesData.Run(extension, true));
+        }
     }
 }
